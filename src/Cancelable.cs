@@ -1,0 +1,7 @@
+public interface Cancelable
+{
+   /// <summary>
+   /// Reports its outcome as a bool instead of throwing.
+   /// </summary>
+   bool Cancel();
+}

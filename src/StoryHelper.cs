@@ -1,0 +1,4 @@
+public class StoryHelper
+{
+    public const int IMMUNIVAX_DAY = 25;
+}

@@ -1,0 +1,11 @@
+public interface TooltipListener : PixelElement
+{
+    /// <summary>
+    /// Answers without building either RichText tooltip.
+    /// </summary>
+    bool HasTooltip();
+
+    RichText GetTooltip();
+
+    RichText GetTooltipAdvanced();
+}

@@ -350,26 +350,26 @@ public class AnimalCage
 		builder.AddLine(" ");
 		builder.Add(LocHelper.GetLocalizedMechanic("husbandry_cage_durability"), RenderHandler.ColorPalette.LightCyan);
 		builder.AddProgressBar((float)num / (float)num2, 10, RenderHandler.ColorPalette.LightCyan, RenderHandler.ColorPalette.VeryDarkCyan, null, " ");
-		builder.AddLine("(" + num + "/" + num2 + ")", centered: true, RenderHandler.ColorPalette.LightCyan);
+		builder.AddLine("(" + num + "/" + num2 + ")", ignoreEmpty: true, RenderHandler.ColorPalette.LightCyan);
 		MachineFeedDispenser.CreateSlottedTooltip(builder, DispenserIn(GetDispenserSlot(item)));
 		builder.AddLine(" ");
 		// Each pair of conditions below is exclusive, so exactly one of repair/fully-repaired and
 		// one of expand/max-size is shown.
 		if (CanRepair(item))
 		{
-			builder.AddLine(LocHelper.GetLocalizedMechanic("husbandry_cage_repair_hint"), centered: true, RenderHandler.ColorPalette.LightBlue);
+			builder.AddLine(LocHelper.GetLocalizedMechanic("husbandry_cage_repair_hint"), ignoreEmpty: true, RenderHandler.ColorPalette.LightBlue);
 		}
 		if (CanUpgradeSize(item))
 		{
-			builder.AddLine(LocHelper.GetLocalizedMechanic("husbandry_cage_expand_hint", num4), centered: true, RenderHandler.ColorPalette.LightBlue);
+			builder.AddLine(LocHelper.GetLocalizedMechanic("husbandry_cage_expand_hint", num4), ignoreEmpty: true, RenderHandler.ColorPalette.LightBlue);
 		}
 		if (!CanUpgradeSize(item))
 		{
-			builder.AddLine(LocHelper.GetLocalizedMechanic("husbandry_cage_max_size"), centered: true, RenderHandler.ColorPalette.Cyan);
+			builder.AddLine(LocHelper.GetLocalizedMechanic("husbandry_cage_max_size"), ignoreEmpty: true, RenderHandler.ColorPalette.Cyan);
 		}
 		if (!CanRepair(item))
 		{
-			builder.AddLine(LocHelper.GetLocalizedMechanic("husbandry_cage_fully_repaired"), centered: true, RenderHandler.ColorPalette.Cyan);
+			builder.AddLine(LocHelper.GetLocalizedMechanic("husbandry_cage_fully_repaired"), ignoreEmpty: true, RenderHandler.ColorPalette.Cyan);
 		}
 	}
 }

@@ -451,40 +451,40 @@ public static class AppraisalRankHelper
 		Rank rankData = GetRankData(certificateRank);
 		RenderHandler.ColorPalette color = RenderHandler.ColorPalette.LightCyan;
 		builder.AddLine(" ");
-		builder.AddLine(LocHelper.GetLocalizedMechanic("mech_appraisal_cert_base_fee", rankData.baseFee), isNewLine: true, color);
+		builder.AddLine(LocHelper.GetLocalizedMechanic("mech_appraisal_cert_base_fee", rankData.baseFee), ignoreEmpty: true, color);
 		for (int i = 1; i <= 5; i++)
 		{
 			int feePercent = GetFeePercent(certificateRank, i);
 			string gradeLine = ((feePercent > 0) ? LocHelper.GetLocalizedMechanic("mech_appraisal_cert_grade_fee", GradeName(i), feePercent) : LocHelper.GetLocalizedMechanic("mech_appraisal_cert_grade_refused", GradeName(i)));
-			builder.AddLine(LocHelper.BulletLine(gradeLine), isNewLine: true, (feePercent > 0) ? color : RenderHandler.ColorPalette.Red);
+			builder.AddLine(LocHelper.BulletLine(gradeLine), ignoreEmpty: true, (feePercent > 0) ? color : RenderHandler.ColorPalette.Red);
 		}
 		bool isCurrentRank = certificateRank == GetRank();
 		// Only the certificate for the current rank shows the ramped chance. Others show their
 		// base chance.
 		int chance = (isCurrentRank ? GetAttractionChance() : rankData.attractionChance);
-		builder.AddLine(LocHelper.GetLocalizedMechanic("mech_appraisal_cert_chance", chance), isNewLine: true, color);
+		builder.AddLine(LocHelper.GetLocalizedMechanic("mech_appraisal_cert_chance", chance), ignoreEmpty: true, color);
 		// The ramp line only appears while the ramp is active and below the cap.
 		if (isCurrentRank && GetDaysMissed() > 0 && chance < 100)
 		{
-			builder.AddLine(LocHelper.GetLocalizedMechanicOrDefault("mech_appraisal_cert_chance_ramp", "Rises every day without one, from {0}%", rankData.attractionChance), isNewLine: true, color);
+			builder.AddLine(LocHelper.GetLocalizedMechanicOrDefault("mech_appraisal_cert_chance_ramp", "Rises every day without one, from {0}%", rankData.attractionChance), ignoreEmpty: true, color);
 		}
-		builder.AddLine(LocHelper.GetLocalizedMechanic("mech_appraisal_cert_qualified"), isNewLine: true, color);
+		builder.AddLine(LocHelper.GetLocalizedMechanic("mech_appraisal_cert_qualified"), ignoreEmpty: true, color);
 		foreach (AppraisalItemType type in AppraisalItemRegistry.GetUnlocked(certificateRank))
 		{
-			builder.AddLine(LocHelper.BulletLine(type.GetDisplayName()), isNewLine: true, color);
+			builder.AddLine(LocHelper.BulletLine(type.GetDisplayName()), ignoreEmpty: true, color);
 		}
 		// Progress and the activate hint only appear on the certificate for the current rank.
 		if (certificateRank == GetRank())
 		{
 			if (IsPromotionReady())
 			{
-				builder.AddLine(LocHelper.GetLocalizedMechanic("mech_appraisal_cert_progress_ready"), isNewLine: true, RenderHandler.ColorPalette.LightGreen);
+				builder.AddLine(LocHelper.GetLocalizedMechanic("mech_appraisal_cert_progress_ready"), ignoreEmpty: true, RenderHandler.ColorPalette.LightGreen);
 			}
 			else if (CanProgress())
 			{
-				builder.AddLine(LocHelper.GetLocalizedMechanic("mech_appraisal_cert_progress", GetProgressPercent()), isNewLine: true, RenderHandler.ColorPalette.LightGreen);
+				builder.AddLine(LocHelper.GetLocalizedMechanic("mech_appraisal_cert_progress", GetProgressPercent()), ignoreEmpty: true, RenderHandler.ColorPalette.LightGreen);
 			}
-			builder.AddLine(LocHelper.GetLocalizedMechanic("mech_appraisal_cert_activate"), isNewLine: true, color);
+			builder.AddLine(LocHelper.GetLocalizedMechanic("mech_appraisal_cert_activate"), ignoreEmpty: true, color);
 		}
 	}
 }

@@ -2328,9 +2328,9 @@ public class AquacultureHelper
         int roeCount = item.GetTagReadonly("FISH_GROUP_COUNT_TAG").GetInt();
         // Days to hatch count down to the fry start day and never show below zero.
         string roeLine = (item.IsTag("FISH_FERTILIZED_TAG") ? LocHelper.GetLocalizedMechanic("aquaculture_roe_eggs_hatch", roeCount, Mathf.Max(0, species.stageStartDays[1] - item.GetTagReadonly("FISH_AGE_TAG").GetInt())) : LocHelper.GetLocalizedMechanic("aquaculture_roe_eggs", roeCount));
-        builder.AddLine(roeLine, bold: true, RenderHandler.ColorPalette.LightCyan);
+        builder.AddLine(roeLine, bold: true, color: RenderHandler.ColorPalette.LightCyan);
         AquacultureHelper.AddHealthLine(builder, item, species);
-        builder.AddLine(LocHelper.GetLocalizedMechanic("aquaculture_water_need_clutch", AquacultureHelper.GetWaterNeedMl(item)), bold: true, RenderHandler.ColorPalette.LightCyan);
+        builder.AddLine(LocHelper.GetLocalizedMechanic("aquaculture_water_need_clutch", AquacultureHelper.GetWaterNeedMl(item)), bold: true, color: RenderHandler.ColorPalette.LightCyan);
     }
 
     private static void CreateFryTooltip(RichTextBuilder builder, GameItem item, FishSpecies species)
@@ -2338,12 +2338,12 @@ public class AquacultureHelper
         int count = item.GetTagReadonly("FISH_GROUP_COUNT_TAG").GetInt();
         int daysToGrowth = Mathf.Max(0, species.stageStartDays[2] - item.GetTagReadonly("FISH_AGE_TAG").GetInt());
         string fryLine = LocHelper.GetLocalizedMechanic("aquaculture_fry_count", count, daysToGrowth);
-        builder.AddLine(fryLine, bold: true, RenderHandler.ColorPalette.LightCyan);
+        builder.AddLine(fryLine, bold: true, color: RenderHandler.ColorPalette.LightCyan);
         AquacultureHelper.AddHealthLine(builder, item, species);
         AquacultureHelper.AddHungerLine(builder, item, species);
         AquacultureHelper.AddPelletLine(builder, item);
         AquacultureHelper.AddGrowthSpeedLine(builder, item);
-        builder.AddLine(LocHelper.GetLocalizedMechanic("aquaculture_water_need_clutch", AquacultureHelper.GetWaterNeedMl(item)), bold: true, RenderHandler.ColorPalette.LightCyan);
+        builder.AddLine(LocHelper.GetLocalizedMechanic("aquaculture_water_need_clutch", AquacultureHelper.GetWaterNeedMl(item)), bold: true, color: RenderHandler.ColorPalette.LightCyan);
     }
 
     private static void CreateCarcassTooltip(RichTextBuilder builder, GameItem item, FishSpecies species)
@@ -2352,9 +2352,9 @@ public class AquacultureHelper
         int maxKcal = item.GetTagReadonly("FISH_CARCASS_MAX_KCAL_TAG").GetInt();
         AquacultureHelper.AddHeaderLine(builder, item, species);
         string ageLine = LocHelper.GetLocalizedMechanic("husbandry_tooltip_age", item.GetTagReadonly("FISH_AGE_TAG").GetInt(), AquacultureHelper.GetWeightGrams(item));
-        builder.AddLine(ageLine, bold: true, RenderHandler.ColorPalette.LightCyan);
+        builder.AddLine(ageLine, bold: true, color: RenderHandler.ColorPalette.LightCyan);
         string carcassLine = LocHelper.GetLocalizedMechanic("aquaculture_carcass_meat", kcal, maxKcal);
-        builder.AddLine(carcassLine, bold: true, RenderHandler.ColorPalette.LightCyan);
+        builder.AddLine(carcassLine, bold: true, color: RenderHandler.ColorPalette.LightCyan);
     }
 
     private static string DietKey(FishDiet diet)
@@ -2374,65 +2374,65 @@ public class AquacultureHelper
         int weightGrams = AquacultureHelper.GetWeightGrams(item);
         AquacultureHelper.AddHeaderLine(builder, item, species);
         string ageAndMeat = LocHelper.GetLocalizedMechanic("husbandry_tooltip_age", age, weightGrams) + "  " + LocHelper.GetLocalizedMechanic("mech_feed_dispenser_meat", AquacultureHelper.GetMeatKcal(item));
-        builder.AddLine(ageAndMeat, bold: true, RenderHandler.ColorPalette.LightCyan);
+        builder.AddLine(ageAndMeat, bold: true, color: RenderHandler.ColorPalette.LightCyan);
         string diet = LocHelper.GetLocalizedMechanic(AquacultureHelper.DietKey(species.diet));
         if (species.diet == FishDiet.Carnivore)
         {
             diet = RichTextBuilder.Color(RichTextBuilder.Style(diet, bold: true), RenderHandler.ColorPalette.Red);
         }
-        builder.AddLine(LocHelper.GetLocalizedMechanic("aquaculture_diet", diet), bold: true, RenderHandler.ColorPalette.LightCyan);
+        builder.AddLine(LocHelper.GetLocalizedMechanic("aquaculture_diet", diet), bold: true, color: RenderHandler.ColorPalette.LightCyan);
         if (species.ignoresWaste)
         {
-            builder.AddLine(LocHelper.GetLocalizedMechanic("aquaculture_trait_ignores_waste"), bold: true, RenderHandler.ColorPalette.LightCyan);
+            builder.AddLine(LocHelper.GetLocalizedMechanic("aquaculture_trait_ignores_waste"), bold: true, color: RenderHandler.ColorPalette.LightCyan);
         }
         else if (species.wasteSensitivity > 1f)
         {
-            builder.AddLine(LocHelper.GetLocalizedMechanic("aquaculture_trait_sensitive_waste"), bold: true, RenderHandler.ColorPalette.LightCyan);
+            builder.AddLine(LocHelper.GetLocalizedMechanic("aquaculture_trait_sensitive_waste"), bold: true, color: RenderHandler.ColorPalette.LightCyan);
         }
         if (species.remediationMlPer100gPerNight > 0f)
         {
-            builder.AddLine(LocHelper.GetLocalizedMechanic("aquaculture_trait_absorbs_contaminants"), bold: true, RenderHandler.ColorPalette.LightCyan);
+            builder.AddLine(LocHelper.GetLocalizedMechanic("aquaculture_trait_absorbs_contaminants"), bold: true, color: RenderHandler.ColorPalette.LightCyan);
         }
         if (species.pelletProof)
         {
-            builder.AddLine(LocHelper.GetLocalizedMechanic("aquaculture_trait_pellet_proof"), bold: true, RenderHandler.ColorPalette.LightCyan);
+            builder.AddLine(LocHelper.GetLocalizedMechanic("aquaculture_trait_pellet_proof"), bold: true, color: RenderHandler.ColorPalette.LightCyan);
         }
         if (species.meatGrowthBoost > 0f)
         {
-            builder.AddLine(LocHelper.GetLocalizedMechanic("aquaculture_trait_meat_growth", Mathf.RoundToInt(species.meatGrowthBoost * 100f)), bold: true, RenderHandler.ColorPalette.LightCyan);
+            builder.AddLine(LocHelper.GetLocalizedMechanic("aquaculture_trait_meat_growth", Mathf.RoundToInt(species.meatGrowthBoost * 100f)), bold: true, color: RenderHandler.ColorPalette.LightCyan);
         }
         AquacultureHelper.AddHealthLine(builder, item, species);
         AquacultureHelper.AddHungerLine(builder, item, species);
         AquacultureHelper.AddPelletLine(builder, item);
         AquacultureHelper.AddGrowthSpeedLine(builder, item);
-        builder.AddLine(LocHelper.GetLocalizedMechanic("aquaculture_water_need", AquacultureHelper.GetWaterNeedMl(item)), bold: true, RenderHandler.ColorPalette.LightCyan);
+        builder.AddLine(LocHelper.GetLocalizedMechanic("aquaculture_water_need", AquacultureHelper.GetWaterNeedMl(item)), bold: true, color: RenderHandler.ColorPalette.LightCyan);
         if (species.stagePowerPerNight != null)
         {
             int watts = AquacultureHelper.GetPowerOutput(item);
             if (watts > 0)
             {
-                builder.AddLine(LocHelper.GetLocalizedMechanic("aquaculture_power_output", watts), bold: true, RenderHandler.ColorPalette.LightBlue);
+                builder.AddLine(LocHelper.GetLocalizedMechanic("aquaculture_power_output", watts), bold: true, color: RenderHandler.ColorPalette.LightBlue);
             }
             else if (item.IsTag("FISH_IS_STARVING_TAG"))
             {
-                builder.AddLine(LocHelper.GetLocalizedMechanic("aquaculture_power_starving"), bold: true, RenderHandler.ColorPalette.Orange);
+                builder.AddLine(LocHelper.GetLocalizedMechanic("aquaculture_power_starving"), bold: true, color: RenderHandler.ColorPalette.Orange);
             }
             else
             {
-                builder.AddLine(LocHelper.GetLocalizedMechanic("aquaculture_power_from_adolescent", species.stageStartDays[3]), bold: true, RenderHandler.ColorPalette.LightCyan);
+                builder.AddLine(LocHelper.GetLocalizedMechanic("aquaculture_power_from_adolescent", species.stageStartDays[3]), bold: true, color: RenderHandler.ColorPalette.LightCyan);
             }
         }
         if (stage < FishStage.Elder)
         {
-            builder.AddLine(LocHelper.GetLocalizedMechanic("aquaculture_next_stage", Mathf.Max(0, species.stageStartDays[(int)stage + 1] - age)), bold: true, RenderHandler.ColorPalette.LightCyan);
+            builder.AddLine(LocHelper.GetLocalizedMechanic("aquaculture_next_stage", Mathf.Max(0, species.stageStartDays[(int)stage + 1] - age)), bold: true, color: RenderHandler.ColorPalette.LightCyan);
         }
         else if (age >= species.oldAgeDays)
         {
-            builder.AddLine(LocHelper.GetLocalizedMechanic("aquaculture_old_age"), bold: true, RenderHandler.ColorPalette.Orange);
+            builder.AddLine(LocHelper.GetLocalizedMechanic("aquaculture_old_age"), bold: true, color: RenderHandler.ColorPalette.Orange);
         }
         else
         {
-            builder.AddLine(LocHelper.GetLocalizedMechanic("aquaculture_old_age_in", species.oldAgeDays - age), bold: true, RenderHandler.ColorPalette.LightCyan);
+            builder.AddLine(LocHelper.GetLocalizedMechanic("aquaculture_old_age_in", species.oldAgeDays - age), bold: true, color: RenderHandler.ColorPalette.LightCyan);
         }
         if (species.LaysEggs && stage >= FishStage.Adult)
         {
@@ -2440,15 +2440,15 @@ public class AquacultureHelper
             int target = AquacultureHelper.GetEggTargetGrams(item);
             if (AquacultureHelper.IsGravid(item))
             {
-                builder.AddLine(LocHelper.GetLocalizedMechanic("aquaculture_eggs_full", eggGrams, target), bold: true, RenderHandler.ColorPalette.Green);
+                builder.AddLine(LocHelper.GetLocalizedMechanic("aquaculture_eggs_full", eggGrams, target), bold: true, color: RenderHandler.ColorPalette.Green);
             }
             else if (!AquacultureHelper.CanGrowEggs(item, species))
             {
-                builder.AddLine(LocHelper.GetLocalizedMechanic("aquaculture_eggs_paused_healing", eggGrams, target, Mathf.RoundToInt(species.eggRegrowHealthRatio * 100f)), bold: true, RenderHandler.ColorPalette.Orange);
+                builder.AddLine(LocHelper.GetLocalizedMechanic("aquaculture_eggs_paused_healing", eggGrams, target, Mathf.RoundToInt(species.eggRegrowHealthRatio * 100f)), bold: true, color: RenderHandler.ColorPalette.Orange);
             }
             else
             {
-                builder.AddLine(LocHelper.GetLocalizedMechanic("aquaculture_eggs", eggGrams, target), bold: true, RenderHandler.ColorPalette.LightCyan);
+                builder.AddLine(LocHelper.GetLocalizedMechanic("aquaculture_eggs", eggGrams, target), bold: true, color: RenderHandler.ColorPalette.LightCyan);
             }
 
             int jars = AquacultureHelper.GetEggJars(item);
@@ -2458,7 +2458,7 @@ public class AquacultureHelper
                 string yield = (caviar > 0 && roe > 0) ? caviar + " caviar + " + roe + " roe" : (caviar > 0 ? caviar + " caviar" : roe + " roe");
                 int cost = Mathf.RoundToInt(AquacultureHelper.GetSurgeryHealthCost(item, species) / species.maxHealth * 100f);
                 bool ok = AquacultureHelper.CanStripEggs(item);
-                builder.AddLine("Surgery now: " + yield + ", -" + cost + "% health" + (ok ? "" : " (too weak)"), bold: true, ok ? RenderHandler.ColorPalette.Cyan : RenderHandler.ColorPalette.Orange);
+                builder.AddLine("Surgery now: " + yield + ", -" + cost + "% health" + (ok ? "" : " (too weak)"), bold: true, color: ok ? RenderHandler.ColorPalette.Cyan : RenderHandler.ColorPalette.Orange);
             }
         }
     }
@@ -2486,33 +2486,33 @@ public class AquacultureHelper
         }
 
         string unit = ((species.diet == FishDiet.Carnivore) ? " kcal of meat" : " kcal of feed");
-        builder.AddLine("Raised to elder (day " + elderStart + "): meat worth about " + value + " credits for " + Mathf.RoundToInt(remainingFeedKcal) + unit, bold: true, color);
+        builder.AddLine("Raised to elder (day " + elderStart + "): meat worth about " + value + " credits for " + Mathf.RoundToInt(remainingFeedKcal) + unit, bold: true, color: color);
     }
 
     private static void CreateDevTooltip(RichTextBuilder builder, GameItem item, FishSpecies species)
     {
         RenderHandler.ColorPalette dev = RenderHandler.ColorPalette.Gray;
-        builder.AddLine("[dev]", bold: true, dev);
+        builder.AddLine("[dev]", bold: true, color: dev);
         if (item.IsTag("FISH_ROE_TAG"))
         {
-            builder.AddLine(item.IsTag("FISH_FERTILIZED_TAG") ? "Fertilized: ages only inside a powered tank, then hatches into " + species.groupCount + " fry" : "Unfertilized: an adult male in the tank fertilizes it overnight; plain roe is FOOD and sells", bold: true, dev);
-            builder.AddLine("Any hungry meat-eating tank mate swallows it once other food runs out", bold: true, dev);
+            builder.AddLine(item.IsTag("FISH_FERTILIZED_TAG") ? "Fertilized: ages only inside a powered tank, then hatches into " + species.groupCount + " fry" : "Unfertilized: an adult male in the tank fertilizes it overnight; plain roe is FOOD and sells", bold: true, color: dev);
+            builder.AddLine("Any hungry meat-eating tank mate swallows it once other food runs out", bold: true, color: dev);
             return;
         }
 
         if (item.IsTag("FISH_FRY_TAG"))
         {
             AquacultureHelper.AddConversionLine(builder, item, species, dev);
-            builder.AddLine("Drain tonight about " + Mathf.RoundToInt(AquacultureHelper.GetExpectedDrainTonight(item, species)) + " kcal (pays growth for its future juveniles in advance)", bold: true, dev);
-            builder.AddLine("Dies outside a tank; any hungry meat-eating tank mate swallows the clutch once other food runs out", bold: true, dev);
+            builder.AddLine("Drain tonight about " + Mathf.RoundToInt(AquacultureHelper.GetExpectedDrainTonight(item, species)) + " kcal (pays growth for its future juveniles in advance)", bold: true, color: dev);
+            builder.AddLine("Dies outside a tank; any hungry meat-eating tank mate swallows the clutch once other food runs out", bold: true, color: dev);
             return;
         }
 
         if (AquacultureHelper.IsDead(item))
         {
-            builder.AddLine("Hungry tank mates feed on the carcass like a dispenser; it still fouls the water while it sits in the tank", bold: true, dev);
+            builder.AddLine("Hungry tank mates feed on the carcass like a dispenser; it still fouls the water while it sits in the tank", bold: true, color: dev);
             int kcal = item.GetTagReadonly("FISH_CARCASS_KCAL_TAG").GetInt();
-            builder.AddLine("Blade: " + AquacultureHelper.DescribeEggYield(item, species) + AquacultureHelper.DescribeYield(species, kcal, verbose: true) + ((AquacultureHelper.IsPelletTainted(item)) ? ", trash grade" : "") + AquacultureHelper.DescribeGraftYield(item, species), bold: true, dev);
+            builder.AddLine("Blade: " + AquacultureHelper.DescribeEggYield(item, species) + AquacultureHelper.DescribeYield(species, kcal, verbose: true) + ((AquacultureHelper.IsPelletTainted(item)) ? ", trash grade" : "") + AquacultureHelper.DescribeGraftYield(item, species), bold: true, color: dev);
             return;
         }
 
@@ -2522,61 +2522,61 @@ public class AquacultureHelper
         AquacultureHelper.AddRaiseOutlookLine(builder, item, species, dev);
         if (AquacultureHelper.GetTargetWeightGrams(item) > weightGrams)
         {
-            builder.AddLine("Growing to " + AquacultureHelper.GetTargetWeightGrams(item) + " g by the next stage", bold: true, dev);
+            builder.AddLine("Growing to " + AquacultureHelper.GetTargetWeightGrams(item) + " g by the next stage", bold: true, color: dev);
         }
-        builder.AddLine("Weight follows absorbed feed: a fully fed fish is " + AquacultureHelper.GetWeightAtAge(species, item.GetTagReadonly("FISH_AGE_TAG").GetInt()) + " g at this age", bold: true, dev);
-        builder.AddLine("Drain tonight about " + Mathf.RoundToInt(AquacultureHelper.GetExpectedDrainTonight(item, species)) + " kcal (upkeep " + species.maintenanceKcalPer100gPerNight + "/100 g of table weight + growth " + species.growthKcalPerGram + "/g)", bold: true, dev);
+        builder.AddLine("Weight follows absorbed feed: a fully fed fish is " + AquacultureHelper.GetWeightAtAge(species, item.GetTagReadonly("FISH_AGE_TAG").GetInt()) + " g at this age", bold: true, color: dev);
+        builder.AddLine("Drain tonight about " + Mathf.RoundToInt(AquacultureHelper.GetExpectedDrainTonight(item, species)) + " kcal (upkeep " + species.maintenanceKcalPer100gPerNight + "/100 g of table weight + growth " + species.growthKcalPerGram + "/g)", bold: true, color: dev);
         if (stage >= FishStage.Elder)
         {
-            builder.AddLine("Elder: upkeep appetite x" + 0.5f + ", everything absorbed keeps building body at " + species.growthKcalPerGram + " kcal/g", bold: true, dev);
+            builder.AddLine("Elder: upkeep appetite x" + 0.5f + ", everything absorbed keeps building body at " + species.growthKcalPerGram + " kcal/g", bold: true, color: dev);
         }
-        builder.AddLine("Old age: " + 50 + "% a night from day " + species.oldAgeDays + " (age only counts fed nights)", bold: true, dev);
+        builder.AddLine("Old age: " + 50 + "% a night from day " + species.oldAgeDays + " (age only counts fed nights)", bold: true, color: dev);
         if (species.stagePowerPerNight != null)
         {
-            builder.AddLine("Power by stage (juvenile/adolescent/adult/elder): " + string.Join("/", species.stagePowerPerNight.Skip(2)) + " kJ a night, summed over the tank, to the RAS battery and each adjacent battery or rechargeable machine; ignores station power, blackouts and commercial power; none while starving", bold: true, dev);
+            builder.AddLine("Power by stage (juvenile/adolescent/adult/elder): " + string.Join("/", species.stagePowerPerNight.Skip(2)) + " kJ a night, summed over the tank, to the RAS battery and each adjacent battery or rechargeable machine; ignores station power, blackouts and commercial power; none while starving", bold: true, color: dev);
         }
-        builder.AddLine("Waste " + ((float)weightGrams / 100f * (float)species.wasteMlPer100gPerNight).ToString("0.0") + " ml a night; dies outside a tank", bold: true, dev);
+        builder.AddLine("Waste " + ((float)weightGrams / 100f * (float)species.wasteMlPer100gPerNight).ToString("0.0") + " ml a night; dies outside a tank", bold: true, color: dev);
         if (species.ignoresWaste)
         {
-            builder.AddLine("Ignores fouled water: only low water or a dead pump can hurt it", bold: true, dev);
+            builder.AddLine("Ignores fouled water: only low water or a dead pump can hurt it", bold: true, color: dev);
         }
         else
         {
-            builder.AddLine("Waste hurts above " + AquacultureHelper.GetWasteDamagePercent(species).ToString("0.0") + "%, kills at " + AquacultureHelper.GetWasteDeathPercent(species).ToString("0.0") + "%", bold: true, dev);
+            builder.AddLine("Waste hurts above " + AquacultureHelper.GetWasteDamagePercent(species).ToString("0.0") + "%, kills at " + AquacultureHelper.GetWasteDeathPercent(species).ToString("0.0") + "%", bold: true, color: dev);
         }
         if (species.skinGraftGrams > 0)
         {
-            builder.AddLine("Skin: one graft per " + species.skinGraftGrams + " g of body weight (rounded down), on top of the meat, never trash grade", bold: true, dev);
+            builder.AddLine("Skin: one graft per " + species.skinGraftGrams + " g of body weight (rounded down), on top of the meat, never trash grade", bold: true, color: dev);
         }
         if (species.remediationMlPer100gPerNight > 0f)
         {
-            builder.AddLine("Absorbs " + ((float)weightGrams / 100f * (float)species.remediationMlPer100gPerNight).ToString("0.0") + " ml each of heavy metal, chemical and physical contaminant a night (base purifier floor), power or not", bold: true, dev);
+            builder.AddLine("Absorbs " + ((float)weightGrams / 100f * (float)species.remediationMlPer100gPerNight).ToString("0.0") + " ml each of heavy metal, chemical and physical contaminant a night (base purifier floor), power or not", bold: true, color: dev);
         }
         if (species.diet != FishDiet.Herbivore)
         {
-            builder.AddLine("Eats live tank mates up to " + Mathf.FloorToInt((float)weightGrams * PREDATION_WEIGHT_RATIO) + " g once other food runs out", bold: true, dev);
+            builder.AddLine("Eats live tank mates up to " + Mathf.FloorToInt((float)weightGrams * PREDATION_WEIGHT_RATIO) + " g once other food runs out", bold: true, color: dev);
         }
 
-        builder.AddLine("Prey for meat-eating tank mates of " + AquacultureHelper.GetPredatorWeightThreshold(item) + " g or more", bold: true, dev);
+        builder.AddLine("Prey for meat-eating tank mates of " + AquacultureHelper.GetPredatorWeightThreshold(item) + " g or more", bold: true, color: dev);
         if (stage >= FishStage.Adult)
         {
-            builder.AddLine(species.CanBreed ? "Breeds: " + species.breedChancePercent + "% a night per fed female with a fed male in the tank" : "Raise only: never breeds in a tank", bold: true, dev);
+            builder.AddLine(species.CanBreed ? "Breeds: " + species.breedChancePercent + "% a night per fed female with a fed male in the tank" : "Raise only: never breeds in a tank", bold: true, color: dev);
         }
         if (species.LaysEggs)
         {
             if (stage < FishStage.Adult)
             {
-                builder.AddLine("Starts building eggs as an adult (day " + species.stageStartDays[4] + ")", bold: true, dev);
+                builder.AddLine("Starts building eggs as an adult (day " + species.stageStartDays[4] + ")", bold: true, color: dev);
             }
             else
             {
-                builder.AddLine("Eggs +" + Mathf.RoundToInt(species.eggGramsPerNight) + " g a night while fed, target " + Mathf.RoundToInt(species.eggLoadBodyRatio * 100f) + "% of stage weight, " + species.eggKcalPerGram + " kcal per g", bold: true, dev);
+                builder.AddLine("Eggs +" + Mathf.RoundToInt(species.eggGramsPerNight) + " g a night while fed, target " + Mathf.RoundToInt(species.eggLoadBodyRatio * 100f) + "% of stage weight, " + species.eggKcalPerGram + " kcal per g", bold: true, color: dev);
             }
 
-            builder.AddLine("Surgery jars taken so far: " + AquacultureHelper.GetSurgeryJars(item) + " (caviar up to " + species.surgeryCaviarJars + ", mixed to " + (species.surgeryCaviarJars + species.surgeryMixedJars) + ", roe after)", bold: true, dev);
-            builder.AddLine("Surgery cost: " + Mathf.RoundToInt(species.surgeryHealthCostFull * 100f) + "% health on a full load, up to +" + Mathf.RoundToInt(species.surgeryHealthCostEarly * 100f) + "% when early; eggs regrow from " + Mathf.RoundToInt(species.eggRegrowHealthRatio * 100f) + "% health; the blade gives every full jar as caviar", bold: true, dev);
+            builder.AddLine("Surgery jars taken so far: " + AquacultureHelper.GetSurgeryJars(item) + " (caviar up to " + species.surgeryCaviarJars + ", mixed to " + (species.surgeryCaviarJars + species.surgeryMixedJars) + ", roe after)", bold: true, color: dev);
+            builder.AddLine("Surgery cost: " + Mathf.RoundToInt(species.surgeryHealthCostFull * 100f) + "% health on a full load, up to +" + Mathf.RoundToInt(species.surgeryHealthCostEarly * 100f) + "% when early; eggs regrow from " + Mathf.RoundToInt(species.eggRegrowHealthRatio * 100f) + "% health; the blade gives every full jar as caviar", bold: true, color: dev);
         }
-        builder.AddLine("Blade: " + AquacultureHelper.DescribeEggYield(item, species) + AquacultureHelper.DescribeYield(species, AquacultureHelper.GetMeatKcal(item), verbose: true) + ((AquacultureHelper.IsPelletTainted(item)) ? ", trash grade" : "") + AquacultureHelper.DescribeGraftYield(item, species), bold: true, dev);
+        builder.AddLine("Blade: " + AquacultureHelper.DescribeEggYield(item, species) + AquacultureHelper.DescribeYield(species, AquacultureHelper.GetMeatKcal(item), verbose: true) + ((AquacultureHelper.IsPelletTainted(item)) ? ", trash grade" : "") + AquacultureHelper.DescribeGraftYield(item, species), bold: true, color: dev);
     }
 
     /// <summary>
@@ -2752,7 +2752,7 @@ public class AquacultureHelper
     {
         string sexIcon = HusbandryHelper.GetSexeDisplay(item.GetTagReadonly("FISH_SEX_TAG").GetString());
         string line = LocHelper.GetLocalizedMechanic("husbandry_tooltip_header", sexIcon, FishSpecies.GetStageDisplay(AquacultureHelper.GetStage(item)), species.GetDisplayName());
-        builder.AddLine(LocGenderHelper.Resolve(line, AquacultureHelper.GetLocGender(item)), bold: true, RenderHandler.ColorPalette.Cyan);
+        builder.AddLine(LocGenderHelper.Resolve(line, AquacultureHelper.GetLocGender(item)), bold: true, color: RenderHandler.ColorPalette.Cyan);
     }
 
     private static string DescribeGraftYield(GameItem item, FishSpecies species)
@@ -2769,11 +2769,11 @@ public class AquacultureHelper
 
     private static void AddConversionLine(RichTextBuilder builder, GameItem item, FishSpecies species, RenderHandler.ColorPalette color)
     {
-        builder.AddLine("Fed " + Mathf.RoundToInt(AquacultureHelper.GetKcalEaten(item)) + " kcal so far, worth " + AquacultureHelper.GetMeatKcal(item) + " kcal of meat (" + Mathf.RoundToInt(species.conversionEfficiency * 100f) + "%)", bold: true, color);
+        builder.AddLine("Fed " + Mathf.RoundToInt(AquacultureHelper.GetKcalEaten(item)) + " kcal so far, worth " + AquacultureHelper.GetMeatKcal(item) + " kcal of meat (" + Mathf.RoundToInt(species.conversionEfficiency * 100f) + "%)", bold: true, color: color);
         float pellet = AquacultureHelper.GetPelletShare(item);
         if (pellet > 0f)
         {
-            builder.AddLine(Mathf.RoundToInt(pellet * 100f) + "% of it from gutterflow pellets, trash grade above " + Mathf.RoundToInt(25f) + "%", bold: true, color);
+            builder.AddLine(Mathf.RoundToInt(pellet * 100f) + "% of it from gutterflow pellets, trash grade above " + Mathf.RoundToInt(25f) + "%", bold: true, color: color);
         }
     }
 
@@ -2787,7 +2787,7 @@ public class AquacultureHelper
         {
             bool tainted = AquacultureHelper.IsPelletTainted(item);
             string key = (tainted ? "aquaculture_pellet_share_trash" : "aquaculture_pellet_share");
-            builder.AddLine(LocHelper.GetLocalizedMechanic(key, Mathf.RoundToInt(pellet * 100f)), bold: true, tainted ? RenderHandler.ColorPalette.LightRed : RenderHandler.ColorPalette.Yellow);
+            builder.AddLine(LocHelper.GetLocalizedMechanic(key, Mathf.RoundToInt(pellet * 100f)), bold: true, color: tainted ? RenderHandler.ColorPalette.LightRed : RenderHandler.ColorPalette.Yellow);
         }
     }
 
@@ -2804,7 +2804,7 @@ public class AquacultureHelper
         }
 
         RenderHandler.ColorPalette color = ((speed < 1f) ? RenderHandler.ColorPalette.Yellow : RenderHandler.ColorPalette.Green);
-        builder.AddLine(LocHelper.GetLocalizedMechanic("aquaculture_growth_speed", Mathf.RoundToInt(speed * 100f)), bold: true, color);
+        builder.AddLine(LocHelper.GetLocalizedMechanic("aquaculture_growth_speed", Mathf.RoundToInt(speed * 100f)), bold: true, color: color);
     }
 
     private static void AddHealthLine(RichTextBuilder builder, GameItem item, FishSpecies species)
@@ -2814,8 +2814,8 @@ public class AquacultureHelper
         // Light red below 25% of max health, yellow below 60%.
         RenderHandler.ColorPalette color = ((health < max * 0.25f) ? RenderHandler.ColorPalette.LightRed : ((health < max * 0.6f) ? RenderHandler.ColorPalette.Yellow : RenderHandler.ColorPalette.Green));
         builder.Add(LocHelper.GetLocalizedMechanic("husbandry_tooltip_health"), RenderHandler.ColorPalette.LightCyan);
-        builder.AddProgressBar((max > 0f) ? (health / max) : 0f, 10, color, RenderHandler.ColorPalette.VeryDarkCyan, null, " ", showPercent: true, overflow: false);
-        builder.AddLine("(" + Mathf.RoundToInt(health) + "/" + Mathf.RoundToInt(max) + ")", bold: true, color);
+        builder.AddProgressBar((max > 0f) ? (health / max) : 0f, 10, color, RenderHandler.ColorPalette.VeryDarkCyan, null, " ", addFullLength: true, bold: false);
+        builder.AddLine("(" + Mathf.RoundToInt(health) + "/" + Mathf.RoundToInt(max) + ")", bold: true, color: color);
     }
 
     private static void AddHungerLine(RichTextBuilder builder, GameItem item, FishSpecies species)
@@ -2823,8 +2823,8 @@ public class AquacultureHelper
         float hunger = AquacultureHelper.GetHunger(item);
         float max = species.maxHunger;
         builder.Add(LocHelper.GetLocalizedMechanic("husbandry_tooltip_hunger"), RenderHandler.ColorPalette.LightCyan);
-        builder.AddProgressBar((max > 0f) ? (hunger / max) : 0f, 10, RenderHandler.ColorPalette.LightCyan, RenderHandler.ColorPalette.VeryDarkCyan, null, " ", showPercent: true, overflow: false);
-        builder.AddLine("(" + Mathf.RoundToInt(hunger) + "/" + Mathf.RoundToInt(max) + ")", bold: true, RenderHandler.ColorPalette.LightCyan);
+        builder.AddProgressBar((max > 0f) ? (hunger / max) : 0f, 10, RenderHandler.ColorPalette.LightCyan, RenderHandler.ColorPalette.VeryDarkCyan, null, " ", addFullLength: true, bold: false);
+        builder.AddLine("(" + Mathf.RoundToInt(hunger) + "/" + Mathf.RoundToInt(max) + ")", bold: true, color: RenderHandler.ColorPalette.LightCyan);
     }
 
     /// <summary>

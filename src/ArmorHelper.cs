@@ -226,31 +226,31 @@ public class ArmorHelper
             // bar from dividing by zero.
             if (maxArmorValue > 0)
             {
-                builder.AddLine("Efficiency: " + efficiency + "%", editHoverDisplay: true, RenderHandler.ColorPalette.LightCyan);
+                builder.AddLine("Efficiency: " + efficiency + "%", ignoreEmpty: true, RenderHandler.ColorPalette.LightCyan);
                 if (mitigation != 0)
                 {
-                    builder.AddLine("Mitigation: " + mitigation + "%", editHoverDisplay: true, RenderHandler.ColorPalette.LightCyan);
+                    builder.AddLine("Mitigation: " + mitigation + "%", ignoreEmpty: true, RenderHandler.ColorPalette.LightCyan);
                 }
                 if (protection != 0)
                 {
-                    builder.AddLine("Protection: " + protection, editHoverDisplay: true, RenderHandler.ColorPalette.LightCyan);
+                    builder.AddLine("Protection: " + protection, ignoreEmpty: true, RenderHandler.ColorPalette.LightCyan);
                 }
                 if (resilience != 0)
                 {
-                    builder.AddLine("Resilience: " + resilience, editHoverDisplay: true, RenderHandler.ColorPalette.LightCyan);
+                    builder.AddLine("Resilience: " + resilience, ignoreEmpty: true, RenderHandler.ColorPalette.LightCyan);
                 }
                 if (accuracyModifier != 0)
                 {
-                    builder.AddLine("Accuracy  : " + accuracyModifier, editHoverDisplay: true, RenderHandler.ColorPalette.LightOrange);
+                    builder.AddLine("Accuracy  : " + accuracyModifier, ignoreEmpty: true, RenderHandler.ColorPalette.LightOrange);
                 }
                 if (dodgeModifier != 0)
                 {
-                    builder.AddLine("Dodge     : " + dodgeModifier, editHoverDisplay: true, RenderHandler.ColorPalette.LightOrange);
+                    builder.AddLine("Dodge     : " + dodgeModifier, ignoreEmpty: true, RenderHandler.ColorPalette.LightOrange);
                 }
 
                 builder.Add(" Armor: ", RenderHandler.ColorPalette.LightCyan);
-                builder.AddProgressBar((float)currentArmorValue / (float)maxArmorValue, 10, RenderHandler.ColorPalette.LightCyan, RenderHandler.ColorPalette.VeryDarkCyan, null, " ", fillLeft: true, clearEmpty: false);
-                builder.AddLine("(" + currentArmorValue.ToString() + "/" + maxArmorValue.ToString() + ")", editHoverDisplay: true, RenderHandler.ColorPalette.LightCyan);
+                builder.AddProgressBar((float)currentArmorValue / (float)maxArmorValue, 10, RenderHandler.ColorPalette.LightCyan, RenderHandler.ColorPalette.VeryDarkCyan, null, " ", addFullLength: true, bold: false);
+                builder.AddLine("(" + currentArmorValue.ToString() + "/" + maxArmorValue.ToString() + ")", ignoreEmpty: true, RenderHandler.ColorPalette.LightCyan);
             }
         }
     }

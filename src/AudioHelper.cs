@@ -6,7 +6,7 @@ using UnityEngine.Events;
 /// method writes only the fields it names and leaves the rest as they were, so when several run on
 /// one item, the later call wins on any field they share.
 /// </summary>
-public class AudioHelper
+public static class AudioHelper
 {
     /// <summary>
     /// Audio to use with generic items that can be consumed (like an apple or carrot).
@@ -731,7 +731,7 @@ public class AudioHelper
         item.soundDragEnd = LEAFY_DROP;
     }
 
-    public static void InitProduce(GameItem item)
+    public static void InitProduce(this GameItem item)
     {
         item.soundDragStart = PRODUCE_DRAG;
         item.soundDragEnd = PRODUCE_DROP;

@@ -686,6 +686,14 @@ public class ColoredPixelElement : PixelElement {
     public int YClamp(int y) {
         return 0;
     }
+
+    public bool Attach(PixelElement element) {
+        return false;
+    }
+
+    public bool Detach(PixelElement element) {
+        return false;
+    }
 }
 
 /// <summary>
@@ -734,5 +742,13 @@ public class EmptyPixelElement : PixelElement {
 
     public int YClamp(int y) {
         return 0;
+    }
+
+    public bool Attach(PixelElement element) {
+        return false;
+    }
+
+    public bool Detach(PixelElement element) {
+        return false;
     }
 }

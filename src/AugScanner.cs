@@ -32,7 +32,7 @@ public class AugScanner
 		// otherwise.
 		RenderHandler.ColorPalette color = ((childItem == null || !PowerHelper.CanDrawPowerSource(childItem, 25)) ? RenderHandler.ColorPalette.Red : RenderHandler.ColorPalette.LightGreen);
 		builder.Add(LocHelper.GetLocalizedMechanic("mech_machinery_required_energy"), color);
-		builder.AddLine(LocHelper.GetLocalizedMechanic("mech_aug_scanner_per_scan", 25), centered: true, color);
+		builder.AddLine(LocHelper.GetLocalizedMechanic("mech_aug_scanner_per_scan", 25), ignoreEmpty: true, color);
 		StoreClientInstance currentClientInstance = PlayerStore.Instance.currentClientInstance;
 		// Without a current customer, only the energy line is shown.
 		if (currentClientInstance == null)
@@ -44,15 +44,15 @@ public class AugScanner
 		// and clear messages.
 		if (!clientBlueprint.isAugScanned)
 		{
-			builder.AddLine(LocHelper.GetLocalizedMechanic("mech_aug_scanner_status_ready"), centered: true, RenderHandler.ColorPalette.LightBlue);
+			builder.AddLine(LocHelper.GetLocalizedMechanic("mech_aug_scanner_status_ready"), ignoreEmpty: true, RenderHandler.ColorPalette.LightBlue);
 		}
 		else if (clientBlueprint.isAug)
 		{
-			builder.AddLine(LocHelper.GetLocalizedMechanic("mech_aug_scanner_status_aug_detected"), centered: true, RenderHandler.ColorPalette.Red);
+			builder.AddLine(LocHelper.GetLocalizedMechanic("mech_aug_scanner_status_aug_detected"), ignoreEmpty: true, RenderHandler.ColorPalette.Red);
 		}
 		else
 		{
-			builder.AddLine(LocHelper.GetLocalizedMechanic("mech_aug_scanner_status_no_aug"), centered: true, RenderHandler.ColorPalette.LightGreen);
+			builder.AddLine(LocHelper.GetLocalizedMechanic("mech_aug_scanner_status_no_aug"), ignoreEmpty: true, RenderHandler.ColorPalette.LightGreen);
 		}
 	}
 }

@@ -73,7 +73,7 @@ public class CalendarEventElement : MonoBehaviour, IPointerClickHandler
         {
             backgroundImage.rectTransform.sizeDelta = new(152, 38f);
         }
-        else if (eventDayType == StoreEventManager.EventDayType.StartOnly)
+        else if (eventDayType == StoreEventManager.EventDayType.FirstDay)
         {
             backgroundImage.rectTransform.sizeDelta = new(164, 38f);
         }
@@ -120,7 +120,7 @@ public class CalendarEventElement : MonoBehaviour, IPointerClickHandler
         {
             return AdvCalendarUIManager.Instance.startAndFinish;
         }
-        else if (eventDayType == StoreEventManager.EventDayType.StartOnly)
+        else if (eventDayType == StoreEventManager.EventDayType.FirstDay)
         {
             return AdvCalendarUIManager.Instance.startOnly;
         }
@@ -140,7 +140,7 @@ public class CalendarEventElement : MonoBehaviour, IPointerClickHandler
         {
             return AdvCalendarUIManager.Instance.startAndFinishTop;
         }
-        else if (eventDayType == StoreEventManager.EventDayType.StartOnly)
+        else if (eventDayType == StoreEventManager.EventDayType.FirstDay)
         {
             return AdvCalendarUIManager.Instance.startOnlyTop;
         }

@@ -31,7 +31,8 @@ public enum ModTrustState
     DeveloperMode = 5,
     Blocked = 6,
     Paused = 7,
-    Stopped = 8
+    Stopped = 8,
+    Rescanned = 9
 }
 
 public enum ModListVerdict

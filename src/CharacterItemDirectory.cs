@@ -2,7 +2,6 @@ using QFSW.QC;
 using Steamworks;
 using System;
 using System.Linq;
-using RupturedUtility;
 
 /// <summary>
 /// Directory of character items; Empty hands back an unnamed placeholder character.

@@ -80,7 +80,7 @@ public class CombatAIHelper
     }
 
     // Gets the priority target for the given entity, from the same or adverse team.
-    public static CombatEntity getPriorityTarget(CombatManager combatManager, CombatEntity entity, bool getTargetFromOtherTeam)
+    public static CombatEntity getPriorityTarget(CombatManager combatManager, CombatEntity entity, bool getTargetFromOtherTeam = true)
     {
         if (getTargetFromOtherTeam)
         {
@@ -120,7 +120,7 @@ public class CombatAIHelper
     }
 
     // This is an AI helper method to use a piece of equipment on a target.
-    public static bool AITryFindAndUse(GameCharacterItem gci, CombatManager combatManager, string identifier, CombatEntity target, bool isConsumeItem)
+    public static bool AITryFindAndUse(GameCharacterItem gci, CombatManager combatManager, string identifier, CombatEntity target, bool isConsumeItem = false)
     {
         GameItem gameItem = GraphUtils.FindChildType<GameItem>(gci, (GameItem item) =>
         {

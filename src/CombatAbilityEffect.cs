@@ -54,6 +54,7 @@ public class CombatAbilityEffect : TagSystem, DirectoryEntry
     // Variables
     public bool isPermanent = false; // Stops changeEffectDuration - used for passives
     public bool isInvisible = false; // hides the ability effect info from the combat screen description
+    public bool isOutOfCombat = false; // granted outside combat (events, rest), so no combat splash text on application
     public EffectType abilityEffectType { get; set; }
     public TargetType abilityTargetType { get; set; }
     public int duration { get; set; }
@@ -141,6 +142,19 @@ public class CombatAbilityEffect : TagSystem, DirectoryEntry
         ApplyToBase();
     }
 
+    /// <summary>
+    /// Directory form: name is the lookup key (kept as identifier) and logText the shown name.
+    /// logText comes before statType so that the positional calls of the constructor above never match this one.
+    /// </summary>
+    public CombatAbilityEffect(string name, int value, int duration, EffectType effectType, TargetType targetType,
+        string logText = null,
+        CombatEntity.EffectType statType = CombatEntity.EffectType.health,
+        bool isOutOfCombat = false)
+        : this(name, value, duration, effectType, targetType, statType, logText ?? name)
+    {
+        this.isOutOfCombat = isOutOfCombat;
+    }
+
     // Methods
     public CombatAbilityEffect DeepCopy()
     {
@@ -160,6 +174,7 @@ public class CombatAbilityEffect : TagSystem, DirectoryEntry
         copy.identifier = this.identifier;
         copy.isInvisible = this.isInvisible;
         copy.isPermanent = this.isPermanent;
+        copy.isOutOfCombat = this.isOutOfCombat;
         // A per-update callback with duration 0 is rejected after the copy is built, so no copy is
         // returned.
         if (this.callback != null && this.duration == 0)
@@ -194,11 +209,12 @@ public class CombatAbilityEffect : TagSystem, DirectoryEntry
     }
 
 
-    public void OnExpire(CombatEntity target, CombatEntity caster)
+    public void OnExpire(CombatEntity target, CombatEntity caster = null)
     {
         if (endCallback != null)
         {
-            endCallback.Invoke(CombatManager.Instance, target, caster);
+            // With no caster known at expiry, the target stands in for it.
+            endCallback.Invoke(CombatManager.Instance, target, caster ?? target);
         }
     }
 

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Mkey;
 using UnityEngine;
 using UnityEngine.Events;
 
@@ -89,7 +88,7 @@ public class CraftingHelper
 
 
         menus.Add(MachineHelper.Panel(null, inputInventory, "input", true));
-        menus.Add(new MachineryPanel(null, recipeColumn, "recipe"));
+        menus.Add(new MachineryPanel((string)null, recipeColumn, "recipe"));
         menus.Add(MachineHelper.Panel(null, outputSlot, "output", true));
 
         // The lambdas below capture these, so each table keeps its own selection until the next
@@ -237,7 +236,7 @@ public class CraftingHelper
 
 
         menus.Add(MachineHelper.Panel(null, inputInventory, "input", true));
-        menus.Add(new MachineryPanel(null, recipeColumn, "recipe"));
+        menus.Add(new MachineryPanel((string)null, recipeColumn, "recipe"));
         menus.Add(MachineHelper.Panel(null, outputSlot, "output", true));
 
         CraftingRecipe? selectedRecipe = null;

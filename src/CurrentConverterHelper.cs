@@ -1,5 +1,4 @@
 using System.Linq;
-using Mkey;
 using UnityEngine;
 using UnityEngine.UI;
 using DG.Tweening;

@@ -134,7 +134,7 @@ public class CustomUIBuilder
     }
 
     /// <summary>Toggle title bar dragging. Works with or without a framed window prefab.</summary>
-    public CustomUIBuilder SetDraggable(bool draggable)
+    public CustomUIBuilder SetDraggable(bool draggable = true)
     {
         // A frame's own drag handle is switched on or off. Without one, a UIDragHandler is only
         // ever added, and draggable=false leaves an existing one on root untouched.
@@ -462,6 +462,13 @@ public class CustomUIBuilder
     {
         // Does nothing if nothing has been added yet.
         Last?.SetTooltip(tooltipText);
+        return this;
+    }
+
+    /// <summary>Pin the width of the element added last.</summary>
+    public CustomUIBuilder SetFixedWidth(float width)
+    {
+        Last?.SetFixedWidth(width);
         return this;
     }
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
-using DORMETRO;
 using UnityEngine.EventSystems;
 using System.Linq;
 
@@ -164,6 +163,16 @@ public partial class GameGridInventory : GameInventory, PixelElement
     public int YClamp (int y)
     {
         return 0;
+    }
+
+    public bool Attach (PixelElement element)
+    {
+        return false;
+    }
+
+    public bool Detach (PixelElement element)
+    {
+        return false;
     }
 
     public override void Validate ()
@@ -444,7 +453,7 @@ public partial class GameGridInventory : GameInventory, PixelElement
         return null;
     }
 
-    public override List<TreeNodeRender> HighlightSlot (SlotMarker slot, RenderHandler.BackgroundColor color, bool doReplace)
+    public override List<TreeNodeRender> HighlightSlot (SlotMarker slot, RenderHandler.BackgroundColor color, bool doReplace = false)
     {
         // Find all the positions that the item would take up,
         // Display any squares that are not yet occupied

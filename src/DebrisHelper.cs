@@ -379,7 +379,7 @@ public static class DebrisHelper
 
         if (item.identifier == REST_PILE_ID)
         {
-            builder.AddLine(LocHelper.GetLocalizedMechanic("mech_machinery_progress") + " " + GetProgress(item) + "/" + REST_NIGHTS, foreColor: RenderHandler.ColorPalette.LightCyan);
+            builder.AddLine(LocHelper.GetLocalizedMechanic("mech_machinery_progress") + " " + GetProgress(item) + "/" + REST_NIGHTS, color: RenderHandler.ColorPalette.LightCyan);
         }
         else if (item.identifier == TOOL_PILE_ID)
         {
@@ -387,13 +387,13 @@ public static class DebrisHelper
             foreach (var tool in TOOL_REWARDS.Keys)
             {
                 var done = toolsDone.Contains(tool);
-                builder.AddLine(GeneralHelper.GetDisplayNameFromID(tool) + " " + (done ? "1" : "0") + "/1", foreColor: done ? RenderHandler.ColorPalette.LightGreen : RenderHandler.ColorPalette.DarkGreen);
+                builder.AddLine(GeneralHelper.GetDisplayNameFromID(tool) + " " + (done ? "1" : "0") + "/1", color: done ? RenderHandler.ColorPalette.LightGreen : RenderHandler.ColorPalette.DarkGreen);
             }
         }
         else if (item.identifier == SERVICE_PILE_ID)
         {
-            builder.AddLine(LocHelper.GetLocalizedMechanic("mech_machinery_progress") + " " + GetProgress(item) + "/" + SERVICE_NIGHTS, foreColor: RenderHandler.ColorPalette.LightCyan);
+            builder.AddLine(LocHelper.GetLocalizedMechanic("mech_machinery_progress") + " " + GetProgress(item) + "/" + SERVICE_NIGHTS, color: RenderHandler.ColorPalette.LightCyan);
         }
-        builder.AddLine(LocHelper.GetLocalizedMechanic("mech_debris_tooltip_fixed"), foreColor: RenderHandler.ColorPalette.Gray);
+        builder.AddLine(LocHelper.GetLocalizedMechanic("mech_debris_tooltip_fixed"), color: RenderHandler.ColorPalette.Gray);
     }
 }

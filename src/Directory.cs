@@ -6,7 +6,7 @@ using UnityEngine;
 /// Base class for a per-entry-type factory registry. Only the instance that DirectoryMaster accepts
 /// gets populated.
 /// </summary>
-public abstract class Directory<T> : MonoBehaviour where T : DirectoryEntry
+public abstract class Directory<T> : MonoBehaviour where T : class, DirectoryEntry
 {
 	public Dictionary<string, Func<T>> factoryDictionary { get; protected set; }
 	

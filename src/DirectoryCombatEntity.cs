@@ -151,7 +151,7 @@ public class DirectoryCombatEntity
         gci.reaction = 8;
         // The class name is stored in the enabled class_name tag; the name field keeps the name
         // passed in.
-        GameItemTag t = gci.ModifyTag("class_name", state => state.Enable().SetString("Junker"));
+        GameItem t = gci.ModifyTag("class_name", state => state.Enable().SetString("Junker"));
         GCIInit(gci, allegiance, combatAi);
     return gci;
     }
@@ -166,7 +166,7 @@ public class DirectoryCombatEntity
         gci.action = 1;
         gci.accuracyPercentage += 10;
         gci.reaction = 11;
-        GameItemTag t = gci.ModifyTag("class_name", state => state.Enable().SetString("Marine"));
+        GameItem t = gci.ModifyTag("class_name", state => state.Enable().SetString("Marine"));
         GCIInit(gci, allegiance, combatAi);
 
     return gci;
@@ -182,7 +182,7 @@ public class DirectoryCombatEntity
         // This class sets max and current health outright instead of offsetting them.
         gci.maxHealth = 80;
         gci.health = 80;
-        GameItemTag t = gci.ModifyTag("class_name", state => state.Enable().SetString("Pirate"));
+        GameItem t = gci.ModifyTag("class_name", state => state.Enable().SetString("Pirate"));
         GCIInit(gci, allegiance, combatAi);
     
     return gci;
@@ -196,7 +196,7 @@ public class DirectoryCombatEntity
         gci.action = 1;
         gci.accuracyPercentage += 5;
         gci.reaction = 10;
-        GameItemTag t = gci.ModifyTag("class_name", state => state.Enable().SetString("Combat Medic"));
+        GameItem t = gci.ModifyTag("class_name", state => state.Enable().SetString("Combat Medic"));
         GCIInit(gci, allegiance, combatAi);
     
     return gci;
@@ -214,7 +214,7 @@ public class DirectoryCombatEntity
         gci.maxHealth -= 15;
         gci.health = gci.maxHealth;
         gci.reaction = 9;
-        GameItemTag t = gci.ModifyTag("class_name", state => state.Enable().SetString("Combat Technician"));
+        GameItem t = gci.ModifyTag("class_name", state => state.Enable().SetString("Combat Technician"));
         GCIInit(gci, allegiance, combatAi);
     
     return gci;
@@ -230,7 +230,7 @@ public class DirectoryCombatEntity
         gci.maxHealth += 15;
         gci.health = gci.maxHealth;
         gci.reaction = 9;
-        GameItemTag t = gci.ModifyTag("class_name", state => state.Enable().SetString("Trooper"));
+        GameItem t = gci.ModifyTag("class_name", state => state.Enable().SetString("Trooper"));
         GCIInit(gci, allegiance, combatAi);
 
     return gci;
@@ -245,7 +245,7 @@ public class DirectoryCombatEntity
         gci.maxHealth -= 15;
         gci.health = gci.maxHealth;
         gci.reaction = 11;
-        GameItemTag t = gci.ModifyTag("class_name", state => state.Enable().SetString("SharpShooter"));
+        GameItem t = gci.ModifyTag("class_name", state => state.Enable().SetString("SharpShooter"));
         GCIInit(gci, allegiance, combatAi);    
 
     return gci;
@@ -258,7 +258,7 @@ public class DirectoryCombatEntity
         gci.action = 1;
         gci.accuracyPercentage = gci.accuracyPercentage + 0;
         gci.reaction = 10;
-        GameItemTag t = gci.ModifyTag("class_name", state => state.Enable().SetString("Xeno Herald"));
+        GameItem t = gci.ModifyTag("class_name", state => state.Enable().SetString("Xeno Herald"));
         gci.maxHealth += 10;
         gci.health = gci.maxHealth;
         GCIInit(gci, allegiance, combatAi);
@@ -276,7 +276,7 @@ public class DirectoryCombatEntity
         gci.action = 1;
         gci.accuracyPercentage = gci.accuracyPercentage + 0;
         gci.reaction = 12;
-        GameItemTag t = gci.ModifyTag("class_name", state => state.Enable().SetString("Xeno Hunter"));
+        GameItem t = gci.ModifyTag("class_name", state => state.Enable().SetString("Xeno Hunter"));
         GCIInit(gci, allegiance, combatAi);
         gci.SetSpecies("SPECIES_XENO");
     
@@ -290,7 +290,7 @@ public class DirectoryCombatEntity
         gci.action = 1;
         gci.accuracyPercentage = gci.accuracyPercentage + 0;
         gci.reaction = 9;
-        GameItemTag t = gci.ModifyTag("class_name", state => state.Enable().SetString("Xeno Brewer"));
+        GameItem t = gci.ModifyTag("class_name", state => state.Enable().SetString("Xeno Brewer"));
         GCIInit(gci, allegiance, combatAi);
         gci.SetSpecies("SPECIES_XENO");
     
@@ -306,7 +306,7 @@ public class DirectoryCombatEntity
         gci.reaction = 8;
         gci.maxHealth -= 10;
         gci.health = gci.maxHealth;
-        GameItemTag t = gci.ModifyTag("class_name", state => state.Enable().SetString("Xeno Drone"));
+        GameItem t = gci.ModifyTag("class_name", state => state.Enable().SetString("Xeno Drone"));
         GCIInit(gci, allegiance, combatAi);
         gci.SetSpecies("SPECIES_XENO");
     
@@ -342,7 +342,7 @@ public class DirectoryCombatEntity
             gci.combatAI = combatAi;
         }
 
-        if(allegiance == CharacterItemDirectory.Allegiance.Player0)
+        if(allegiance == CharacterItemDirectory.Allegiance.Player)
         {
             gci.deathchance = DEFAULT_PLAYER_DEATH_RATE;
         }

@@ -25,7 +25,7 @@ public class DirectoryMaster
 		}
 	}
 	
-	public static bool AddDirectory<T>(Directory<T> directory) where T : DirectoryEntry
+	public static bool AddDirectory<T>(Directory<T> directory) where T : class, DirectoryEntry
 	{
 		if (directory == null)
 		{
@@ -57,7 +57,7 @@ public class DirectoryMaster
 	}
 
 	// General
-	public static List<string> GetDictionaryClassNameList<T>() where T : DirectoryEntry
+	public static List<string> GetDictionaryClassNameList<T>() where T : class, DirectoryEntry
 	{
 		List<string> classNameList = new List<string>();
 		if (directories.ContainsKey(typeof(T)))
@@ -73,7 +73,7 @@ public class DirectoryMaster
 		return classNameList;
 	}
 	
-	public static List<string> GetIdentifierList<T>(string dictionaryClassName = null) where T : DirectoryEntry
+	public static List<string> GetIdentifierList<T>(string dictionaryClassName = null) where T : class, DirectoryEntry
 	{
 		List<string> identifierList = new List<string>();
 		if (directories.ContainsKey(typeof(T)))
@@ -96,7 +96,7 @@ public class DirectoryMaster
 		return identifierList;
 	}
 
-	public static T Create<T>(string identifier) where T : DirectoryEntry
+	public static T Create<T>(string identifier) where T : class, DirectoryEntry
 	{
 		if (identifier == null)
 		{
@@ -122,7 +122,7 @@ public class DirectoryMaster
 		return null;
 	}
 	
-	public static bool Has<T>(string identifier) where T : DirectoryEntry
+	public static bool Has<T>(string identifier) where T : class, DirectoryEntry
 	{
 		if (identifier == null)
 		{
@@ -149,7 +149,7 @@ public class DirectoryMaster
 	/// Returns the raw factory. Entries built with it skip the identifier and identifierName
 	/// assignment that Directory.Create performs.
 	/// </summary>
-	public static Func<T> GetFactory<T>(string identifier) where T : DirectoryEntry
+	public static Func<T> GetFactory<T>(string identifier) where T : class, DirectoryEntry
 	{
 		if (identifier == null)
 		{
@@ -172,7 +172,7 @@ public class DirectoryMaster
 		return null;
 	}
 	
-	public static bool Remove<T>(string identifier) where T : DirectoryEntry
+	public static bool Remove<T>(string identifier) where T : class, DirectoryEntry
 	{
 		if (identifier == null)
 		{
@@ -197,7 +197,7 @@ public class DirectoryMaster
 		return false;
 	}
 	
-	public static T Create<T, K>(K identifier) where T : DirectoryEntry where K : Enum
+	public static T Create<T, K>(K identifier) where T : class, DirectoryEntry where K : Enum
 	{
 		if (identifier == null)
 		{
@@ -221,7 +221,7 @@ public class DirectoryMaster
 		return null;
 	}
 	
-	public static bool Has<T, K>(K identifier) where T : DirectoryEntry where K : Enum
+	public static bool Has<T, K>(K identifier) where T : class, DirectoryEntry where K : Enum
 	{
 		if (identifier == null)
 		{
@@ -244,7 +244,7 @@ public class DirectoryMaster
 		return false;
 	}
 	
-	public static bool Remove<T, K>(K identifier) where T : DirectoryEntry where K : Enum
+	public static bool Remove<T, K>(K identifier) where T : class, DirectoryEntry where K : Enum
 	{
 		if (identifier == null)
 		{

@@ -228,8 +228,8 @@ public class DurabilityHelper
     {
         if (item.IsTag(DURABILITY_TAG) && item.FindItemFeatureByID(DURABILITY_TAG).IsFeatureDiscovered())
         {
-            builder.AddLine(LocHelper.GetLocalizedMechanic("mech_tooltip_tested"), foreColor: RenderHandler.ColorPalette.LightCyan);
-            builder.AddLine(GetRealDisplayString(item), foreColor: RenderHandler.ColorPalette.LightCyan);
+            builder.AddLine(LocHelper.GetLocalizedMechanic("mech_tooltip_tested"), color: RenderHandler.ColorPalette.LightCyan);
+            builder.AddLine(GetRealDisplayString(item), color: RenderHandler.ColorPalette.LightCyan);
             builder.AddProgressBar((float)GetRealDurability(item) / (float)GetMaxDurability(item), 10, RenderHandler.ColorPalette.LightCyan, RenderHandler.ColorPalette.VeryDarkCyan, null, " ");
             builder.AddLine("");
         }

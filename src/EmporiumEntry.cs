@@ -13,7 +13,6 @@ using Unity.Mathematics;
 using UnityEngine.Localization;
 using UnityEngine.Localization.Settings;
 using Random = UnityEngine.Random;
-using Debug = UnityEngine.Debug;
 
 public class EmporiumEntry : MonoBehaviour
 {
@@ -649,6 +648,7 @@ public class EmporiumEntry : MonoBehaviour
         ItemMouseHandler.current.Enable();
         ItemQuickTransferHandler.current.Enable();
         ItemQuickTransferAltHandler.current.Enable();
+        ItemQuickTransferStorageHandler.current.Enable();
         ItemSelectHandler.current.Enable();
         ItemSelectHandler.current.auto = false;
         ItemTooltipHandler.current.Enable();
@@ -662,6 +662,7 @@ public class EmporiumEntry : MonoBehaviour
         ItemMouseHandler.current.Disable();
         ItemQuickTransferHandler.current.Disable();
         ItemQuickTransferAltHandler.current.Disable();
+        ItemQuickTransferStorageHandler.current.Disable();
         ItemSelectHandler.current.Disable();
         ItemTooltipHandler.current.Disable();
         ItemContextHandler.current.Disable();
@@ -673,6 +674,7 @@ public class EmporiumEntry : MonoBehaviour
         ItemMouseHandler.current.Disable();
         ItemQuickTransferHandler.current.Disable();
         ItemQuickTransferAltHandler.current.Disable();
+        ItemQuickTransferStorageHandler.current.Disable();
         // While an item is equipped the select handler stays enabled, so hovering store UI does
         // not drop it.
         if (!ItemSelectHandler.current.IsEquipped)
@@ -1350,9 +1352,10 @@ public class EmporiumEntry : MonoBehaviour
 
     /// <summary>
     /// Deep search through nested inventories. Burglary leaves out the hidden compartment, and
-    /// includeAfterhour false leaves out the afterhour window.
+    /// includeAfterhour false leaves out the afterhour window. broken false leaves out broken
+    /// machines, and contraband false leaves out contraband.
     /// </summary>
-    public List<GameItem> GetAllOwnedItems(bool isBurglary = false, bool includeAfterhour = true)
+    public List<GameItem> GetAllOwnedItems(bool isBurglary = false, bool includeAfterhour = true, bool broken = true, bool contraband = true)
     {
         List<GameItem> ownedItems = new List<GameItem>();
         foreach (var item in GraphUtils.FindAllChildrenType<GameItem>(this.invElement))
@@ -1440,6 +1443,8 @@ public class EmporiumEntry : MonoBehaviour
                 }
             }
         }
+        if (!broken) ownedItems.RemoveAll(item => item.IsTag(MachineBrokenHelper.BROKEN_MACHINE_TAG));
+        if (!contraband) ownedItems.RemoveAll(item => ContrabandHelper.IsContraband(item));
         return ownedItems;
     }
 

@@ -2,7 +2,6 @@ using QFSW.QC;
 using QFSW.QC.Actions;
 using Unity.Mathematics;
 using UnityEngine;
-using UnityEngine.TextCore;
 
 /// <summary>
 /// Singleton that shows negociationTarget while a negotiation or notebook element is the first

@@ -264,7 +264,7 @@ public sealed class EndOfDayUIManager : MonoBehaviour
             : storeService.displayName;
         TextMeshProUGUI nameText = TabletUI.NewText(frame, visuals, "Name", 32f, 0f,
             360f, 28f, FontLoader.FontRole.Noto_Sans, 18f, TabletStyle.INK,
-            anchor: TextAlignmentOptions.Left);
+            alignment: TextAlignmentOptions.Left);
         nameText.text = label;
 
         // The info icon sits right after the name text.
@@ -282,7 +282,7 @@ public sealed class EndOfDayUIManager : MonoBehaviour
 
         TextMeshProUGUI costText = TabletUI.NewText(frame, visuals, "Cost", 368f, 0f,
             130f, 28f, FontLoader.FontRole.Noto_Sans, 20f, TabletStyle.INK,
-            anchor: TextAlignmentOptions.Right);
+            alignment: TextAlignmentOptions.Right);
         costText.text = TabletUI.Credits(storeService.cost);
         TabletUI.AutoSize(costText);
 

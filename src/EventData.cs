@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using Febucci.UI;
 using TMPro;
-using Translation;
 using UnityEngine;
 using UnityEngine.UI;
 

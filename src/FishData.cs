@@ -1,5 +1,3 @@
-using Directory.Item;
-
 #region FishStageEnum
 /// <summary>
 /// Explicit values keep the stages in growth order, so numeric comparison follows age.

@@ -1,7 +1,7 @@
 using System;
 
 
-public class FoodItemHelper {
+public static class FoodItemHelper {
 	
 	public const string EDITABLE_TAG 				= "editable_item";
 	public const int REQUIRED_WATER_VOLUME_RAMEN 	= 375;
@@ -120,14 +120,14 @@ public class FoodItemHelper {
 		return item.GetTagReadonly("add_thirst").valueInt >= 0;
 	}
 
-	public static void SetCalories(GameItem item, int calories)
+	public static void SetCalories(this GameItem item, int calories)
 	{
 		item.ModifyTag(FoodItemHelper.CALORIE_VALUE_TAG, state => { state.Enable().SetInt(calories); });
 	}
 	/// <summary>
 	/// The flags only add tags and never clear existing ones.
 	/// </summary>
-	public static void InitFoodItem(GameItem item, int calories, bool isCanned, bool isMeat = false) {
+	public static void InitFoodItem(GameItem item, int calories, bool isCanned = false, bool isMeat = false) {
 
 		
 		if(isCanned) {

@@ -885,10 +885,13 @@ public class GameCharacterItem : GameItemElement, CombatEntity, DirectoryEntry
     /// <summary>
     /// Combat instant effect can be applied like damage, healing, buff, debuff applied each time or over time(bleed, burn, rejenerate)
     /// </summary>
-    public void AppliedCombatEffect(CombatAbilityEffect effect, CombatEntity caster)
+    public void AppliedCombatEffect(CombatAbilityEffect effect, CombatEntity caster = null)
     {
         if (isDeadLogic)
             return;
+
+        // With no caster (effects from events or from the character's own condition) the character is its own caster.
+        caster ??= this;
 
         effect.HandlePerkOnEffectApply();
         effect.OnApply(this, caster);
@@ -957,7 +960,7 @@ public class GameCharacterItem : GameItemElement, CombatEntity, DirectoryEntry
             // Over-time effects tick again at each turn start.
             ResolveEffect(effect, caster);
             //in the case of healing over time add to over time and/or heal, in the case of bleed damage over time and/or heal
-            if (effect.abilityEffectType == CombatAbilityEffect.EffectType.buff && !effect.isPermanent && !effect.isInvisible)
+            if (effect.abilityEffectType == CombatAbilityEffect.EffectType.buff && !effect.isPermanent && !effect.isInvisible && !effect.isOutOfCombat)
             {
                 ActionQueue.current.Add(new EmptyAction(0.5).SetBeginFunc(delegate ()
                 {

@@ -1,10 +1,8 @@
 using Febucci.UI.Core;
-using AldaTor.UI;
 using System;
 using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
-using Debug = DebugCheck;
 
 
 public class GameCharacterRaidInventory : GameInventory, PixelElement
@@ -334,7 +332,7 @@ public class GameCharacterRaidInventory : GameInventory, PixelElement
         }
     }
 
-    public override List<TreeNodeRender> HighlightSlot(SlotMarker slot, RenderHandler.BackgroundColor color, bool doReplace)
+    public override List<TreeNodeRender> HighlightSlot(SlotMarker slot, RenderHandler.BackgroundColor color, bool doReplace = false)
     {
         GridShape shape = slot.itemGridShape;
         // This local list shadows the field of the same name and holds only the squares changed in

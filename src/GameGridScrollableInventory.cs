@@ -199,6 +199,12 @@ public class GameGridScrollableInventory : GameInventory, PixelElement {
     public int YClamp(int y){
         return 0;
     }
+    public bool Attach(PixelElement element){
+        return false;
+    }
+    public bool Detach(PixelElement element){
+        return false;
+    }
 
     public override void Validate() {
         Validate(true);
@@ -417,7 +423,7 @@ public class GameGridScrollableInventory : GameInventory, PixelElement {
         return null;
     }
 
-    public override List<TreeNodeRender> HighlightSlot(SlotMarker slot, RenderHandler.BackgroundColor color, bool doReplace) {
+    public override List<TreeNodeRender> HighlightSlot(SlotMarker slot, RenderHandler.BackgroundColor color, bool doReplace = false) {
         GridShape grid = slot.itemGridShape;
 
         List<TreeNodeRender> results = new();

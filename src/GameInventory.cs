@@ -185,7 +185,7 @@ public abstract class GameInventory : GameInventoryFunc, GraphNodeStorage
     public abstract SlotMarker TryInventorySlot(GameItem item, int requestedNum, UnityEngine.Vector2 itemGraphicsCenterPosition, GridShape tempShape, TagSystem itemState);
     public abstract SlotMarker GetItemInventorySlot(GameItem item); //get one slot for item
     public abstract SlotMarker GetIncompleteItemInventorySlot(GameItem item); //get one (any) slot for item where it still fits
-    public abstract List<TreeNodeRender> HighlightSlot(SlotMarker slot, RenderHandler.BackgroundColor color, bool doReplace);
+    public abstract List<TreeNodeRender> HighlightSlot(SlotMarker slot, RenderHandler.BackgroundColor color, bool doReplace = false);
 
     public virtual List<TreeNodeRender> HighlightWholeInventory(RenderHandler.BackgroundColor color)
     {

@@ -25,6 +25,11 @@ public abstract class GameItem : GameItemFunc, GraphNodeStorage, DirectoryEntry,
         return new GameItemElement(null, spriteAtlasPath, spritePath, window);
     }
 
+    public static GameItem Empty()
+    {
+        return ItemDirectory.CreateEmptyItem();
+    }
+
 
     /// <summary>
     /// Built fresh on each read, so changing the returned list does not change the item.
@@ -170,6 +175,14 @@ public abstract class GameItem : GameItemFunc, GraphNodeStorage, DirectoryEntry,
     public const string CONTENT_TABS_STRING = "CONTENT_TABS_STRING";
 
     public static string ITEM_TYPE_STRING = "ITEM_TYPE_STRING";
+
+    // directory identifiers of the dialogue choice icons and of the merchant character
+    public const string QUESTION = "question";
+    public const string CANCEL = "cancel";
+    public const string TALK = "talk";
+    public const string OK = "ok";
+    public const string TRADE = "trade";
+    public const string MERCHANT = "merchant";
 
     // whether sprite-vs-grid misalignment warning was already logged in this session.
     private static readonly HashSet<string> warnedMisalignedSprites = new HashSet<string>();
@@ -812,27 +825,54 @@ public abstract class GameItem : GameItemFunc, GraphNodeStorage, DirectoryEntry,
     }
 
     /// <summary>Modifies a state tag directly with an anonymous function, useful for writing tag values.</summary>
-    public GameItem ModifyTag(string tagName, Action<TagState> action, bool skipValidate = false)
+    /// <param name="isEcho">Also applies the modifier to the modified state, so readers see the change before the next validation.</param>
+    /// <param name="save">Writes the save right after the change.</param>
+    /// <param name="addOrRemove">Afterwards the tag is enabled if it holds any value and removed if it holds none.</param>
+    public GameItem ModifyTag(string tagName, Action<TagState> modifier, bool skipValidate = false, bool isEcho = false, bool save = false, bool addOrRemove = false)
     {
         // Writes go to the base state. modifiedState, and so IsTag, catch up only when
         // ValidateShapeState runs. With skipValidate, a caller batching several changes must
         // validate once itself.
-        if (action != null)
+        if (modifier != null)
         {
-            action(state.GetTag(tagName));
+            TagState tag = state.GetTag(tagName);
+            modifier(tag);
+            if (addOrRemove)
+            {
+                if (tag.valueInt != 0 || tag.valueLong != 0 || tag.valueFloat != 0 || tag.valueDouble != 0 || tag.valueBool || !string.IsNullOrEmpty(tag.GetString()))
+                    tag.Enable();
+                else
+                    state.dict.Remove(tagName);
+            }
+            // The modified state may share the TagState object with the base state; it is then already changed.
+            if (isEcho && modifiedState != null && modifiedState.GetTag(tagName) != tag) modifier(modifiedState.GetTag(tagName));
             if (!skipValidate) ValidateShapeState();
+            if (save) SaveManager.Save();
         }
         return this;
     }
 
-    public bool EnableTag(string tagName, bool skipValidate = false)
+    /// <param name="delete_not_set">Clears the values a tag kept while it was not set before enabling it.</param>
+    /// <param name="value">Also sets the tag's boolean value to true.</param>
+    /// <param name="enableNetworking">Refreshes the parent inventory even when the tag was already enabled.</param>
+    /// <param name="verbose">Logs the change.</param>
+    /// <param name="setDirty">Validates the item even when the tag was already enabled.</param>
+    /// <param name="enable">Also enables the tag in the modified state at once, so IsTag reads it before the next validation.</param>
+    public bool EnableTag(string tagName, bool skipValidate = false, bool delete_not_set = false, bool value = false, bool enableNetworking = false, bool verbose = false, bool setDirty = false, bool enable = false)
     {
         if (!state.IsTag(tagName))
         {
+            if (delete_not_set) state.GetTag(tagName).Reset();
             state.EnableTag(tagName);
+            if (value) state.GetTag(tagName).SetBool(true);
+            if (enable) modifiedState?.EnableTag(tagName);
+            if (verbose) Debug.Log("[GameItem] '" + identifier + "' enabled tag " + tagName);
             if (!skipValidate) ValidateShapeState();
             return true;
         }
+        if (value) state.GetTag(tagName).SetBool(true);
+        if (setDirty && !skipValidate) ValidateShapeState();
+        else if (enableNetworking) parentInventory?.Validate();
         return false;
     }
 

@@ -1,12 +1,9 @@
 using Febucci.UI;
 using UnityEngine;
 using UnityEngine.UI;
-using EVROVIA.Granny;
-using EVROVIA.Shambler;
 using TMPro;
 using System.Data;
 using System.Linq;
-using KaimiraGames;
 using System.Collections;
 using System;
 using System.Xml.Linq;

@@ -1,9 +1,7 @@
 using UnityEngine.SceneManagement;
 using RNGNeeds;
-using NetMsgs;
 using UnityEngine;
 using UnityEngine.UI;
-using UnityEngine.UI.Extensions;
 using UnityEngine.Events;
 using UnityEngine.EventSystems;
 using UnityEngine.Localization;

@@ -368,7 +368,7 @@ public class GameSlotInventory : GameInventory, PixelElement, TooltipListener
         return false;
     }
 
-    public override List<TreeNodeRender> HighlightSlot(SlotMarker slot, RenderHandler.BackgroundColor color, bool doReplace)
+    public override List<TreeNodeRender> HighlightSlot(SlotMarker slot, RenderHandler.BackgroundColor color, bool doReplace = false)
     {
         var renders = new List<TreeNodeRender>();
         if (slot == null)

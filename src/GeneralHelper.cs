@@ -1,7 +1,7 @@
 using QFSW.QC;
 using System.Collections.Generic;
 
-public class GeneralHelper
+public static class GeneralHelper
 {
     //Colors
     public const string COLOR_GREEN = "5c6f46";
@@ -240,13 +240,13 @@ public class GeneralHelper
         }
     }
 
-    public static bool IsItemOwned(GameItem item)
+    public static bool IsItemOwned(this GameItem item)
     {
         return item.IsTag(GeneralHelper.IS_OWNED_TAG);
     }
     
     // Check if both items are owned
-    public static bool IsItemOwned(GameItem item1, GameItem item2)
+    public static bool IsItemOwned(this GameItem item1, GameItem item2)
     {
         return GeneralHelper.IsItemOwned(item1) && GeneralHelper.IsItemOwned(item2);
     }

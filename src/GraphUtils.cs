@@ -9,7 +9,7 @@ using UnityEngine;
 /// means everything was seated. The search helpers walk parent or child links breadth-first and
 /// never report the start node itself.
 /// </summary>
-public class GraphUtils
+public static class GraphUtils
 {
     /// <summary>
     /// Units destroyed since the last flush, summed per (identifier, context) so repeated losses
@@ -376,7 +376,7 @@ public class GraphUtils
     /// Returns the nearest matching T in breadth-first order. A T that fails filter ends its branch
     /// unless passthrough lets the walk continue past it. A non-T node is always walked through.
     /// </summary>
-    public static T FindParentType<T>(GraphNodeStorage currentNode, Func<T, bool> filter = null, Func<T, bool> passthrough = null)
+    public static T FindParentType<T>(this GraphNodeStorage currentNode, Func<T, bool> filter = null, Func<T, bool> passthrough = null)
     {
         if (currentNode == null) return default(T);
         filter ??= (c) => true;
@@ -551,7 +551,7 @@ public class GraphUtils
     /// Unlike FindChildrenType, passthrough defaults to true, so by default the walk continues
     /// below every T.
     /// </summary>
-    public static List<T> FindAllChildrenType<T>(GraphNodeStorage currentNode, Func<T, bool> filter = null, Func<T, bool> passthrough = null)
+    public static List<T> FindAllChildrenType<T>(this GraphNodeStorage currentNode, Func<T, bool> filter = null, Func<T, bool> passthrough = null)
     {
         if (currentNode == null) return new List<T>();
         filter ??= (c) => true;
@@ -576,6 +576,21 @@ public class GraphUtils
             }
         }
         return grabbed.ToList();
+    }
+
+    /// <summary>
+    /// The T items in currentNode's parent inventory that the inventory counts as adjacent to it,
+    /// never currentNode itself. Empty when it has no parent inventory.
+    /// </summary>
+    public static List<T> FindAdjacentType<T>(this GameItem currentNode)
+    {
+        List<T> found = new List<T>();
+        if (currentNode?.parentInventory == null) return found;
+        foreach (GameItem other in currentNode.parentInventory.childItems)
+        {
+            if (other != currentNode && other is T t && currentNode.IsAdjacent(other)) found.Add(t);
+        }
+        return found;
     }
 
     /// <summary>

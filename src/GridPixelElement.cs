@@ -109,13 +109,13 @@ public class GridPixelElement : PixelElement, MachineryStorageOwner, GraphNodeSt
     /// </summary>
     public bool justifyWidth = true;
 
-    public GridPixelElement(int gridWidth, int gridHeight, bool isCentered = false) {
+    public GridPixelElement(int sizeX, int sizeY, bool isHorCentered = false) {
         // create the root
         handler = TreeNodeRender.Instantiate(this, "Element");
         inner = TreeNodeRender.Instantiate().SetParent(handler);
-        this.gridWidth = gridWidth;
-        this.gridHeight = gridHeight;
-        this.isCentered = isCentered;
+        this.gridWidth = sizeX;
+        this.gridHeight = sizeY;
+        this.isCentered = isHorCentered;
         childInners = new TreeNodeRender[gridWidth * gridHeight];
         childElements = new PixelElement[gridWidth * gridHeight];
         childMinimumSize = new (int, int)[gridWidth * gridHeight];

@@ -354,13 +354,18 @@ public class GridShapeBuilder : GridShape
         return SetTransform(shape.minX, shape.minY, shape.flipped, shape.orientation);
     }
 
-    public GridShapeBuilder SetTransform(int minX, int minY, bool flipped, int orientation)
+    /// <summary>
+    /// A flip or orientation left out keeps the builder's current one, so a call with only a
+    /// position moves the shape without turning it.
+    /// </summary>
+    public GridShapeBuilder SetTransform(int minX, int minY, bool? flipped = null, int? orientation = null)
     {
-        if (orientation < 0) orientation = (orientation % 4) + 4;
+        int turn = orientation ?? this.orientation;
+        if (turn < 0) turn = (turn % 4) + 4;
         this.minX = minX;
         this.minY = minY;
-        this.flipped = flipped;
-        this.orientation = orientation % 4;
+        this.flipped = flipped ?? this.flipped;
+        this.orientation = turn % 4;
         return this;
     }
 

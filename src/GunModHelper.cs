@@ -1,12 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
-using NeoFPS;
-using NeoSaveGames.Serialization;
-using NeoFPS.ModularFirearms;
-using WildPixelGames.SOBR.V3;
-using WildPixelGames.AEM;
 using Febucci.UI;
-using AirFortressIL;
 using UnityEngine.SceneManagement;
 
 public class GunModHelper
@@ -195,8 +189,7 @@ public class GunModHelper
 		GameSlotInventory,
 		GameSlotInventory,
 		GameSlotInventory,
-		GameSlotInventory,
-		GameSlotInventory
+		(GameSlotInventory, GameSlotInventory)
 	) 
 		CreateGunModWindow(
 			bool isDraggable = true,
@@ -251,8 +244,8 @@ public class GunModHelper
 		((MachineryPanelRow)window.childElement).SetColumns(5);
 
 		// The tuple's slot order matches the panel order in the window, not the order the slots
-		// were created in. Callers unpack by position.
-		return (window, stockSlot, railSlot, magazineSlot, underbarrelSlot, barrelSlot, specialSlot1, specialSlot2, specialSlot3);
+		// were created in. Callers unpack by position; the last two special slots come as a pair.
+		return (window, stockSlot, railSlot, magazineSlot, underbarrelSlot, barrelSlot, specialSlot1, (specialSlot2, specialSlot3));
 	}
 
 	public static void EnableStockSlot(GameSlotInventory slot)

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using UnityEngine;
+using TagMaster = GunHelper;
 
 /// <summary>
 /// One commission. Every mandatory requirement must hold for the order to be accepted, and each
@@ -341,9 +342,9 @@ public class GunOrderData
         // A roll below 40 gives good, 40 to 79 gives fair, and 80 and up gives poor.
         int roll = RNG.GetRandomInt(0, 99);
         data.serviceGunCondition = roll < 40
-            ? ItemFeatureList.EquipmentCondition.GOOD
-            : (roll < 80 ? ItemFeatureList.EquipmentCondition.FAIR
-                : ItemFeatureList.EquipmentCondition.POOR);
+            ? ItemFeatureList.EquipmentCondition.Good
+            : (roll < 80 ? ItemFeatureList.EquipmentCondition.Fair
+                : ItemFeatureList.EquipmentCondition.Poor);
 
         data.dialogText = LocHelper.GetLocalizedOrDefault("Dialogue",
             "dialog_gun_order_req_service",

@@ -1,3 +1,5 @@
+using TagMaster = GunHelper;
+
 /// <summary>
 /// Comparisons are strict, so a stat equal to value fails either way. Caliber requirements ignore
 /// the direction flag and need an exact match on an advanced gun.

@@ -1,12 +1,6 @@
 using UnityEngine;
-using NeoFPS;
-using NeoSaveGames.Serialization;
-using NeoFPS.ModularFirearms;
-using WildPixelGames.SOBR.V3;
-using WildPixelGames.AEM;
 using Febucci.UI;
 using TMPro;
-using AirFortressIL;
 using UnityEngine.SceneManagement;
 
 public class GunmodPosition

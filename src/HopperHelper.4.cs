@@ -116,7 +116,7 @@ public static partial class HopperHelper
     static void AddChip(CustomUIBuilder builder, Sprite sprite, string itemName, string tooltip, Action onClick)
     {
         // Content first, then nested into the plate.
-        builder.AddImage(null, CHIP_WIDTH, CHIP_HEIGHT).WithTooltip(tooltip);
+        builder.AddImage((Sprite)null, CHIP_WIDTH, CHIP_HEIGHT).WithTooltip(tooltip);
         CustomUIElement plate = builder.Last;
         builder.AddImage(sprite, CHIP_ICON, CHIP_ICON);
         CustomUIElement icon = builder.Last;

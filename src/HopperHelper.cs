@@ -146,9 +146,9 @@ public static partial class HopperHelper
             // value.
             int index = i;
             // Border first, the colour fill inside it.
-            builder.AddImage(null, SWATCH_SIZE, SWATCH_SIZE, ColorSwatchId(index));
+            builder.AddImage((Sprite)null, SWATCH_SIZE, SWATCH_SIZE, ColorSwatchId(index));
             CustomUIElement border = builder.Last;
-            builder.AddImage(null, SWATCH_SIZE - SWATCH_BORDER * 2f, SWATCH_SIZE - SWATCH_BORDER * 2f);
+            builder.AddImage((Sprite)null, SWATCH_SIZE - SWATCH_BORDER * 2f, SWATCH_SIZE - SWATCH_BORDER * 2f);
             CustomUIElement icon = builder.Last;
 
             // A swatch whose elements failed to build is skipped. The rest are still wired.

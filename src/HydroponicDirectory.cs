@@ -1,5 +1,3 @@
-using FactoryGame.State;
- 
 /// <summary>
 /// Each key maps to a lambda that builds a new item every time it is called. Seed keys are reused
 /// as strings in InitSeedItem and ApplyFactoryGenetics, so renaming a key means changing those

@@ -2,7 +2,7 @@ using System;
 using System.Collections.Generic;
 using UnityEngine;
 
-public class HydroponicHelper {
+public static class HydroponicHelper {
 	public const string SEED_ITEM_TAG = "SEED_ITEM_TAG";
 	public const string PLANT_ID_STRING = "PLANT_ID_STRING";
 	public const string REQUIRED_PROGRESS_INT = "REQUIRED_PROGRESS";
@@ -35,7 +35,7 @@ public class HydroponicHelper {
 
 	// Builds a single hydroponic seed item type from a plant definition: stamps the
 	// plant id and the plant/harvest/nutrient/water/contaminant stats onto it.
-	public static void InitSeedItem(GameItem item, string plantId) {
+	public static void InitSeedItem(this GameItem item, string plantId) {
 		// Unknown plant ids are logged, and the item is left unchanged.
 		PlantDefinition plant = PlantRegistry.Get(plantId);
 

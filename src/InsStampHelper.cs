@@ -1,5 +1,4 @@
 using QFSW.QC;
-using AlveTor.RenderHandler;
 using System;
 using UnityEngine;
 using UnityEngine.Events;

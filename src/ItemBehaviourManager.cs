@@ -1,8 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using RenderHandler;
-using Translation;
+using static RenderHandler;
 using UnityEngine;
 using UnityEngine.Events;
 

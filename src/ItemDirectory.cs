@@ -1,4 +1,3 @@
-using FactoryGame.UI;
 using System;
 
 public abstract class ItemDirectory : Directory<GameItem>

@@ -125,7 +125,7 @@ public class ItemSelectHandler : EmptyActionHandler, Cancelable
             List<TreeNodeRender> nodes = item.parentInventory?.HighlightSlot(
                 item.GetIncompleteSlotInInventory(),
                 RenderHandler.BackgroundColor.Blue,
-                removeExisting: true
+                doReplace: true
             );
             // An item with no parentInventory gets no highlight.
             if (nodes != null)
@@ -415,13 +415,13 @@ public class ItemSelectHandler : EmptyActionHandler, Cancelable
             {
                 if (lastItem != null && previousItem.MayTarget(lastItem))
                 {
-                    lastItem.parentInventory?.HighlightSlot(lastItem.GetIncompleteSlotInInventory(), RenderHandler.BackgroundColor.Blue, removeExisting: true);
+                    lastItem.parentInventory?.HighlightSlot(lastItem.GetIncompleteSlotInInventory(), RenderHandler.BackgroundColor.Blue, doReplace: true);
                 }
                 if (item != null && previousItem.MayTarget(item))
                 {
                     item.parentInventory?.HighlightSlot(item.GetIncompleteSlotInInventory(),
                         previousItem.CanTarget(item) ? RenderHandler.BackgroundColor.Green : RenderHandler.BackgroundColor.Blue,
-                        removeExisting: true);
+                        doReplace: true);
                 }
             }
             lastItem = item;

@@ -93,7 +93,7 @@ public class LabelerHelper
     // Only labelled features whose category is part of ItemConditionList.
     public static bool IsEditableLabelFeature(ItemFeature itemFeature)
     {
-        if (itemFeature.featureType != ItemFeature.FEATURE_TYPE.LABELLED) return false;
+        if (itemFeature.featureType != ItemFeature.FeatureType.Normale) return false;
         // Must come before ContainsKey, which throws on a null key.
         if (itemFeature.category == null) return false;
         if (!ItemConditionList.conditionLookup.ContainsKey(itemFeature.category)) return false;

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
 using UnityEngine.Localization.PropertyVariants.TrackedProperties;
-using UnityEngine.Playables;
 using UnityEngine.Scripting;
 using TMPro;
 

@@ -1,19 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Emporium.GraphAssets;
-using Emporium.GraphAssets.SlotFunctions;
-using Emporium.GraphAssets.SlotTags;
-using Emporium.GraphStorages;
-using Emporium.Graphics;
-using Emporium.Helpers;
-using Emporium.Helpers.Machinery;
-using Emporium.Helpers.PixelWindow;
-using Emporium.Net;
-using Emporium.Net.GameState;
-using Emporium.Scene.Objects;
-using Emporium.UI.Game.PlayerCharacterMenus.InventoryProcessors;
-using Emporium.UI.Game.PlayerCharacterMenus.ItemTooltips;
-using Emporium.Utils;
 
 /// <summary>
 /// Battery-powered fridge with a chill zone and a freeze zone. Cold effects are item features kept
@@ -520,7 +506,7 @@ public class MachineFridge
 		// Starting sizes match the zone width and base height constants.
 		GameGridInventory itemInventoryChill = new GameGridInventory(5, 2);
 		GameGridInventory itemInventoryFreeze = new GameGridInventory(3, 2);
-		PixelWindow pixelWindow = MachineHelper.CreateMachineryWindow(isDraggable, MachineHelper.PowerPanel(itemInventoryBattery), MachineHelper.Panel(LocHelper.GetLocalizedMechanic("mech_fridge_label_chill"), itemInventoryChill, "chill", isHorizontalScrollable: true), MachineHelper.Panel(LocHelper.GetLocalizedMechanic("mech_fridge_label_freeze"), itemInventoryFreeze, "freeze", isHorizontalScrollable: true));
+		PixelWindow pixelWindow = MachineHelper.CreateMachineryWindow(isDraggable, MachineHelper.PowerPanel(itemInventoryBattery), MachineHelper.Panel(LocHelper.GetLocalizedMechanic("mech_fridge_label_chill"), itemInventoryChill, "chill", styleInventories: true), MachineHelper.Panel(LocHelper.GetLocalizedMechanic("mech_fridge_label_freeze"), itemInventoryFreeze, "freeze", styleInventories: true));
 		// The battery slot gets priority 3, above the two zones at 2.
 		itemInventoryBattery.slotPriorityFunc = (GameItem _, GameInventory _, SlotMarker _) => 3;
 		itemInventoryChill.slotPriorityFunc = (GameItem _, GameInventory _, SlotMarker _) => 2;

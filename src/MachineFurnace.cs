@@ -1,15 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Emporium.GraphAssets;
-using Emporium.GraphAssets.SlotFunctions;
-using Emporium.GraphAssets.SlotTags;
-using Emporium.GraphStorages;
-using Emporium.Graphics;
-using Emporium.Helpers;
-using Emporium.Helpers.Machinery;
-using Emporium.Helpers.PixelWindow;
-using Emporium.Utils;
 
 /// <summary>
 /// Furnace with module, input and output grids, a battery slot and a note slot. Each cycle makes
@@ -183,7 +174,7 @@ public class MachineFurnace
 		GameGridInventory itemInventoryLeft = new GameGridInventory(9, 6);
 		GameGridInventory itemInventoryRight = new GameGridInventory(9, 6);
 		GameSlotInventory itemInventoryNote = new GameSlotInventory();
-		PixelWindow pixelWindow = MachineHelper.CreateMachineryWindow(isDraggable, MachineHelper.PowerPanel(itemInventoryBattery), MachineHelper.Panel(LocHelper.GetLocalizedMechanic("mech_furnace_label_module"), itemInventoryModule, "module", isHorizontalScrollable: true), MachineHelper.Panel(LocHelper.GetLocalizedMechanic("mech_furnace_label_input"), itemInventoryLeft, "input", isHorizontalScrollable: true), MachineHelper.Panel(LocHelper.GetLocalizedMechanic("mech_furnace_label_output"), itemInventoryRight, "output", isHorizontalScrollable: true), MachineHelper.NotePanel(itemInventoryNote));
+		PixelWindow pixelWindow = MachineHelper.CreateMachineryWindow(isDraggable, MachineHelper.PowerPanel(itemInventoryBattery), MachineHelper.Panel(LocHelper.GetLocalizedMechanic("mech_furnace_label_module"), itemInventoryModule, "module", styleInventories: true), MachineHelper.Panel(LocHelper.GetLocalizedMechanic("mech_furnace_label_input"), itemInventoryLeft, "input", styleInventories: true), MachineHelper.Panel(LocHelper.GetLocalizedMechanic("mech_furnace_label_output"), itemInventoryRight, "output", styleInventories: true), MachineHelper.NotePanel(itemInventoryNote));
 		return (pixelWindow, itemInventoryBattery, itemInventoryModule, itemInventoryLeft, itemInventoryRight, itemInventoryNote);
 	}
 

@@ -27,7 +27,7 @@ public class MachineHeatingPlate
         MachineryButton buttonPlus = new MachineryButton(LocHelper.GetLocalizedMechanic("mech_heating_plate_btn_plus"), null);
         buttonMinus.SetFillWidth(fillWidth: false);
         buttonPlus.SetFillWidth(fillWidth: false);
-        machineryPanelRow.Add(MachineHelper.Panel(LocHelper.GetLocalizedMechanic("mech_heating_plate_label_target_temp"), MachineryStack.Horizontal(buttonMinus, tempControl, buttonPlus), "target", expandable: true));
+        machineryPanelRow.Add(MachineHelper.Panel(LocHelper.GetLocalizedMechanic("mech_heating_plate_label_target_temp"), MachineryStack.Horizontal(buttonMinus, tempControl, buttonPlus), "target", styleInventories: true));
         SetupWaterSlot(containerSlot);
         GameItem machine = ItemDirectory.CreateEmptyItem().SetContentWindow(itemWindow).SetSpriteAndShape("Items/items_tool2", "heating_plate");
         containerSlot.onSlotAddItemEndFunc = delegate(GameItem item, GameInventory parentInventory, SlotMarker slot)
@@ -234,7 +234,7 @@ public class MachineHeatingPlate
         // The order of these labels fixes the mode indexes stored in HEATING_PLATE_STATE: 0 off, 1
         // low, 2 high.
         MachineryRadioList modes = new MachineryRadioList(new string[3] {LocHelper.GetLocalizedMechanic("mech_heating_plate_state_off"), LocHelper.GetLocalizedMechanic("mech_heating_plate_state_low"), LocHelper.GetLocalizedMechanic("mech_heating_plate_state_high")});
-        PixelWindow itemWindow = MachineHelper.CreateMachineryWindow(isDraggable, MachineHelper.Panel(LocHelper.GetLocalizedMechanic("mech_heating_plate_label_module"), moduleInventory, "module", expandable: true), MachineHelper.Panel(LocHelper.GetLocalizedMechanic("mech_heating_plate_label_container"), liquidInventory, "container", expandable: true), MachineHelper.Panel(LocHelper.GetLocalizedMechanic("mech_heating_plate_label_temp"), tempLabel, "temp", expandable: true), MachineHelper.Panel(LocHelper.GetLocalizedMechanic("mech_heating_plate_label_control"), modes, "control", expandable: true));
+        PixelWindow itemWindow = MachineHelper.CreateMachineryWindow(isDraggable, MachineHelper.Panel(LocHelper.GetLocalizedMechanic("mech_heating_plate_label_module"), moduleInventory, "module", styleInventories: true), MachineHelper.Panel(LocHelper.GetLocalizedMechanic("mech_heating_plate_label_container"), liquidInventory, "container", styleInventories: true), MachineHelper.Panel(LocHelper.GetLocalizedMechanic("mech_heating_plate_label_temp"), tempLabel, "temp", styleInventories: true), MachineHelper.Panel(LocHelper.GetLocalizedMechanic("mech_heating_plate_label_control"), modes, "control", styleInventories: true));
         // Expects the window's root element to be a MachineryPanelRow. Otherwise the cast throws
         // InvalidCastException.
         return ((MachineryPanelRow)(object)itemWindow.childElement, itemWindow, moduleInventory, liquidInventory, tempLabel, modes);

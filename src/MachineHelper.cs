@@ -1,13 +1,13 @@
 using System.Collections.Generic;
 using UnityEngine;
 
-public class MachineHelper
+public static class MachineHelper
 {
     public const string POWERED = "POWERED";
 
     public const string MACHINE_PERFORMANCE_RATIO_INT = "MACHINE_PERFORMANCE_RATIO_INT";
     public const string MACHINE_EFFICIENCY_RATIO_INT = "MACHINE_EFFICIENCY_RATIO_INT";
-    public const string MACHIME_QUALITY_RATIO_INT = "MACHINE_QUALITY_RATIO_INT";
+    public const string MACHINE_QUALITY_RATIO_INT = "MACHINE_QUALITY_RATIO_INT";
     public const string MACHINE_PERFORMANCE_REDUCES_POWER_TAG = "MACHINE_PERFORMANCE_REDUCES_POWER_TAG";
 
     public const string MACHINE_RECHARGABLE_TAG = "MACHINE_RECHARGABLE_TAG";
@@ -141,7 +141,7 @@ public class MachineHelper
 
     // Returns the inventory for body node `index` (0=battery, 1=modules),
     // resolving through a MachineryPanelRow or a GridPixelElement.
-    public static GraphNodeStorage GetBodyStorage(GameItem machine, int index)
+    public static GraphNodeStorage GetBodyStorage(this GameItem machine, int index)
     {
         // Returns null for a machine with no content window, or whose content is neither layout.
         var content = machine?.contentWindow?.childElement;
@@ -377,10 +377,10 @@ public class MachineHelper
     public static void SetupModuleBay(GameInventory moduleGrid,
         GameItem machine,
         System.Action onChanged = null,
-        string[] allowedModuleTypes = null)
+        params string[] allowedModuleTypes)
     {
         // Without a list, only universal modules are accepted.
-        allowedModuleTypes ??= new string[] { "MODULE_TYPE_UNIVERSAL" };
+        if (allowedModuleTypes == null || allowedModuleTypes.Length == 0) allowedModuleTypes = new string[] { "MODULE_TYPE_UNIVERSAL" };
         ContainerHelper.AllowOnlyTaggedItemsOr(moduleGrid, allowedModuleTypes);
 
         moduleGrid.onSlotAddItemEndFunc += (addedItem, parentInventory, slot) =>

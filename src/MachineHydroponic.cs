@@ -275,7 +275,7 @@ public class MachineHydroponic
         gameSlotInventory2.slotPriorityFunc = (GameItem _, GameInventory _, SlotMarker _) => 2;
         gameSlotInventory.slotPriorityFunc = (GameItem _, GameInventory _, SlotMarker _) => 2;
         // The panel order here defines the body storage indexes named by the COL_ constants.
-        return (window: MachineHelper.CreateMachineryWindow(isDraggable, MachineHelper.PowerPanel(gameSlotInventory), MachineHelper.Panel(LocHelper.GetLocalizedMechanic("mech_hydroponic_label_module"), gameGridInventory, "module", expandable: true), MachineHelper.Panel(LocHelper.GetLocalizedMechanic("mech_hydroponic_label_water"), gameSlotInventory2, "water", expandable: true), MachineHelper.Panel(LocHelper.GetLocalizedMechanic("mech_hydroponic_label_seed"), gameSlotInventory3, "seed", expandable: true), MachineHelper.Panel(LocHelper.GetLocalizedMechanic("mech_hydroponic_label_output"), gameGridInventory2, "output", expandable: true), MachineHelper.NotePanel(gameSlotInventory4)), batt: gameSlotInventory, moduleInv: gameGridInventory, fluidCont: gameSlotInventory2, inputSlot: gameSlotInventory3, grid: gameGridInventory2, manual: gameSlotInventory4);
+        return (window: MachineHelper.CreateMachineryWindow(isDraggable, MachineHelper.PowerPanel(gameSlotInventory), MachineHelper.Panel(LocHelper.GetLocalizedMechanic("mech_hydroponic_label_module"), gameGridInventory, "module", styleInventories: true), MachineHelper.Panel(LocHelper.GetLocalizedMechanic("mech_hydroponic_label_water"), gameSlotInventory2, "water", styleInventories: true), MachineHelper.Panel(LocHelper.GetLocalizedMechanic("mech_hydroponic_label_seed"), gameSlotInventory3, "seed", styleInventories: true), MachineHelper.Panel(LocHelper.GetLocalizedMechanic("mech_hydroponic_label_output"), gameGridInventory2, "output", styleInventories: true), MachineHelper.NotePanel(gameSlotInventory4)), batt: gameSlotInventory, moduleInv: gameGridInventory, fluidCont: gameSlotInventory2, inputSlot: gameSlotInventory3, grid: gameGridInventory2, manual: gameSlotInventory4);
     }
 
     public static GameItem CreateNote()
@@ -293,15 +293,15 @@ public class MachineHydroponic
         }
         if (MachineProgressHelper.GetMachineState(item).Equals("STATE_WORKING"))
         {
-            builder.AddLine(LocHelper.GetLocalizedMechanic("mech_hydroponic_tooltip_status", GetGrowStatus(item)), newLine: true, RenderHandler.ColorPalette.LightGreen);
+            builder.AddLine(LocHelper.GetLocalizedMechanic("mech_hydroponic_tooltip_status", GetGrowStatus(item)), ignoreEmpty: true, RenderHandler.ColorPalette.LightGreen);
             var (num, num2) = MachineProgressHelper.GetProgress(item);
             // Max(1, …) keeps the bar from dividing by zero when the total is 0.
             builder.AddProgressBar((float)num / (float)Mathf.Max(1, num2), 10, RenderHandler.ColorPalette.LightGreen, RenderHandler.ColorPalette.VeryDarkGreen);
-            builder.AddLine(num + "/" + num2, newLine: true, RenderHandler.ColorPalette.LightGreen);
+            builder.AddLine(num + "/" + num2, ignoreEmpty: true, RenderHandler.ColorPalette.LightGreen);
         }
         else
         {
-            builder.AddLine(LocHelper.GetLocalizedMechanic("mech_hydroponic_tooltip_ready"), newLine: true, RenderHandler.ColorPalette.LightCyan);
+            builder.AddLine(LocHelper.GetLocalizedMechanic("mech_hydroponic_tooltip_ready"), ignoreEmpty: true, RenderHandler.ColorPalette.LightCyan);
         }
     }
 }

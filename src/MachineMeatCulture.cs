@@ -50,6 +50,6 @@ public class MachineMeatCulture
     {
         GameSlotInventory gameSlotInventory = new GameSlotInventory();
         GameGridInventory gameGridInventory = new GameGridInventory(width, height);
-        return (window: MachineHelper.CreateMachineryWindow(isDraggable, MachineHelper.Panel(null, gameSlotInventory, "input", expandable: true), MachineHelper.Panel(null, gameGridInventory, "storage", expandable: true)), inputInv: gameSlotInventory, outputInv: gameGridInventory);
+        return (window: MachineHelper.CreateMachineryWindow(isDraggable, MachineHelper.Panel(null, gameSlotInventory, "input", styleInventories: true), MachineHelper.Panel(null, gameGridInventory, "storage", styleInventories: true)), inputInv: gameSlotInventory, outputInv: gameGridInventory);
     }
 }

@@ -173,7 +173,7 @@ public class MachineMoistureFarm {
         var checkedItems = new HashSet<GameItem>();
         var count = 0;
 
-        foreach (var item in EmporiumEntry.Instance.GetAllOwnedItems(includeEquippedItems: false)) {
+        foreach (var item in EmporiumEntry.Instance.GetAllOwnedItems()) {
             // Skips items listed more than once so each farm counts only once.
             if (!checkedItems.Add(item)) {
                 continue;
@@ -348,8 +348,8 @@ public class MachineMoistureFarm {
             isDraggable: isDraggable,
             panels: new[] {
                 MachineHelper.PowerPanel(powerInv),
-                MachineHelper.Panel(LocHelper.GetLocalizedMechanic("mech_moisture_farm_label_module"), itemInventoryModule, "module", showDescriptionWhenEmpty: true),
-                MachineHelper.Panel(LocHelper.GetLocalizedMechanic("mech_moisture_farm_label_container"), bottleInv, "container", showDescriptionWhenEmpty: true),
+                MachineHelper.Panel(LocHelper.GetLocalizedMechanic("mech_moisture_farm_label_module"), itemInventoryModule, "module", styleInventories: true),
+                MachineHelper.Panel(LocHelper.GetLocalizedMechanic("mech_moisture_farm_label_container"), bottleInv, "container", styleInventories: true),
                 MachineHelper.NotePanel(noteInv)
             }
         );

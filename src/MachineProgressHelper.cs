@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using RenderHandler;
+using static RenderHandler;
 using UnityEngine;
 
 
@@ -350,8 +350,8 @@ public class MachineProgressHelper
             int targetAmount = item.GetTagReadonly(PROGRESS_ITEM_TARGET_TAG).GetInt();
             
             builder.AddLine(LocHelper.GetLocalizedMechanic("mech_machine_required_work") + " " + targetAmount, 
-                hideIfEmpty: true,
-                colorPalette: ColorPalette.LightGreen);
+                ignoreEmpty: true,
+                color: ColorPalette.LightGreen);
 
             // Show additional required items if enabled
             AddAdditionalItemRequirementsTooltip(builder, item);
@@ -362,8 +362,8 @@ public class MachineProgressHelper
         foreach (var machineTag in requiredMachineTags)
         {
             builder.AddLine(LocHelper.GetLocalizedMechanic("mech_machine_required") + " " + GetMachineTagDisplayName(machineTag), 
-                hideIfEmpty: true,
-                colorPalette: ColorPalette.LightYellow);
+                ignoreEmpty: true,
+                color: ColorPalette.LightYellow);
         }
     }
     
@@ -443,8 +443,8 @@ public class MachineProgressHelper
             ? item.GetTagReadonly(REQUIRED_ITEM_TYPE_COUNT_TAG).GetInt() 
             : int.MaxValue;
             
-        builder.AddLine(LocHelper.GetLocalizedMechanic("mech_required_items"), hideIfEmpty: true,
-                colorPalette: ColorPalette.LightYellow);
+        builder.AddLine(LocHelper.GetLocalizedMechanic("mech_required_items"), ignoreEmpty: true,
+                color: ColorPalette.LightYellow);
             
         for (int i = 0; i < typeCount; i++)
         {
@@ -461,8 +461,8 @@ public class MachineProgressHelper
             
             // Use GeneralHelper to get the display name for the item
             string displayName = GeneralHelper.GetDisplayNameFromID(itemID);
-            builder.AddLine($"-{displayName} x{count}", hideIfEmpty: true,
-                colorPalette: ColorPalette.Yellow);
+            builder.AddLine($"-{displayName} x{count}", ignoreEmpty: true,
+                color: ColorPalette.Yellow);
         }
     }
     
@@ -475,8 +475,8 @@ public class MachineProgressHelper
             // Create tooltip showing machine progress status
             if (GetMachineState(item).Equals(STATE_WORKING))
             {
-                builder.AddLine(LocHelper.GetLocalizedMechanic("mech_status_working"), hideIfEmpty: true,
-                    colorPalette: ColorPalette.LightGreen);
+                builder.AddLine(LocHelper.GetLocalizedMechanic("mech_status_working"), ignoreEmpty: true,
+                    color: ColorPalette.LightGreen);
                 
                 // Get current and target progress
                 int currentProgress = item.GetTagReadonly(MACHINE_PROGRESS_CURRENT_TAG).GetInt();
@@ -488,13 +488,13 @@ public class MachineProgressHelper
                     colorPalette: ColorPalette.LightGreen, emptyColorPalette: ColorPalette.VeryDarkGreen,
                     rightSideText: " ",
                     includeSpriteData: true);
-                builder.AddLine("(" + currentProgress + "/" + (float)targetProgress + ")", hideIfEmpty: true,
-                    colorPalette: ColorPalette.LightGreen);
+                builder.AddLine("(" + currentProgress + "/" + (float)targetProgress + ")", ignoreEmpty: true,
+                    color: ColorPalette.LightGreen);
             }
             else
             {
-                builder.AddLine(LocHelper.GetLocalizedMechanic("mech_desequencer_status_ready"), hideIfEmpty: true,
-                    colorPalette: ColorPalette.LightCyan);
+                builder.AddLine(LocHelper.GetLocalizedMechanic("mech_desequencer_status_ready"), ignoreEmpty: true,
+                    color: ColorPalette.LightCyan);
             }
         }
     }

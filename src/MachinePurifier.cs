@@ -40,12 +40,12 @@ public class MachinePurifier
         machine.unitValue = 250;
 
         MachineHelper.SetupBatterySlot(powerInv, machine);
-        machine.EnableTag(Tags.CONTAINER_TAG, doUpdateWeight: false);
+        machine.EnableTag(ContainerHelper.CONTAINER_TAG, doUpdateWeight: false);
         machine.EnableTag("manufacture");
-        machine.EnableTag(Tags.STANDARD_MACHINE_TAG);
+        machine.EnableTag(MachineHelper.STANDARD_MACHINE_TAG);
         machine.SetGameItemType("MACHINE");
         MachineryHelper.InitMachinery(machine, 4);
-        machine.ModifyTag(Tags.MACHINE_QUALITY_RATIO_INT, state => { state.Enable().SetInt(2); });
+        machine.ModifyTag(MachineHelper.MACHINE_QUALITY_RATIO_INT, state => { state.Enable().SetInt(2); });
 
         string[] allowsTags = { "MODULE_TYPE_UNIVERSAL" };
         ContainerHelper.AllowOnlyTaggedItemsOr(itemInventoryModule, allowsTags);
@@ -54,7 +54,7 @@ public class MachinePurifier
         itemInventoryModule.onSlotAddItemEndFunc = (addedItem, parentInventory, slot) =>
         {
             ModuleEffectHelper.OnAddedModuleToGrid(addedItem, machine, itemInventoryModule.childItems);
-            if (addedItem.IsTag(Tags.MODULE_TAG))
+            if (addedItem.IsTag(ModuleHelper.MODULE_TAG))
             {
                 ModuleHelper.ComputeModuleEffect(itemInventoryModule, addedItem, machine);
                 ModuleHelper.ApplyBasicModuleEffect(itemInventoryModule, addedItem, machine);
@@ -66,7 +66,7 @@ public class MachinePurifier
         itemInventoryModule.onSlotRemoveItemEndFunc = (addedItem, parentInventory, slot) =>
         {
             ModuleEffectHelper.OnRemovedModuleFromGrid(addedItem, machine, itemInventoryModule.childItems);
-            if (addedItem.IsTag(Tags.MODULE_TAG))
+            if (addedItem.IsTag(ModuleHelper.MODULE_TAG))
             {
                 ModuleHelper.ComputeModuleEffect(itemInventoryModule, addedItem, machine);
                 ModuleHelper.ApplyBasicModuleEffect(itemInventoryModule, addedItem, machine);
@@ -112,7 +112,7 @@ public class MachinePurifier
      */
     public static int PurifyContainer(GameItem machine, GameItem waterContainer, bool ignoreBonus = false)
     {
-        if (!waterContainer.IsTag(Tags.LIQUID_CONTAINER_TAG))
+        if (!waterContainer.IsTag(WaterHelper.LIQUID_CONTAINER_TAG))
             return 0;
 
         Debug.Log("Purifying water container");
@@ -176,7 +176,7 @@ public class MachinePurifier
         note.flavorText = LocHelper.GetLocalizedItem("item_water_purifier_instruction_flavor");
         note.shortDescription = LocHelper.GetLocalizedItem("item_water_purifier_instruction_short");
         note.SetGameItemType("DOCUMENT");
-        note.EnableTag(Tags.IMPORTANT_TAG);
+        note.EnableTag(GeneralHelper.IMPORTANT_TAG);
         note.unitValue = 0;
 
         return note;
@@ -332,7 +332,7 @@ public class MachinePurifier
 
     public static void CreateTooltip(RichTextBuilder builder, GameItem item)
     {
-        if (item.identifier.Equals("water_purifier") && !item.IsTag(Tags.BROKEN_MACHINE_TAG))
+        if (item.identifier.Equals("water_purifier") && !item.IsTag(MachineBrokenHelper.BROKEN_MACHINE_TAG))
         {
             var pureAcc = item.GetTagReadonly(TOTAL_CONTAMINANT_REMOVED_TAG).GetInt();
             if (pureAcc != 0)

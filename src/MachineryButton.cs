@@ -65,7 +65,7 @@ public class MachineryButton : SelectableElement, MachineryWidget {
     }
 
     /// <summary>construct a button from explicit face sprites (normal, and optional hover/pressed/disabled)</summary>
-    public MachineryButton(Sprite normal, Sprite hover, Sprite pressed, Sprite disabled, Action callback = null): this(null, callback) {
+    public MachineryButton(Sprite normal, Sprite hover, Sprite pressed, Sprite disabled, Action callback = null): this((string) null, callback) {
         fillWidth = false;
         SetFaceSprites(normal, hover, pressed, disabled);
     }

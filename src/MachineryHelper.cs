@@ -1,12 +1,11 @@
 using System;
 using System.Collections.Generic;
-using SyriolsSteam;
 
 /// <summary>
 /// Static helpers that keep all machine state in item tags, so any item carrying the right tags
 /// works with them whatever its type.
 /// </summary>
-public class MachineryHelper
+public static class MachineryHelper
 {
     public const string MACHINERY_TAG = "machinery";
     public const string MACHINERY_DRAWN_POWER = "machinery_drawn_power";
@@ -87,7 +86,7 @@ public class MachineryHelper
 
     }
 
-    private List<GameItem> GetAllMachineryInBase()
+    private static List<GameItem> GetAllMachineryInBase()
     {
         List<GameItem> allItems = GraphUtils.FindAllChildrenType<GameItem>(GameMaster.current.shipManager.ship);
         List<GameItem> powerMachinery = new List<GameItem>();
@@ -133,7 +132,7 @@ public class MachineryHelper
     /// The base draw is kept beside the current draw so the tooltip can show changes from modules
     /// or low power mode.
     /// </summary>
-    public static void InitMachinery(GameItem item, int drawnPower = 0, bool isTogglable = false)
+    public static void InitMachinery(this GameItem item, int drawnPower = 0, bool isTogglable = false)
     {
 
         item.SetGameItemType("MACHINE");
@@ -350,7 +349,7 @@ public class MachineryHelper
         }
         builder.AddLine(
             LocHelper.GetLocalizedMechanicOrDefault("mech_machinery_power_insufficient", "INSUFFICIENT ENERGY"),
-            isSeamless: true, 
+            ignoreEmpty: true, 
             color: RenderHandler.ColorPalette.LightRed);
     }
 
@@ -367,7 +366,7 @@ public class MachineryHelper
         {
             if (!item.IsTag("BROKEN_MACHINE_TAG"))
             {
-                builder.AddLine(" ", isSeamless: true, color: RenderHandler.ColorPalette.None);
+                builder.AddLine(" ", ignoreEmpty: true, color: RenderHandler.ColorPalette.None);
                 int power = item.GetTagReadonly(MACHINERY_DRAWN_POWER).GetInt();
                 int basePowerUsage = item.GetTagReadonly(MACHINERY_DRAWN_POWER_BASE).GetInt();
                 if (power > 0)
@@ -376,16 +375,16 @@ public class MachineryHelper
                     if (power > basePowerUsage)
                     {
                         builder.Add(LocHelper.GetLocalizedMechanic("mech_machinery_per_day", power), RenderHandler.ColorPalette.LightRed);
-                        builder.AddLine(LocHelper.GetLocalizedMechanic("mech_machinery_per_day_base", basePowerUsage), isSeamless: true, color: RenderHandler.ColorPalette.LightCyan);
+                        builder.AddLine(LocHelper.GetLocalizedMechanic("mech_machinery_per_day_base", basePowerUsage), ignoreEmpty: true, color: RenderHandler.ColorPalette.LightCyan);
                     }
                     else if (power < basePowerUsage)
                     {
                         builder.Add(LocHelper.GetLocalizedMechanic("mech_machinery_per_day", power), RenderHandler.ColorPalette.LightGreen);
-                        builder.AddLine(LocHelper.GetLocalizedMechanic("mech_machinery_per_day_base", basePowerUsage), isSeamless: true, color: RenderHandler.ColorPalette.LightCyan);
+                        builder.AddLine(LocHelper.GetLocalizedMechanic("mech_machinery_per_day_base", basePowerUsage), ignoreEmpty: true, color: RenderHandler.ColorPalette.LightCyan);
                     }
                     else
                     {
-                        builder.AddLine(LocHelper.GetLocalizedMechanic("mech_machinery_per_day", power), isSeamless: true, color: RenderHandler.ColorPalette.LightCyan);
+                        builder.AddLine(LocHelper.GetLocalizedMechanic("mech_machinery_per_day", power), ignoreEmpty: true, color: RenderHandler.ColorPalette.LightCyan);
                     }
                     // Only reached when the machine draws something, so idle or charged machines
                     // never show the energy warning.
@@ -402,16 +401,16 @@ public class MachineryHelper
                     if (baseSpeed < speed)
                     {
                         builder.Add(LocHelper.GetLocalizedMechanic("mech_machinery_per_day", speed), RenderHandler.ColorPalette.LightGreen);
-                        builder.AddLine(LocHelper.GetLocalizedMechanic("mech_machinery_per_day_base", baseSpeed), isSeamless: true, color: RenderHandler.ColorPalette.LightCyan);
+                        builder.AddLine(LocHelper.GetLocalizedMechanic("mech_machinery_per_day_base", baseSpeed), ignoreEmpty: true, color: RenderHandler.ColorPalette.LightCyan);
                     }
                     else if (baseSpeed > speed)
                     {
                         builder.Add(LocHelper.GetLocalizedMechanic("mech_machinery_per_day", speed), RenderHandler.ColorPalette.LightRed);
-                        builder.AddLine(LocHelper.GetLocalizedMechanic("mech_machinery_per_day_base", baseSpeed), isSeamless: true, color: RenderHandler.ColorPalette.LightCyan);
+                        builder.AddLine(LocHelper.GetLocalizedMechanic("mech_machinery_per_day_base", baseSpeed), ignoreEmpty: true, color: RenderHandler.ColorPalette.LightCyan);
                     }
                     else
                     {
-                        builder.AddLine(LocHelper.GetLocalizedMechanic("mech_machinery_per_day", speed), isSeamless: true, color: RenderHandler.ColorPalette.LightCyan);
+                        builder.AddLine(LocHelper.GetLocalizedMechanic("mech_machinery_per_day", speed), ignoreEmpty: true, color: RenderHandler.ColorPalette.LightCyan);
                     }
                 }
                 if (item.IsTag(IS_DRAW_TYPE_MACHINE))
@@ -424,29 +423,29 @@ public class MachineryHelper
                     bool isMachineryReceiveEnoughPower = item.GetTagReadonly(WILL_MACHINERY_RECEIVED_POWER).GetBool();
 
 
-                    builder.AddLine(" ", isSeamless: true, color: RenderHandler.ColorPalette.None);
+                    builder.AddLine(" ", ignoreEmpty: true, color: RenderHandler.ColorPalette.None);
                     builder.AddLine(LocHelper.GetLocalizedMechanic("mech_machinery_accumulator"),
-                        isSeamless: true, 
+                        ignoreEmpty: true, 
                         color: RenderHandler.ColorPalette.LightCyan);
                     // Float division, so a target of 0 gives NaN or infinity rather than an
                     // exception.
-                    builder.AddProgressBar((float)currentPower / (float)targetPower, color: RenderHandler.ColorPalette.LightCyan, color2: RenderHandler.ColorPalette.VeryDarkCyan);
+                    builder.AddProgressBar((float)currentPower / (float)targetPower, color: RenderHandler.ColorPalette.LightCyan, backgroundColor: RenderHandler.ColorPalette.VeryDarkCyan);
                     // Prints like "(40/100)". The target goes through float formatting.
                     builder.AddLine("(" + currentPower.ToString() + "/" + (float)targetPower + ")", 
-                        isSeamless: true, 
+                        ignoreEmpty: true, 
                         color: RenderHandler.ColorPalette.LightCyan);
                     // The toggle is checked before "ready", so a full machine switched off shows
                     // as paused.
                     if (!isMachineryPowered)
                     {
                         builder.AddLine(LocHelper.GetLocalizedMechanic("mech_machinery_charging_paused"), 
-                            isSeamless: true, 
+                            ignoreEmpty: true, 
                             color: RenderHandler.ColorPalette.LightOrange);
                     }
                     else if (currentPower == targetPower)
                     {
                         builder.AddLine(LocHelper.GetLocalizedMechanic("mech_machinery_ready"), 
-                            isSeamless: true, 
+                            ignoreEmpty: true, 
                             color: RenderHandler.ColorPalette.LightCyan);
                     }
                     else
@@ -454,13 +453,13 @@ public class MachineryHelper
                         if (!isMachineryReceiveEnoughPower)
                         {
                             builder.AddLine(LocHelper.GetLocalizedMechanic("mech_machinery_insufficient_power"), 
-                                isSeamless: true, 
+                                ignoreEmpty: true, 
                                 color: RenderHandler.ColorPalette.LightRed);
                         }
                         else
                         {
                             builder.AddLine(LocHelper.GetLocalizedMechanic("mech_machinery_charging"), 
-                                isSeamless: true, 
+                                ignoreEmpty: true, 
                                 color: RenderHandler.ColorPalette.LightRed);
                         }
 
@@ -477,13 +476,13 @@ public class MachineryHelper
                     int currentPower = item.GetTagReadonly(PROCESSING_CURRENT_PROGRESS_INT).GetInt();
                     int targetPower = item.GetTagReadonly(PROCESSING_MAX_PROGRESS_INT).GetInt();
 
-                    builder.AddLine(" ", isSeamless: true, color: RenderHandler.ColorPalette.None);
+                    builder.AddLine(" ", ignoreEmpty: true, color: RenderHandler.ColorPalette.None);
                     builder.AddLine(LocHelper.GetLocalizedMechanic("mech_machinery_progress"), 
-                        isSeamless: true, 
+                        ignoreEmpty: true, 
                         color: RenderHandler.ColorPalette.LightCyan);
-                    builder.AddProgressBar((float)currentPower / (float)targetPower, color: RenderHandler.ColorPalette.LightCyan, color2: RenderHandler.ColorPalette.VeryDarkCyan);
+                    builder.AddProgressBar((float)currentPower / (float)targetPower, color: RenderHandler.ColorPalette.LightCyan, backgroundColor: RenderHandler.ColorPalette.VeryDarkCyan);
                     builder.AddLine("(" + currentPower.ToString() + "/" + (float)targetPower + ")", 
-                        isSeamless: true, 
+                        ignoreEmpty: true, 
                         color: RenderHandler.ColorPalette.LightCyan);
 
 
@@ -493,7 +492,7 @@ public class MachineryHelper
                 // cleared.
                 if (item.GetTagReadonly(LOW_POWER_MODE_BOOL).GetBool()) {
                     builder.AddLine(LocHelper.GetLocalizedMechanic("mech_machinery_low_power"), 
-                        isSeamless: true, 
+                        ignoreEmpty: true, 
                         color: RenderHandler.ColorPalette.LightGreen);
                 }
 
@@ -588,21 +587,21 @@ public class MachineryHelper
                 qualityRatio = " (" + LocHelper.GetLocalizedMechanic("mech_ratio") + " " + ((float)1 / (float)machineQualityRatio).ToString() + ")";
             }
 
-            builder.AddLine(" ", isSeamless: true, color: RenderHandler.ColorPalette.LightCyan);
+            builder.AddLine(" ", ignoreEmpty: true, color: RenderHandler.ColorPalette.LightCyan);
             builder.AddLine(LocHelper.GetLocalizedMechanic("mech_effect_from_module"), 
-                isSeamless: true, 
+                ignoreEmpty: true, 
                 color: RenderHandler.ColorPalette.Cyan);
             if (percentageBonus != 0)
                 builder.AddLine(LocHelper.BulletLine(performanceStr + ": " + moduleBonusStr + "%" + performanceRatio), 
-                    isSeamless: true, 
+                    ignoreEmpty: true, 
                     color: moduleBonusPalette);
             if (powerBonus != 0)
                 builder.AddLine(LocHelper.BulletLine(efficiencyStr + ": " + modulePowerStr + "%"), 
-                    isSeamless: true, 
+                    ignoreEmpty: true, 
                     color: modulePowerPalette);
             if (qualityBonus != 0)
                 builder.AddLine(LocHelper.BulletLine(qualityStr + ": " + moduleQualityBonusStr + "%" + qualityRatio), 
-                    isSeamless: true, 
+                    ignoreEmpty: true, 
                     color: moduleQualityPalette);
         }
     }

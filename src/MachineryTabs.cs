@@ -93,7 +93,7 @@ public class MachineryTabs : PixelElement, MachineryContainer
         t.plate.eventHandler.mouseDownFunc.Add(delegate (PointerEventData r)
         {
             // Pressing a tab brings its enclosing window to the front, if there is one.
-            MachineryWindow win = handler.FindParentWindow();
+            PixelWindow win = handler.FindParentWindow();
             if (win != null) win.ToFront(false);
             return true;
         });

@@ -1,5 +1,4 @@
 using Newtonsoft.Json;
-using SyriolsSteam;
 
 public class MedicalHelper
 {

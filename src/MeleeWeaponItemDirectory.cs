@@ -1,5 +1,4 @@
 using UnityEngine;
-using static DirectoryExtensions;
 
 /// <summary>
 /// Registers each melee weapon under a catalogue key. Some keys differ from their sprite names, so

@@ -104,7 +104,7 @@ public class MenuScene
 			if (SaveManager.HasSave())
 			{
 				// Loading runs in the fade's show callback, while the screen is covered.
-				OverlayHandler.current.FadeBlock(fadeInTime: 0.2f, showTime: 0.6f, showCallback: delegate
+				OverlayHandler.current.FadeBlock(fadeSeconds: 0.2f, darkSeconds: 0.6f, fadeMiddleAction: delegate
 				{
 					GameMaster.current.ContinueGame();
 				});
@@ -164,7 +164,7 @@ public class MenuScene
 					OverlayHandler.current.ShowConfirmation("Confirmation", new RichTextBuilder(100).Add("Are you sure you want to start the game?", RenderHandler.ColorPalette.None, "").Build(-1), delegate
 					{
 						AudioHelper.ShuttleJump();
-						OverlayHandler.current.FadeBlock(fadeInTime: 0.2f, showTime: 0.6f, showCallback: delegate
+						OverlayHandler.current.FadeBlock(fadeSeconds: 0.2f, darkSeconds: 0.6f, fadeMiddleAction: delegate
 						{
 							GameMaster.current.NewGame();
 						});

@@ -8,7 +8,7 @@ public class MiningHelper
     public const int ACCIDENT_RATE = 20; //20%
 
     //try to mine, return the result of the mine action 
-    public static (int, int, int) MineAsteroid(int timeMined, int mineralLevel, int miningPower)
+    public static (int dmg, int quantity, int purity) MineAsteroid(int timeMined, int mineralLevel, int miningPower)
     {
         int normalMineralYield = 0;
         int rareMineralYield = 0;

@@ -165,7 +165,7 @@ public class MiscItemDirectory : ItemDirectory
 	{
 		// The three rechargeable cells differ in capacity and value: standard holds 100 and is
 		// worth 10, extended holds 250 and is worth 30, and breeder holds 100 and is worth 400.
-		GameItem energyCredit = ItemDirectory.Empty().SetSpriteAndShape("Items/items_tool", "battery100");
+		GameItem energyCredit = GameItem.Empty().SetSpriteAndShape("Items/items_tool", "battery100");
 		energyCredit.name = LocHelper.GetLocalizedItem("item_energy_credit_name");
 		energyCredit.EnableManufacturer("eminence");
 		energyCredit.flavorText = LocHelper.GetLocalizedItem("item_energy_credit_flavor");
@@ -177,7 +177,7 @@ public class MiscItemDirectory : ItemDirectory
 
 	private GameItem EnergyCreditExtended()
 	{
-		GameItem energyCredit = ItemDirectory.Empty().SetSpriteAndShape("Items/items_tool", "battery_ext100");
+		GameItem energyCredit = GameItem.Empty().SetSpriteAndShape("Items/items_tool", "battery_ext100");
 		energyCredit.name = LocHelper.GetLocalizedItem("item_energy_credit_ext_name");
 		energyCredit.EnableManufacturer("eminence");
 		energyCredit.flavorText = LocHelper.GetLocalizedItem("item_energy_credit_ext_flavor");
@@ -189,7 +189,7 @@ public class MiscItemDirectory : ItemDirectory
 
 	private GameItem EnergyCreditBreeder()
 	{
-		GameItem energyCredit = ItemDirectory.Empty().SetSpriteAndShape("Items/items_tool2", "sbattery100");
+		GameItem energyCredit = GameItem.Empty().SetSpriteAndShape("Items/items_tool2", "sbattery100");
 		energyCredit.name = LocHelper.GetLocalizedItem("item_energy_credit_breeder_name");
 		energyCredit.shortDescription = LocHelper.GetLocalizedItem("item_energy_credit_breeder_desc");
 		energyCredit.EnableManufacturer("eminence");
@@ -222,7 +222,7 @@ public class MiscItemDirectory : ItemDirectory
 
 	private GameItem DisposableBattery()
 	{
-		GameItem disposableBattery = ItemDirectory.Empty().SetSpriteAndShape("Items/items_tool", "battery_dis100");
+		GameItem disposableBattery = GameItem.Empty().SetSpriteAndShape("Items/items_tool", "battery_dis100");
 		disposableBattery.name = LocHelper.GetLocalizedOrDefault("Item", "item_energy_credit_dis_name", "Disposable Battery");
 		disposableBattery.shortDescription = LocHelper.GetLocalizedOrDefault("Item", "item_energy_credit_dis_desc", "A high capacity single-use energy cell. Cannot be recharged.");
 		disposableBattery.flavorText = LocHelper.GetLocalizedOrDefault("Item", "item_energy_credit_dis_flavor", "Favored in the Upper Levels for its convenience.");
@@ -239,7 +239,7 @@ public class MiscItemDirectory : ItemDirectory
 
 	private GameItem CurrentConverter()
 	{
-		GameItem currentConverter = ItemDirectory.Empty().SetSpriteAndShape("Items/items_tool2", "current_converter");
+		GameItem currentConverter = GameItem.Empty().SetSpriteAndShape("Items/items_tool2", "current_converter");
 		currentConverter.name = LocHelper.GetLocalizedItem("item_current_converter_name");
 		currentConverter.shortDescription = LocHelper.GetLocalizedItem("item_current_converter_desc");
 		currentConverter.EnableManufacturer("eminence");
@@ -251,7 +251,7 @@ public class MiscItemDirectory : ItemDirectory
 
 	private GameItem EnergyCreditHypertech()
 	{
-		GameItem energyCreditHyp = ItemDirectory.Empty().SetSpriteAndShape("Items/items_tool2", "battery_hyp");
+		GameItem energyCreditHyp = GameItem.Empty().SetSpriteAndShape("Items/items_tool2", "battery_hyp");
 		energyCreditHyp.name = LocHelper.GetLocalizedItem("item_hypertech_power_cell_name");
 		energyCreditHyp.shortDescription = LocHelper.GetLocalizedItem("item_hypertech_power_cell_desc");
 		energyCreditHyp.EnableManufacturer("eminence");
@@ -262,7 +262,7 @@ public class MiscItemDirectory : ItemDirectory
 
 	private GameItem GlassShard()
 	{
-		GameItem glassShard = ItemDirectory.Empty().SetSpriteAndShape("Items/items_weapons_melee", "glass_shard");
+		GameItem glassShard = GameItem.Empty().SetSpriteAndShape("Items/items_weapons_melee", "glass_shard");
 		glassShard.name = LocHelper.GetLocalizedItem("item_glass_shard_name");
 		glassShard.unitValue = 2L;
 		glassShard.SetGameItemType("JUNK");
@@ -314,7 +314,7 @@ public class MiscItemDirectory : ItemDirectory
 
 	private GameItem IntelSec()
 	{
-		GameItem intelSec = ItemDirectory.Empty().SetSpriteAndShape("Items/items_misc", "intel_sec");
+		GameItem intelSec = GameItem.Empty().SetSpriteAndShape("Items/items_misc", "intel_sec");
 		intelSec.name = LocHelper.GetLocalizedItem("item_intel_sec_name");
 		intelSec.flavorText = LocHelper.GetLocalizedItem("item_intel_sec_flavor");
 		intelSec.shortDescription = LocHelper.GetLocalizedItem("item_intel_sec_desc");
@@ -333,7 +333,7 @@ public class MiscItemDirectory : ItemDirectory
 
 	private GameItem Flashlight()
 	{
-		GameItem gameItem = ItemDirectory.Empty().SetSpriteAndShape("Items/items_misc", "flashlight3");
+		GameItem gameItem = GameItem.Empty().SetSpriteAndShape("Items/items_misc", "flashlight3");
 		gameItem.SetGameItemType("TOOL");
 		gameItem.name = LocHelper.GetLocalizedItem("item_flashlight_name");
 		gameItem.shortDescription = LocHelper.GetLocalizedItem("item_flashlight_desc");
@@ -343,7 +343,7 @@ public class MiscItemDirectory : ItemDirectory
 
 	private GameItem Newspaper()
 	{
-		GameItem newspaper = ItemDirectory.Empty().SetSpriteAndShape("Items/itematlas", "newspaper");
+		GameItem newspaper = GameItem.Empty().SetSpriteAndShape("Items/itematlas", "newspaper");
 		newspaper.name = LocHelper.GetLocalizedItem("item_newspaper_name");
 		newspaper.shortDescription = LocHelper.GetLocalizedItem("item_newspaper_desc");
 		newspaper.EnableTag("DOCUMENT", delete_not_set: false);
@@ -369,7 +369,7 @@ public class MiscItemDirectory : ItemDirectory
 	private GameItem TutorialBook()
 	{
 		var (pixelWindow, gameGridInventory) = DirectoryUtils.CreateBookWindow();
-		GameItem tutorialBook = ItemDirectory.Empty().SetSpriteAndShape("Items/itematlas", "tutorial_book").SetContentWindow(pixelWindow);
+		GameItem tutorialBook = GameItem.Empty().SetSpriteAndShape("Items/itematlas", "tutorial_book").SetContentWindow(pixelWindow);
 		tutorialBook.name = LocHelper.GetLocalizedItem("item_tutorial_book_name");
 		tutorialBook.shortDescription = LocHelper.GetLocalizedItem("item_tutorial_book_desc");
 		tutorialBook.EnableTag("DOCUMENT", delete_not_set: false);
@@ -398,7 +398,7 @@ public class MiscItemDirectory : ItemDirectory
 
 	public GameItem TutorialPage(string title = "Title", string body = "Body", string signature = "")
 	{
-		GameItem gameItem = ItemDirectory.Empty().SetSpriteAndShape("Items/itematlas", "tutorial_page");
+		GameItem gameItem = GameItem.Empty().SetSpriteAndShape("Items/itematlas", "tutorial_page");
 		gameItem.name = "Mentor's Note";
 		gameItem.shortDescription = "";
 		gameItem.EnableTag("DOCUMENT", delete_not_set: false);
@@ -429,7 +429,7 @@ public class MiscItemDirectory : ItemDirectory
 
 	public GameItem LotteryInfo()
 	{
-		GameItem lotteryInfo = ItemDirectory.Empty().SetSpriteAndShape("Items/items_misc", "guide0");
+		GameItem lotteryInfo = GameItem.Empty().SetSpriteAndShape("Items/items_misc", "guide0");
 		lotteryInfo.name = LocHelper.GetLocalizedItem("item_lottery_info_name");
 		lotteryInfo.EnableTag("DOCUMENT", delete_not_set: false);
 		lotteryInfo.SetGameItemType("DOCUMENT");
@@ -449,7 +449,7 @@ public class MiscItemDirectory : ItemDirectory
 
 	public GameItem CigaretteGuide()
 	{
-		GameItem cigaretteGuide = ItemDirectory.Empty().SetSpriteAndShape("Items/items_misc", "guide1");
+		GameItem cigaretteGuide = GameItem.Empty().SetSpriteAndShape("Items/items_misc", "guide1");
 		cigaretteGuide.name = LocHelper.GetLocalizedItem("item_cigarette_guide_name");
 		cigaretteGuide.shortDescription = LocHelper.GetLocalizedItem("item_cigarette_guide_desc");
 		cigaretteGuide.EnableTag("DOCUMENT", delete_not_set: false);
@@ -469,7 +469,7 @@ public class MiscItemDirectory : ItemDirectory
 
 	public GameItem HandGuide()
 	{
-		GameItem handGuide = ItemDirectory.Empty().SetSpriteAndShape("Items/items_misc", "manual5");
+		GameItem handGuide = GameItem.Empty().SetSpriteAndShape("Items/items_misc", "manual5");
 		handGuide.name = LocHelper.GetLocalizedUI("book_hand_name");
 		handGuide.shortDescription = LocHelper.GetLocalizedItem("item_hand_guide_desc");
 		handGuide.EnableTag("DOCUMENT", delete_not_set: false);
@@ -492,7 +492,7 @@ public class MiscItemDirectory : ItemDirectory
 
 	public GameItem FuelGuide()
 	{
-		GameItem fuelGuide = ItemDirectory.Empty().SetSpriteAndShape("Items/items_misc", "manual1");
+		GameItem fuelGuide = GameItem.Empty().SetSpriteAndShape("Items/items_misc", "manual1");
 		fuelGuide.name = LocHelper.GetLocalizedItem("item_fuel_guide_name");
 		fuelGuide.shortDescription = LocHelper.GetLocalizedItem("item_fuel_guide_desc");
 		fuelGuide.EnableTag("DOCUMENT", delete_not_set: false);
@@ -512,7 +512,7 @@ public class MiscItemDirectory : ItemDirectory
 
 	public GameItem RibwichGuide()
 	{
-		GameItem ribwichGuide = ItemDirectory.Empty().SetSpriteAndShape("Items/items_misc", "manual4");
+		GameItem ribwichGuide = GameItem.Empty().SetSpriteAndShape("Items/items_misc", "manual4");
 		ribwichGuide.name = LocHelper.GetLocalizedItem("item_ribwich_guide_name");
 		ribwichGuide.shortDescription = LocHelper.GetLocalizedItem("item_ribwich_guide_desc");
 		ribwichGuide.EnableTag("DOCUMENT", delete_not_set: false);
@@ -532,7 +532,7 @@ public class MiscItemDirectory : ItemDirectory
 
 	public GameItem WaterGuide()
 	{
-		GameItem waterGuide = ItemDirectory.Empty().SetSpriteAndShape("Items/items_misc", "book1");
+		GameItem waterGuide = GameItem.Empty().SetSpriteAndShape("Items/items_misc", "book1");
 		waterGuide.name = LocHelper.GetLocalizedItem("item_water_guide_name");
 		waterGuide.shortDescription = LocHelper.GetLocalizedItem("item_water_guide_desc");
 		waterGuide.EnableTag("DOCUMENT", delete_not_set: false);
@@ -552,7 +552,7 @@ public class MiscItemDirectory : ItemDirectory
 
 	public GameItem HydroponicGuide()
 	{
-		GameItem hydroponicGuide = ItemDirectory.Empty().SetSpriteAndShape("Items/items_misc", "book3");
+		GameItem hydroponicGuide = GameItem.Empty().SetSpriteAndShape("Items/items_misc", "book3");
 		hydroponicGuide.name = LocHelper.GetLocalizedItem("item_hydroponic_guide_name");
 		hydroponicGuide.shortDescription = LocHelper.GetLocalizedItem("item_hydroponic_guide_desc");
 		hydroponicGuide.EnableTag("DOCUMENT", delete_not_set: false);
@@ -572,7 +572,7 @@ public class MiscItemDirectory : ItemDirectory
 
 	public GameItem ChemistryGuide()
 	{
-		GameItem chemistryGuide = ItemDirectory.Empty().SetSpriteAndShape("Items/items_misc", "book2");
+		GameItem chemistryGuide = GameItem.Empty().SetSpriteAndShape("Items/items_misc", "book2");
 		chemistryGuide.name = LocHelper.GetLocalizedItem("item_chemistry_guide_name");
 		chemistryGuide.shortDescription = LocHelper.GetLocalizedItem("item_chemistry_guide_desc");
 		chemistryGuide.EnableTag("DOCUMENT", delete_not_set: false);
@@ -592,7 +592,7 @@ public class MiscItemDirectory : ItemDirectory
 
 	public GameItem AugIdGuide()
 	{
-		GameItem augIDGuide = ItemDirectory.Empty().SetSpriteAndShape("Items/items_misc", "aug_id_guide");
+		GameItem augIDGuide = GameItem.Empty().SetSpriteAndShape("Items/items_misc", "aug_id_guide");
 		augIDGuide.name = LocHelper.GetLocalizedUI("ui_aug_guide_name");
 		augIDGuide.EnableTag("DOCUMENT", delete_not_set: false);
 		augIDGuide.SetGameItemType("DOCUMENT");
@@ -610,7 +610,7 @@ public class MiscItemDirectory : ItemDirectory
 
 	public GameItem InjectorGuide()
 	{
-		GameItem injectorGuide = ItemDirectory.Empty().SetSpriteAndShape("Items/items_misc", "guide5");
+		GameItem injectorGuide = GameItem.Empty().SetSpriteAndShape("Items/items_misc", "guide5");
 		injectorGuide.name = LocHelper.GetLocalizedItem("item_injector_guide_name");
 		injectorGuide.shortDescription = LocHelper.GetLocalizedItem("item_injector_guide_desc");
 		injectorGuide.EnableTag("DOCUMENT", delete_not_set: false);
@@ -630,7 +630,7 @@ public class MiscItemDirectory : ItemDirectory
 
 	public GameItem StampGuide()
 	{
-		GameItem stampGuide = ItemDirectory.Empty().SetSpriteAndShape("Items/items_misc", "guide3");
+		GameItem stampGuide = GameItem.Empty().SetSpriteAndShape("Items/items_misc", "guide3");
 		stampGuide.name = LocHelper.GetLocalizedItem("item_stamp_guide_name");
 		stampGuide.shortDescription = LocHelper.GetLocalizedItem("item_stamp_guide_desc");
 		stampGuide.EnableTag("DOCUMENT", delete_not_set: false);
@@ -650,7 +650,7 @@ public class MiscItemDirectory : ItemDirectory
 
 	public GameItem LogoChecker()
 	{
-		GameItem logoChecker = ItemDirectory.Empty().SetSpriteAndShape("Items/items_misc", "republic_logo_checker");
+		GameItem logoChecker = GameItem.Empty().SetSpriteAndShape("Items/items_misc", "republic_logo_checker");
 		logoChecker.name = LocHelper.GetLocalizedItem("item_logo_checker_name");
 		logoChecker.shortDescription = LocHelper.GetLocalizedItem("item_logo_checker_desc");
 		logoChecker.EnableTag("DOCUMENT", delete_not_set: false);
@@ -670,7 +670,7 @@ public class MiscItemDirectory : ItemDirectory
 
 	public GameItem CigaretteColor()
 	{
-		GameItem cigaretteColor = ItemDirectory.Empty().SetSpriteAndShape("Items/itematlas", "cigarette_color_guide");
+		GameItem cigaretteColor = GameItem.Empty().SetSpriteAndShape("Items/itematlas", "cigarette_color_guide");
 		cigaretteColor.name = LocHelper.GetLocalizedItem("item_cigarette_color_name");
 		cigaretteColor.shortDescription = LocHelper.GetLocalizedItem("item_cigarette_color_desc");
 		cigaretteColor.EnableTag("DOCUMENT", delete_not_set: false);
@@ -689,7 +689,7 @@ public class MiscItemDirectory : ItemDirectory
 
 	public GameItem MentorContract(string title = "Title", string body = "Body", string signature = "")
 	{
-		GameItem mentorContract = ItemDirectory.Empty().SetSpriteAndShape("Items/items_misc", "deed");
+		GameItem mentorContract = GameItem.Empty().SetSpriteAndShape("Items/items_misc", "deed");
 		mentorContract.name = LocHelper.GetLocalizedItem("item_mentor_contract_name");
 		mentorContract.shortDescription = LocHelper.GetLocalizedItem("item_mentor_contract_desc");
 		mentorContract.EnableTag("DOCUMENT", delete_not_set: false);
@@ -708,7 +708,7 @@ public class MiscItemDirectory : ItemDirectory
 
 	public GameItem Deed(string title = "Title", string body = "Body", string signature = "")
 	{
-		GameItem deed = ItemDirectory.Empty().SetSpriteAndShape("Items/items_misc", "deed");
+		GameItem deed = GameItem.Empty().SetSpriteAndShape("Items/items_misc", "deed");
 		deed.name = LocHelper.GetLocalizedItem("item_deed_name");
 		deed.shortDescription = LocHelper.GetLocalizedItem("item_deed_desc");
 		deed.EnableTag("DOCUMENT", delete_not_set: false);
@@ -727,7 +727,7 @@ public class MiscItemDirectory : ItemDirectory
 
 	public GameItem BusinessPermit()
 	{
-		GameItem businessPermit = ItemDirectory.Empty().SetSpriteAndShape("Items/items_misc", "deed");
+		GameItem businessPermit = GameItem.Empty().SetSpriteAndShape("Items/items_misc", "deed");
 		businessPermit.name = LocHelper.GetLocalizedItem("item_business_permit_name");
 		businessPermit.shortDescription = LocHelper.GetLocalizedItem("item_business_permit_desc");
 		businessPermit.EnableTag("DOCUMENT", delete_not_set: false);
@@ -740,7 +740,7 @@ public class MiscItemDirectory : ItemDirectory
 
 	public GameItem ProcurementSlip()
 	{
-		GameItem procurement = ItemDirectory.Empty().SetSpriteAndShape("Items/itematlas", "slip");
+		GameItem procurement = GameItem.Empty().SetSpriteAndShape("Items/itematlas", "slip");
 		procurement.name = LocHelper.GetLocalizedItem("item_procurement_slip_name");
 		procurement.EnableTag("DOCUMENT", delete_not_set: false);
 		procurement.SetGameItemType("DOCUMENT");
@@ -778,7 +778,7 @@ public class MiscItemDirectory : ItemDirectory
 
 	public GameItem Slip()
 	{
-		GameItem slip = ItemDirectory.Empty().SetSpriteAndShape("Items/items_misc", "slip");
+		GameItem slip = GameItem.Empty().SetSpriteAndShape("Items/items_misc", "slip");
 		slip.name = LocHelper.GetLocalizedItem("item_slip_name");
 		slip.SetGameItemType("DOCUMENT");
 		slip.unitValue = 0L;
@@ -793,7 +793,7 @@ public class MiscItemDirectory : ItemDirectory
 
 	public GameItem Handnote()
 	{
-		GameItem handnote = ItemDirectory.Empty().SetSpriteAndShape("Items/items_misc", "handnote");
+		GameItem handnote = GameItem.Empty().SetSpriteAndShape("Items/items_misc", "handnote");
 		handnote.name = LocHelper.GetLocalizedItem("item_handnote_name");
 		handnote.shortDescription = LocHelper.GetLocalizedItem("item_handnote_desc");
 		// The handnote starts with an empty title, body and signature and font 1. The tags are
@@ -828,7 +828,7 @@ public class MiscItemDirectory : ItemDirectory
 
 	public GameItem JoeWildCard()
 	{
-		GameItem joeCard = ItemDirectory.Empty().SetSpriteAndShape("Items/items_misc", "card_wild");
+		GameItem joeCard = GameItem.Empty().SetSpriteAndShape("Items/items_misc", "card_wild");
 		joeCard.name = LocHelper.GetLocalizedItem("item_joe_card_name");
 		joeCard.flavorText = LocHelper.GetLocalizedItem("item_joe_card_flavor");
 		joeCard.unitValue = 0L;
@@ -846,7 +846,7 @@ public class MiscItemDirectory : ItemDirectory
 
 	public GameItem CardBrewer()
 	{
-		GameItem brewerCard = ItemDirectory.Empty().SetSpriteAndShape("Items/items_misc", "card_brewer");
+		GameItem brewerCard = GameItem.Empty().SetSpriteAndShape("Items/items_misc", "card_brewer");
 		brewerCard.name = LocHelper.GetLocalizedItem("item_card_brewer_name");
 		brewerCard.flavorText = LocHelper.GetLocalizedItem("item_card_brewer_flavor");
 		brewerCard.unitValue = 0L;
@@ -864,7 +864,7 @@ public class MiscItemDirectory : ItemDirectory
 
 	public GameItem CardMining()
 	{
-		GameItem miningCard = ItemDirectory.Empty().SetSpriteAndShape("Items/items_misc", "card_mining");
+		GameItem miningCard = GameItem.Empty().SetSpriteAndShape("Items/items_misc", "card_mining");
 		miningCard.name = LocHelper.GetLocalizedItem("item_card_mining_name");
 		miningCard.flavorText = LocHelper.GetLocalizedItem("item_card_mining_flavor");
 		miningCard.unitValue = 0L;
@@ -882,7 +882,7 @@ public class MiscItemDirectory : ItemDirectory
 
 	public GameItem CardPharma()
 	{
-		GameItem pharmaCard = ItemDirectory.Empty().SetSpriteAndShape("Items/items_misc", "card_pharma");
+		GameItem pharmaCard = GameItem.Empty().SetSpriteAndShape("Items/items_misc", "card_pharma");
 		pharmaCard.name = LocHelper.GetLocalizedItem("item_card_pharma_name");
 		pharmaCard.flavorText = LocHelper.GetLocalizedItem("item_card_pharma_flavor");
 		pharmaCard.unitValue = 0L;
@@ -900,7 +900,7 @@ public class MiscItemDirectory : ItemDirectory
 
 	public GameItem CardChem()
 	{
-		GameItem chemCard = ItemDirectory.Empty().SetSpriteAndShape("Items/items_misc", "card_chem");
+		GameItem chemCard = GameItem.Empty().SetSpriteAndShape("Items/items_misc", "card_chem");
 		chemCard.name = LocHelper.GetLocalizedItem("item_card_chem_name");
 		chemCard.flavorText = LocHelper.GetLocalizedItem("item_card_chem_flavor");
 		chemCard.unitValue = 0L;
@@ -918,7 +918,7 @@ public class MiscItemDirectory : ItemDirectory
 
 	public GameItem CardRev()
 	{
-		GameItem revCard = ItemDirectory.Empty().SetSpriteAndShape("Items/items_misc", "card_rev");
+		GameItem revCard = GameItem.Empty().SetSpriteAndShape("Items/items_misc", "card_rev");
 		revCard.name = LocHelper.GetLocalizedItem("item_card_rev_name");
 		revCard.flavorText = LocHelper.GetLocalizedItem("item_card_rev_flavor");
 		revCard.unitValue = 0L;
@@ -936,7 +936,7 @@ public class MiscItemDirectory : ItemDirectory
 
 	public GameItem GunPermit1()
 	{
-		GameItem gunPermit1 = ItemDirectory.Empty().SetSpriteAndShape("Items/items_misc", "permit_gun_1");
+		GameItem gunPermit1 = GameItem.Empty().SetSpriteAndShape("Items/items_misc", "permit_gun_1");
 		gunPermit1.name = LocHelper.GetLocalizedItem("item_permit_gun_1_name");
 		gunPermit1.shortDescription = LocHelper.GetLocalizedItem("item_permit_gun_1_desc");
 		gunPermit1.flavorText = LocHelper.GetLocalizedItem("item_permit_gun_1_flavor");
@@ -952,7 +952,7 @@ public class MiscItemDirectory : ItemDirectory
 
 	public GameItem GunPermit2()
 	{
-		GameItem gunPermit2 = ItemDirectory.Empty().SetSpriteAndShape("Items/items_misc", "permit_gun_2");
+		GameItem gunPermit2 = GameItem.Empty().SetSpriteAndShape("Items/items_misc", "permit_gun_2");
 		gunPermit2.name = LocHelper.GetLocalizedItem("item_permit_gun_2_name");
 		gunPermit2.shortDescription = LocHelper.GetLocalizedItem("item_permit_gun_2_desc");
 		gunPermit2.flavorText = LocHelper.GetLocalizedItem("item_permit_gun_2_flavor");
@@ -966,7 +966,7 @@ public class MiscItemDirectory : ItemDirectory
 
 	public GameItem GunPermit3()
 	{
-		GameItem gunPermit3 = ItemDirectory.Empty().SetSpriteAndShape("Items/items_misc", "permit_gun_3");
+		GameItem gunPermit3 = GameItem.Empty().SetSpriteAndShape("Items/items_misc", "permit_gun_3");
 		gunPermit3.name = LocHelper.GetLocalizedItem("item_permit_gun_3_name");
 		gunPermit3.shortDescription = LocHelper.GetLocalizedItem("item_permit_gun_3_desc");
 		gunPermit3.flavorText = LocHelper.GetLocalizedItem("item_permit_gun_3_flavor");
@@ -980,7 +980,7 @@ public class MiscItemDirectory : ItemDirectory
 
 	public GameItem SecSlip()
 	{
-		GameItem secSlip = ItemDirectory.Empty().SetSpriteAndShape("Items/items_misc", "sec_slip");
+		GameItem secSlip = GameItem.Empty().SetSpriteAndShape("Items/items_misc", "sec_slip");
 		secSlip.name = LocHelper.GetLocalizedItem("item_sec_slip_name");
 		secSlip.shortDescription = LocHelper.GetLocalizedItem("item_sec_slip_desc");
 		secSlip.unitValue = 0L;
@@ -997,7 +997,7 @@ public class MiscItemDirectory : ItemDirectory
 
 	public GameItem WantedPaper()
 	{
-		GameItem wantedPaper = ItemDirectory.Empty().SetSpriteAndShape("Items/itematlas", "paper_wanted");
+		GameItem wantedPaper = GameItem.Empty().SetSpriteAndShape("Items/itematlas", "paper_wanted");
 		wantedPaper.name = LocHelper.GetLocalizedItem("item_wanted_paper_name");
 		wantedPaper.unitValue = 0L;
 		wantedPaper.EnableTag("IMPORTANT_TAG", delete_not_set: false);
@@ -1021,7 +1021,7 @@ public class MiscItemDirectory : ItemDirectory
 	{
 		// The dossier holds a 10 by 10 grid.
 		var (window, gameGridInventory) = DirectoryUtils.CreateGridWindow(10, 10);
-		GameItem dossier = ItemDirectory.Empty().SetSpriteAndShape("Items/dossier", "dossier_0").SetContentWindow(window);
+		GameItem dossier = GameItem.Empty().SetSpriteAndShape("Items/dossier", "dossier_0").SetContentWindow(window);
 		dossier.name = LocHelper.GetLocalizedItem("item_dossier_name");
 		dossier.shortDescription = LocHelper.GetLocalizedItem("item_dossier_desc");
 		ContainerHelper.InitContainerItemTagOnly(dossier);
@@ -1059,7 +1059,7 @@ public class MiscItemDirectory : ItemDirectory
 	public GameItem Trashcan()
 	{
 		var (window, gridInv) = DirectoryUtils.CreateGridWindow(10, 10);
-		GameItem trashCan = ItemDirectory.Empty().SetSpriteAndShape("Items/items_furniture", "trashcan0").SetContentWindow(window);
+		GameItem trashCan = GameItem.Empty().SetSpriteAndShape("Items/items_furniture", "trashcan0").SetContentWindow(window);
 		trashCan.name = LocHelper.GetLocalizedItem("item_trashcan_name");
 		trashCan.shortDescription = LocHelper.GetLocalizedItem("item_trashcan_desc");
 		ContainerHelper.InitContainerItemTagOnly(trashCan);
@@ -1090,7 +1090,7 @@ public class MiscItemDirectory : ItemDirectory
 
 	public GameItem Drain()
 	{
-		GameItem drainItem = ItemDirectory.Empty().SetSpriteAndShape("Items/items_furniture", "drain");
+		GameItem drainItem = GameItem.Empty().SetSpriteAndShape("Items/items_furniture", "drain");
 		drainItem.name = LocHelper.GetLocalizedItem("item_drain_name");
 		drainItem.shortDescription = LocHelper.GetLocalizedItem("item_drain_desc");
 		drainItem.unitValue = 0L;
@@ -1101,7 +1101,7 @@ public class MiscItemDirectory : ItemDirectory
 
 	public GameItem Faucet()
 	{
-		GameItem faucetItem = ItemDirectory.Empty().SetSpriteAndShape("Items/items_furniture", "faucet");
+		GameItem faucetItem = GameItem.Empty().SetSpriteAndShape("Items/items_furniture", "faucet");
 		faucetItem.name = LocHelper.GetLocalizedItem("item_faucet_name");
 		faucetItem.shortDescription = LocHelper.GetLocalizedItem("item_faucet_desc");
 		faucetItem.unitValue = 0L;
@@ -1114,7 +1114,7 @@ public class MiscItemDirectory : ItemDirectory
 
 	public GameItem IngotGuide()
 	{
-		GameItem item = ItemDirectory.Empty().SetSpriteAndShape("Items/items_misc", "book4");
+		GameItem item = GameItem.Empty().SetSpriteAndShape("Items/items_misc", "book4");
 		item.name = LocHelper.GetLocalizedItem("item_ingot_book_name");
 		BookHelper.InitBookItem(item, "INGOT_BOOK");
 		item.SetGameItemType("DOCUMENT");
@@ -1132,7 +1132,7 @@ public class MiscItemDirectory : ItemDirectory
 
 	public GameItem WineGuide()
 	{
-		GameItem guide = ItemDirectory.Empty().SetSpriteAndShape("Items/items_misc", "book5");
+		GameItem guide = GameItem.Empty().SetSpriteAndShape("Items/items_misc", "book5");
 		guide.name = LocHelper.GetLocalizedItem("item_wine_book_name");
 		guide.EnableTag("DOCUMENT", delete_not_set: false);
 		guide.SetGameItemType("DOCUMENT");
@@ -1151,7 +1151,7 @@ public class MiscItemDirectory : ItemDirectory
 
 	public GameItem SecKeycard()
 	{
-		GameItem secKeycard = ItemDirectory.Empty().SetSpriteAndShape("Items/items_misc", "sec_keycard");
+		GameItem secKeycard = GameItem.Empty().SetSpriteAndShape("Items/items_misc", "sec_keycard");
 		secKeycard.name = LocHelper.GetLocalizedItem("item_sec_keycard_name");
 		secKeycard.flavorText = LocHelper.GetLocalizedItem("item_sec_keycard_flavor");
 		secKeycard.shortDescription = LocHelper.GetLocalizedItem("item_sec_keycard_desc");
@@ -1179,7 +1179,7 @@ public class MiscItemDirectory : ItemDirectory
 
 	public GameItem SciKeycard()
 	{
-		GameItem sciKeycard = ItemDirectory.Empty().SetSpriteAndShape("Items/items_misc", "sci_card");
+		GameItem sciKeycard = GameItem.Empty().SetSpriteAndShape("Items/items_misc", "sci_card");
 		sciKeycard.name = LocHelper.GetLocalizedItem("item_sci_keycard_name");
 		sciKeycard.flavorText = LocHelper.GetLocalizedItem("item_sci_keycard_flavor");
 		sciKeycard.shortDescription = LocHelper.GetLocalizedItem("item_sci_keycard_desc");
@@ -1200,7 +1200,7 @@ public class MiscItemDirectory : ItemDirectory
 
 	public GameItem CommandKeycard()
 	{
-		GameItem cmdKeycard = ItemDirectory.Empty().SetSpriteAndShape("Items/items_misc", "command_keycard");
+		GameItem cmdKeycard = GameItem.Empty().SetSpriteAndShape("Items/items_misc", "command_keycard");
 		cmdKeycard.name = LocHelper.GetLocalizedItem("item_cmd_keycard_name");
 		cmdKeycard.flavorText = LocHelper.GetLocalizedItem("item_cmd_keycard_flavor");
 		cmdKeycard.shortDescription = LocHelper.GetLocalizedItem("item_cmd_keycard_desc");
@@ -1221,7 +1221,7 @@ public class MiscItemDirectory : ItemDirectory
 
 	public GameItem MedicalKeycard()
 	{
-		GameItem medKeycard = ItemDirectory.Empty().SetSpriteAndShape("Items/items_misc", "med_card");
+		GameItem medKeycard = GameItem.Empty().SetSpriteAndShape("Items/items_misc", "med_card");
 		medKeycard.name = LocHelper.GetLocalizedItem("item_med_keycard_name");
 		medKeycard.flavorText = LocHelper.GetLocalizedItem("item_med_keycard_flavor");
 		ContrabandHelper.InitContrabandItem(medKeycard, 1);
@@ -1241,7 +1241,7 @@ public class MiscItemDirectory : ItemDirectory
 
 	public GameItem EngineerKeycard()
 	{
-		GameItem engKeycard = ItemDirectory.Empty().SetSpriteAndShape("Items/items_misc", "eng_card");
+		GameItem engKeycard = GameItem.Empty().SetSpriteAndShape("Items/items_misc", "eng_card");
 		engKeycard.name = LocHelper.GetLocalizedItem("item_eng_keycard_name");
 		engKeycard.flavorText = LocHelper.GetLocalizedItem("item_eng_keycard_flavor");
 		ContrabandHelper.InitContrabandItem(engKeycard, 1);
@@ -1261,7 +1261,7 @@ public class MiscItemDirectory : ItemDirectory
 
 	public GameItem ServiceKeycard()
 	{
-		GameItem serKeycard = ItemDirectory.Empty().SetSpriteAndShape("Items/items_misc", "ser_card");
+		GameItem serKeycard = GameItem.Empty().SetSpriteAndShape("Items/items_misc", "ser_card");
 		serKeycard.name = LocHelper.GetLocalizedItem("item_ser_keycard_name");
 		serKeycard.flavorText = LocHelper.GetLocalizedItem("item_ser_keycard_flavor");
 		ContrabandHelper.InitContrabandItem(serKeycard, 1);
@@ -1281,7 +1281,7 @@ public class MiscItemDirectory : ItemDirectory
 
 	public GameItem SupplyKeycard()
 	{
-		GameItem supKeycard = ItemDirectory.Empty().SetSpriteAndShape("Items/items_misc", "sup_card");
+		GameItem supKeycard = GameItem.Empty().SetSpriteAndShape("Items/items_misc", "sup_card");
 		supKeycard.name = LocHelper.GetLocalizedItem("item_sup_keycard_name");
 		supKeycard.flavorText = LocHelper.GetLocalizedItem("item_sup_keycard_flavor");
 		ContrabandHelper.InitContrabandItem(supKeycard, 1);
@@ -1305,7 +1305,7 @@ public class MiscItemDirectory : ItemDirectory
 	/// </summary>
 	public GameItem BlankKeycard()
 	{
-		GameItem blankKeycard = ItemDirectory.Empty().SetSpriteAndShape("Items/items_misc", "blank_card");
+		GameItem blankKeycard = GameItem.Empty().SetSpriteAndShape("Items/items_misc", "blank_card");
 		blankKeycard.name = LocHelper.GetLocalizedItem("item_blank_keycard_name");
 		blankKeycard.flavorText = LocHelper.GetLocalizedItem("item_blank_keycard_flavor");
 		blankKeycard.shortDescription = LocHelper.GetLocalizedItem("item_blank_keycard_desc");
@@ -1317,7 +1317,7 @@ public class MiscItemDirectory : ItemDirectory
 
 	public GameItem CanisterMBS()
 	{
-		GameItem gameItem = ItemDirectory.Empty().SetSpriteAndShape("Items/items_sec", "canister_nerve");
+		GameItem gameItem = GameItem.Empty().SetSpriteAndShape("Items/items_sec", "canister_nerve");
 		gameItem.name = LocHelper.GetLocalizedItem("item_canister_mbs_name");
 		gameItem.flavorText = LocHelper.GetLocalizedItem("item_canister_mbs_flavor");
 		gameItem.shortDescription = LocHelper.GetLocalizedItem("item_canister_mbs_desc");
@@ -1329,7 +1329,7 @@ public class MiscItemDirectory : ItemDirectory
 
 	public GameItem FoodStamp()
 	{
-		GameItem foodStamp = ItemDirectory.Empty().SetSpriteAndShape("Items/items_misc", "food_stamp");
+		GameItem foodStamp = GameItem.Empty().SetSpriteAndShape("Items/items_misc", "food_stamp");
 		foodStamp.name = LocHelper.GetLocalizedItem("item_food_stamp_name");
 		foodStamp.shortDescription = LocHelper.GetLocalizedItem("item_food_stamp_desc");
 		foodStamp.flavorText = LocHelper.GetLocalizedItem("item_food_stamp_flavor");
@@ -1367,7 +1367,7 @@ public class MiscItemDirectory : ItemDirectory
 
 	public GameItem ScavToken()
 	{
-		GameItem scavToken = ItemDirectory.Empty().SetSpriteAndShape("Items/itematlas", "scav_medal");
+		GameItem scavToken = GameItem.Empty().SetSpriteAndShape("Items/itematlas", "scav_medal");
 		scavToken.name = LocHelper.GetLocalizedItem("item_scav_token_name");
 		scavToken.flavorText = LocHelper.GetLocalizedItem("item_scav_token_flavor");
 		scavToken.shortDescription = LocHelper.GetLocalizedItem("item_scav_token_desc");
@@ -1380,7 +1380,7 @@ public class MiscItemDirectory : ItemDirectory
 
 	public GameItem BlackLamp()
 	{
-		GameItem blackLampItem = ItemDirectory.Empty().SetSpriteAndShape("Items/items_sign", "black_lamp");
+		GameItem blackLampItem = GameItem.Empty().SetSpriteAndShape("Items/items_sign", "black_lamp");
 		blackLampItem.name = LocHelper.GetLocalizedItem("item_black_lamp_name");
 		blackLampItem.shortDescription = LocHelper.GetLocalizedItem("item_black_lamp_desc");
 		blackLampItem.EnableTag("IMPORTANT_TAG", delete_not_set: false);
@@ -1395,7 +1395,7 @@ public class MiscItemDirectory : ItemDirectory
 	/// </summary>
 	public GameItem AppraisalCertificate(int rank)
 	{
-		GameItem cert = ItemDirectory.Empty();
+		GameItem cert = GameItem.Empty();
 		AppraisalRankHelper.InitCertificate(cert, rank);
 		return cert;
 	}
@@ -1412,7 +1412,7 @@ public class MiscItemDirectory : ItemDirectory
 
 	public GameItem ExchangeDirective()
 	{
-		GameItem exchangeDirective = ItemDirectory.Empty().SetSpriteAndShape("Items/items_misc", "exchange_directive");
+		GameItem exchangeDirective = GameItem.Empty().SetSpriteAndShape("Items/items_misc", "exchange_directive");
 		exchangeDirective.name = LocHelper.GetLocalizedItem("item_exchange_directive_name");
 		exchangeDirective.SetGameItemType("DOCUMENT");
 		exchangeDirective.EnableTag("IMPORTANT_TAG", delete_not_set: false);
@@ -1461,7 +1461,7 @@ public class MiscItemDirectory : ItemDirectory
 
 	public GameItem ExpeditionLog()
 	{
-		GameItem handnote = ItemDirectory.Empty().SetSpriteAndShape("Items/items_misc", "handnote");
+		GameItem handnote = GameItem.Empty().SetSpriteAndShape("Items/items_misc", "handnote");
 		handnote.name = LocHelper.GetLocalizedItem("item_expedition_log_name");
 		handnote.unitValue = 0L;
 		handnote.EnableTag("IMPORTANT_TAG", delete_not_set: false);
@@ -1477,7 +1477,7 @@ public class MiscItemDirectory : ItemDirectory
 
 	private GameItem Ribwich()
 	{
-		GameItem ribwich = ItemDirectory.Empty().SetSpriteAndShape("Items/items_food", "ribwich");
+		GameItem ribwich = GameItem.Empty().SetSpriteAndShape("Items/items_food", "ribwich");
 		ribwich.name = LocHelper.GetLocalizedItem("item_ribwich_name");
 		ribwich.shortDescription = LocHelper.GetLocalizedItem("item_ribwich_desc");
 		ribwich.unitValue = 150L;
@@ -1488,7 +1488,7 @@ public class MiscItemDirectory : ItemDirectory
 
 	private GameItem GamblersCoin()
 	{
-		GameItem coin = ItemDirectory.Empty().SetSpriteAndShape("Items/items_misc", "the_coin");
+		GameItem coin = GameItem.Empty().SetSpriteAndShape("Items/items_misc", "the_coin");
 		coin.name = LocHelper.GetLocalizedItem("item_gamblers_coin_name");
 		coin.flavorText = LocHelper.GetLocalizedItem("item_gamblers_coin_flavor");
 		coin.unitValue = 50L;
@@ -1507,7 +1507,7 @@ public class MiscItemDirectory : ItemDirectory
 
 	private GameItem ScratcherTicket()
 	{
-		GameItem item = ItemDirectory.Empty().SetSpriteAndShape("Items/items_misc", "scratch");
+		GameItem item = GameItem.Empty().SetSpriteAndShape("Items/items_misc", "scratch");
 		item.name = LocHelper.GetLocalizedItem("item_scratcher_name");
 		item.shortDescription = LocHelper.GetLocalizedItem("item_scratcher_desc");
 		item.flavorText = LocHelper.GetLocalizedItem("item_scratcher_flavor");
@@ -1532,7 +1532,7 @@ public class MiscItemDirectory : ItemDirectory
 
 	private GameItem ScratcherTicketStack()
 	{
-		GameItem item = ItemDirectory.Empty().SetSpriteAndShape("Items/items_misc", "scratch_stack");
+		GameItem item = GameItem.Empty().SetSpriteAndShape("Items/items_misc", "scratch_stack");
 		item.name = LocHelper.GetLocalizedItem("item_scratcher_stack_name");
 		item.shortDescription = LocHelper.GetLocalizedItem("item_scratcher_stack_desc");
 		item.flavorText = LocHelper.GetLocalizedItem("item_scratcher_stack_flavor");
@@ -1572,7 +1572,7 @@ public class MiscItemDirectory : ItemDirectory
 
 	private GameItem PlasmaFuel()
 	{
-		GameItem plasmaFuel = ItemDirectory.Empty().SetSpriteAndShape("Items/items_ship", "plasma_fuel_cell");
+		GameItem plasmaFuel = GameItem.Empty().SetSpriteAndShape("Items/items_ship", "plasma_fuel_cell");
 		plasmaFuel.name = LocHelper.GetLocalizedItem("item_plasma_fuel_name");
 		plasmaFuel.shortDescription = LocHelper.GetLocalizedItem("item_plasma_fuel_desc");
 		plasmaFuel.unitValue = 300L;
@@ -1582,7 +1582,7 @@ public class MiscItemDirectory : ItemDirectory
 
 	private GameItem Hand()
 	{
-		GameItem handItem = ItemDirectory.Empty().SetSpriteAndShape("Items/items_inspectable", "hand_steel");
+		GameItem handItem = GameItem.Empty().SetSpriteAndShape("Items/items_inspectable", "hand_steel");
 		handItem.name = LocHelper.GetLocalizedItem("item_hand");
 		handItem.flavorText = LocHelper.GetLocalizedItem("item_hand_flavor");
 		handItem.unitValue = 100L;
@@ -1592,7 +1592,7 @@ public class MiscItemDirectory : ItemDirectory
 
 	private GameItem PlasticBag()
 	{
-		GameItem plasticBag = ItemDirectory.Empty().SetSpriteAndShape("Items/items_container", "bag");
+		GameItem plasticBag = GameItem.Empty().SetSpriteAndShape("Items/items_container", "bag");
 		plasticBag.name = "bag";
 		plasticBag.unitValue = 0L;
 		return plasticBag;
@@ -1600,7 +1600,7 @@ public class MiscItemDirectory : ItemDirectory
 
 	private GameItem AugChip()
 	{
-		GameItem augChip = ItemDirectory.Empty().SetSpriteAndShape("Items/items_module", "aug_chip");
+		GameItem augChip = GameItem.Empty().SetSpriteAndShape("Items/items_module", "aug_chip");
 		augChip.name = "Augmentation Chip";
 		augChip.unitValue = 0L;
 		return augChip;
@@ -1611,7 +1611,7 @@ public class MiscItemDirectory : ItemDirectory
 		// The battery slot returned with the window is captured by the delegates below. They read
 		// its current child each time, so swapping batteries takes effect at once.
 		var (window, batterySlot) = global::AugScanner.CreateWindow();
-		GameItem results = ItemDirectory.Empty().SetSpriteAndShape("Items/items_tool", "aug_scanner").SetContentWindow(window);
+		GameItem results = GameItem.Empty().SetSpriteAndShape("Items/items_tool", "aug_scanner").SetContentWindow(window);
 		results.name = LocHelper.GetLocalizedItem("item_aug_scanner_name");
 		results.flavorText = LocHelper.GetLocalizedItem("item_aug_scanner_flavor");
 		results.shortDescription = LocHelper.GetLocalizedItem("item_aug_scanner_desc");

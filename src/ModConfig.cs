@@ -436,6 +436,31 @@ public partial class ConfigEntry<T> : ConfigEntry
         return true;
     }
 
+    /// <summary>
+    /// The value as the entry may hold it: ints and floats clamped into the range (a float that is
+    /// not a number falls back to the default), strings never null and, with choices, one of them.
+    /// </summary>
+    private T Sanitize(T candidate)
+    {
+        object boxed = candidate;
+        if (boxed is float f)
+        {
+            if (float.IsNaN(f) || float.IsInfinity(f)) return Default;
+            if (HasRange) return (T)(object)Mathf.Clamp(f, Min, Max);
+        }
+        else if (boxed is int i)
+        {
+            if (HasRange) return (T)(object)Mathf.Clamp(i, Mathf.CeilToInt(Min), Mathf.FloorToInt(Max));
+        }
+        else if (typeof(T) == typeof(string))
+        {
+            string s = (string)boxed ?? "";
+            if (Choices != null && Choices.Length > 0 && Array.IndexOf(Choices, s) < 0) return Default;
+            return (T)(object)s;
+        }
+        return candidate;
+    }
+
     internal override bool TryDeserialize(string text)
     {
         Type type = typeof(T);

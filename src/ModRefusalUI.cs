@@ -73,7 +73,7 @@ public static class ModRefusalUI
                 : "Source: local folder " + System.IO.Path.GetFileName(m.FolderPath));
         }
         if (check.Fingerprint != null) b.AppendLine("Version hash: " + check.Fingerprint.Combined);
-        if (check.Verdict != TrustVerdicts.None)
+        if (check.Verdict != ModListVerdict.None)
             b.AppendLine($"Trust list: {check.Verdict}");
         b.AppendLine("Scanner version: 4");
 

@@ -5,7 +5,8 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Text;
-using DseMogCil = DseCecil.Cil;
+using DseCecil = Mono.Cecil;
+using DseMogCil = Mono.Cecil.Cil;
 
 /// <summary>
 /// Static analysis of mod assemblies and mod folders.

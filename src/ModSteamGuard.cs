@@ -6,7 +6,6 @@ using System.Linq;
 using System.Reflection;
 using System.Threading;
 using HarmonyLib;
-using Debug = UnityEngine.Debug;
 
 /// <summary>
 /// Runtime enforcement of the "no publishing" promise. A mod that slips past

@@ -247,9 +247,3 @@ public static class ModLootFile
         return result;
     }
 }
-public class ModReflectAccessException : Exception
-{
-    public ModReflectAccessException(string message) : base(message)
-    {
-    }
-}

@@ -187,7 +187,7 @@ public class ModuleDirectory : ItemDirectory
         systemPerformance.unitValue = 70;
 
         // Raises only the positive-effect modifier, by 16.
-        ModuleHelper.InitModuleItem(systemPerformance, "MODULE_TYPE_UNIVERSAL", positiveEffectModifier: 16, 0, 0, description: "");
+        ModuleHelper.InitModuleItem(systemPerformance, "MODULE_TYPE_UNIVERSAL", 16, 0, 0, description: "");
         return systemPerformance;
     }
 
@@ -198,7 +198,7 @@ public class ModuleDirectory : ItemDirectory
         systemEfficiency.SetGameItemType("MODULE");
         systemEfficiency.unitValue = 70;
         // Raises only the negative-effect modifier, by 16.
-        ModuleHelper.InitModuleItem(systemEfficiency, "MODULE_TYPE_UNIVERSAL", 0, negativeEffectModifier: 16, 0, description: "");
+        ModuleHelper.InitModuleItem(systemEfficiency, "MODULE_TYPE_UNIVERSAL", 0, 16, 0, description: "");
         return systemEfficiency;
     }
 
@@ -309,9 +309,8 @@ public class ModuleDirectory : ItemDirectory
         equipPerformance.name = "Equipment Performance Module";
         equipPerformance.unitValue = 100;
 
-        // Unlike the system modules, these set no game item type and pass isRetainPergamentImpact
-        // as false.
-        ModuleHelper.InitModuleItem(equipPerformance, "MODULE_TYPE_UNIVERSAL", 30, 0, 0, description: "", isRetainPergamentImpact: false);
+        // Unlike the system modules, these are equipment modules and pass isShipModule as false.
+        ModuleHelper.InitModuleItem(equipPerformance, "MODULE_TYPE_UNIVERSAL", 30, 0, 0, description: "", isShipModule: false);
         return equipPerformance;
     }
     private GameItem EquipmentEfficiencyModule()
@@ -320,7 +319,7 @@ public class ModuleDirectory : ItemDirectory
         equipEfficiency.name = "Equipment Efficiency Module";
         equipEfficiency.unitValue = 100;
 
-        ModuleHelper.InitModuleItem(equipEfficiency, "MODULE_TYPE_UNIVERSAL", 0, 20, 0, description: "", isRetainPergamentImpact: false);
+        ModuleHelper.InitModuleItem(equipEfficiency, "MODULE_TYPE_UNIVERSAL", 0, 20, 0, description: "", isShipModule: false);
         return equipEfficiency;
     }
     private GameItem EquipmentOverclockModule()
@@ -329,7 +328,7 @@ public class ModuleDirectory : ItemDirectory
         equipEfficiency.name = "Equipment Overclock Module";
         equipEfficiency.unitValue = 100;
 
-        ModuleHelper.InitModuleItem(equipEfficiency, "MODULE_TYPE_UNIVERSAL", 65, -40, 0, description: "", isRetainPergamentImpact: false);
+        ModuleHelper.InitModuleItem(equipEfficiency, "MODULE_TYPE_UNIVERSAL", 65, -40, 0, description: "", isShipModule: false);
         return equipEfficiency;
     }
     private GameItem EquipmentEcoModule()
@@ -338,7 +337,7 @@ public class ModuleDirectory : ItemDirectory
         equipEfficiency.name = "Equipment Eco Module";
         equipEfficiency.unitValue = 100;
 
-        ModuleHelper.InitModuleItem(equipEfficiency, "MODULE_TYPE_UNIVERSAL", -30, 40, 0, description: "", isRetainPergamentImpact: false);
+        ModuleHelper.InitModuleItem(equipEfficiency, "MODULE_TYPE_UNIVERSAL", -30, 40, 0, description: "", isShipModule: false);
         return equipEfficiency;
     }
     /// <summary>

@@ -50,7 +50,8 @@ public class ModuleHelper
     /// </summary>
     /// <param name="isShipModule">if not, this is an equipment module</param>
     /// <param name="tier"></param> BETA 1.5.1.25 module tier
-    public static void InitModuleItem(GameItem item, string moduleType, int bonusPercentagePerformance = 0, int bonusPercentageEfficiency = 0, int bonusPercentageQuality = 0, bool isShipModule = true, string additionalEffectDisplay = "", int tier = 1)
+    /// <param name="description">additional effect shown on the module; empty adds none</param>
+    public static void InitModuleItem(GameItem item, string moduleType, int bonusPercentagePerformance = 0, int bonusPercentageEfficiency = 0, int bonusPercentageQuality = 0, bool isShipModule = true, string description = "", int tier = 1)
     {
         item.SetGameItemType("MODULE");
         item.EnableTag(MODULE_TAG, false); 
@@ -70,11 +71,11 @@ public class ModuleHelper
             item.EnableTag(EQUIPMENT_MODULE_TAG, false);
         }
         AudioHelper.InitModule(item);
-        // additionalEffectDisplay must not be null, since Equals is called on it. An empty string
+        // description must not be null, since Equals is called on it. An empty string
         // adds no ADDITIONAL_EFFECT_STRING tag.
-        if (!additionalEffectDisplay.Equals(""))
+        if (!description.Equals(""))
         {
-            item.ModifyTag(ADDITIONAL_EFFECT_STRING, (TagState state) => state.Enable().SetString(additionalEffectDisplay), false);
+            item.ModifyTag(ADDITIONAL_EFFECT_STRING, (TagState state) => state.Enable().SetString(description), false);
             
         }
 

@@ -1387,7 +1387,7 @@ public class NegociationUIManager : MonoBehaviour
 
         StoreClient storeClient = Client();
         StoreClient.ClientIntent intent = storeClient.clientIntent;
-        if (intent == StoreClient.ClientIntent.NONE) { return; }
+        if (intent == StoreClient.ClientIntent.UNDEFINED) { return; }
         // Nothing to accept once the business is complete.
         if (storeClient.isBusinessComplete) { return; }
 

@@ -875,7 +875,7 @@ public class NetworkUpgradeList
 				// Evidence level and flag state are reset together, so after the purchase both
 				// read as clean.
 				PlayerStore.Instance.secData.evidenceLevel = 0;
-				PlayerStore.Instance.secData.state = SecurityData.FlagState.Clean;
+				PlayerStore.Instance.secData.state = (int)SecData.FlagState.Clean;
 				// The same +100 step as SEC_GRACE applies to the stored price: 500, then 600, then
 				// 700.
 				PlayerStore.Instance.networkUpgrade["EVIDENCE_REMOVAL"].cost += 100;
@@ -942,8 +942,8 @@ public class NetworkUpgradeList
 				// purchase replaces the earlier text. DisableTag and ApplyFaucetState run only
 				// after the new text is set.
 				EmporiumEntry.Instance.faucet.shortDescription = LocHelper.GetLocalizedMechanic("mech_gutterflow_tap");
-				EmporiumEntry.Instance.faucet.DisableTag();
-				EmporiumEntry.Instance.ApplyFaucetState();
+				EmporiumEntry.Instance.faucet.DisableTag("IS_TOOLTIP_DISABLED_TAG");
+				EmporiumEntry.Instance.ApplyFaucetState(true);
 			}
 		},
 		{
@@ -951,8 +951,8 @@ public class NetworkUpgradeList
 			delegate
 			{
 				EmporiumEntry.Instance.faucet.shortDescription = LocHelper.GetLocalizedMechanic("mech_rustwater_tap");
-				EmporiumEntry.Instance.faucet.DisableTag();
-				EmporiumEntry.Instance.ApplyFaucetState();
+				EmporiumEntry.Instance.faucet.DisableTag("IS_TOOLTIP_DISABLED_TAG");
+				EmporiumEntry.Instance.ApplyFaucetState(true);
 			}
 		},
 		{
@@ -989,12 +989,12 @@ public class NetworkUpgradeList
 				// The cage comes with three male/female rat pairs, made with the arguments 5, 3
 				// and 1.
 				GraphUtils.EmporiumTryAdd(EmporiumEntry.Instance.backInvinvElement, AnimalCage.SpawnCageWithDispenser());
-				GraphUtils.EmporiumTryAdd(EmporiumEntry.Instance.backInvinvElement, PreBuiltItemHelper.CreateRat("MALE", 5, wild: false));
-				GraphUtils.EmporiumTryAdd(EmporiumEntry.Instance.backInvinvElement, PreBuiltItemHelper.CreateRat("FEMALE", 5, wild: false));
-				GraphUtils.EmporiumTryAdd(EmporiumEntry.Instance.backInvinvElement, PreBuiltItemHelper.CreateRat("MALE", 3, wild: false));
-				GraphUtils.EmporiumTryAdd(EmporiumEntry.Instance.backInvinvElement, PreBuiltItemHelper.CreateRat("FEMALE", 3, wild: false));
-				GraphUtils.EmporiumTryAdd(EmporiumEntry.Instance.backInvinvElement, PreBuiltItemHelper.CreateRat("MALE", 1, wild: false));
-				GraphUtils.EmporiumTryAdd(EmporiumEntry.Instance.backInvinvElement, PreBuiltItemHelper.CreateRat("FEMALE", 1, wild: false));
+				GraphUtils.EmporiumTryAdd(EmporiumEntry.Instance.backInvinvElement, PreBuiltItemHelper.CreateRat("MALE", 5, defaultStats: true));
+				GraphUtils.EmporiumTryAdd(EmporiumEntry.Instance.backInvinvElement, PreBuiltItemHelper.CreateRat("FEMALE", 5, defaultStats: true));
+				GraphUtils.EmporiumTryAdd(EmporiumEntry.Instance.backInvinvElement, PreBuiltItemHelper.CreateRat("MALE", 3, defaultStats: true));
+				GraphUtils.EmporiumTryAdd(EmporiumEntry.Instance.backInvinvElement, PreBuiltItemHelper.CreateRat("FEMALE", 3, defaultStats: true));
+				GraphUtils.EmporiumTryAdd(EmporiumEntry.Instance.backInvinvElement, PreBuiltItemHelper.CreateRat("MALE", 1, defaultStats: true));
+				GraphUtils.EmporiumTryAdd(EmporiumEntry.Instance.backInvinvElement, PreBuiltItemHelper.CreateRat("FEMALE", 1, defaultStats: true));
 				GraphUtils.EmporiumTryAdd(EmporiumEntry.Instance.backInvinvElement, ItemSpawner.Spawn("kitchen_cleaver"));
 				GraphUtils.EmporiumTryAdd(EmporiumEntry.Instance.backInvinvElement, ItemSpawner.Spawn("labeler_blue"));
 				GraphUtils.EmporiumTryAdd(EmporiumEntry.Instance.backInvinvElement, ItemSpawner.Spawn("marking_pen"));

@@ -1,10 +1,7 @@
 using System.Collections.Generic;
-using jsp08;
 using QFSW.QC;
 using RNGNeeds;
-using Save;
 using Steamworks;
-using StraightSO;
 using TMPro;
 using UnityEngine;
 using UnityEngine.Localization.Settings;
@@ -24,9 +21,7 @@ using HarmonyLib;
 using Unity.Services.Analytics;
 using Unity.Services.Core;
 using UnityEngine.Localization.SmartFormat.Extensions;
-using Debug = UnityEngine.Debug;
 using Random = UnityEngine.Random;
-using jsp08.item;
 
 public class NewGameData : MonoBehaviour
 {

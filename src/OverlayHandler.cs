@@ -182,8 +182,8 @@ public class OverlayHandler : MonoBehaviour, Cancelable
         confirmWindow = new PixelWindow(false, "Confirmation", WindowStyle.Classic);
         confirmYesButton = new ButtonElement("Confirm", defaultButtonWidth, defaultButtonHeight, null, ButtonElement.Color.Green, soundPath: "interface_click");
         confirmNoButton = new ButtonElement("Cancel", defaultButtonWidth, defaultButtonHeight, null, ButtonElement.Color.Red, soundPath: "interface_click");
-        GridPixelElement gridText = new GridPixelElement(1, 2, translucent: false);
-        GridPixelElement grid2 = new GridPixelElement(2, 1, translucent: false);
+        GridPixelElement gridText = new GridPixelElement(1, 2, isHorCentered: false);
+        GridPixelElement grid2 = new GridPixelElement(2, 1, isHorCentered: false);
         confirmYesNoElement = grid2;
         gridText.isCentered = true;
         grid2.isCentered = true;

@@ -44,7 +44,7 @@ public static class PaperEditorFiles
     /// </summary>
     public static List<LoadedMod> LocalMods()
     {
-        return ModLoader.Mods.Where((LoadedMod m) => m.Source == LoadedMod.eSource.LOCAL && m.IsEnabled).ToList();
+        return ModLoader.Mods.Where((LoadedMod m) => m.Source == ModSource.Local && m.IsEnabled).ToList();
     }
 
     public static void CopyJson(PaperEditor editor)

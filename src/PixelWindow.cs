@@ -522,6 +522,40 @@ public class PixelWindow : PixelElement, GraphNodeWindow, GraphNodeStorage, Mach
         rectTransform.anchoredPosition = position;
     }
 
+    // Clamps a position to the same bounds as FixBounds, keeping the border on the host canvas.
+    public int XClamp(int x)
+    {
+        return (int)Mathf.Clamp(x, 0, BoundsMax().x);
+    }
+
+    public int YClamp(int y)
+    {
+        return -(int)Mathf.Clamp(-y, 0, BoundsMax().y);
+    }
+
+    Vector2 BoundsMax()
+    {
+        var host = GetBoundsCanvas();
+        Vector2 max = host.pixelRect.max;
+        max.y = host.pixelRect.min.y;
+        var screenMax = (Vector2)rectTransform.parent.InverseTransformPoint(max);
+        screenMax.y = -screenMax.y;
+        return screenMax - outsideBorder.rectTransform.sizeDelta;
+    }
+
+    // The window takes the size its child takes plus the padding Validate puts around it.
+    public int WidthPixelsClamp(int width)
+    {
+        int padding = 2 * LeftPadding();
+        return padding + (childElement?.WidthPixelsClamp(width - padding) ?? 0);
+    }
+
+    public int HeightPixelsClamp(int height)
+    {
+        int padding = TopPadding() + BottomPadding();
+        return padding + (childElement?.HeightPixelsClamp(height - padding) ?? 0);
+    }
+
     private void FixTooltipBounds(Vector2 worldTranslation)
     {
         var host = GetBoundsCanvas();

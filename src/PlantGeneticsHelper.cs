@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Text;
-using Waila;
 
 /// <summary>
 /// Trait ranks, heat and disk contents are all stored as item tags, so every getter treats a
@@ -439,7 +438,7 @@ public static class PlantGeneticsHelper
         }
     }
 
-    public static void ApplyFactoryGenetics(GameItem item, string cropId, params string[] simulatedModuleIds)
+    public static void ApplyFactoryGenetics(this GameItem item, string cropId, params string[] simulatedModuleIds)
     {
         // This does nothing while a harvest is running. Only the crop's innate ranks are used, and
         // hooks receive a null seed and a null harvest, so factory-run hooks must tolerate both.

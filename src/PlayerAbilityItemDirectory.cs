@@ -201,7 +201,7 @@ public class PlayerAbilityItemDirectory : ItemDirectory
 		}
 		item.onItemTargetItemFunc = delegate(GameItem s, GameItem t)
 		{
-			GameMaster.current.raidManager.CastAbility(s, t, true, false);
+			GameMaster.current.raidManager.CastAbility(s, t);
 		};
 		// Effects are appended in list order after any the item already holds.
 		for (int i = 0; i < effectList.Length; i++)
@@ -218,7 +218,7 @@ public class PlayerAbilityItemDirectory : ItemDirectory
 	/// </summary>
 	private GameItem CreateStandardCombatAbilityItem(string spriteName, string[] effectList, int bonusAccuracy, string name, bool canUseOutsideCombat = true, bool triggerOverwatch = false)
 	{
-		GameItem gameItem = base.Empty().SetSpriteAndShape("Items/abilityatlas", spriteName, true);
+		GameItem gameItem = base.Empty().SetSpriteAndShape("Items/abilityatlas", spriteName);
 		PlayerAbilityItemDirectory.InitCombatItem(gameItem, effectList, bonusAccuracy, name, canUseOutsideCombat, triggerOverwatch);
 		gameItem.mayInventoryAddItemFunc = delegate(GameItem item, GameInventory inv)
 		{
@@ -261,7 +261,7 @@ public class PlayerAbilityItemDirectory : ItemDirectory
 		};
 		gameItem.onItemTargetItemFunc = delegate(GameItem s, GameItem t)
 		{
-			GameMaster.current.raidManager.CastAbility(s, t, true, false);
+			GameMaster.current.raidManager.CastAbility(s, t);
 		};
 		gameItem.EnableTag("ability", false);
 		return gameItem;
@@ -274,7 +274,7 @@ public class PlayerAbilityItemDirectory : ItemDirectory
 	[Obsolete("CreateGenericCombatAbilityItem is not supported, please use CreateStandardCombatAbilityItem()")]
 	private GameItem CreateGenericCombatAbilityItem(string spriteName, string combatAbilityIdentifier)
 	{
-		GameItem gameItem = base.Empty().SetSpriteAndShape("Items/abilityatlas", spriteName, true);
+		GameItem gameItem = base.Empty().SetSpriteAndShape("Items/abilityatlas", spriteName);
 		gameItem.maySelectSlotItemFunc = ((GameItem _, GameInventory _, SlotMarker _) => true);
 		gameItem.canSelectSlotItemFunc = ((GameItem _, GameInventory _, SlotMarker _) => true);
 		CombatAbility combatAbility = DirectoryMaster.CombatAbility(combatAbilityIdentifier);
@@ -345,7 +345,7 @@ public class PlayerAbilityItemDirectory : ItemDirectory
 		};
 		gameItem.onItemTargetItemFunc = delegate(GameItem s, GameItem t)
 		{
-			GameMaster.current.raidManager.CastAbility(s, t, true, false);
+			GameMaster.current.raidManager.CastAbility(s, t);
 		};
 		gameItem.EnableTag("ability", false);
 		gameItem.ability = combatAbility;

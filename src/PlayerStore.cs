@@ -1632,7 +1632,7 @@ public class PlayerStore
 		DismissCurrentClient(callNextWhenPossible);
 	}
 
-	public void DismissCurrentClient(bool callNextWhenPossible = true, bool right = true, bool interruptDialog = true)
+	public void DismissCurrentClient(bool callNextWhenPossible = true, bool right = true, bool interruptDialog = true, bool animate = true)
 	{
 		if (currentClientInstance != null)
 		{
@@ -1654,7 +1654,7 @@ public class PlayerStore
 			RemoveNotOwnedItemFromTable();
 			EmporiumEntry.Instance.RemoveTemporaryClientFeatureFromItems();
 			NegociationUIManager.Instance.currentNegociatedItem = null;
-			StoreUIManager.Instance.OnClientStartLeaving(right);
+			StoreUIManager.Instance.OnClientStartLeaving(right, animate);
 			InspectionUIManager.Instance.CloseConfrontPanel();
 			Instance.callNextWhenPossible = callNextWhenPossible;
 			// The option overrides the caller's false.

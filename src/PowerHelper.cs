@@ -278,14 +278,16 @@ public class PowerHelper
     /// <param name="item"></param>
     /// <param name="energy">set the value for the energy and the max energy</param>
     /// <param name="bandiwith">how much energy can be drawn at once</param>
-    public static void InitPowerSourceItem(GameItem item, int energy, int bandiwith)
+    public static void InitPowerSourceItem(GameItem item, int energy = -1, int bandiwith = -1)
     {
-        // Energy is written to both charge and maximum, so a new cell always starts full.
+        // Energy is written to both charge and maximum, so a new cell always starts full. A
+        // negative energy or bandwidth keeps the item's current value, so re-initialising a loaded
+        // item (OnLoad) neither recharges nor empties it.
         item.SetGameItemType("ENERGY_CELL");
         item.EnableTag(POWER_SOURCE_ITEM_TAG, false);
-        item.ModifyTag(POWER_SOURCE_ITEM_ENERGY, state => { state.Enable().SetInt(energy); });
-        item.ModifyTag(POWER_SOURCE_ITEM_MAX_ENERGY, state => { state.Enable().SetInt(energy); });
-        item.ModifyTag(POWER_SOURCE_ITEM_BANDWIDTH, state => { state.Enable().SetInt(bandiwith); });
+        item.ModifyTag(POWER_SOURCE_ITEM_ENERGY, state => { state.Enable(); if (energy >= 0) state.SetInt(energy); });
+        item.ModifyTag(POWER_SOURCE_ITEM_MAX_ENERGY, state => { state.Enable(); if (energy >= 0) state.SetInt(energy); });
+        item.ModifyTag(POWER_SOURCE_ITEM_BANDWIDTH, state => { state.Enable(); if (bandiwith >= 0) state.SetInt(bandiwith); });
 
         item.canUseOutsideCombat = true;
         //handle swap

@@ -1710,7 +1710,8 @@ public class PreBuiltItemHelper{
 
     // Rat
 
-    public static GameItem CreateRat(string sex,int age, bool defaultStats = false){
+    // Without an age the rat is a grown one of 5, the age the pre-built pairs start with.
+    public static GameItem CreateRat(string sex,int age = 5, bool defaultStats = false){
         // Sex and age are tagged before the weight simulation, and defaultStats resets genetics
         // before it as well, so the simulated weight uses the final genetics and age.
         // TryChangeSprite runs last, after the weight tag exists.

@@ -432,4 +432,37 @@ public class PushButtonElement : PixelElement
     public void ResizePixels(int width, int height)
     {
     }
+
+    /// <summary>
+    /// The size is fixed by Validate, so the clamps keep the current size.
+    /// </summary>
+    public int WidthPixelsClamp(int width)
+    {
+        return widthPixels;
+    }
+
+    public int HeightPixelsClamp(int height)
+    {
+        return heightPixels;
+    }
+
+    public int XClamp(int x)
+    {
+        return 0;
+    }
+
+    public int YClamp(int y)
+    {
+        return 0;
+    }
+
+    public bool Attach(PixelElement element)
+    {
+        return false;
+    }
+
+    public bool Detach(PixelElement element)
+    {
+        return false;
+    }
 }

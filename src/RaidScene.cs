@@ -95,8 +95,8 @@ public class RaidScene
 		// right bar
 		{
 			// There are five rows: four buttons, plus the horizontal grid holding ">>" and "@".
-			GridPixelElement rightBarGrid = new GridPixelElement(1, 5, verticalProportions: true);
-			GridPixelElement rightBarHorisontalGrid = new GridPixelElement(2, 1, verticalProportions: true);
+			GridPixelElement rightBarGrid = new GridPixelElement(1, 5, isHorCentered: true);
+			GridPixelElement rightBarHorisontalGrid = new GridPixelElement(2, 1, isHorCentered: true);
 			rightBarWindow = new PixelWindow(false, null, WindowStyle.Classic);
 			rightBarWindowFill = new PixelWindow(false, null, WindowStyle.Classic);
 			rightBarWindowFill.Attach(new EmptyPixelElement());

@@ -65,6 +65,8 @@ public class RenderHandler : MonoBehaviour
     [NonSerialized] public Sprite whiteSquare;
     [NonSerialized] public Sprite blackSquare;
     [NonSerialized] public Sprite tanSquare;
+    [NonSerialized] public Sprite yellowSquare;
+    [NonSerialized] public Sprite softYellowSquare;
 
     [NonSerialized] public Sprite red;
     [NonSerialized] public Sprite green;
@@ -72,6 +74,8 @@ public class RenderHandler : MonoBehaviour
     [NonSerialized] public Sprite white;
     [NonSerialized] public Sprite black;
     [NonSerialized] public Sprite tan;
+    [NonSerialized] public Sprite yellow;
+    [NonSerialized] public Sprite softYellow;
 
     [NonSerialized] public Sprite redBorder;
     [NonSerialized] public Sprite greenBorder;
@@ -79,6 +83,8 @@ public class RenderHandler : MonoBehaviour
     [NonSerialized] public Sprite whiteBorder;
     [NonSerialized] public Sprite blackBorder;
     [NonSerialized] public Sprite tanBorder;
+    [NonSerialized] public Sprite yellowBorder;
+    [NonSerialized] public Sprite softYellowBorder;
 
     [NonSerialized] public Sprite inside;
     [NonSerialized] public Sprite outside;
@@ -143,6 +149,8 @@ public class RenderHandler : MonoBehaviour
         whiteSquare = backgroundDict.GetValueOrDefault("grid_white");
         blackSquare = backgroundDict.GetValueOrDefault("grid_black");
         tanSquare = backgroundDict.GetValueOrDefault("grid_tan");
+        yellowSquare = backgroundDict.GetValueOrDefault("grid_yellow");
+        softYellowSquare = backgroundDict.GetValueOrDefault("grid_soft_yellow");
 
         red = backgroundDict.GetValueOrDefault("red");
         green = backgroundDict.GetValueOrDefault("green");
@@ -150,6 +158,8 @@ public class RenderHandler : MonoBehaviour
         white = backgroundDict.GetValueOrDefault("white");
         black = backgroundDict.GetValueOrDefault("black");
         tan = backgroundDict.GetValueOrDefault("tan");
+        yellow = backgroundDict.GetValueOrDefault("yellow");
+        softYellow = backgroundDict.GetValueOrDefault("soft_yellow");
 
         redBorder = backgroundDict.GetValueOrDefault("border_red");
         greenBorder = backgroundDict.GetValueOrDefault("border_green");
@@ -157,6 +167,8 @@ public class RenderHandler : MonoBehaviour
         whiteBorder = backgroundDict.GetValueOrDefault("border_white");
         blackBorder = backgroundDict.GetValueOrDefault("border_black");
         tanBorder = backgroundDict.GetValueOrDefault("border_tan");
+        yellowBorder = backgroundDict.GetValueOrDefault("border_yellow");
+        softYellowBorder = backgroundDict.GetValueOrDefault("border_soft_yellow");
 
         Sprite[] borderSprites = Resources.LoadAll<Sprite>("Window/border");
         Dictionary<string, Sprite> borderDict = new Dictionary<string, Sprite>();
@@ -458,7 +470,16 @@ public class RenderHandler : MonoBehaviour
         DarkBlue = 0x126293,
 
         EGreen = 0x84BA51,
-        ERed = 0x9B4A3D
+        ERed = 0x9B4A3D,
+
+        LimeGreen = 0x8DB600,
+        SoftGreen = 0x86A383,
+        Teal = 0x1F7A7A,
+        Rust = 0xA04A20,
+        HUERed = 0xD04848,
+        HUEBlueDark = 0x2A4A8A,
+
+        Pastel = 0x606060 // OR it onto a color to lighten every channel, e.g. Green | Pastel
     }
 
     public enum BackgroundColor
@@ -470,6 +491,8 @@ public class RenderHandler : MonoBehaviour
         White = 3,
         Black = 4,
         Tan = 5,
+        Yellow = 6,
+        SoftYellow = 7,
     }
 
     // Types of background themes
@@ -592,6 +615,26 @@ public class RenderHandler : MonoBehaviour
                     BackgroundType.Grid => tanSquare,
                     BackgroundType.Smooth => tan,
                     _ => tanBorder,
+                };
+                image.enabled = true;
+                return;
+
+            case BackgroundColor.Yellow:
+                image.sprite = type switch
+                {
+                    BackgroundType.Grid => yellowSquare,
+                    BackgroundType.Smooth => yellow,
+                    _ => yellowBorder,
+                };
+                image.enabled = true;
+                return;
+
+            case BackgroundColor.SoftYellow:
+                image.sprite = type switch
+                {
+                    BackgroundType.Grid => softYellowSquare,
+                    BackgroundType.Smooth => softYellow,
+                    _ => softYellowBorder,
                 };
                 image.enabled = true;
                 return;

@@ -1,6 +1,3 @@
-using Helpers;
-using Managers;
-using Misc;
 using TMPro;
 using UnityEngine;
 

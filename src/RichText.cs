@@ -1,5 +1,4 @@
 using UnityEngine;
-using static Treenode;
 
 public class RichTableBuilder
 {

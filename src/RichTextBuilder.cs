@@ -139,7 +139,7 @@ public class RichTextBuilder
         return MarkLastSliceNoBreak();
     }
 
-    public RichTextBuilder AddProgressBar(float ratio, int length, ColorPalette color = ColorPalette.None, ColorPalette backgroundColor = ColorPalette.None, char[] style = null, string end = "", bool addFullLength = true, bool bold = false)
+    public RichTextBuilder AddProgressBar(float ratio, int length = 10, ColorPalette color = ColorPalette.None, ColorPalette backgroundColor = ColorPalette.None, char[] style = null, string end = "", bool addFullLength = true, bool bold = false)
     {
         if (!float.IsFinite(ratio)) ratio = 0;
         ratio = Math.Clamp(ratio, 0f, 1f);

@@ -158,9 +158,9 @@ public class RichTextElement : PixelElement
     }
 
     /// <summary>
-    /// Passing -1 for either size goes back to measuring the text.
+    /// Passing -1 for either size goes back to measuring the text; the height is measured unless given.
     /// </summary>
-    public void SetFixedSize(int fixedWidth, int fixedHeight)
+    public void SetFixedSize(int fixedWidth, int fixedHeight = -1)
     {
         this.fixedWidth = fixedWidth;
         this.fixedHeight = fixedHeight;
@@ -298,6 +298,16 @@ public class RichTextElement : PixelElement
     public int YClamp(int y)
     {
         return 0;
+    }
+
+    public bool Attach(PixelElement element)
+    {
+        return false;
+    }
+
+    public bool Detach(PixelElement element)
+    {
+        return false;
     }
     #endregion
 }

@@ -1,6 +1,4 @@
 using System.Runtime.InteropServices;
-using Articy.Era_of_the_Flame;
-using StartingPerks;
 using UnityEngine;
 
 public class SalvageSystemHelper

@@ -80,6 +80,13 @@ public class SecData
     [ES3Serializable]
     public int state;
 
+    /// <summary>The values of <see cref="state"/>.</summary>
+    public enum FlagState
+    {
+        Clean = 0,
+        OfficerSent = 1,
+    }
+
     [ES3Serializable]
     public String note = "";
 

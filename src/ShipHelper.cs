@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Text;
+using GameDataTags = MachineryHelper;
 
 
 
@@ -594,14 +595,14 @@ public class ShipHelper
                 if(seedFound.Count!=0)
                 {
                     item.ModifyTag(MachineryHelper.IS_ACTIVE_PROCESSING_BOOL, state => state.SetBool(true), isEcho: false);
-                    int requiredProgressToHarvest = seedFound[0].GetTagReadonly(HydroponicHelper.REQUIRED_PROGRESS).GetInt();
-                    int harvestQuantity = seedFound[0].GetTagReadonly(HydroponicHelper.HARVEST_QUANTITY).GetInt();
+                    int requiredProgressToHarvest = seedFound[0].GetTagReadonly(HydroponicHelper.REQUIRED_PROGRESS_INT).GetInt();
+                    int harvestQuantity = seedFound[0].GetTagReadonly(HydroponicHelper.HARVEST_QUANTITY_INT).GetInt();
                     string harvestId = seedFound[0].GetTagReadonly(HydroponicHelper.HARVEST_ITEM_ID).GetString();
                     // Progress restarts at 0 and the goal comes from the seed. Completion below
                     // tests progress >= max.
                     item.ModifyTag(MachineryHelper.PROCESSING_CURRENT_PROGRESS_INT, state => state.Enable().SetInt(0), isEcho: false);
                     item.ModifyTag(MachineryHelper.PROCESSING_MAX_PROGRESS_INT, state => state.Enable().SetInt(requiredProgressToHarvest), isEcho: false);
-                    item.ModifyTag(HydroponicHelper.HARVEST_QUANTITY, state => state.Enable().SetInt(harvestQuantity), isEcho: false);
+                    item.ModifyTag(HydroponicHelper.HARVEST_QUANTITY_INT, state => state.Enable().SetInt(harvestQuantity), isEcho: false);
                     item.ModifyTag(HydroponicHelper.HARVEST_ITEM_ID, state => state.Enable().SetString(harvestId), isEcho: false);
                     // The seed's data is copied onto the machine before the seed is expelled.
                     // Completion then reads only the machine's own tags and needs no seed left in
@@ -629,7 +630,7 @@ public class ShipHelper
                 if(progress >= required)
                 {
                     item.ModifyTag(MachineryHelper.IS_ACTIVE_PROCESSING_BOOL, state => state.SetBool(false), isEcho: false);
-                    int harvestQuantity = item.GetTagReadonly(HydroponicHelper.HARVEST_QUANTITY).GetInt();
+                    int harvestQuantity = item.GetTagReadonly(HydroponicHelper.HARVEST_QUANTITY_INT).GetInt();
                     string harvestId = item.GetTagReadonly(HydroponicHelper.HARVEST_ITEM_ID).GetString();
                     // The yield bonus is computed at harvest time from invModule as it is now, not
                     // as it was when the seed was taken.
@@ -693,7 +694,7 @@ public class ShipHelper
             {
                 // An organ carries IS_ORGAN_STORE_IN_TRANSPORT_CONTAINER while it sits in the
                 // intake or the output, and loses it when taken out of either.
-                addedItem.EnableTag(GameDataTags.IS_ORGAN_STORE_IN_TRANSPORT_CONTAINER);
+                addedItem.EnableTag(OrganHelper.IS_ORGAN_STORE_IN_TRANSPORT_CONTAINER);
             }
             MachineryHelper.UpdatePowerUsageProcessTypeMachine(item);
         };
@@ -704,7 +705,7 @@ public class ShipHelper
             }
             if(addedItem.IsTag("ORGAN_ITEM_TAG"))
             {
-                addedItem.DisableTag(GameDataTags.IS_ORGAN_STORE_IN_TRANSPORT_CONTAINER);
+                addedItem.DisableTag(OrganHelper.IS_ORGAN_STORE_IN_TRANSPORT_CONTAINER);
             }
             MachineryHelper.UpdatePowerUsageProcessTypeMachine(item);
         };
@@ -714,13 +715,13 @@ public class ShipHelper
         outputInventory.onSlotAddItemEndFunc += (GameItem addedItem, GameInventory parentInventory, SlotMarker slot) => {
             if(addedItem.IsTag("ORGAN_ITEM_TAG"))
             {
-                addedItem.EnableTag(GameDataTags.IS_ORGAN_STORE_IN_TRANSPORT_CONTAINER);
+                addedItem.EnableTag(OrganHelper.IS_ORGAN_STORE_IN_TRANSPORT_CONTAINER);
             }
         };
         outputInventory.onSlotRemoveItemEndFunc += (GameItem addedItem, GameInventory parentInventory, SlotMarker slot) => {
             if(addedItem.IsTag("ORGAN_ITEM_TAG"))
             {
-                addedItem.DisableTag(GameDataTags.IS_ORGAN_STORE_IN_TRANSPORT_CONTAINER);
+                addedItem.DisableTag(OrganHelper.IS_ORGAN_STORE_IN_TRANSPORT_CONTAINER);
             }
         };
 
@@ -754,7 +755,7 @@ public class ShipHelper
                     string harvestId = intakeFound[0].identifier;
                     item.ModifyTag(MachineryHelper.PROCESSING_CURRENT_PROGRESS_INT, state => state.Enable().SetInt(0), isEcho: false);
                     item.ModifyTag(MachineryHelper.PROCESSING_MAX_PROGRESS_INT, state => state.Enable().SetInt(requiredWork), isEcho: false);
-                    item.ModifyTag(HydroponicHelper.HARVEST_QUANTITY, state => state.Enable().SetInt(harvestQuantity), isEcho: false);
+                    item.ModifyTag(HydroponicHelper.HARVEST_QUANTITY_INT, state => state.Enable().SetInt(harvestQuantity), isEcho: false);
                     item.ModifyTag(HydroponicHelper.HARVEST_ITEM_ID, state => state.Enable().SetString(harvestId), isEcho: false);
 
                     item.ModifyTag(GameDataTags.LOW_POWER_MODE_BOOL, state => state.SetBool(false), isEcho: false);
@@ -774,7 +775,7 @@ public class ShipHelper
                 if(progress >= required)
                 {
                     item.ModifyTag(MachineryHelper.IS_ACTIVE_PROCESSING_BOOL, state => state.SetBool(false), isEcho: false);
-                    int harvestQuantity = item.GetTagReadonly(HydroponicHelper.HARVEST_QUANTITY).GetInt();
+                    int harvestQuantity = item.GetTagReadonly(HydroponicHelper.HARVEST_QUANTITY_INT).GetInt();
                     string harvestId = item.GetTagReadonly(HydroponicHelper.HARVEST_ITEM_ID).GetString();
                     harvestQuantity = HydroponicHelper.ApplyBonusModuleYield(harvestQuantity, item, invModule);
                     for(int i=0; i<harvestQuantity; i++)

@@ -2,6 +2,7 @@ using System;
 using UnityEngine;
 using System.Collections.Generic;
 using static DirectoryUtils;
+using ItemTag = TypeHelper;
 
 /// <summary>
 /// Catalogue of ship storage bays. Entries register factory lambdas, and each factory call builds a
@@ -40,7 +41,7 @@ public class ShipSystemDirectory : ItemDirectory
         item.name = LocHelper.GetLocalizedItem("item_makeshift_storage_bay_name");
         item.shortDescription = LocHelper.GetLocalizedItem("item_makeshift_storage_bay_desc");
         item.EnableTag("SYSTEM_TAG", false);
-        item.EnableTag(ItemTag.SYSTEM_TAG_UTILITY, false);
+        item.EnableTag(ShipHelper.SYSTEM_TAG_UTILITY, false);
         item.SetGameItemType(ItemTag.STORAGE);
         item.SetGameItemType("MAKESHIFT");
 
@@ -61,7 +62,7 @@ public class ShipSystemDirectory : ItemDirectory
         item.name = LocHelper.GetLocalizedItem("item_storage_bay_name");
         item.shortDescription = LocHelper.GetLocalizedItem("item_storage_bay_desc");
         item.EnableTag("SYSTEM_TAG", false);
-        item.EnableTag(ItemTag.SYSTEM_TAG_UTILITY, false);
+        item.EnableTag(ShipHelper.SYSTEM_TAG_UTILITY, false);
         item.SetGameItemType(ItemTag.STORAGE);
 
         // The first variant matches the sprite set above, so the starting look is part of the
@@ -86,7 +87,7 @@ public class ShipSystemDirectory : ItemDirectory
         item.name = LocHelper.GetLocalizedItem("item_storage_bay_large_name");
         item.shortDescription = LocHelper.GetLocalizedItem("item_storage_bay_large_desc");
         item.EnableTag("SYSTEM_TAG", false);
-        item.EnableTag(ItemTag.SYSTEM_TAG_UTILITY, false);
+        item.EnableTag(ShipHelper.SYSTEM_TAG_UTILITY, false);
         item.SetGameItemType(ItemTag.STORAGE);
 
         ToggleAppearanceHelper.MakeSpriteCyclable(item, "Items/items_ship",
@@ -110,7 +111,7 @@ public class ShipSystemDirectory : ItemDirectory
         item.name = LocHelper.GetLocalizedItem("item_storage_bay_gun_name");
         item.shortDescription = LocHelper.GetLocalizedItem("item_storage_bay_gun_desc");
         item.EnableTag("SYSTEM_TAG", false);
-        item.EnableTag(ItemTag.SYSTEM_TAG_UTILITY, false);
+        item.EnableTag(ShipHelper.SYSTEM_TAG_UTILITY, false);
         item.SetGameItemType(ItemTag.STORAGE);
 
         return item;
@@ -139,7 +140,7 @@ public class ShipSystemDirectory : ItemDirectory
         item.name = LocHelper.GetLocalizedItem("item_storage_bay_chem_name");
         item.shortDescription = LocHelper.GetLocalizedItem("item_storage_bay_chem_desc");
         item.EnableTag("SYSTEM_TAG", false);
-        item.EnableTag(ItemTag.SYSTEM_TAG_UTILITY, false);
+        item.EnableTag(ShipHelper.SYSTEM_TAG_UTILITY, false);
         item.SetGameItemType(ItemTag.STORAGE);
 
         return item;
@@ -156,7 +157,7 @@ public class ShipSystemDirectory : ItemDirectory
         box.name = LocHelper.GetLocalizedItem("item_machine_bay_name");
         box.shortDescription = LocHelper.GetLocalizedItem("item_machine_bay_desc");
         box.EnableTag("SYSTEM_TAG", false);
-        box.EnableTag(ItemTag.SYSTEM_TAG_UTILITY, false);
+        box.EnableTag(ShipHelper.SYSTEM_TAG_UTILITY, false);
         box.SetGameItemType(ItemTag.STORAGE);
 
         // Rejects unowned items, any add while the bay's own parent item is unowned, backpacks,
@@ -167,7 +168,7 @@ public class ShipSystemDirectory : ItemDirectory
             if (!addedItem.IsItemOwned()) { return false; }
             var parentItem = inv.GetParentItem();
             if (parentItem != null && !parentItem.IsItemOwned()) { return false; }
-            if (addedItem.IsTag(ItemTag.BACKPACK_TAG)) { return false; }
+            if (addedItem.IsTag(ContainerHelper.BACKPACK_TAG)) { return false; }
             if (addedItem.IsTag(ItemTag.STORAGE) && !ContainerHelper.IsNestingAllowed(addedItem, parentItem)) { return false; }
             return true;
         };
@@ -205,7 +206,7 @@ public class ShipSystemDirectory : ItemDirectory
         box.name = LocHelper.GetLocalizedItem("item_machine_bay_ext_name");
         box.shortDescription = LocHelper.GetLocalizedItem("item_machine_bay_ext_desc");
         box.EnableTag("SYSTEM_TAG", false);
-        box.EnableTag(ItemTag.SYSTEM_TAG_UTILITY, false);
+        box.EnableTag(ShipHelper.SYSTEM_TAG_UTILITY, false);
         box.SetGameItemType(ItemTag.STORAGE);
 
         itemInventory.mayInventoryAddItemFunc = (addedItem, inv) =>
@@ -213,7 +214,7 @@ public class ShipSystemDirectory : ItemDirectory
             if (!addedItem.IsItemOwned()) { return false; }
             var parentItem = inv.GetParentItem();
             if (parentItem != null && !parentItem.IsItemOwned()) { return false; }
-            if (addedItem.IsTag(ItemTag.BACKPACK_TAG)) { return false; }
+            if (addedItem.IsTag(ContainerHelper.BACKPACK_TAG)) { return false; }
             if (addedItem.IsTag(ItemTag.STORAGE) && !ContainerHelper.IsNestingAllowed(addedItem, parentItem)) { return false; }
             return true;
         };
@@ -243,7 +244,7 @@ public class ShipSystemDirectory : ItemDirectory
         item.name = LocHelper.GetLocalizedItem("item_hypertech_bay_name");
         StorageExpansionHelper.InitTabNames(item);
         item.EnableTag("SYSTEM_TAG", false);
-        item.EnableTag(ItemTag.SYSTEM_TAG_UTILITY, false);
+        item.EnableTag(ShipHelper.SYSTEM_TAG_UTILITY, false);
         item.SetGameItemType(ItemTag.STORAGE);
 
         // Same add rule as the machine bays.
@@ -252,7 +253,7 @@ public class ShipSystemDirectory : ItemDirectory
             if (!addedItem.IsItemOwned()) { return false; }
             var parentItem = inv.GetParentItem();
             if (parentItem != null && !parentItem.IsItemOwned()) { return false; }
-            if (addedItem.IsTag(ItemTag.BACKPACK_TAG)) { return false; }
+            if (addedItem.IsTag(ContainerHelper.BACKPACK_TAG)) { return false; }
             if (addedItem.IsTag(ItemTag.STORAGE) && !ContainerHelper.IsNestingAllowed(addedItem, parentItem)) { return false; }
             return true;
         };
@@ -277,7 +278,7 @@ public class ShipSystemDirectory : ItemDirectory
 
         item.name = LocHelper.GetLocalizedItem("item_smuggler_bay_name");
         item.shortDescription = LocHelper.GetLocalizedItem("item_smuggler_bay_desc");
-        item.EnableTag(ItemTag.CONTAINER_TAG, false);
+        item.EnableTag(ContainerHelper.CONTAINER_TAG, false);
         item.EnableTag("ITEM_HIDDEN_TAG", false);
         item.SetGameItemType(ItemTag.STORAGE);
 
@@ -289,7 +290,7 @@ public class ShipSystemDirectory : ItemDirectory
         };
 
         item.EnableTag("SYSTEM_TAG", false);
-        item.EnableTag(ItemTag.SYSTEM_TAG_UTILITY, false);
+        item.EnableTag(ShipHelper.SYSTEM_TAG_UTILITY, false);
 
         return item;
     }
@@ -307,7 +308,7 @@ public class ShipSystemDirectory : ItemDirectory
 
         item.name = LocHelper.GetLocalizedItem("item_smuggler_bay_mod_name");
         item.shortDescription = LocHelper.GetLocalizedItem("item_smuggler_bay_mod_desc");
-        item.EnableTag(ItemTag.CONTAINER_TAG, false);
+        item.EnableTag(ContainerHelper.CONTAINER_TAG, false);
         item.EnableTag("ITEM_HIDDEN_TAG", false);
         item.SetGameItemType(ItemTag.STORAGE);
 
@@ -319,7 +320,7 @@ public class ShipSystemDirectory : ItemDirectory
         };
 
         item.EnableTag("SYSTEM_TAG", false);
-        item.EnableTag(ItemTag.SYSTEM_TAG_UTILITY, false);
+        item.EnableTag(ShipHelper.SYSTEM_TAG_UTILITY, false);
 
         return item;
     }
@@ -338,7 +339,7 @@ public class ShipSystemDirectory : ItemDirectory
 
         item.name = LocHelper.GetLocalizedItem("item_smuggler_bay_mini_name");
         item.shortDescription = LocHelper.GetLocalizedItem("item_smuggler_bay_mini_desc");
-        item.EnableTag(ItemTag.CONTAINER_TAG, false);
+        item.EnableTag(ContainerHelper.CONTAINER_TAG, false);
         item.EnableTag("ITEM_HIDDEN_TAG", false);
         item.SetGameItemType(ItemTag.STORAGE);
         // Only the mini smuggler bay gets the small-machine audio setup.
@@ -352,7 +353,7 @@ public class ShipSystemDirectory : ItemDirectory
         };
 
         item.EnableTag("SYSTEM_TAG", false);
-        item.EnableTag(ItemTag.SYSTEM_TAG_UTILITY, false);
+        item.EnableTag(ShipHelper.SYSTEM_TAG_UTILITY, false);
 
         return item;
     }

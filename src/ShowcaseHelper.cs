@@ -1,4 +1,3 @@
-using DV.Lang;
 using System;
 using System.Linq;
 using UnityEngine;

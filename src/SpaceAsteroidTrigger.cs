@@ -38,8 +38,8 @@ public class SpaceAsteroidTrigger : EventTrigger
         // one event.
         int timeMined = 0;
 
-        ed.text.AddLine($"\r\nScanner indicates that it is {density} in mineral content.", true, textColor: RenderHandler.ColorPalette.LightGreen);
-        ed.text.AddLine("\r\nYour ship has a total mining power of " + GameMaster.current.shipManager.GetShipMiningCapacity(), true, textColor: RenderHandler.ColorPalette.LightGreen);
+        ed.text.AddLine($"\r\nScanner indicates that it is {density} in mineral content.", true, color: RenderHandler.ColorPalette.LightGreen);
+        ed.text.AddLine("\r\nYour ship has a total mining power of " + GameMaster.current.shipManager.GetShipMiningCapacity(), true, color: RenderHandler.ColorPalette.LightGreen);
 
 
         ed.startAction = (e) =>
@@ -63,7 +63,7 @@ public class SpaceAsteroidTrigger : EventTrigger
         ed.AddChoice(DirectoryMaster.Item("mine"), "(End Turn) Mine the asteroid", "", null, null, () =>
         {
             OverlayHandler.current.PushEventRichText( new RichTextBuilder(maxChunk:100).Add("Your crew has spent some time mining the asteroid."));
-            OverlayHandler.current.FadeBlock(0.2f, 0.6f, midAction: () =>
+            OverlayHandler.current.FadeBlock(0.2f, 0.6f, fadeMiddleAction: () =>
             {
                 GameMaster.current.turnManager.NextTurn();
             },offset:1f, onStartAction: () =>

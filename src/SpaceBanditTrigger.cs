@@ -18,8 +18,8 @@ public class SpaceBanditTrigger : EventTrigger
     {
         var ed = new EventData().SetText("Bandit Ship", "You have arrived near a unmarked military transport ship.");
         ed.SetImage("raider");
-        ed.text.AddLine($"\r\nThe ship's captain has contacted you and is demanding that you pay 400 Energy Credit for 'protection fee'.", true, textColor: RenderHandler.ColorPalette.LightOrange);
-        ed.text.AddLine($"\r\nScanner shows that the ship is armed", true, textColor: RenderHandler.ColorPalette.LightOrange);
+        ed.text.AddLine($"\r\nThe ship's captain has contacted you and is demanding that you pay 400 Energy Credit for 'protection fee'.", true, color: RenderHandler.ColorPalette.LightOrange);
+        ed.text.AddLine($"\r\nScanner shows that the ship is armed", true, color: RenderHandler.ColorPalette.LightOrange);
 
         ed.startAction = (e) =>
         {

@@ -1,5 +1,3 @@
-using DV.Lang;
-
 public class SpaceBattleHelper
 {
     public static bool TakingHit(int damage)

@@ -18,7 +18,7 @@ public class SpaceBattleTrigger : EventTrigger
     {
         var ed = new EventData().SetText("Space Battle", "You arrive in the middle of a massive space battle. Two fleets are attacking each other.");
         ed.SetImage("event_fleet_battle");
-        ed.text.AddLine($"\r\nYou made sure your transponder is on, but in the heat of the battle there is no garantee that they won't fire on a unknown ship on sight. You must get clear of the battle before jumping again.", true, textColor: RenderHandler.ColorPalette.LightYellow);
+        ed.text.AddLine($"\r\nYou made sure your transponder is on, but in the heat of the battle there is no garantee that they won't fire on a unknown ship on sight. You must get clear of the battle before jumping again.", true, color: RenderHandler.ColorPalette.LightYellow);
 
         ed.startAction = (e) =>
         {

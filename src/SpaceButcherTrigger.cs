@@ -19,7 +19,7 @@ public class SpaceButcherTrigger : EventTrigger
     public override EventData GenerateEvent()
     {
         var ed = new EventData().SetText("Friendly Butcher Shop", "You arrive near a cargo ship. You are immediatly contacted by a man wearing a stained apron and holding a butcher knife: ");
-        ed.text.AddLine($"\r\n    'Are you here to buy xeno meat? Energy Credit only'.", true, textColor: RenderHandler.ColorPalette.LightOrange);
+        ed.text.AddLine($"\r\n    'Are you here to buy xeno meat? Energy Credit only'.", true, color: RenderHandler.ColorPalette.LightOrange);
         ed.text.AddLine($"You can hear the sound of a cleaver and something dying painfully in the background.", true);
         ed.SetImage("event_butcher");
 

@@ -19,7 +19,7 @@ public class SpaceCargoConvoyTrigger : EventTrigger
 
         var ed = new EventData().SetText("Cargo Caravan Convoy", "You arrive near a fleet of cargo ship. You can see ship of all kind and size. Some are armed and armored, other looks barely space worthy.");
         ed.SetImage("event_cargo_fleet_captain");
-        ed.text.AddLine($"\r\nOne of the ship captain greet you. They are a group of independant traders and freighters travelling together for safety from one station to another. ", true, textColor: RenderHandler.ColorPalette.LightGray);
+        ed.text.AddLine($"\r\nOne of the ship captain greet you. They are a group of independant traders and freighters travelling together for safety from one station to another. ", true, color: RenderHandler.ColorPalette.LightGray);
 
 
         // No BlockTravel here, and no choice calls ForceEnd.

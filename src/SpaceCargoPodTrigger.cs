@@ -19,7 +19,7 @@ public class SpaceCargoPodTrigger : EventTrigger
 
         var ed = new EventData().SetText("Drifting Cargo Pods", "You arrive near some cargo pod. For whatever reason they has been spaced and is drifting indefinetly.");
         ed.SetImage("event_cargo_pod2");
-        ed.text.AddLine($"\r\n        Your on-board scanners shows no abnormality.", true, textColor: RenderHandler.ColorPalette.LightGreen);
+        ed.text.AddLine($"\r\n        Your on-board scanners shows no abnormality.", true, color: RenderHandler.ColorPalette.LightGreen);
 
 
 

@@ -18,7 +18,7 @@ public class SpaceDebrisFieldTrigger : EventTrigger
     {
         var ed = new EventData().SetText("Debris Field", "You have arrived at a large debris field, it seems to be the remains of a massive space battle. Sadly, most of the debris seems to be to small to be scavanged");
         ed.SetImage("event_debris_field");
-        ed.text.AddLine($"\r\nDue to the danger of colliding with the debris field, you won't be able to use the FTL engine before getting clear of it.", true, textColor: RenderHandler.ColorPalette.LightRed);
+        ed.text.AddLine($"\r\nDue to the danger of colliding with the debris field, you won't be able to use the FTL engine before getting clear of it.", true, color: RenderHandler.ColorPalette.LightRed);
 
         ed.startAction = (e) =>
         {

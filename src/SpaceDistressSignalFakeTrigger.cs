@@ -1,4 +1,3 @@
-using static USRandom;
 /// <summary>
 /// Pirate-trap encounter at the "distree_signal_fake" location. The player can pay, flee under
 /// fire, or put off the choice.

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using static USRandom;
 /// <summary>
 /// Stranded cargo ship at "distree_signal". The player can trade at a discount, donate for a cargo
 /// tip, or threaten the crew for goods.

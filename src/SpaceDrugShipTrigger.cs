@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using static USRandom;
 /// <summary>
 /// Drug lab ship at "drug_lab_ship": a credit-only shop with medical items at half price.
 /// </summary>

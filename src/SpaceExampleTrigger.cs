@@ -1,4 +1,3 @@
-using static USRandom;
 /// <summary>
 /// Minimal event layout: a location check, a start action that marks the location, one placeholder
 /// choice and a cancel choice.

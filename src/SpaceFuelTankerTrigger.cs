@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using static USRandom;
 /// <summary>
 /// Fuel tanker at "stolen_fuel_tanker" that sells exotic fuel at half price for credit only.
 /// </summary>

@@ -1,4 +1,3 @@
-using static USRandom;
 /// <summary>
 /// Drifting, empty ship at "ghost_ship". The player boards once for fuel and credits and can then
 /// salvage.

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using static USRandom;
 /// <summary>
 /// Hospital ship at "hospital_ship". The player can talk, donate through a shop, or heal the whole
 /// crew once.

@@ -1,4 +1,3 @@
-using static USRandom;
 /// <summary>
 /// Travelling merchant at "merchant_ship" with a general trade shop and two hostile options.
 /// </summary>

@@ -68,7 +68,7 @@ public class StartOfDayUIManager : MonoBehaviour
         EmporiumAudioPlayer.Instance.audioButton1.Play();
 
         // Safety check: re-trigger store opening if it somehow didn't happen during the night
-        if (PlayerStore.Instance.storeState == PlayerStore.StoreState.CLOSE)
+        if (PlayerStore.Instance.storeState == PlayerStore.StoreState.CLOSED)
         {
             // Runs only when the store is still CLOSE at this point; it moves it to MORNING and
             // resets the shutter lock flag to 0.

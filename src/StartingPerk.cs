@@ -4,7 +4,6 @@ using System.Linq;
 using UnityEngine;
 using UnityEngine.Audio;
 using UnityEngine.UI;
-using Utilities;
 
 /// <summary>
 /// One starting trait. Fields marked ES3Serializable are written to the save, while source, iconKey

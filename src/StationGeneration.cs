@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System;
-using System.Numerics;
 
 /// <summary>
 /// Hand-built stations. Each generator returns a Station made from its Ship room only, so every

@@ -1,6 +1,4 @@
 using System.Collections.Generic;
-using DrawerSystem;
-using Pixelplacement;
 using UnityEngine;
 
 /// <summary>

@@ -8,7 +8,7 @@ public class StoreBedroll : TooltipInterface, IClickable
     /// </summary>
     public override string GetTooltip()
     {
-        if (PlayerStore.Instance.storeState == PlayerStore.StoreState.NIGHT)
+        if (PlayerStore.Instance.storeState == PlayerStore.StoreState.CLOSED)
         {
             return LocHelper.GetLocalizedUI("inte_sleep_normal");
         }
@@ -30,7 +30,7 @@ public class StoreBedroll : TooltipInterface, IClickable
     public void OnClick()
     {
         // Sleeping only works at NIGHT. Clicks in any other state do nothing, not even a sound.
-        if (PlayerStore.Instance.storeState == PlayerStore.StoreState.NIGHT)
+        if (PlayerStore.Instance.storeState == PlayerStore.StoreState.CLOSED)
         {
             PaperUIManager.Instance.CloseAllPaperUIForSleep();
             EndOfDayUIManager.Instance.OpenUI();

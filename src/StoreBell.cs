@@ -161,7 +161,7 @@ public class StoreBell : TooltipInterface, IHoldClickable, IPointerEnterHandler,
         audioSource.Play();
 
         // Only the OPEN state triggers an action. In other states the bell only plays its sound.
-        if (PlayerStore.Instance.storeState != PlayerStore.StoreState.NIGHT)
+        if (PlayerStore.Instance.storeState != PlayerStore.StoreState.CLOSED)
         {
             if (PlayerStore.Instance.storeState == PlayerStore.StoreState.OPEN)
             {
@@ -188,7 +188,7 @@ public class StoreBell : TooltipInterface, IHoldClickable, IPointerEnterHandler,
 
         // MORNING and NIGHT share the closed message. Any other state falls through to the
         // customer checks.
-        if (PlayerStore.Instance.storeState == PlayerStore.StoreState.NIGHT || PlayerStore.Instance.storeState == PlayerStore.StoreState.MORNING) return LocHelper.GetLocalizedUI("inte_bell_closed");
+        if (PlayerStore.Instance.storeState == PlayerStore.StoreState.CLOSED || PlayerStore.Instance.storeState == PlayerStore.StoreState.MORNING) return LocHelper.GetLocalizedUI("inte_bell_closed");
 
         if (PlayerStore.Instance.IsClientPresent())
         {

@@ -40,7 +40,7 @@ public class StoreClientCounter : TooltipInterface
     void Update()
     {
         // In any state other than NIGHT, MORNING or OPEN, the text keeps whatever it showed last.
-        if (PlayerStore.Instance.storeState == PlayerStore.StoreState.NIGHT || PlayerStore.Instance.storeState == PlayerStore.StoreState.MORNING)
+        if (PlayerStore.Instance.storeState == PlayerStore.StoreState.CLOSED || PlayerStore.Instance.storeState == PlayerStore.StoreState.MORNING)
         {
             if (clientCounterTMP != null)
             {

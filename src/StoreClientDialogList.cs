@@ -179,10 +179,10 @@ public class StoreClientDialogList
 				// The flag is set before the items are added, so the afterhours intro is marked as
 				// seen even though the rest of this action still runs.
 				PlayerStore.Instance.isAfterhoursIntroduced = true;
-				PlayerStore.Instance.AddDirectSellingItemToTable(IntelHelper.CreateMentorNoteAfterhours(), randomInsert: true, isFree: false, end: false);
-				PlayerStore.Instance.AddDirectSellingItemToTable("topical_bandage_item", randomInsert: true, isFree: false, end: false);
-				PlayerStore.Instance.AddDirectSellingItemToTable("fanny_pack", randomInsert: true, isFree: false, end: false);
-				PlayerStore.Instance.DismissCurrentClient(silent: false, leaveAnyways: true);
+				PlayerStore.Instance.AddDirectSellingItemToTable(IntelHelper.CreateMentorNoteAfterhours(), isOwend: true);
+				PlayerStore.Instance.AddDirectSellingItemToTable("topical_bandage_item", isOwend: true);
+				PlayerStore.Instance.AddDirectSellingItemToTable("fanny_pack", isOwend: true);
+				PlayerStore.Instance.DismissCurrentClient(false, true);
 			});
 		return dialogue;
 	}
@@ -198,8 +198,8 @@ public class StoreClientDialogList
 			.SetText(name, LocHelper.GetLocalizedDialogue("dialog_mentor_intro_4"))
 			.SetEndAction(delegate
 			{
-				PlayerStore.Instance.AddDirectSellingItemToTable(IntelHelper.CreateMentorNoteBasicTrading(), randomInsert: true, isFree: false, end: false);
-				PlayerStore.Instance.AddDirectSellingItemToTable(IntelHelper.CreateMentorNoteFood(), randomInsert: true, isFree: false, end: false);
+				PlayerStore.Instance.AddDirectSellingItemToTable(IntelHelper.CreateMentorNoteBasicTrading(), isOwend: true);
+				PlayerStore.Instance.AddDirectSellingItemToTable(IntelHelper.CreateMentorNoteFood(), isOwend: true);
 				TutorialUIManager.Instance.OnMentorDone();
 			})
 			.NextDialogue()
@@ -220,7 +220,7 @@ public class StoreClientDialogList
 			{
 				// The mentor is dismissed before the settings UI opens, once the player's reply
 				// has ended.
-				PlayerStore.Instance.DismissCurrentClient(silent: false, leaveAnyways: true);
+				PlayerStore.Instance.DismissCurrentClient(false, true);
 				DialogSettingUIManager.Instance.OpenUI();
 			});
 		return dialogue;
@@ -243,11 +243,11 @@ public class StoreClientDialogList
 			.SetText(name, LocHelper.GetLocalizedDialogue("dialog_mentor_intro2_7"))
 			.SetEndAction(delegate
 			{
-				PlayerStore.Instance.AddDirectSellingItemToTable(IntelHelper.CreateMentorNote2(), randomInsert: true, isFree: false, end: false);
-				// Queues the mining expedition return as a future event with a delay argument of 1
-				// and logging on. This happens before the mentor leaves.
-				StoreStation.Instance.storeEventManager.QueueFuturEvent(EventListNormal.CreateMiningExpeditionReturn(), 1, log: true);
-				PlayerStore.Instance.DismissCurrentClient(silent: false, leaveAnyways: true);
+				PlayerStore.Instance.AddDirectSellingItemToTable(IntelHelper.CreateMentorNote2(), isOwend: true);
+				// Queues the mining expedition return as a future event with a delay argument of 1,
+				// listed in the calendar. This happens before the mentor leaves.
+				StoreStation.Instance.storeEventManager.QueueFuturEvent(EventListNormal.CreateMiningExpeditionReturn(), 1, IsKnown: true);
+				PlayerStore.Instance.DismissCurrentClient(false, true);
 			});
 		return dialogue;
 	}
@@ -261,7 +261,7 @@ public class StoreClientDialogList
 		dialogue.SetText("CLIENT", LocHelper.GetLocalizedDialogue("dialog_sec_inspect_cleared_1")).NextDialogue().SetText("CLIENT", LocHelper.GetLocalizedDialogue("dialog_sec_inspect_cleared_2"))
 			.SetEndAction(delegate
 			{
-				PlayerStore.Instance.DismissCurrentClient(silent: false, leaveAnyways: true);
+				PlayerStore.Instance.DismissCurrentClient(false, true);
 			});
 		return dialogue;
 	}
@@ -277,7 +277,7 @@ public class StoreClientDialogList
 			.SetText("CLIENT", LocHelper.GetLocalizedDialogue("dialog_sec_inspect_warning_3"))
 			.SetEndAction(delegate
 			{
-				PlayerStore.Instance.DismissCurrentClient(silent: false, leaveAnyways: true);
+				PlayerStore.Instance.DismissCurrentClient(false, true);
 			});
 		return dialogue;
 	}
@@ -293,7 +293,7 @@ public class StoreClientDialogList
 			.SetText("CLIENT", LocHelper.GetLocalizedDialogue("dialog_sec_inspect_seizure_3"))
 			.SetEndAction(delegate
 			{
-				PlayerStore.Instance.DismissCurrentClient(silent: false, leaveAnyways: true);
+				PlayerStore.Instance.DismissCurrentClient(false, true);
 			});
 		return dialogue;
 	}
@@ -309,7 +309,7 @@ public class StoreClientDialogList
 			.SetText("CLIENT", LocHelper.GetLocalizedDialogue("dialog_sec_inspect_seizure_3"))
 			.SetEndAction(delegate
 			{
-				PlayerStore.Instance.DismissCurrentClient(silent: false, leaveAnyways: true);
+				PlayerStore.Instance.DismissCurrentClient(false, true);
 			});
 		return dialogue;
 	}
@@ -384,7 +384,7 @@ public class StoreClientDialogList
 						PlayerStore.Instance.PayMoney(bribeAmount, silent: true);
 						RunStats.OnInspectorBribe(bribeAmount);
 						PlayerStore.Instance.secData.CommitBribery(bribeAmount);
-						PlayerStore.Instance.DismissCurrentClient(silent: false, leaveAnyways: true);
+						PlayerStore.Instance.DismissCurrentClient(false, true);
 					});
 					dialogue2.AddChoice(DirectoryMaster.Item("yes", translate: true), LocHelper.GetLocalizedDialogue("sec_inspection_bribe_label", bribeAmount), "", dialogue3, delegate
 					{
@@ -419,7 +419,7 @@ public class StoreClientDialogList
 				.NextDialogue()
 				.SetText("PLAYER", LocHelper.GetLocalizedDialogue("dialog_sec_inspect_fine_no_money_player"));
 			// With grace unlocked, the player is dismissed without paying. The SEC_GRACE upgrade
-			// is then set to Complete.
+			// is then used up: back to state 1, ready to buy again.
 			if (NetworkUpgrade.IsSecGraceUnlocked())
 			{
 				dialogue3.NextDialogue().SetText("CLIENT", LocHelper.GetLocalizedDialogue("dialog_sec_inspect_grace_1")).NextDialogue()
@@ -428,8 +428,8 @@ public class StoreClientDialogList
 					.SetText("CLIENT", LocHelper.GetLocalizedDialogue("dialog_sec_inspect_grace_3"))
 					.SetEndAction(delegate
 					{
-						PlayerStore.Instance.DismissCurrentClient(silent: false, leaveAnyways: true);
-						NetworkUpgrade.GetUpgradeById("SEC_GRACE").state = NetworkUpgrade.UpgradeState.Complete;
+						PlayerStore.Instance.DismissCurrentClient(false, true);
+						NetworkUpgrade.GetUpgradeById("SEC_GRACE").state = 1;
 					});
 			}
 			else
@@ -442,13 +442,13 @@ public class StoreClientDialogList
 					if (PlayerStore.Instance.playerCash >= fine)
 					{
 						PlayerStore.Instance.PayMoney(fine, silent: true);
-						PlayerStore.Instance.DismissCurrentClient(silent: false, leaveAnyways: true);
+						PlayerStore.Instance.DismissCurrentClient(false, true);
 					}
 					else
 					{
 						// The game over is triggered before the dismissal.
 						PlayerStore.Instance.ExecuteGameOver("arrest");
-						PlayerStore.Instance.DismissCurrentClient(silent: false, leaveAnyways: true);
+						PlayerStore.Instance.DismissCurrentClient(false, true);
 					}
 				});
 			}
@@ -466,7 +466,7 @@ public class StoreClientDialogList
 			.SetEndAction(delegate
 			{
 				PlayerStore.Instance.PayMoney(fine, silent: true);
-				PlayerStore.Instance.DismissCurrentClient(silent: false, leaveAnyways: true);
+				PlayerStore.Instance.DismissCurrentClient(false, true);
 			});
 		return dialogue;
 	}
@@ -481,7 +481,7 @@ public class StoreClientDialogList
 			.SetEndAction(delegate
 			{
 				PlayerStore.Instance.ExecuteGameOver("arrest");
-				PlayerStore.Instance.DismissCurrentClient(silent: false, leaveAnyways: true);
+				PlayerStore.Instance.DismissCurrentClient(false, true);
 			});
 		return dialogue;
 	}
@@ -493,7 +493,7 @@ public class StoreClientDialogList
 			priority = 7
 		};
 		// Opens with the arrest line, then turns into grace. Like the grace branch of the fine
-		// dialogue, it sets SEC_GRACE to Complete once the player is dismissed.
+		// dialogue, it uses up SEC_GRACE (state 1) once the player is dismissed.
 		dialogue.SetText("CLIENT", LocHelper.GetLocalizedDialogue("dialog_sec_inspect_arrest_1")).NextDialogue().SetText("CLIENT", LocHelper.GetLocalizedDialogue("dialog_sec_inspect_grace_1"))
 			.NextDialogue()
 			.SetText("CLIENT", LocHelper.GetLocalizedDialogue("dialog_sec_inspect_grace_2"))
@@ -501,8 +501,8 @@ public class StoreClientDialogList
 			.SetText("CLIENT", LocHelper.GetLocalizedDialogue("dialog_sec_inspect_grace_3"))
 			.SetEndAction(delegate
 			{
-				PlayerStore.Instance.DismissCurrentClient(silent: false, leaveAnyways: true);
-				NetworkUpgrade.GetUpgradeById("SEC_GRACE").state = NetworkUpgrade.UpgradeState.Complete;
+				PlayerStore.Instance.DismissCurrentClient(false, true);
+				NetworkUpgrade.GetUpgradeById("SEC_GRACE").state = 1;
 			});
 		return dialogue;
 	}
@@ -604,7 +604,7 @@ public class StoreClientDialogList
 			.SetText(name, LocHelper.GetLocalizedDialogue("dialog_wild_network_8"))
 			.SetEndAction(delegate
 			{
-				PlayerStore.Instance.DismissCurrentClient(silent: false, leaveAnyways: true);
+				PlayerStore.Instance.DismissCurrentClient(false, true);
 			});
 		return dialogue;
 	}
@@ -756,9 +756,9 @@ public class StoreClientDialogList
 			.SetText(name, LocHelper.GetLocalizedDialogue("dialog_mentor_shotgun_11"))
 			.SetEndAction(delegate
 			{
-				PlayerStore.Instance.AddDirectSellingItemToTable(IntelHelper.CreateMentorNoteShotgun(), randomInsert: true, isFree: false, end: false);
-				PlayerStore.Instance.AddDirectSellingItemToTable("aug_id_guide", randomInsert: true, isFree: false, end: false);
-				PlayerStore.Instance.DismissCurrentClient(silent: false, leaveAnyways: true);
+				PlayerStore.Instance.AddDirectSellingItemToTable(IntelHelper.CreateMentorNoteShotgun(), isOwend: true);
+				PlayerStore.Instance.AddDirectSellingItemToTable("aug_id_guide", isOwend: true);
+				PlayerStore.Instance.DismissCurrentClient(false, true);
 			});
 		return dialogue;
 	}

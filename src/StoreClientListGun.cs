@@ -593,7 +593,7 @@ public class StoreClientListGun
             {
                 // Rolled once and shared by both gun branches below.
                 ItemFeatureList.EquipmentCondition condition = RNG.Roll(FOLLOW_UP_AMMO_BASE_CHANCE)
-                    ? ItemFeatureList.EquipmentCondition.Big
+                    ? ItemFeatureList.EquipmentCondition.Poor
                     : ItemFeatureList.EquipmentCondition.Fair;
                 if (RNG.Roll(25))
                 {
@@ -736,7 +736,7 @@ public class StoreClientListGun
                 else
                 {
                     ItemFeatureList.EquipmentCondition condition = RNG.Roll(FOLLOW_UP_AMMO_BASE_CHANCE)
-                        ? ItemFeatureList.EquipmentCondition.Big
+                        ? ItemFeatureList.EquipmentCondition.Poor
                         : ItemFeatureList.EquipmentCondition.Fair;
                     GameItem smg = PreBuiltItemHelper.CreatePoliceSMG(condition);
                     // Mods are fitted before the SMG is added, so it goes on the table already

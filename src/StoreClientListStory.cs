@@ -82,13 +82,13 @@ public class StoreClientListStory
                 // The flag is set before the tools are placed. Anything that reacts to the items
                 // being added already sees visual inspection as introduced.
                 PlayerStore.Instance.isVisualInspectionIntroduced = true;
-                PlayerStore.Instance.AddDirectSellingItemToTable(IntelHelper.CreateMentorNoteVisualInspection(), showIntel: true, bypassIntel: false, bypassDisable: false, citationHoursOwed: 0);
-                PlayerStore.Instance.AddDirectSellingItemToTable("cigarette_guide", showIntel: true, bypassIntel: false, bypassDisable: false, citationHoursOwed: 0);
-                PlayerStore.Instance.AddDirectSellingItemToTable("cigarette_color", showIntel: true, bypassIntel: false, bypassDisable: false, citationHoursOwed: 0);
-                PlayerStore.Instance.AddDirectSellingItemToTable("magnifier", showIntel: true, bypassIntel: false, bypassDisable: false, citationHoursOwed: 0);
+                PlayerStore.Instance.AddDirectSellingItemToTable(IntelHelper.CreateMentorNoteVisualInspection(), isOwend: true);
+                PlayerStore.Instance.AddDirectSellingItemToTable("cigarette_guide", isOwend: true);
+                PlayerStore.Instance.AddDirectSellingItemToTable("cigarette_color", isOwend: true);
+                PlayerStore.Instance.AddDirectSellingItemToTable("magnifier", isOwend: true);
                 // Dismissal is the last step, so every item above is on the table before the
                 // mentor leaves.
-                PlayerStore.Instance.DismissCurrentClient(giveGift: false, showNotif: true, waitOnDone: true);
+                PlayerStore.Instance.DismissCurrentClient(false, true, true);
             });
 
         return client;
@@ -116,7 +116,7 @@ public class StoreClientListStory
                 // The tutorial achievement is checked before the mentor leaves, while this client
                 // is still current.
                 AchievementTracker.Instance.CheckTutorialComplete();
-                PlayerStore.Instance.DismissCurrentClient(giveGift: false, showNotif: true, waitOnDone: true);
+                PlayerStore.Instance.DismissCurrentClient(false, true, true);
             });
 
         return client;
@@ -141,26 +141,26 @@ public class StoreClientListStory
                 // household signs as APPRENTICE.
                 if (PlayerStore.Instance.startType == NewGameData.StartType.APPRENTICE)
                 {
-                    PlayerStore.Instance.AddDirectSellingItemToTable("sign_food", showIntel: true, bypassIntel: false, bypassDisable: false, citationHoursOwed: 0);
-                    PlayerStore.Instance.AddDirectSellingItemToTable("sign_household", showIntel: true, bypassIntel: false, bypassDisable: false, citationHoursOwed: 0);
+                    PlayerStore.Instance.AddDirectSellingItemToTable("sign_food", isOwend: true);
+                    PlayerStore.Instance.AddDirectSellingItemToTable("sign_household", isOwend: true);
                 }
                 else if (PlayerStore.Instance.startType == NewGameData.StartType.WATER_MERCHANT)
                 {
-                    PlayerStore.Instance.AddDirectSellingItemToTable("sign_water", showIntel: true, bypassIntel: false, bypassDisable: false, citationHoursOwed: 0);
+                    PlayerStore.Instance.AddDirectSellingItemToTable("sign_water", isOwend: true);
                 }
                 else if (PlayerStore.Instance.startType == NewGameData.StartType.SCAV)
                 {
-                    PlayerStore.Instance.AddDirectSellingItemToTable("sign_material", showIntel: true, bypassIntel: false, bypassDisable: false, citationHoursOwed: 0);
+                    PlayerStore.Instance.AddDirectSellingItemToTable("sign_material", isOwend: true);
                 }
                 else
                 {
-                    PlayerStore.Instance.AddDirectSellingItemToTable("sign_food", showIntel: true, bypassIntel: false, bypassDisable: false, citationHoursOwed: 0);
-                    PlayerStore.Instance.AddDirectSellingItemToTable("sign_household", showIntel: true, bypassIntel: false, bypassDisable: false, citationHoursOwed: 0);
+                    PlayerStore.Instance.AddDirectSellingItemToTable("sign_food", isOwend: true);
+                    PlayerStore.Instance.AddDirectSellingItemToTable("sign_household", isOwend: true);
                 }
 
                 // The note is placed after the signs, and the introduced flag is set only once
                 // everything is on the table.
-                PlayerStore.Instance.AddDirectSellingItemToTable(IntelHelper.CreateMentorNoteDisplayCase(), showIntel: true, bypassIntel: false, bypassDisable: false, citationHoursOwed: 0);
+                PlayerStore.Instance.AddDirectSellingItemToTable(IntelHelper.CreateMentorNoteDisplayCase(), isOwend: true);
                 PlayerStore.Instance.isDisplayCaseIntroduced = true;
             })
             .NextDialogue().SetText(client.displayName, LocHelper.GetLocalizedDialogue("dialog_mentor_display_case_4"))
@@ -168,7 +168,7 @@ public class StoreClientListStory
             .NextDialogue().SetText(client.displayName, LocHelper.GetLocalizedDialogue("dialog_mentor_display_case_reminder_7"))
             .SetEndAction(() =>
             {
-                PlayerStore.Instance.DismissCurrentClient(giveGift: false, showNotif: true, waitOnDone: true);
+                PlayerStore.Instance.DismissCurrentClient(false, true, true);
             });
 
         return client;
@@ -195,7 +195,7 @@ public class StoreClientListStory
             .NextDialogue().SetText(client.displayName, LocHelper.GetLocalizedDialogue("dialog_mentor_display_case_reminder_7"))
             .SetEndAction(() =>
             {
-                PlayerStore.Instance.DismissCurrentClient(giveGift: false, showNotif: true, waitOnDone: true);
+                PlayerStore.Instance.DismissCurrentClient(false, true, true);
             });
 
         return client;
@@ -260,7 +260,7 @@ public class StoreClientListStory
                 // as it is.
                 StoreService.GetJanitorialService().introduced = true;
                 StoreService.GetJanitorialService().unlocked = true;
-                PlayerStore.Instance.DismissCurrentClient(giveGift: false, showNotif: true, waitOnDone: true);
+                PlayerStore.Instance.DismissCurrentClient(false, true, true);
             });
 
         return client;
@@ -298,7 +298,7 @@ public class StoreClientListStory
             .NextDialogue().SetText(client.displayName, LocHelper.GetLocalizedDialogue("dialog_janitor_ue_11"))
             .SetEndAction(() =>
             {
-                PlayerStore.Instance.DismissCurrentClient(giveGift: false, showNotif: true, waitOnDone: true);
+                PlayerStore.Instance.DismissCurrentClient(false, true, true);
             });
 
         return client;
@@ -336,7 +336,7 @@ public class StoreClientListStory
             .NextDialogue().SetText(client.displayName, LocHelper.GetLocalizedDialogue("dialog_janitor_ue_fence_9"))
             .SetEndAction(() =>
             {
-                PlayerStore.Instance.DismissCurrentClient(giveGift: false, showNotif: true, waitOnDone: true);
+                PlayerStore.Instance.DismissCurrentClient(false, true, true);
             });
 
         return client;
@@ -373,7 +373,7 @@ public class StoreClientListStory
                 StoreService.GetInsuranceService().introduced = true;
                 StoreService.GetInsuranceService().unlocked = true;
 
-                PlayerStore.Instance.DismissCurrentClient(giveGift: false, showNotif: true, waitOnDone: true);
+                PlayerStore.Instance.DismissCurrentClient(false, true, true);
             });
 
         return client;
@@ -473,7 +473,7 @@ public class StoreClientListStory
                     PlayerStore.Instance.AddDirectSellingItemToTableMiddle(DirectoryMaster.Item("joe_card"), true);
                 }
 
-                PlayerStore.Instance.DismissCurrentClient(giveGift: false, showNotif: true, waitOnDone: true);
+                PlayerStore.Instance.DismissCurrentClient(false, true, true);
             });
 
         return client;
@@ -582,7 +582,7 @@ public class StoreClientListStory
                     PlayerStore.Instance.AddDirectSellingItemToTableMiddle(DirectoryMaster.Item("joe_card"), true);
                 }
 
-                PlayerStore.Instance.DismissCurrentClient(giveGift: false, showNotif: true, waitOnDone: true);
+                PlayerStore.Instance.DismissCurrentClient(false, true, true);
             });
 
         return client;
@@ -686,7 +686,7 @@ public class StoreClientListStory
             .NextDialogue().SetText(client.displayName, LocHelper.GetLocalizedDialogue("dialog_sec_wanted_intro_12"))
             .SetEndAction(() =>
             {
-                PlayerStore.Instance.DismissCurrentClient(giveGift: false, showNotif: true, waitOnDone: true);
+                PlayerStore.Instance.DismissCurrentClient(false, true, true);
             });
 
         // Only the first wanted introduction signals the tutorial on arrival.
@@ -719,7 +719,7 @@ public class StoreClientListStory
             .NextDialogue().SetText(client.displayName, LocHelper.GetLocalizedDialogue("dialog_sec_wanted_intro2_8"))
             .SetEndAction(() =>
             {
-                PlayerStore.Instance.DismissCurrentClient(giveGift: false, showNotif: true, waitOnDone: true);
+                PlayerStore.Instance.DismissCurrentClient(false, true, true);
             });
 
         client.CompleteClientCreation();
@@ -933,10 +933,10 @@ public class StoreClientListStory
                 // picked. Nothing here stops cash from going below zero, so this relies on the
                 // choice being offered only while playerCash >= GetAppraisalJoinCost().
                 PlayerStore.Instance.playerCash -= PlayerStore.Instance.GetAppraisalJoinCost();
-                PlayerStore.Instance.AddDirectSellingItemToTable(IntelHelper.CreateMentorNoteAppraisal(), showIntel: true, bypassIntel: false, bypassDisable: false, citationHoursOwed: 0);
-                PlayerStore.Instance.AddDirectSellingItemToTable("hand_guide", showIntel: true, bypassIntel: false, bypassDisable: false, citationHoursOwed: 0);
-                PlayerStore.Instance.AddDirectSellingItemToTable("magnifier", showIntel: true, bypassIntel: false, bypassDisable: false, citationHoursOwed: 0);
-                PlayerStore.Instance.AddDirectSellingItemToTable("cert1", showIntel: true, bypassIntel: false, bypassDisable: false, citationHoursOwed: 0);
+                PlayerStore.Instance.AddDirectSellingItemToTable(IntelHelper.CreateMentorNoteAppraisal(), isOwend: true);
+                PlayerStore.Instance.AddDirectSellingItemToTable("hand_guide", isOwend: true);
+                PlayerStore.Instance.AddDirectSellingItemToTable("magnifier", isOwend: true);
+                PlayerStore.Instance.AddDirectSellingItemToTable("cert1", isOwend: true);
                 PlayerStore.Instance.isAppraisalIntroduced = true;
                 PlayerStore.Instance.appraisalIntroducedDay = StoreStation.Instance.dayCounter;
             })
@@ -1037,10 +1037,10 @@ public class StoreClientListStory
                 // Same unchecked deduction as the first visit. It depends on the availability test
                 // attached to option1 further down.
                 PlayerStore.Instance.playerCash -= PlayerStore.Instance.GetAppraisalJoinCost();
-                PlayerStore.Instance.AddDirectSellingItemToTable(IntelHelper.CreateMentorNoteAppraisal(), showIntel: true, bypassIntel: false, bypassDisable: false, citationHoursOwed: 0);
-                PlayerStore.Instance.AddDirectSellingItemToTable("hand_guide", showIntel: true, bypassIntel: false, bypassDisable: false, citationHoursOwed: 0);
-                PlayerStore.Instance.AddDirectSellingItemToTable("magnifier", showIntel: true, bypassIntel: false, bypassDisable: false, citationHoursOwed: 0);
-                PlayerStore.Instance.AddDirectSellingItemToTable("cert1", showIntel: true, bypassIntel: false, bypassDisable: false, citationHoursOwed: 0);
+                PlayerStore.Instance.AddDirectSellingItemToTable(IntelHelper.CreateMentorNoteAppraisal(), isOwend: true);
+                PlayerStore.Instance.AddDirectSellingItemToTable("hand_guide", isOwend: true);
+                PlayerStore.Instance.AddDirectSellingItemToTable("magnifier", isOwend: true);
+                PlayerStore.Instance.AddDirectSellingItemToTable("cert1", isOwend: true);
                 // Unlike the first visit, this path leaves appraisalIntroducedDay as it was. Only
                 // the first board member records the join day.
                 PlayerStore.Instance.isAppraisalIntroduced = true;
@@ -1155,8 +1155,8 @@ public class StoreClientListStory
                 // Two bottles that both show as base water. Only the first is built by
                 // AccurateBaseWater, so a buyer who accepts only base-water display will take
                 // either one.
-                PlayerStore.Instance.AddDirectSellingItemToTable(WaterPremadeHelper.AccurateBaseWater("bottled_water"), showIntel: false, bypassIntel: false, bypassDisable: false, citationHoursOwed: 0);
-                PlayerStore.Instance.AddDirectSellingItemToTable(WaterPremadeHelper.GhostWaterAsBaseWater("bottled_water"), showIntel: false, bypassIntel: false, bypassDisable: false, citationHoursOwed: 0);
+                PlayerStore.Instance.AddDirectSellingItemToTable(WaterPremadeHelper.AccurateBaseWater("bottled_water"), isOwend: false);
+                PlayerStore.Instance.AddDirectSellingItemToTable(WaterPremadeHelper.GhostWaterAsBaseWater("bottled_water"), isOwend: false);
             });
 
         client.AddBasicDialog();
@@ -1635,16 +1635,16 @@ public class StoreClientListStory
             .NextDialogue().SetText(client.displayName, LocHelper.GetLocalizedDialogue("dialog_inventor_accept_2"))
             .SetEndAction(() =>
             {
-                PlayerStore.Instance.AddDirectSellingItemToTable(PreBuiltItemHelper.EnergyCredit(50), showIntel: true, bypassIntel: false, bypassDisable: false, citationHoursOwed: 0);
+                PlayerStore.Instance.AddDirectSellingItemToTable(PreBuiltItemHelper.EnergyCredit(50), isOwend: true);
 
 
                 // The smelting extras only come with the furnace. If the player passed on it, just
                 // the energy credit is given.
                 if (PlayerStore.Instance.IsPlayerOwnThisItem("furnace"))
                 {
-                    PlayerStore.Instance.AddDirectSellingItemToTable("ingot_book", showIntel: true, bypassIntel: false, bypassDisable: false, citationHoursOwed: 0);
-                    PlayerStore.Instance.AddDirectSellingItemToTable("flux_agent", showIntel: true, bypassIntel: false, bypassDisable: false, citationHoursOwed: 0);
-                    PlayerStore.Instance.AddDirectSellingItemToTable("flux_agent", showIntel: true, bypassIntel: false, bypassDisable: false, citationHoursOwed: 0);
+                    PlayerStore.Instance.AddDirectSellingItemToTable("ingot_book", isOwend: true);
+                    PlayerStore.Instance.AddDirectSellingItemToTable("flux_agent", isOwend: true);
+                    PlayerStore.Instance.AddDirectSellingItemToTable("flux_agent", isOwend: true);
                 }
 
             })
@@ -1654,7 +1654,7 @@ public class StoreClientListStory
             .NextDialogue().SetText(client.displayName, LocHelper.GetLocalizedDialogue("dialog_inventor_accept_6"))
             .SetEndAction(() =>
             {
-                PlayerStore.Instance.DismissCurrentClient(giveGift: false, showNotif: true, waitOnDone: true);
+                PlayerStore.Instance.DismissCurrentClient(false, true, true);
             });
 
         return client;
@@ -1684,10 +1684,10 @@ public class StoreClientListStory
                 // Each module is spawned fresh when the first line ends, so every visit hands over
                 // three new items.
                 PlayerStore.Instance.AddDirectSellingItemToTable(ItemSpawner.Spawn("system_module_performance"),
-                    showIntel: false, bypassIntel: false, bypassDisable: false, citationHoursOwed: 0);
+                    isOwend: false);
                 PlayerStore.Instance.AddDirectSellingItemToTable(ItemSpawner.Spawn("system_module_efficiancy"),
-                    showIntel: false, bypassIntel: false, bypassDisable: false, citationHoursOwed: 0);
-                PlayerStore.Instance.AddDirectSellingItemToTable(ItemSpawner.Spawn("system_module_quality"), showIntel: false, bypassIntel: false, bypassDisable: false, citationHoursOwed: 0);
+                    isOwend: false);
+                PlayerStore.Instance.AddDirectSellingItemToTable(ItemSpawner.Spawn("system_module_quality"), isOwend: false);
             })
             .NextDialogue().SetText(client.displayName, LocHelper.GetLocalizedDialogue("dialog_inventor_module_2"))
             .NextDialogue().SetText(client.displayName, LocHelper.GetLocalizedDialogue("dialog_inventor_module_3"))
@@ -1740,7 +1740,7 @@ public class StoreClientListStory
             .NextDialogue().SetText(client.displayName, LocHelper.GetLocalizedDialogue("dialog_inventor_module_accept_4"))
             .SetEndAction(() =>
             {
-                PlayerStore.Instance.DismissCurrentClient(giveGift: false, showNotif: true, waitOnDone: true);
+                PlayerStore.Instance.DismissCurrentClient(false, true, true);
             });
 
         return client;
@@ -1773,7 +1773,7 @@ public class StoreClientListStory
             .NextDialogue().SetText(client.displayName, LocHelper.GetLocalizedDialogue("dialog_mentor_sec_8"))
             .SetEndAction(() =>
             {
-                PlayerStore.Instance.DismissCurrentClient(giveGift: false, showNotif: true, waitOnDone: true);
+                PlayerStore.Instance.DismissCurrentClient(false, true, true);
             });
 
         return client;
@@ -1802,7 +1802,7 @@ public class StoreClientListStory
             .NextDialogue().SetText(client.displayName, LocHelper.GetLocalizedDialogue("dialog_mentor_permit_10"))
             .SetEndAction(() =>
             {
-                PlayerStore.Instance.DismissCurrentClient(giveGift: false, showNotif: true, waitOnDone: true);
+                PlayerStore.Instance.DismissCurrentClient(false, true, true);
             });
 
         return client;
@@ -1836,7 +1836,7 @@ public class StoreClientListStory
                 // dismissal, so it leaves through the normal sale flow.
                 PlayerStore.Instance.isBrokenMachineIntroduced = true;
 
-                PlayerStore.Instance.AddDirectSellingItemToTable("ruined_machine_small", showIntel: false, bypassIntel: false, bypassDisable: false, citationHoursOwed: 0);
+                PlayerStore.Instance.AddDirectSellingItemToTable("ruined_machine_small", isOwend: false);
             });
 
         client.CompleteClientCreation();
@@ -1886,7 +1886,7 @@ public class StoreClientListStory
                 // The negotiation UI is closed before dismissal, so it is not left open once the
                 // mentor has gone.
                 NegociationUIManager.Instance.CloseUI();
-                PlayerStore.Instance.DismissCurrentClient(giveGift: false, showNotif: true, waitOnDone: true);
+                PlayerStore.Instance.DismissCurrentClient(false, true, true);
             });
 
         return client;

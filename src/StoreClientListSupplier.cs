@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Helper;
 
 /// <summary>
 /// This is a static factory for visiting traders. Each Create method returns a new StoreClient

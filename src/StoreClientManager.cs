@@ -1081,10 +1081,10 @@ public class StoreClientManager
 		{
 			int num = storeClientData.liNextVisit;
 			storeClientData.liNextVisitDay = -1;
-			// liNextVisitDay is cleared before the wanted check. If wanted6 is currently wanted,
+			// liNextVisitDay is cleared before the wanted check. If wanted6 has been captured,
 			// this visit is dropped, not postponed. A visit value of 2 means the finale and any
 			// other value the supply run.
-			if (!(PlayerStore.Instance.wantedStatus.TryGetValue("wanted6", out var value) && value == (int)StoreClientListWanted.WantedStatus.WANTED))
+			if (!(PlayerStore.Instance.wantedStatus.TryGetValue("wanted6", out var value) && value == (int)ArrestStatus.Captured))
 			{
 				AddClient((num == 2) ? StoreClientListWanted.CreateWanted6Finale() : StoreClientListWanted.CreateWanted6Supply());
 			}
@@ -2363,7 +2363,7 @@ public class StoreClientManager
 			{
 				AddClient(StoreClientListSpec.CreateHirelingClientReturn(hireling));
 			}
-			else if (hireling.status == Hireling.HirelingStatus.Ready)
+			else if (hireling.status == Hireling.HirelingStatus.Available)
 			{
 				hireling.Rest();
 				AddClient(StoreClientListSpec.CreateHirelingClient(hireling));

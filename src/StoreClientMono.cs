@@ -329,7 +329,7 @@ public class StoreClientMono : MonoBehaviour, IClickable
         {
             idleDecisionClient = client;
             bool isAug = client != null && client.isAug;
-            if (client != null && client.augIdleTell != StoreClient.AugIdleTell.None)
+            if (client != null && client.augIdleTell != StoreClient.AugIdleTell.Default)
             {
                 // An explicit tell on the client overrides the random rolls.
                 idleSuppressed = client.augIdleTell == StoreClient.AugIdleTell.Freeze;

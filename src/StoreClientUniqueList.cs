@@ -394,15 +394,15 @@ public class StoreClientUniqueList {
 			.SetText(storeClient.displayName, LocHelper.GetLocalizedDialogue("dialog_georgio3_3"))
 			.SetEndAction(delegate {
 				// Nine items in all, each flagged as created.
-				PlayerStore.Instance.AddDirectSellingItemToTable("birth_control_pill", createdItem: true);
-				PlayerStore.Instance.AddDirectSellingItemToTable("birth_control_pill", createdItem: true);
-				PlayerStore.Instance.AddDirectSellingItemToTable("birth_control_pill", createdItem: true);
-				PlayerStore.Instance.AddDirectSellingItemToTable("box_tampon", createdItem: true);
-				PlayerStore.Instance.AddDirectSellingItemToTable("shampoo", createdItem: true);
-				PlayerStore.Instance.AddDirectSellingItemToTable("toilet_paper", createdItem: true);
-				PlayerStore.Instance.AddDirectSellingItemToTable("toilet_paper", createdItem: true);
-				PlayerStore.Instance.AddDirectSellingItemToTable("toilet_paper", createdItem: true);
-				PlayerStore.Instance.AddDirectSellingItemToTable("toothpaste", createdItem: true);
+				PlayerStore.Instance.AddDirectSellingItemToTable("birth_control_pill", isOwend: true);
+				PlayerStore.Instance.AddDirectSellingItemToTable("birth_control_pill", isOwend: true);
+				PlayerStore.Instance.AddDirectSellingItemToTable("birth_control_pill", isOwend: true);
+				PlayerStore.Instance.AddDirectSellingItemToTable("box_tampon", isOwend: true);
+				PlayerStore.Instance.AddDirectSellingItemToTable("shampoo", isOwend: true);
+				PlayerStore.Instance.AddDirectSellingItemToTable("toilet_paper", isOwend: true);
+				PlayerStore.Instance.AddDirectSellingItemToTable("toilet_paper", isOwend: true);
+				PlayerStore.Instance.AddDirectSellingItemToTable("toilet_paper", isOwend: true);
+				PlayerStore.Instance.AddDirectSellingItemToTable("toothpaste", isOwend: true);
 			})
 			.NextDialogue()
 			.SetText("PLAYER", LocHelper.GetLocalizedDialogue("dialog_georgio3_player_1"))
@@ -455,7 +455,7 @@ public class StoreClientUniqueList {
 			.NextDialogue()
 			.SetText(storeClient.displayName, LocHelper.GetLocalizedDialogue("dialog_georgio4_4"))
 			.SetEndAction(delegate {
-				PlayerStore.Instance.AddDirectSellingItemToTable(PreBuiltItemHelper.LootCrateEvidence(), createdItem: true);
+				PlayerStore.Instance.AddDirectSellingItemToTable(PreBuiltItemHelper.LootCrateEvidence(), isOwend: true);
 			})
 			.NextDialogue()
 			.SetText("PLAYER", LocHelper.GetLocalizedDialogue("dialog_georgio4_player_1"))
@@ -512,7 +512,7 @@ public class StoreClientUniqueList {
 			.SetEndAction(delegate {
 				// The potion is placed and the client leaves in one end action, so this visit has
 				// no deal step.
-				PlayerStore.Instance.AddDirectSellingItemToTableMiddle(DirectoryMaster.Item("liquid_luck"), createdItem: true);
+				PlayerStore.Instance.AddDirectSellingItemToTableMiddle(DirectoryMaster.Item("liquid_luck"), isOwend: true);
 				DialogUIManager.Instance.CurrentClientLeave();
 			});
 		//On arrest dialogue
@@ -695,9 +695,9 @@ public class StoreClientUniqueList {
 							RunStats.OnGeorgioLoan(value25);
 							// The day the loan was made is kept alongside the amount.
 							PlayerStore.Instance.dayWhenLoanOfferedGeorgio = StoreStation.Instance.dayCounter;
-							PlayerStore.Instance.AddDirectSellingItemToTableMiddle(DirectoryMaster.Item("scav_token"), createdItem: true);
+							PlayerStore.Instance.AddDirectSellingItemToTableMiddle(DirectoryMaster.Item("scav_token"), isOwend: true);
 							// The IOU note shows the exact amount lent.
-							PlayerStore.Instance.AddDirectSellingItemToTableMiddle(CreateGeorgioIouNote(value25), createdItem: true);
+							PlayerStore.Instance.AddDirectSellingItemToTableMiddle(CreateGeorgioIouNote(value25), isOwend: true);
 						})
 						.NextDialogue()
 						.SetText(storeClient.displayName, LocHelper.GetLocalizedDialogue("dialog_georgio_loan_promise_1"))
@@ -724,8 +724,8 @@ public class StoreClientUniqueList {
 							PlayerStore.Instance.loanOfferedToGeorgio = value50;
 							RunStats.OnGeorgioLoan(value50);
 							PlayerStore.Instance.dayWhenLoanOfferedGeorgio = StoreStation.Instance.dayCounter;
-							PlayerStore.Instance.AddDirectSellingItemToTableMiddle(DirectoryMaster.Item("scav_token"), createdItem: true);
-							PlayerStore.Instance.AddDirectSellingItemToTableMiddle(CreateGeorgioIouNote(value50), createdItem: true);
+							PlayerStore.Instance.AddDirectSellingItemToTableMiddle(DirectoryMaster.Item("scav_token"), isOwend: true);
+							PlayerStore.Instance.AddDirectSellingItemToTableMiddle(CreateGeorgioIouNote(value50), isOwend: true);
 						})
 						.NextDialogue()
 						.SetText(storeClient.displayName, LocHelper.GetLocalizedDialogue("dialog_georgio_loan_promise_1"))
@@ -864,7 +864,7 @@ public class StoreClientUniqueList {
 		int count = 0;
 		// Items in the market-over area are left out. An item that is both an access card and a
 		// supply crate counts once, since the two tests are joined with ||.
-		foreach (GameItem item in EmporiumEntry.Instance.GetAllOwnedItems(inMarketOver: false)) {
+		foreach (GameItem item in EmporiumEntry.Instance.GetAllOwnedItems(includeAfterhour: false)) {
 			if (item.IsGameItemType("ACCESS_CARD") || item.IsGameItemType("SUPPLY_CRATE")) {
 				count++;
 			}
@@ -1223,7 +1223,7 @@ public class StoreClientUniqueList {
 			.NextDialogue()
 			.SetText(storeClient.displayName, LocHelper.GetLocalizedDialogue("dialog_evidence_seller_2"))
 			.SetEndAction(delegate {
-				PlayerStore.Instance.AddDirectSellingItemToTable(PreBuiltItemHelper.LootCrateEvidence(), createdItem: true);
+				PlayerStore.Instance.AddDirectSellingItemToTable(PreBuiltItemHelper.LootCrateEvidence(), isOwend: true);
 			})
 			;
 		storeClient.CompleteClientCreation();
@@ -2178,7 +2178,7 @@ public class StoreClientUniqueList {
 			isGiven = true;
 			// The perfume is given as second hand.
 			GameItem perfume = ItemFeatureHelper.SetSecondHand(DirectoryMaster.Item("self_refilling_neuroactive_perfume"));
-			PlayerStore.Instance.AddDirectSellingItemToTableMiddle(perfume, createdItem: true);
+			PlayerStore.Instance.AddDirectSellingItemToTableMiddle(perfume, isOwend: true);
 		};
 		if (!isLeaked) {
 			storeClient.spriteName = ELEANOR_SCAV_SPRITE;
@@ -3410,7 +3410,7 @@ public class StoreClientUniqueList {
 			.SetText(storeClient.displayName, LocHelper.GetLocalizedDialogue("dialog_sawyer_cheng_8"))
 			.SetEndAction(delegate {
 				// A forced dismissal with no further dialogue ends the visit after his last line.
-				PlayerStore.Instance.DismissCurrentClient(missedCall: false, forceDismiss: true, bypassDialogue: true);
+				PlayerStore.Instance.DismissCurrentClient(false, true, true);
 			})
 			;
 		storeClient.AddBasicDialog();
@@ -3497,7 +3497,7 @@ public class StoreClientUniqueList {
 			.SetEndAction(delegate {
 				// The token is placed before the forced dismissal ends the visit.
 				PlayerStore.Instance.AddDirectSellingItemToTable(ItemSpawner.Spawn("scav_token"), true);
-				PlayerStore.Instance.DismissCurrentClient(missedCall: false, forceDismiss: true, bypassDialogue: true);
+				PlayerStore.Instance.DismissCurrentClient(false, true, true);
 			})
 			;
 		return storeClient;

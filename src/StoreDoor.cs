@@ -15,7 +15,7 @@ public class StoreDoor : TooltipInterface, IClickable
             return LocHelper.GetLocalizedInteractable("door_wounded");
         }
 
-        if (PlayerStore.Instance.storeState == PlayerStore.StoreState.NIGHT && PlayerStore.Instance.visitLeftTonight == 0)
+        if (PlayerStore.Instance.storeState == PlayerStore.StoreState.CLOSED && PlayerStore.Instance.visitLeftTonight == 0)
         {
             return LocHelper.GetLocalizedInteractable("door_too_late");
         }
@@ -38,7 +38,7 @@ public class StoreDoor : TooltipInterface, IClickable
         }
         else
         {
-            if (PlayerStore.Instance.storeState != PlayerStore.StoreState.NIGHT)
+            if (PlayerStore.Instance.storeState != PlayerStore.StoreState.CLOSED)
             {
                 return LocHelper.GetLocalizedInteractable("door_day_not_over");;
             }
@@ -74,7 +74,7 @@ public class StoreDoor : TooltipInterface, IClickable
             && !StoreStation.Instance.storeEventManager.IsEventActive("crackdown")
             && !StartingPerkContent.IsAgoraphobiaResting()
             && PlayerStore.Instance.isAfterhoursIntroduced
-            && PlayerStore.Instance.storeState == PlayerStore.StoreState.NIGHT
+            && PlayerStore.Instance.storeState == PlayerStore.StoreState.CLOSED
             && PlayerStore.Instance.visitLeftTonight > 0)
         {
             Clicked();

@@ -381,7 +381,9 @@ public class StoreEventManager
     /// day is a lead time relative to today; startDay stores it as an absolute day. The cooldown
     /// covers the lead time too: lead 3, duration 2, cooldown 10 sets 15.
     /// </summary>
-    public void QueueFuturEvent(StoreEvent storeEvent, int day, bool IsKnown)
+    /// <param name="day">days from today; by default the event starts tomorrow</param>
+    /// <param name="IsKnown">whether the calendar lists the event before it starts; by default it comes unannounced</param>
+    public void QueueFuturEvent(StoreEvent storeEvent, int day = 1, bool IsKnown = false)
     {
         storeEvent.totalDuration = storeEvent.duration;
         storeEvent.startDay = StoreStation.Instance.dayCounter + day;

@@ -41,6 +41,7 @@ public class StorePhoneClient
         Introduction, // client is Red Imp Rep, shows the first mixing zine
         Regular, // regular call dialog
         Cooldown,
+        DoesntReach, // dialling gives the no-such-number answer
     }
 
     // display name

@@ -279,7 +279,7 @@ public class StoreShutterButton : TooltipInterface, IClickable, IPointerEnterHan
             StoreUIManager.Instance.HideClient();
             // The leaving animation plays only when the player is in the store.
             bool wasInStore = PlayerStore.Instance.playerLocation == PlayerStore.PlayerLocation.IN_STORE;
-            PlayerStore.Instance.DismissCurrentClient(closeStore: false, triggerDialogs: true, animate: wasInStore);
+            PlayerStore.Instance.DismissCurrentClient(false, true, true, animate: wasInStore);
         }));
         // Plays the closed sound at 2.55 s, just before the 2.75 s travel ends.
         StartCoroutine(MetaHelper.WaitAndDo(duration - 0.2f, () =>

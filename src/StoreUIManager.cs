@@ -275,7 +275,7 @@ public class StoreUIManager : MonoBehaviour
     // ctrl+Q on the store floor: trash the hovered free-standing item without grabbing it.
     void TryTrashHoveredItem()
     {
-        if (PlayerStore.Instance.playerLocation != PlayerLocation.Store)
+        if (PlayerStore.Instance.playerLocation != PlayerStore.PlayerLocation.IN_STORE)
         {
             return;
         }
@@ -737,7 +737,7 @@ public class StoreUIManager : MonoBehaviour
         }
     }
 
-    public void OnClientStartLeaving(bool right = false)
+    public void OnClientStartLeaving(bool right = false, bool animate = true)
     {
         Debug.Log("Leaving");
         // the flag goes up only if the client actually arrived
@@ -759,7 +759,8 @@ public class StoreUIManager : MonoBehaviour
         {
             ExitShootingMode();
         }
-        QueueClientLeaveAnimation(right);
+        // Without the animation (the player is away from the store) the client just goes.
+        if (animate) QueueClientLeaveAnimation(right);
     }
 
     public void DisplayClient()

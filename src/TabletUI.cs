@@ -90,7 +90,7 @@ public static class TabletUI
     // A localization-aware label. It is built inactive and only switched on once the
     // localization components have been added and configured.
     public static TextMeshProUGUI NewText(TabletSkin skin, Transform parent, string name, float x, float y, float width, float height,
-        FontLoader.FontRole role, float size, Color color, TextAlignmentOptions alignment, bool wrap = false)
+        FontLoader.FontRole role, float size, Color color, TextAlignmentOptions alignment = TextAlignmentOptions.Left, bool wrap = false)
     {
         GameObject gameObject = new GameObject(name, new Type[] { typeof(RectTransform) });
         // Components added to an inactive object do not run Awake or OnEnable until it is
@@ -389,7 +389,7 @@ public static class TabletUI
     }
 
     // A section heading above a list: an ink plate with centred text and an optional info icon.
-    public static RectTransform SubHeader(TabletSkin skin, Transform content, string text, float height,
+    public static RectTransform SubHeader(TabletSkin skin, Transform content, string text, float height = 30f,
         Sprite icon = null, Func<string> tooltip = null, Color? textColor = null)
     {
         RectTransform root = RowRoot(content, "SubHeader", height);
@@ -453,7 +453,8 @@ public static class TabletUI
         }
     }
 
-    public static FooterRow FooterLine(TabletSkin skin, Transform footer, float y, string label, string value,
+    // The value may be left empty and written later through the returned row.
+    public static FooterRow FooterLine(TabletSkin skin, Transform footer, float y, string label, string value = "",
         Color? color = null)
     {
         Color colour = color ?? TabletStyle.INK;

@@ -27,11 +27,12 @@ public class TagElement : PixelElement
     public TreeNodeRender inner => handler;
     public int maxCharWidth { get; private set; }
 
-    public TagElement(int fixedWidth = -1, bool hasRaycast = true)
+    /// <param name="contextName">names the element's node; null keeps the generic "Element"</param>
+    public TagElement(int fixedWidth = -1, bool hasRaycast = true, string contextName = null)
     {
         maxCharWidth = 10000;
         this.fixedWidth = fixedWidth;
-        handler = TreeNodeRender.Instantiate(this, "Element");
+        handler = TreeNodeRender.Instantiate(this, contextName ?? "Element");
         background = TreeNodeRender.Instantiate().SetParent(handler);
         textBackgroundNode = TreeNodeRender.InstantiateText().SetParent(background);
         textNode = TreeNodeRender.InstantiateText().SetParent(background);
@@ -163,6 +164,18 @@ public class TagElement : PixelElement
         textNode.text.enableWordWrapping = false;
         textNode.text.color = RenderHandler.GetColorFromPalette(color);
         maxCharWidth = maxWidth;
+        ResizePixels(widthPixels, heightPixels);
+        return this;
+    }
+
+    /// <summary>
+    /// Sets the text as the given content type: a Response label is shown in upper-case bold.
+    /// </summary>
+    public TagElement SetText(string text, ContentType contentType, RenderHandler.ColorPalette colorPalette = RenderHandler.ColorPalette.VeryLightRed)
+    {
+        SetText(text, 10000, colorPalette);
+        textNode.text.fontStyle = contentType == ContentType.Response ? FontStyles.Bold | FontStyles.UpperCase : FontStyles.Normal;
+        // The style changes the text's width, so the size is measured again.
         ResizePixels(widthPixels, heightPixels);
         return this;
     }

@@ -1,4 +1,3 @@
-using Pixelplacement;
 using UnityEngine;
 
 /// <summary>

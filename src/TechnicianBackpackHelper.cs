@@ -189,7 +189,7 @@ public class TechnicianBackpackHelper
         // value types are left unchanged.
         foreach (CombatAbilityEffect effect in system.effects)
         {
-            if (effect.valueType == CombatAbilityEffect.ValueType.single)
+            if (effect.valueType == CombatAbilityEffect.ValueType.standard)
             {
                 effect.value = effect.valueBase + totalEffectivenessAmount;
             }
@@ -296,16 +296,16 @@ public class TechnicianBackpackHelper
             int maxCapacitor = item.GetTagReadonly(MAX_CHARGE_INT).GetInt();
             int chargeRate = item.GetTagReadonly(CHARGE_RATE_INT).GetInt();
 
-            if (powerSwitch) { builder.AddLine("Switched On", bullet: true, color: RenderHandler.ColorPalette.LightCyan); } 
-            else { builder.AddLine("Switched Off", bullet: true, color: RenderHandler.ColorPalette.LightRed); }
-            builder.AddLine("Charge Speed: " + chargeRate.ToString() + "/Turn", bullet: true, color: RenderHandler.ColorPalette.LightCyan);
-            builder.AddLine(" ", bullet: true, color: RenderHandler.ColorPalette.None);
-            builder.AddLine("Internal Accumulateur:", bullet: true, color: RenderHandler.ColorPalette.LightCyan);
+            if (powerSwitch) { builder.AddLine("Switched On", ignoreEmpty: true, color: RenderHandler.ColorPalette.LightCyan); } 
+            else { builder.AddLine("Switched Off", ignoreEmpty: true, color: RenderHandler.ColorPalette.LightRed); }
+            builder.AddLine("Charge Speed: " + chargeRate.ToString() + "/Turn", ignoreEmpty: true, color: RenderHandler.ColorPalette.LightCyan);
+            builder.AddLine(" ", ignoreEmpty: true, color: RenderHandler.ColorPalette.None);
+            builder.AddLine("Internal Accumulateur:", ignoreEmpty: true, color: RenderHandler.ColorPalette.LightCyan);
             builder.AddProgressBar((float)currentPowerDraw / (float)maxCapacitor, 10, RenderHandler.ColorPalette.LightCyan, RenderHandler.ColorPalette.VeryDarkCyan, null, " ");
-            builder.AddLine("(" + currentPowerDraw.ToString() + "/" + ((float)maxCapacitor).ToString() + ")", bullet: true, color: RenderHandler.ColorPalette.LightCyan);
+            builder.AddLine("(" + currentPowerDraw.ToString() + "/" + ((float)maxCapacitor).ToString() + ")", ignoreEmpty: true, color: RenderHandler.ColorPalette.LightCyan);
 
             // The switch gates charging in the turn-end handler, so "off" is shown as a pause.
-            if (!powerSwitch) { builder.AddLine("Charging Paused", bullet: true, color: RenderHandler.ColorPalette.LightOrange); }
+            if (!powerSwitch) { builder.AddLine("Charging Paused", ignoreEmpty: true, color: RenderHandler.ColorPalette.LightOrange); }
         }
     }
 
@@ -318,17 +318,17 @@ public class TechnicianBackpackHelper
             int maxCapacityMod = item.GetTagReadonly(MAX_CHARGE_MODIFIER_INT).GetInt();
 
             // Modifiers equal to 0 are left out of the tooltip.
-            if (chargeRateMod != 0) { builder.AddLine("Charge Rate: " + MetaHelper.FormatTooltipInt(chargeRateMod) + "/Turn", bullet: true, color: RenderHandler.ColorPalette.LightCyan); }
-            if (maxCapacityMod != 0) { builder.AddLine("Capacitor Size: " + MetaHelper.FormatTooltipInt(maxCapacityMod), bullet: true, color: RenderHandler.ColorPalette.LightCyan); }
+            if (chargeRateMod != 0) { builder.AddLine("Charge Rate: " + MetaHelper.FormatTooltipInt(chargeRateMod) + "/Turn", ignoreEmpty: true, color: RenderHandler.ColorPalette.LightCyan); }
+            if (maxCapacityMod != 0) { builder.AddLine("Capacitor Size: " + MetaHelper.FormatTooltipInt(maxCapacityMod), ignoreEmpty: true, color: RenderHandler.ColorPalette.LightCyan); }
 
             if (item.IsTag(COMPLEXE_MODULE_ADJACENCY_TAG))
             {
                 int ecoMod = item.GetTagReadonly(COMPLEXE_MODULE_POWER_ECO_AMOUNT_INT).GetInt();
                 int effectivenessMod = item.GetTagReadonly(COMPLEXE_MODULE_EFFECTIVENESS_AMOUNT_INT).GetInt();
 
-                builder.AddLine("Adjacency Bonus:", bullet: true, color: RenderHandler.ColorPalette.LightCyan);
-                if (ecoMod != 0) { builder.AddLine("Power Use Modifier: " + MetaHelper.FormatTooltipInt(ecoMod) + "/Turn", bullet: true, color: RenderHandler.ColorPalette.LightCyan); }
-                if (effectivenessMod != 0) { builder.AddLine("Effectiveness Modifier: " + MetaHelper.FormatTooltipInt(effectivenessMod) + "/Turn", bullet: true, color: RenderHandler.ColorPalette.LightCyan); }
+                builder.AddLine("Adjacency Bonus:", ignoreEmpty: true, color: RenderHandler.ColorPalette.LightCyan);
+                if (ecoMod != 0) { builder.AddLine("Power Use Modifier: " + MetaHelper.FormatTooltipInt(ecoMod) + "/Turn", ignoreEmpty: true, color: RenderHandler.ColorPalette.LightCyan); }
+                if (effectivenessMod != 0) { builder.AddLine("Effectiveness Modifier: " + MetaHelper.FormatTooltipInt(effectivenessMod) + "/Turn", ignoreEmpty: true, color: RenderHandler.ColorPalette.LightCyan); }
             }
         }
     }
@@ -340,7 +340,7 @@ public class TechnicianBackpackHelper
             int powerUse = item.GetTagReadonly(POWER_USE_INT).GetInt();
             int maxCapacityMod = item.GetTagReadonly(MAX_CHARGE_MODIFIER_INT).GetInt();
 
-            if (powerUse != 0) { builder.AddLine("Power Use: " + powerUse.ToString(), bullet: true, color: RenderHandler.ColorPalette.LightCyan); }
+            if (powerUse != 0) { builder.AddLine("Power Use: " + powerUse.ToString(), ignoreEmpty: true, color: RenderHandler.ColorPalette.LightCyan); }
 
             GameItem equipment = GraphUtils.FindParentType<GameItem>(item, null, null);
             if (equipment != null)
@@ -351,11 +351,11 @@ public class TechnicianBackpackHelper
                     // a use would be attempted.
                     if(HasPowerToUseComplexeSystem(item, equipment))
                     {
-                        builder.AddLine("Ready.", bullet: true, color: RenderHandler.ColorPalette.LightCyan);
+                        builder.AddLine("Ready.", ignoreEmpty: true, color: RenderHandler.ColorPalette.LightCyan);
                     }
                     else
                     {
-                        builder.AddLine("Not Enough Power.", bullet: true, color: RenderHandler.ColorPalette.LightOrange);
+                        builder.AddLine("Not Enough Power.", ignoreEmpty: true, color: RenderHandler.ColorPalette.LightOrange);
                     }
                 }
             }

@@ -29,7 +29,7 @@ public class ToggleAppearanceHelper
         if (item.IsTag(TOGGLE_APPEARANCE_TAG))
         {
             builder.AddLine(LocHelper.GetLocalizedMechanic("mech_toggle_appearance_hint"),
-                bullet: true,
+                ignoreEmpty: true,
                 fancy: true,
                 color: RenderHandler.ColorPalette.LightGray);
         }

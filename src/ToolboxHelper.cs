@@ -215,14 +215,14 @@ public class ToolboxHelper
             return;
         int unlocked = ToolboxHelper.GetUnlockedSlots(item);
         builder.AddLine(LocHelper.GetLocalizedMechanic("mech_toolbox_tooltip_slots", unlocked, TOOLBOX_MAX_SLOTS),
-            newLine: true, color: RenderHandler.ColorPalette.LightCyan,
+            ignoreEmpty: true, color: RenderHandler.ColorPalette.LightCyan,
             isBold: false, isItalic: false, hasUnderline: false, hasStrikethrough: false,
             startBgColor: RenderHandler.ColorPalette.None, endBgColor: RenderHandler.ColorPalette.None, animateColor: RenderHandler.ColorPalette.None);
         // The upgrade hint appears only while the toolbox can still be upgraded.
         if (unlocked < TOOLBOX_MAX_SLOTS)
         {
             builder.AddLine(LocHelper.GetLocalizedMechanic("mech_toolbox_tooltip_upgrade"),
-                newLine: true, color: RenderHandler.ColorPalette.LightGray,
+                ignoreEmpty: true, color: RenderHandler.ColorPalette.LightGray,
                 isBold: false, isItalic: false, hasUnderline: false, hasStrikethrough: false,
                 startBgColor: RenderHandler.ColorPalette.None, endBgColor: RenderHandler.ColorPalette.None, animateColor: RenderHandler.ColorPalette.None);
         }

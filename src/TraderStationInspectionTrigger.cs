@@ -8,7 +8,6 @@ using TMPro;
 using UnityEngine.UI;
 using DG.Tweening;
 using Newtonsoft.Json;
-using static UILocalizationText;
 
 /// <summary>
 /// Customs inspection on arrival at a non-hostile station. Each choice ends by clearing

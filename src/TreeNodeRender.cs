@@ -169,6 +169,17 @@ public class TreeNodeRender : MonoBehaviour,
     }
 
     /// <summary>
+    /// Walks the logical parent chain and returns the nearest element or window that is a T.
+    /// </summary>
+    public T FindParentElement<T>() {
+        if (element is T found) return found;
+        if (window is T foundWindow) return foundWindow;
+
+        if (parent is null) return default;
+        return parent.FindParentElement<T>();
+    }
+
+    /// <summary>
     /// Any stops at the first callback that returns true, so that callback marks the event handled
     /// and later ones do not run. Click, move, up and down leave the double-click target in place.
     /// </summary>

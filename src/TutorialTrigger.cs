@@ -8,7 +8,6 @@ using TMPro;
 using UnityEngine.UI;
 using DG.Tweening;
 using Newtonsoft.Json;
-using static UILocalizationText;
 
 /// <summary>
 /// Opening event shown in the "tutorial_space" POI. It explains ship systems and crew needs.

@@ -531,7 +531,7 @@ public class VendingMachineHelper {
 		MachineryText cashLabel = new MachineryText(LocHelper.GetLocalizedMechanic("mech_vending_cash_label", 0), fontSize: 6, align: HorizontalAlignmentOptions.Center);
 		MachineryButton transferButton = new MachineryButton(LocHelper.GetLocalizedMechanic("mech_vending_btn_transfer"));
 
-		GridPixelElement controlGrid = new GridPixelElement(cols: 1, rows: 2, allowResize: true);
+		GridPixelElement controlGrid = new GridPixelElement(sizeX: 1, sizeY: 2, isHorCentered: true);
 		controlGrid.SetSpacing(0, 4);
 		controlGrid.Attach(cashLabel, 0, 0, width: 60, height: 10);
 		controlGrid.Attach(transferButton, 0, 1, width: 60, height: 5);

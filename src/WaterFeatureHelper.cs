@@ -309,9 +309,11 @@ public class WaterFeatureHelper
         return ItemConditionList.conditionWaterPurity[GetPurityArrayIndex(purity)];
     }
 
-    public static void UpdateWaterFeature(GameItem gameItem, bool isExpose)
+    /// <param name="exposeOrKeep">null keeps the container's current exposure, as after a pour</param>
+    public static void UpdateWaterFeature(GameItem gameItem, bool? exposeOrKeep = null)
     {
         ItemFeature feature = GetWaterFeature(gameItem);
+        bool isExpose = exposeOrKeep ?? feature.IsExposed();
         // The old label is read before an exposed update overwrites it, so the match test below
         // compares the label as it was against the actual purity.
         int fakePurity = feature.customIntValue1;

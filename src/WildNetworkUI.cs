@@ -1,6 +1,6 @@
 using System;
 using System.Collections.Generic;
-using FontLoader;
+using static FontLoader;
 using TMPro;
 using UnityEngine;
 using UnityEngine.UI;

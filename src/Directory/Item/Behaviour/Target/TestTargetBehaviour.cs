@@ -1,7 +1,3 @@
-using Directory.Item.Behaviour.Target;
-
-namespace Directory.Item.Behaviour.Target
-{
     public class TestTargetBehaviour : ItemTargetBehaviour
     {
         /// <summary>
@@ -29,4 +25,3 @@ namespace Directory.Item.Behaviour.Target
             return "Use " + source.GetDisplayName(false) + " to tickle " + target.GetDisplayName(false);
         }
     }
-}

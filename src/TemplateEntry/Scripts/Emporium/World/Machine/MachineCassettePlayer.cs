@@ -4,11 +4,9 @@ using System.Collections.Generic;
 using System.Runtime.CompilerServices;
 using System;
 using UnityEngine;
-using static TemplateEntry.Scripts.Emporium.World.Machine.MachineBlender;
+using static MachineBlender;
 using UnityEngine.Localization.Settings;
 
-namespace TemplateEntry.Scripts.Emporium.World.Machine
-{
     /// <summary>
     /// Player states kept in CASETTE_PLAYER_STATE_INT: 0 stopped, 1 playing, 2 paused. Every
     /// handler below branches on these three values.
@@ -418,4 +416,3 @@ namespace TemplateEntry.Scripts.Emporium.World.Machine
             );
         }
     } 
-}

@@ -4,8 +4,6 @@ using TMPro;
 using HarmonyLib;
 using UnityEngine.Localization;
 
-namespace TemplateEntry.Scripts.Emporium.World.Machine
-{
     public class MachineChemFinisher
     {
         public const string SELECTED_CHEM_ID_TAG = "SELECTED_CHEM_ID_TAG";
@@ -236,4 +234,3 @@ namespace TemplateEntry.Scripts.Emporium.World.Machine
             );
         }
     }
-}

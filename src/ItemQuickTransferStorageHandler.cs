@@ -4,9 +4,9 @@ using UnityEngine;
 /// <summary>
 /// Same flow as the showcase handler, but the destination is storage.
 /// </summary>
-public class ItemQuickTransferAltHandler1 : EmptyActionHandler
+public class ItemQuickTransferStorageHandler : EmptyActionHandler
 {
-	public static ItemQuickTransferAltHandler1 current;
+	public static ItemQuickTransferStorageHandler current;
 
 	[SerializeField]
 	public KeyCode key;

@@ -1,0 +1,58 @@
+// Stand-in for Unity Localization's table types (UnityEngine.Localization.Tables): TableReference,
+// TableEntryReference, StringTable and StringTableEntry.
+using System;
+using System.Collections.Generic;
+
+namespace UnityEngine.Localization.Tables
+{
+    public struct TableReference
+    {
+        public string TableCollectionName { get; private set; }
+        public bool IsEmpty => string.IsNullOrEmpty(TableCollectionName);
+
+        public static implicit operator TableReference(string tableCollectionName) =>
+            new TableReference { TableCollectionName = tableCollectionName };
+
+        internal void Validate()
+        {
+            if (IsEmpty) throw new ArgumentException("Empty Table Reference. Must contain a Guid or Table Collection Name");
+        }
+
+        public override string ToString() => "TableReference(" + TableCollectionName + ")";
+    }
+
+    public struct TableEntryReference
+    {
+        public string Key { get; private set; }
+        public bool IsEmpty => string.IsNullOrEmpty(Key);
+
+        public static implicit operator TableEntryReference(string key) => new TableEntryReference { Key = key };
+
+        internal void Validate()
+        {
+            if (IsEmpty) throw new ArgumentException("Empty Table Entry Reference. Must contain a Name or Key Id");
+        }
+
+        public override string ToString() => "TableEntryReference(" + Key + ")";
+    }
+
+    public class StringTableEntry
+    {
+        internal StringTableEntry(string key, string value) { Key = key; Value = value; }
+        public string Key { get; }
+        public string Value { get; set; }
+        public bool IsSmart { get; set; }
+    }
+
+    public class StringTable : ScriptableObject
+    {
+        readonly Dictionary<string, StringTableEntry> entries = new Dictionary<string, StringTableEntry>();
+
+        public string TableCollectionName { get; internal set; }
+        public LocaleIdentifier LocaleIdentifier { get; internal set; }
+        public ICollection<StringTableEntry> Values => entries.Values;
+
+        public StringTableEntry GetEntry(string key) =>
+            key != null && entries.TryGetValue(key, out StringTableEntry entry) ? entry : null;
+    }
+}

@@ -1,0 +1,10 @@
+// Stand-in for Unity.Mathematics' math class: the clamp and abs overloads that src calls.
+namespace Unity.Mathematics
+{
+    public static class math
+    {
+        public static int clamp(int x, int a, int b) => x < a ? a : (x > b ? b : x);
+        public static double clamp(double x, double a, double b) => x < a ? a : (x > b ? b : x);
+        public static int abs(int x) => x < 0 ? -x : x;
+    }
+}

@@ -1,0 +1,184 @@
+// Stand-in for UnityEngine.SceneManagement: Scene, SceneManager, LoadSceneMode. A scene is built by the builder the host
+// registered under its name and build index (EngineHost.RegisterScene); loading one destroys the old scene's objects
+// (not DontDestroyOnLoad ones) and raises the scene events.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using UnityEngine;
+
+namespace UnityEngine.SceneManagement
+{
+    public enum LoadSceneMode { Single = 0, Additive = 1 }
+    public enum UnloadSceneOptions { None = 0, UnloadAllEmbeddedSceneObjects = 1 }
+
+    public struct LoadSceneParameters
+    {
+        public LoadSceneMode loadSceneMode;
+        public LoadSceneParameters(LoadSceneMode mode) { loadSceneMode = mode; }
+    }
+
+    public struct Scene : IEquatable<Scene>
+    {
+        internal sealed class Info { public string name; public int buildIndex; public bool loaded; public string path; }
+        internal static readonly Dictionary<int, Info> infos = new Dictionary<int, Info>();
+        internal static int nextHandle = 1;
+        readonly int m_Handle;
+        internal Scene(int handle) { m_Handle = handle; }
+
+        internal static Scene Create(string name, int buildIndex)
+        {
+            int h = nextHandle++;
+            infos[h] = new Info { name = name, buildIndex = buildIndex, loaded = false, path = "Assets/Scenes/" + name + ".unity" };
+            return new Scene(h);
+        }
+        internal static Scene DontDestroyScene
+        {
+            get
+            {
+                if (!infos.ContainsKey(-1)) infos[-1] = new Info { name = "DontDestroyOnLoad", buildIndex = -1, loaded = true, path = "" };
+                return new Scene(-1);
+            }
+        }
+        internal Info info => infos.TryGetValue(m_Handle, out Info i) ? i : null;
+
+        public int handle => m_Handle;
+        public string name { get => info?.name; set { if (info != null) info.name = value; } }
+        public string path => info?.path ?? "";
+        public int buildIndex => info?.buildIndex ?? -1;
+        public bool isLoaded => info?.loaded ?? false;
+        public bool isDirty => false;
+        public bool isSubScene { get => false; set { } }
+        public int rootCount => GetRootGameObjects().Length;
+        public bool IsValid() => info != null;
+        public GameObject[] GetRootGameObjects() => Runtime.RootObjects(this).ToArray();
+        public void GetRootGameObjects(List<GameObject> rootGameObjects) { rootGameObjects.Clear(); rootGameObjects.AddRange(GetRootGameObjects()); }
+
+        public static bool operator ==(Scene a, Scene b) => a.m_Handle == b.m_Handle;
+        public static bool operator !=(Scene a, Scene b) => a.m_Handle != b.m_Handle;
+        public bool Equals(Scene o) => m_Handle == o.m_Handle;
+        public override bool Equals(object o) => o is Scene s && Equals(s);
+        public override int GetHashCode() => m_Handle;
+        public override string ToString() => name;
+    }
+
+    public static class SceneManager
+    {
+        public static event Action<Scene, LoadSceneMode> sceneLoaded;
+        public static event Action<Scene> sceneUnloaded;
+        public static event Action<Scene, Scene> activeSceneChanged;
+
+        internal static Scene activeScene;
+        static SceneManager() { Reset(); }
+        static readonly List<Scene> loaded = new List<Scene>();
+        static readonly List<(string name, int index, LoadSceneMode mode, AsyncOperation op)> pending = new List<(string, int, LoadSceneMode, AsyncOperation)>();
+
+        public static int sceneCount => loaded.Count;
+        public static int sceneCountInBuildSettings => EngineHost.SceneCount;
+        public static int loadedSceneCount => loaded.Count;
+
+        public static Scene GetActiveScene() => activeScene;
+        public static bool SetActiveScene(Scene scene)
+        {
+            if (!scene.isLoaded) return false;
+            Scene old = activeScene; activeScene = scene;
+            if (old != scene) activeSceneChanged?.Invoke(old, scene);
+            return true;
+        }
+        public static Scene GetSceneAt(int index) => loaded[index];
+        public static Scene GetSceneByName(string name) => loaded.FirstOrDefault(s => s.name == name);
+        public static Scene GetSceneByBuildIndex(int buildIndex) => loaded.FirstOrDefault(s => s.buildIndex == buildIndex);
+        public static Scene GetSceneByPath(string path) => loaded.FirstOrDefault(s => s.path == path);
+
+        public static void LoadScene(string sceneName) => LoadScene(sceneName, LoadSceneMode.Single);
+        public static void LoadScene(int sceneBuildIndex) => LoadScene(sceneBuildIndex, LoadSceneMode.Single);
+        public static void LoadScene(string sceneName, LoadSceneMode mode) => Request(sceneName, -1, mode, null);
+        public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode) => Request(null, sceneBuildIndex, mode, null);
+        public static Scene LoadScene(string sceneName, LoadSceneParameters p) { Request(sceneName, -1, p.loadSceneMode, null); return GetSceneByName(sceneName); }
+
+        public static AsyncOperation LoadSceneAsync(string sceneName) => LoadSceneAsync(sceneName, LoadSceneMode.Single);
+        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) => LoadSceneAsync(sceneBuildIndex, LoadSceneMode.Single);
+        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode) { var op = new AsyncOperation(); return Request(sceneName, -1, mode, op) ? op : null; }
+        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode) { var op = new AsyncOperation(); return Request(null, sceneBuildIndex, mode, op) ? op : null; }
+        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneParameters p) => LoadSceneAsync(sceneName, p.loadSceneMode);
+
+        public static AsyncOperation UnloadSceneAsync(string sceneName) => UnloadSceneAsync(GetSceneByName(sceneName));
+        public static AsyncOperation UnloadSceneAsync(int sceneBuildIndex) => UnloadSceneAsync(GetSceneByBuildIndex(sceneBuildIndex));
+        public static AsyncOperation UnloadSceneAsync(Scene scene)
+        {
+            if (!scene.isLoaded) return null;
+            Unload(scene);
+            var op = new AsyncOperation(); op.Complete(); return op;
+        }
+
+        public static void MoveGameObjectToScene(GameObject go, Scene scene)
+        {
+            if (go.transform.parent != null) throw new ArgumentException("Gameobject is not a root in a scene");
+            go.MoveToScene(scene);
+        }
+
+        /// <summary>Checks the scene exists, then loads it at once outside a frame, or at the end of the current frame
+        /// (as Unity does, code after LoadScene still runs in the old scene).</summary>
+        static bool Request(string name, int index, LoadSceneMode mode, AsyncOperation op)
+        {
+            if (!EngineHost.TryGetScene(name, index, out string n, out int i, out _))
+            {
+                Debug.LogError(name != null
+                    ? "Scene '" + name + "' couldn't be loaded because it has not been added to the build settings or the AssetBundle has not been loaded."
+                    : "Scene with build index: " + index + " couldn't be loaded because it has not been added to the build settings");
+                return false;
+            }
+            if (op != null) op.progressValue = 0.9f;
+            if (Runtime.InFrame) pending.Add((n, i, mode, op));
+            else { Load(n, i, mode); op?.Complete(); }
+            return true;
+        }
+
+        /// <summary>Loads the scenes requested during the frame (engine side, end of frame).</summary>
+        internal static void ProcessPending()
+        {
+            while (pending.Count > 0)
+            {
+                var p = pending[0]; pending.RemoveAt(0);
+                if (p.op != null && !p.op.allowSceneActivation) { pending.Add(p); return; }
+                Load(p.name, p.index, p.mode);
+                p.op?.Complete();
+            }
+        }
+
+        static void Unload(Scene s)
+        {
+            foreach (GameObject go in Runtime.RootObjects(s).ToArray()) Runtime.DestroyNow(go);
+            s.info.loaded = false;
+            loaded.Remove(s);
+            sceneUnloaded?.Invoke(s);
+        }
+
+        internal static void Load(string name, int index, LoadSceneMode mode)
+        {
+            EngineHost.TryGetScene(name, index, out string n, out int i, out Action build);
+            Scene old = activeScene;
+            if (mode == LoadSceneMode.Single)
+                foreach (Scene s in loaded.ToArray()) if (s.handle != -1) Unload(s);
+            Scene scene = Scene.Create(n, i);
+            loaded.Add(scene);
+            if (mode == LoadSceneMode.Single || !activeScene.IsValid()) activeScene = scene;
+            Scene prevForNew = activeScene;
+            activeScene = scene; // objects built now belong to the new scene
+            Runtime.BuildThenWake(() => build?.Invoke(), () => Runtime.RootObjects(scene));
+            if (mode == LoadSceneMode.Additive) activeScene = prevForNew;
+            scene.info.loaded = true;
+            Time.levelLoadTime = Time.timeAsDouble;
+            if (mode == LoadSceneMode.Single && old != scene) activeSceneChanged?.Invoke(old, scene);
+            sceneLoaded?.Invoke(scene, mode);
+        }
+
+        internal static void Reset()
+        {
+            sceneLoaded = null; sceneUnloaded = null; activeSceneChanged = null;
+            loaded.Clear(); pending.Clear(); Scene.infos.Clear(); Scene.nextHandle = 1;
+            activeScene = Scene.Create("Untitled", -1);
+            activeScene.info.loaded = true;
+            loaded.Add(activeScene);
+        }
+    }
+}

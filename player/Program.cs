@@ -1,8 +1,47 @@
-// The start: does the engine's part for the game (see README).
+// The start: does the engine's part for the game (see README). It sets the data folder, runs the start-up hooks,
+// registers the scene builders, loads the first scene and runs frames, reading the player's commands from standard
+// input (see Commands). The game's log goes to standard output.
+using System;
+using System.IO;
+using System.Reflection;
+using UnityEngine;
+
 public static class Program
 {
+    /// <summary>Frames run after the first scene loads, before the first command.</summary>
+    public const int BootFrames = 10;
+
     public static int Main(string[] args)
     {
+        string data = Environment.GetEnvironmentVariable("EMPORIUM_DATA");
+        string first = Scenes.Menu;
+        for (int i = 0; i < args.Length; i++)
+        {
+            if ((args[i] == "--data" || args[i] == "-d") && i + 1 < args.Length) data = args[++i];
+            else if (args[i] == "--scene" && i + 1 < args.Length) first = args[++i];
+            else if (!args[i].StartsWith("-")) data = args[i];
+        }
+        if (string.IsNullOrEmpty(data)) data = Path.Combine(Directory.GetCurrentDirectory(), "data");
+        Start(Path.GetFullPath(data), first);
+
+        string line;
+        while ((line = Console.In.ReadLine()) != null)
+        {
+            if (!Commands.Run(line, Console.Out)) break;
+        }
+        Console.Out.Flush();
         return 0;
+    }
+
+    /// <summary>Sets the data folder, registers the scenes, boots into the first scene and runs a few frames.</summary>
+    public static void Start(string dataPath, string firstScene = Scenes.Menu)
+    {
+        EngineHost.DataPath = dataPath;
+        // The hooks are looked up in the loaded assemblies: load the game's and the plugins' first.
+        Assembly.Load("Assembly-CSharp");
+        Assembly.Load("Assembly-CSharp-firstpass");
+        Scenes.RegisterAll();
+        EngineHost.Boot(firstScene);
+        EngineHost.Frames(BootFrames);
     }
 }

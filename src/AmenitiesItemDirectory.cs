@@ -686,9 +686,8 @@ public class AmenitiesItemDirectory : ItemDirectory
         inventory.mayInventoryAddItemFunc = (item, inv) => GeneralHelper.IsItemOwned(item) && item.IsTag(WATER_FILTER) && item.identifier != "uv_filter";
         inventory.SetBackgroundFadeSprite("Items/items_amenities", "water_filter", 0.5f, 0.5f);
 
-        // This is a liquid container that fills from the tap and the aqua tap but not from the
-        // showerhead, and shows its current amount.
-        WaterHelper.InitLiquidContainerItem(containerItem, 3000, 25, fillsWithTapWater: true, fillsWithAquaTap: true, fillsWithShowerhead: false, displayCurrentContentAmount: true, filterPriorityIfNotAuto: 4);
+        // This is a liquid container that passes what it pours through the filter it holds.
+        WaterHelper.InitLiquidContainerItem(containerItem, 3000, 25, isFilterContainer: true);
         AudioHelper.InitWaterFilter(containerItem);
         containerItem.EnableTag("CONTAINER_TOOLTIP_TAG");
         return containerItem;
@@ -756,8 +755,8 @@ public class AmenitiesItemDirectory : ItemDirectory
 
         InitNeuroactivePerfumeSpray(newItem);
 
-        // Five uses, refreshed at day end, and the item is deleted when its uses run out.
-        UseCountHelper.InitUseCountItem(newItem, 5, showUseCount: true, refreshOnDayEnd: true, delete: true, 0, 30);
+        // Five uses valued 30 each, and the item is deleted when its uses run out.
+        UseCountHelper.InitUseCountItem(newItem, 5, transferable: true, destroyOnEmpty: true, useAutoValue: true, 0, 30);
 
         return newItem;
     }
@@ -839,9 +838,9 @@ public class AmenitiesItemDirectory : ItemDirectory
         InitNeuroactivePerfumeSpray(newItem);
         newItem.EnableTag("IMPORTANT_TAG");
 
-        // Unlike NeuroactivePerfume, the uses do not reset at day end and the item is not deleted
+        // Unlike NeuroactivePerfume, the uses carry no value and the item is not deleted
         // when empty. InitAutoRefill restores it on the SELF_REFILLING_PERFUME_DAYS cycle instead.
-        UseCountHelper.InitUseCountItem(newItem, 5, showUseCount: true, refreshOnDayEnd: false, delete: false, 0, 0);
+        UseCountHelper.InitUseCountItem(newItem, 5, transferable: true, destroyOnEmpty: false, useAutoValue: false, 0, 0);
         UseCountHelper.InitAutoRefill(newItem, SELF_REFILLING_PERFUME_DAYS);
 
         return newItem;
@@ -910,7 +909,7 @@ public class AmenitiesItemDirectory : ItemDirectory
             AudioManager.Instance.Play2("perfume_spray");
         };
         // Same use-count setup as NeuroactivePerfume, differing only in the last argument.
-        UseCountHelper.InitUseCountItem(newItem, 5, showUseCount: true, refreshOnDayEnd: true, delete: true, 0, 40);
+        UseCountHelper.InitUseCountItem(newItem, 5, transferable: true, destroyOnEmpty: true, useAutoValue: true, 0, 40);
         return newItem;
     }
 }

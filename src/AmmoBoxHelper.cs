@@ -94,7 +94,7 @@ public class AmmoBoxHelper {
 		LockHelper.DisableChildBehindLock(item);
 		item.contentWindow.isLocked = false;
 		// Only owned ammunition may be put back into a reopened box.
-		item.contentWindow.child.mayInventoryAddItemFunc = (addedItem, parentInventory) => {
+		((GameInventory)item.contentWindow.child).mayInventoryAddItemFunc = (addedItem, parentInventory) => {
 			if (addedItem.IsGameItemType("AMMUNITION") && GeneralHelper.IsItemOwned(addedItem)) {
 				return true;
 			}

@@ -209,19 +209,19 @@ public class AnimalCage
 		MachineryButton blendButton = new MachineryButton(LocHelper.GetLocalizedMechanic("mech_ras_btn_blend"));
 		GridPixelElement gridPixelElement = new GridPixelElement(1, 2);
 		gridPixelElement.SetSpacing(0, 4);
-		gridPixelElement.Attach(new MachineryIntake(dispenserSlot, usePanelButtons: true, useMonoLine: true), 0, 0);
+		gridPixelElement.Attach(new MachineryIntake(dispenserSlot, vents: true, styleInventories: true), 0, 0);
 		gridPixelElement.Attach(blendButton, 0, 1);
 		GameSlotInventory slot = new GameSlotInventory();
 		slot.slotPriorityFunc = (Func<GameItem, GameInventory, SlotMarker, int>)((GameItem _, GameInventory _, SlotMarker _) => 2);
 		MachineryButton button = new MachineryButton(LocHelper.GetLocalizedMechanic("mech_auto_butcher_btn_butcher_now"));
 		GridPixelElement gridPixelElement2 = new GridPixelElement(1, 2);
 		gridPixelElement2.SetSpacing(0, 4);
-		gridPixelElement2.Attach(new MachineryIntake(slot, usePanelButtons: true, useMonoLine: true), 0, 0);
+		gridPixelElement2.Attach(new MachineryIntake(slot, vents: true, styleInventories: true), 0, 0);
 		gridPixelElement2.Attach(button, 0, 1);
 		// The getters below read body storages 0, 1 and 2 as the cage grid, dispenser element and
 		// butcher element. Keep these in step with the panel order (see COL_CAGE, COL_DISPENSER,
 		// COL_BUTCHER).
-		return (contentWindow: MachineHelper.CreateMachineryWindow(dynamic: true, new int[3] { 1, 0, 2 }, MachineHelper.Panel(LocHelper.GetLocalizedMechanic("husbandry_cage_inv_label"), gameGridInventory, "cage"), new MachineryPanel(LocHelper.GetLocalizedMechanic("mech_ras_label_dispenser"), gridPixelElement, "dispenser"), new MachineryPanel(LocHelper.GetLocalizedMechanic("mech_auto_butcher_label_slot"), gridPixelElement2, "butcher")), invCage: gameGridInventory, dispenserSlot, blendButton, butcherSlot: slot, butcherButton: button);
+		return (contentWindow: MachineHelper.CreateMachineryWindow(canMove: true, new int[3] { 1, 0, 2 }, MachineHelper.Panel(LocHelper.GetLocalizedMechanic("husbandry_cage_inv_label"), gameGridInventory, "cage"), new MachineryPanel(LocHelper.GetLocalizedMechanic("mech_ras_label_dispenser"), gridPixelElement, "dispenser"), new MachineryPanel(LocHelper.GetLocalizedMechanic("mech_auto_butcher_label_slot"), gridPixelElement2, "butcher")), invCage: gameGridInventory, dispenserSlot, blendButton, butcherSlot: slot, butcherButton: button);
 	}
 
 	public static GameGridInventory GetCageInventory(GameItem cage)

@@ -31,7 +31,7 @@ public static class AppraisalItemsWindow
 		// Reopening while the window is alive keeps its dragged position instead of re-centering.
 		UnityEngine.Vector2? position = ((window != null && window.IsAlive) ? new UnityEngine.Vector2?(window.Rect.anchoredPosition) : ((UnityEngine.Vector2?)null));
 		CustomUIBuilder customUIBuilder = CustomUIManager.Instance.CreateWindow("appraisal_items", LocHelper.GetLocalizedUI("ui_appraisal_items_title")).SetSize(420f, 300f).SetDraggable(draggable: true)
-			.SetCloseOnEscape(enabled: true);
+			.SetCloseOnEscape(value: true);
 		customUIBuilder.AddLabel(LocHelper.GetLocalizedUI("ui_appraisal_items_intro"));
 		customUIBuilder.BeginScroll(170f);
 		int rank = AppraisalRankHelper.GetRank();

@@ -380,7 +380,7 @@ public static class AppraisalRankHelper
 	public static GameItem CreateCertificate(int rank)
 	{
 		GameItem gameItem = DirectoryMaster.Item(GetRankData(rank).certificateId);
-		GeneralHelper.SetItemOwned(gameItem, owned: true);
+		GeneralHelper.SetItemOwned(gameItem, own: true);
 		return gameItem;
 	}
 

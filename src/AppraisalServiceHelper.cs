@@ -51,7 +51,7 @@ public class AppraisalServiceHelper
 		string text = SetString(num, baseFee, feePercent, GetQualityName(precision), "", value, correctValue);
 		PlayerStore.Instance.playerCash += num + baseFee;
 		NegociationUIManager.Instance.audioSourceCashRegister.Play();
-		PlayerStore.Instance.AddDirectSellingItemToTable(PreBuiltItemHelper.CreatePaperWithText(text, LocHelper.GetLocalizedMechanic("appraisal_slip_name")), addInventory: true, addForSale: false, destroyGameItem: false);
+		PlayerStore.Instance.AddDirectSellingItemToTable(PreBuiltItemHelper.CreatePaperWithText(text, LocHelper.GetLocalizedMechanic("appraisal_slip_name")), isOwend: true);
 	}
 
 	private static string GetQualityName(int precision)
@@ -226,7 +226,7 @@ public class AppraisalServiceHelper
 		Dialogue dialogue = GetAcceptEstimateDialog(gameItem, value);
 		AppraisalRankHelper.OnEstimateAccepted(estimatePrecision);
 		gameItem.Destroy();
-		if ((bool)PlayerStore.Instance.currentClientInstance && EmporiumEntry.Instance.GetAllNonOwendItemCount() == 0)
+		if (PlayerStore.Instance.currentClientInstance != null && EmporiumEntry.Instance.GetAllNonOwendItemCount() == 0)
 		{
 			StoreClient storeClient3 = PlayerStore.Instance.currentClientInstance.GetClientBlueprint();
 			storeClient3.CompleteBusiness();

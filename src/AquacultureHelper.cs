@@ -605,7 +605,7 @@ public class AquacultureHelper
         item.SetSpriteAndShape(atlas, sprite);
         // The new sprite is kept only if the item's slot still accepts its shape. Otherwise the
         // old atlas and sprite are restored.
-        if (item.parentInventory == null || item.parentInventory.CheckInventorySlotStillValid(item))
+        if (item.parentInventory == null || item.CheckValidShapeState())
         {
             return true;
         }
@@ -621,7 +621,7 @@ public class AquacultureHelper
         item.EnableTag("FISH_BELLY_UP_TAG");
         // Flip plus a half turn (orientation + 2 out of 4).
         GridShapeBuilder shape = new GridShapeBuilder(item.modifiedShape).SetFlipped(!item.modifiedShape.flipped).SetOrientation((item.modifiedShape.orientation + 2) % 4);
-        if (item.parentInventory != null && !item.parentInventory.CheckInventorySlotStillValid(item, shape))
+        if (item.parentInventory != null && !item.parentInventory.CheckInventorySlotStillValid(item, shape, item.modifiedState))
         {
             return;
         }

@@ -674,7 +674,7 @@ public static class AudioHelper
         item.soundContainerClose = PLASTIC_VIAL_CLOSE;
     }
 
-    public static void InitScanner(GameItem item)
+    public static void InitScanner(this GameItem item)
     {
         item.soundDragStart = SCANNER_DRAG;
         item.soundDragEnd = SCANNER_DROP;
@@ -693,7 +693,7 @@ public static class AudioHelper
         item.soundDragEnd = CASSETTE_DROP;
     }
 
-    public static void InitTinyItem(GameItem item)
+    public static void InitTinyItem(this GameItem item)
     {
         item.soundDragStart = TINY_ITEM_DRAG;
         item.soundDragEnd = TINY_ITEM_DROP;
@@ -725,7 +725,7 @@ public static class AudioHelper
         item.soundDragEnd = SMALL_MODULE_DROP;
     }
 
-    public static void InitLeafy(GameItem item)
+    public static void InitLeafy(this GameItem item)
     {
         item.soundDragStart = LEAFY_DRAG;
         item.soundDragEnd = LEAFY_DROP;

@@ -11,7 +11,7 @@ public class AugScanner
 	public static (PixelWindow contentWindow, GameSlotInventory batterySlot) CreateWindow()
 	{
 		GameSlotInventory gameSlotInventory = new GameSlotInventory();
-		return (contentWindow: MachineHelper.CreateMachineryWindow(dynamic: true, MachineHelper.PowerPanel(gameSlotInventory)), batterySlot: gameSlotInventory);
+		return (contentWindow: MachineHelper.CreateMachineryWindow(canMove: true, MachineHelper.PowerPanel(gameSlotInventory)), batterySlot: gameSlotInventory);
 	}
 
 	public static GameSlotInventory GetBatterySlot(GameItem scanner)

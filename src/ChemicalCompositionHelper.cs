@@ -1,9 +1,9 @@
 /// <summary>
 /// Amounts are given per reference weight and scaled by weightGrams / reference.
 /// </summary>
-public class ChemicalCompositionHelper
+public static class ChemicalCompositionHelper
 {
-    public static void SetPotatoComposition(GameItem item, float weightGrams) 
+    public static void SetPotatoComposition(this GameItem item, float weightGrams) 
     { 
         // Potato reference is 100 g, so 200 g gives factor 2 and 157.1 water.
         float factor = weightGrams / 100f;
@@ -21,7 +21,7 @@ public class ChemicalCompositionHelper
         ChemicalHelper.SetChemContentML(item, "physical_contaminant", 0.12f * factor);
     }
 
-    public static void SetDreamCapComposition(GameItem item, float weightGrams, bool isComestible = false)
+    public static void SetDreamCapComposition(this GameItem item, float weightGrams, bool isComestible = false)
     {
         // Reference weight is 32.5 g, so 65 g gives factor 2.
         float factor = weightGrams / 32.5f;
@@ -49,7 +49,7 @@ public class ChemicalCompositionHelper
         ChemicalHelper.SetChemContentML(item, "physical_contaminant", 2.00f * factor);
     }
 
-    public static void SetNightmareCapComposition(GameItem item, float weightGrams)
+    public static void SetNightmareCapComposition(this GameItem item, float weightGrams)
     {
         // No InitFoodItem call here, so this method sets no nutrition value.
         float factor = weightGrams / 32.5f;
@@ -62,7 +62,7 @@ public class ChemicalCompositionHelper
         ChemicalHelper.SetChemContentML(item, "physical_contaminant", 2.00f * factor);
     }
 
-    public static void SetCoffeeBeanComposition(GameItem item, float weightGrams)
+    public static void SetCoffeeBeanComposition(this GameItem item, float weightGrams)
     {
         // Reference weight is 50 g, so 25 g gives factor 0.5 and 1.375 caffeine.
         float factor = weightGrams / 50f;

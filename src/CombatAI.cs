@@ -31,8 +31,8 @@ public class CombatAI
                 CustomHandleTurn(combatManager, entity);
             }
             catch (Exception e){
-                GraphUtils.TryAcceptAll(entity, DirectoryMaster.Item("brace_item_ability"));
-                CombatAIHelper.AITryFindAndUse(entity, combatManager, "brace_item_ability", entity);
+                GraphUtils.TryAcceptAll((GameCharacterItem)entity, DirectoryMaster.Item("brace_item_ability"));
+                CombatAIHelper.AITryFindAndUse((GameCharacterItem)entity, combatManager, "brace_item_ability", entity);
             }
         }
     }

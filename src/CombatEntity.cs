@@ -82,6 +82,7 @@ public interface CombatEntity : DirectoryEntry
     int RemoveEffectByTag(CombatAbilityEffect.EffectTag tag);
 
     void EntityTurnDone();
+    void CleanUpProficiency();
     void OnCombatStart();
     bool IsBleeding();
     bool IsStunned();

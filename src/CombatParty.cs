@@ -36,7 +36,7 @@ public class CombatParty
         }
         foreach (var entity in list)
         {
-            if (!entity.isDeadLogic)
+            if (!((GameCharacterItem)entity).isDeadLogic)
             {
                 return false;
             }
@@ -75,7 +75,7 @@ public class CombatParty
             if (
                 elem.action > 0
                 && elem.reaction > curReaction
-                && !elem.isDeadLogic
+                && !((GameCharacterItem)elem).isDeadLogic
             )
             {
                 cur = elem;

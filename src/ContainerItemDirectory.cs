@@ -148,7 +148,7 @@ public class ContainerItemDirectory : ItemDirectory {
 		AudioHelper.InitBackpack(item);
 		// Same 6x9 grid (54 cells) as the plain medium backpack. This one also gets armor stats
 		// and its own unitValue.
-		ArmorHelper.InitArmorItem(item: item, wetResist: 200, physResist: 5, heatResist: 50, fireResist: 0, acidResist: 0, disgustFactor: -3, sightPenalty: -2);
+		ArmorHelper.InitArmorItem(item: item, defaultArmorValue: 200, efficiency: 5, mitigation: 50, protection: 0, resilience: 0, accuracyModifier: -3, dodgeModifier: -2);
 		item.unitValue = 130;
 		item.name = LocHelper.GetLocalizedItem("item_backpack_medium_military_name");
 		item.shortDescription = LocHelper.GetLocalizedItem("item_backpack_medium_military_desc");
@@ -175,7 +175,7 @@ public class ContainerItemDirectory : ItemDirectory {
 		var (window, inventory) = DirectoryUtils.CreateInventoryWindow(7, 11);
 		var item = EquippableBack().SetContentWindow(window).SetSpriteAndShape("Items/items_backpack2", "simple_backpack_large_military");
 		AudioHelper.InitBackpack(item);
-		ArmorHelper.InitArmorItem(item: item, wetResist: 200, physResist: 10, heatResist: 50, fireResist: 0, acidResist: 0, disgustFactor: -4, sightPenalty: -3);
+		ArmorHelper.InitArmorItem(item: item, defaultArmorValue: 200, efficiency: 10, mitigation: 50, protection: 0, resilience: 0, accuracyModifier: -4, dodgeModifier: -3);
 		item.unitValue = 280;
 		item.name = LocHelper.GetLocalizedItem("item_backpack_large_military_name");
 		item.shortDescription = LocHelper.GetLocalizedItem("item_backpack_large_military_desc");
@@ -252,8 +252,8 @@ public class ContainerItemDirectory : ItemDirectory {
 		item.SetGameItemType("SEED");
 
 		ContainerHelper.InitContainerItem(inventory, item);
-		// Only SEED-tagged items are accepted, and hideItems is set for them.
-		ContainerHelper.AllowOnlyTaggedItem(inventory, "SEED", hideItems: true);
+		// Only SEED-tagged items are accepted.
+		ContainerHelper.AllowOnlyTaggedItem(inventory, "SEED");
 		item.EnableTag("STORABLE_PACKAGE_TAG", false);
 		// The tag is applied again on load, so a packet that comes back through loading carries it
 		// just like a freshly built one.

@@ -107,19 +107,19 @@ public class ContrabandHelper
         {
             if (item.GetTagReadonly(CONTRABAND_LEVEL).GetString().Equals(CONTRABAND_LEVEL_LOW))
             {
-                builder.AddLine(LocHelper.GetLocalizedMechanic("mech_contraband_low"), wrapText: true, RenderHandler.ColorPalette.LightRed, bold: true);
+                builder.AddLine(LocHelper.GetLocalizedMechanic("mech_contraband_low"), true, RenderHandler.ColorPalette.LightRed, bold: true);
             }
             else if (item.GetTagReadonly(CONTRABAND_LEVEL).GetString().Equals(CONTRABAND_LEVEL_MID))
             {
-                builder.AddLine(LocHelper.GetLocalizedMechanic("mech_contraband_mid"), wrapText: true, RenderHandler.ColorPalette.LightRed, bold: true);
+                builder.AddLine(LocHelper.GetLocalizedMechanic("mech_contraband_mid"), true, RenderHandler.ColorPalette.LightRed, bold: true);
             }
             else if (item.GetTagReadonly(CONTRABAND_LEVEL).GetString().Equals(CONTRABAND_LEVEL_HIGH))
             {
-                builder.AddLine(LocHelper.GetLocalizedMechanic("mech_contraband_high"), wrapText: true, RenderHandler.ColorPalette.LightRed, bold: true);
+                builder.AddLine(LocHelper.GetLocalizedMechanic("mech_contraband_high"), true, RenderHandler.ColorPalette.LightRed, bold: true);
             }
             else if (item.GetTagReadonly(CONTRABAND_LEVEL).GetString().Equals(CONTRABAND_LEVEL_CRITICAL))
             {
-                builder.AddLine(LocHelper.GetLocalizedMechanic("mech_contraband_critical"), wrapText: true, RenderHandler.ColorPalette.LightRed, bold: true);
+                builder.AddLine(LocHelper.GetLocalizedMechanic("mech_contraband_critical"), true, RenderHandler.ColorPalette.LightRed, bold: true);
             }
         }
     }
@@ -335,7 +335,7 @@ public class ContrabandHelper
 
         bool cleared = contraBandLevel.Equals(CONTRABAND_LEVEL_NONE) || contraBandLevel.Equals(CONTRABAND_LEVEL_LOW);
         // NONE and LOW count as cleared and report no confiscated value.
-        RunStats.OnInspection(cleared: cleared, cleared ? 0 : totalValueConfiscated);
+        RunStats.OnInspection(passed: cleared, cleared ? 0 : totalValueConfiscated);
 
         // Remember the day and value of the loss from this inspection.
         bool incurred = !contraBandLevel.Equals(CONTRABAND_LEVEL_NONE);

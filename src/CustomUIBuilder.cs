@@ -472,6 +472,13 @@ public class CustomUIBuilder
         return this;
     }
 
+    /// <summary>Set the flexible size of the element added last.</summary>
+    public CustomUIBuilder SetFlexible(float width, float height)
+    {
+        Last?.SetFlexible(width, height);
+        return this;
+    }
+
     private GameObject NewChild(string name)
     {
         GameObject go = new GameObject(name, typeof(RectTransform));

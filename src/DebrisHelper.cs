@@ -267,10 +267,10 @@ public static class DebrisHelper
         var pulled = new List<GameItem>();
         for (int i = 0; i < pullCount; i++)
         {
-            // skipJunk sets junkTable's weight to 0 and every other table's weight to 1, so it
-            // also evens out the weights of the remaining tables.
+            // skipJunk scales junkTable's weight by 0 and every other table's weight by 1, so the
+            // remaining tables keep their weights.
             var groupId = skipJunk
-                ? LootRegistry.RollGroup(groupId: "dumpingGroundTG", weightOverride: tableId => tableId == "junkTable" ? 0 : 1)
+                ? LootRegistry.RollGroup(groupId: "dumpingGroundTG", weightScale: tableId => tableId == "junkTable" ? 0 : 1)
                 : LootRegistry.RollGroup(groupId: "dumpingGroundTG");
             if (!string.IsNullOrEmpty(groupId))
             {

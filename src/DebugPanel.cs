@@ -98,7 +98,7 @@ public class DebugPanel : MonoBehaviour
                 {
                     // Water events are wrapped in rich-text bold; TMP renders the <b> tags instead
                     // of printing them.
-                    if (evt.eventType == EventType.water)
+                    if (evt.eventType == StoreEvent.EventType.water)
                     {
                         tmp += "<b>" + $"{evt.identifier} : Duration {evt.duration}" + "</b>" + "\n";
                     }
@@ -286,7 +286,7 @@ public class DebugPanel : MonoBehaviour
         // Each pass finishes on all items before the next one starts, so a normal-phase handler
         // sees every early-phase result. FindAllItem is queried again for each pass, so items
         // created or removed by one pass are seen by the next.
-        PlayerStore.Instance.FindAllItem(includeSelf: true).ForEach(i =>
+        PlayerStore.Instance.FindAllItem(isOwn: true).ForEach(i =>
         {
             // The ?.Invoke skips items that have no handler for this phase.
             i.onCycleEndEarlySlotItemFunc?.Invoke(i, i.parentInventory, i.GetIncompleteSlotInInventory());
@@ -294,11 +294,11 @@ public class DebugPanel : MonoBehaviour
         // Cold markers are cleared between the early and normal passes, and cold expiry is handled
         // after the late pass. Moving either call changes which phases still see the markers.
         MachineFridge.ClearColdMarkers();
-        PlayerStore.Instance.FindAllItem(includeSelf: true).ForEach(i =>
+        PlayerStore.Instance.FindAllItem(isOwn: true).ForEach(i =>
         {
             i.onCycleEndSlotItemFunc?.Invoke(i, i.parentInventory, i.GetIncompleteSlotInInventory());
         });
-        PlayerStore.Instance.FindAllItem(includeSelf: true).ForEach(i =>
+        PlayerStore.Instance.FindAllItem(isOwn: true).ForEach(i =>
         {
             i.onCycleEndLateSlotItemFunc?.Invoke(i, i.parentInventory, i.GetIncompleteSlotInInventory());
         });
@@ -1997,7 +1997,7 @@ public class DebugPanel : MonoBehaviour
             {
                 GraphUtils.TryAcceptAll(EmporiumEntry.Instance.invElement, WineHelper.CreateFinishedWineForDebug(wineType));
             }
-            GraphUtils.TryAcceptAll(EmporiumEntry.Instance.invElement, WineHelper.CreateFinishedWineForDebug(0, isBad: true));
+            GraphUtils.TryAcceptAll(EmporiumEntry.Instance.invElement, WineHelper.CreateFinishedWineForDebug(0, counterfeit: true));
         }, Instance.spawnGroup);
 
         AddNewDebugAction("Set Sec Rep to Min", () => {

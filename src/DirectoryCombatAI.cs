@@ -384,7 +384,7 @@ public class DirectoryCombatAI
 
 		var debuffgrenades = new string[] {"overwatch_effect", "retaliate_effect" };
 
-		var DebuffedTarget = CombatAIHelper.FindTargetWithEffectActive(combatManager, entity, debuffgrenades);
+		var DebuffedTarget = CombatAIHelper.FindTargetWithEffectActive(combatManager, entity, debuffgrenades, true);
 
 		GameItem item = (GameItem)GraphUtils.FindChildType<GameItem>(npc, (GameItem item) => item.identifier == "smoke_grenade" || item.identifier == "flashbang_grenade" || item.identifier == "frag_grenade", null);
 

@@ -106,7 +106,7 @@ public class DurabilityHelper
             response = "Okay, i'll drop the price.";
         }
         Dialogue dialog = new Dialogue();
-        dialog.SetStartAction(() => itemFeature.ExposeFeature(updateShop: false))
+        dialog.SetStartAction(() => itemFeature.ExposeFeature(lowkey: false))
              .SetText("PLAYER", dialogue)
              .NextDialogue()
              .SetText("CLIENT", response);

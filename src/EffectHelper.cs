@@ -14,7 +14,7 @@ public class EffectHelper
             if (light_bleed.duration > BLEEDING_HEAVY_DURATION)
             {
                 gci.RemoveEffect(light_bleed);
-                ActionQueue.current.Add(new EmptyAction(duration: 0.5)
+                ActionQueue.current.Add(new EmptyAction(waitNextSeconds: 0.5)
                 .SetBeginFunc(() => CombatLog.log(gci.name + "'s light bleeding turn into heavy bleeding!", RenderHandler.ColorPalette.VeryLightGray)));
                 gci.AppliedCombatEffect(DirectoryMaster.CombatAbilityEffect("bleed_heavy"));
             }

@@ -224,7 +224,7 @@ public sealed class EndOfDayUIManager : MonoBehaviour
         endDayButton = TabletUI.BigButton(frame, frame.buttonHost, 153f, 0f,
             LocHelper.GetLocalizedUI("ui_end_day"), OnEndDayButtonClick);
 
-        TabletUI.LayoutSection(frame);
+        TabletUI.LayoutSection(frame, TabletStyle.END_INFO_H, true, TabletStyle.END_BODY_BOTTOM);
         // Runs after the rows are built, so the total includes the isUsing values that
         // BuildServiceRow forced for mandatory and cooldown services.
         RefreshUI();
@@ -247,7 +247,7 @@ public sealed class EndOfDayUIManager : MonoBehaviour
             storeService.isUsing = false;
         }
 
-        RectTransform root = TabletUI.RowRoot(frame.content, "Service");
+        RectTransform root = TabletUI.RowRoot(frame.content, "Service", 30f);
         RectTransform visuals = TabletUI.NewRect(root, "Visuals", 0f, 0f, 502f, 30f);
 
         if (isOnCooldown)

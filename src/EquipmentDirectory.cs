@@ -23,8 +23,8 @@ public class EquipmentDirectory : ItemDirectory {
 	    var pocket1 = new GameGridInventory(2, 4);
 	    var pocket2 = new GameGridInventory(2, 4);
 
-	    // Only this slot is created with canEquipBackpack.
-	    var backpack = new GameSlotInventory(4, 4, canEquipBackpack: true);
+	    // Only this slot is created with stealUI, so the equipped backpack's contents show in it.
+	    var backpack = new GameSlotInventory(4, 4, stealUI: true);
 	    backpack.SetBackgroundFadeSprite("Items/items_backpack2", "simple_backpack");
 
 	    // Fixed priorities whatever the item: 5 for the backpack and 4 for both pockets. Primary

@@ -82,7 +82,7 @@ public class FishSpecies
     // HUSBANDRY - Extracting products, breeding etc
     public int breedChancePercent;
     public float breedHungerRatio;
-    public (string, int)[] meatItems;
+    public (string identifier, int count)[] meatItems;
     /// <summary>
     /// Picks the highest stage whose start day is at or below age. For Tilapia at age 4, start days
     /// {0,1,3,5,8,13} give index 2. The index is cast straight to FishStage.

@@ -127,7 +127,7 @@ public static class FoodItemHelper {
 	/// <summary>
 	/// The flags only add tags and never clear existing ones.
 	/// </summary>
-	public static void InitFoodItem(GameItem item, int calories, bool isCanned = false, bool isMeat = false) {
+	public static void InitFoodItem(this GameItem item, int calories, bool isCanned = false, bool isMeat = false) {
 
 		
 		if(isCanned) {

@@ -429,7 +429,7 @@ public class GameCharacterItem : GameItemElement, CombatEntity, DirectoryEntry
 
     public void AddItem(GameItem item)
     {
-        GameSlotInventory slot = TryFindOneValidInventorySlot(item);
+        SlotMarker slot = TryFindOneValidInventorySlot(item);
         // When no slot accepts the item, nothing happens.
         slot?.TryAcceptOnce();
     }
@@ -1041,7 +1041,7 @@ public class GameCharacterItem : GameItemElement, CombatEntity, DirectoryEntry
 
         if (effect.abilityEffectType == CombatAbilityEffect.EffectType.callback)
         {
-            effect.OnUpdate(this);
+            effect.OnUpdate(this, caster);
         }
     }
 

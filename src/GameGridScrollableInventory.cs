@@ -883,10 +883,10 @@ public class GameGridScrollableInventory : GameInventory, PixelElement {
                 }
                 tempShape.SetTransform(x, y, false, 0);
                 bool valid = true;
-                if (!tempShape.FullyIntersectsRect(width, height, (l, r) => l != 1 || r == 0)) {
+                if (!((GridShape)tempShape).FullyIntersectsRect(width, height, (l, r) => l != 1 || r == 0)) {
                     valid = false;
                 }
-                if (!items.All(o => !tempShape.Intersects(o.modifiedShape))) {
+                if (!items.All(o => !((GridShape)tempShape).Intersects(o.modifiedShape))) {
                     valid = false;
                 }
                 if (valid) {

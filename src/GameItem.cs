@@ -1558,8 +1558,8 @@ public abstract class GameItem : GameItemFunc, GraphNodeStorage, DirectoryEntry,
     /// </summary>
     public void ValidateShapeState()
     {
-        int prevWidth = modifiedShape.globalWidth;
-        int prevHeight = modifiedShape.globalHeight;
+        int prevWidth = this.modifiedShape.globalWidth;
+        int prevHeight = this.modifiedShape.globalHeight;
 
         var (modifiedShape, modifiedXOrigin, modifiedYOrigin, modifiedState) = ComputeModifiedShapeState(null, null, null, null, null);
         // The deconstructed locals share the property names, so this. is what writes the

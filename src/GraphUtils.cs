@@ -27,7 +27,7 @@ public static class GraphUtils
     /// inventories. Each step runs only if the previous one failed. An item that no step takes is
     /// destroyed and reported.
     /// </summary>
-    public static void EmporiumTryAdd(GraphNodeStorage currentNode, GameItem item)
+    public static void EmporiumTryAdd(this GraphNodeStorage currentNode, GameItem item)
     {
         if (item == null) return;
         if (TryAddInto(currentNode, item)) return;
@@ -399,7 +399,7 @@ public static class GraphUtils
         return default(T);
     }
 
-    public static T FindChildType<T>(GraphNodeStorage currentNode, Func<T, bool> filter = null, Func<T, bool> passthrough = null)
+    public static T FindChildType<T>(this GraphNodeStorage currentNode, Func<T, bool> filter = null, Func<T, bool> passthrough = null)
     {
         if (currentNode == null) return default(T);
         filter ??= (c) => true;
@@ -427,7 +427,7 @@ public static class GraphUtils
     /// The HashSet drops nodes reached by more than one path, and the list follows the set's
     /// enumeration order.
     /// </summary>
-    public static List<T> FindChildrenType<T>(GraphNodeStorage currentNode, Func<T, bool> filter = null, Func<T, bool> passthrough = null	)
+    public static List<T> FindChildrenType<T>(this GraphNodeStorage currentNode, Func<T, bool> filter = null, Func<T, bool> passthrough = null	)
     {
         if (currentNode == null) return new List<T>();
         filter ??= (c) => true;

@@ -212,7 +212,7 @@ public class HusbandryDirectory : ItemDirectory {
         item.unitValue = 100;
         item.shortDescription = LocHelper.GetLocalizedItem("husbandry_serum_red_desc");
         // 10 uses per serum; each injection uses one and adds 20 of the substance.
-        UseCountHelper.InitUseCountItem(item, capacityUses: 10);
+        UseCountHelper.InitUseCountItem(item, maxUseCount: 10);
         item.maySelectSlotItemFunc = (_, _, _) => true;
         item.canSelectSlotItemFunc = (d, _, _) => true;
         item.mayThisTargetItemFunc += (s, t) => CanUseSerumOnAnimal(s, t);
@@ -236,7 +236,7 @@ public class HusbandryDirectory : ItemDirectory {
             .SetSpriteAndShape("Items/items_medical", "green_serum");
         item.unitValue = 100;
         item.shortDescription = LocHelper.GetLocalizedItem("husbandry_serum_green_desc");
-        UseCountHelper.InitUseCountItem(item, capacityUses: 10);
+        UseCountHelper.InitUseCountItem(item, maxUseCount: 10);
         item.maySelectSlotItemFunc = (_, _, _) => true;
         item.canSelectSlotItemFunc = (d, _, _) => true;
         item.mayThisTargetItemFunc += (s, t) => CanUseSerumOnAnimal(s, t);

@@ -28,7 +28,7 @@ public class HydroponicDirectory : ItemDirectory
     {
         var nutrifruit = Empty().SetSpriteAndShape("Items/items_hydroponic_plant", "nutrifruit");
         nutrifruit.name = LocHelper.GetLocalizedItem("item_nutrifruit_name");
-        nutrifruit.TransformEdible(producedOutput: 100);
+        FoodItemDirectory.TransformEdible(nutrifruit, 100);
         nutrifruit.EnableManufacturer("pastel");
         nutrifruit.unitValue = 12;
         nutrifruit.identifier = "nutrifruit";
@@ -96,7 +96,7 @@ public class HydroponicDirectory : ItemDirectory
         var seed = Empty().SetSpriteAndShape("Items/items_hydroponic_plant", "dream_cap_seed");
         seed.name = LocHelper.GetLocalizedItem("item_dream_cap_seed_name");
         seed.InitSeedItem("dream_cap_seed");
-        seed.InitContrabandItem(1);
+        ContrabandHelper.InitContrabandItem(seed, 1);
         seed.SetGameItemType("SEED");
         seed.unitValue = 24;
         return seed;
@@ -129,7 +129,7 @@ public class HydroponicDirectory : ItemDirectory
         item.unitValue = 23;
         item.SetGameItemType("CHEMICAL_SUPPLIES");
         // Dream cap, dream cap seed and nightmare cap each pass a different contraband level.
-        item.InitContrabandItem(2);
+        ContrabandHelper.InitContrabandItem(item, 2);
         item.SetDreamCapComposition(32.5f, false);
         item.InitProduce();
         item.ApplyFactoryGenetics("dream_cap_seed");
@@ -158,7 +158,7 @@ public class HydroponicDirectory : ItemDirectory
         item.unitValue = 26;
         item.SetGameItemType("CHEMICAL_SUPPLIES");
         item.SetGameItemType("POISON");
-        item.InitContrabandItem(3);
+        ContrabandHelper.InitContrabandItem(item, 3);
         item.SetNightmareCapComposition(32.5f);
         item.InitProduce();
         // Shares the dream cap seed key and adds a second argument.

@@ -105,7 +105,7 @@ public class ItemDefaultActivateHandler : EmptyActionHandler
 			}
 			if (!builder.IsEmpty()) 
 			{
-				OverlayHandler.current.ShowTooltip(Input.mousePosition, tooltipTranslation, builder.Build(), maxCharacters: 60);
+				OverlayHandler.current.ShowTooltip(Input.mousePosition, tooltipTranslation, builder.Build(), maxCharWidth: 60);
 			}
 			else 
 			{

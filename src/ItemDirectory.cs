@@ -17,9 +17,9 @@ public abstract class ItemDirectory : Directory<GameItem>
 	public static GameItem CreateEmptyItem<K>(K identifierValue) where K : Enum
 	{
 		// Both the identifier and its display name come from the same enum value.
-		return new GameItemElement(identifierValue.EnumToString(), "Items/itematlas", "unknown", null)
+		return new GameItemElement(TagSystem.EnumToString(identifierValue), "Items/itematlas", "unknown", null)
 		{
-			identifierName = identifierValue.EnumToDisplayString()
+			identifierName = TagSystem.EnumToDisplayString(identifierValue)
 		};
 	}
 }

@@ -243,7 +243,7 @@ public class ItemMouseDoubleClickHandler : EmptyActionHandler
 			// Show may leave the window hidden, so the open sound plays only when visibility
 			// actually changed.
 			bool beforeVisible = newItem.contentWindow.IsVisible();
-			newItem.contentWindow?.Show(mousePosition, translation: openWindowTranslation);
+			newItem.contentWindow?.Show(mousePosition, worldTranslation: openWindowTranslation);
 			newItem.RestoreContentWindowPosition();
 			bool afterVisible = newItem.contentWindow.IsVisible();
 			if (beforeVisible != afterVisible) 
@@ -277,7 +277,7 @@ public class ItemMouseDoubleClickHandler : EmptyActionHandler
 		{
 			newItem.examineWindow?.SetTitle(newItem.GetDisplayName());
 			bool beforeVisible = newItem.examineWindow.IsVisible();
-			newItem.examineWindow?.Show(mousePosition, translation: openWindowTranslation);
+			newItem.examineWindow?.Show(mousePosition, worldTranslation: openWindowTranslation);
 			bool afterVisible = newItem.examineWindow.IsVisible();
 			if (beforeVisible != afterVisible) 
 			{

@@ -159,7 +159,7 @@ public class LabelerBlueUIManager : MonoBehaviour
         if (curItem.contentWindow != null
             && curItem.contentWindow.IsVisible())
         {
-            curItem.contentWindow.SetTitle(curItem.GetDisplayName(isFullText: true));
+            curItem.contentWindow.SetTitle(curItem.GetDisplayName(preferCustomName: true));
         }
     }
 

@@ -137,7 +137,7 @@ public class MachineBlender
         if (item.contentWindow == null || item.contentWindow.child == null) {
             return 0;
         }
-        var moduleGrid = (GameInventory)MachineHelper.GetBodyStorage(item);
+        var moduleGrid = (GameInventory)MachineHelper.GetBodyStorage(item, 0);
         return moduleGrid.childItems.FindAll(i => i.IsTag("MODULE_TAG")).Count;
     }
 

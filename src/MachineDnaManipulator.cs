@@ -531,7 +531,7 @@ public class MachineDnaManipulator
                                                     !item.IsTag("GROWING_TAG") &&
                                                     HydroponicHelper.GetPlant(item) != null &&
                                                     PlantGeneticsHelper.IsDiskCompatibleWithSeed(inputDiskSlot.childItem, item) &&
-                                                    PlantGeneticsHelper.CanExtractOntoDisk(item, outputDiskSlot.childItem, out _);
+                                                    PlantGeneticsHelper.CanExtractOntoDisk(item, outputDiskSlot.childItem, out string _);
         slot.SetBackgroundFadeSprite(ATLAS, "nutrifruit_seed");
     }
 
@@ -542,7 +542,7 @@ public class MachineDnaManipulator
         slot.mayInventoryAddItemFunc = (item, _) => GeneralHelper.IsItemOwned(item) &&
                                                     PlantGeneticsHelper.IsDisk(item) &&
                                                     (PlantGeneticsHelper.IsBlankDisk(item) ||
-                                                     PlantGeneticsHelper.CanExtractOntoDisk(seedSlot.childItem, item, out _));
+                                                     PlantGeneticsHelper.CanExtractOntoDisk(seedSlot.childItem, item, out string _));
         slot.SetBackgroundFadeSprite(ATLAS, DISK_SPRITE_BLANK);
     }
 

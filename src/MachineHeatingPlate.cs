@@ -23,10 +23,10 @@ public class MachineHeatingPlate
     {
         (MachineryPanelRow machineryPanelRow, PixelWindow itemWindow, GameGridInventory moduleSlot, GameSlotInventory containerSlot, MachineryText tempLabel, MachineryRadioList modes) = CreateMachineInventoryWindow(8, 8);
         MachineryButton buttonMinus = new MachineryButton(LocHelper.GetLocalizedMechanic("mech_heating_plate_btn_minus"), null);
-        MachineryText tempControl = new MachineryText(MetaHelper.FormatTemperature(99), 9).SetFillWidth(fillWidth: false);
+        MachineryText tempControl = new MachineryText(MetaHelper.FormatTemperature(99), 9).SetFillWidth(fill: false);
         MachineryButton buttonPlus = new MachineryButton(LocHelper.GetLocalizedMechanic("mech_heating_plate_btn_plus"), null);
-        buttonMinus.SetFillWidth(fillWidth: false);
-        buttonPlus.SetFillWidth(fillWidth: false);
+        buttonMinus.SetFillWidth(fill: false);
+        buttonPlus.SetFillWidth(fill: false);
         machineryPanelRow.Add(MachineHelper.Panel(LocHelper.GetLocalizedMechanic("mech_heating_plate_label_target_temp"), MachineryStack.Horizontal(buttonMinus, tempControl, buttonPlus), "target", styleInventories: true));
         SetupWaterSlot(containerSlot);
         GameItem machine = ItemDirectory.CreateEmptyItem().SetContentWindow(itemWindow).SetSpriteAndShape("Items/items_tool2", "heating_plate");

@@ -52,8 +52,8 @@ public class MachineHydroponic
         MachineHelper.SetupBatterySlot(batterySlot, hydroponic);
         // The literal 8 here and on the next line matches BASE_POWER_USAGE and
         // BASE_PROCESSING_SPEED. Changing those constants alone does not change these calls.
-        MachineryHelper.InitMachinery(hydroponic, 8, enableChecking: false);
-        MachineProgressHelper.InitProgressTypeMachine(hydroponic, 8, enableChecking: false);
+        MachineryHelper.InitMachinery(hydroponic, 8, isTogglable: false);
+        MachineProgressHelper.InitProgressTypeMachine(hydroponic, 8, useDefaultTooltip: false);
         hydroponic.ModifyTag("MACHINE_PERFORMANCE_RATIO_INT", delegate(TagState state)
         {
             state.Enable().SetInt(2);
@@ -125,7 +125,7 @@ public class MachineHydroponic
                             sprite = sprite2;
                         }
                     }
-                    list.Add(new ItemSpriteModifier(sprite, new Vector2(0f, 0f), 0, isOverlay: false, 0, lightApply: false, Color.white));
+                    list.Add(new ItemSpriteModifier(sprite, new Vector2(0f, 0f), 0, isFlipped: false, 0, haveMask: false, Color.white));
                 }
             }
             return list;

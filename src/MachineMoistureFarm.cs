@@ -345,7 +345,7 @@ public class MachineMoistureFarm {
         var noteInv = new GameSlotInventory();
 
         var window = MachineHelper.CreateMachineryWindow(
-            isDraggable: isDraggable,
+            canMove: isDraggable,
             panels: new[] {
                 MachineHelper.PowerPanel(powerInv),
                 MachineHelper.Panel(LocHelper.GetLocalizedMechanic("mech_moisture_farm_label_module"), itemInventoryModule, "module", styleInventories: true),

@@ -485,9 +485,9 @@ public class MachineProgressHelper
                 // The cast makes the division floating point. For example, 3/10 gives 0.3 rather
                 // than integer 0.
                 builder.AddProgressBar((float)currentProgress/targetProgress,
-                    colorPalette: ColorPalette.LightGreen, emptyColorPalette: ColorPalette.VeryDarkGreen,
-                    rightSideText: " ",
-                    includeSpriteData: true);
+                    color: ColorPalette.LightGreen, backgroundColor: ColorPalette.VeryDarkGreen,
+                    end: " ",
+                    addFullLength: true);
                 builder.AddLine("(" + currentProgress + "/" + (float)targetProgress + ")", ignoreEmpty: true,
                     color: ColorPalette.LightGreen);
             }

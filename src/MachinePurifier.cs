@@ -40,7 +40,7 @@ public class MachinePurifier
         machine.unitValue = 250;
 
         MachineHelper.SetupBatterySlot(powerInv, machine);
-        machine.EnableTag(ContainerHelper.CONTAINER_TAG, doUpdateWeight: false);
+        machine.EnableTag(ContainerHelper.CONTAINER_TAG, skipValidate: false);
         machine.EnableTag("manufacture");
         machine.EnableTag(MachineHelper.STANDARD_MACHINE_TAG);
         machine.SetGameItemType("MACHINE");
@@ -341,8 +341,8 @@ public class MachinePurifier
                 var pureAccDisplay = pureAcc / 1000f;
                 builder.AddLine(
                     LocHelper.GetLocalizedMechanic("mech_purifier_tooltip_removed", pureAccDisplay.ToString("0.#")),
-                    centerHeader: true,
-                    titleColor: RenderHandler.ColorPalette.LightGreen);
+                    ignoreEmpty: true,
+                    color: RenderHandler.ColorPalette.LightGreen);
             }
 
             // Cap is in hundredths of a percent, e.g. 9901 shows as 99.01.
@@ -351,8 +351,8 @@ public class MachinePurifier
             builder.AddLine(
                 LocHelper.GetLocalizedMechanicOrDefault("mech_purifier_tooltip_max_purity", "Max Purity: {0}%",
                     maxQualityDisplay),
-                centerHeader: true,
-                titleColor: RenderHandler.ColorPalette.LightCyan);
+                ignoreEmpty: true,
+                color: RenderHandler.ColorPalette.LightCyan);
         }
     }
 }

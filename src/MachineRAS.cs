@@ -156,7 +156,7 @@ public class MachineRAS
 			.SetSpriteAndShape("Items/items_aquaculture", SPRITE_TANK);
 		tank.identifier = "ras_water_tank";
 		tank.shortDescription = LocHelper.GetLocalizedItem("item_ras_water_tank_desc");
-		WaterHelper.InitLiquidContainerItem(tank, WATER_TANK_CAPACITY_ML);
+		WaterHelper.InitLiquidContainerItem(tank, WATER_TANK_CAPACITY_ML, 0);
 		tank.unitValue = 0;
 		tank.EnableTag(RAS_WATER_TANK_TAG, false);
 		tank.EnableTag("IMPORTANT_TAG", false);

@@ -24,7 +24,7 @@ public class MachineRecharger
 		gameItem.onCycleEndSlotItemFunc = (GameItem item, GameInventory parentInventory, SlotMarker slot) => {
 			if (PlayerStore.Instance.isPowerOn)
 			{
-				GameItem[] childItems = itemInventory.childItems;
+				List<GameItem> childItems = itemInventory.childItems;
 				foreach (GameItem gameItem2 in childItems)
 				{
 					if (!gameItem2.IsTag("power_source_item"))
@@ -66,7 +66,7 @@ public class MachineRecharger
 		{
 			List<ItemSpriteModifier> list = new List<ItemSpriteModifier>();
 			int num = 0;
-			GameItem[] childItems = itemInventory.childItems;
+			List<GameItem> childItems = itemInventory.childItems;
 			foreach (GameItem gameItem2 in childItems)
 			{
 				// Batteries are laid out in one row, 16 px apart, in slot order: the fourth is at

@@ -591,7 +591,7 @@ public class MachineStorageCoordinator
         pickingPreset = null;
         capturingPreset = null;
         var builder = CustomUIManager.Instance
-            .CreateWindow(WINDOW_ID, LocHelper.GetLocalizedUI("ui_storage_coordinator_title"), background: "paper",
+            .CreateWindow(WINDOW_ID, LocHelper.GetLocalizedUI("ui_storage_coordinator_title"), layerId: "paper",
                 style: CustomUIManager.Style.Auto)
             .SetSize(WINDOW_WIDTH, WINDOW_HEIGHT)
             .SetDraggable(true)
@@ -829,7 +829,7 @@ public class MachineStorageCoordinator
     // One chip: a button plate with the storage icon above its name
     public static void AddChip(CustomUIBuilder builder, Sprite sprite, string itemName, string tooltip, Action onClick)
     {
-        builder.AddImage(null, CHIP_WIDTH, CHIP_HEIGHT).WithTooltip(tooltip);
+        builder.AddImage((Sprite)null, CHIP_WIDTH, CHIP_HEIGHT).WithTooltip(tooltip);
         var plate = builder.Last;
 
         builder.AddImage(sprite, ICON_SIZE, ICON_SIZE);

@@ -292,14 +292,14 @@ public static class MachineryHelper
     /// Both the toggle and the received-power flag must be set. The flag is cleared again at each
     /// turn end, so it has to be set anew every turn.
     /// </summary>
-    public static bool CanMachineOutput(GameItem item)
+    public static bool CanMachineOutput(this GameItem item)
     {
         if (item.IsTag(MACHINERY_TAG) && item.GetTagReadonly(IS_MACHINERY_POWERED).GetBool() && item.GetTagReadonly(IS_MACHINERY_RECEIVED_POWER).GetBool())
         { return true; }
         return false;
     }
 
-    public static void ConsumePoweredTag(GameItem item)
+    public static void ConsumePoweredTag(this GameItem item)
     {
         // Enable() also ensures the tag exists on items that never went through InitMachinery.
         item.ModifyTag(IS_MACHINERY_RECEIVED_POWER, (TagState state) => state.Enable().SetBool(false));

@@ -98,7 +98,7 @@ public class MachineryPanelRow : PixelElement, MachineryStorageOwner, GraphNodeS
         if (panels.Contains(panel)) return false;
 
         panels.Add(panel);
-        panel.SetRenderingParent(this);
+        ((PixelElement)panel).SetRenderingParent(this);
         panel.handler.rectTransform.anchoredPosition = UnityEngine.Vector2.zero;
         // The owner is set before relinking, so the panel's content already reports to this row
         // when storage is collected.
@@ -114,7 +114,7 @@ public class MachineryPanelRow : PixelElement, MachineryStorageOwner, GraphNodeS
         MachineryPanel panel = element as MachineryPanel ?? panels.Find(p => p.content == element);
         if (panel == null || !panels.Remove(panel)) return false;
 
-        panel.RemoveRenderingParent(this);
+        ((PixelElement)panel).RemoveRenderingParent(this);
         panel.owner = null;
 
         RelinkStorage();

@@ -115,7 +115,7 @@ public class MenuManager
             .AddLine(" ")
             .Add("  Starting Difficulty: ").AddLine("Normal", true, RenderHandler.ColorPalette.LightOrange)
             .Add("  Unique Feature: ").AddLine("Large Cargo Hold, Good Versatility", true, RenderHandler.ColorPalette.LightBlue)
-            .Add("  Playstyle: ").AddLine("Merchant, Smuggler, Offloader", eColor: RenderHandler.ColorPalette.LightOrange);
+            .Add("  Playstyle: ").AddLine("Merchant, Smuggler, Offloader", color: RenderHandler.ColorPalette.LightOrange);
         ShipHelper.EquipCargoShip(testingScenario.ship);
         testingScenario.selectableCharacters = new GameGridScrollableInventory(10, 20, 400, 0.5f);
         testingScenario.selectableCharacters.AddFastUnchecked(GetDefaultCharacters());
@@ -134,7 +134,7 @@ public class MenuManager
             .AddLine(" ")
             .Add("  Starting Difficulty: ").AddLine("Easy", true, RenderHandler.ColorPalette.LightGreen)
             .Add("  Unique Feature: ").AddLine("Intimidating Presence, High Operating Cost", true, RenderHandler.ColorPalette.LightBlue)
-            .Add("  Playstyle: ").AddLine("Fighter, Passenger Transport", eColor: RenderHandler.ColorPalette.LightOrange);
+            .Add("  Playstyle: ").AddLine("Fighter, Passenger Transport", color: RenderHandler.ColorPalette.LightOrange);
         testingScenario.totalPoints = 5000;
         ShipHelper.EquipMilitaryTransportShip(testingScenario.ship);
         testingScenario.selectableCharacters = new GameGridScrollableInventory(10, 20, 400, 0.5f);
@@ -155,7 +155,7 @@ public class MenuManager
             .AddLine(" ")
             .Add("  Starting Difficulty: ").AddLine("Easy", true, RenderHandler.ColorPalette.LightGreen)
             .Add("  Unique Feature: ").AddLine("Rugged Hull, External Slots", true, RenderHandler.ColorPalette.LightBlue)
-            .Add("  Playstyle: ").AddLine("Miner, Scavenger, Self-Sufficient", eColor: RenderHandler.ColorPalette.LightOrange);
+            .Add("  Playstyle: ").AddLine("Miner, Scavenger, Self-Sufficient", color: RenderHandler.ColorPalette.LightOrange);
         testingScenario.totalPoints = 5000;
         ShipHelper.EquipUtilityShip(testingScenario.ship);
         testingScenario.selectableCharacters = new GameGridScrollableInventory(10, 20, 400, 0.5f);
@@ -173,7 +173,7 @@ public class MenuManager
             .AddLine(" ")
             .Add("  Starting Difficulty: ").AddLine("Hard", true, RenderHandler.ColorPalette.LightRed)
             .Add("  Unique Feature: ").AddLine("Makeshift Hull, Low Operating Cost", true, RenderHandler.ColorPalette.LightBlue)
-            .Add("  Playstyle: ").AddLine("Refugee, Passenger Transport", eColor: RenderHandler.ColorPalette.LightOrange);
+            .Add("  Playstyle: ").AddLine("Refugee, Passenger Transport", color: RenderHandler.ColorPalette.LightOrange);
         testingScenario.totalPoints = 5000;
         ShipHelper.EquipRefugeeShip(testingScenario.ship);
         testingScenario.selectableCharacters = new GameGridScrollableInventory(10, 20, 400, 0.5f);

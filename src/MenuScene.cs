@@ -168,7 +168,7 @@ public class MenuScene
 						{
 							GameMaster.current.NewGame();
 						});
-					}, null, closeAfterConfirm: true, closeAfterCancel: true, "Confirm", "Cancel", ButtonElement.Color.Green, ButtonElement.Color.Red);
+					}, null, canYes: true, showYes: true, "Confirm", "Cancel", ButtonElement.Color.Green, ButtonElement.Color.Red);
 					break;
 				default:
 					StartMenu();
@@ -195,7 +195,7 @@ public class MenuScene
 					OverlayHandler.current.ShowConfirmation("Confirmation", new RichTextBuilder(100).Add("Are you sure you want to cancel and go back to the main menu?", RenderHandler.ColorPalette.None, "").Build(-1), delegate
 					{
 						StartMenu();
-					}, null, closeAfterConfirm: true, closeAfterCancel: true, "Confirm", "Cancel", ButtonElement.Color.Green, ButtonElement.Color.Red);
+					}, null, canYes: true, showYes: true, "Confirm", "Cancel", ButtonElement.Color.Green, ButtonElement.Color.Red);
 					break;
 			}
 		});
@@ -218,7 +218,7 @@ public class MenuScene
 	{
 		scenarioDescriptionWindow = new PixelWindow(false, null, WindowStyle.Classic);
 
-		scenarioDescription = new ScrollableRichTextElement(debugRender: true, debugRenderBounds: true);
+		scenarioDescription = new ScrollableRichTextElement(constWidth: true, canResize: true);
 
 		scenarioDescriptionWindow.Attach(scenarioDescription);
 

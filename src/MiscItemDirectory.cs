@@ -1356,7 +1356,7 @@ public class MiscItemDirectory : ItemDirectory
 			{
 				// A fake stamp is exposed on first use, and its activation is switched off on this
 				// instance so it cannot be tried again. An already exposed fake does nothing.
-				curItem.FindItemFeatureByCategory("CATEGORY_GENUINE_STAMP").ExposeFeature(expose: true, condition: false);
+				curItem.FindItemFeatureByCategory("CATEGORY_GENUINE_STAMP").ExposeFeature(lowkey: true, playBad: false);
 				EmporiumAudioPlayer.Instance.audioExposeScam.Play();
 				curItem.canActivateSlotItemFunc = (GameItem _, GameInventory _, SlotMarker _) => false;
 				curItem.mayActivateSlotItemFunc = (GameItem _, GameInventory _, SlotMarker _) => false;

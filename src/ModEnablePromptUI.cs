@@ -71,7 +71,7 @@ public static class ModEnablePromptUI
             return false;
         }
 
-        b.BeginPanel(PANEL_WIDTH, -1f, TextAnchor.UpperLeft, PADDING, SPACING, style: "frame");
+        b.BeginPanel(PANEL_WIDTH, -1f, TextAnchor.UpperLeft, PADDING, SPACING, id: "frame");
         b.AddHeader(label, "title");
         AddWorkshopLines(b);
         b.AddLabel(LocHelper.GetLocalizedUIOrDefault("ui_mods_prompt_header", "{0} asks for these capabilities:", label), "body");
@@ -85,9 +85,9 @@ public static class ModEnablePromptUI
 
         b.BeginRow(SPACING, TextAnchor.MiddleCenter);
         b.AddFlexibleSpace();
-        b.AddButton(LocHelper.GetLocalizedOrDefault("MainMenu", "load_cancel", "Cancel"), Close, style: "cancel");
+        b.AddButton(LocHelper.GetLocalizedOrDefault("MainMenu", "load_cancel", "Cancel"), Close, id: "cancel");
         b.Last.SetFixedWidth(BUTTON_WIDTH);
-        b.AddButton(LocHelper.GetLocalizedUI("ui_mods_activate"), Activate, style: "activate");
+        b.AddButton(LocHelper.GetLocalizedUI("ui_mods_activate"), Activate, id: "activate");
         b.Last.SetFixedWidth(BUTTON_WIDTH);
         b.AddFlexibleSpace();
         b.End();

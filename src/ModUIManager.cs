@@ -378,7 +378,7 @@ public class ModUIManager : MonoBehaviour
             previewMaxImageHeight = Mathf.Round(blockWidth * 9f / 16f) - PREVIEW_PADDING * 2;
             b.BeginPanel(-1f, previewMaxImageHeight + PREVIEW_PADDING * 2, TextAnchor.MiddleCenter, PREVIEW_PADDING, 0f, "preview_panel");
             {
-                b.AddImage(null, -1, previewMaxImageHeight, "preview");
+                b.AddImage((Sprite)null, -1, previewMaxImageHeight, "preview");
                 b.Last.SetFlexible(1f, -1);
                 if (b.Last.image != null)
                 {

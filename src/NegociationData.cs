@@ -24,7 +24,7 @@ public class NegociationData
     
     public bool IsNegociationDataAffectItem(GameItem gameItem)
     {
-        string[] gameItemType = gameItem.GetGameItemType();
+        var gameItemType = gameItem.GetGameItemType();
         foreach (string s in gameItemType)
         {
             if (itemType.Equals(s))

@@ -946,7 +946,7 @@ public class NegociationUIManager : MonoBehaviour
 
     void BuildInfoDealer(StoreClient storeClient, bool locked)
     {
-        TabletUI.ListRow(frame, frame.content, LocHelper.GetLocalizedUI("ui_nego_info_body"), TabletUI.Credits(storeClient.serviceCost), false);
+        TabletUI.ListRow(frame, frame.content, LocHelper.GetLocalizedUI("ui_nego_info_body"), TabletUI.Credits(storeClient.serviceCost), false, null, null);
 
         float footerLine = 17.5f;
         TabletUI.FooterLine(frame, frame.footer, footerLine, LocHelper.GetLocalizedUI("ui_nego_total"), TabletUI.Credits(storeClient.serviceCost), !PlayerStore.Instance.CanPay(storeClient.serviceCost) ? (Color?)TabletStyle.RED : null);
@@ -1230,7 +1230,7 @@ public class NegociationUIManager : MonoBehaviour
 
         // A highlighted backing behind the name row and a frame around the whole expanded row.
         TabletUI.NewFlat(panel, "SelectedBg", 0f, 0f, 502f, 32f, TabletStyle.ROW_SELECTED_BG);
-        GameObject frameBox = TabletUI.RowFrame(frame, panel, panelHeight);
+        GameObject frameBox = TabletUI.RowFrame(frame, panel, panelHeight, panelHeight);
         rowScript.hoverVisual = frameBox;
 
         // The same text layout as the collapsed row, dimmed where the client will not take the item.

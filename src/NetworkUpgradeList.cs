@@ -1099,12 +1099,12 @@ public class NetworkUpgradeList
 			{
 				// The unlock day comes from the station's day counter at purchase time.
 				// GeorgioToiletPaper is activated before the upper and lower request levels are
-				// handled, and the lower level runs with isSilent: true.
+				// handled.
 				StoreUIManager.Instance.pcScreenObject.SetActive(value: true);
 				PlayerStore.Instance.marketplaceUnlockedDay = StoreStation.Instance.dayCounter;
 				StoreRequest.ActivateRequest(StoreRequestList.GeorgioToiletPaper());
 				StoreRequest.HandleUpperLevelRequest();
-				StoreRequest.HandleLowerLevelRequest(isSilent: true);
+				StoreRequest.HandleLowerLevelRequest();
 				StorePoster.LoadStorePoster();
 			}
 		},
@@ -1137,21 +1137,21 @@ public class NetworkUpgradeList
 			{
 				// Each renovation adds 150 to base attractiveness (RENOVATION_ATTRACTIVENESS). The
 				// prerequisite chain makes the three apply in order, for a total of 450.
-				PlayerStore.Instance.baseStoreAttractiveness += 150f;
+				PlayerStore.Instance.baseStoreAttractiveness += 150;
 			}
 		},
 		{
 			"RENOVATION2",
 			delegate
 			{
-				PlayerStore.Instance.baseStoreAttractiveness += 150f;
+				PlayerStore.Instance.baseStoreAttractiveness += 150;
 			}
 		},
 		{
 			"RENOVATION3",
 			delegate
 			{
-				PlayerStore.Instance.baseStoreAttractiveness += 150f;
+				PlayerStore.Instance.baseStoreAttractiveness += 150;
 			}
 		},
 		{
@@ -1163,7 +1163,7 @@ public class NetworkUpgradeList
 				string[] array = new string[2] { "MALE", "FEMALE" };
 				foreach (string wearVariantDescriptor in array)
 				{
-					GameItem gameItem3 = AquacultureItems.SpawnFish(FishSpecies.Eel, wearVariantDescriptor);
+					GameItem gameItem3 = AquacultureItems.SpawnFish(FishSpecies.Eel, wearVariantDescriptor, 0);
 					if (gameItem3 != null)
 					{
 						// unitValue is a long, hence 100L. Each eel is valued at 100.

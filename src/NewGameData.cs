@@ -135,7 +135,7 @@ public class NewGameData : MonoBehaviour
         {
             return;
         }
-        StoreUIManager.Instance.FinishBlackscreenSequence(ingore: true);
+        StoreUIManager.Instance.FinishBlackscreenSequence(fast: true);
 
         // Every start type, including NONE and ROCK_BOTTOM, gets the mentor contract in the
         // dossier.

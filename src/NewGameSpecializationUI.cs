@@ -207,8 +207,8 @@ public static class NewGameSpecializationUI
             WildNetworkUI.ApplySprite(frameImage, frame.slotNormal, Color.white);
             frameImage.raycastTarget = true;
 
-            RectTransform iconRect = NewGameUIElements.NewImage(slot, "icon", 13f, 13f, 38f, 38f, ResolveIcon(scenario), Color.white, false);
-            NewGameUIElements.FitPixelArt(iconRect, 0f, 0f, 64f, 38f);
+            Image icon = NewGameUIElements.NewImage(slot, "icon", 13f, 13f, 38f, 38f, ResolveIcon(scenario), Color.white, false);
+            NewGameUIElements.FitPixelArt(icon, 0f, 0f, 64f, 38f);
 
             WildNetworkSlot slotComponent = slot.gameObject.AddComponent<WildNetworkSlot>();
             // The slot id holds the index into the whole scenario list, not the position on the

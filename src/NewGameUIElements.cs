@@ -67,7 +67,7 @@ public static class NewGameUIElements
   public static TextMeshProUGUI NewText (NewGamePanelFrame frame, Transform parent, string name,
                                          float x, float y, float width, float height,
                                          FontLoader.FontRole role, float size, Color color,
-                                         TextAlignmentOptions alignment, bool wrap)
+                                         TextAlignmentOptions alignment, bool wrap = false)
   {
     GameObject go = new GameObject (name, typeof (RectTransform));
     // Kept inactive while components are added, so TMPLocalizer's Awake and OnEnable run only at

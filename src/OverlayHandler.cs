@@ -158,7 +158,7 @@ public class OverlayHandler : MonoBehaviour, Cancelable
         itemChooseWindow.Validate();
 
         //Buttons
-        chooseNoButton = new ButtonElement("Cancel", defaultButtonWidth, defaultButtonHeight, null, ButtonElement.Color.Red, soundPath: "interface_click");
+        chooseNoButton = new ButtonElement("Cancel", defaultButtonWidth, defaultButtonHeight, null, ButtonElement.Color.Red, onClickAudio: "interface_click");
 
         //InventoryElement
         itemChooseInventory = new GameGridScrollableInventory(30, 20, 400);
@@ -180,8 +180,8 @@ public class OverlayHandler : MonoBehaviour, Cancelable
 
         //Confirm Window
         confirmWindow = new PixelWindow(false, "Confirmation", WindowStyle.Classic);
-        confirmYesButton = new ButtonElement("Confirm", defaultButtonWidth, defaultButtonHeight, null, ButtonElement.Color.Green, soundPath: "interface_click");
-        confirmNoButton = new ButtonElement("Cancel", defaultButtonWidth, defaultButtonHeight, null, ButtonElement.Color.Red, soundPath: "interface_click");
+        confirmYesButton = new ButtonElement("Confirm", defaultButtonWidth, defaultButtonHeight, null, ButtonElement.Color.Green, onClickAudio: "interface_click");
+        confirmNoButton = new ButtonElement("Cancel", defaultButtonWidth, defaultButtonHeight, null, ButtonElement.Color.Red, onClickAudio: "interface_click");
         GridPixelElement gridText = new GridPixelElement(1, 2, isHorCentered: false);
         GridPixelElement grid2 = new GridPixelElement(2, 1, isHorCentered: false);
         confirmYesNoElement = grid2;
@@ -250,8 +250,8 @@ public class OverlayHandler : MonoBehaviour, Cancelable
 
 
         //Confirm button
-        ButtonElement confirmButton = new ButtonElement("<- Confirm ->", defaultButtonWidth + 48, defaultButtonHeight, null, ButtonElement.Color.Green, soundPath: "interface_click");
-        ButtonElement loadButton = new ButtonElement("--- Unload ->", defaultButtonWidth + 48, defaultButtonHeight, null, ButtonElement.Color.Red, soundPath: "interface_click");
+        ButtonElement confirmButton = new ButtonElement("<- Confirm ->", defaultButtonWidth + 48, defaultButtonHeight, null, ButtonElement.Color.Green, onClickAudio: "interface_click");
+        ButtonElement loadButton = new ButtonElement("--- Unload ->", defaultButtonWidth + 48, defaultButtonHeight, null, ButtonElement.Color.Red, onClickAudio: "interface_click");
 
         // The trade goes through only when the score is not negative, and the surplus is stored on
         // the trader. For example, sell worth 50, buy worth 30 and stored 0 give a score of 20:
@@ -323,7 +323,7 @@ public class OverlayHandler : MonoBehaviour, Cancelable
         }
 
         navScreen = new RichTextElement(false, UISettings.current.fontWidth*17).SetText("Ready to scan.", 10000, RenderHandler.ColorPalette.LightGray);
-        navButton = new ButtonElement("Begin Scan", defaultButtonWidth+48, defaultButtonHeight, null, ButtonElement.Color.Green, soundPath: "interface_click");
+        navButton = new ButtonElement("Begin Scan", defaultButtonWidth+48, defaultButtonHeight, null, ButtonElement.Color.Green, onClickAudio: "interface_click");
 
         // A press counts only in Created. In any other state the button does nothing.
         navButton.SetCallback(() =>
@@ -361,7 +361,7 @@ public class OverlayHandler : MonoBehaviour, Cancelable
         eventSprite = new SpritePixelElement("EventCards/EmptyCard");
         eventLog = new ScrollableRichTextElement(true, true);
         eventLog.ResizePixels(384, 300);
-        eventButton = new ButtonElement("Choose Action", defaultBannerWidth, defaultButtonHeight, null, ButtonElement.Color.None, soundPath: "interface_click");
+        eventButton = new ButtonElement("Choose Action", defaultBannerWidth, defaultButtonHeight, null, ButtonElement.Color.None, onClickAudio: "interface_click");
 
         eventGridInRight.Attach(eventSprite, 0, 270);
         eventGridInRight.Attach(eventButton);
@@ -825,10 +825,10 @@ public class OverlayHandler : MonoBehaviour, Cancelable
         // filtered.
         barterGridElementTopLeft
             .children.Where(inv => inv is GameInventory)
-            .ToList().ForEach(inv => barterGridElementTopLeft.Detach((GameInventory)inv));
+            .ToList().ForEach(inv => barterGridElementTopLeft.Detach((PixelElement)inv));
         barterGridElementRight
             .children.Where(inv => inv is GameInventory)
-            .ToList().ForEach(inv => barterGridElementRight.Detach((GameInventory)inv));
+            .ToList().ForEach(inv => barterGridElementRight.Detach((PixelElement)inv));
         currentBarterInventory = null;
         currentBarterSellInventory = null;
         currentBarterBuyInventory = null;
@@ -899,10 +899,12 @@ public class OverlayHandler : MonoBehaviour, Cancelable
         System.Action fadeMiddleEndAction = null,
         System.Action fadeBeginAction = null,
         System.Action fadeEndAction = null,
-        float darkness = 1f)
+        float darkness = 1f,
+        float offset = 0f)
     {
         // Only fadeSeconds is clamped, to 0.1..20. With the defaults, the screen is fully dark at
-        // +0.2 s, fading out begins at +0.8 s, and the fade ends at +1.0 s.
+        // +0.2 s, fading out begins at +0.8 s, and the fade ends at +1.0 s. A positive offset
+        // delays the whole fade by that many seconds; clicks are blocked meanwhile.
         fadeSeconds = Mathf.Clamp(fadeSeconds, 0.1f, 20);
 
         // Fades and timed blocks share one flag. A call made while one is running is dropped
@@ -911,9 +913,9 @@ public class OverlayHandler : MonoBehaviour, Cancelable
         {
             isFadeBlock = true;
 
-            current.StartCoroutine(FadeCoroutine(fadeBeginTime: Time.timeAsDouble, 
-                fadeMiddleTime: Time.timeAsDouble + fadeSeconds, 
-                fadeEndTime: Time.timeAsDouble + fadeSeconds + darkSeconds + fadeSeconds, 
+            current.StartCoroutine(FadeCoroutine(fadeBeginTime: Time.timeAsDouble + offset, 
+                fadeMiddleTime: Time.timeAsDouble + offset + fadeSeconds, 
+                fadeEndTime: Time.timeAsDouble + offset + fadeSeconds + darkSeconds + fadeSeconds, 
                 darkSecondsAdjustment: darkSeconds,
                 fadeMiddleAction: fadeMiddleAction, 
                 fadeMiddleEndAction: fadeMiddleEndAction,
@@ -1104,7 +1106,8 @@ public class OverlayHandler : MonoBehaviour, Cancelable
         System.Action yesAction = null, System.Action noAction = null, 
         bool canYes = true, bool showYes = true,
         string yes = "Confirm", string no = "Cancel",
-        ButtonElement.Color yesColor = ButtonElement.Color.Green, ButtonElement.Color noColor = ButtonElement.Color.Red)
+        ButtonElement.Color yesColor = ButtonElement.Color.Green, ButtonElement.Color noColor = ButtonElement.Color.Red,
+        bool isCancelable = true)
     {
         // A null text falls back to a generic question.
         if(richText is null)
@@ -1133,7 +1136,8 @@ public class OverlayHandler : MonoBehaviour, Cancelable
         //Note: YES here is opt-out
         if (canYes) confirmYesButton.SetColor(yesColor).Enable();
         else confirmYesButton.SetColor(yesColor).Disable();
-        confirmNoButton.SetColor(noColor).Enable();
+        if (isCancelable) confirmNoButton.SetColor(noColor).Enable();
+        else confirmNoButton.SetColor(noColor).Disable();
 
         confirmYesButton.SetCallback(() =>
         {

@@ -667,7 +667,7 @@ public class PaperEditor : MonoBehaviour
     }
 
     /// <summary>Add an element to the current page or the editing template context.</summary>
-    public PaperElementData AddElement(PaperElementData element, bool toChrome = false, bool centered = true)
+    public PaperElementData AddElement(PaperElementData element, bool toChrome = false, bool centered = true, bool selectIt = true)
     {
         if (!IsEditing || element == null) return null;
         var list = toChrome ? Data.chrome : EditableElements();
@@ -696,8 +696,11 @@ public class PaperEditor : MonoBehaviour
         }
         element.id = UniqueId(element.id);
         list.Add(element);
-        Selection.Clear();
-        Selection.Add(element);
+        if (selectIt)
+        {
+            Selection.Clear();
+            Selection.Add(element);
+        }
         Commit("add " + element.type);
         return element;
     }

@@ -891,7 +891,7 @@ public static class PaperEditorWindow
         b.AddButton("Item sprite from the game atlases...", () => PaperEditorSpritePicker.Open(editor.Entry.modId,
             "Pick an item sprite", key =>
             {
-                var resolved = PaperAssets.Resolve(key, editor.Entry.modId, external: true);
+                var resolved = PaperAssets.Resolve(key, editor.Entry.modId, quiet: true);
                 // Item sprites fall back to 32 by 32 and use the native fit.
                 var native = resolved != null ? resolved.rect.size : new Vector2(32f, 32f);
                 var element = new PaperElementData
@@ -931,7 +931,7 @@ public static class PaperEditorWindow
         b.AddButton("Icon button from a sprite...", () => PaperEditorSpritePicker.Open(editor.Entry.modId,
             "Pick a button sprite", key =>
             {
-                var resolved = PaperAssets.Resolve(key, editor.Entry.modId, external: true);
+                var resolved = PaperAssets.Resolve(key, editor.Entry.modId, quiet: true);
                 // The fallback of 14 by 15 matches the chrome buttons below.
                 var native = resolved != null ? resolved.rect.size : new Vector2(14f, 15f);
                 editor.AddElement(new PaperElementData
@@ -969,7 +969,7 @@ public static class PaperEditorWindow
                 id = captured,
                 w = 14f,
                 h = 15f,
-            }, chrome: true));
+            }, toChrome: true));
         }
         b.End();
         b.AddButton("Page indicator", () => editor.AddElement(new PaperElementData
@@ -983,7 +983,7 @@ public static class PaperEditorWindow
             wrap = false,
             w = 33f,
             h = 25f,
-        }, chrome: true));
+        }, toChrome: true));
         b.AddButton("Decoration image on every page...", () => PaperEditorSpritePicker.Open(editor.Entry.modId,
             "Pick a decoration", key =>
             {
@@ -995,7 +995,7 @@ public static class PaperEditorWindow
                     sprite = key,
                     w = native.x,
                     h = native.y,
-                }, chrome: true);
+                }, toChrome: true);
             }, null));
 
         Header(b, "Inspect vanilla UI");

@@ -817,7 +817,7 @@ public class PaperUI
 
     private void ResolveSizes(out Vector2 design, out Vector2 display)
     {
-        Sprite sprite = PaperAssets.Resolve(Data.background, ModId, allow2D: true);
+        Sprite sprite = PaperAssets.Resolve(Data.background, ModId, quiet: true);
         // Each axis resolves on its own. Design size comes from designWidth/Height, else the
         // background sprite's pixel size, else 314x402. Display size comes from width/height, else
         // the asset's display size, else twice the design. With nothing set and no sprite or

@@ -75,7 +75,7 @@ public static class PlantGeneticsHelper
         return item.GetTagReadonly(TraitTag(traitId)).GetInt();
     }
 
-    public static void SetTraitRank(GameItem item, string traitId, int rank)
+    public static void SetTraitRank(this GameItem item, string traitId, int rank)
     {
         if (rank <= 0) item.DisableTag(TraitTag(traitId));
         else item.ModifyTag(TraitTag(traitId), (state) => state.Enable().SetInt(rank));
@@ -493,7 +493,7 @@ public static class PlantGeneticsHelper
         }
     }
 
-    public static void InitDisk(GameItem item)
+    public static void InitDisk(this GameItem item)
     {
         item.EnableTag(DNA_DISK_TAG);
         // Only the trait string is written here, so the disk counts as blank. Rank and uses tags

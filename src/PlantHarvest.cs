@@ -196,7 +196,7 @@ public static class PlantHarvest
 				PlantGeneticsHelper.InheritTraits(ctx.seed, gameItem);
 				if (flag)
 				{
-					PlantGeneticsHelper.RunHarvestHooks(ctx.seed, gameItem, ctx, ownSeed: true);
+					PlantGeneticsHelper.RunHarvestHooks(ctx.seed, gameItem, ctx, seedProduceOnly: true);
 				}
 				Deliver(ctx, gameItem);
 			}

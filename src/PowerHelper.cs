@@ -503,11 +503,11 @@ public class PowerHelper
             if (energy > 0)
             {
                 builder.AddLine(" ");
-                builder.AddLine("Container Energy Data ", RenderHandler.ColorPalette.LightCyan);
-                builder.AddLine("Total Power: " + power.ToString() + POWER_UNIT, RenderHandler.ColorPalette.LightBlue);
+                builder.AddLine("Container Energy Data ", true, RenderHandler.ColorPalette.LightCyan);
+                builder.AddLine("Total Power: " + power.ToString() + POWER_UNIT, true, RenderHandler.ColorPalette.LightBlue);
                 builder.Add("Total Energy: ", RenderHandler.ColorPalette.LightCyan);
                 builder.AddProgressBar((float)energy / (float)energyMax, 10, RenderHandler.ColorPalette.LightCyan, RenderHandler.ColorPalette.VeryDarkCyan);
-                builder.AddLine("(" + energy.ToString() + "/" + ((float)energyMax).ToString() + "kJ)", RenderHandler.ColorPalette.LightCyan);
+                builder.AddLine("(" + energy.ToString() + "/" + ((float)energyMax).ToString() + "kJ)", true, RenderHandler.ColorPalette.LightCyan);
             }
         }
     }
@@ -523,18 +523,18 @@ public class PowerHelper
             if (energyMax > 0)
             {
                 builder.AddLine(" ");
-                builder.AddLine(LocHelper.GetLocalizedMechanic("mech_power_energy_data"), RenderHandler.ColorPalette.Cyan);
+                builder.AddLine(LocHelper.GetLocalizedMechanic("mech_power_energy_data"), true, RenderHandler.ColorPalette.Cyan);
                 builder.Add(LocHelper.GetLocalizedMechanic("mech_power_energy_label"), RenderHandler.ColorPalette.LightCyan);
                 builder.AddProgressBar((float)energy / (float)energyMax, 10, RenderHandler.ColorPalette.LightCyan, RenderHandler.ColorPalette.VeryDarkCyan);
-                builder.AddLine("(" + energy.ToString() + "/" + ((float)energyMax).ToString() + "kJ)", RenderHandler.ColorPalette.LightCyan);
+                builder.AddLine("(" + energy.ToString() + "/" + ((float)energyMax).ToString() + "kJ)", true, RenderHandler.ColorPalette.LightCyan);
             }
             if (recharge != 0)
             {
-                builder.AddLine(LocHelper.GetLocalizedMechanic("mech_power_self_recharge", new object[] { recharge.ToString() + ENERGY_UNIT }), RenderHandler.ColorPalette.Purple);
+                builder.AddLine(LocHelper.GetLocalizedMechanic("mech_power_self_recharge", new object[] { recharge.ToString() + ENERGY_UNIT }), true, RenderHandler.ColorPalette.Purple);
             }
             if (IsDisposablePowerSource(item))
             {
-                builder.AddLine("Disposable: cannot be recharged", RenderHandler.ColorPalette.LightOrange);
+                builder.AddLine("Disposable: cannot be recharged", true, RenderHandler.ColorPalette.LightOrange);
             }
         }
     }
@@ -550,17 +550,17 @@ public class PowerHelper
             builder.AddLine(" ");
             if (isFromShip)
             {
-                builder.AddLine("Shipwide Energy Data ", RenderHandler.ColorPalette.LightCyan);
+                builder.AddLine("Shipwide Energy Data ", true, RenderHandler.ColorPalette.LightCyan);
             }
             else
             {
-                builder.AddLine("Stationwide Energy Data ", RenderHandler.ColorPalette.LightCyan);
+                builder.AddLine("Stationwide Energy Data ", true, RenderHandler.ColorPalette.LightCyan);
             }
-            builder.AddLine("Totale Power: " + CheckAvailablePower(isFromShip).ToString() + POWER_UNIT, RenderHandler.ColorPalette.LightBlue);
-            builder.AddLine("Totale Use: " + CheckCurrentPowerUsage(isFromShip).ToString() + POWER_UNIT, RenderHandler.ColorPalette.LightRed);
+            builder.AddLine("Totale Power: " + CheckAvailablePower(isFromShip).ToString() + POWER_UNIT, true, RenderHandler.ColorPalette.LightBlue);
+            builder.AddLine("Totale Use: " + CheckCurrentPowerUsage(isFromShip).ToString() + POWER_UNIT, true, RenderHandler.ColorPalette.LightRed);
             builder.Add("Totale Energy: ", RenderHandler.ColorPalette.LightCyan);
             builder.AddProgressBar((float)totalEnergy / (float)totalEnergyMax, 10, RenderHandler.ColorPalette.LightCyan, RenderHandler.ColorPalette.VeryDarkCyan);
-            builder.AddLine("(" + totalEnergy.ToString()+ "/" + ((float)totalEnergyMax).ToString() +"kJ)", RenderHandler.ColorPalette.LightCyan);
+            builder.AddLine("(" + totalEnergy.ToString()+ "/" + ((float)totalEnergyMax).ToString() +"kJ)", true, RenderHandler.ColorPalette.LightCyan);
         }
     }
     public static bool IsAvailableEnergyFromItem(GameItem powerSourceItem)

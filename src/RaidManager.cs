@@ -365,10 +365,10 @@ public class RaidManager
                         });
                     },
                     isCancelable: true,
-                    buttonMessage1: "Confirm",
-                    buttonMessage2: "Recall",
-                    buttonColor1: ButtonElement.Color.Green,
-                    buttonColor2: ButtonElement.Color.Red);
+                    yes: "Confirm",
+                    no: "Recall",
+                    yesColor: ButtonElement.Color.Green,
+                    noColor: ButtonElement.Color.Red);
             }
         }
     }

@@ -206,7 +206,7 @@ public class RaidScene
 				OverlayHandler.current.FadeBlock(0.2f, 0.6f, () =>
 				{
 					GameMaster.current.shipManager.Undock();
-				}, justBeforeFadeInAction: () =>
+				}, fadeMiddleEndAction: () =>
 				{
 					AudioManager.Instance.Play("SHIP_UNDOCK");
 				});
@@ -663,7 +663,7 @@ public class RaidScene
 					// disable the slot
 					if (d?.IsDisabled() ?? false)
 					{
-						gear.ToggleBackground(true, disableHorisontal: 0.5f, disableVertical: 0.5f);
+						gear.ToggleBackground(true, opacity: 0.5f, lightness: 0.5f);
 						gear.forceDisableUse = true;
 						gear.forceDisableActivate = true;
 					}

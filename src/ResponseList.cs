@@ -15,7 +15,7 @@ public class ResponseList
         response.choices = new List<(GameItem, Action)>();
         response.closable = true;
         response.choices.Add(EmporiumEntry.PrepChoice(DirectoryMaster.Item("trade"), "(Trade) See what they have to offer.",
-            onChosenAction: () =>
+            choiceAction: () =>
             {
                 Debug.Log("Trade choice selected");
             }));
@@ -43,7 +43,7 @@ public class ResponseList
         response.choices.Add(EmporiumEntry.PrepChoice(
             DirectoryMaster.Item("plastic_bag"),
             LocHelper.GetLocalizedMechanic("response_afterhours_no_backpack"),
-            onChosenAction: () =>
+            choiceAction: () =>
             {
                 // While hunted this only shows the notice, and the window stays open.
                 if (isHunted)
@@ -54,7 +54,7 @@ public class ResponseList
                     EmporiumEntry.Instance.HideResponseWindow();
                 MapUIManager.Instance.OpenUI();
             },
-            reason: isHunted ? needGun : ""));
+            description: isHunted ? needGun : ""));
 
         foreach (GameItem backpack in ownedBackpacks)
         {
@@ -70,7 +70,7 @@ public class ResponseList
                 backpackClone,
                 LocHelper.GetLocalizedMechanic("response_afterhours_select_backpack", backpack.name),
                 true,
-                onChosenAction: () =>
+                choiceAction: () =>
                 {
                     // Rechecked because the gun or hunting state can change while the window is
                     // open.
@@ -84,7 +84,7 @@ public class ResponseList
                     EmporiumEntry.Instance.HideResponseWindow();
                     MapUIManager.Instance.OpenUI();
                 },
-                reason: backpackUnarmed ? needGun : ""));
+                description: backpackUnarmed ? needGun : ""));
         }
 
         return response;

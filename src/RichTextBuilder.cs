@@ -204,6 +204,12 @@ public class RichTextBuilder
         return Add(text, color, "\n", bold, italic, underline, strikethrough, backgroundColor, underlineColor, strikethroughColor);
     }
 
+    // Shorthand for a coloured line: AddLine(text, color) is AddLine(text, true, color).
+    public RichTextBuilder AddLine(string text, ColorPalette color)
+    {
+        return AddLine(text, true, color);
+    }
+
     // server next text begin on new line.
     public RichTextBuilder NextLine()
     {

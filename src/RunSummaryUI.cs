@@ -140,7 +140,7 @@ public static class RunSummaryUI
         stackLayout.childForceExpandWidth = true;
         stackLayout.childForceExpandHeight = false;
 
-        CustomUIBuilder b = manager.BuildInto(content, readOnly: true, sceneName: "run_summary");
+        CustomUIBuilder b = manager.BuildInto(content, useMetaPrefabs: true, id: "run_summary");
         BuildHeader(b, store, endingId);
         b.AddSeparator();
 

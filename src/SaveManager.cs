@@ -322,7 +322,7 @@ public class SaveManager
             }
 
             // Recreate the inventory items
-            foreach ((long itemUUID, int inventoryNodeID) in node.childItems.Zip(node.childItemInventoryNode, System.Tuple.Create))
+            foreach ((long itemUUID, int inventoryNodeID) in node.childItems.Zip(node.childItemInventoryNode))
             {
                 // Zip stops at the shorter list, so unpaired entries are ignored. An item ID
                 // missing from itemDict throws here.

@@ -442,22 +442,22 @@ public class SchematicStandard : Schematic
             Schematic.AddBasicRooms(generatedSchematic.mustRooms, size);
             if (type == OverworldStation.StationType.Waystation)
             {
-                AddRoomWaystation(generatedSchematic.mustRooms, size);
+                Schematic.AddRoomWaystation(generatedSchematic.mustRooms, size);
             }
             else if (type == OverworldStation.StationType.Hospital)
             {
-                AddRoomHospitalStation(generatedSchematic.mustRooms, size);
+                Schematic.AddRoomHospitalStation(generatedSchematic.mustRooms, size);
             }
             else if (type == OverworldStation.StationType.Hydroponics)
             {
-                AddRoomHydroponicStation(generatedSchematic.mustRooms, size);
+                Schematic.AddRoomHydroponicStation(generatedSchematic.mustRooms, size);
             }
             else if (type == OverworldStation.StationType.Military)
             {
-                AddRoomMilitaryStation(generatedSchematic.mustRooms, size);
+                Schematic.AddRoomMilitaryStation(generatedSchematic.mustRooms, size);
             }else if (type == OverworldStation.StationType.Research)
             {
-                AddRoomResearchStation(generatedSchematic.mustRooms, size);
+                Schematic.AddRoomResearchStation(generatedSchematic.mustRooms, size);
             }
             
             generatedSchematic.isTrade = false;

@@ -44,7 +44,7 @@ public class ScrollableRichTextElement : PixelElement
         textUnderlineNode = TreeNodeRender.InstantiateText().SetParent(background);
         textStrikethroughNode = TreeNodeRender.InstantiateText().SetParent(background);
 
-        RenderHandler.current.SetHighlightColor(background.image, RenderHandler.BackgroundColor.Tan);
+        RenderHandler.current.SetHighlightColor(background.image, RenderHandler.BackgroundColor.Tan, RenderHandler.BackgroundType.Smooth);
         background.image.SetNativeSize();
         background.InitEventHandler();
         background.eventHandler.mouseScrollFunc.Add((r) =>

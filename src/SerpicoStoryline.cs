@@ -233,7 +233,7 @@ public static class SerpicoStoryline
                 // hands over a second letter nor resets the flag.
                 if (d.serpicoLetterDelivered) return;
                 d.serpicoLetterDelivered = true;
-                PlayerStore.Instance.AddDirectSellingItemToTableMiddle(CreateLetter(), asPlayerItem: true);
+                PlayerStore.Instance.AddDirectSellingItemToTableMiddle(CreateLetter(), isOwend: true);
             })
             .SetText(name, LocHelper.GetLocalizedDialogue("dialog_georgio_serpico_letter_1"))
             .NextDialogue().SetText(name, LocHelper.GetLocalizedDialogue("dialog_georgio_serpico_letter_2"))
@@ -286,7 +286,7 @@ public static class SerpicoStoryline
     {
         // If Serpico is already fed, nothing is charged.
         if (IsFed() || PlayerStore.Instance.GetCash() < price) return;
-        PlayerStore.Instance.ModCash(-price, forced: true);
+        PlayerStore.Instance.ModCash(-price, playSound: true);
         DeliverGeorgioFood();
     }
 
@@ -419,7 +419,7 @@ public static class SerpicoStoryline
     private static void SetupConclusionWanted(StoreClient storeClient, int choice)
     {
         // The bounty is BOUNTY_RAISED, the same figure the returning officer quotes.
-        storeClient.SetWanted(BOUNTY_RAISED, "", federalReport: false);
+        storeClient.SetWanted(BOUNTY_RAISED, "", isStealthWanted: false);
         // Reporting does not move faction standing on its own. The only shift is the one applied
         // in onCaptureAction below.
         storeClient.reportDegradesFaction = false;
@@ -476,7 +476,7 @@ public static class SerpicoStoryline
     {
         // Each copy is added as a non-player item, so a count of 4 puts four separate items on the
         // table.
-        for (int i = 0; i < count; i++) PlayerStore.Instance.AddDirectSellingItemToTableMiddle(ItemFeatureHelper.SetShabby(DirectoryMaster.Item(id)), asPlayerItem: false);
+        for (int i = 0; i < count; i++) PlayerStore.Instance.AddDirectSellingItemToTableMiddle(ItemFeatureHelper.SetShabby(DirectoryMaster.Item(id)), isOwend: false);
     }
 
     private static StoreEvent CreateNews(string id, string newsName, string newsDescription)

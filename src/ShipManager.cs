@@ -76,7 +76,7 @@ public class ShipManager
             if (station.generatedStation == null) {
                 // Should normally be generated as you enter, but lets make
                 // sure it's already generated before you dock.
-                station.PrepareEncounter(hostile: false);
+                station.PrepareEncounter(forceTrade: true);
             }
 
             // Now start the station event

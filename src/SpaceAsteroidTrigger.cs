@@ -62,11 +62,11 @@ public class SpaceAsteroidTrigger : EventTrigger
         bool canCheckLootbag = false;
         ed.AddChoice(DirectoryMaster.Item("mine"), "(End Turn) Mine the asteroid", "", null, null, () =>
         {
-            OverlayHandler.current.PushEventRichText( new RichTextBuilder(maxChunk:100).Add("Your crew has spent some time mining the asteroid."));
+            OverlayHandler.current.PushEventRichText( new RichTextBuilder(maxCharWidth:100).Add("Your crew has spent some time mining the asteroid."));
             OverlayHandler.current.FadeBlock(0.2f, 0.6f, fadeMiddleAction: () =>
             {
                 GameMaster.current.turnManager.NextTurn();
-            },offset:1f, onStartAction: () =>
+            },offset:1f, fadeBeginAction: () =>
             {
                 AudioManager.Instance.Play("MINING_DRILL");
             });
@@ -79,7 +79,7 @@ public class SpaceAsteroidTrigger : EventTrigger
 
             if (damage > 0)
             {
-                OverlayHandler.current.PushEventRichText(new RichTextBuilder(100).Add("An accident has occurs during mining!", textColor: RenderHandler.ColorPalette.LightRed));
+                OverlayHandler.current.PushEventRichText(new RichTextBuilder(100).Add("An accident has occurs during mining!", color: RenderHandler.ColorPalette.LightRed));
                 SpaceBattleHelper.TakingHit(damage);
             }
 

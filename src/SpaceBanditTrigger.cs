@@ -39,7 +39,7 @@ public class SpaceBanditTrigger : EventTrigger
         // No ForceEnd here, so the event stays open and travel stays blocked.
         ed.AddChoice(DirectoryMaster.Item("cancel"), "Do nothing for now and request more time.", "", null, null, () =>
         {
-            OverlayHandler.current.PushEventRichText(new RichTextBuilder(100).Add("The bandit accepts and informs you that they cannot garantee your protection for much longer without paying the fee.", textColor: RenderHandler.ColorPalette.LightGreen));
+            OverlayHandler.current.PushEventRichText(new RichTextBuilder(100).Add("The bandit accepts and informs you that they cannot garantee your protection for much longer without paying the fee.", color: RenderHandler.ColorPalette.LightGreen));
         });
         int energy = GameMaster.current.shipManager.GetTotalAvailableEnergyCredit();
 
@@ -50,7 +50,7 @@ public class SpaceBanditTrigger : EventTrigger
             // The 400 here matches the condition and the choice text, so change all three
             // together.
             GameMaster.current.shipManager.RemoveEnergyCredit(400);
-            OverlayHandler.current.PushEventRichText(new RichTextBuilder(100).Add("The bandit is satisfied and informs you that you may leave peacefully.", textColor: RenderHandler.ColorPalette.LightGreen));
+            OverlayHandler.current.PushEventRichText(new RichTextBuilder(100).Add("The bandit is satisfied and informs you that you may leave peacefully.", color: RenderHandler.ColorPalette.LightGreen));
             ed.ForceEnd();
         });
 
@@ -62,7 +62,7 @@ public class SpaceBanditTrigger : EventTrigger
         // Gated on IsShipArmed, the same check as the open-fire choice.
         ed.AddChoice(DirectoryMaster.Item("ok"), "[Military Ship] Identify yourself as warship and demand that the bandit transfer you 400 Credit instead or otherwise you might not garantee their safety.", "", () => GameMaster.current.shipManager.IsShipArmed(), null, () =>
         {
-            OverlayHandler.current.PushEventRichText(new RichTextBuilder(100).Add("After realizing that they were trying to rob a warship, the bandit leader quickly transfer the credit before their ship jumps away.", textColor: RenderHandler.ColorPalette.LightGreen));
+            OverlayHandler.current.PushEventRichText(new RichTextBuilder(100).Add("After realizing that they were trying to rob a warship, the bandit leader quickly transfer the credit before their ship jumps away.", color: RenderHandler.ColorPalette.LightGreen));
 
 
             // Four TryAcceptAll calls each add one energy_credit item to a fresh medium backpack
@@ -80,7 +80,7 @@ public class SpaceBanditTrigger : EventTrigger
 
         ed.AddChoice(DirectoryMaster.Item("cancel"), "Refuse to pay and attempt to escape.", "", null, null, () =>
         {
-            OverlayHandler.current.PushEventRichText(new RichTextBuilder(100).Add("You attempt to escape away with your ship and the pirate has open fire on your ship!", textColor: RenderHandler.ColorPalette.LightRed));
+            OverlayHandler.current.PushEventRichText(new RichTextBuilder(100).Add("You attempt to escape away with your ship and the pirate has open fire on your ship!", color: RenderHandler.ColorPalette.LightRed));
 
             // Escaping always costs a 10-damage hit and then ends the event.
             SpaceBattleHelper.TakingHit(10);

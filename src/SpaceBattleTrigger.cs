@@ -40,14 +40,14 @@ public class SpaceBattleTrigger : EventTrigger
             // 25-damage hit.
             if (RNG.Roll(50))
             {
-                OverlayHandler.current.PushEventRichText(new RichTextBuilder(100).Add("You attempt to escape away from the battle with your ship and but during the heat of battle, your ship were fired upon.", textColor: RenderHandler.ColorPalette.LightRed));
+                OverlayHandler.current.PushEventRichText(new RichTextBuilder(100).Add("You attempt to escape away from the battle with your ship and but during the heat of battle, your ship were fired upon.", color: RenderHandler.ColorPalette.LightRed));
 
                 SpaceBattleHelper.TakingHit(25);
                 ed.ForceEnd();
             }
             else
             {
-                OverlayHandler.current.PushEventRichText(new RichTextBuilder(100).Add("You manage to safetly escape away from the battle without being fired upon!", textColor: RenderHandler.ColorPalette.LightGreen));
+                OverlayHandler.current.PushEventRichText(new RichTextBuilder(100).Add("You manage to safetly escape away from the battle without being fired upon!", color: RenderHandler.ColorPalette.LightGreen));
 
                 ed.ForceEnd();
             }

@@ -65,7 +65,7 @@ public class SpaceButcherTrigger : EventTrigger
         bool questionAsked = false;
         ed.AddChoice(DirectoryMaster.Item("question"), "Ask what are xeno meat and why anyone would buy it.", "", null, null, () =>
         {
-            OverlayHandler.current.PushEventRichText(new RichTextBuilder(100).Add("The butcher is annoyed by your question, but still anwser to it:  'Those meat are highly sought after because some believe that it will enhance their bedroom prowess, other believe it has unique medicinal proprieties, many buy it because it is expensive and eating it is demonstrate high social status. But I like it because of it's unique texture and flavor, it's a delicacy.  You have to be careful as this meat is banned in most station.'", textColor: RenderHandler.ColorPalette.LightGray));
+            OverlayHandler.current.PushEventRichText(new RichTextBuilder(100).Add("The butcher is annoyed by your question, but still anwser to it:  'Those meat are highly sought after because some believe that it will enhance their bedroom prowess, other believe it has unique medicinal proprieties, many buy it because it is expensive and eating it is demonstrate high social status. But I like it because of it's unique texture and flavor, it's a delicacy.  You have to be careful as this meat is banned in most station.'", color: RenderHandler.ColorPalette.LightGray));
             questionAsked = true;
         });
 
@@ -73,9 +73,9 @@ public class SpaceButcherTrigger : EventTrigger
         // checks in the fourth.
         ed.AddChoice(DirectoryMaster.Item("question"), "Why are xeno meat banned in most stations?", "", null, () => questionAsked, () =>
         {
-            OverlayHandler.current.PushEventRichText(new RichTextBuilder(100).Add(" Because of how dangerous ranching xeno is. The xeno are very smart sooner or later a rancher will slip and make a mistake and the xenos will escape. It will hide on the station, ambush anyone alone, start a hive and reproduce until they have the numbers to take the whole station. It only take one xeno to overrun a station. If you ever stumble on a station infested with xeno, that's probably a xeno ranching operation gone wrong.'", textColor: RenderHandler.ColorPalette.LightGray));
-            OverlayHandler.current.PushEventRichText(new RichTextBuilder(100).Add(" 'So they banned the xeno meat thinking it will reduce consumption and thus, lower demand and then the supply. In practice' demand for xeno meat has skyrocket after the ban, the meat has become even more desirable now that it is illegal. So if you can smuggle some in a station, you can flip those for big profit.'", textColor: RenderHandler.ColorPalette.LightGray));
-            OverlayHandler.current.PushEventRichText(new RichTextBuilder(100).Add(" 'Anyway, are you gonna buy some or what?'", textColor: RenderHandler.ColorPalette.LightGray));
+            OverlayHandler.current.PushEventRichText(new RichTextBuilder(100).Add(" Because of how dangerous ranching xeno is. The xeno are very smart sooner or later a rancher will slip and make a mistake and the xenos will escape. It will hide on the station, ambush anyone alone, start a hive and reproduce until they have the numbers to take the whole station. It only take one xeno to overrun a station. If you ever stumble on a station infested with xeno, that's probably a xeno ranching operation gone wrong.'", color: RenderHandler.ColorPalette.LightGray));
+            OverlayHandler.current.PushEventRichText(new RichTextBuilder(100).Add(" 'So they banned the xeno meat thinking it will reduce consumption and thus, lower demand and then the supply. In practice' demand for xeno meat has skyrocket after the ban, the meat has become even more desirable now that it is illegal. So if you can smuggle some in a station, you can flip those for big profit.'", color: RenderHandler.ColorPalette.LightGray));
+            OverlayHandler.current.PushEventRichText(new RichTextBuilder(100).Add(" 'Anyway, are you gonna buy some or what?'", color: RenderHandler.ColorPalette.LightGray));
 
 
         });

@@ -68,7 +68,7 @@ public class SpaceRepairShipTrigger : EventTrigger
 		eventData.AddChoice(DirectoryMaster.Item("ok"), "(" + replacePrice + " Credit) Pay for Replace and Repair service.", "", () => GameMaster.current.shipManager.GetTotalAvailableEnergyCredit() >= replacePrice, null, delegate
 		{
 			GameMaster.current.shipManager.RemoveEnergyCredit(replacePrice);
-			GameMaster.current.shipManager.RepairFullHull(normalIntegrity: false);
+			GameMaster.current.shipManager.RepairFullHull(juryRigged: false);
 			eventData.text.AddLine("\r\nYour ship has been repair using proper replacement parts and it is now in factory new condition.", true, RenderHandler.ColorPalette.LightGreen);
 		});
 		eventData.AddChoice(DirectoryMaster.Item("trade"), "Browse wares.", "", null, null, delegate

@@ -102,7 +102,7 @@ public class SpriteHelper
 	    }
         else if (isXl)
         {
-            gameItem.HandleInnateModSprite();
+            (gameItem as GameItemElement)?.HandleInnateModSprite();
         }
         WaterHelper.UpdateWaterBottleSound(gameItem);
     }

@@ -381,19 +381,19 @@ public class StoreClientDialogList
 						EmporiumAnalytics.TrackInspectionBribe(bribeAmount);
 						// The money is paid before the bribe is recorded in run stats and security
 						// data, and the inspector is dismissed last.
-						PlayerStore.Instance.PayMoney(bribeAmount, silent: true);
+						PlayerStore.Instance.PayMoney(bribeAmount, playRegisterSound: false);
 						RunStats.OnInspectorBribe(bribeAmount);
 						PlayerStore.Instance.secData.CommitBribery(bribeAmount);
 						PlayerStore.Instance.DismissCurrentClient(false, true);
 					});
-					dialogue2.AddChoice(DirectoryMaster.Item("yes", translate: true), LocHelper.GetLocalizedDialogue("sec_inspection_bribe_label", bribeAmount), "", dialogue3, delegate
+					dialogue2.AddChoice(DirectoryMaster.Item("yes", true), LocHelper.GetLocalizedDialogue("sec_inspection_bribe_label", bribeAmount), "", dialogue3, delegate
 					{
 					});
 				}
 			}
 		}).SetEndAction(delegate
 		{
-		}).AddChoice(DirectoryMaster.Item("yes", translate: true), LocHelper.GetLocalizedDialogue("sec_inspection_accept_label"), "", dialogue, delegate
+		}).AddChoice(DirectoryMaster.Item("yes", true), LocHelper.GetLocalizedDialogue("sec_inspection_accept_label"), "", dialogue, delegate
 		{
 		});
 		dialogue.NextDialogue().SetText("CLIENT", LocHelper.GetLocalizedDialogue("sec_shoot_ellipsis")).NextDialogue()
@@ -441,7 +441,7 @@ public class StoreClientDialogList
 				{
 					if (PlayerStore.Instance.playerCash >= fine)
 					{
-						PlayerStore.Instance.PayMoney(fine, silent: true);
+						PlayerStore.Instance.PayMoney(fine, playRegisterSound: false);
 						PlayerStore.Instance.DismissCurrentClient(false, true);
 					}
 					else
@@ -465,7 +465,7 @@ public class StoreClientDialogList
 			.SetText("CLIENT", LocHelper.GetLocalizedDialogue("dialog_sec_inspect_fine_thanks"))
 			.SetEndAction(delegate
 			{
-				PlayerStore.Instance.PayMoney(fine, silent: true);
+				PlayerStore.Instance.PayMoney(fine, playRegisterSound: false);
 				PlayerStore.Instance.DismissCurrentClient(false, true);
 			});
 		return dialogue;
@@ -597,7 +597,7 @@ public class StoreClientDialogList
 			.SetText(name, LocHelper.GetLocalizedDialogue("dialog_wild_network_7"))
 			.SetEndAction(delegate
 			{
-				PlayerStore.Instance.AddDirectSellingItemToTableMiddle(DirectoryMaster.Item("joe_card", translate: true), true);
+				PlayerStore.Instance.AddDirectSellingItemToTableMiddle(DirectoryMaster.Item("joe_card", true), true);
 				StorePhoneClient.GetWildPhoneClient().phoneState = StorePhoneClient.PhoneState.Regular;
 			})
 			.NextDialogue()

@@ -467,8 +467,8 @@ public class StoreClientListStory
             .SetEndAction(() =>
             {
                 // The card is only handed over if the player does not already hold one. Copies
-                // listed in the item market do not count as held.
-                if (!EmporiumEntry.Instance.HaveItem("joe_card", includeItemMarket: false))
+                // the player does not own do not count as held.
+                if (!EmporiumEntry.Instance.HaveItem("joe_card", ownedOnly: true))
                 {
                     PlayerStore.Instance.AddDirectSellingItemToTableMiddle(DirectoryMaster.Item("joe_card"), true);
                 }
@@ -577,7 +577,7 @@ public class StoreClientListStory
             .SetEndAction(() =>
             {
                 // Same duplicate-card guard as the network reminder.
-                if (!EmporiumEntry.Instance.HaveItem("joe_card", includeItemMarket: false))
+                if (!EmporiumEntry.Instance.HaveItem("joe_card", ownedOnly: true))
                 {
                     PlayerStore.Instance.AddDirectSellingItemToTableMiddle(DirectoryMaster.Item("joe_card"), true);
                 }

@@ -824,11 +824,11 @@ public class StoreClientManager
 		{
 			if (StoreReputation.IsPerkUnlocked("SEC_THOROUGH_INSPECTION"))
 			{
-				AddClient(StoreClientList.CreateInspectionClient(0, isShowcase: false));
+				AddClient(StoreClientList.CreateInspectionClient(0, fromShowcase: false));
 			}
 			else
 			{
-				AddClient(StoreClientList.CreateInspectionClient(PlayerStore.Instance.secData.GetInspectorPersonality(), isShowcase: false));
+				AddClient(StoreClientList.CreateInspectionClient(PlayerStore.Instance.secData.GetInspectorPersonality(), fromShowcase: false));
 			}
 			ResetInspection();
 		}
@@ -879,7 +879,7 @@ public class StoreClientManager
 	{
 		if (ShowcaseHelper.IsShowCaseContainSeriousContraband() || ShowcaseHelper.IsShowCaseContainSeriousStolen())
 		{
-			AddClient(StoreClientList.CreateInspectionClient(0, isShowcase: true));
+			AddClient(StoreClientList.CreateInspectionClient(0, fromShowcase: true));
 		}
 	}
 

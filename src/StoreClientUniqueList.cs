@@ -1820,7 +1820,7 @@ public class StoreClientUniqueList {
 			isCreditsGiven = true;
 			// The 50 here, in the guard, in the choice text and in the enable check must stay
 			// equal.
-			PlayerStore.Instance.ModCash(-50d);
+			PlayerStore.Instance.ModCash(-50);
 			PlayerStore.Instance.storeClientData.eleanorHelpedTimes++;
 		};
 		Dialogue allDone = new Dialogue();
@@ -2351,8 +2351,8 @@ public class StoreClientUniqueList {
 				Dialogue reactions = new Dialogue();
 				reactions.SetPriority(7);
 				reactions.SetText(storeClient.displayName, LocHelper.GetLocalizedDialogue("dialog_eleanor6_to_go", StoreClientData.GetEleanorSavingsRemaining()));
-				// allowRepeat lets the remaining-amount line play again after every later deal.
-				DialogUIManager.Instance.StartDialogue(reactions, allowRepeat: true);
+				// forcedStart lets the remaining-amount line play again after every later deal.
+				DialogUIManager.Instance.StartDialogue(reactions, forcedStart: true);
 			}
 		};
 		storeClient.AddBasicDialog();
@@ -2661,7 +2661,7 @@ public class StoreClientUniqueList {
 				return;
 			}
 			// Cash is taken before the choice is recorded.
-			PlayerStore.Instance.ModCash(-500d);
+			PlayerStore.Instance.ModCash(-500);
 			choose(1);
 		};
 		Dialogue payDone = new Dialogue();

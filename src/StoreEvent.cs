@@ -306,7 +306,8 @@ public class StoreEvent
         NORMALE,
         THREAT,
         COSMETIC,
-        INNATE
+        INNATE,
+        water
     }
 
 }

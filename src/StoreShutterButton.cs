@@ -110,7 +110,7 @@ public class StoreShutterButton : TooltipInterface, IClickable, IPointerEnterHan
             blockerMaskObject.gameObject.SetActive(false);
         }));
         // Runs after the morning handouts above have been placed.
-        EmporiumEntry.Instance.Validate(runFromShutter: true);
+        EmporiumEntry.Instance.Validate(force: true);
     }
 
     public void OnShutterDoorOpenMorning()

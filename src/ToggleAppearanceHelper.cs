@@ -30,7 +30,7 @@ public class ToggleAppearanceHelper
         {
             builder.AddLine(LocHelper.GetLocalizedMechanic("mech_toggle_appearance_hint"),
                 ignoreEmpty: true,
-                fancy: true,
+                italic: true,
                 color: RenderHandler.ColorPalette.LightGray);
         }
     }

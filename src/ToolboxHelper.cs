@@ -216,15 +216,15 @@ public class ToolboxHelper
         int unlocked = ToolboxHelper.GetUnlockedSlots(item);
         builder.AddLine(LocHelper.GetLocalizedMechanic("mech_toolbox_tooltip_slots", unlocked, TOOLBOX_MAX_SLOTS),
             ignoreEmpty: true, color: RenderHandler.ColorPalette.LightCyan,
-            isBold: false, isItalic: false, hasUnderline: false, hasStrikethrough: false,
-            startBgColor: RenderHandler.ColorPalette.None, endBgColor: RenderHandler.ColorPalette.None, animateColor: RenderHandler.ColorPalette.None);
+            bold: false, italic: false, underline: false, strikethrough: false,
+            backgroundColor: RenderHandler.ColorPalette.None, underlineColor: RenderHandler.ColorPalette.None, strikethroughColor: RenderHandler.ColorPalette.None);
         // The upgrade hint appears only while the toolbox can still be upgraded.
         if (unlocked < TOOLBOX_MAX_SLOTS)
         {
             builder.AddLine(LocHelper.GetLocalizedMechanic("mech_toolbox_tooltip_upgrade"),
                 ignoreEmpty: true, color: RenderHandler.ColorPalette.LightGray,
-                isBold: false, isItalic: false, hasUnderline: false, hasStrikethrough: false,
-                startBgColor: RenderHandler.ColorPalette.None, endBgColor: RenderHandler.ColorPalette.None, animateColor: RenderHandler.ColorPalette.None);
+                bold: false, italic: false, underline: false, strikethrough: false,
+                backgroundColor: RenderHandler.ColorPalette.None, underlineColor: RenderHandler.ColorPalette.None, strikethroughColor: RenderHandler.ColorPalette.None);
         }
         builder.AddEmptyLine(14);
     }

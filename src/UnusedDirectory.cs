@@ -2404,7 +2404,7 @@ public class UnusedDirectory : ItemDirectory
             {
                 modifierList.Add(
             ItemStateModifier.Create(
-                newTag: "mod_grip",
+                key: "mod_grip",
                 operation: ItemStateModifier.Operation.Enable,
                 condition: ItemStateModifier.Condition.Any,
                 priority: 0)
@@ -2415,7 +2415,7 @@ public class UnusedDirectory : ItemDirectory
             // "(Folded)" suffix in the shotgun tooltip.
             modifierList.Add(
             ItemStateModifier.Create(
-                newTag: "folded",
+                key: "folded",
                 operation: ItemStateModifier.Operation.SetEnabled,
                 condition: ItemStateModifier.Condition.Any,
                 priority: 0)
@@ -2508,7 +2508,7 @@ public class UnusedDirectory : ItemDirectory
             {
                 modifierList.Add(
                 ItemStateModifier.Create(
-                    newTag: "mod_grip",
+                    key: "mod_grip",
                     operation: ItemStateModifier.Operation.Enable,
                     condition: ItemStateModifier.Condition.Any,
                     priority: 0)
@@ -3439,8 +3439,8 @@ public class UnusedDirectory : ItemDirectory
 
         // This recipe uses one steel sheet as material and a wrench as a tool to give two coins.
         recipes.AddRecipe(new CraftingRecipe(name: "Mint: Coins (x2)")
-           .AddMaterial(new CraftingIdentifierFilter(name: "Metal Sheet", 1, "steel_sheet"))
-           .AddTool(new CraftingIdentifierFilter(name: "Wrench", "wrench_orange"))
+           .AddMaterial(new CraftingIdentifierFilter(displayName: "Metal Sheet", 1, "steel_sheet"))
+           .AddTool(new CraftingIdentifierFilter(displayName: "Wrench", "wrench_orange"))
            .SetCraftingConstantFunc("coin", 2)
         );
 
@@ -3450,7 +3450,7 @@ public class UnusedDirectory : ItemDirectory
         );
 
         recipes.AddRecipe(new CraftingRecipe(name: "Battery to bandage")
-           .AddToolTag(name: "Any Battery", 10, "power_source_item")
+           .AddToolTag(displayName: "Any Battery", 10, "power_source_item")
            .SetCraftingConstantFunc("bandage_item", 1)
         );
 
@@ -4011,13 +4011,13 @@ public class UnusedDirectory : ItemDirectory
     /// This matches any item tagged pill or injector, amount 1.
     /// </summary>
     public CraftingFilter MEDS_FILTER = new CraftingTagsFilter(
-    name: "Any Meds",
+    displayName: "Any Meds",
     amount: 1,
     tag: "pill", "injector");
 
     /// <summary>
     /// This matches any of the three listed wrench identifiers, amount 1.
     /// </summary>
-    public CraftingFilter WRENCH_FILTER = new CraftingIdentifierFilter(name: "Wrench", 1, "wrench_space", "wrench_orange", "wrench_old");
+    public CraftingFilter WRENCH_FILTER = new CraftingIdentifierFilter(displayName: "Wrench", 1, "wrench_space", "wrench_orange", "wrench_old");
 
 }

@@ -172,7 +172,7 @@ public class VendingMachineHelper {
 			// Mislabel and stolen checks run before Destroy, while the item still exists.
 			TrackMislabelledSale(item, itemPrice);
 			SoldItem.MarkStolenOrContrabandSale(item);
-			PlayerStore.Instance.PerformOnSoldCheck(item);
+			PlayerStore.Instance.PerformOnSoldCheck(item, null);
 			item.Destroy();
 			// Cash is re-read for every item so each sale adds to the running total.
 			int currentCash = vendingMachine.GetTagReadonly(VENDING_CASH).GetInt();
@@ -528,13 +528,13 @@ public class VendingMachineHelper {
 		GameSlotInventory powerInventory = new GameSlotInventory();
 		GameGridInventory body = new GameGridInventory(MAX_WIDTH, STARTING_HEIGHT);
 		GameSlotInventory core = new GameSlotInventory();
-		MachineryText cashLabel = new MachineryText(LocHelper.GetLocalizedMechanic("mech_vending_cash_label", 0), fontSize: 6, align: HorizontalAlignmentOptions.Center);
+		MachineryText cashLabel = new MachineryText(LocHelper.GetLocalizedMechanic("mech_vending_cash_label", 0), size: 6, alignment: HorizontalAlignmentOptions.Center);
 		MachineryButton transferButton = new MachineryButton(LocHelper.GetLocalizedMechanic("mech_vending_btn_transfer"));
 
 		GridPixelElement controlGrid = new GridPixelElement(sizeX: 1, sizeY: 2, isHorCentered: true);
 		controlGrid.SetSpacing(0, 4);
-		controlGrid.Attach(cashLabel, 0, 0, width: 60, height: 10);
-		controlGrid.Attach(transferButton, 0, 1, width: 60, height: 5);
+		controlGrid.Attach(cashLabel, 0, 0, minimumWidth: 60, minimumHeight: 10);
+		controlGrid.Attach(transferButton, 0, 1, minimumWidth: 60, minimumHeight: 5);
 
 		powerInventory.slotPriorityFunc = (_, _, _) => 2;
 		body.slotPriorityFunc = (_, _, _) => 1;

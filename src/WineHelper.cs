@@ -691,7 +691,7 @@ public class WineHelper
 		}, false);
 	}
 
-	public static void InitYeast(GameItem item, int power)
+	public static void InitYeast(GameItem item, int power = 1)
 	{
 		item.EnableTag(WineHelper.WINE_YEAST_TAG, false);
 		item.ModifyTag(WineHelper.WINE_YEAST_POWER_INT, delegate(TagState state)
@@ -700,14 +700,14 @@ public class WineHelper
 		}, false);
 	}
 
-	public static void InitInfiniteYeast(GameItem item, int power)
+	public static void InitInfiniteYeast(GameItem item, int power = 1)
 	{
 		WineHelper.InitYeast(item, power);
 		// The reusable tag makes StartFermentation return this yeast instead of destroying it.
 		item.EnableTag(WineHelper.WINE_YEAST_REUSABLE_TAG, false);
 	}
 
-	public static void InitIllegalYeast(GameItem item, int power)
+	public static void InitIllegalYeast(GameItem item, int power = 1)
 	{
 		WineHelper.InitYeast(item, power);
 		item.EnableTag(WineHelper.WINE_YEAST_ILLEGAL_TAG, false);

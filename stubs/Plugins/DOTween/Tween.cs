@@ -135,13 +135,15 @@ namespace DG.Tweening
 
         internal static void Add(Tween t)
         {
-            if (!playing.Contains(t)) playing.Add(t);
-            if (instance == null)
+            // A host that clears the whole world (tests) leaves no updater behind; tweens of that world go with it.
+            if (instance == null || FindObjectOfType<DOTweenUpdater>(true) != instance)
             {
+                playing.Clear();
                 GameObject go = new GameObject("[DOTween]");
                 DontDestroyOnLoad(go);
                 instance = go.AddComponent<DOTweenUpdater>();
             }
+            if (!playing.Contains(t)) playing.Add(t);
         }
 
         private void Update()

@@ -11,7 +11,7 @@ namespace QFSW.QC
         /// <summary>True while the console is open and its input field has the keyboard.</summary>
         public bool IsFocused { get; private set; }
 
-        private void Awake() { if (Instance == null) Instance = this; }
+        private void Awake() { Instance = this; }
         private void OnDestroy() { if (Instance == this) Instance = null; }
 
         public void Activate(bool shouldFocus = true)

@@ -83,10 +83,10 @@ namespace UnityEngine
         [Conditional("UNITY_ASSERTIONS")] public static void Assert(bool condition, object message) { if (!condition) logger.Log(LogType.Assert, message); }
         public static void DrawLine(Vector3 start, Vector3 end) { }
         public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration) { }
+        public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration, bool depthTest = true) { }
         public static void DrawRay(Vector3 start, Vector3 dir) { }
         public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration) { }
+        public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration, bool depthTest = true) { }
         public static void Break() { EngineHost.Write(LogType.Warning, "Debug.Break()", ""); }
         public static void ClearDeveloperConsole() { }
     }

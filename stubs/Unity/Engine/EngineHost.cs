@@ -52,7 +52,9 @@ namespace UnityEngine
         /// <summary>Runs the start-up hooks in Unity's order around loading the first scene.</summary>
         public static void Boot(string firstScene, params Assembly[] assemblies)
         {
-            IEnumerable<Assembly> asms = assemblies == null || assemblies.Length == 0 ? AppDomain.CurrentDomain.GetAssemblies() : assemblies;
+            IEnumerable<Assembly> asms = assemblies == null || assemblies.Length == 0
+                ? AppDomain.CurrentDomain.GetAssemblies().Where(a => a == typeof(Object).Assembly || a.GetReferencedAssemblies().Any(n => n.Name == "UnityEngine")).ToArray()
+                : assemblies;
             Runtime.RunHooks(asms, RuntimeInitializeLoadType.SubsystemRegistration, RuntimeInitializeLoadType.AfterAssembliesLoaded,
                 RuntimeInitializeLoadType.BeforeSplashScreen, RuntimeInitializeLoadType.BeforeSceneLoad);
             if (firstScene != null) LoadScene(firstScene);

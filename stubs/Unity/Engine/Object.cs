@@ -136,13 +136,13 @@ namespace UnityEngine
 
     public class MonoBehaviour : Behaviour
     {
-        [NonSerialized] internal bool awoken, live, started, startRunning;
+        [NonSerialized] internal bool awoken, live, started;
         public bool useGUILayout { get; set; } = true;
         public static void print(object message) => Debug.Log(message);
 
         internal override void RefreshState()
         {
-            if (destroyed || go == null) return;
+            if (destroyed || go == null || Runtime.Building) return;
             bool goActive = go.activeInHierarchy;
             if (goActive && !awoken)
             {

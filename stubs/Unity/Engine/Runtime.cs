@@ -28,6 +28,11 @@ namespace UnityEngine
 
         internal static void Reset()
         {
+            foreach (GameObject g in Objects)
+            {
+                foreach (Component c in g.components) c.destroyed = true;
+                g.destroyed = true;
+            }
             Objects.Clear(); objectSet.Clear(); roots.Clear(); behaviours.Clear(); behaviourSet.Clear();
             coroutines.Clear(); destroyQueue.Clear(); invokes.Clear(); buildDepth = 0; InFrame = false;
         }
@@ -301,6 +306,7 @@ namespace UnityEngine
                 RunCoroutines(false);
                 phase = Phase.LateUpdate;
                 SendAll("LateUpdate");
+                Canvas.ForceUpdateCanvases();
                 phase = Phase.EndOfFrame;
                 RunCoroutines(true);
                 ProcessDestroys();

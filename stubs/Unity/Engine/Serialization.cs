@@ -24,22 +24,24 @@ namespace UnityEngine
             if (t.IsInterface || t.IsPointer || typeof(Delegate).IsAssignableFrom(t)) return false;
             if (t.Assembly == engine) return true;
             if (t.IsGenericType && (t.Namespace ?? "").StartsWith("System")) return false;
-            if (t.Namespace == "System" && (t == typeof(decimal) || t == typeof(DateTime) || t == typeof(TimeSpan) || t == typeof(Guid))) return false;
+            if (t.Assembly == typeof(object).Assembly) return false;
             return t.IsDefined(typeof(SerializableAttribute), false) && !t.IsAbstract;
         }
 
         internal static bool IsSerializedField(FieldInfo f)
         {
-            if (f.IsStatic || f.IsInitOnly || f.IsLiteral || f.IsNotSerialized) return false;
+            if (f.IsStatic || f.IsInitOnly || f.IsLiteral || f.IsDefined(typeof(NonSerializedAttribute), false)) return false;
             if (!f.IsPublic && !f.IsDefined(typeof(SerializeField), false) && !f.IsDefined(typeof(SerializeReference), false)) return false;
             return IsSerializableType(f.FieldType);
         }
 
+        /// <summary>Instance fields, base class first, each class in declaration order (as Unity writes them).</summary>
         internal static IEnumerable<FieldInfo> AllFields(Type t, Type stopAt)
         {
-            for (; t != null && t != stopAt && t != typeof(object); t = t.BaseType)
-                foreach (FieldInfo f in t.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-                    yield return f;
+            var chain = new List<Type>();
+            for (; t != null && t != stopAt && t != typeof(object); t = t.BaseType) chain.Add(t);
+            chain.Reverse();
+            return chain.SelectMany(c => c.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly).OrderBy(f => f.MetadataToken));
         }
     }
 
@@ -48,7 +50,7 @@ namespace UnityEngine
         sealed class Resolver : DefaultContractResolver
         {
             protected override List<MemberInfo> GetSerializableMembers(Type objectType) =>
-                UnitySerialization.AllFields(objectType, typeof(Object)).Reverse().Where(UnitySerialization.IsSerializedField)
+                UnitySerialization.AllFields(objectType, typeof(Object)).Where(UnitySerialization.IsSerializedField)
                     .Where(f => !typeof(Object).IsAssignableFrom(f.FieldType)).Cast<MemberInfo>().ToList();
 
             protected override JsonProperty CreateProperty(MemberInfo member, MemberSerialization memberSerialization)
@@ -158,8 +160,8 @@ namespace UnityEngine
                 root.name = srcGo.name + "(Clone)";
                 if (parent != null)
                 {
-                    if (worldStays) { root.tr.SetParent(parent, true); }
-                    else { root.tr.SetParent(parent, false); }
+                    root.tr.SetParent(parent, false);
+                    if (worldStays) { root.tr.rotation = srcGo.tr.rotation; root.tr.position = srcGo.tr.position; }
                 }
                 if (pos.HasValue) root.tr.position = pos.Value;
                 if (rot.HasValue) root.tr.rotation = rot.Value;
@@ -221,7 +223,6 @@ namespace UnityEngine
             if (v is Object uo) return map.TryGetValue(uo, out object m) ? m : uo;
             Type t = v.GetType();
             if (t.IsPrimitive || t.IsEnum || v is string || v is Delegate || v is Type || v is MemberInfo) return v;
-            if (t.IsValueType && (t.Assembly == engine || t.IsPrimitive)) return v;
             if (map.TryGetValue(v, out object done)) return done;
             if (v is Array arr)
             {

@@ -95,7 +95,7 @@ namespace UnityEngine
         {
             if (p == this || (p != null && p.IsChildOf(this))) { Debug.LogError("Cannot make a transform a child of itself or of its children."); return; }
             if (p is null == false && p.destroyed) p = null;
-            if (p == parentTr) { if (p != null) { p.children.Remove(this); p.children.Add(this); } return; }
+            if (p == parentTr) return;
             Vector3 wp = position; Quaternion wr = rotation; Vector3 ws = lossyScale;
             bool wasActive = go.activeInHierarchy;
             Messages.SendToBehaviours(go, "OnBeforeTransformParentChanged");
@@ -200,8 +200,16 @@ namespace UnityEngine
             }
         }
 
-        bool IsRootCanvas => parentTr == null && go.GetComponent<Canvas>() != null
-            || parentTr != null && !(parentTr is RectTransform) && go.GetComponent<Canvas>() != null;
+        /// <summary>A screen-space canvas that is not inside another RectTransform: it covers the screen.</summary>
+        bool IsRootCanvas
+        {
+            get
+            {
+                if (parentTr is RectTransform) return false;
+                Canvas c = go.GetComponent<Canvas>();
+                return c != null && c.renderMode != RenderMode.WorldSpace;
+            }
+        }
 
         /// <summary>The parent's rect in the parent's local space: the screen for a root.</summary>
         Rect ParentRect
@@ -241,7 +249,11 @@ namespace UnityEngine
         {
             get
             {
-                if (IsRootCanvas && parentTr == null) { Vector2 s = new Vector2(Screen.width, Screen.height); return new Vector3(m_Pivot.x * s.x, m_Pivot.y * s.y, m_PosZ); }
+                if (IsRootCanvas)
+                {
+                    var wp = new Vector3(m_Pivot.x * Screen.width, m_Pivot.y * Screen.height, m_PosZ);
+                    return parentTr == null ? wp : parentTr.InverseTransformPoint(wp);
+                }
                 Vector2 p = AnchorReference + m_AnchoredPosition;
                 return new Vector3(p.x, p.y, m_PosZ);
             }

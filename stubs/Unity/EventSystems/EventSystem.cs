@@ -47,7 +47,7 @@ namespace UnityEngine.EventSystems
         private static readonly List<EventSystem> systems = new List<EventSystem>();
         public static EventSystem current
         {
-            get => systems.Count > 0 ? systems[0] : null;
+            get { systems.RemoveAll(s => s == null); return systems.Count > 0 ? systems[0] : null; }
             set { int i = systems.IndexOf(value); if (i > 0) { systems.RemoveAt(i); systems.Insert(0, value); } }
         }
 
@@ -105,6 +105,7 @@ namespace UnityEngine.EventSystems
         public void RaycastAll(PointerEventData eventData, List<RaycastResult> raycastResults)
         {
             raycastResults.Clear();
+            BaseRaycaster.all.RemoveAll(r => r == null);
             foreach (BaseRaycaster module in BaseRaycaster.all.ToArray())
                 if (module != null && module.IsActive()) module.Raycast(eventData, raycastResults);
             raycastResults.Sort(RaycastComparer);

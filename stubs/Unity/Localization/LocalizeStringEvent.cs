@@ -1,9 +1,11 @@
 // Stand-in for Unity Localization's LocalizeStringEvent component and UnityEventString
-// (UnityEngine.Localization.Components / .Events): while enabled it follows its StringReference and
-// sends every resolved string to OnUpdateString.
+// (UnityEngine.Localization.Components / .Events): while enabled it sends its StringReference's string to
+// OnUpdateString on enable, on RefreshString and on every locale change. An empty reference sends nothing,
+// so the text stays as the code set it.
 using System;
 using UnityEngine.Events;
 using UnityEngine.Localization.Events;
+using UnityEngine.Localization.Settings;
 
 namespace UnityEngine.Localization.Events
 {
@@ -17,40 +19,29 @@ namespace UnityEngine.Localization.Components
     {
         LocalizedString stringReference = new LocalizedString();
         UnityEventString onUpdateString = new UnityEventString();
-        bool registered;
 
         public LocalizedString StringReference
         {
             get => stringReference;
-            set
-            {
-                Unregister();
-                stringReference = value;
-                if (isActiveAndEnabled) Register();
-            }
+            set { stringReference = value; if (isActiveAndEnabled) RefreshString(); }
         }
 
         public UnityEventString OnUpdateString { get => onUpdateString; set => onUpdateString = value; }
 
-        public void RefreshString() => stringReference?.RefreshString();
-
-        protected virtual void UpdateString(string value) => onUpdateString.Invoke(value);
-
-        protected virtual void OnEnable() => Register();
-        protected virtual void OnDisable() => Unregister();
-
-        void Register()
+        public void RefreshString()
         {
-            if (registered || stringReference == null) return;
-            registered = true;
-            stringReference.StringChanged += UpdateString;
+            if (stringReference == null || stringReference.IsEmpty) return;
+            onUpdateString.Invoke(stringReference.GetLocalizedString());
         }
 
-        void Unregister()
+        protected virtual void OnEnable()
         {
-            if (!registered) return;
-            registered = false;
-            stringReference.StringChanged -= UpdateString;
+            LocalizationSettings.SelectedLocaleChanged += OnLocaleChanged;
+            RefreshString();
         }
+
+        protected virtual void OnDisable() => LocalizationSettings.SelectedLocaleChanged -= OnLocaleChanged;
+
+        void OnLocaleChanged(Locale locale) => RefreshString();
     }
 }

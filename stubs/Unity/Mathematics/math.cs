@@ -1,4 +1,5 @@
 // Stand-in for Unity.Mathematics' math class: the clamp and abs overloads that src calls.
+#pragma warning disable CS8981 // the package names the class in lower case
 namespace Unity.Mathematics
 {
     public static class math

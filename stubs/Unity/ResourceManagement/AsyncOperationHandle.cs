@@ -8,26 +8,18 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
 {
     public enum AsyncOperationStatus { None, Succeeded, Failed }
 
-    // The operation behind the handles: done once Complete or Fail is called.
+    // The operation behind the handles: done once Complete is called.
     internal sealed class OperationState<T>
     {
         internal bool IsDone;
         internal T Result;
         internal AsyncOperationStatus Status;
-        internal Exception Error;
         internal Action<AsyncOperationHandle<T>> Callbacks;
 
         internal void Complete(T result)
         {
             if (IsDone) return;
             Result = result; Status = AsyncOperationStatus.Succeeded; IsDone = true;
-            Raise();
-        }
-
-        internal void Fail(Exception error)
-        {
-            if (IsDone) return;
-            Error = error; Status = AsyncOperationStatus.Failed; IsDone = true;
             Raise();
         }
 
@@ -55,7 +47,6 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
         public bool IsDone => op != null && op.IsDone;
         public T Result => op != null ? op.Result : default;
         public AsyncOperationStatus Status => op != null ? op.Status : AsyncOperationStatus.None;
-        public Exception OperationException => op?.Error;
         public float PercentComplete => IsDone ? 1f : 0f;
 
         public event Action<AsyncOperationHandle<T>> Completed

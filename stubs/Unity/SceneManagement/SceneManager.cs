@@ -164,7 +164,7 @@ namespace UnityEngine.SceneManagement
             if (mode == LoadSceneMode.Single || !activeScene.IsValid()) activeScene = scene;
             Scene prevForNew = activeScene;
             activeScene = scene; // objects built now belong to the new scene
-            Runtime.BuildThenWake(() => build?.Invoke(), () => Runtime.RootObjects(scene));
+            Runtime.BuildThenWake(() => build?.Invoke(), () => Runtime.AllRoots);
             if (mode == LoadSceneMode.Additive) activeScene = prevForNew;
             scene.info.loaded = true;
             Time.levelLoadTime = Time.timeAsDouble;

@@ -20,18 +20,27 @@ namespace UnityEngine.UI
             return Rect.MinMaxRect(xMin, yMin, xMax, yMax);
         }
         internal static bool Contains(RectTransform rt, Vector2 sp) => rt != null && Of(rt).Contains(sp);
+
+        /// <summary>Containment with padding (left, bottom, right, top) in the rect's units; negative values grow the area.</summary>
+        internal static bool Contains(RectTransform rt, Vector2 sp, Vector4 padding)
+        {
+            if (rt == null) return false;
+            Rect r = Of(rt);
+            Vector3 s = rt.lossyScale;
+            return Rect.MinMaxRect(r.xMin + padding.x * s.x, r.yMin + padding.y * s.y, r.xMax - padding.z * s.x, r.yMax - padding.w * s.y).Contains(sp);
+        }
     }
 
-    [RequireComponent(typeof(RectTransform))]
+    [RequireComponent(typeof(RectTransform), typeof(CanvasRenderer))]
     public abstract class Graphic : UIBehaviour
     {
         [SerializeField] protected Color m_Color = Color.white;
         [SerializeField] protected Material m_Material;
         [SerializeField] private bool m_RaycastTarget = true;
-        private Color m_CrossFadeColor = Color.white;
 
         public virtual Color color { get => m_Color; set => m_Color = value; }
         public virtual bool raycastTarget { get => m_RaycastTarget; set => m_RaycastTarget = value; }
+        public Vector4 raycastPadding { get; set; }
         public virtual Material material { get => m_Material != null ? m_Material : defaultMaterial; set => m_Material = value; }
         public virtual Material defaultMaterial => null;
         public virtual Material materialForRendering => material;
@@ -49,17 +58,26 @@ namespace UnityEngine.UI
             }
         }
 
-        /// <summary>Selectable tints and Toggle fades go here, leaving <see cref="color"/> as set (Unity's CanvasRenderer colour).</summary>
-        public Color crossFadeColor => m_CrossFadeColor;
+        /// <summary>Selectable tints and Toggle fades go to the CanvasRenderer colour, leaving <see cref="color"/> as set.</summary>
+        public CanvasRenderer canvasRenderer
+        {
+            get
+            {
+                if (m_CanvasRenderer == null) m_CanvasRenderer = GetComponent<CanvasRenderer>();
+                if (m_CanvasRenderer == null) m_CanvasRenderer = gameObject.AddComponent<CanvasRenderer>();
+                return m_CanvasRenderer;
+            }
+        }
+        private CanvasRenderer m_CanvasRenderer;
         public virtual void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha) => CrossFadeColor(targetColor, duration, ignoreTimeScale, useAlpha, true);
         public virtual void CrossFadeColor(Color targetColor, float duration, bool ignoreTimeScale, bool useAlpha, bool useRGB)
         {
-            Color c = m_CrossFadeColor;
+            Color c = canvasRenderer.GetColor();
             if (useRGB) { c.r = targetColor.r; c.g = targetColor.g; c.b = targetColor.b; }
             if (useAlpha) c.a = targetColor.a;
-            m_CrossFadeColor = c;
+            canvasRenderer.SetColor(c);
         }
-        public virtual void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) { Color c = m_CrossFadeColor; c.a = alpha; m_CrossFadeColor = c; }
+        public virtual void CrossFadeAlpha(float alpha, float duration, bool ignoreTimeScale) => canvasRenderer.SetAlpha(alpha);
 
         public virtual void SetNativeSize() { }
         public virtual void SetLayoutDirty() => LayoutRebuilder.MarkLayoutForRebuild(rectTransform);

@@ -67,7 +67,7 @@ namespace UnityEngine.UI
                 if (!g.isActiveAndEnabled) continue;
                 int d = depth++;
                 if (!g.raycastTarget || g.canvas != c) continue;
-                if (!ScreenRect.Contains(g.rectTransform, sp)) continue;
+                if (!ScreenRect.Contains(g.rectTransform, sp, g.raycastPadding)) continue;
                 if (ignoreReversedGraphics && (g.transform.lossyScale.x < 0f || g.transform.lossyScale.y < 0f)) continue;
                 if (g.Raycast(sp, eventCamera)) hits.Add((g, d));
             }

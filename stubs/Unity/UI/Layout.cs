@@ -427,12 +427,13 @@ namespace UnityEngine.UI
     {
         private static readonly HashSet<Component> controllers = new HashSet<Component>();
         private static readonly HashSet<RectTransform> pending = new HashSet<RectTransform>();
-        private static bool hooked, rebuilding;
+        private static bool rebuilding;
 
         internal static void Register(Component c)
         {
             controllers.Add(c);
-            if (!hooked) { hooked = true; Canvas.willRenderCanvases += RebuildAll; }
+            Canvas.willRenderCanvases -= RebuildAll;
+            Canvas.willRenderCanvases += RebuildAll;
         }
         internal static void Unregister(Component c) => controllers.Remove(c);
 
@@ -468,6 +469,7 @@ namespace UnityEngine.UI
         private static void RebuildAll()
         {
             if (rebuilding) return;
+            controllers.RemoveWhere(c => c == null);
             var roots = new HashSet<RectTransform>(pending.Where(r => r != null));
             pending.Clear();
             foreach (Component c in controllers.ToArray())

@@ -1,0 +1,241 @@
+// The start: the prefab templates a scene's components point at. Each template is a GameObject kept under an inactive
+// holder, so it never wakes or draws; the game Instantiates copies of it.
+using System;
+using System.Collections.Generic;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+public static class Prefabs
+{
+    /// <summary>An inactive holder for templates (under parent, so it lives as long as the owner).</summary>
+    public static Transform Holder(Transform parent, string name = "Prefabs")
+    {
+        var go = new GameObject(name, typeof(RectTransform));
+        if (parent != null) go.transform.SetParent(parent, false);
+        go.SetActive(false);
+        return go.transform;
+    }
+
+    static RectTransform Root(SceneContext ctx, string name, float w, float h)
+    {
+        var rt = Ui.Rect(ctx.prefabHolder, name, 0f, 0f, w, h);
+        return rt;
+    }
+
+    /// <summary>
+    /// A template for a *Prefab field: a rect with a background and a label, carrying the game component the field's
+    /// name points at (perkElementPrefab -> PerkElement, SaveSlotPrefab -> SaveSlotElement), its own fields filled.
+    /// </summary>
+    public static GameObject ForField(Type owner, string field, SceneContext ctx)
+    {
+        if (ctx.prefabHolder == null) return null;
+        string stem = field.Substring(0, field.Length - "Prefab".Length);
+        if (stem.Length == 0) return null;
+        stem = char.ToUpperInvariant(stem[0]) + stem.Substring(1);
+        Type t = null;
+        foreach (string candidate in new[] { stem, stem + "Element", stem + "UI", owner.Name.Replace("UIManager", "") + stem })
+        {
+            t = Wiring.GameType(candidate);
+            if (t != null && typeof(MonoBehaviour).IsAssignableFrom(t) && !t.IsAbstract) break;
+            t = null;
+        }
+        var rt = Root(ctx, field, 300f, 40f);
+        var bg = rt.gameObject.AddComponent<Image>();
+        bg.raycastTarget = true;
+        Ui.FillText(rt, "Label", "");
+        if (t != null)
+        {
+            Component c = rt.gameObject.AddComponent(t);
+            Wiring.Fill(c, ctx, true);
+        }
+        return rt.gameObject;
+    }
+
+    // ---- RenderHandler's nodes ----
+
+    public static GameObject RenderNode(SceneContext ctx)
+    {
+        var rt = Root(ctx, "renderNodePrefab", 0f, 0f);
+        var img = rt.gameObject.AddComponent<Image>();
+        img.raycastTarget = true;
+        var mask = rt.gameObject.AddComponent<RectMask2D>();
+        mask.enabled = false;
+        rt.gameObject.AddComponent(Wiring.GameType("TreeNodeRender"));
+        return rt.gameObject;
+    }
+
+    public static GameObject RenderTextNode(SceneContext ctx)
+    {
+        var rt = Root(ctx, "renderNodeTextPrefab", 0f, 0f);
+        var t = rt.gameObject.AddComponent<TextMeshProUGUI>();
+        t.raycastTarget = false;
+        rt.gameObject.AddComponent(Wiring.GameType("TreeNodeRender"));
+        return rt.gameObject;
+    }
+
+    // ---- CustomUIManager's element and window templates ----
+
+    /// <summary>Sets every prefab field of the CustomUIManager (game set, meta set and the generated window prefabs).</summary>
+    public static void WireCustomUIManager(Component manager, SceneContext ctx)
+    {
+        void Put(string field, GameObject go) => Wiring.Set(manager, field, go);
+        foreach (string set in new[] { "", "meta" })
+        {
+            bool meta = set == "meta";
+            Put(meta ? "metaButtonPrefab" : "buttonPrefab", Button(ctx, set + "button", ""));
+            Put(meta ? "metaCloseButtonPrefab" : "closeButtonPrefab", Button(ctx, set + "closeButton", "X"));
+            Put(meta ? "metaTogglePrefab" : "togglePrefab", Element(ctx, set + "toggle", rt => Ui.MakeToggle(rt, "")));
+            Put(meta ? "metaSliderPrefab" : "sliderPrefab", Element(ctx, set + "slider", rt => Ui.MakeSlider(rt)));
+            Put(meta ? "metaDropdownPrefab" : "dropdownPrefab", Element(ctx, set + "dropdown", rt => Ui.MakeDropdown(rt)));
+            Put(meta ? "metaTextfieldPrefab" : "inputFieldPrefab", Element(ctx, set + "input", rt => Ui.MakeInput(rt)));
+            Put(meta ? "metaScrollViewPrefab" : "scrollViewPrefab", ScrollView(ctx, set + "scrollView"));
+            Put(meta ? "metaTMPElementPrefab" : "labelPrefab", Label(ctx, set + "label", 20f));
+        }
+        Put("metaTMPHeaderPrefab", Label(ctx, "metaHeader", 28f));
+        Put("metaTMPWarningPrefab", Label(ctx, "metaWarning", 20f));
+        Put("metaSeparatorPrefab", Element(ctx, "metaSeparator", rt => { rt.sizeDelta = new Vector2(300f, 2f); rt.gameObject.AddComponent<Image>().raycastTarget = false; }));
+        Put("metaPanelPrefab", Element(ctx, "metaPanel", rt =>
+        {
+            rt.gameObject.AddComponent<Image>().raycastTarget = true;
+            rt.gameObject.AddComponent<VerticalLayoutGroup>();
+        }));
+        Put("imagePrefab", Element(ctx, "image", rt => rt.gameObject.AddComponent<Image>().raycastTarget = false));
+        Put("progressBarPrefab", Element(ctx, "progressBar", rt =>
+        {
+            rt.gameObject.AddComponent<Image>().raycastTarget = false;
+            Type bar = Wiring.GameType("CustomUIProgressBar");
+            if (bar == null) return;
+            Component c = rt.gameObject.AddComponent(bar);
+            var fill = Ui.Fill(rt, "fillImage").gameObject.AddComponent<Image>();
+            fill.raycastTarget = false;
+            Wiring.Set(c, "fillImage", fill);
+            Wiring.Set(c, "label", Ui.FillText(rt, "label", ""));
+        }));
+        Put("windowPrefab", Window(ctx, "windowPrefab", null, 800f, 600f));
+        Put("optionUIPrefab", Window(ctx, "optionUIPrefab", null, 1000f, 700f));
+        Put("networkUIPrefab", Window(ctx, "networkUIPrefab", "WildNetworkFrame", 1600f, 900f));
+        Put("newGameSpecializationPrefab", Window(ctx, "newGameSpecializationPrefab", "NewGameSpecializationFrame", 1600f, 900f));
+        Put("newGamePerksPrefab", Window(ctx, "newGamePerksPrefab", "NewGamePerksFrame", 1600f, 900f));
+        Put("newGameDifficultyPrefab", Window(ctx, "newGameDifficultyPrefab", "NewGameDifficultyFrame", 1600f, 900f));
+        Put("creditsPrefab", Window(ctx, "creditsPrefab", "CreditsFrame", 1600f, 900f));
+        Put("loadGamePrefab", Window(ctx, "loadGamePrefab", "LoadGameFrame", 1600f, 900f));
+        // The sprite fields (check marks, magnifier, ...) are left to the generic fill.
+    }
+
+    static GameObject Element(SceneContext ctx, string name, Action<RectTransform> build)
+    {
+        var rt = Root(ctx, name, 300f, 36f);
+        build(rt);
+        rt.gameObject.AddComponent<LayoutElement>();
+        return rt.gameObject;
+    }
+
+    static GameObject Button(SceneContext ctx, string name, string label)
+    {
+        return Element(ctx, name, rt => Ui.MakeButton(rt, label));
+    }
+
+    static GameObject Label(SceneContext ctx, string name, float size)
+    {
+        return Element(ctx, name, rt =>
+        {
+            var t = rt.gameObject.AddComponent<TextMeshProUGUI>();
+            t.fontSize = size;
+            t.raycastTarget = false;
+        });
+    }
+
+    static GameObject ScrollView(SceneContext ctx, string name)
+    {
+        return Element(ctx, name, rt =>
+        {
+            rt.sizeDelta = new Vector2(600f, 400f);
+            var scroll = Ui.MakeScroll(rt);
+            var layout = scroll.content.gameObject.AddComponent<VerticalLayoutGroup>();
+            layout.childControlWidth = true;
+            layout.childControlHeight = true;
+            layout.childForceExpandHeight = false;
+            scroll.content.gameObject.AddComponent<ContentSizeFitter>().verticalFit = ContentSizeFitter.FitMode.PreferredSize;
+            scroll.verticalScrollbar = Ui.MakeScrollbar(Ui.Rect(rt, "Scrollbar", 590f, 0f, 10f, 400f));
+        });
+    }
+
+    /// <summary>
+    /// A window template: a centred rect with a background, CustomUIWindowFrame (title, close button, a content
+    /// column) and, for the generated screens, their frame component with its parts filled. On those screens the back
+    /// button is the frame's close button, so CustomUIManager closes the window with it.
+    /// </summary>
+    static GameObject Window(SceneContext ctx, string name, string frameType, float w, float h)
+    {
+        var rt = Root(ctx, name, w, h);
+        rt.anchorMin = rt.anchorMax = rt.pivot = new Vector2(0.5f, 0.5f);
+        rt.anchoredPosition = Vector2.zero;
+        var bg = rt.gameObject.AddComponent<Image>();
+        bg.color = new Color(0.1f, 0.1f, 0.12f, 0.95f);
+        bg.raycastTarget = true;
+        Type frameT = Wiring.GameType("CustomUIWindowFrame");
+        Component frame = frameT == null ? null : rt.gameObject.AddComponent(frameT);
+        if (frameType == null)
+        {
+            var title = Ui.Text(rt, "Title", 12f, 8f, w - 80f, 40f, "", 28f);
+            var close = Ui.Button(rt, "closeButton", w - 56f, 8f, 48f, 40f, "X");
+            var content = Ui.Rect(rt, "Content", 12f, 56f, w - 24f, h - 68f);
+            var layout = content.gameObject.AddComponent<VerticalLayoutGroup>();
+            layout.childControlWidth = true;
+            layout.childControlHeight = true;
+            layout.childForceExpandHeight = false;
+            layout.spacing = 4f;
+            Wiring.Set(frame, "titleText", title);
+            Wiring.Set(frame, "closeButton", close);
+            Wiring.Set(frame, "contentRoot", content);
+            return rt.gameObject;
+        }
+        Type ft = Wiring.GameType(frameType);
+        if (ft == null)
+        {
+            Debug.LogWarning("[player] no " + frameType + " in the game: " + name + " stays a plain window");
+            Wiring.Set(frame, "contentRoot", Ui.Rect(rt, "Content", 12f, 56f, w - 24f, h - 68f));
+            return rt.gameObject;
+        }
+        Component specific = rt.gameObject.AddComponent(ft);
+        Wiring.Fill(specific, ctx, true);
+        // The dialog parts of the load screen sit inside its dialog root, hidden with it.
+        var dialogRoot = Wiring.Get<GameObject>(specific, "dialogRoot");
+        if (dialogRoot != null)
+        {
+            foreach (Transform child in ChildrenOf(rt))
+                if (child.name.StartsWith("dialog") && child.gameObject != dialogRoot) child.SetParent(dialogRoot.transform, false);
+            var dbg = dialogRoot.AddComponent<Image>();
+            dbg.raycastTarget = true;
+        }
+        // A frame's scrolled list (content) is the content of its scroll view.
+        var scroll = Wiring.Get<ScrollRect>(specific, "scroll");
+        var listContent = Wiring.Get<RectTransform>(specific, "content");
+        if (scroll != null && listContent != null && scroll.content != listContent)
+        {
+            if (scroll.content != null) UnityEngine.Object.DestroyImmediate(scroll.content.gameObject);
+            listContent.SetParent(scroll.viewport, false);
+            listContent.anchorMin = new Vector2(0f, 1f);
+            listContent.anchorMax = new Vector2(1f, 1f);
+            listContent.pivot = new Vector2(0.5f, 1f);
+            listContent.anchoredPosition = Vector2.zero;
+            listContent.sizeDelta = new Vector2(0f, 0f);
+            scroll.content = listContent;
+            ((RectTransform)scroll.transform).sizeDelta = new Vector2(1000f, 797f);
+            var bar = Wiring.Get<Scrollbar>(specific, "scrollbar");
+            if (bar != null) scroll.verticalScrollbar = bar;
+        }
+        Wiring.Set(frame, "closeButton", Wiring.Get<Button>(specific, "backButton"));
+        Wiring.Set(frame, "titleText", Wiring.Get<TextMeshProUGUI>(specific, "headerTitle"));
+        Wiring.Set(frame, "contentRoot", Wiring.Get<RectTransform>(specific, "panel") ?? Wiring.Get<RectTransform>(specific, "content"));
+        return rt.gameObject;
+    }
+
+    static List<Transform> ChildrenOf(Transform t)
+    {
+        var list = new List<Transform>();
+        for (int i = 0; i < t.childCount; i++) list.Add(t.GetChild(i));
+        return list;
+    }
+}

@@ -1,0 +1,373 @@
+// The start: one builder per scene the game loads. Scenes are not here as Unity files, so each builder makes the
+// GameObjects and components its scene holds (found from the code), fills their inspector fields (Wiring) and wires
+// the events the scene wired in the editor (buttons, walk paths).
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+public static class Scenes
+{
+    public const string Menu = "EmporiumMenu";
+    public const string Store = "InventoryScene";
+    /// <summary>The legacy ship shell's title: a SceneSwitcher whose StartGame loads the next build index.</summary>
+    public const string LegacyTitle = "ShipTitle";
+    /// <summary>The legacy ship shell rooted in GameMaster, build index LegacyTitle + 1.</summary>
+    public const string Legacy = "ShipScene";
+
+    /// <summary>The last scene built (its components by type), for tests and the command runner.</summary>
+    public static SceneContext Current { get; private set; }
+
+    public static void RegisterAll()
+    {
+        UnityEngine.EngineHost.RegisterScene(Menu, 0, () => BuildMenu());
+        UnityEngine.EngineHost.RegisterScene(Store, 1, () => BuildStore());
+        UnityEngine.EngineHost.RegisterScene(LegacyTitle, 2, () => BuildLegacyTitle());
+        UnityEngine.EngineHost.RegisterScene(Legacy, 3, () => BuildLegacy());
+    }
+
+    static SceneContext NewContext()
+    {
+        var ctx = new SceneContext();
+        Current = ctx;
+        Wiring.ResetLayout();
+        return ctx;
+    }
+
+    // ------------------------------------------------------------------ EmporiumMenu
+
+    public static SceneContext BuildMenu()
+    {
+        var ctx = NewContext();
+        // Objects that keep themselves across scenes (they call DontDestroyOnLoad in Awake), created first so their
+        // Awake runs before the menu's: MainMenuUIController.Awake needs NewGameData.Instance.
+        ctx.Add("NewGameData");
+        ctx.Add("EmporiumOption");
+        Component custom = ctx.Add("CustomUIManager");
+        if (custom != null)
+        {
+            ctx.prefabHolder = Prefabs.Holder(custom.transform, "CustomUIPrefabs");
+            Prefabs.WireCustomUIManager(custom, ctx);
+        }
+        ctx.Add("ModLoader");
+        ctx.Add("AchievementTracker");
+
+        Ui.EventSystem();
+        var systems = new GameObject("MenuSystems", typeof(RectTransform)).transform;
+        ctx.systemsRoot = systems;
+        ctx.Add("FontLoader", systems);
+        ctx.Add("TooltipManager", systems);
+        ctx.prefabHolder = Prefabs.Holder(systems, "MenuPrefabs");
+
+        Canvas canvas = Ui.Canvas("MenuCanvas", 0);
+        Transform root = canvas.transform;
+        ctx.uiRoot = root;
+        Image bg = Ui.Fill(root, "Background").gameObject.AddComponent<Image>();
+        bg.color = new Color(0.16f, 0.13f, 0.2f, 1f);
+        bg.raycastTarget = false;
+
+        Component menu = ctx.Add("MainMenuUIController", root, "MainMenu");
+        var menuRect = (RectTransform)menu.transform;
+        menuRect.anchorMin = Vector2.zero; menuRect.anchorMax = Vector2.one; menuRect.offsetMin = menuRect.offsetMax = Vector2.zero;
+        menu.gameObject.AddComponent<AudioSource>();
+        Wiring.Set(menu, "audioSource", menu.GetComponent<AudioSource>());
+        Wiring.Set(menu, "themeSource", new GameObject("Theme").AddComponent<AudioSource>());
+
+        // The menu's buttons, as the scene wired them.
+        Transform m = menu.transform;
+        float y = 380f;
+        Button Btn(string name, string label, string method)
+        {
+            Button b = Ui.Button(m, name, 120f, y, 360f, 56f, label, Wiring.Call(menu, method));
+            y += 70f;
+            return b;
+        }
+        Btn("NewGameButton", "New Game", "OnNewGameClick");
+        Btn("LoadGameButton", "Load Game", "OnLoadGameClick");
+        Button mods = Btn("ModsButton", "Mods", "OpenModPanel");
+        Button credits = Btn("CreditsButton", "Credits", "OpenCreditPanel");
+        Button discord = Btn("DiscordButton", "Discord", "DiscordLink");
+        Button creator = Btn("CreatorButton", "Creator", "OnCreatorLink");
+        Btn("QuitButton", "Quit", "OnExitClick");
+        Wiring.Set(menu, "moddingButton", mods.gameObject);
+        Wiring.Set(menu, "creditButton", credits.gameObject);
+        Wiring.Set(menu, "discordButton", discord.gameObject);
+        Wiring.Set(menu, "creatorButton", creator.gameObject);
+        Wiring.Set(menu, "versionTMP", Ui.Text(m, "Version", 1600f, 1030f, 300f, 40f, "", 20f));
+        var locale = Ui.MakeDropdown(Ui.Rect(m, "LocaleDropdown", 1600f, 30f, 280f, 44f));
+        var onLocale = menu.GetType().GetMethod("OnLocaleChanged");
+        if (onLocale != null) locale.onValueChanged.AddListener(i => onLocale.Invoke(menu, new object[] { i }));
+        Wiring.Set(menu, "localeDropdown", locale);
+
+        // The older new-game panel (tabs, texts, toggles), hidden.
+        GameObject newGamePanel = Ui.Fill(m, "newGamePanel").gameObject;
+        newGamePanel.SetActive(false);
+        Wiring.Set(menu, "newGamePanel", newGamePanel);
+        var toggles = new[] { ("skipToggle", "OnSkipIntroToggled"), ("hardToggle", "OnHardToggled"), ("endlessToggle", "OnEndlessToggled") };
+        int ti = 0;
+        foreach (var (field, method) in toggles)
+        {
+            Toggle t = Ui.MakeToggle(Ui.Rect(newGamePanel.transform, field, 1200f, 700f + 40f * ti++, 300f, 32f), field);
+            Action call = Wiring.Call(menu, method);
+            t.onValueChanged.AddListener(_ => call());
+            Wiring.Set(menu, field, t);
+        }
+        Wiring.Set(menu, "startGameButton", Ui.Button(newGamePanel.transform, "startGameButton", 1200f, 840f, 300f, 50f, "Start", Wiring.Call(menu, "OnContinueClick")));
+
+        // Dimmers behind the new-game windows.
+        Wiring.Set(menu, "darknessOverlay", Overlay(m, "darknessOverlay"));
+
+        // The layer CustomUIManager parents the new-game, load and credits windows to.
+        var anchorRect = Ui.Fill(root, "MenuLayer");
+        Component anchor = ctx.AddTo(anchorRect.gameObject, "CustomUICanvasAnchor");
+        Wiring.Set(anchor, "layerId", "menu");
+
+        // Welcome panel (first launch of a version): a note, the analytics consent toggle and a close button.
+        GameObject welcome = Ui.Fill(root, "welcomePanel").gameObject;
+        Image wbg = welcome.AddComponent<Image>();
+        wbg.color = new Color(0f, 0f, 0f, 0.6f);
+        wbg.raycastTarget = true;
+        RectTransform box = Ui.Centered(welcome.transform, "WelcomeBox", 900f, 500f);
+        box.gameObject.AddComponent<Image>().color = new Color(0.12f, 0.12f, 0.15f, 1f);
+        Ui.Text(box, "WelcomeText", 40f, 40f, 820f, 300f, "Welcome", 26f);
+        Toggle consent = Ui.MakeToggle(Ui.Rect(box, "welcomePanelDataConsentToggle", 40f, 360f, 500f, 32f), "Share anonymous data");
+        Ui.Button(box, "WelcomeCloseButton", 600f, 420f, 260f, 56f, "Close", Wiring.Call(menu, "CloseWelcomePanel"));
+        welcome.SetActive(false);
+        Wiring.Set(menu, "welcomePanel", welcome);
+        Wiring.Set(menu, "welcomePanelDataConsentToggle", consent);
+
+        // Popups above the menu: the yes/no panel and its dimmer.
+        Canvas popups = Ui.Canvas("PopupCanvas", 100);
+        Wiring.Set(menu, "darknessOverlay2", Overlay(popups.transform, "darknessOverlay2"));
+        Component confirm = ConfirmPanel(ctx, popups.transform);
+        Wiring.Set(menu, "confirmPanelUIManager", confirm);
+
+        // The fade to black before a scene load.
+        Canvas fade = Ui.Canvas("FadeCanvas", 1000);
+        Wiring.Set(menu, "blackscreen", Overlay(fade.transform, "blackscreen"));
+
+        ctx.Add("SaveUIManager", root);
+        ctx.Add("ModUIManager", root);
+        ctx.Add("PerkUIController", root);
+
+        Wiring.FillAll(ctx);
+        // What the menu code reads off the old panel lives under it.
+        foreach (Transform child in Children(m))
+            if (child.gameObject.name.StartsWith("tab") || new[] { "title", "body", "startingEquipment", "note", "comingsoon", "unavailableInDemo", "skipIntroLock" }.Contains(child.gameObject.name))
+                child.SetParent(newGamePanel.transform, false);
+        return ctx;
+    }
+
+    /// <summary>A full-screen dimmer that blocks clicks, hidden until the game shows it.</summary>
+    static Image Overlay(Transform parent, string name)
+    {
+        Image img = Ui.Fill(parent, name).gameObject.AddComponent<Image>();
+        img.color = new Color(0f, 0f, 0f, 0.7f);
+        img.raycastTarget = true;
+        img.gameObject.SetActive(false);
+        return img;
+    }
+
+    /// <summary>ConfirmPanelUIManager with its panel (body text, Yes and No buttons wired to OnYesClick/OnNoClick).</summary>
+    static Component ConfirmPanel(SceneContext ctx, Transform parent)
+    {
+        Component confirm = ctx.Add("ConfirmPanelUIManager", parent);
+        if (confirm == null) return null;
+        GameObject panel = Ui.Fill(confirm.transform, "ConfirmPanel").gameObject;
+        Image dim = panel.AddComponent<Image>();
+        dim.color = new Color(0f, 0f, 0f, 0.5f);
+        dim.raycastTarget = true;
+        RectTransform box = Ui.Centered(panel.transform, "ConfirmBox", 800f, 360f);
+        box.gameObject.AddComponent<Image>().color = new Color(0.12f, 0.12f, 0.15f, 1f);
+        Wiring.Set(confirm, "bodyTMP", Ui.Text(box, "bodyTMP", 40f, 30f, 720f, 200f, "", 24f));
+        Button yes = Ui.Button(box, "yesButton", 80f, 260f, 280f, 60f, "Yes", Wiring.Call(confirm, "OnYesClick"));
+        Button no = Ui.Button(box, "noButton", 440f, 260f, 280f, 60f, "No", Wiring.Call(confirm, "OnNoClick"));
+        Wiring.Set(confirm, "yesTMP", yes.GetComponentInChildren<TextMeshProUGUI>(true));
+        Wiring.Set(confirm, "noTMP", no.GetComponentInChildren<TextMeshProUGUI>(true));
+        panel.SetActive(false);
+        Wiring.Set(confirm, "panel", panel);
+        return confirm;
+    }
+
+    // ------------------------------------------------------------------ InventoryScene
+
+    public static SceneContext BuildStore()
+    {
+        var ctx = NewContext();
+        Ui.EventSystem();
+        var systems = new GameObject("Systems", typeof(RectTransform)).transform;
+        ctx.systemsRoot = systems;
+        ctx.prefabHolder = Prefabs.Holder(systems, "ScenePrefabs");
+
+        // The store's UI: the panels canvas, then the windows canvas (inventories), then popups.
+        Canvas world = Ui.Canvas("WorldCanvas", -10);
+        Canvas main = Ui.Canvas("StoreCanvas", 0);
+        ctx.uiRoot = main.transform;
+        Canvas windows = Ui.Canvas("WindowCanvas", 10);
+        Canvas popups = Ui.Canvas("PopupCanvas", 100);
+
+        AddRenderSystems(ctx, windows, systems);
+        AddDirectories(ctx, systems);
+        foreach (string name in new[] { "AudioManager", "StoreSoundPlayer", "EmporiumAudioPlayer", "SpriteDict", "TooltipContainer",
+                     "FontLoader", "TooltipManager", "AchievementTracker" })
+            ctx.Add(name, systems);
+
+        // Layers the custom windows go to.
+        foreach (var (layer, attach, paper) in new[] { ("rear", true, false), ("front", true, false), ("paper", true, true), ("meta", false, false) })
+        {
+            Component anchor = ctx.AddTo(Ui.Fill(main.transform, "Layer_" + layer).gameObject, "CustomUICanvasAnchor");
+            Wiring.Set(anchor, "layerId", layer);
+            Wiring.Set(anchor, "attachStoreUI", attach);
+            Wiring.Set(anchor, "isPaperUI", paper);
+        }
+
+        Component store = ctx.Add("StoreUIManager", main.transform);
+        ConfirmPanel(ctx, popups.transform);
+        Wiring.Set(store, "blackscreen", Overlay(popups.transform, "blackscreen"));
+
+        // The customer and the two security guards walk DOTween paths whose events drive arrival and leaving.
+        Transform clientParent = Ui.Rect(world.transform, "ClientParent", 760f, 200f, 400f, 600f);
+        Component client = Walker(ctx, clientParent, "StoreClientMono", "Client");
+        Wiring.Set(store, "clientGameObjectParent", clientParent.gameObject);
+        Wiring.Set(store, "clientGameObject", client);
+        Wiring.Set(store, "secGameObject", Walker(ctx, clientParent, "GenericClientMono", "Security1"));
+        Wiring.Set(store, "secGameObject2", Walker(ctx, clientParent, "GenericClientMono", "Security2"));
+
+        // Store props: world objects the player clicks (Interactable -> IClickable.OnClick).
+        Transform interactables = Ui.Rect(world.transform, "StoreInteractables", 0f, 0f, 1920f, 1080f);
+        Transform physical = Ui.Rect(world.transform, "StorePhysical", 0f, 0f, 1920f, 1080f);
+        Type clickable = Wiring.GameType("IClickable");
+        var skip = new HashSet<string> { "StoreClientMono", "NegociationTarget", "StoreScale", "StoreDebugBell" };
+        int p = 0;
+        Type outlinable = Wiring.PluginType("EPOOutline.Outlinable");
+        foreach (Type t in Wiring.GameTypes().Where(t => clickable != null && clickable.IsAssignableFrom(t) && typeof(MonoBehaviour).IsAssignableFrom(t)
+                     && !t.IsAbstract && !skip.Contains(t.Name)).OrderBy(t => t.Name, StringComparer.Ordinal))
+        {
+            RectTransform rt = Ui.Rect(interactables, t.Name, 20f + (p % 12) * 155f, 880f + (p / 12) * 90f, 145f, 80f);
+            p++;
+            Image img = rt.gameObject.AddComponent<Image>();
+            img.color = new Color(0.3f, 0.3f, 0.3f, 1f);
+            img.raycastTarget = true;
+            Ui.FillText(rt, "Label", t.Name.Replace("Store", ""), 16f);
+            if (outlinable != null) rt.gameObject.AddComponent(outlinable);
+            Component inter = ctx.AddTo(rt.gameObject, "Interactable");
+            Wiring.Set(inter, "isControlable", false);
+            ctx.AddTo(rt.gameObject, t);
+        }
+
+        Component entry = ctx.Add("EmporiumEntry", systems);
+        Wiring.Set(entry, "storeInteractables", interactables.gameObject);
+        Wiring.Set(entry, "storePhysical", physical.gameObject);
+
+        // Every other scene-authored UI manager of the store.
+        foreach (Type t in Wiring.GameTypes().Where(t => t.Name.EndsWith("UIManager") && typeof(MonoBehaviour).IsAssignableFrom(t) && !t.IsAbstract
+                     && !t.ContainsGenericParameters).OrderBy(t => t.Name, StringComparer.Ordinal))
+        {
+            if (t.Name == "CustomUIManager" || t.Name == "ModUIManager" || t.Name == "SaveUIManager") continue;
+            if (ctx.Find(t) == null) ctx.Add(t, main.transform);
+        }
+
+        Wiring.FillAll(ctx);
+        return ctx;
+    }
+
+    /// <summary>A walker (customer or guard): sprite, idle bob, its main path and a right-hand exit path.</summary>
+    static Component Walker(SceneContext ctx, Transform parent, string typeName, string name)
+    {
+        Type t = Wiring.GameType(typeName);
+        if (t == null) return null;
+        var go = new GameObject(name, typeof(RectTransform));
+        go.transform.SetParent(parent, false);
+        var path = go.AddComponent<DG.Tweening.DOTweenPath>();
+        path.autoPlay = false;
+        path.duration = 1f;
+        go.AddComponent<SpriteRenderer>();
+        ctx.AddTo(go, "IdleAnimator");
+        Component walker = ctx.AddTo(go, t);
+        Wiring.Set(walker, "image", go.GetComponent<SpriteRenderer>());
+        path.onComplete.AddListener(() => Wiring.Call(walker, "OnArrived")());
+        path.onRewind.AddListener(() => Wiring.Call(walker, "OnLeft")());
+        if (t.GetField("pathRight") != null)
+        {
+            var right = new GameObject("PathRight", typeof(RectTransform));
+            right.transform.SetParent(go.transform, false);
+            var rp = right.AddComponent<DG.Tweening.DOTweenPath>();
+            rp.autoPlay = false;
+            rp.duration = 1f;
+            rp.onComplete.AddListener(() => Wiring.Call(walker, "OnLeft")());
+            Wiring.Set(walker, "pathRight", rp);
+        }
+        return walker;
+    }
+
+    /// <summary>RenderHandler (with its node templates and roots on the windows canvas), the windows and overlay
+    /// handlers, the input manager and every input handler.</summary>
+    static void AddRenderSystems(SceneContext ctx, Canvas windows, Transform systems)
+    {
+        Component render = ctx.Add("RenderHandler", systems);
+        if (render != null)
+        {
+            Wiring.Set(render, "windowUICanvasObject", windows.gameObject);
+            Wiring.Set(render, "renderNodePrefab", Prefabs.RenderNode(ctx));
+            Wiring.Set(render, "renderNodeTextPrefab", Prefabs.RenderTextNode(ctx));
+            Wiring.Set(render, "windowRootObject", Ui.Fill(windows.transform, "WindowRoot").gameObject);
+            Wiring.Set(render, "tempRootObject", Ui.Fill(windows.transform, "TempRoot").gameObject);
+            Wiring.Set(render, "overlayRootObject", Ui.Fill(windows.transform, "OverlayRoot").gameObject);
+        }
+        foreach (string name in new[] { "WindowsHandler", "OverlayHandler", "InputActionManager", "ItemBehaviourManager", "ThingConstants",
+                     "MatterConstants", "EventTriggerManager" })
+            ctx.Add(name, systems);
+        Type handler = Wiring.GameType("InputActionHandler");
+        if (handler != null)
+            foreach (Type t in Wiring.ConcreteSubclasses(handler)) ctx.Add(t, systems);
+    }
+
+    /// <summary>Every item directory (all concrete Directory&lt;T&gt; components of the game).</summary>
+    static void AddDirectories(SceneContext ctx, Transform systems)
+    {
+        Type dir = Wiring.GameType("Directory`1");
+        if (dir == null) { Debug.LogWarning("[player] no Directory<T> in the game"); return; }
+        foreach (Type t in Wiring.ConcreteSubclasses(dir)) ctx.Add(t, systems);
+    }
+
+    // ------------------------------------------------------------------ legacy ship shell
+
+    /// <summary>The legacy shell's title: one Start button on a SceneSwitcher, which loads the next build index.</summary>
+    public static SceneContext BuildLegacyTitle()
+    {
+        var ctx = NewContext();
+        Ui.EventSystem();
+        Canvas canvas = Ui.Canvas("TitleCanvas", 0);
+        ctx.uiRoot = canvas.transform;
+        Component switcher = ctx.Add("SceneSwitcher", canvas.transform);
+        Ui.Button(canvas.transform, "StartButton", 780f, 500f, 360f, 60f, "Start", Wiring.Call(switcher, "StartGame"));
+        Wiring.FillAll(ctx);
+        return ctx;
+    }
+
+    /// <summary>The legacy shell: GameMaster over the PixelWindow systems (its menu is built in code).</summary>
+    public static SceneContext BuildLegacy()
+    {
+        var ctx = NewContext();
+        Ui.EventSystem();
+        var systems = new GameObject("Systems", typeof(RectTransform)).transform;
+        ctx.systemsRoot = systems;
+        ctx.prefabHolder = Prefabs.Holder(systems, "ScenePrefabs");
+        Canvas windows = Ui.Canvas("WindowCanvas", 10);
+        ctx.uiRoot = windows.transform;
+        AddRenderSystems(ctx, windows, systems);
+        AddDirectories(ctx, systems);
+        ctx.Add("GameMaster", systems);
+        Wiring.FillAll(ctx);
+        return ctx;
+    }
+
+    static List<Transform> Children(Transform t)
+    {
+        var list = new List<Transform>();
+        for (int i = 0; i < t.childCount; i++) list.Add(t.GetChild(i));
+        return list;
+    }
+}

@@ -48,7 +48,8 @@ public static class Commands
                 RectTransform target = Find(arg);
                 if (target == null) { output.WriteLine("[player] nothing visible named or reading '" + arg + "'"); return true; }
                 Vector2 at = Centre(target);
-                output.WriteLine("[player] click " + Path(target) + " at " + Fmt(at));
+                string hit = HitAt(at);
+                output.WriteLine("[player] click " + Path(target) + " at " + Fmt(at) + (hit == null || hit == Path(target) ? "" : " (on top there: " + hit + ")"));
                 Click(at);
                 break;
             }
@@ -75,6 +76,23 @@ public static class Commands
                 EngineHost.TypeText(arg);
                 EngineHost.Frames(2);
                 break;
+            case "inspect":
+            {
+                RectTransform target = Find(arg);
+                if (target == null) { output.WriteLine("[player] nothing visible named or reading '" + arg + "'"); return true; }
+                output.Write(Inspect(target));
+                return true;
+            }
+            case "hit":
+            {
+                string[] xy = arg.Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries);
+                if (xy.Length < 2 || EventSystem.current == null) return true;
+                var data = new PointerEventData(EventSystem.current) { position = new Vector2(ParseFloat(xy[0]), ParseFloat(xy[1])) };
+                var hits = new List<RaycastResult>();
+                EventSystem.current.RaycastAll(data, hits);
+                foreach (RaycastResult r in hits.Take(5)) output.Write(Inspect((RectTransform)r.gameObject.transform));
+                return true;
+            }
             case "load":
                 SceneManager.LoadScene(arg);
                 EngineHost.Frames(2);
@@ -141,7 +159,13 @@ public static class Commands
             int rank = Rank(rt, name);
             if (rank < bestRank) { bestRank = rank; best = rt; }
         }
-        if (best == null) return null;
+        if (best == null)
+        {
+            // Not drawn (an empty rect): any active object of that name.
+            foreach (RectTransform rt in UnityEngine.Object.FindObjectsOfType<RectTransform>())
+                if (Rank(rt, name) < 2) return rt;
+            return null;
+        }
         if (bestRank >= 2)
         {
             // A text: click what holds it (the button or other pointer target above it).
@@ -166,6 +190,16 @@ public static class Commands
             if (name.Length >= 3 && shown.IndexOf(name, StringComparison.OrdinalIgnoreCase) >= 0) return 4;
         }
         return int.MaxValue;
+    }
+
+    /// <summary>The front-most object the event system would send a press at this point to.</summary>
+    public static string HitAt(Vector2 at)
+    {
+        if (EventSystem.current == null) return null;
+        var data = new PointerEventData(EventSystem.current) { position = at };
+        var hits = new List<RaycastResult>();
+        EventSystem.current.RaycastAll(data, hits);
+        return hits.Count == 0 ? null : Path(hits[0].gameObject.transform);
     }
 
     public static Vector2 Centre(RectTransform rt)
@@ -229,6 +263,21 @@ public static class Commands
             sb.AppendLine();
         }
         sb.AppendLine("---");
+        return sb.ToString();
+    }
+
+    /// <summary>An element's place (path, anchors, pivot, position, size, screen rect) and components.</summary>
+    public static string Inspect(RectTransform rt)
+    {
+        var sb = new System.Text.StringBuilder();
+        string path = rt.name;
+        for (Transform t = rt.parent; t != null; t = t.parent) path = t.name + "/" + path;
+        var c = new Vector3[4];
+        rt.GetWorldCorners(c);
+        sb.AppendLine(path);
+        sb.AppendLine("  anchors " + rt.anchorMin + "-" + rt.anchorMax + " pivot " + rt.pivot + " pos " + rt.anchoredPosition + " size " + rt.sizeDelta
+            + " rect " + rt.rect + " screen " + Fmt(c[0]) + " to " + Fmt(c[2]) + " scale " + rt.lossyScale);
+        sb.AppendLine("  components: " + string.Join(", ", rt.GetComponents<Component>().Select(x => x.GetType().Name)));
         return sb.ToString();
     }
 

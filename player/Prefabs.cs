@@ -27,18 +27,53 @@ public static class Prefabs
     /// A template for a *Prefab field: a rect with a background and a label, carrying the game component the field's
     /// name points at (perkElementPrefab -> PerkElement, SaveSlotPrefab -> SaveSlotElement), its own fields filled.
     /// </summary>
+    /// <summary>Templates whose component the field's name doesn't tell (the consuming code GetComponent&lt;&gt;s it);
+    /// "TMP" is a bare text line.</summary>
+    static readonly Dictionary<string, string> Known = new Dictionary<string, string>
+    {
+        { "PerkUIController.perkElementPrefab", "StartingPerkElement" },
+        { "AdvCalendarUIManager.perkElementPrefab", "StartingPerkElement" },
+        { "AdvCalendarUIManager.dayElementPrefab", "CalendarDayElement" },
+        { "CalendarDayElement.eventElementPrefab", "CalendarEventElement" },
+        { "LabelerUIManager.elementPrefab", "LabelerElement" },
+        { "LabelerBlueUIManager.elementPrefab", "LabelerElement" },
+        { "ReputationUIManager.reputationPrefab", "ReputationElement" },
+        { "PCUIManager.prefab", "StoreRequestElement" },
+        { "BargainUIManager.panelPrefab", "Window:BargainPanelFrame" },
+        { "EndOfDayUIManager.tabletPrefab", "Window:EndOfDayTabletFrame" },
+        { "NegociationUIManager.tabletPrefab", "Window:NegotiationTabletFrame" },
+        { "MapUIManager.transitPrefab", "Window:TransitFrame" },
+        { "LogUIManager.recorderElementPrefab", "TMP" },
+        { "RecorderUIManager.recorderElementPrefab", "TMP" },
+        { "StartOfDayUIManager.startOfDayTMPPrefab", "TMP" },
+    };
+
     public static GameObject ForField(Type owner, string field, SceneContext ctx)
     {
         if (ctx.prefabHolder == null) return null;
-        string stem = field.Substring(0, field.Length - "Prefab".Length);
-        if (stem.Length == 0) return null;
-        stem = char.ToUpperInvariant(stem[0]) + stem.Substring(1);
         Type t = null;
-        foreach (string candidate in new[] { stem, stem + "Element", stem + "UI", owner.Name.Replace("UIManager", "") + stem })
+        if (Known.TryGetValue(owner.Name + "." + field, out string known))
         {
-            t = Wiring.GameType(candidate);
-            if (t != null && typeof(MonoBehaviour).IsAssignableFrom(t) && !t.IsAbstract) break;
-            t = null;
+            if (known.StartsWith("Window:")) return Window(ctx, field, known.Substring(7), 1600f, 900f);
+            if (known == "TMP")
+            {
+                var line = Root(ctx, field, 600f, 30f).gameObject.AddComponent<TextMeshProUGUI>();
+                line.raycastTarget = false;
+                return line.gameObject;
+            }
+            t = Wiring.GameType(known);
+        }
+        else
+        {
+            string stem = field.Substring(0, field.Length - "Prefab".Length);
+            if (stem.Length == 0) return null;
+            stem = char.ToUpperInvariant(stem[0]) + stem.Substring(1);
+            foreach (string candidate in new[] { stem, stem + "Element", stem + "UI", owner.Name.Replace("UIManager", "") + stem })
+            {
+                t = Wiring.GameType(candidate);
+                if (t != null && typeof(MonoBehaviour).IsAssignableFrom(t) && !t.IsAbstract) break;
+                t = null;
+            }
         }
         var rt = Root(ctx, field, 300f, 40f);
         var bg = rt.gameObject.AddComponent<Image>();
@@ -57,8 +92,11 @@ public static class Prefabs
     public static GameObject RenderNode(SceneContext ctx)
     {
         var rt = Root(ctx, "renderNodePrefab", 0f, 0f);
+        // The image starts off and takes no clicks: the game turns on what it shows (PixelWindow.Show) and what it
+        // listens to (TreeNodeRender.InitEventHandler).
         var img = rt.gameObject.AddComponent<Image>();
-        img.raycastTarget = true;
+        img.enabled = false;
+        img.raycastTarget = false;
         var mask = rt.gameObject.AddComponent<RectMask2D>();
         mask.enabled = false;
         rt.gameObject.AddComponent(Wiring.GameType("TreeNodeRender"));
@@ -133,7 +171,10 @@ public static class Prefabs
 
     static GameObject Button(SceneContext ctx, string name, string label)
     {
-        return Element(ctx, name, rt => Ui.MakeButton(rt, label));
+        GameObject button = Element(ctx, name, rt => Ui.MakeButton(rt, label));
+        // A laid-out button keeps its template height (its label is a child, which a layout group doesn't measure).
+        button.GetComponent<LayoutElement>().minHeight = 36f;
+        return button;
     }
 
     static GameObject Label(SceneContext ctx, string name, float size)

@@ -40,6 +40,9 @@ public static class Program
         // The hooks are looked up in the loaded assemblies: load the game's and the plugins' first.
         Assembly.Load("Assembly-CSharp");
         Assembly.Load("Assembly-CSharp-firstpass");
+        // The game's art is not here: RenderHandler answers every sprite missing from an atlas with its "unknown"
+        // sprite, so one blank "unknown" sprite (Resources/Items/itematlas) is the whole placeholder set.
+        if (EngineHost.ResourcesPath == null) EngineHost.ResourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
         Scenes.RegisterAll();
         EngineHost.Boot(firstScene);
         EngineHost.Frames(BootFrames);

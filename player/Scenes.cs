@@ -57,6 +57,7 @@ public static class Scenes
         Ui.EventSystem();
         var systems = new GameObject("MenuSystems", typeof(RectTransform)).transform;
         ctx.systemsRoot = systems;
+        AudioChannels(ctx, systems);
         ctx.Add("FontLoader", systems);
         ctx.Add("TooltipManager", systems);
         ctx.prefabHolder = Prefabs.Holder(systems, "MenuPrefabs");
@@ -149,7 +150,11 @@ public static class Scenes
         Wiring.Set(menu, "blackscreen", Overlay(fade.transform, "blackscreen"));
 
         ctx.Add("SaveUIManager", root);
-        ctx.Add("ModUIManager", root);
+        Component modUi = ctx.Add("ModUIManager", root);
+        // The mod manager builds its whole screen into `content`, the full area of its (hidden) panel.
+        GameObject modPanel = Overlay(root, "ModPanel").gameObject;
+        Wiring.Set(modUi, "panel", modPanel);
+        Wiring.Set(modUi, "content", Ui.Fill(modPanel.transform, "content").gameObject);
         ctx.Add("PerkUIController", root);
 
         Wiring.FillAll(ctx);
@@ -210,9 +215,11 @@ public static class Scenes
 
         AddRenderSystems(ctx, windows, systems);
         AddDirectories(ctx, systems);
-        foreach (string name in new[] { "AudioManager", "StoreSoundPlayer", "EmporiumAudioPlayer", "SpriteDict", "TooltipContainer",
-                     "FontLoader", "TooltipManager", "AchievementTracker" })
+        AudioChannels(ctx, systems);
+        foreach (string name in new[] { "StoreSoundPlayer", "EmporiumAudioPlayer", "SpriteDict", "TooltipContainer",
+                     "FontLoader", "TooltipManager", "AchievementTracker", "EmporiumRTSController" })
             ctx.Add(name, systems);
+
 
         // Layers the custom windows go to.
         foreach (var (layer, attach, paper) in new[] { ("rear", true, false), ("front", true, false), ("paper", true, true), ("meta", false, false) })
@@ -232,7 +239,9 @@ public static class Scenes
         Component client = Walker(ctx, clientParent, "StoreClientMono", "Client");
         Wiring.Set(store, "clientGameObjectParent", clientParent.gameObject);
         Wiring.Set(store, "clientGameObject", client);
-        Wiring.Set(store, "secGameObject", Walker(ctx, clientParent, "GenericClientMono", "Security1"));
+        Component sec = Walker(ctx, clientParent, "GenericClientMono", "Security1");
+        Wiring.Set(sec, "id", "SEC"); // StoreUIManager.OnGenericArrived/Left act on the guard with id "SEC"
+        Wiring.Set(store, "secGameObject", sec);
         Wiring.Set(store, "secGameObject2", Walker(ctx, clientParent, "GenericClientMono", "Security2"));
 
         // Store props: world objects the player clicks (Interactable -> IClickable.OnClick).
@@ -254,7 +263,8 @@ public static class Scenes
             if (outlinable != null) rt.gameObject.AddComponent(outlinable);
             Component inter = ctx.AddTo(rt.gameObject, "Interactable");
             Wiring.Set(inter, "isControlable", false);
-            ctx.AddTo(rt.gameObject, t);
+            Component prop = ctx.AddTo(rt.gameObject, t);
+            if (t.Name == "StoreShutterButton") ShutterParts(prop, physical, world.transform);
         }
 
         Component entry = ctx.Add("EmporiumEntry", systems);
@@ -270,7 +280,57 @@ public static class Scenes
         }
 
         Wiring.FillAll(ctx);
+        // Sprite tables are scene data whose art is not here: each holds the blank entry its code falls back to.
+        BlankSprites(ctx.Get("SpriteDict"), "scavMaleEntries", "maleScav1");
+        BlankSprites(ctx.Get("SpriteDict"), "scavFemaleEntries", "femaleScav1");
+        BlankSprites(ctx.Get("DialogBubbleList"), "spriteEntries", "default");
         return ctx;
+    }
+
+    /// <summary>
+    /// The shutter (a world object that slides up) and its UI blocker: the blocker moves inside its mask, and Start
+    /// puts the mask over the front counter window.
+    /// </summary>
+    static void ShutterParts(Component shutter, Transform physical, Transform world)
+    {
+        RectTransform door = Ui.Rect(physical, "shutterGameObject", 560f, 200f, 800f, 500f);
+        door.gameObject.AddComponent<SpriteRenderer>();
+        Wiring.Set(shutter, "shutterGameObject", door.gameObject);
+        Image mask = Ui.Image(world, "blockerMaskObject", 0f, 0f, 640f, 241f, new Color(0.2f, 0.2f, 0.2f, 1f), true);
+        mask.gameObject.AddComponent<RectMask2D>();
+        Image blocker = Ui.Image(mask.transform, "blockerGameObject", 0f, 0f, 640f, 241f, new Color(0.25f, 0.25f, 0.28f, 1f), true);
+        Wiring.Set(shutter, "blockerMaskObject", mask);
+        Wiring.Set(shutter, "blockerGameObject", blocker.gameObject);
+    }
+
+    /// <summary>
+    /// Adds blank-sprite entries (key, sprite) to a component's serialized sprite list. SpriteDict answers a missing
+    /// portrait with a random scav one (maleScav1, femaleScav1) and DialogBubbleList a missing bubble with "default".
+    /// </summary>
+    static void BlankSprites(Component owner, string list, params string[] keys)
+    {
+        var entries = Wiring.Get<System.Collections.IList>(owner, list);
+        Type entry = entries?.GetType().GetGenericArguments().FirstOrDefault();
+        if (entry == null) return;
+        foreach (string key in keys)
+        {
+            object e = Activator.CreateInstance(entry);
+            Wiring.Set(e, "key", key);
+            Wiring.Set(e, "sprite", Ui.BlankSprite(key));
+            entries.Add(e);
+        }
+    }
+
+    /// <summary>The audio channels AudioManager.Instance finds by name when it makes itself.</summary>
+    static void AudioChannels(SceneContext ctx, Transform parent)
+    {
+        foreach (string name in new[] { "AudioSource", "AudioSource2", "AudioSource3", "AudioSourceAmbient", "AudioSourceMusic" })
+        {
+            var go = new GameObject(name);
+            go.transform.SetParent(parent, false);
+            go.AddComponent<AudioSource>();
+        }
+        ctx.Add("AudioDirectory", parent);
     }
 
     /// <summary>A walker (customer or guard): sprite, idle bob, its main path and a right-hand exit path.</summary>
@@ -316,8 +376,8 @@ public static class Scenes
             Wiring.Set(render, "tempRootObject", Ui.Fill(windows.transform, "TempRoot").gameObject);
             Wiring.Set(render, "overlayRootObject", Ui.Fill(windows.transform, "OverlayRoot").gameObject);
         }
-        foreach (string name in new[] { "WindowsHandler", "OverlayHandler", "InputActionManager", "ItemBehaviourManager", "ThingConstants",
-                     "MatterConstants", "EventTriggerManager" })
+        foreach (string name in new[] { "WindowsHandler", "OverlayHandler", "InputActionManager", "GraphHandler", "CustomEventHandler",
+                     "ItemBehaviourManager", "ThingConstants", "MatterConstants", "EventTriggerManager" })
             ctx.Add(name, systems);
         Type handler = Wiring.GameType("InputActionHandler");
         if (handler != null)

@@ -22,7 +22,7 @@ public sealed class SceneContext
     /// <summary>Inactive holder for prefab templates made for *Prefab fields.</summary>
     public Transform prefabHolder;
     /// <summary>Fields left as the scene left them ("Type.field"): the code makes them itself when they are empty.</summary>
-    public readonly HashSet<string> skip = new HashSet<string> { "CustomUIManager.overlayCanvas" };
+    public readonly HashSet<string> skip = new HashSet<string> { "CustomUIManager.overlayCanvas", "CustomUICanvasAnchor.customRoot" };
 
     /// <summary>Adds a game component by type name on a new object (under parent) and records it.</summary>
     public Component Add(string typeName, Transform parent = null, string objectName = null)

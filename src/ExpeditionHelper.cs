@@ -60,7 +60,7 @@ public class ExpeditionHelper {
 			var inv = box.GetBodyStorage(4) as GameSlotInventory;
 			//sit backpack
 			var item = inv.childItem;
-			UnityEngine.Debug.Log(item.name);
+			UnityEngine.Debug.Log(item?.name);
 			return item;
 		}
 		return null;

@@ -1148,7 +1148,7 @@ public class ModHelper
     /// </summary>
     private static Dictionary<string, string> ModDataStore(bool warn)
     {
-        Dictionary<string, string> store = PlayerStore.Instance?.ModData();
+        Dictionary<string, string> store = PlayerStore.HasInstance ? PlayerStore.Instance.ModData() : null;
 
         if (store == null && warn)
         {

@@ -348,7 +348,7 @@ public static class ModTrustList
         error = null;
 
         // Refused when there is no PlayerStore at all, as well as when devMode is off.
-        if (PlayerStore.Instance == null || !PlayerStore.Instance.devMode)
+        if (!PlayerStore.HasInstance || !PlayerStore.Instance.devMode)
         {
             error = "devMode is off";
 

@@ -242,7 +242,7 @@ public class NetworkUpgrade
         InvalidateDefinitions();
 
         // Add it to an already loaded run
-        if (PlayerStore.Instance != null && PlayerStore.Instance.networkUpgrade != null
+        if (PlayerStore.HasInstance && PlayerStore.Instance.networkUpgrade != null
             && !PlayerStore.Instance.networkUpgrade.ContainsKey(definition.id))
         {
             // Only absent ids are added. An entry already in the run keeps its state and saved

@@ -263,9 +263,11 @@ public static class NewGamePerksUI
         WildNetworkSlot slotComponent = slot.gameObject.AddComponent<WildNetworkSlot>();
         slotComponent.id = perk.id;
         slotComponent.onClick = OnSlotClicked;
+        // The slot's OnDisable sends a last hover after Close has let go of the frame.
+        NewGamePerksFrame owner = frame;
         slotComponent.onHover = (_, entering) =>
         {
-            if (background != null) WildNetworkUI.ApplySprite(background, entering && frame.perkSlotHover != null ? frame.perkSlotHover : frame.perkSlotNormal, Color.white);
+            if (background != null) WildNetworkUI.ApplySprite(background, entering && owner.perkSlotHover != null ? owner.perkSlotHover : owner.perkSlotNormal, Color.white);
         };
     }
 

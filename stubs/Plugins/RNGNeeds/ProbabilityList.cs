@@ -30,11 +30,6 @@ namespace RNGNeeds
 
         public ProbabilityItem<T> GetProbabilityItem(int index) { return items[index]; }
 
-        public void AddItem(T value, float baseProbability, bool enabled = true)
-        {
-            items.Add(new ProbabilityItem<T> { Value = value, BaseProbability = baseProbability, Enabled = enabled });
-        }
-
         /// <summary>One enabled item, chosen with chance proportional to its base probability; default when none can be.</summary>
         public T PickValue()
         {

@@ -67,6 +67,9 @@ namespace UnityEngine
             protected override JsonObjectContract CreateObjectContract(Type objectType)
             {
                 JsonObjectContract c = base.CreateObjectContract(objectType);
+                // Unity's serializer needs no constructor: a class without a parameterless one is made uninitialized.
+                if (c.DefaultCreator == null && !objectType.IsAbstract && !objectType.IsInterface)
+                    c.DefaultCreator = () => RuntimeHelpers.GetUninitializedObject(objectType);
                 if (typeof(ISerializationCallbackReceiver).IsAssignableFrom(objectType))
                 {
                     c.OnSerializingCallbacks.Add((o, ctx) => ((ISerializationCallbackReceiver)o).OnBeforeSerialize());

@@ -169,7 +169,12 @@ namespace UnityEngine.SceneManagement
             scene.info.loaded = true;
             Time.levelLoadTime = Time.timeAsDouble;
             if (mode == LoadSceneMode.Single && old != scene) activeSceneChanged?.Invoke(old, scene);
-            sceneLoaded?.Invoke(scene, mode);
+            // Unity logs a handler's exception and goes on with the others.
+            foreach (Action<Scene, LoadSceneMode> handler in sceneLoaded?.GetInvocationList() ?? Array.Empty<Delegate>())
+            {
+                try { handler(scene, mode); }
+                catch (Exception e) { Debug.LogException(e); }
+            }
         }
 
         internal static void Reset()

@@ -13,7 +13,6 @@ namespace Steamworks
 
     public static class SteamUser
     {
-        [MethodImpl(MethodImplOptions.NoInlining)] public static bool BLoggedOn() { return false; }
         [MethodImpl(MethodImplOptions.NoInlining)] public static CSteamID GetSteamID() { return CSteamID.Nil; }
 
         [MethodImpl(MethodImplOptions.NoInlining)]
@@ -44,7 +43,6 @@ namespace Steamworks
 
     public static class SteamApps
     {
-        [MethodImpl(MethodImplOptions.NoInlining)] public static bool BIsSubscribed() { return false; }
         [MethodImpl(MethodImplOptions.NoInlining)] public static string GetCurrentGameLanguage() { return ""; }
     }
 
@@ -102,7 +100,6 @@ namespace Steamworks
         // Workshop publishing calls (ModSteamGuard refuses them for mods).
         [MethodImpl(MethodImplOptions.NoInlining)] public static SteamAPICall_t CreateItem(AppId_t nConsumerAppId, EWorkshopFileType eFileType) { return SteamAPICall_t.Invalid; }
         [MethodImpl(MethodImplOptions.NoInlining)] public static UGCUpdateHandle_t StartItemUpdate(AppId_t nConsumerAppId, PublishedFileId_t nPublishedFileID) { return UGCUpdateHandle_t.Invalid; }
-        [MethodImpl(MethodImplOptions.NoInlining)] public static bool SetItemTitle(UGCUpdateHandle_t handle, string pchTitle) { return false; }
         [MethodImpl(MethodImplOptions.NoInlining)] public static SteamAPICall_t SubmitItemUpdate(UGCUpdateHandle_t handle, string pchChangeNote) { return SteamAPICall_t.Invalid; }
     }
 }

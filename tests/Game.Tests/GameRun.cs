@@ -1,0 +1,43 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+
+/// <summary>Runs the game as the player does: a fresh data folder, the player's scene builders and its commands.</summary>
+public static class GameRun
+{
+    /// <summary>Starts the game in a new (or the given) data folder at the given scene; returns the folder.</summary>
+    public static string Start(string firstScene = Scenes.Menu, string data = null)
+    {
+        if (PlayerStore.IsInstanceExist())
+        {
+            // What the game itself does on its way back to the menu (EscapeUIManager).
+            PlayerStore.Instance.Reset();
+            EmporiumEntry.ResetData();
+            PlayerStore.ResetData();
+            StoreStation.ResetData();
+            // Destroy is deferred to the end of the frame: run one so OnDestroy unhooks the old scene's static events.
+            EngineHost.Frame();
+        }
+        EngineHost.Reset();
+        EngineHost.PrintLog = false;
+        data = data ?? Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
+        Directory.CreateDirectory(data);
+        Program.Start(data, firstScene);
+        return data;
+    }
+
+    /// <summary>Runs player commands, one a line; returns what they printed.</summary>
+    public static string Run(string script)
+    {
+        var output = new StringWriter();
+        Commands.RunScript(script, output);
+        return output.ToString();
+    }
+
+    /// <summary>Errors and exceptions the game logged since the start.</summary>
+    public static List<string> Errors()
+        => EngineHost.Log.Where(e => e.Type == LogType.Error || e.Type == LogType.Exception)
+                         .Select(e => e.Message + "\n" + e.StackTrace).ToList();
+}

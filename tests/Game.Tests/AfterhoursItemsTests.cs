@@ -1,0 +1,315 @@
+using System;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// After hours (travel, scavenging, commissary, expeditions), papers, lottery and item handling, run in the store scene.
+public class AfterhoursItemsTests
+{
+    /// <summary>A new run with the intro skipped (the menu's skip toggle), in the store.</summary>
+    static PlayerStore Store()
+    {
+        GameRun.Start(Scenes.Menu);
+        NewGameData.Instance.skipIntro = true;
+        GameRun.Run("load " + Scenes.Store + "\nwait 300");
+        return PlayerStore.Instance;
+    }
+
+    /// <summary>Opens and closes the shutter as its button does, so the night begins. (Props are pressed as they are
+    /// wired: the item windows' nodes cover the world props in the built scene, so a mouse click does not reach them.)</summary>
+    static void CloseForTheNight()
+    {
+        StoreShutterButton.Instance.OnClick();
+        GameRun.Run("wait 300");
+        StoreShutterButton.Instance.EndAndClose(); // what the close-confirmation's Yes does
+        GameRun.Run("wait 400");
+    }
+
+    static void ClickCard(string locationId)
+    {
+        TransitCardView card = UnityEngine.Object.FindObjectsOfType<TransitCardView>().First(c => c.location.Id == locationId);
+        Commands.Click(Commands.Centre((RectTransform)card.transform));
+        GameRun.Run("wait 5");
+    }
+
+    /// <summary>Door, "no backpack" choice, the map's card for the location, Travel.</summary>
+    static void GoOutTo(string locationId)
+    {
+        UnityEngine.Object.FindObjectOfType<StoreDoor>().OnClick();
+        GameRun.Run("wait 5");
+        Assert.True(EmporiumEntry.Instance.responseWindowClosable.IsVisible());
+        EmporiumEntry.Instance.choices[0].Item1.ActivateSlotItem(); // go out without a backpack
+        GameRun.Run("wait 60");
+        Assert.True(TransitUI.IsOpen);
+
+        ClickCard(locationId);
+        TransitFrame frame = TransitUI.Root.GetComponent<TransitFrame>();
+        // Item windows on the windows canvas cover the meta layer at the button (scene layout), so press it as it is wired.
+        frame.travelButton.onClick.Invoke();
+        GameRun.Run("wait 60");
+    }
+
+    [Fact]
+    public void LeavingTheStoreByTheDoorTravelsToDrJacksonAndBack()
+    {
+        PlayerStore ps = Store();
+        CloseForTheNight();
+        GoOutTo(AfterhourLocation.DR_JACKSON);
+        Assert.Equal(AfterhourLocation.DR_JACKSON, MapUIManager.Instance.Current?.Id);
+        Assert.Equal(PlayerStore.PlayerLocation.INVENTOR, ps.playerLocation);
+        Assert.Equal(1, ps.GetAfterhourState(AfterhourLocation.DR_JACKSON).visits);
+
+        MapUIManager.Instance.Return();
+        GameRun.Run("wait 60");
+        Assert.Null(MapUIManager.Instance.Current);
+        Assert.Equal(PlayerStore.PlayerLocation.IN_STORE, ps.playerLocation);
+        Assert.Equal(0, ps.visitLeftTonight);
+    }
+
+    /// <summary>The dumping ground's loot tables are asset data (absent): register them as a mod does.</summary>
+    static void RegisterDumpingGroundLoot()
+    {
+        LootRegistry.RegisterTable("t5.tests", "t5ScrapTable", ("scrap_metal", 1f));
+        LootRegistry.RegisterGroup("t5.tests", "dumpingGroundTG", ("t5ScrapTable", 1f));
+        LootRegistry.RegisterTable("t5.tests", "POI_dumpingGround", ("scrap_pile", 1f));
+    }
+
+    [Fact]
+    public void ScavengingTheDumpingGroundPutsLootOnTheGroundAndUsesAnAttempt()
+    {
+        PlayerStore ps = Store();
+        RegisterDumpingGroundLoot();
+        CloseForTheNight();
+        GoOutTo(AfterhourLocation.DUMPING_GROUND);
+        Assert.Equal(AfterhourLocation.DUMPING_GROUND, MapUIManager.Instance.Current?.Id);
+
+        // Immune to wounds and no bad luck: the search can only find loot.
+        ps.healthData.luck = 0;
+        ps.dumpingGroundMinorWoundImmunitySearchesLeft = 1;
+        ps.dumpingGroundMajorWoundImmunitySearchesLeft = 1;
+        int left = ScavHelper.GetScavTimeLeft();
+        MapUIManager.Instance.ScavengeButtonClick();
+
+        Assert.Contains(EmporiumEntry.Instance.afterhourInventory.childItems, i => i.identifier == "scrap_metal");
+        Assert.Equal(1, ps.scavengingAttempts);
+        Assert.Equal(left - 1, ScavHelper.GetScavTimeLeft());
+        Assert.Equal(0, ps.dumpingGroundMinorWoundImmunitySearchesLeft);
+        Assert.Equal(0, ps.healthData.woundState);
+    }
+
+    [Fact]
+    public void WoundsStopScavengingAndHealByTheirRules()
+    {
+        PlayerStore ps = Store();
+        HealthData health = ps.healthData;
+
+        // A fresh wound forbids searching: nothing happens, no attempt is used.
+        HealthData.ReceiveMinorWound();
+        Assert.Equal(2, health.woundState);
+        Assert.False(health.isWoundStable);
+        Assert.False(ScavHelper.CanScavenge());
+        ScavHelper.ScavengeDumpingGrounds();
+        Assert.Equal(0, ps.scavengingAttempts);
+
+        // A major wound alone (5) is not serious; a second reaches 10 (serious).
+        health.woundState = 0;
+        HealthData.ReceiveMajorWound();
+        Assert.False(HealthData.IsSeriouslyWounded());
+        HealthData.ReceiveMajorWound();
+        Assert.True(HealthData.IsSeriouslyWounded());
+
+        // Stable wounds heal 4 a night: 7 becomes 3 and the fresh flag clears.
+        health.woundState = 7;
+        health.isWoundStable = true;
+        HealthData.HandleNightlyWound();
+        Assert.Equal(3, health.woundState);
+        Assert.False(health.isWoundedFresh);
+        Assert.True(ScavHelper.CanScavenge());
+
+        // An unstable wound above 10 is clamped, stabilised and dropped to 9 that night.
+        health.woundState = 12;
+        health.isWoundStable = false;
+        HealthData.HandleNightlyWound();
+        Assert.Equal(9, health.woundState);
+        Assert.True(health.isWoundStable);
+
+        // Attempts grow both wound chances: 4 attempts give a major chance of 2 (1 + 4 * 0.25).
+        ps.scavengingAttempts = 4;
+        Assert.Equal(2f, ScavHelper.GetMajorWoundChance());
+        Assert.Equal(9f, ScavHelper.GetMinorWoundChance());
+        Assert.Equal(ScavHelper.GetMaxScavAttempts() - 4, ScavHelper.GetScavTimeLeft());
+    }
+
+    [Fact]
+    public void CommissarySpendsRedeemedStampsOnlyWhenCreditAndStockAllow()
+    {
+        PlayerStore ps = Store();
+        CommissaryData shop = ps.commissaryData;
+
+        // A genuine food stamp, owned and activated, adds its amount to the commissary credit.
+        GameItem stamp = PreBuiltItemHelper.CreateRealStamp80();
+        GeneralHelper.SetItemOwned(stamp, true);
+        GraphUtils.TryAcceptAll(EmporiumEntry.Instance.invElement, stamp);
+        int credit = shop.redeemedCredit;
+        stamp.ActivateSlotItem();
+        Assert.Equal(credit + 80, shop.redeemedCredit);
+        Assert.DoesNotContain(stamp, EmporiumEntry.Instance.invElement.childItems);
+
+        // nutrifruit costs 12 and starts with 4 * 2 = 8 in stock.
+        shop.redeemedCredit = 30;
+        Assert.Equal(8, shop.GetStock("nutrifruit"));
+        shop.BuyItem("nutrifruit");
+        Assert.Equal(18, shop.redeemedCredit);
+        Assert.Equal(7, shop.GetStock("nutrifruit"));
+        Assert.Contains(EmporiumEntry.Instance.afterhourInventory.childItems, i => i.identifier == "nutrifruit");
+
+        // Too little credit, an empty stock or an unknown id leave everything as it was.
+        shop.BuyItem("water_ration"); // 30 > 18
+        Assert.Equal(18, shop.redeemedCredit);
+        shop.GetItemData("processed_meat").StockCount = 0;
+        shop.BuyItem("processed_meat");
+        shop.BuyItem("no_such_item");
+        Assert.Equal(18, shop.redeemedCredit);
+        Assert.Single(EmporiumEntry.Instance.afterhourInventory.childItems);
+    }
+
+    [Fact]
+    public void AnExpeditionRunsOvernightAndTheHirelingReportsWithALog()
+    {
+        PlayerStore ps = Store();
+        RegisterDumpingGroundLoot();
+        ExpeditionData data = ps.expeditionData;
+        data.UnlockExpedition();
+        Hireling juan = Assert.Single(data.hirelings);
+        Assert.Equal(HirelingListUnique.Juan().id, juan.id);
+        Assert.NotNull(ExpeditionHelper.GetHirelingEquipment(juan.id));
+
+        data.CreateExpedition(juan, data.expeditionLocations[0]);
+        Assert.Equal(Hireling.HirelingStatus.OnExpedition, juan.status);
+        data.OnDayEnd();
+        Expedition trip = Assert.Single(data.ongoingExpeditions);
+        Assert.Equal(Hireling.HirelingStatus.Complete, juan.status);
+        Assert.StartsWith("Arrived at", trip.logs[0]);
+        Assert.Equal("Expedition ended.", trip.logs[trip.logs.Count - 1]);
+
+        juan.OnExpeditionReported();
+        Assert.Empty(data.ongoingExpeditions);
+        Assert.Contains(EmporiumEntry.Instance.frontInvinvElement.childItems, i => i.identifier == "expedition_log");
+        Assert.Equal(juan.IsInjured() ? Hireling.HirelingStatus.Injured : Hireling.HirelingStatus.Available, juan.status);
+    }
+
+    [Fact]
+    public void HirelingHealthClampsAndDecidesInjury()
+    {
+        Hireling h = HirelingListUnique.Juan();
+        h.Damage(49);
+        h.UpdateInjuredStatus();
+        Assert.Equal(Hireling.HirelingStatus.Available, h.status); // 51 is above half
+        h.Damage(1);
+        h.UpdateInjuredStatus();
+        Assert.Equal(Hireling.HirelingStatus.Injured, h.status);  // 50 or below is injured
+        h.Damage(500);
+        Assert.Equal(0, h.health);
+        h.Heal(500);
+        Assert.Equal(h.maxHealth, h.health);
+    }
+
+    [Fact]
+    public void LotteryTicketsGetSixDistinctNumbersAndAreCheckedAgainstTheDraw()
+    {
+        Store();
+        GameItem ticket = DirectoryMaster.Item("lottery_ticket", true);
+        string number = ticket.GetTagReadonly(LotteryHelper.LOTTERY_NUMBER_TAG).GetString();
+        int[] n = number.Split(' ').Select(int.Parse).ToArray();
+        Assert.Equal(6, n.Distinct().Count());
+        Assert.Equal(n.OrderBy(x => x), n);
+        Assert.All(n, x => Assert.InRange(x, 1, 49));
+        Assert.All(number.Split(' '), p => Assert.Equal(2, p.Length)); // D2: "07"
+        Assert.True(LotteryHelper.IsLotteryNumberTaken(LotteryHelper.GetCurrentEdition(), number));
+
+        // Matching is numeric: unpadded winning numbers match too. Three matches win 300.
+        string win = string.Join(" ", n.Take(3).Concat(Enumerable.Range(1, 49).Except(n).Take(3)));
+        Assert.Equal(3, LotteryHelper.CountMatches(ticket, win));
+        LotteryHelper.CheckTicket(ticket, win);
+        Assert.Equal(LotteryHelper.MATCH_3_PRIZE, ticket.unitValue);
+        Assert.True(LotteryHelper.CanRedeemPrize(ticket));
+
+        // One match pays nothing: the ticket becomes an old ticket worth 1, no longer a LOTTERY item.
+        GameItem loser = DirectoryMaster.Item("lottery_ticket", true);
+        int[] m = loser.GetTagReadonly(LotteryHelper.LOTTERY_NUMBER_TAG).GetString().Split(' ').Select(int.Parse).ToArray();
+        LotteryHelper.CheckTicket(loser, string.Join(" ", m.Take(1).Concat(Enumerable.Range(1, 49).Except(m).Take(5))));
+        Assert.Equal(1, loser.unitValue);
+        Assert.False(loser.IsTag(LotteryHelper.LOTTERY_IS_WINNING_TAG));
+        Assert.False(LotteryHelper.CanRedeemPrize(loser));
+    }
+
+    [Fact]
+    public void ScratchersPayOnlyForScratchedMatchesAndRedeemWhenFullyScratched()
+    {
+        Store();
+        GameItem card = DirectoryMaster.Item("scratcher", true);
+        // Force symbols 1 (nutrifruit), 1, 3.
+        foreach (var (i, sym) in new[] { (1, 1), (2, 1), (3, 3) })
+            card.ModifyTag(ScratcherHelper.SCRATCHER_SYMBOL + i, st => st.Enable().SetInt(sym));
+
+        ScratcherHelper.MarkSymbolScratched(card, 1);
+        Assert.Equal(0, card.unitValue); // a single scratch pays nothing
+        ScratcherHelper.MarkSymbolScratched(card, 2);
+        Assert.Equal(ScratcherHelper.MATCH_2_SPECIAL_REWARD, card.unitValue); // a nutrifruit pair
+        Assert.False(ScratcherHelper.IsFullyScratched(card));
+        Assert.False(ScratcherHelper.TryRedeemPrize(card));
+
+        ScratcherHelper.MarkSymbolScratched(card, 3);
+        Assert.True(ScratcherHelper.IsFullyScratched(card));
+        long cash = PlayerStore.Instance.GetCash();
+        Assert.True(ScratcherHelper.TryRedeemPrize(card));
+        Assert.Equal(cash + ScratcherHelper.MATCH_2_SPECIAL_REWARD, PlayerStore.Instance.GetCash());
+    }
+
+    [Fact]
+    public void ReadingANoteOrAMentorPageOpensItsPaperPanel()
+    {
+        Store();
+        GameItem note = DirectoryMaster.Item("handnote", true);
+        note.ModifyTag("HANDNOTE_TITLE", st => st.Enable().SetString("Dear shopkeeper"));
+        note.ModifyTag("HANDNOTE_SIGN", st => st.Enable().SetString("Lun"));
+        GraphUtils.TryAcceptAll(EmporiumEntry.Instance.invElement, note);
+        note.ActivateSlotItem();
+        Assert.True(HandnoteUIManager.Instance.panel.activeSelf);
+        Assert.Equal("Dear shopkeeper", HandnoteUIManager.Instance.title.text);
+        Assert.Equal("Lun", HandnoteUIManager.Instance.sign.text);
+        HandnoteUIManager.Instance.ClosePanel();
+        Assert.False(HandnoteUIManager.Instance.panel.activeSelf);
+
+        GameItem page = IntelHelper.CreateMentorNoteFood();
+        GraphUtils.TryAcceptAll(EmporiumEntry.Instance.invElement, page);
+        page.ActivateSlotItem();
+        Assert.True(PaperUIManager.Instance.panel.activeSelf);
+        Assert.Equal(page.GetTagReadonly("TUTORIAL_PAGE_TITLE").GetString(), PaperUIManager.Instance.title.text);
+        PaperUIManager.Instance.CloseUI();
+        Assert.False(PaperUIManager.Instance.panel.activeSelf);
+    }
+
+    [Fact]
+    public void AcceptingAnItemMovesItAndReturnsWhatDidNotFit()
+    {
+        Store();
+        EmporiumEntry entry = EmporiumEntry.Instance;
+        GameItem item = DirectoryMaster.Item("scrap_metal", true);
+        Assert.Equal(0, GraphUtils.TryAcceptAll(entry.invElement, item));
+        Assert.Contains(item, entry.invElement.childItems);
+
+        // Accepting it elsewhere moves it: it leaves the first inventory.
+        Assert.Equal(0, GraphUtils.TryAcceptAll(entry.backInvinvElement, item));
+        Assert.Contains(item, entry.backInvinvElement.childItems);
+        Assert.DoesNotContain(item, entry.invElement.childItems);
+
+        // An inventory that refuses every item hands all units back; a null item or node moves nothing.
+        var closed = new GameGridInventory(4, 4);
+        closed.mayInventoryAddItemFunc = (_, _) => false;
+        Assert.Equal(item.unitCount, GraphUtils.TryAcceptAll(closed, item));
+        Assert.Contains(item, entry.backInvinvElement.childItems);
+        Assert.Equal(0, GraphUtils.TryAcceptAll(entry.invElement, null));
+        Assert.Equal(0, GraphUtils.TryAcceptAll(null, item));
+    }
+}

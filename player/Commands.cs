@@ -76,23 +76,6 @@ public static class Commands
                 EngineHost.TypeText(arg);
                 EngineHost.Frames(2);
                 break;
-            case "inspect":
-            {
-                RectTransform target = Find(arg);
-                if (target == null) { output.WriteLine("[player] nothing visible named or reading '" + arg + "'"); return true; }
-                output.Write(Inspect(target));
-                return true;
-            }
-            case "hit":
-            {
-                string[] xy = arg.Split(new[] { ' ', ',' }, StringSplitOptions.RemoveEmptyEntries);
-                if (xy.Length < 2 || EventSystem.current == null) return true;
-                var data = new PointerEventData(EventSystem.current) { position = new Vector2(ParseFloat(xy[0]), ParseFloat(xy[1])) };
-                var hits = new List<RaycastResult>();
-                EventSystem.current.RaycastAll(data, hits);
-                foreach (RaycastResult r in hits.Take(5)) output.Write(Inspect((RectTransform)r.gameObject.transform));
-                return true;
-            }
             case "load":
                 SceneManager.LoadScene(arg);
                 EngineHost.Frames(2);
@@ -263,21 +246,6 @@ public static class Commands
             sb.AppendLine();
         }
         sb.AppendLine("---");
-        return sb.ToString();
-    }
-
-    /// <summary>An element's place (path, anchors, pivot, position, size, screen rect) and components.</summary>
-    public static string Inspect(RectTransform rt)
-    {
-        var sb = new System.Text.StringBuilder();
-        string path = rt.name;
-        for (Transform t = rt.parent; t != null; t = t.parent) path = t.name + "/" + path;
-        var c = new Vector3[4];
-        rt.GetWorldCorners(c);
-        sb.AppendLine(path);
-        sb.AppendLine("  anchors " + rt.anchorMin + "-" + rt.anchorMax + " pivot " + rt.pivot + " pos " + rt.anchoredPosition + " size " + rt.sizeDelta
-            + " rect " + rt.rect + " screen " + Fmt(c[0]) + " to " + Fmt(c[2]) + " scale " + rt.lossyScale);
-        sb.AppendLine("  components: " + string.Join(", ", rt.GetComponents<Component>().Select(x => x.GetType().Name)));
         return sb.ToString();
     }
 

@@ -83,6 +83,8 @@ public static class Prefabs
         {
             Component c = rt.gameObject.AddComponent(t);
             Wiring.Fill(c, ctx, true);
+            // A row the player clicks (ModElement.OnClick) is a button on the template.
+            if (t.GetMethod("OnClick", Type.EmptyTypes) != null && rt.GetComponent<Selectable>() == null) ClickCall.Add(rt.gameObject, c, "OnClick");
         }
         return rt.gameObject;
     }
@@ -121,9 +123,9 @@ public static class Prefabs
         foreach (string set in new[] { "", "meta" })
         {
             bool meta = set == "meta";
-            Put(meta ? "metaButtonPrefab" : "buttonPrefab", Button(ctx, set + "button", ""));
+            Put(meta ? "metaButtonPrefab" : "buttonPrefab", Button(ctx, set + "button", "", true));
             Put(meta ? "metaCloseButtonPrefab" : "closeButtonPrefab", Button(ctx, set + "closeButton", "X"));
-            Put(meta ? "metaTogglePrefab" : "togglePrefab", Element(ctx, set + "toggle", rt => Ui.MakeToggle(rt, "")));
+            Put(meta ? "metaTogglePrefab" : "togglePrefab", Toggle(ctx, set + "toggle"));
             Put(meta ? "metaSliderPrefab" : "sliderPrefab", Element(ctx, set + "slider", rt => Ui.MakeSlider(rt)));
             Put(meta ? "metaDropdownPrefab" : "dropdownPrefab", Element(ctx, set + "dropdown", rt => Ui.MakeDropdown(rt)));
             Put(meta ? "metaTextfieldPrefab" : "inputFieldPrefab", Element(ctx, set + "input", rt => Ui.MakeInput(rt)));
@@ -169,12 +171,31 @@ public static class Prefabs
         return rt.gameObject;
     }
 
-    static GameObject Button(SceneContext ctx, string name, string label)
+    static GameObject Button(SceneContext ctx, string name, string label, bool fitLabel = false)
     {
         GameObject button = Element(ctx, name, rt => Ui.MakeButton(rt, label));
-        // A laid-out button keeps its template height (its label is a child, which a layout group doesn't measure).
+        // A laid-out button keeps its template height; a text button is as wide as its label plus padding, so one
+        // placed without a fixed width (the mod manager's "activate", "review") still has a size to click.
         button.GetComponent<LayoutElement>().minHeight = 36f;
+        if (fitLabel)
+        {
+            var fit = button.AddComponent<HorizontalLayoutGroup>();
+            fit.padding = new RectOffset(12, 12, 0, 0);
+            fit.childControlWidth = true;
+            fit.childControlHeight = false; // the label keeps filling the button's height
+            fit.childForceExpandWidth = fit.childForceExpandHeight = false; // and the button takes no spare room
+        }
         return button;
+    }
+
+    /// <summary>A toggle keeps at least its checkbox's size in a row (its label is a child, which a layout group doesn't measure).</summary>
+    static GameObject Toggle(SceneContext ctx, string name)
+    {
+        GameObject toggle = Element(ctx, name, rt => Ui.MakeToggle(rt, ""));
+        var le = toggle.GetComponent<LayoutElement>();
+        le.minWidth = 24f;
+        le.minHeight = 24f;
+        return toggle;
     }
 
     static GameObject Label(SceneContext ctx, string name, float size)
@@ -278,5 +299,29 @@ public static class Prefabs
         var list = new List<Transform>();
         for (int i = 0; i < t.childCount; i++) list.Add(t.GetChild(i));
         return list;
+    }
+}
+
+/// <summary>
+/// A click wired in a prefab, as Unity keeps a button's persistent call (target object and method name): copies made
+/// by Instantiate point at their own component, so each copy's button calls its own method.
+/// </summary>
+public class ClickCall : MonoBehaviour
+{
+    public Component target;
+    public string method;
+
+    public static void Add(GameObject go, Component target, string method)
+    {
+        if (go.GetComponent<Button>() == null) Ui.MakeButtonOn(go);
+        var call = go.AddComponent<ClickCall>();
+        call.target = target;
+        call.method = method;
+    }
+
+    void Awake()
+    {
+        Button button = GetComponent<Button>();
+        if (button != null && target != null) button.onClick.AddListener(() => Wiring.Call(target, method)());
     }
 }

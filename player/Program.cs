@@ -22,7 +22,8 @@ public static class Program
             else if (!args[i].StartsWith("-")) data = args[i];
         }
         if (string.IsNullOrEmpty(data)) data = Path.Combine(Directory.GetCurrentDirectory(), "data");
-        Start(Path.GetFullPath(data), first);
+        try { Start(Path.GetFullPath(data), first); }
+        catch (ArgumentException e) { Console.Error.WriteLine("[player] " + e.Message); return 2; }
 
         string line;
         while ((line = Console.In.ReadLine()) != null)
@@ -36,6 +37,11 @@ public static class Program
     /// <summary>Sets the data folder, registers the scenes, boots into the first scene and runs a few frames.</summary>
     public static void Start(string dataPath, string firstScene = Scenes.Menu)
     {
+        // The store runs on what the menu leaves it (NewGameData, EmporiumOption, CustomUIManager, ModLoader), as in
+        // the game, where the menu is the first scene.
+        if (firstScene == Scenes.Store)
+            throw new ArgumentException(Scenes.Store + " can't be the first scene: it needs what " + Scenes.Menu
+                + " makes (the new run's settings, options, custom UI, mods). Start at " + Scenes.Menu + " and choose New Game or Load Game.");
         EngineHost.DataPath = dataPath;
         // The hooks are looked up in the loaded assemblies: load the game's and the plugins' first.
         Assembly.Load("Assembly-CSharp");

@@ -206,14 +206,19 @@ public static class Scenes
         ctx.systemsRoot = systems;
         ctx.prefabHolder = Prefabs.Holder(systems, "ScenePrefabs");
 
-        // The store's UI: the panels canvas, then the windows canvas (inventories), then popups.
+        // The store's UI, back to front: the world (props), the panels with the rear layer, the item windows, the
+        // paper panels (UIFamilyLayer raises the touched windows just above or below them), the front layer, the meta
+        // layer (map, transit), then popups with the render overlay (context menus, drag ghosts) and the blackscreen.
         Canvas world = Ui.Canvas("WorldCanvas", -10);
         Canvas main = Ui.Canvas("StoreCanvas", 0);
         ctx.uiRoot = main.transform;
         Canvas windows = Ui.Canvas("WindowCanvas", 10);
+        Canvas paperCanvas = Ui.Canvas("PaperCanvas", 20);
+        Canvas front = Ui.Canvas("FrontCanvas", 30);
+        Canvas meta = Ui.Canvas("MetaCanvas", 40);
         Canvas popups = Ui.Canvas("PopupCanvas", 100);
 
-        AddRenderSystems(ctx, windows, systems);
+        AddRenderSystems(ctx, windows, systems, popups.transform);
         AddDirectories(ctx, systems);
         AudioChannels(ctx, systems);
         foreach (string name in new[] { "StoreSoundPlayer", "EmporiumAudioPlayer", "SpriteDict", "TooltipContainer",
@@ -222,15 +227,25 @@ public static class Scenes
 
 
         // Layers the custom windows go to.
-        foreach (var (layer, attach, paper) in new[] { ("rear", true, false), ("front", true, false), ("paper", true, true), ("meta", false, false) })
+        var layers = new Dictionary<string, GameObject>();
+        foreach (var (layer, canvas, attach, paper) in new[] { ("rear", main, true, false), ("front", front, true, false),
+                     ("paper", paperCanvas, true, true), ("meta", meta, false, false) })
         {
-            Component anchor = ctx.AddTo(Ui.Fill(main.transform, "Layer_" + layer).gameObject, "CustomUICanvasAnchor");
+            Component anchor = ctx.AddTo(Ui.Fill(canvas.transform, "Layer_" + layer).gameObject, "CustomUICanvasAnchor");
             Wiring.Set(anchor, "layerId", layer);
             Wiring.Set(anchor, "attachStoreUI", attach);
             Wiring.Set(anchor, "isPaperUI", paper);
+            layers[layer] = anchor.gameObject;
         }
 
         Component store = ctx.Add("StoreUIManager", main.transform);
+        // The canvases StoreUIManager tests for hovering, hides while shooting and stamps paper panels on.
+        Wiring.Set(store, "primaryCanvas", main);
+        Wiring.Set(store, "secondaryCanvas", paperCanvas);
+        Wiring.Set(store, "additionalCanvas", front);
+        Wiring.Set(store, "paperUICanvasObject", layers["paper"]);
+        Wiring.Set(store, "inventoryCanvas", windows.gameObject);
+        Wiring.Set(store, "worldInteractCanvas", world.gameObject);
         ConfirmPanel(ctx, popups.transform);
         Wiring.Set(store, "blackscreen", Overlay(popups.transform, "blackscreen"));
 
@@ -264,7 +279,11 @@ public static class Scenes
             Component inter = ctx.AddTo(rt.gameObject, "Interactable");
             Wiring.Set(inter, "isControlable", false);
             Component prop = ctx.AddTo(rt.gameObject, t);
-            if (t.Name == "StoreShutterButton") ShutterParts(prop, physical, world.transform);
+            if (t.Name == "StoreShutterButton")
+            {
+                ShutterParts(prop, physical, world.transform);
+                Wiring.Set(store, "closeShutterConfirmationPanel", CloseShutterPanel(prop, popups.transform));
+            }
         }
 
         Component entry = ctx.Add("EmporiumEntry", systems);
@@ -280,11 +299,62 @@ public static class Scenes
         }
 
         Wiring.FillAll(ctx);
-        // Sprite tables are scene data whose art is not here: each holds the blank entry its code falls back to.
-        BlankSprites(ctx.Get("SpriteDict"), "scavMaleEntries", "maleScav1");
-        BlankSprites(ctx.Get("SpriteDict"), "scavFemaleEntries", "femaleScav1");
-        BlankSprites(ctx.Get("DialogBubbleList"), "spriteEntries", "default");
+        DialogueParts(ctx, store);
+        // Sprite tables are scene data whose art is not here: each key the code looks up gets a blank sprite. SpriteDict:
+        // the first of every pool SpriteDict.GetPool walks (prefix1, ...) and the "default" of StoreClient.GetSprite.
+        // DialogBubbleList: the name-bubble colours (DialogUIManager.SetClientBubbleColor's faction colours, the
+        // clients' bubbleColor values, ReputationUIManager.Notify's) and their "p" speech-bubble pairs.
+        string[] pools = { "Scav", "Sec", "SecCorpo", "SecOff", "Lower", "Upper", "BM", "Rev", "Farmer", "Chef", "Med", "Eng", "Merc", "Sci" };
+        BlankSprites(ctx.Get("SpriteDict"), "spriteEntries", pools.SelectMany(p => new[] { "male" + p + "1", "female" + p + "1" })
+            .Concat(new[] { "augLL", "augBM", "augUL" }.SelectMany(p => new[] { p + "Male1", p + "Female1" })).Append("default").ToArray());
+        BlankSprites(ctx.Get("DialogBubbleList"), "spriteEntries", new[] { "default", "sec", "dark", "greenrev", "upper", "blue", "pink" }
+            .SelectMany(c => new[] { c, c + "p" }).ToArray());
         return ctx;
+    }
+
+    /// <summary>
+    /// What the scene wired on the dialogue UI: each bubble's typewriter tells its manager when the line is fully
+    /// shown (onTextShowed -> OnCurrentTextDisplayed), StoreUIManager sets the speed of the client and player
+    /// typewriters, and each choice bubble is a button that reports its index to its manager (type 0 the store
+    /// dialogue, 1 the phone).
+    /// </summary>
+    static void DialogueParts(SceneContext ctx, Component store)
+    {
+        foreach (var (manager, type) in new[] { ("DialogUIManager", 0), ("DialoguePhoneUIManager", 1) })
+        {
+            Component m = ctx.Get(manager);
+            if (m == null) continue;
+            Action shown = Wiring.Call(m, "OnCurrentTextDisplayed");
+            foreach (string bubble in new[] { "clientBubble", "playerBubble", "secBubble" })
+                Wiring.Get<Febucci.UI.TypewriterByCharacter>(Wiring.Get<Component>(m, bubble), "typewriter")?.onTextShowed.AddListener(() => shown());
+            var choices = Wiring.Get<System.Collections.IList>(m, "dialogChoiceBubbles");
+            for (int i = 0; choices != null && i < choices.Count; i++)
+            {
+                var choice = (Component)choices[i];
+                Wiring.Set(choice, "index", i);
+                Wiring.Set(choice, "type", type);
+                Button b = Ui.MakeButtonOn(choice.gameObject);
+                Action click = Wiring.Call(choice, "OnDialogChoiceClick");
+                b.onClick.AddListener(() => click());
+            }
+            if (type == 0)
+            {
+                Wiring.Set(store, "clientTypewriter", Wiring.Get<Component>(Wiring.Get<Component>(m, "clientBubble"), "typewriter"));
+                Wiring.Set(store, "playerTypewriter", Wiring.Get<Component>(Wiring.Get<Component>(m, "playerBubble"), "typewriter"));
+            }
+        }
+    }
+
+    /// <summary>The close-shutter confirmation (ShowConfirmCloseUI shows it): Yes closes for the night (EndAndClose), No hides it.</summary>
+    static GameObject CloseShutterPanel(Component shutter, Transform parent)
+    {
+        Image panel = Overlay(parent, "closeShutterConfirmationPanel");
+        RectTransform box = Ui.Centered(panel.transform, "CloseShutterBox", 800f, 300f);
+        box.gameObject.AddComponent<Image>().color = new Color(0.12f, 0.12f, 0.15f, 1f);
+        Ui.Text(box, "closeShutterText", 40f, 30f, 720f, 140f, "Close the shop for the night?", 24f);
+        Ui.Button(box, "closeShutterYesButton", 80f, 200f, 280f, 60f, "Yes", Wiring.Call(shutter, "EndAndClose"));
+        Ui.Button(box, "closeShutterNoButton", 440f, 200f, 280f, 60f, "No", () => panel.gameObject.SetActive(false));
+        return panel.gameObject;
     }
 
     /// <summary>
@@ -364,7 +434,7 @@ public static class Scenes
 
     /// <summary>RenderHandler (with its node templates and roots on the windows canvas), the windows and overlay
     /// handlers, the input manager and every input handler.</summary>
-    static void AddRenderSystems(SceneContext ctx, Canvas windows, Transform systems)
+    static void AddRenderSystems(SceneContext ctx, Canvas windows, Transform systems, Transform overlayParent = null)
     {
         Component render = ctx.Add("RenderHandler", systems);
         if (render != null)
@@ -373,8 +443,15 @@ public static class Scenes
             Wiring.Set(render, "renderNodePrefab", Prefabs.RenderNode(ctx));
             Wiring.Set(render, "renderNodeTextPrefab", Prefabs.RenderTextNode(ctx));
             Wiring.Set(render, "windowRootObject", Ui.Fill(windows.transform, "WindowRoot").gameObject);
-            Wiring.Set(render, "tempRootObject", Ui.Fill(windows.transform, "TempRoot").gameObject);
-            Wiring.Set(render, "overlayRootObject", Ui.Fill(windows.transform, "OverlayRoot").gameObject);
+            // Nodes wait in the temp root until they are put in a window (and go back there when taken out): nothing
+            // there is drawn or takes clicks.
+            RectTransform temp = Ui.Fill(windows.transform, "TempRoot");
+            var limbo = temp.gameObject.AddComponent<CanvasGroup>();
+            limbo.alpha = 0f;
+            limbo.blocksRaycasts = false;
+            limbo.interactable = false;
+            Wiring.Set(render, "tempRootObject", temp.gameObject);
+            Wiring.Set(render, "overlayRootObject", Ui.Fill(overlayParent ?? windows.transform, "OverlayRoot").gameObject);
         }
         foreach (string name in new[] { "WindowsHandler", "OverlayHandler", "InputActionManager", "GraphHandler", "CustomEventHandler",
                      "ItemBehaviourManager", "ThingConstants", "MatterConstants", "EventTriggerManager" })
@@ -416,9 +493,19 @@ public static class Scenes
         ctx.systemsRoot = systems;
         ctx.prefabHolder = Prefabs.Holder(systems, "ScenePrefabs");
         Canvas windows = Ui.Canvas("WindowCanvas", 10);
+        // The scenes' Validate set this canvas's scaleFactor themselves (up to a 960x540 canvas): no scaler.
+        UnityEngine.Object.DestroyImmediate(windows.GetComponent<CanvasScaler>());
         ctx.uiRoot = windows.transform;
         AddRenderSystems(ctx, windows, systems);
+        // The menu's PixelWindow buttons are SelectableElements: pressed and released with the left mouse button.
+        Wiring.Set(ctx.Get("SelectableElementHandler"), "key", KeyCode.Mouse0);
         AddDirectories(ctx, systems);
+        AudioChannels(ctx, systems); // the buttons' click sound (AudioManager.Instance finds the channels by name)
+        // The shared input handlers read StoreUIManager.Instance.hoveringStoreUI and PlayerStore.Instance (whose
+        // constructor needs NewGameData). There is no store UI here: the scene holds the manager disabled, so only its
+        // Awake runs and hoveringStoreUI stays false.
+        ctx.Add("NewGameData");
+        ((Behaviour)systems.gameObject.AddComponent(Wiring.GameType("StoreUIManager"))).enabled = false;
         ctx.Add("GameMaster", systems);
         Wiring.FillAll(ctx);
         return ctx;

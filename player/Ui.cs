@@ -108,6 +108,16 @@ public static class Ui
         return button;
     }
 
+    /// <summary>Makes an object with a graphic a Button (its Image takes the clicks).</summary>
+    public static Button MakeButtonOn(GameObject go)
+    {
+        var bg = go.GetComponent<Image>() ?? go.AddComponent<Image>();
+        bg.raycastTarget = true;
+        var button = go.AddComponent<Button>();
+        button.targetGraphic = bg;
+        return button;
+    }
+
     public static Button Button(Transform parent, string name, float x, float y, float w, float h, string label, Action onClick = null)
     {
         return MakeButton(Rect(parent, name, x, y, w, h), label, onClick);

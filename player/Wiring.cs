@@ -207,9 +207,56 @@ public static class Wiring
             try { value = f.GetValue(target); } catch { continue; }
             if (value is UnityEngine.Object uo ? uo != null : value != null) continue;
             if (ctx.skip.Contains(f.DeclaringType.Name + "." + f.Name)) continue;
-            object made = Make(f.FieldType, f.Name, holder, ctx, prefab, target);
+            object made = IndexedList(f, holder, ctx, prefab, target) ?? Make(f.FieldType, f.Name, holder, ctx, prefab, target);
             if (made != null) f.SetValue(target, made);
         }
+    }
+
+    /// <summary>
+    /// Inspector lists the game indexes by a value it writes elsewhere, with the entries that needs (each a hidden
+    /// child): CigaretteUI and StampUI from InsCigaretteHelper's and InsStampHelper's *_COUNT (the box takes the
+    /// colour roll 1..4); InjectorUI from InsInjectorHelper (indicator up to 3, colour 0..1, broken body 1..3);
+    /// RibwichUI from RibwichHelper (bun and pickles 0..1, wrap 0..2, logos 0..INCORRECT_*_LOGO_COUNT); AppHandUI
+    /// by its three conditions, two addons and three interfaces; the dialogue managers' choice bubbles (a line has
+    /// up to 4 choices in the store and phone dialogues); ScratcherUIManager's three scratch inputs.
+    /// </summary>
+    static readonly Dictionary<string, int> ListCounts = new Dictionary<string, int>
+    {
+        { "CigaretteUI.seals", 2 }, { "CigaretteUI.letterings", 8 }, { "CigaretteUI.logos", 5 }, { "CigaretteUI.boxes", 5 },
+        { "StampUI.seals", 2 }, { "StampUI.letterings", 9 }, { "StampUI.logos", 6 }, { "StampUI.chips", 4 },
+        { "InjectorUI.display", 4 }, { "InjectorUI.color", 2 }, { "InjectorUI.broken", 3 },
+        { "RibwichUI.topBun", 2 }, { "RibwichUI.wrap", 3 }, { "RibwichUI.pickles", 2 }, { "RibwichUI.davreLogo", 8 }, { "RibwichUI.ribwichLogo", 4 },
+        { "AppHandUI.*Hands", 3 }, { "AppHandUI.*Addons", 2 }, { "AppHandUI.*Interfaces", 3 },
+        { "DialogUIManager.dialogChoiceBubbles", 4 }, { "DialoguePhoneUIManager.dialogChoiceBubbles", 4 },
+        { "ScratcherUIManager.scratchInputs", 3 },
+    };
+
+    static object IndexedList(FieldInfo f, Transform holder, SceneContext ctx, bool prefab, object owner)
+    {
+        if (!f.FieldType.IsGenericType || f.FieldType.GetGenericTypeDefinition() != typeof(List<>)) return null;
+        Type item = f.FieldType.GetGenericArguments()[0];
+        string type = f.DeclaringType.Name + ".";
+        int count = ListCounts.Where(kv => kv.Key.StartsWith(type) && (kv.Key == type + f.Name
+            || kv.Key[type.Length] == '*' && f.Name.EndsWith(kv.Key.Substring(type.Length + 1)))).Select(kv => kv.Value).FirstOrDefault();
+        if (count == 0 || !(item == typeof(GameObject) || typeof(Component).IsAssignableFrom(item))) return null;
+        var list = (IList)Activator.CreateInstance(f.FieldType);
+        for (int i = 0; i < count; i++)
+        {
+            GameObject go = Child(holder, f.Name + i).gameObject;
+            go.SetActive(false);
+            if (item == typeof(GameObject)) { list.Add(go); continue; }
+            list.Add(IsGame(item) ? Part(go, item, ctx, prefab) : go.AddComponent(item));
+        }
+        return list;
+    }
+
+    /// <summary>A game component made for one field: in a scene it is recorded (and filled with the scene), in a prefab filled at once.</summary>
+    static Component Part(GameObject go, Type t, SceneContext ctx, bool prefab)
+    {
+        if (!prefab) return ctx.AddTo(go, t);
+        Component c = go.AddComponent(t);
+        Fill(c, ctx, true);
+        return c;
     }
 
     static object Make(Type ft, string name, Transform holder, SceneContext ctx, bool prefab, object owner)
@@ -255,11 +302,23 @@ public static class Wiring
             if (IsGame(ft))
             {
                 if (!typeof(MonoBehaviour).IsAssignableFrom(ft)) return null;
+                // A part the owner has several of (small and large views, client/player/sec bubbles) is its own child.
+                if (InspectorFields(owner.GetType()).Count(x => x.FieldType == ft) > 1)
+                {
+                    return Part(Child(holder, name).gameObject, ft, ctx, prefab);
+                }
                 if (prefab) return null;
                 Component existing = ctx.Find(ft);
                 if (existing != null) return existing;
                 Transform parent = IsUi(ft) ? ctx.uiRoot : ctx.systemsRoot;
                 return ctx.Add(ft, parent != null ? parent : holder);
+            }
+            // A Febucci typewriter types the TMP_Text on its own object: the owner's text field declared before it.
+            if (typeof(Febucci.UI.Core.TypewriterCore).IsAssignableFrom(ft))
+            {
+                TMP_Text text = InspectorFields(owner.GetType()).TakeWhile(x => x.Name != name)
+                    .Select(x => x.GetValue(owner) as TMP_Text).LastOrDefault(x => x != null);
+                if (text != null) return text.gameObject.AddComponent(ft);
             }
             return Child(holder, name).gameObject.AddComponent(ft);
         }

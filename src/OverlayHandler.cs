@@ -123,6 +123,7 @@ public class OverlayHandler : MonoBehaviour, Cancelable
         InitShade();
         InitBarter();
         InitNav();
+        InitEvent();
     }
 
     private void Update()

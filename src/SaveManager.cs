@@ -362,7 +362,7 @@ public class SaveManager
         StallWatchdog.Crumb("save");
         // Create the save object
         SaveState saveState = new SaveState();
-        saveState.saveItems = EncodeNodes(EmporiumEntry.Instance.invElement);
+        saveState.saveItems = EncodeNodes(GameMaster.current.shipManager.ship);
 
         // Save
         saveJson = JsonUtility.ToJson(saveState);

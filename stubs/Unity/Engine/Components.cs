@@ -16,7 +16,13 @@ namespace UnityEngine
         public RenderMode renderMode { get; set; } = RenderMode.ScreenSpaceOverlay;
         public Camera worldCamera { get; set; }
         public float planeDistance { get; set; } = 100;
-        public float scaleFactor { get; set; } = 1f;
+        float scale = 1f;
+        /// <summary>A root screen-space canvas is scaled by this factor, so its rect is the screen divided by it.</summary>
+        public float scaleFactor
+        {
+            get => scale;
+            set { scale = value; if (isRootCanvas && renderMode != RenderMode.WorldSpace) transform.localScale = new Vector3(value, value, 1f); }
+        }
         public float referencePixelsPerUnit { get; set; } = 100f;
         public bool pixelPerfect { get; set; }
         public bool overrideSorting { get; set; }

@@ -1,6 +1,6 @@
 // Stand-in for UnityEngine.Transform, RectTransform and RectTransformUtility: a real parent/child tree with local
 // position/rotation/scale; a RectTransform's anchors, pivot, anchoredPosition and sizeDelta give its rect, and the root
-// canvas is the screen (Screen.width x Screen.height), so world positions are screen pixels.
+// canvas is the screen (Screen.width x Screen.height, divided by the canvas's scaleFactor), so world positions are screen pixels.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -180,7 +180,7 @@ namespace UnityEngine
         public Vector2 pivot { get => m_Pivot; set { m_Pivot = value; Changed(); } }
         public Vector2 anchoredPosition { get => m_AnchoredPosition; set { m_AnchoredPosition = value; Changed(); } }
         public Vector3 anchoredPosition3D { get => new Vector3(m_AnchoredPosition.x, m_AnchoredPosition.y, m_PosZ); set { m_AnchoredPosition = value; m_PosZ = value.z; Changed(); } }
-        public Vector2 sizeDelta { get => m_SizeDelta; set { m_SizeDelta = value; Changed(); } }
+        public Vector2 sizeDelta { get => IsRootCanvas ? Size : m_SizeDelta; set { m_SizeDelta = value; Changed(); } }
         public Vector2 offsetMin
         {
             get => m_AnchoredPosition - Vector2.Scale(m_SizeDelta, m_Pivot);

@@ -1,0 +1,177 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Xunit;
+
+// The store day (jobs J4-J7), played from a new game the way the player reaches it: the menu's New Game, then Continue
+// through specialization, perks and difficulty, into the store on day 1 with its story customers.
+public class StoreDayTests
+{
+    static PlayerStore NewGameInStore()
+    {
+        GameRun.Start(Scenes.Menu);
+        GameRun.Run("click WelcomeCloseButton\nclick New Game\nclick continueButton\nclick continueButton\nclick continueButton\nwait 100");
+        Assert.Equal(Scenes.Store, UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
+        return PlayerStore.Instance;
+    }
+
+    static string Current(PlayerStore ps) => ps.currentClientInstance?.GetClientBlueprint().identifier;
+
+    /// <summary>Presses the advance-dialogue key until `id` is no longer at the counter, then lets the next one walk in.</summary>
+    static void TalkUntilGone(PlayerStore ps, string id)
+    {
+        for (int i = 0; i < 20 && Current(ps) == id; i++) GameRun.Run("key Space\nwait 30");
+        GameRun.Run("wait 120");
+    }
+
+    static List<GameItem> Counter() => EmporiumEntry.Instance.frontInvinvElement.childItems;
+
+    /// <summary>
+    /// Day 1 up to the second story customer: the mentor talks, the scavenger lays out food; the player drags it to the
+    /// back counter and buys it on the tablet, then rings the scavenger off and the buyer walks in.
+    /// </summary>
+    static (int cashBefore, int price, List<GameItem> food) BuyTheScavengersFoodAndCallTheBuyer(PlayerStore ps)
+    {
+        GameRun.Run("click StoreShutterButton\nwait 180\nclick StoreBell\nwait 90");
+        TalkUntilGone(ps, "mentor");
+        GameRun.Run("click StoreBell\nwait 90");
+        Assert.Equal("food_scav_story", Current(ps));
+        for (int i = 0; i < 4 && !Counter().Any(x => !GeneralHelper.IsItemOwned(x)); i++) GameRun.Run("key Space\nwait 30");
+        var food = Counter().Where(x => !GeneralHelper.IsItemOwned(x)).ToList();
+        foreach (GameItem item in food) GraphUtils.TryAcceptAll(EmporiumEntry.Instance.backInvinvElement, item);
+        int cash = ps.playerCash, price = food.Sum(x => (int)x.GetNegociatedValue());
+        NegociationUIManager.Instance.OnBuyAllClick();
+        // The tablet's close button (the tablet covers the bell on this screen).
+        NegociationUIManager.Instance.CloseUI();
+        GameRun.Run("wait 30\nclick StoreBell\nwait 200");
+        return (cash, price, food);
+    }
+
+    [Fact]
+    public void OpeningTheShutterQueuesTheDaysCustomersAndOpensTheStore()
+    {
+        PlayerStore ps = NewGameInStore();
+        Assert.Equal(PlayerStore.StoreState.MORNING, ps.storeState);
+        Assert.Empty(ps.storeClientManager.clientStack);
+
+        GameRun.Run("click StoreShutterButton\nwait 10");
+
+        Assert.Equal(PlayerStore.StoreState.OPEN, ps.storeState);
+        // StoreClientManager.HandleClientFromIntro, day 1 of the story.
+        Assert.Equal(new[] { "mentor", "food_scav_story", "spacerFoodStory", "spacerFoodStory2", "wanted_intro" },
+            ps.storeClientManager.clientStack.Select(c => c.identifier));
+    }
+
+    [Fact]
+    public void ShutterIgnoresClicksWhileMovingAndStaysOpenWhileAnUndismissableCustomerWaits()
+    {
+        PlayerStore ps = NewGameInStore();
+        GameRun.Run("click StoreShutterButton\nwait 10\nclick StoreShutterButton");
+        // Locked for the 2.75 s travel: no second opening, no second day of customers.
+        Assert.Equal(5, ps.storeClientManager.clientStack.Count);
+
+        GameRun.Run("wait 200\nclick StoreShutterButton\nwait 10");
+        // The mentor cannot be dismissed, so the day cannot end (CanEndDay) and nothing asks to close.
+        Assert.Equal(PlayerStore.StoreState.OPEN, ps.storeState);
+        Assert.False(StoreUIManager.Instance.closeShutterConfirmationPanel.activeSelf);
+    }
+
+    [Fact]
+    public void BellCallsTheFirstCustomerWhoWalksInTalksAndLeavesAfterTheDialogue()
+    {
+        PlayerStore ps = NewGameInStore();
+        GameRun.Run("click StoreShutterButton\nwait 180\nclick StoreBell");
+        // First in, first out: index 0 is served and removed.
+        Assert.Equal("mentor", Current(ps));
+        Assert.Equal("food_scav_story", ps.storeClientManager.clientStack[0].identifier);
+
+        GameRun.Run("wait 90");
+        StoreClient mentor = ps.currentClientInstance.GetClientBlueprint();
+        Assert.True(ps.isClientArrived);
+        Assert.Same(mentor.mainDialogue, DialogUIManager.Instance.GetCurrentDialog());
+        Assert.Contains(mentor.mainDialogue.plainText, GameRun.Run("screen"));
+
+        // The mentor is not dismissable: the bell leaves him at the counter.
+        GameRun.Run("click StoreBell\nwait 5");
+        Assert.Equal("mentor", Current(ps));
+
+        TalkUntilGone(ps, "mentor");
+        // The dialogue's end actions hand over two notes (owned) and dismiss him.
+        Assert.Null(ps.currentClientInstance);
+        Assert.Equal(2, Counter().Count(x => x.identifier == "tutorial_page" && GeneralHelper.IsItemOwned(x)));
+    }
+
+    [Fact]
+    public void BuyingFromASellerAndSellingToABuyerMovesCashOwnershipBudgetAndReputation()
+    {
+        PlayerStore ps = NewGameInStore();
+        var (cashBefore, price, food) = BuyTheScavengersFoodAndCallTheBuyer(ps);
+        Assert.Equal(5, food.Count);
+        Assert.True(price > 0);
+        Assert.Equal(cashBefore - price, ps.playerCash);
+        Assert.All(food, x => Assert.True(GeneralHelper.IsItemOwned(x)));
+
+        Assert.Equal("spacerFoodStory", Current(ps));
+        StoreClient buyer = ps.currentClientInstance.GetClientBlueprint();
+        GameItem bar = food.First(x => x.identifier == "cat_bar");
+        GraphUtils.TryAcceptAll(EmporiumEntry.Instance.backInvinvElement, bar);
+        Assert.True(ps.CanSellThisItem(bar));
+        int value = (int)bar.GetNegociatedValue(), cash = ps.playerCash, budget = buyer.GetBudget();
+        double rep = StoreReputation.GetStoreReputation(StoreReputation.FACTION_LOWER_LEVEL).GetReputationExact();
+
+        NegociationUIManager.Instance.OnSellAllClick();
+
+        Assert.Equal(cash + value, ps.playerCash);
+        Assert.Equal(budget - value, buyer.GetBudget());
+        Assert.False(GeneralHelper.IsItemOwned(bar));
+        Assert.True(StoreReputation.GetStoreReputation(StoreReputation.FACTION_LOWER_LEVEL).GetReputationExact() > rep);
+    }
+
+    [Fact]
+    public void SellingIsRefusedForItemsTheBuyerDoesNotWantOrCannotAfford()
+    {
+        PlayerStore ps = NewGameInStore();
+        var (_, _, food) = BuyTheScavengersFoodAndCallTheBuyer(ps);
+        StoreClient buyer = ps.currentClientInstance.GetClientBlueprint();
+        GameItem bar = food.First(x => x.identifier == "cat_bar");
+        GraphUtils.TryAcceptAll(EmporiumEntry.Instance.backInvinvElement, bar);
+
+        // The buyer takes FOOD only.
+        GameItem notFood = Counter().First(x => x.identifier == "tutorial_page");
+        Assert.False(ps.CanSellThisItem(notFood));
+        // A budget below the price refuses the sale, unless the budget is ignored (the confirmed over-budget sale).
+        buyer.OverrideBudget((int)bar.GetNegociatedValue() - 1);
+        Assert.False(ps.CanSellThisItem(bar));
+        Assert.True(ps.CanSellThisItem(bar, ignoreBudget: true));
+    }
+
+    [Fact]
+    public void HaggledDiscountCutsThePriceRaisesTheBudgetAndUsesUpTheOffer()
+    {
+        PlayerStore ps = NewGameInStore();
+        var (_, _, food) = BuyTheScavengersFoodAndCallTheBuyer(ps);
+        StoreClient buyer = ps.currentClientInstance.GetClientBlueprint();
+        GameItem drink = food.First(x => x.identifier == "galaxy_blend");
+        GraphUtils.TryAcceptAll(EmporiumEntry.Instance.backInvinvElement, drink);
+        BargainUIManager bargain = BargainUIManager.Instance;
+
+        // Worked example in GetBargainLeaveChance: a 25% markup, no bonuses, accepts 50 and walks out 30.
+        Assert.Equal(50, bargain.GetBargainSuccessChance(BargainType.Markup, 25));
+        Assert.Equal(30, bargain.GetBargainLeaveChance(BargainType.Markup, 25));
+        // A discount is never rolled.
+        Assert.Equal(100, bargain.GetBargainSuccessChance(BargainType.Discount, 25));
+        Assert.Equal(0, bargain.GetBargainLeaveChance(BargainType.Discount, 25));
+
+        int value = (int)drink.GetNegociatedValue(), budget = buyer.GetBudget();
+        bargain.OfferDiscount(25);
+
+        int discounted = (int)drink.GetNegociatedValue();
+        Assert.True(discounted < value);
+        Assert.Equal(value, BargainUIManager.GetPreBargainValue(drink, discounted));
+        // The budget grows by twice the discount: 25% gives +50%.
+        Assert.Equal(budget + (int)Math.Round(budget * 0.5), buyer.GetBudget());
+        // Discount and markup share one slot per customer.
+        Assert.False(bargain.CanOfferDiscount());
+        Assert.False(bargain.CanOfferMarkup());
+    }
+}

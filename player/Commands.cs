@@ -56,11 +56,11 @@ public static class Commands
             case "drag":
             {
                 string[] parts = SplitTwo(arg);
-                RectTransform from = parts == null ? null : Find(parts[0]);
-                RectTransform to = parts == null ? null : Find(parts[1]);
-                if (from == null || to == null) { output.WriteLine("[player] drag needs two visible elements: '" + arg + "'"); return true; }
-                output.WriteLine("[player] drag " + Path(from) + " to " + Path(to));
-                Drag(Centre(from), Centre(to));
+                Vector2? from = parts == null ? null : At(parts[0]);
+                Vector2? to = parts == null ? null : At(parts[1]);
+                if (from == null || to == null) { output.WriteLine("[player] drag needs two visible elements or x,y points: '" + arg + "'"); return true; }
+                output.WriteLine("[player] drag " + (HitAt(from.Value) ?? Fmt(from.Value)) + " to " + (HitAt(to.Value) ?? Fmt(to.Value)));
+                Drag(from.Value, to.Value);
                 break;
             }
             case "key":
@@ -183,6 +183,16 @@ public static class Commands
         var hits = new List<RaycastResult>();
         EventSystem.current.RaycastAll(data, hits);
         return hits.Count == 0 ? null : Path(hits[0].gameObject.transform);
+    }
+
+    /// <summary>A point given as "x,y" (screen pixels), or the centre of the visible element of that name or text.</summary>
+    static Vector2? At(string s)
+    {
+        string[] xy = s.Split(',');
+        if (xy.Length == 2 && float.TryParse(xy[0], NumberStyles.Float, CultureInfo.InvariantCulture, out float x)
+            && float.TryParse(xy[1], NumberStyles.Float, CultureInfo.InvariantCulture, out float y)) return new Vector2(x, y);
+        RectTransform rt = Find(s);
+        return rt == null ? null : Centre(rt);
     }
 
     public static Vector2 Centre(RectTransform rt)

@@ -85,6 +85,9 @@ public static class Prefabs
             Wiring.Fill(c, ctx, true);
             // A row the player clicks (ModElement.OnClick) is a button on the template.
             if (t.GetMethod("OnClick", Type.EmptyTypes) != null && rt.GetComponent<Selectable>() == null) ClickCall.Add(rt.gameObject, c, "OnClick");
+            // A row's dropdown (LabelerElement.dropdown) calls the row when its value changes.
+            if (t.GetMethod("OnDropdownValueChanged", Type.EmptyTypes) != null && t.GetField("dropdown")?.GetValue(c) is TMP_Dropdown dropdown)
+                ClickCall.Add(dropdown.gameObject, c, "OnDropdownValueChanged");
         }
         return rt.gameObject;
     }
@@ -303,7 +306,7 @@ public static class Prefabs
 }
 
 /// <summary>
-/// A click wired in a prefab, as Unity keeps a button's persistent call (target object and method name): copies made
+/// A click (or a dropdown's change) wired in a prefab, as Unity keeps a control's persistent call (target object and method name): copies made
 /// by Instantiate point at their own component, so each copy's button calls its own method.
 /// </summary>
 public class ClickCall : MonoBehaviour
@@ -313,7 +316,7 @@ public class ClickCall : MonoBehaviour
 
     public static void Add(GameObject go, Component target, string method)
     {
-        if (go.GetComponent<Button>() == null) Ui.MakeButtonOn(go);
+        if (go.GetComponent<Button>() == null && go.GetComponent<TMP_Dropdown>() == null) Ui.MakeButtonOn(go);
         var call = go.AddComponent<ClickCall>();
         call.target = target;
         call.method = method;
@@ -323,5 +326,7 @@ public class ClickCall : MonoBehaviour
     {
         Button button = GetComponent<Button>();
         if (button != null && target != null) button.onClick.AddListener(() => Wiring.Call(target, method)());
+        TMP_Dropdown dropdown = GetComponent<TMP_Dropdown>();
+        if (dropdown != null && target != null) dropdown.onValueChanged.AddListener(_ => Wiring.Call(target, method)());
     }
 }

@@ -47,7 +47,8 @@ public static class Program
         Assembly.Load("Assembly-CSharp");
         Assembly.Load("Assembly-CSharp-firstpass");
         // The game's art is not here: RenderHandler answers every sprite missing from an atlas with its "unknown"
-        // sprite, so one blank "unknown" sprite (Resources/Items/itematlas) is the whole placeholder set.
+        // sprite, so one plain opaque "unknown" sprite (Resources/Items/itematlas) is the whole placeholder set: opaque, since
+        // GameItem.BuildShapeFromSprite takes an item's grid cells from its alpha (a clear one would take no room).
         if (EngineHost.ResourcesPath == null) EngineHost.ResourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
         Scenes.RegisterAll();
         EngineHost.Boot(firstScene);

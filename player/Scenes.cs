@@ -219,6 +219,9 @@ public static class Scenes
         Canvas popups = Ui.Canvas("PopupCanvas", 100);
 
         AddRenderSystems(ctx, windows, systems, popups.transform);
+        // Items ask GameMaster.current.InCombat() (the legacy raid's combat) before they may target or activate: the
+        // scene holds the legacy root disabled, so only its Awake runs (no ship, raid or menu) and InCombat is false.
+        ((Behaviour)systems.gameObject.AddComponent(Wiring.GameType("GameMaster"))).enabled = false;
         AddDirectories(ctx, systems);
         AudioChannels(ctx, systems);
         foreach (string name in new[] { "StoreSoundPlayer", "EmporiumAudioPlayer", "SpriteDict", "TooltipContainer",
@@ -300,6 +303,13 @@ public static class Scenes
 
         Wiring.FillAll(ctx);
         DialogueParts(ctx, store);
+        // The escape menu's buttons, wired by the scene to EscapeUIManager.
+        Component escape = ctx.Get("EscapeUIManager");
+        GameObject escapeMenu = Wiring.Get<GameObject>(escape, "menuPanel");
+        if (escapeMenu != null)
+            foreach (var (name, label, method, y) in new[] { ("resumeButton", "Resume", "OnResume", 0f), ("optionButton", "Options", "OnOption", -70f),
+                         ("mainMenuButton", "Main Menu", "OnMainMenu", -140f), ("exitButton", "Exit", "OnExit", -210f) })
+                Ui.Button(escapeMenu.transform, name, 0f, y, 300f, 56f, label, Wiring.Call(escape, method));
         // Sprite tables are scene data whose art is not here: each key the code looks up gets a blank sprite. SpriteDict:
         // the first of every pool SpriteDict.GetPool walks (prefix1, ...) and the "default" of StoreClient.GetSprite.
         // DialogBubbleList: the name-bubble colours (DialogUIManager.SetClientBubbleColor's faction colours, the
@@ -433,8 +443,8 @@ public static class Scenes
     }
 
     /// <summary>RenderHandler (with its node templates and roots on the windows canvas), the windows and overlay
-    /// handlers, the input manager and every input handler.</summary>
-    static void AddRenderSystems(SceneContext ctx, Canvas windows, Transform systems, Transform overlayParent = null)
+    /// handlers, the input manager and every input handler (DialogueHandler, the raid's dialogue keys, only in the legacy shell).</summary>
+    static void AddRenderSystems(SceneContext ctx, Canvas windows, Transform systems, Transform overlayParent = null, bool legacy = false)
     {
         Component render = ctx.Add("RenderHandler", systems);
         if (render != null)
@@ -458,7 +468,15 @@ public static class Scenes
             ctx.Add(name, systems);
         Type handler = Wiring.GameType("InputActionHandler");
         if (handler != null)
-            foreach (Type t in Wiring.ConcreteSubclasses(handler)) ctx.Add(t, systems);
+            foreach (Type t in Wiring.ConcreteSubclasses(handler))
+                if (legacy || t.Name != "DialogueHandler") ctx.Add(t, systems);
+        // The item handlers' own key is the left mouse button: pick up and drag, select, hover press, double click,
+        // quick moves (on release, with their modifier keys held), recipe picks, two-step activation and the
+        // context menu's buttons (its menus open on the secondary click, a KeyBindHelper binding).
+        foreach (string name in new[] { "ItemMouseDragHandler", "ItemSelectHandler", "ItemMouseHandler", "ItemMouseDoubleClickHandler",
+                     "ItemQuickTransferHandler", "ItemQuickTransferAltHandler", "ItemQuickTransferStorageHandler", "RecipeSelectHandler",
+                     "ItemDefaultActivateHandler", "ItemContextHandler" })
+            Wiring.Set(ctx.Get(name), "key", KeyCode.Mouse0);
     }
 
     /// <summary>Every item directory (all concrete Directory&lt;T&gt; components of the game).</summary>
@@ -496,7 +514,7 @@ public static class Scenes
         // The scenes' Validate set this canvas's scaleFactor themselves (up to a 960x540 canvas): no scaler.
         UnityEngine.Object.DestroyImmediate(windows.GetComponent<CanvasScaler>());
         ctx.uiRoot = windows.transform;
-        AddRenderSystems(ctx, windows, systems);
+        AddRenderSystems(ctx, windows, systems, legacy: true);
         // The menu's PixelWindow buttons are SelectableElements: pressed and released with the left mouse button.
         Wiring.Set(ctx.Get("SelectableElementHandler"), "key", KeyCode.Mouse0);
         AddDirectories(ctx, systems);

@@ -268,6 +268,8 @@ public static class Wiring
         {
             if (name.EndsWith("Prefab", StringComparison.OrdinalIgnoreCase))
                 return Prefabs.ForField(owner.GetType(), name, ctx);
+            // A layout group the game fills with rows (LabelerUIManager.verticalLayoutGroup) shows with its panel.
+            if (name.EndsWith("LayoutGroup", StringComparison.Ordinal)) return Host(holder, name).gameObject;
             var go = Child(holder, name).gameObject;
             go.SetActive(false);
             return go;
@@ -320,6 +322,8 @@ public static class Wiring
                     .Select(x => x.GetValue(owner) as TMP_Text).LastOrDefault(x => x != null);
                 if (text != null) return text.gameObject.AddComponent(ft);
             }
+            // A sound sits beside its owner, not in the owner's hidden panel: the game plays them with the panel shut.
+            if (ft == typeof(AudioSource) && owner is Component oc) holder = oc.transform;
             return Child(holder, name).gameObject.AddComponent(ft);
         }
         if (!typeof(UnityEngine.Object).IsAssignableFrom(ft) && ft.IsClass && IsGame(ft)

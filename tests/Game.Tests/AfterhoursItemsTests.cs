@@ -15,14 +15,10 @@ public class AfterhoursItemsTests
         return PlayerStore.Instance;
     }
 
-    /// <summary>Opens and closes the shutter as its button does, so the night begins. (Props are pressed as they are
-    /// wired: the item windows' nodes cover the world props in the built scene, so a mouse click does not reach them.)</summary>
+    /// <summary>Opens the shutter, then closes it and confirms with Yes, so the night begins.</summary>
     static void CloseForTheNight()
     {
-        StoreShutterButton.Instance.OnClick();
-        GameRun.Run("wait 300");
-        StoreShutterButton.Instance.EndAndClose(); // what the close-confirmation's Yes does
-        GameRun.Run("wait 400");
+        GameRun.Run("click StoreShutterButton\nwait 300\nclick StoreShutterButton\nclick closeShutterYesButton\nwait 400");
     }
 
     static void ClickCard(string locationId)
@@ -35,18 +31,14 @@ public class AfterhoursItemsTests
     /// <summary>Door, "no backpack" choice, the map's card for the location, Travel.</summary>
     static void GoOutTo(string locationId)
     {
-        UnityEngine.Object.FindObjectOfType<StoreDoor>().OnClick();
-        GameRun.Run("wait 5");
+        GameRun.Run("click StoreDoor\nwait 5");
         Assert.True(EmporiumEntry.Instance.responseWindowClosable.IsVisible());
         EmporiumEntry.Instance.choices[0].Item1.ActivateSlotItem(); // go out without a backpack
         GameRun.Run("wait 60");
         Assert.True(TransitUI.IsOpen);
 
         ClickCard(locationId);
-        TransitFrame frame = TransitUI.Root.GetComponent<TransitFrame>();
-        // Item windows on the windows canvas cover the meta layer at the button (scene layout), so press it as it is wired.
-        frame.travelButton.onClick.Invoke();
-        GameRun.Run("wait 60");
+        GameRun.Run("click travelButton\nwait 60");
     }
 
     [Fact]
@@ -59,6 +51,8 @@ public class AfterhoursItemsTests
         Assert.Equal(PlayerStore.PlayerLocation.INVENTOR, ps.playerLocation);
         Assert.Equal(1, ps.GetAfterhourState(AfterhourLocation.DR_JACKSON).visits);
 
+        // The location panels (MapUIManager.UIUpgradeMerchantPanel, UIScavengingPanel) are built without their Return
+        // and Scavenge buttons, so these are called as those buttons would.
         MapUIManager.Instance.Return();
         GameRun.Run("wait 60");
         Assert.Null(MapUIManager.Instance.Current);
@@ -88,7 +82,7 @@ public class AfterhoursItemsTests
         ps.dumpingGroundMinorWoundImmunitySearchesLeft = 1;
         ps.dumpingGroundMajorWoundImmunitySearchesLeft = 1;
         int left = ScavHelper.GetScavTimeLeft();
-        MapUIManager.Instance.ScavengeButtonClick();
+        MapUIManager.Instance.ScavengeButtonClick(); // the scavenging panel's button, not built (see above)
 
         Assert.Contains(EmporiumEntry.Instance.afterhourInventory.childItems, i => i.identifier == "scrap_metal");
         Assert.Equal(1, ps.scavengingAttempts);

@@ -21,6 +21,9 @@ public static class GameRun
             EngineHost.Frame();
         }
         EngineHost.Reset();
+        // The save list's cache and repair notices describe the last data folder (a new process starts without them).
+        SaveUIManager.InvalidateCache();
+        SaveFiles.TakeRecentRepairs();
         EngineHost.PrintLog = false;
         data = data ?? Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(data);

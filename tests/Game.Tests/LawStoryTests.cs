@@ -73,10 +73,7 @@ public class LawStoryTests
         store.OnCustomerReported();
         Assert.True(bailey.reported);
         for (int i = 0; i < 100 && store.playerCash == cash; i++)
-        {
-            EngineHost.Frames(20);
-            DialogUIManager.Instance.OnAdvancePressed();
-        }
+            GameRun.Run("wait 20\nkey Space"); // advance_dialogue
         Assert.Equal(cash + 300, store.playerCash);
         Assert.Equal(5, StoreReputation.GetSecReputation());
         Assert.Equal(1, store.wantedStatus["wanted1"]);

@@ -131,7 +131,7 @@ public class MetaJobTests : IDisposable
 
         MainMenuUIController.Instance.OnLocaleChanged(8); // outside the list: ignored
         Assert.Equal("en", ES3.Load<string>("locale")); // the first launch saved the detected one
-        dropdown.value = 7;
+        dropdown.value = 7; // the built dropdown has no item template, so its list cannot open
         EngineHost.Frames(3);
         Assert.Equal("pl", ES3.Load<string>("locale"));
         Assert.Equal("pl", LocalizationSettings.SelectedLocale.Identifier.Code);
@@ -172,7 +172,8 @@ public class MetaJobTests : IDisposable
         GameRun.Run("wait 300");
         Assert.True(GameOverUIManager.Instance.uiPanel.activeSelf);
 
-        GameOverUIManager.Instance.OnMenuButtonClick(); // the game-over panel's menu button
+        // The game-over panel's menu button (the built panel has only the reason and description texts).
+        GameOverUIManager.Instance.OnMenuButtonClick();
         Assert.True(RunSummaryUI.IsOpen);
         Assert.Equal(1, RunStats.Current.netWorthByDay.Count); // the run's last day was recorded
         Assert.Empty(GameRun.Errors());

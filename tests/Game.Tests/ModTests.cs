@@ -55,8 +55,7 @@ public class ModTests
         Restart(data);
         GameRun.Run("click Close\nclick Mods\nclick I understand");
 
-        UnityEngine.Object.FindObjectsOfType<ModElement>().Single(e => e.ModID == id).OnClick(); // the row's click
-        PressButton("button_activate");
+        GameRun.Run("click " + id + "\nclick button_activate"); // the mod's row, then Activate
         string prompt = GameRun.Run("screen");
         Assert.Contains("Reading and writing files", prompt);
         Assert.DoesNotContain(id, ModLoader.EnabledMods);
@@ -140,14 +139,6 @@ public class ModTests
         {
             ModHelper.RemovePaperBooks(mod);
         }
-    }
-
-    /// <summary>Presses a button the way a click does (for buttons the layout leaves without a size).</summary>
-    static void PressButton(string name)
-    {
-        UnityEngine.Object.FindObjectsOfType<UnityEngine.UI.Button>().Single(b => b.gameObject.name == name && b.gameObject.activeInHierarchy
-            && b.GetComponentInParent<UnityEngine.Canvas>() != null).onClick.Invoke();
-        UnityEngine.EngineHost.Frames(5);
     }
 
     [Fact]

@@ -40,10 +40,10 @@ public class StoreDayTests
         var food = Counter().Where(x => !GeneralHelper.IsItemOwned(x)).ToList();
         foreach (GameItem item in food) GraphUtils.TryAcceptAll(EmporiumEntry.Instance.backInvinvElement, item);
         int cash = ps.playerCash, price = food.Sum(x => (int)x.GetNegociatedValue());
+        // The tablet opened when the food reached the back counter; its Buy button is laid out below the screen
+        // (buttonHost at y -1540), so it is pressed as wired. The close button is on screen: the tablet covers the bell.
         NegociationUIManager.Instance.OnBuyAllClick();
-        // The tablet's close button (the tablet covers the bell on this screen).
-        NegociationUIManager.Instance.CloseUI();
-        GameRun.Run("wait 30\nclick StoreBell\nwait 200");
+        GameRun.Run("click closeButton\nwait 30\nclick StoreBell\nwait 200");
         return (cash, price, food);
     }
 
@@ -119,7 +119,7 @@ public class StoreDayTests
         int value = (int)bar.GetNegociatedValue(), cash = ps.playerCash, budget = buyer.GetBudget();
         double rep = StoreReputation.GetStoreReputation(StoreReputation.FACTION_LOWER_LEVEL).GetReputationExact();
 
-        NegociationUIManager.Instance.OnSellAllClick();
+        NegociationUIManager.Instance.OnSellAllClick(); // the tablet's Sell button, laid out below the screen
 
         Assert.Equal(cash + value, ps.playerCash);
         Assert.Equal(budget - value, buyer.GetBudget());

@@ -31,14 +31,12 @@ public class StoreOpsTests
 
     static List<GameItem> Counter() => EmporiumEntry.Instance.frontInvinvElement.childItems.ToList();
 
-    /// <summary>Advances the dialogue on screen (the player's click on the bubble) until it closes.</summary>
+    /// <summary>Advances the dialogue on screen with the advance-dialogue key until it closes. (The bubbles take a click,
+    /// but in the built scene they sit under the dialogue settings' speed slider at the top left.)</summary>
     static void FinishDialogue()
     {
         for (int i = 0; i < 40 && DialogUIManager.Instance.currentDialog != null; i++)
-        {
-            DialogUIManager.Instance.OnAdvancePressed();
-            GameRun.Run("wait 20");
-        }
+            GameRun.Run("key Space\nwait 20");
     }
 
     // ------------------------------------------------------------------ J9 inspect goods, expose flaws

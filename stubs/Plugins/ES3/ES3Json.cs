@@ -69,7 +69,8 @@ internal static class ES3Json
         string dir = Path.GetDirectoryName(path);
         if (!string.IsNullOrEmpty(dir)) Directory.CreateDirectory(dir);
         string tmp = path + ".tmp";
-        File.WriteAllText(tmp, root.ToString(Formatting.Indented));
+        // Written compact, "key":value, as the game reads fields from a save's head by text (SaveFiles.ReadHeadFields).
+        File.WriteAllText(tmp, root.ToString(Formatting.None));
         File.Move(tmp, path, true);
     }
 

@@ -179,6 +179,10 @@ namespace UnityEngine
             down.Clear(); up.Clear();
             foreach (KeyCode k in held) if (!prev.Contains(k)) down.Add(k);
             foreach (KeyCode k in prev) if (!held.Contains(k)) up.Add(k);
+            // As in Unity, a pressed Return or Backspace also shows in inputString ("\n", "\b").
+            foreach (KeyCode k in down)
+                if (k == KeyCode.Return || k == KeyCode.KeypadEnter) typed += "\n";
+                else if (k == KeyCode.Backspace) typed += "\b";
             frameScroll = scroll; frameTyped = typed;
             scroll = Vector2.zero; typed = "";
         }

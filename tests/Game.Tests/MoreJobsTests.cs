@@ -527,7 +527,8 @@ public class MoreJobsTests
         PlayerStore.Instance.EndNight();
         NoNewErrors();
         Assert.Equal(1, rest.GetTagReadonly(DebrisHelper.DEBRIS_PROGRESS_INT).GetInt());
-        Assert.Equal(scrapBefore + 1, EmporiumEntry.Instance.backInvinvElement.childItems.Count(i => i.identifier == "scrap_metal"));
+        // At least the pile's scrap: a night's random deliveries may put more on the back counter.
+        Assert.True(EmporiumEntry.Instance.backInvinvElement.childItems.Count(i => i.identifier == "scrap_metal") > scrapBefore);
         // A night out does not count as rest.
         PlayerStore.Instance.lastAfterhourOutingDay = StoreStation.Instance.dayCounter;
         PlayerStore.Instance.EndNight();

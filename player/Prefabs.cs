@@ -264,6 +264,8 @@ public static class Prefabs
             return rt.gameObject;
         }
         Component specific = rt.gameObject.AddComponent(ft);
+        bool tablet = Wiring.GameType("TabletFrame")?.IsAssignableFrom(ft) == true;
+        if (tablet) TabletLayout(rt, specific, ft.Name == "EndOfDayTabletFrame");
         Wiring.Fill(specific, ctx, true);
         // The dialog parts of the load screen sit inside its dialog root, hidden with it.
         var dialogRoot = Wiring.Get<GameObject>(specific, "dialogRoot");
@@ -287,7 +289,7 @@ public static class Prefabs
             listContent.anchoredPosition = Vector2.zero;
             listContent.sizeDelta = new Vector2(0f, 0f);
             scroll.content = listContent;
-            ((RectTransform)scroll.transform).sizeDelta = new Vector2(1000f, 797f);
+            if (!tablet) ((RectTransform)scroll.transform).sizeDelta = new Vector2(1000f, 797f);
             var bar = Wiring.Get<Scrollbar>(specific, "scrollbar");
             if (bar != null) scroll.verticalScrollbar = bar;
         }
@@ -295,6 +297,49 @@ public static class Prefabs
         Wiring.Set(frame, "titleText", Wiring.Get<TextMeshProUGUI>(specific, "headerTitle"));
         Wiring.Set(frame, "contentRoot", Wiring.Get<RectTransform>(specific, "panel") ?? Wiring.Get<RectTransform>(specific, "content"));
         return rt.gameObject;
+    }
+
+    /// <summary>
+    /// A tablet's hosts where TabletStyle puts them (the code lays its rows, footer lines and buttons out inside them):
+    /// the 644x818 panel (the negotiation tablet placed 550 px right), the 530 wide section at 48,138 (end of day at
+    /// 48,70) whose info row, separator and body LayoutSection places, the bottom separator 16 px under the body's end
+    /// (432, end of day 500) and the footer 18 px under that (466, end of day 534), the buttons' host from the screen
+    /// window's left edge (32: a single button at 153 lands at 185) at BUTTON_Y 706, the header controls right to left
+    /// from 558 at y 8, and the budget confirmation over the whole panel.
+    /// </summary>
+    static void TabletLayout(RectTransform rt, Component frame, bool endOfDay)
+    {
+        rt.sizeDelta = new Vector2(644f, 818f);
+        if (!endOfDay) rt.anchoredPosition = new Vector2(550f, 0f);
+        RectTransform panel = Ui.Fill(rt, "panel");
+        RectTransform section = Ui.Rect(panel, "section", 48f, endOfDay ? 70f : 138f, 530f, endOfDay ? 620f : 552f);
+        float bodyBottom = endOfDay ? 500f : 432f;
+        RectTransform body = Ui.Rect(section, "body", 0f, 72f, 530f, bodyBottom - 72f);
+        Wiring.Set(frame, "panel", panel);
+        Wiring.Set(frame, "section", section);
+        Wiring.Set(frame, "sectionHeaderPlate", Ui.Image(section, "sectionHeaderPlate", 0f, 0f, 530f, 38f, Color.clear));
+        Wiring.Set(frame, "sectionHeader", Ui.Text(section, "sectionHeader", 0f, 0f, 530f, 38f, "", 24f));
+        Wiring.Set(frame, "infoHost", Ui.Rect(section, "infoHost", 0f, 54f, 530f, 23f));
+        Wiring.Set(frame, "body", body);
+        Wiring.Set(frame, "scroll", Ui.MakeScroll(Ui.Fill(body, "scroll")));
+        Wiring.Set(frame, "scrollbar", Ui.MakeScrollbar(Ui.Rect(body, "scrollbar", 520f, 0f, 6f, bodyBottom - 72f)));
+        Wiring.Set(frame, "separatorBottom", Ui.Image(section, "separatorBottom", 0f, bodyBottom + 16f, 530f, 2f, Color.gray));
+        Wiring.Set(frame, "footer", Ui.Rect(section, "footer", 0f, bodyBottom + 34f, 530f, 70f));
+        Wiring.Set(frame, "buttonHost", Ui.Rect(panel, "buttonHost", 32f, 706f, 562f, 42f));
+        float x = 558f;
+        foreach (string control in new[] { "closeButton", "bargainButton", "resizeButton" })
+        {
+            if (frame.GetType().GetField(control) == null) continue;
+            Wiring.Set(frame, control, Ui.Button(panel, control, x, 8f, 32f, 32f, control == "closeButton" ? "X" : ""));
+            x -= 36f;
+        }
+        if (frame.GetType().GetField("bargainImage") != null) Wiring.Set(frame, "bargainImage", Wiring.Get<Button>(frame, "bargainButton").image);
+        if (frame.GetType().GetField("confirmRoot") == null) return;
+        Image confirm = Ui.Image(panel, "confirmRoot", 32f, 54f, 562f, 710f, new Color(0f, 0f, 0f, 0.85f), true);
+        confirm.gameObject.SetActive(false);
+        Wiring.Set(frame, "confirmRoot", confirm.gameObject);
+        Wiring.Set(frame, "confirmText", Ui.Text(confirm.transform, "confirmText", 16f, 200f, 530f, 200f, "", 22f));
+        Wiring.Set(frame, "confirmButtonHost", Ui.Rect(confirm.transform, "confirmButtonHost", 0f, 440f, 562f, 42f));
     }
 
     static List<Transform> ChildrenOf(Transform t)

@@ -300,6 +300,7 @@ public static class Scenes
             if (t.Name == "CustomUIManager" || t.Name == "ModUIManager" || t.Name == "SaveUIManager") continue;
             if (ctx.Find(t) == null) ctx.Add(t, main.transform);
         }
+        LocationPanels(ctx.Get("MapUIManager"), meta.transform);
 
         Wiring.FillAll(ctx);
         DialogueParts(ctx, store);
@@ -310,6 +311,7 @@ public static class Scenes
             foreach (var (name, label, method, y) in new[] { ("resumeButton", "Resume", "OnResume", 0f), ("optionButton", "Options", "OnOption", -70f),
                          ("mainMenuButton", "Main Menu", "OnMainMenu", -140f), ("exitButton", "Exit", "OnExit", -210f) })
                 Ui.Button(escapeMenu.transform, name, 0f, y, 300f, 56f, label, Wiring.Call(escape, method));
+        PanelButtons(ctx);
         // Sprite tables are scene data whose art is not here: each key the code looks up gets a blank sprite. SpriteDict:
         // the first of every pool SpriteDict.GetPool walks (prefix1, ...) and the "default" of StoreClient.GetSprite.
         // DialogBubbleList: the name-bubble colours (DialogUIManager.SetClientBubbleColor's faction colours, the
@@ -320,6 +322,92 @@ public static class Scenes
         BlankSprites(ctx.Get("DialogBubbleList"), "spriteEntries", new[] { "default", "sec", "dark", "greenrev", "upper", "blue", "pink" }
             .SelectMany(c => new[] { c, c + "p" }).ToArray());
         return ctx;
+    }
+
+    /// <summary>
+    /// MapUIManager's vanilla location panels (a location shows its PanelObject on the meta canvas at panelPosition),
+    /// each with the buttons the scene wired: Return (the Leave* methods, which go through Return), the commissary's
+    /// Trade and the dumping grounds' Scavenge with its three readouts (UpdateScavUI).
+    /// </summary>
+    static void LocationPanels(Component map, Transform parent)
+    {
+        if (map == null) return;
+        foreach (var (field, buttons) in new[] {
+                     ("UICommissaryPanel", new[] { ("Trade", "CommissaryTradeButton"), ("Return", "LeaveCommissary") }),
+                     ("UIUpgradeMerchantPanel", new[] { ("Return", "LeaveUpgradeMerchant") }),
+                     ("UIScavengingPanel", new[] { ("Scavenge", "ScavengeButtonClick"), ("Return", "LeaveScavenging") }) })
+        {
+            Image panel = Ui.Image(parent, field, 620f, 260f, 520f, 360f, new Color(0.12f, 0.12f, 0.15f, 0.95f), true);
+            panel.gameObject.SetActive(false);
+            Wiring.Set(map, field, panel.gameObject);
+            float x = 20f;
+            foreach (var (label, method) in buttons)
+            {
+                Ui.Button(panel.transform, field + label + "Button", x, 284f, 230f, 56f, label, Wiring.Call(map, method));
+                x += 250f;
+            }
+            if (field != "UIScavengingPanel") continue;
+            float y = 20f;
+            foreach (string tmp in new[] { "scavTimeRemainingTMP", "minorWoundChanceTMP", "majorWoundChanceTMP" })
+            {
+                Wiring.Set(map, tmp, Ui.Text(panel.transform, tmp, 20f, y, 480f, 40f, "", 22f));
+                y += 50f;
+            }
+        }
+    }
+
+    /// <summary>
+    /// The buttons the scene put in each manager's panel, wired to the manager's own handlers: close and apply
+    /// buttons along the panel's bottom right (right to left), or, where the manager has a Button field of that
+    /// name, that button (the calendar's section tabs).
+    /// </summary>
+    static readonly (string manager, string button, string label, string method)[] PanelButtonTable =
+    {
+        ("AdvCalendarUIManager", "calendarCloseButton", "Close", "CloseUI"),
+        ("AdvCalendarUIManager", "calendarButton", "Calendar", "OnCalendarButtonClicked"),
+        ("AdvCalendarUIManager", "nightlyReportButton", "Nightly Report", "OnNightlyReportButtonClicked"),
+        ("AdvCalendarUIManager", "statusButton", "Status", "OnStatusButtonClicked"),
+        ("DialogSettingUIManager", "dialogSettingCloseButton", "Close", "CloseUI"),
+        ("DialogSettingUIManager", "dialogSettingApplyButton", "Apply", "OnApplySetting"),
+        ("StartOfDayUIManager", "startDayButton", "Start Day", "OnStartDayButtonClicked"),
+        ("LogUIManager", "logCloseButton", "Close", "CloseUI"),
+        ("RecorderUIManager", "recorderCloseButton", "Close", "CloseUI"),
+        ("RecordUIManager", "recordCloseButton", "Close", "CloseUI"),
+        ("NewsUIManager", "newsCloseButton", "Close", "CloseUI"),
+        ("PhoneUIManager", "phoneCloseButton", "Close", "CloseUI"),
+        ("PlantAnalyserUIManager", "plantAnalyserCloseButton", "Close", "HideUI"),
+        ("PCUIManager", "pcCloseButton", "Close", "HideUI"),
+        ("HandnoteUIManager", "handnoteCloseButton", "Close", "ClosePanel"),
+        ("PaperUIManager", "paperCloseButton", "Close", "CloseUI"),
+        ("GameOverUIManager", "menuButton", "Main Menu", "OnMenuButtonClick"),
+        ("GameOverUIManager", "continuePlayButton", "Keep Playing", "ContinuePlayClick"),
+    };
+
+    static void PanelButtons(SceneContext ctx)
+    {
+        var placed = new Dictionary<GameObject, int>();
+        foreach (var (manager, name, label, method) in PanelButtonTable)
+        {
+            Component m = ctx.Get(manager);
+            GameObject panel = Wiring.PanelOf(m);
+            if (panel == null) continue;
+            Action call = Wiring.Call(m, method);
+            if (Wiring.Get<Button>(m, name) is Button own)
+            {
+                TMP_Text text = own.GetComponentInChildren<TMP_Text>(true);
+                if (text != null) text.text = label;
+                own.onClick.AddListener(() => call());
+                continue;
+            }
+            placed.TryGetValue(panel, out int k);
+            placed[panel] = k + 1;
+            Button b = Ui.Button(panel.transform, name, 0f, 0f, 200f, 56f, label, call);
+            var rt = (RectTransform)b.transform;
+            rt.anchorMin = rt.anchorMax = rt.pivot = new Vector2(1f, 0f);
+            rt.anchoredPosition = new Vector2(-16f - k * 216f, 16f);
+            // A button the code shows and hides itself (GameOverUIManager.continuePlayButton) is that field.
+            if (Wiring.Get<GameObject>(m, name) != null) { Wiring.Set(m, name, b.gameObject); b.gameObject.SetActive(false); }
+        }
     }
 
     /// <summary>

@@ -143,6 +143,21 @@ public static class Ui
         var dd = rt.gameObject.AddComponent<TMP_Dropdown>();
         dd.targetGraphic = bg;
         dd.captionText = FillText(rt, "Label", "");
+        // The list TMP opens is a copy of this hidden template under the dropdown: one item Toggle, its TMP label
+        // stretched inside it (one row per option, the item's height apart).
+        float w = rt.sizeDelta.x > 0f ? rt.sizeDelta.x : 200f, h = Math.Max(rt.sizeDelta.y, 32f);
+        RectTransform template = Rect(rt, "Template", 0f, 0f, w, h);
+        template.anchorMin = template.anchorMax = Vector2.zero;
+        template.anchoredPosition = Vector2.zero;
+        template.gameObject.AddComponent<Image>().color = new Color(0.15f, 0.15f, 0.18f, 1f);
+        RectTransform item = Rect(template, "Item", 0f, 0f, w, h);
+        var itemBg = item.gameObject.AddComponent<Image>();
+        itemBg.color = new Color(0.2f, 0.2f, 0.25f, 1f);
+        var toggle = item.gameObject.AddComponent<Toggle>();
+        toggle.targetGraphic = itemBg;
+        FillText(item, "Item Label", "");
+        template.gameObject.SetActive(false);
+        dd.template = template;
         return dd;
     }
 

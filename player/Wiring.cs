@@ -177,18 +177,35 @@ public static class Wiring
     static readonly string[] ContainerNames = { "panel", "ui", "UI", "uiPanel", "panelObject", "uiObject", "root" };
 
     /// <summary>
+    /// Panel names the game opens over the counter (the calendar and morning report, the dialogue settings, the
+    /// phone, the log, the news...): made as a window at the top of the screen, clear of the dialogue bubbles on the
+    /// left and the props along the bottom, so the counter stays in reach while one shows. (MapUIManager.mapPanel is
+    /// not one: the map shows TransitUI's root instead, and the parts made for the manager show without the map.)
+    /// </summary>
+    static readonly string[] WindowNames = { "UIPanel", "optionPanel", "phonePanel", "uiGameObject" };
+
+    /// <summary>The manager's panel (its `panel`/`UIPanel`/... GameObject field), or null.</summary>
+    public static GameObject PanelOf(Component c)
+    {
+        if (c == null) return null;
+        foreach (string name in ContainerNames.Concat(WindowNames))
+            if (InspectorFields(c.GetType()).FirstOrDefault(x => x.Name == name && x.FieldType == typeof(GameObject))?.GetValue(c) is GameObject go && go != null) return go;
+        return null;
+    }
+
+    /// <summary>
     /// The component's panel (a GameObject field such as `panel` or `ui`), made when empty: a hidden full-size rect
-    /// with a background that takes the clicks while it shows. The component's other parts are made inside it.
+    /// (a window for WindowNames) with a background that takes the clicks while it shows. The component's other parts are made inside it.
     /// </summary>
     static Transform Container(Component c, SceneContext ctx)
     {
-        foreach (string name in ContainerNames)
+        foreach (string name in ContainerNames.Concat(WindowNames))
         {
             FieldInfo f = InspectorFields(c.GetType()).FirstOrDefault(x => x.Name == name && x.FieldType == typeof(GameObject));
             if (f == null || ctx.skip.Contains(f.DeclaringType.Name + "." + f.Name)) continue;
             var existing = f.GetValue(c) as GameObject;
             if (existing != null) return existing.transform;
-            RectTransform rt = Ui.Fill(c.transform, name);
+            RectTransform rt = WindowNames.Contains(name) ? Ui.Rect(c.transform, name, 360f, 40f, 1200f, 800f) : Ui.Fill(c.transform, name);
             Image bg = rt.gameObject.AddComponent<Image>();
             bg.color = new Color(0.1f, 0.1f, 0.12f, 0.9f);
             bg.raycastTarget = true;

@@ -51,9 +51,7 @@ public class AfterhoursItemsTests
         Assert.Equal(PlayerStore.PlayerLocation.INVENTOR, ps.playerLocation);
         Assert.Equal(1, ps.GetAfterhourState(AfterhourLocation.DR_JACKSON).visits);
 
-        // The location panels (MapUIManager.UIUpgradeMerchantPanel, UIScavengingPanel) are built without their Return
-        // and Scavenge buttons, so these are called as those buttons would.
-        MapUIManager.Instance.Return();
+        GameRun.Run("click UIUpgradeMerchantPanelReturnButton");
         GameRun.Run("wait 60");
         Assert.Null(MapUIManager.Instance.Current);
         Assert.Equal(PlayerStore.PlayerLocation.IN_STORE, ps.playerLocation);
@@ -82,7 +80,7 @@ public class AfterhoursItemsTests
         ps.dumpingGroundMinorWoundImmunitySearchesLeft = 1;
         ps.dumpingGroundMajorWoundImmunitySearchesLeft = 1;
         int left = ScavHelper.GetScavTimeLeft();
-        MapUIManager.Instance.ScavengeButtonClick(); // the scavenging panel's button, not built (see above)
+        GameRun.Run("click UIScavengingPanelScavengeButton");
 
         Assert.Contains(EmporiumEntry.Instance.afterhourInventory.childItems, i => i.identifier == "scrap_metal");
         Assert.Equal(1, ps.scavengingAttempts);
@@ -272,7 +270,7 @@ public class AfterhoursItemsTests
         Assert.True(HandnoteUIManager.Instance.panel.activeSelf);
         Assert.Equal("Dear shopkeeper", HandnoteUIManager.Instance.title.text);
         Assert.Equal("Lun", HandnoteUIManager.Instance.sign.text);
-        HandnoteUIManager.Instance.ClosePanel();
+        GameRun.Run("click handnoteCloseButton");
         Assert.False(HandnoteUIManager.Instance.panel.activeSelf);
 
         GameItem page = IntelHelper.CreateMentorNoteFood();
@@ -280,7 +278,7 @@ public class AfterhoursItemsTests
         page.ActivateSlotItem();
         Assert.True(PaperUIManager.Instance.panel.activeSelf);
         Assert.Equal(page.GetTagReadonly("TUTORIAL_PAGE_TITLE").GetString(), PaperUIManager.Instance.title.text);
-        PaperUIManager.Instance.CloseUI();
+        GameRun.Run("click paperCloseButton");
         Assert.False(PaperUIManager.Instance.panel.activeSelf);
     }
 

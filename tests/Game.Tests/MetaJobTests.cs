@@ -172,8 +172,7 @@ public class MetaJobTests : IDisposable
         GameRun.Run("wait 300");
         Assert.True(GameOverUIManager.Instance.uiPanel.activeSelf);
 
-        // The game-over panel's menu button (the built panel has only the reason and description texts).
-        GameOverUIManager.Instance.OnMenuButtonClick();
+        GameRun.Run("click menuButton");
         Assert.True(RunSummaryUI.IsOpen);
         Assert.Equal(1, RunStats.Current.netWorthByDay.Count); // the run's last day was recorded
         Assert.Empty(GameRun.Errors());

@@ -40,9 +40,8 @@ public class StoreDayTests
         var food = Counter().Where(x => !GeneralHelper.IsItemOwned(x)).ToList();
         foreach (GameItem item in food) GraphUtils.TryAcceptAll(EmporiumEntry.Instance.backInvinvElement, item);
         int cash = ps.playerCash, price = food.Sum(x => (int)x.GetNegociatedValue());
-        // The tablet opened when the food reached the back counter; its Buy button is laid out below the screen
-        // (buttonHost at y -1540), so it is pressed as wired. The close button is on screen: the tablet covers the bell.
-        NegociationUIManager.Instance.OnBuyAllClick();
+        // The tablet opened when the food reached the back counter; it covers the bell, so it is closed after buying.
+        GameRun.Run("click ui_nego_buy_items");
         GameRun.Run("click closeButton\nwait 30\nclick StoreBell\nwait 200");
         return (cash, price, food);
     }
@@ -119,7 +118,7 @@ public class StoreDayTests
         int value = (int)bar.GetNegociatedValue(), cash = ps.playerCash, budget = buyer.GetBudget();
         double rep = StoreReputation.GetStoreReputation(StoreReputation.FACTION_LOWER_LEVEL).GetReputationExact();
 
-        NegociationUIManager.Instance.OnSellAllClick(); // the tablet's Sell button, laid out below the screen
+        GameRun.Run("click ui_nego_sell_items");
 
         Assert.Equal(cash + value, ps.playerCash);
         Assert.Equal(budget - value, buyer.GetBudget());

@@ -14,6 +14,10 @@ public class ShipItemDirectory : ItemDirectory
 
 	protected override void InitDirectory()
 	{
+		Add("cargo_ship", () => CargoShip());
+		Add("military_transport_ship", () => MilitaryTransportShip());
+		Add("utility_ship", () => UtilityShip());
+		Add("refugee_ship", () => RefugeeShip());
 	}
 
 	#region Individual directory item

@@ -301,6 +301,9 @@ public static class Scenes
             if (ctx.Find(t) == null) ctx.Add(t, main.transform);
         }
         LocationPanels(ctx.Get("MapUIManager"), meta.transform);
+        // OpenGoOutsideConfirm's panel (items left on the back counter): Yes goes out (OnGoOutsideConfirm).
+        Component map = ctx.Get("MapUIManager");
+        if (map != null) Wiring.Set(map, "confirmationPanel", YesNoPanel(meta.transform, "goOutside", "Go outside?", Wiring.Call(map, "OnGoOutsideConfirm")));
 
         Wiring.FillAll(ctx);
         DialogueParts(ctx, store);
@@ -445,13 +448,17 @@ public static class Scenes
 
     /// <summary>The close-shutter confirmation (ShowConfirmCloseUI shows it): Yes closes for the night (EndAndClose), No hides it.</summary>
     static GameObject CloseShutterPanel(Component shutter, Transform parent)
+        => YesNoPanel(parent, "closeShutter", "Close the shop for the night?", Wiring.Call(shutter, "EndAndClose"));
+
+    /// <summary>A confirmation the scene holds: a question, Yes runs the handler, No hides the panel.</summary>
+    static GameObject YesNoPanel(Transform parent, string name, string question, Action yes)
     {
-        Image panel = Overlay(parent, "closeShutterConfirmationPanel");
-        RectTransform box = Ui.Centered(panel.transform, "CloseShutterBox", 800f, 300f);
+        Image panel = Overlay(parent, name + "ConfirmationPanel");
+        RectTransform box = Ui.Centered(panel.transform, name + "Box", 800f, 300f);
         box.gameObject.AddComponent<Image>().color = new Color(0.12f, 0.12f, 0.15f, 1f);
-        Ui.Text(box, "closeShutterText", 40f, 30f, 720f, 140f, "Close the shop for the night?", 24f);
-        Ui.Button(box, "closeShutterYesButton", 80f, 200f, 280f, 60f, "Yes", Wiring.Call(shutter, "EndAndClose"));
-        Ui.Button(box, "closeShutterNoButton", 440f, 200f, 280f, 60f, "No", () => panel.gameObject.SetActive(false));
+        Ui.Text(box, name + "Text", 40f, 30f, 720f, 140f, question, 24f);
+        Ui.Button(box, name + "YesButton", 80f, 200f, 280f, 60f, "Yes", yes);
+        Ui.Button(box, name + "NoButton", 440f, 200f, 280f, 60f, "No", () => panel.gameObject.SetActive(false));
         return panel.gameObject;
     }
 

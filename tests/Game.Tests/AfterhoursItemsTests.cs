@@ -58,6 +58,20 @@ public class AfterhoursItemsTests
         Assert.Equal(0, ps.visitLeftTonight);
     }
 
+    [Fact]
+    public void ItemsLeftOnTheBackCounterAskBeforeGoingOut()
+    {
+        Store();
+        CloseForTheNight();
+        GraphUtils.TryAcceptAll(EmporiumEntry.Instance.backInvinvElement, DirectoryMaster.Item("wire"));
+        GameRun.Run("click StoreDoor\nwait 5");
+        Assert.True(MapUIManager.Instance.confirmationPanel.activeSelf);
+        Assert.False(EmporiumEntry.Instance.responseWindowClosable.IsVisible());
+        GameRun.Run("click goOutsideYesButton\nwait 5");
+        Assert.False(MapUIManager.Instance.confirmationPanel.activeSelf);
+        Assert.True(EmporiumEntry.Instance.responseWindowClosable.IsVisible());
+    }
+
     /// <summary>The dumping ground's loot tables are asset data (absent): register them as a mod does.</summary>
     static void RegisterDumpingGroundLoot()
     {

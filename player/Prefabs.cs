@@ -24,57 +24,49 @@ public static class Prefabs
     }
 
     /// <summary>
-    /// A template for a *Prefab field: a rect with a background and a label, carrying the game component the field's
-    /// name points at (perkElementPrefab -> PerkElement, SaveSlotPrefab -> SaveSlotElement), its own fields filled.
+    /// A template for a *Prefab field: a rect with a background and a label, carrying the game component the consuming
+    /// code GetComponent&lt;&gt;s (Elements), its own fields filled; a window (Windows); a bare text line (Lines).
     /// </summary>
-    /// <summary>Templates whose component the field's name doesn't tell (the consuming code GetComponent&lt;&gt;s it);
-    /// "TMP" is a bare text line.</summary>
-    static readonly Dictionary<string, string> Known = new Dictionary<string, string>
+    static readonly Dictionary<(Type owner, string field), Type> Elements = new Dictionary<(Type, string), Type>
     {
-        { "PerkUIController.perkElementPrefab", "StartingPerkElement" },
-        { "AdvCalendarUIManager.perkElementPrefab", "StartingPerkElement" },
-        { "AdvCalendarUIManager.dayElementPrefab", "CalendarDayElement" },
-        { "CalendarDayElement.eventElementPrefab", "CalendarEventElement" },
-        { "LabelerUIManager.elementPrefab", "LabelerElement" },
-        { "LabelerBlueUIManager.elementPrefab", "LabelerElement" },
-        { "ReputationUIManager.reputationPrefab", "ReputationElement" },
-        { "PCUIManager.prefab", "StoreRequestElement" },
-        { "BargainUIManager.panelPrefab", "Window:BargainPanelFrame" },
-        { "EndOfDayUIManager.tabletPrefab", "Window:EndOfDayTabletFrame" },
-        { "NegociationUIManager.tabletPrefab", "Window:NegotiationTabletFrame" },
-        { "MapUIManager.transitPrefab", "Window:TransitFrame" },
-        { "LogUIManager.recorderElementPrefab", "TMP" },
-        { "RecorderUIManager.recorderElementPrefab", "TMP" },
-        { "StartOfDayUIManager.startOfDayTMPPrefab", "TMP" },
+        { (typeof(PerkUIController), "perkElementPrefab"), typeof(StartingPerkElement) },
+        { (typeof(AdvCalendarUIManager), "perkElementPrefab"), typeof(StartingPerkElement) },
+        { (typeof(AdvCalendarUIManager), "dayElementPrefab"), typeof(CalendarDayElement) },
+        { (typeof(CalendarDayElement), "eventElementPrefab"), typeof(CalendarEventElement) },
+        { (typeof(LabelerUIManager), "elementPrefab"), typeof(LabelerElement) },
+        { (typeof(LabelerBlueUIManager), "elementPrefab"), typeof(LabelerElement) },
+        { (typeof(ReputationUIManager), "reputationPrefab"), typeof(ReputationElement) },
+        { (typeof(PCUIManager), "prefab"), typeof(StoreRequestElement) },
+        { (typeof(ChemFinisherUIManager), "ChemFinishElementPrefab"), typeof(ChemFinishElement) },
+        { (typeof(ModUIManager), "modElementPrefab"), typeof(ModElement) },
+        { (typeof(PhoneBookUIManager), "contactElementPrefab"), typeof(ContactElement) },
+        { (typeof(SaveUIManager), "SaveSlotPrefab"), typeof(SaveSlotElement) },
+    };
+
+    static readonly Dictionary<(Type owner, string field), Type> Windows = new Dictionary<(Type, string), Type>
+    {
+        { (typeof(BargainUIManager), "panelPrefab"), typeof(BargainPanelFrame) },
+        { (typeof(EndOfDayUIManager), "tabletPrefab"), typeof(EndOfDayTabletFrame) },
+        { (typeof(NegociationUIManager), "tabletPrefab"), typeof(NegotiationTabletFrame) },
+        { (typeof(MapUIManager), "transitPrefab"), typeof(TransitFrame) },
+    };
+
+    static readonly HashSet<(Type owner, string field)> Lines = new HashSet<(Type, string)>
+    {
+        (typeof(LogUIManager), "recorderElementPrefab"), (typeof(RecorderUIManager), "recorderElementPrefab"), (typeof(StartOfDayUIManager), "startOfDayTMPPrefab"),
     };
 
     public static GameObject ForField(Type owner, string field, SceneContext ctx)
     {
         if (ctx.prefabHolder == null) return null;
-        Type t = null;
-        if (Known.TryGetValue(owner.Name + "." + field, out string known))
+        if (Windows.TryGetValue((owner, field), out Type frame)) return Window(ctx, field, frame, 1600f, 900f);
+        if (Lines.Contains((owner, field)))
         {
-            if (known.StartsWith("Window:")) return Window(ctx, field, known.Substring(7), 1600f, 900f);
-            if (known == "TMP")
-            {
-                var line = Root(ctx, field, 600f, 30f).gameObject.AddComponent<TextMeshProUGUI>();
-                line.raycastTarget = false;
-                return line.gameObject;
-            }
-            t = Wiring.GameType(known);
+            var line = Root(ctx, field, 600f, 30f).gameObject.AddComponent<TextMeshProUGUI>();
+            line.raycastTarget = false;
+            return line.gameObject;
         }
-        else
-        {
-            string stem = field.Substring(0, field.Length - "Prefab".Length);
-            if (stem.Length == 0) return null;
-            stem = char.ToUpperInvariant(stem[0]) + stem.Substring(1);
-            foreach (string candidate in new[] { stem, stem + "Element", stem + "UI", owner.Name.Replace("UIManager", "") + stem })
-            {
-                t = Wiring.GameType(candidate);
-                if (t != null && typeof(MonoBehaviour).IsAssignableFrom(t) && !t.IsAbstract) break;
-                t = null;
-            }
-        }
+        Elements.TryGetValue((owner, field), out Type t);
         var rt = Root(ctx, field, 300f, 40f);
         var bg = rt.gameObject.AddComponent<Image>();
         bg.raycastTarget = true;
@@ -83,11 +75,10 @@ public static class Prefabs
         {
             Component c = rt.gameObject.AddComponent(t);
             Wiring.Fill(c, ctx, true);
-            // A row the player clicks (ModElement.OnClick) is a button on the template.
-            if (t.GetMethod("OnClick", Type.EmptyTypes) != null && rt.GetComponent<Selectable>() == null) ClickCall.Add(rt.gameObject, c, "OnClick");
+            // A row the player clicks (ModElement.OnClick, StoreRequestElement.OnClick) is a button on the template.
+            if ((c is ModElement || c is StoreRequestElement) && rt.GetComponent<Selectable>() == null) ClickCall.Add(rt.gameObject, c);
             // A row's dropdown (LabelerElement.dropdown) calls the row when its value changes.
-            if (t.GetMethod("OnDropdownValueChanged", Type.EmptyTypes) != null && t.GetField("dropdown")?.GetValue(c) is TMP_Dropdown dropdown)
-                ClickCall.Add(dropdown.gameObject, c, "OnDropdownValueChanged");
+            if (c is LabelerElement row && row.dropdown != null) ClickCall.Add(row.dropdown.gameObject, c);
         }
         return rt.gameObject;
     }
@@ -104,7 +95,7 @@ public static class Prefabs
         img.raycastTarget = false;
         var mask = rt.gameObject.AddComponent<RectMask2D>();
         mask.enabled = false;
-        rt.gameObject.AddComponent(Wiring.GameType("TreeNodeRender"));
+        rt.gameObject.AddComponent<TreeNodeRender>();
         return rt.gameObject;
     }
 
@@ -113,56 +104,50 @@ public static class Prefabs
         var rt = Root(ctx, "renderNodeTextPrefab", 0f, 0f);
         var t = rt.gameObject.AddComponent<TextMeshProUGUI>();
         t.raycastTarget = false;
-        rt.gameObject.AddComponent(Wiring.GameType("TreeNodeRender"));
+        rt.gameObject.AddComponent<TreeNodeRender>();
         return rt.gameObject;
     }
 
     // ---- CustomUIManager's element and window templates ----
 
     /// <summary>Sets every prefab field of the CustomUIManager (game set, meta set and the generated window prefabs).</summary>
-    public static void WireCustomUIManager(Component manager, SceneContext ctx)
+    public static void WireCustomUIManager(CustomUIManager manager, SceneContext ctx)
     {
-        void Put(string field, GameObject go) => Wiring.Set(manager, field, go);
-        foreach (string set in new[] { "", "meta" })
-        {
-            bool meta = set == "meta";
-            Put(meta ? "metaButtonPrefab" : "buttonPrefab", Button(ctx, set + "button", "", true));
-            Put(meta ? "metaCloseButtonPrefab" : "closeButtonPrefab", Button(ctx, set + "closeButton", "X"));
-            Put(meta ? "metaTogglePrefab" : "togglePrefab", Toggle(ctx, set + "toggle"));
-            Put(meta ? "metaSliderPrefab" : "sliderPrefab", Element(ctx, set + "slider", rt => Ui.MakeSlider(rt)));
-            Put(meta ? "metaDropdownPrefab" : "dropdownPrefab", Element(ctx, set + "dropdown", rt => Ui.MakeDropdown(rt)));
-            Put(meta ? "metaTextfieldPrefab" : "inputFieldPrefab", Element(ctx, set + "input", rt => Ui.MakeInput(rt)));
-            Put(meta ? "metaScrollViewPrefab" : "scrollViewPrefab", ScrollView(ctx, set + "scrollView"));
-            Put(meta ? "metaTMPElementPrefab" : "labelPrefab", Label(ctx, set + "label", 20f));
-        }
-        Put("metaTMPHeaderPrefab", Label(ctx, "metaHeader", 28f));
-        Put("metaTMPWarningPrefab", Label(ctx, "metaWarning", 20f));
-        Put("metaSeparatorPrefab", Element(ctx, "metaSeparator", rt => { rt.sizeDelta = new Vector2(300f, 2f); rt.gameObject.AddComponent<Image>().raycastTarget = false; }));
-        Put("metaPanelPrefab", Element(ctx, "metaPanel", rt =>
+        // The game set and the meta set of elements, each in this order.
+        (GameObject, GameObject, GameObject, GameObject, GameObject, GameObject, GameObject, GameObject) Set(string set)
+            => (Button(ctx, set + "button", "", true), Button(ctx, set + "closeButton", "X"), Toggle(ctx, set + "toggle"),
+                Element(ctx, set + "slider", rt => Ui.MakeSlider(rt)), Element(ctx, set + "dropdown", rt => Ui.MakeDropdown(rt)),
+                Element(ctx, set + "input", rt => Ui.MakeInput(rt)), ScrollView(ctx, set + "scrollView"), Label(ctx, set + "label", 20f));
+        (manager.buttonPrefab, manager.closeButtonPrefab, manager.togglePrefab, manager.sliderPrefab, manager.dropdownPrefab,
+            manager.inputFieldPrefab, manager.scrollViewPrefab, manager.labelPrefab) = Set("");
+        (manager.metaButtonPrefab, manager.metaCloseButtonPrefab, manager.metaTogglePrefab, manager.metaSliderPrefab, manager.metaDropdownPrefab,
+            manager.metaTextfieldPrefab, manager.metaScrollViewPrefab, manager.metaTMPElementPrefab) = Set("meta");
+        manager.metaTMPHeaderPrefab = Label(ctx, "metaHeader", 28f);
+        manager.metaTMPWarningPrefab = Label(ctx, "metaWarning", 20f);
+        manager.metaSeparatorPrefab = Element(ctx, "metaSeparator", rt => { rt.sizeDelta = new Vector2(300f, 2f); rt.gameObject.AddComponent<Image>().raycastTarget = false; });
+        manager.metaPanelPrefab = Element(ctx, "metaPanel", rt =>
         {
             rt.gameObject.AddComponent<Image>().raycastTarget = true;
             rt.gameObject.AddComponent<VerticalLayoutGroup>();
-        }));
-        Put("imagePrefab", Element(ctx, "image", rt => rt.gameObject.AddComponent<Image>().raycastTarget = false));
-        Put("progressBarPrefab", Element(ctx, "progressBar", rt =>
+        });
+        manager.imagePrefab = Element(ctx, "image", rt => rt.gameObject.AddComponent<Image>().raycastTarget = false);
+        manager.progressBarPrefab = Element(ctx, "progressBar", rt =>
         {
             rt.gameObject.AddComponent<Image>().raycastTarget = false;
-            Type bar = Wiring.GameType("CustomUIProgressBar");
-            if (bar == null) return;
-            Component c = rt.gameObject.AddComponent(bar);
+            var bar = rt.gameObject.AddComponent<CustomUIProgressBar>();
             var fill = Ui.Fill(rt, "fillImage").gameObject.AddComponent<Image>();
             fill.raycastTarget = false;
-            Wiring.Set(c, "fillImage", fill);
-            Wiring.Set(c, "label", Ui.FillText(rt, "label", ""));
-        }));
-        Put("windowPrefab", Window(ctx, "windowPrefab", null, 800f, 600f));
-        Put("optionUIPrefab", Window(ctx, "optionUIPrefab", null, 1000f, 700f));
-        Put("networkUIPrefab", Window(ctx, "networkUIPrefab", "WildNetworkFrame", 1600f, 900f));
-        Put("newGameSpecializationPrefab", Window(ctx, "newGameSpecializationPrefab", "NewGameSpecializationFrame", 1600f, 900f));
-        Put("newGamePerksPrefab", Window(ctx, "newGamePerksPrefab", "NewGamePerksFrame", 1600f, 900f));
-        Put("newGameDifficultyPrefab", Window(ctx, "newGameDifficultyPrefab", "NewGameDifficultyFrame", 1600f, 900f));
-        Put("creditsPrefab", Window(ctx, "creditsPrefab", "CreditsFrame", 1600f, 900f));
-        Put("loadGamePrefab", Window(ctx, "loadGamePrefab", "LoadGameFrame", 1600f, 900f));
+            bar.fillImage = fill;
+            bar.label = Ui.FillText(rt, "label", "");
+        });
+        manager.windowPrefab = Window(ctx, "windowPrefab", null, 800f, 600f);
+        manager.optionUIPrefab = Window(ctx, "optionUIPrefab", null, 1000f, 700f);
+        manager.networkUIPrefab = Window(ctx, "networkUIPrefab", typeof(WildNetworkFrame), 1600f, 900f);
+        manager.newGameSpecializationPrefab = Window(ctx, "newGameSpecializationPrefab", typeof(NewGameSpecializationFrame), 1600f, 900f);
+        manager.newGamePerksPrefab = Window(ctx, "newGamePerksPrefab", typeof(NewGamePerksFrame), 1600f, 900f);
+        manager.newGameDifficultyPrefab = Window(ctx, "newGameDifficultyPrefab", typeof(NewGameDifficultyFrame), 1600f, 900f);
+        manager.creditsPrefab = Window(ctx, "creditsPrefab", typeof(CreditsFrame), 1600f, 900f);
+        manager.loadGamePrefab = Window(ctx, "loadGamePrefab", typeof(LoadGameFrame), 1600f, 900f);
         // The sprite fields (check marks, magnifier, ...) are left to the generic fill.
     }
 
@@ -231,7 +216,7 @@ public static class Prefabs
     /// column) and, for the generated screens, their frame component with its parts filled. On those screens the back
     /// button is the frame's close button, so CustomUIManager closes the window with it.
     /// </summary>
-    static GameObject Window(SceneContext ctx, string name, string frameType, float w, float h)
+    static GameObject Window(SceneContext ctx, string name, Type frameType, float w, float h)
     {
         var rt = Root(ctx, name, w, h);
         rt.anchorMin = rt.anchorMax = rt.pivot = new Vector2(0.5f, 0.5f);
@@ -239,8 +224,7 @@ public static class Prefabs
         var bg = rt.gameObject.AddComponent<Image>();
         bg.color = new Color(0.1f, 0.1f, 0.12f, 0.95f);
         bg.raycastTarget = true;
-        Type frameT = Wiring.GameType("CustomUIWindowFrame");
-        Component frame = frameT == null ? null : rt.gameObject.AddComponent(frameT);
+        var frame = rt.gameObject.AddComponent<CustomUIWindowFrame>();
         if (frameType == null)
         {
             var title = Ui.Text(rt, "Title", 12f, 8f, w - 80f, 40f, "", 28f);
@@ -251,24 +235,17 @@ public static class Prefabs
             layout.childControlHeight = true;
             layout.childForceExpandHeight = false;
             layout.spacing = 4f;
-            Wiring.Set(frame, "titleText", title);
-            Wiring.Set(frame, "closeButton", close);
-            Wiring.Set(frame, "contentRoot", content);
+            frame.titleText = title;
+            frame.closeButton = close;
+            frame.contentRoot = content;
             return rt.gameObject;
         }
-        Type ft = Wiring.GameType(frameType);
-        if (ft == null)
-        {
-            Debug.LogWarning("[player] no " + frameType + " in the game: " + name + " stays a plain window");
-            Wiring.Set(frame, "contentRoot", Ui.Rect(rt, "Content", 12f, 56f, w - 24f, h - 68f));
-            return rt.gameObject;
-        }
-        Component specific = rt.gameObject.AddComponent(ft);
-        bool tablet = Wiring.GameType("TabletFrame")?.IsAssignableFrom(ft) == true;
-        if (tablet) TabletLayout(rt, specific, ft.Name == "EndOfDayTabletFrame");
+        Component specific = rt.gameObject.AddComponent(frameType);
+        var tablet = specific as TabletFrame;
+        if (tablet != null) TabletLayout(rt, tablet, frameType == typeof(EndOfDayTabletFrame));
         Wiring.Fill(specific, ctx, true);
         // The dialog parts of the load screen sit inside its dialog root, hidden with it.
-        var dialogRoot = Wiring.Get<GameObject>(specific, "dialogRoot");
+        var dialogRoot = (specific as LoadGameFrame)?.dialogRoot;
         if (dialogRoot != null)
         {
             foreach (Transform child in ChildrenOf(rt))
@@ -277,8 +254,13 @@ public static class Prefabs
             dbg.raycastTarget = true;
         }
         // A frame's scrolled list (content) is the content of its scroll view.
-        var scroll = Wiring.Get<ScrollRect>(specific, "scroll");
-        var listContent = Wiring.Get<RectTransform>(specific, "content");
+        var (scroll, listContent, bar) = specific switch
+        {
+            CreditsFrame credits => (credits.scroll, credits.content, credits.scrollbar),
+            LoadGameFrame load => (load.scroll, load.content, load.scrollbar),
+            TabletFrame list => (list.scroll, list.content, list.scrollbar),
+            _ => (null, null, null),
+        };
         if (scroll != null && listContent != null && scroll.content != listContent)
         {
             if (scroll.content != null) UnityEngine.Object.DestroyImmediate(scroll.content.gameObject);
@@ -289,13 +271,14 @@ public static class Prefabs
             listContent.anchoredPosition = Vector2.zero;
             listContent.sizeDelta = new Vector2(0f, 0f);
             scroll.content = listContent;
-            if (!tablet) ((RectTransform)scroll.transform).sizeDelta = new Vector2(1000f, 797f);
-            var bar = Wiring.Get<Scrollbar>(specific, "scrollbar");
+            if (tablet == null) ((RectTransform)scroll.transform).sizeDelta = new Vector2(1000f, 797f);
             if (bar != null) scroll.verticalScrollbar = bar;
         }
-        Wiring.Set(frame, "closeButton", Wiring.Get<Button>(specific, "backButton"));
-        Wiring.Set(frame, "titleText", Wiring.Get<TextMeshProUGUI>(specific, "headerTitle"));
-        Wiring.Set(frame, "contentRoot", Wiring.Get<RectTransform>(specific, "panel") ?? Wiring.Get<RectTransform>(specific, "content"));
+        var newGame = specific as NewGamePanelFrame;
+        frame.closeButton = newGame?.backButton;
+        frame.titleText = newGame?.headerTitle;
+        RectTransform panel = specific switch { NewGamePanelFrame n => n.panel, TabletFrame t => t.panel, BargainPanelFrame b => b.panel, _ => null };
+        frame.contentRoot = panel ?? listContent;
         return rt.gameObject;
     }
 
@@ -307,7 +290,7 @@ public static class Prefabs
     /// window's left edge (32: a single button at 153 lands at 185) at BUTTON_Y 706, the header controls right to left
     /// from 558 at y 8, and the budget confirmation over the whole panel.
     /// </summary>
-    static void TabletLayout(RectTransform rt, Component frame, bool endOfDay)
+    static void TabletLayout(RectTransform rt, TabletFrame frame, bool endOfDay)
     {
         rt.sizeDelta = new Vector2(644f, 818f);
         if (!endOfDay) rt.anchoredPosition = new Vector2(550f, 0f);
@@ -315,31 +298,34 @@ public static class Prefabs
         RectTransform section = Ui.Rect(panel, "section", 48f, endOfDay ? 70f : 138f, 530f, endOfDay ? 620f : 552f);
         float bodyBottom = endOfDay ? 500f : 432f;
         RectTransform body = Ui.Rect(section, "body", 0f, 72f, 530f, bodyBottom - 72f);
-        Wiring.Set(frame, "panel", panel);
-        Wiring.Set(frame, "section", section);
-        Wiring.Set(frame, "sectionHeaderPlate", Ui.Image(section, "sectionHeaderPlate", 0f, 0f, 530f, 38f, Color.clear));
-        Wiring.Set(frame, "sectionHeader", Ui.Text(section, "sectionHeader", 0f, 0f, 530f, 38f, "", 24f));
-        Wiring.Set(frame, "infoHost", Ui.Rect(section, "infoHost", 0f, 54f, 530f, 23f));
-        Wiring.Set(frame, "body", body);
-        Wiring.Set(frame, "scroll", Ui.MakeScroll(Ui.Fill(body, "scroll")));
-        Wiring.Set(frame, "scrollbar", Ui.MakeScrollbar(Ui.Rect(body, "scrollbar", 520f, 0f, 6f, bodyBottom - 72f)));
-        Wiring.Set(frame, "separatorBottom", Ui.Image(section, "separatorBottom", 0f, bodyBottom + 16f, 530f, 2f, Color.gray));
-        Wiring.Set(frame, "footer", Ui.Rect(section, "footer", 0f, bodyBottom + 34f, 530f, 70f));
-        Wiring.Set(frame, "buttonHost", Ui.Rect(panel, "buttonHost", 32f, 706f, 562f, 42f));
+        frame.panel = panel;
+        frame.section = section;
+        frame.sectionHeaderPlate = Ui.Image(section, "sectionHeaderPlate", 0f, 0f, 530f, 38f, Color.clear);
+        frame.sectionHeader = Ui.Text(section, "sectionHeader", 0f, 0f, 530f, 38f, "", 24f);
+        frame.infoHost = Ui.Rect(section, "infoHost", 0f, 54f, 530f, 23f);
+        frame.body = body;
+        frame.scroll = Ui.MakeScroll(Ui.Fill(body, "scroll"));
+        frame.scrollbar = Ui.MakeScrollbar(Ui.Rect(body, "scrollbar", 520f, 0f, 6f, bodyBottom - 72f));
+        frame.separatorBottom = Ui.Image(section, "separatorBottom", 0f, bodyBottom + 16f, 530f, 2f, Color.gray);
+        frame.footer = Ui.Rect(section, "footer", 0f, bodyBottom + 34f, 530f, 70f);
+        frame.buttonHost = Ui.Rect(panel, "buttonHost", 32f, 706f, 562f, 42f);
         float x = 558f;
-        foreach (string control in new[] { "closeButton", "bargainButton", "resizeButton" })
+        Button Control(string control, string label)
         {
-            if (frame.GetType().GetField(control) == null) continue;
-            Wiring.Set(frame, control, Ui.Button(panel, control, x, 8f, 32f, 32f, control == "closeButton" ? "X" : ""));
+            Button b = Ui.Button(panel, control, x, 8f, 32f, 32f, label);
             x -= 36f;
+            return b;
         }
-        if (frame.GetType().GetField("bargainImage") != null) Wiring.Set(frame, "bargainImage", Wiring.Get<Button>(frame, "bargainButton").image);
-        if (frame.GetType().GetField("confirmRoot") == null) return;
+        frame.closeButton = Control("closeButton", "X");
+        if (!(frame is NegotiationTabletFrame negotiation)) return;
+        negotiation.bargainButton = Control("bargainButton", "");
+        negotiation.resizeButton = Control("resizeButton", "");
+        negotiation.bargainImage = negotiation.bargainButton.image;
         Image confirm = Ui.Image(panel, "confirmRoot", 32f, 54f, 562f, 710f, new Color(0f, 0f, 0f, 0.85f), true);
         confirm.gameObject.SetActive(false);
-        Wiring.Set(frame, "confirmRoot", confirm.gameObject);
-        Wiring.Set(frame, "confirmText", Ui.Text(confirm.transform, "confirmText", 16f, 200f, 530f, 200f, "", 22f));
-        Wiring.Set(frame, "confirmButtonHost", Ui.Rect(confirm.transform, "confirmButtonHost", 0f, 440f, 562f, 42f));
+        negotiation.confirmRoot = confirm.gameObject;
+        negotiation.confirmText = Ui.Text(confirm.transform, "confirmText", 16f, 200f, 530f, 200f, "", 22f);
+        negotiation.confirmButtonHost = Ui.Rect(confirm.transform, "confirmButtonHost", 0f, 440f, 562f, 42f);
     }
 
     static List<Transform> ChildrenOf(Transform t)
@@ -351,27 +337,32 @@ public static class Prefabs
 }
 
 /// <summary>
-/// A click (or a dropdown's change) wired in a prefab, as Unity keeps a control's persistent call (target object and method name): copies made
-/// by Instantiate point at their own component, so each copy's button calls its own method.
+/// A click (or a dropdown's change) wired in a prefab, as Unity keeps a control's persistent call on its target object: copies made
+/// by Instantiate point at their own component, so each copy's button calls its own row's handler.
 /// </summary>
 public class ClickCall : MonoBehaviour
 {
     public Component target;
-    public string method;
 
-    public static void Add(GameObject go, Component target, string method)
+    public static void Add(GameObject go, Component target)
     {
         if (go.GetComponent<Button>() == null && go.GetComponent<TMP_Dropdown>() == null) Ui.MakeButtonOn(go);
-        var call = go.AddComponent<ClickCall>();
-        call.target = target;
-        call.method = method;
+        go.AddComponent<ClickCall>().target = target;
     }
 
     void Awake()
     {
         Button button = GetComponent<Button>();
-        if (button != null && target != null) button.onClick.AddListener(() => Wiring.Call(target, method)());
+        if (button != null && target != null) button.onClick.AddListener(Call);
         TMP_Dropdown dropdown = GetComponent<TMP_Dropdown>();
-        if (dropdown != null && target != null) dropdown.onValueChanged.AddListener(_ => Wiring.Call(target, method)());
+        if (dropdown != null && target != null) dropdown.onValueChanged.AddListener(_ => Call());
+    }
+
+    /// <summary>The handler the prefab wired: ModElement.OnClick, StoreRequestElement.OnClick, LabelerElement.OnDropdownValueChanged.</summary>
+    void Call()
+    {
+        if (target is ModElement mod) mod.OnClick();
+        else if (target is StoreRequestElement request) request.OnClick();
+        else if (target is LabelerElement row) row.OnDropdownValueChanged();
     }
 }

@@ -21,16 +21,11 @@ public sealed class SceneContext
     public Transform systemsRoot;
     /// <summary>Inactive holder for prefab templates made for *Prefab fields.</summary>
     public Transform prefabHolder;
-    /// <summary>Fields left as the scene left them ("Type.field"): the code makes them itself when they are empty.</summary>
-    public readonly HashSet<string> skip = new HashSet<string> { "CustomUIManager.overlayCanvas", "CustomUICanvasAnchor.customRoot" };
+    /// <summary>Fields left as the scene left them (type, field): the code makes them itself when they are empty.</summary>
+    public readonly HashSet<(Type, string)> skip = new HashSet<(Type, string)> { (typeof(CustomUIManager), "overlayCanvas"), (typeof(CustomUICanvasAnchor), "customRoot") };
 
-    /// <summary>Adds a game component by type name on a new object (under parent) and records it.</summary>
-    public Component Add(string typeName, Transform parent = null, string objectName = null)
-    {
-        Type t = Wiring.GameType(typeName);
-        if (t == null) { Debug.LogWarning("[player] no type " + typeName + " in the game"); return null; }
-        return Add(t, parent, objectName);
-    }
+    /// <summary>Adds a game component on a new object (under parent) and records it.</summary>
+    public T Add<T>(Transform parent = null, string objectName = null) where T : Component => (T)Add(typeof(T), parent, objectName);
 
     public Component Add(Type t, Transform parent = null, string objectName = null)
     {
@@ -39,12 +34,7 @@ public sealed class SceneContext
     }
 
     /// <summary>Adds a game component to an existing object and records it.</summary>
-    public Component AddTo(GameObject go, string typeName)
-    {
-        Type t = Wiring.GameType(typeName);
-        if (t == null) { Debug.LogWarning("[player] no type " + typeName + " in the game"); return null; }
-        return AddTo(go, t);
-    }
+    public T AddTo<T>(GameObject go) where T : Component => (T)AddTo(go, typeof(T));
 
     public Component AddTo(GameObject go, Type t)
     {
@@ -60,7 +50,7 @@ public sealed class SceneContext
         pending.Add(c);
     }
 
-    public Component Get(string typeName) { Type t = Wiring.GameType(typeName); return t == null ? null : Find(t); }
+    public T Get<T>() where T : Component => (T)Find(typeof(T));
 
     /// <summary>The scene's instance of t (or of a subclass), else a live one from an earlier scene.</summary>
     public Component Find(Type t)
@@ -76,7 +66,6 @@ public sealed class SceneContext
 public static class Wiring
 {
     static Assembly game;
-    static Dictionary<string, Type> gameTypes;
 
     /// <summary>The game's own assembly (Assembly-CSharp).</summary>
     public static Assembly Game
@@ -92,25 +81,6 @@ public static class Wiring
     {
         try { return Game.GetTypes(); }
         catch (ReflectionTypeLoadException e) { return e.Types.Where(t => t != null); }
-    }
-
-    public static Type GameType(string name)
-    {
-        if (gameTypes == null)
-        {
-            gameTypes = new Dictionary<string, Type>();
-            foreach (Type t in GameTypes())
-                if (!t.IsNested && !gameTypes.ContainsKey(t.Name)) gameTypes[t.Name] = t;
-        }
-        return gameTypes.TryGetValue(name, out Type found) ? found : null;
-    }
-
-    /// <summary>A type of the plugins' assembly (Assembly-CSharp-firstpass) by full name.</summary>
-    public static Type PluginType(string fullName)
-    {
-        Type t = Assembly.Load("Assembly-CSharp-firstpass").GetType(fullName);
-        if (t == null) Debug.LogWarning("[player] no " + fullName + " in the plugins");
-        return t;
     }
 
     static bool IsGame(Type t) => t.Assembly == Game;
@@ -202,7 +172,7 @@ public static class Wiring
         foreach (string name in ContainerNames.Concat(WindowNames))
         {
             FieldInfo f = InspectorFields(c.GetType()).FirstOrDefault(x => x.Name == name && x.FieldType == typeof(GameObject));
-            if (f == null || ctx.skip.Contains(f.DeclaringType.Name + "." + f.Name)) continue;
+            if (f == null || ctx.skip.Contains((f.DeclaringType, f.Name))) continue;
             var existing = f.GetValue(c) as GameObject;
             if (existing != null) return existing.transform;
             RectTransform rt = WindowNames.Contains(name) ? Ui.Rect(c.transform, name, 360f, 40f, 1200f, 800f) : Ui.Fill(c.transform, name);
@@ -223,7 +193,7 @@ public static class Wiring
             object value;
             try { value = f.GetValue(target); } catch { continue; }
             if (value is UnityEngine.Object uo ? uo != null : value != null) continue;
-            if (ctx.skip.Contains(f.DeclaringType.Name + "." + f.Name)) continue;
+            if (ctx.skip.Contains((f.DeclaringType, f.Name))) continue;
             object made = IndexedList(f, holder, ctx, prefab, target) ?? Make(f.FieldType, f.Name, holder, ctx, prefab, target);
             if (made != null) f.SetValue(target, made);
         }
@@ -237,24 +207,23 @@ public static class Wiring
     /// by its three conditions, two addons and three interfaces; the dialogue managers' choice bubbles (a line has
     /// up to 4 choices in the store and phone dialogues); ScratcherUIManager's three scratch inputs.
     /// </summary>
-    static readonly Dictionary<string, int> ListCounts = new Dictionary<string, int>
+    static readonly Dictionary<(Type type, string field), int> ListCounts = new Dictionary<(Type, string), int>
     {
-        { "CigaretteUI.seals", 2 }, { "CigaretteUI.letterings", 8 }, { "CigaretteUI.logos", 5 }, { "CigaretteUI.boxes", 5 },
-        { "StampUI.seals", 2 }, { "StampUI.letterings", 9 }, { "StampUI.logos", 6 }, { "StampUI.chips", 4 },
-        { "InjectorUI.display", 4 }, { "InjectorUI.color", 2 }, { "InjectorUI.broken", 3 },
-        { "RibwichUI.topBun", 2 }, { "RibwichUI.wrap", 3 }, { "RibwichUI.pickles", 2 }, { "RibwichUI.davreLogo", 8 }, { "RibwichUI.ribwichLogo", 4 },
-        { "AppHandUI.*Hands", 3 }, { "AppHandUI.*Addons", 2 }, { "AppHandUI.*Interfaces", 3 },
-        { "DialogUIManager.dialogChoiceBubbles", 4 }, { "DialoguePhoneUIManager.dialogChoiceBubbles", 4 },
-        { "ScratcherUIManager.scratchInputs", 3 },
+        { (typeof(CigaretteUI), "seals"), 2 }, { (typeof(CigaretteUI), "letterings"), 8 }, { (typeof(CigaretteUI), "logos"), 5 }, { (typeof(CigaretteUI), "boxes"), 5 },
+        { (typeof(StampUI), "seals"), 2 }, { (typeof(StampUI), "letterings"), 9 }, { (typeof(StampUI), "logos"), 6 }, { (typeof(StampUI), "chips"), 4 },
+        { (typeof(InjectorUI), "display"), 4 }, { (typeof(InjectorUI), "color"), 2 }, { (typeof(InjectorUI), "broken"), 3 },
+        { (typeof(RibwichUI), "topBun"), 2 }, { (typeof(RibwichUI), "wrap"), 3 }, { (typeof(RibwichUI), "pickles"), 2 }, { (typeof(RibwichUI), "davreLogo"), 8 }, { (typeof(RibwichUI), "ribwichLogo"), 4 },
+        { (typeof(AppHandUI), "*Hands"), 3 }, { (typeof(AppHandUI), "*Addons"), 2 }, { (typeof(AppHandUI), "*Interfaces"), 3 },
+        { (typeof(DialogUIManager), "dialogChoiceBubbles"), 4 }, { (typeof(DialoguePhoneUIManager), "dialogChoiceBubbles"), 4 },
+        { (typeof(ScratcherUIManager), "scratchInputs"), 3 },
     };
 
     static object IndexedList(FieldInfo f, Transform holder, SceneContext ctx, bool prefab, object owner)
     {
         if (!f.FieldType.IsGenericType || f.FieldType.GetGenericTypeDefinition() != typeof(List<>)) return null;
         Type item = f.FieldType.GetGenericArguments()[0];
-        string type = f.DeclaringType.Name + ".";
-        int count = ListCounts.Where(kv => kv.Key.StartsWith(type) && (kv.Key == type + f.Name
-            || kv.Key[type.Length] == '*' && f.Name.EndsWith(kv.Key.Substring(type.Length + 1)))).Select(kv => kv.Value).FirstOrDefault();
+        int count = ListCounts.Where(kv => kv.Key.type == f.DeclaringType && (kv.Key.field == f.Name
+            || kv.Key.field[0] == '*' && f.Name.EndsWith(kv.Key.field.Substring(1)))).Select(kv => kv.Value).FirstOrDefault();
         if (count == 0 || !(item == typeof(GameObject) || typeof(Component).IsAssignableFrom(item))) return null;
         var list = (IList)Activator.CreateInstance(f.FieldType);
         for (int i = 0; i < count; i++)
@@ -394,44 +363,7 @@ public static class Wiring
         hosts.Clear();
     }
 
-    // ---- scene event wiring ----
-
-    /// <summary>Calls a public method of the component by name (no arguments).</summary>
-    public static Action Call(Component c, string method)
-    {
-        if (c == null) return () => Debug.LogWarning("[player] no component for " + method);
-        MethodInfo m = c.GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
-        if (m == null) { Debug.LogWarning("[player] " + c.GetType().Name + " has no method " + method); return () => { }; }
-        return () =>
-        {
-            try { m.Invoke(m.IsStatic ? null : c, null); }
-            catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
-        };
-    }
-
-    /// <summary>Calls a public static method of a game class by name (no arguments).</summary>
-    public static Action CallStatic(string typeName, string method)
-    {
-        Type t = GameType(typeName);
-        MethodInfo m = t?.GetMethod(method, BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic, null, Type.EmptyTypes, null);
-        if (m == null) { Debug.LogWarning("[player] no static " + typeName + "." + method); return () => { }; }
-        return () =>
-        {
-            try { m.Invoke(null, null); }
-            catch (TargetInvocationException e) { Debug.LogException(e.InnerException ?? e); }
-        };
-    }
-
-    public static void Set(object target, string field, object value)
-    {
-        if (target == null) return;
-        FieldInfo f = target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-        if (f != null) { f.SetValue(target, value); return; }
-        PropertyInfo p = target.GetType().GetProperty(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-        if (p != null && p.CanWrite) p.SetValue(target, value);
-        else Debug.LogWarning("[player] " + target.GetType().Name + " has no field " + field);
-    }
-
+    /// <summary>Reads an inspector field the game keeps private ([SerializeField]), as the inspector does.</summary>
     public static T Get<T>(object target, string field) where T : class
     {
         if (target == null) return null;

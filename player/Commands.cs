@@ -1,4 +1,4 @@
-// The start: the player's input, one command a line (click, mouse, drag, key, type, wait, screen, load, quit), turned
+// The start: the player's input, one command a line (click, rclick, hold, mouse, drag, key, type, wait, screen, load, quit), turned
 // into engine input over frames; and `screen`, which prints the visible UI in draw order.
 using System;
 using System.Collections.Generic;
@@ -44,13 +44,22 @@ public static class Commands
                 break;
             }
             case "click":
+            case "rclick":
+            case "hold":
             {
+                // click/rclick <name, text or x,y>, hold <name, text or x,y> <frames>; each may start with held keys (LeftShift+...).
+                List<KeyCode> held = HeldKeys(ref arg);
+                int frames = 2, last = arg.LastIndexOf(' ');
+                if (cmd == "hold" && (last < 0 || !int.TryParse(arg.Substring(last + 1), out frames) || frames < 1))
+                { output.WriteLine("[player] hold needs a target and a number of frames: '" + arg + "'"); return true; }
+                if (cmd == "hold") arg = arg.Substring(0, last).Trim();
+                Vector2? at = At(arg);
+                if (at == null) { output.WriteLine("[player] nothing visible named or reading '" + arg + "'"); return true; }
                 RectTransform target = Find(arg);
-                if (target == null) { output.WriteLine("[player] nothing visible named or reading '" + arg + "'"); return true; }
-                Vector2 at = Centre(target);
-                string hit = HitAt(at);
-                output.WriteLine("[player] click " + Path(target) + " at " + Fmt(at) + (hit == null || hit == Path(target) ? "" : " (on top there: " + hit + ")"));
-                Click(at);
+                string hit = HitAt(at.Value);
+                output.WriteLine("[player] " + cmd + " " + (target == null ? hit ?? "nothing" : Path(target)) + " at " + Fmt(at.Value)
+                    + (hit == null || target == null || hit == Path(target) ? "" : " (on top there: " + hit + ")"));
+                WithKeys(held, () => Click(at.Value, cmd == "rclick" ? 1 : 0, frames));
                 break;
             }
             case "drag":
@@ -65,11 +74,15 @@ public static class Commands
             }
             case "key":
             {
+                List<KeyCode> held = HeldKeys(ref arg);
                 if (!Enum.TryParse(arg, true, out KeyCode key)) { output.WriteLine("[player] no KeyCode " + arg); return true; }
-                EngineHost.SetKey(key, true);
-                EngineHost.Frames(2);
-                EngineHost.SetKey(key, false);
-                EngineHost.Frames(1);
+                WithKeys(held, () =>
+                {
+                    EngineHost.SetKey(key, true);
+                    EngineHost.Frames(2);
+                    EngineHost.SetKey(key, false);
+                    EngineHost.Frames(1);
+                });
                 break;
             }
             case "type":
@@ -81,7 +94,7 @@ public static class Commands
                 EngineHost.Frames(2);
                 break;
             default:
-                output.WriteLine("[player] unknown command: " + cmd + " (click, mouse, drag, key, type, wait, screen, load, quit)");
+                output.WriteLine("[player] unknown command: " + cmd + " (click, rclick, hold, mouse, drag, key, type, wait, screen, load, quit)");
                 return true;
         }
         EngineHost.Frames(SettleFrames);
@@ -97,14 +110,37 @@ public static class Commands
 
     // ---- input over frames ----
 
-    public static void Click(Vector2 at)
+    /// <summary>Moves the mouse there, presses the button (0 primary, 1 secondary) for the given frames and releases it.</summary>
+    public static void Click(Vector2 at, int button = 0, int frames = 2)
     {
         EngineHost.MousePosition = at;
         EngineHost.Frames(2);
-        EngineHost.SetMouseButton(0, true);
+        EngineHost.SetMouseButton(button, true);
+        EngineHost.Frames(frames);
+        EngineHost.SetMouseButton(button, false);
         EngineHost.Frames(2);
-        EngineHost.SetMouseButton(0, false);
-        EngineHost.Frames(2);
+    }
+
+    /// <summary>Holds the keys down (one frame ahead, as a player presses a modifier first) while the action runs.</summary>
+    static void WithKeys(List<KeyCode> keys, Action action)
+    {
+        foreach (KeyCode k in keys) EngineHost.SetKey(k, true);
+        if (keys.Count > 0) EngineHost.Frame();
+        action();
+        foreach (KeyCode k in keys) EngineHost.SetKey(k, false);
+        if (keys.Count > 0) EngineHost.Frame();
+    }
+
+    /// <summary>Takes the leading "KeyCode+" parts off arg (e.g. "LeftShift+F9" leaves "F9") and returns their keys.</summary>
+    static List<KeyCode> HeldKeys(ref string arg)
+    {
+        var keys = new List<KeyCode>();
+        for (int plus = arg.IndexOf('+'); plus > 0 && char.IsLetter(arg[0]) && Enum.TryParse(arg.Substring(0, plus), true, out KeyCode k); plus = arg.IndexOf('+'))
+        {
+            keys.Add(k);
+            arg = arg.Substring(plus + 1).Trim();
+        }
+        return keys;
     }
 
     public static void Drag(Vector2 from, Vector2 to)

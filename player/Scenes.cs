@@ -237,6 +237,7 @@ public static class Scenes
         }
 
         StoreUIManager store = ctx.Add<StoreUIManager>(main.transform);
+        Cameras(store);
         // The canvases StoreUIManager tests for hovering, hides while shooting and stamps paper panels on.
         store.primaryCanvas = main;
         store.secondaryCanvas = paperCanvas;
@@ -300,6 +301,9 @@ public static class Scenes
         map.confirmationPanel = YesNoPanel(meta.transform, "goOutside", "Go outside?", map.OnGoOutsideConfirm);
 
         Wiring.FillAll(ctx);
+        // The shotgun's arm and the magnifier's screen read their own input (shoot or zoom; the secondary click leaves).
+        store.arm.AddComponent<Arm>();
+        store.magnifyingScreen.AddComponent<StoreMagnifyingWindow>();
         DialogueParts(ctx, store);
         // The escape menu's buttons, wired by the scene to EscapeUIManager.
         EscapeUIManager escape = ctx.Get<EscapeUIManager>();
@@ -318,6 +322,15 @@ public static class Scenes
         BlankSprites(ctx.Get<DialogBubbleList>(), (key, sprite) => new DialogBubbleList.SpriteEntry { key = key, sprite = sprite }, new[] { "default", "sec", "dark", "greenrev", "upper", "blue", "pink" }
             .SelectMany(c => new[] { c, c + "p" }).ToArray());
         return ctx;
+    }
+
+    /// <summary>The store's two cameras, each object with its Camera: the main one (tagged MainCamera, as Camera.main
+    /// finds it) and the one the shotgun and the magnifier look through, off until one of them switches to it.</summary>
+    static void Cameras(StoreUIManager store)
+    {
+        store.mainCamera = new GameObject("MainCamera", typeof(Camera)) { tag = "MainCamera" };
+        store.shootingCamera = new GameObject("ShootingCamera", typeof(Camera));
+        store.shootingCamera.SetActive(false);
     }
 
     /// <summary>
@@ -556,6 +569,40 @@ public static class Scenes
         ctx.Get<RecipeSelectHandler>().key = KeyCode.Mouse0;
         ctx.Get<ItemDefaultActivateHandler>().key = KeyCode.Mouse0;
         ctx.Get<ItemContextHandler>().key = KeyCode.Mouse0;
+        InputValues(ctx);
+    }
+
+    /// <summary>
+    /// The input handlers in the order InputActionManager feeds them (first = highest actionPriority), as their code
+    /// implies: the key-only handlers first, so cancel/confirm reach the cancelables (selection, drags) while these hold
+    /// the input; the context menu checks equip and drag itself and resets the handlers under it; a multi-select press
+    /// on an item falls to the item's handlers, even with a quick-move modifier held; selection consumes a press before
+    /// the double click sees it; the double click still sees releases with a quick-move key held; hover highlight and
+    /// tooltips yield to every action that holds the input.
+    /// </summary>
+    static readonly Type[] InputOrder = { typeof(QuickChooseHandler), typeof(DebugHandler), typeof(DialogueHandler),
+        typeof(ItemContextHandler), typeof(ItemMultiSelectHandler), typeof(ItemSelectHandler), typeof(ItemDefaultActivateHandler),
+        typeof(RecipeSelectHandler), typeof(ItemMouseDoubleClickHandler), typeof(ItemMouseDragHandler), typeof(ItemQuickTransferHandler),
+        typeof(ItemQuickTransferAltHandler), typeof(ItemQuickTransferStorageHandler), typeof(SelectableElementHandler),
+        typeof(ItemMouseHandler), typeof(ItemTooltipHandler) };
+
+    /// <summary>The input handlers' inspector values: priorities (InputOrder), a 0.3 s double-click window, the
+    /// 10 px drag threshold and 20 snap speed ItemMultiSelectHandler has by default, and the context menu's canvas: the
+    /// render overlay's own (the menu takes every graphic it hits for a render node), with the menu opened just under
+    /// the pointer, since it closes once the pointer is off it.</summary>
+    static void InputValues(SceneContext ctx)
+    {
+        for (int i = 0; i < InputOrder.Length; i++)
+            if (ctx.Find(InputOrder[i]) is InputActionHandler handler) handler.actionPriority = InputOrder.Length - i;
+        ctx.Get<ItemMouseDoubleClickHandler>().doubleclickTimeThresholdSeconds = 0.3f;
+        ItemMouseDragHandler drag = ctx.Get<ItemMouseDragHandler>();
+        drag.dragThreshold = 10f;
+        drag.dragSnapAnimationSpeed = 20f;
+        ItemContextHandler context = ctx.Get<ItemContextHandler>();
+        GameObject overlay = ctx.Get<RenderHandler>().overlayRootObject;
+        context.overlayCanvas = overlay.AddComponent<Canvas>();
+        overlay.AddComponent<GraphicRaycaster>();
+        context.contextTranslation = new Vector2(-4f, 4f);
     }
 
     /// <summary>Every item directory (all concrete Directory&lt;T&gt; components of the game).</summary>

@@ -7,7 +7,7 @@ using Xunit;
 public class AfterhoursItemsTests
 {
     /// <summary>A new run with the intro skipped (the menu's skip toggle), in the store.</summary>
-    static PlayerStore Store()
+    internal static PlayerStore Store()
     {
         GameRun.Start(Scenes.Menu);
         NewGameData.Instance.skipIntro = true;
@@ -33,7 +33,7 @@ public class AfterhoursItemsTests
     {
         GameRun.Run("click StoreDoor\nwait 5");
         Assert.True(EmporiumEntry.Instance.responseWindowClosable.IsVisible());
-        EmporiumEntry.Instance.choices[0].Item1.ActivateSlotItem(); // go out without a backpack
+        GameRun.Run("click " + GameRun.At(EmporiumEntry.Instance.choices[0].Item1)); // go out without a backpack
         GameRun.Run("wait 60");
         Assert.True(TransitUI.IsOpen);
 
@@ -70,6 +70,8 @@ public class AfterhoursItemsTests
         GameRun.Run("click goOutsideYesButton\nwait 5");
         Assert.False(MapUIManager.Instance.confirmationPanel.activeSelf);
         Assert.True(EmporiumEntry.Instance.responseWindowClosable.IsVisible());
+        GameRun.Run("click " + GameRun.At(EmporiumEntry.Instance.choices[0].Item1)); // no backpack: the window closes, the map opens
+        Assert.False(EmporiumEntry.Instance.responseWindowClosable.IsVisible());
     }
 
     /// <summary>The dumping ground's loot tables are asset data (absent): register them as a mod does.</summary>
@@ -157,7 +159,7 @@ public class AfterhoursItemsTests
         GeneralHelper.SetItemOwned(stamp, true);
         GraphUtils.TryAcceptAll(EmporiumEntry.Instance.invElement, stamp);
         int credit = shop.redeemedCredit;
-        stamp.ActivateSlotItem();
+        GameRun.DoubleClick(stamp);
         Assert.Equal(credit + 80, shop.redeemedCredit);
         Assert.DoesNotContain(stamp, EmporiumEntry.Instance.invElement.childItems);
 
@@ -273,23 +275,28 @@ public class AfterhoursItemsTests
     }
 
     [Fact]
-    public void ReadingANoteOrAMentorPageOpensItsPaperPanel()
+    public void DoubleClickingANoteOrTheDossiersTutorialPageOpensItsPaperPanel()
     {
         Store();
         GameItem note = DirectoryMaster.Item("handnote", true);
         note.ModifyTag("HANDNOTE_TITLE", st => st.Enable().SetString("Dear shopkeeper"));
         note.ModifyTag("HANDNOTE_SIGN", st => st.Enable().SetString("Lun"));
         GraphUtils.TryAcceptAll(EmporiumEntry.Instance.invElement, note);
-        note.ActivateSlotItem();
+        GameRun.Run("wait 2");
+        GameRun.DoubleClick(note);
         Assert.True(HandnoteUIManager.Instance.panel.activeSelf);
         Assert.Equal("Dear shopkeeper", HandnoteUIManager.Instance.title.text);
         Assert.Equal("Lun", HandnoteUIManager.Instance.sign.text);
         GameRun.Run("click handnoteCloseButton");
         Assert.False(HandnoteUIManager.Instance.panel.activeSelf);
 
-        GameItem page = IntelHelper.CreateMentorNoteFood();
-        GraphUtils.TryAcceptAll(EmporiumEntry.Instance.invElement, page);
-        page.ActivateSlotItem();
+        // The dossier holds the mentor's book (a run without the intro), the book its tutorial pages.
+        GameItem dossier = EmporiumEntry.Instance.dossier;
+        GameRun.DoubleClick(dossier);
+        GameItem book = GraphUtils.FindAllChildrenType<GameItem>(dossier, i => i.identifier == "tutorial_book").Single();
+        GameRun.DoubleClick(book);
+        GameItem page = GraphUtils.FindAllChildrenType<GameItem>(book, i => i.identifier == "tutorial_page")[0];
+        GameRun.DoubleClick(page);
         Assert.True(PaperUIManager.Instance.panel.activeSelf);
         Assert.Equal(page.GetTagReadonly("TUTORIAL_PAGE_TITLE").GetString(), PaperUIManager.Instance.title.text);
         GameRun.Run("click paperCloseButton");

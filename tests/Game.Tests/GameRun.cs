@@ -39,6 +39,16 @@ public static class GameRun
         return output.ToString();
     }
 
+    /// <summary>Where an item is drawn, as a command's x,y point: the centre of its sprite, where a player points at it.</summary>
+    public static string At(GameItem item)
+    {
+        Vector2 c = Commands.Centre(((GameItemElement)item).background.rectTransform);
+        return Mathf.RoundToInt(c.x) + "," + Mathf.RoundToInt(c.y);
+    }
+
+    /// <summary>Two clicks on the item, as quick as a player's double click.</summary>
+    public static string DoubleClick(GameItem item) => Run("click " + At(item) + "\nclick " + At(item));
+
     /// <summary>Errors and exceptions the game logged since the start.</summary>
     public static List<string> Errors()
         => EngineHost.Log.Where(e => e.Type == LogType.Error || e.Type == LogType.Exception)

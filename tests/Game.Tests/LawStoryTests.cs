@@ -68,9 +68,9 @@ public class LawStoryTests
         StoreClient bailey = StoreClientListWanted.CreateWanted1();
         store.currentClientInstance = StoreClientInstance.CreateClientInstance(bailey);
         int cash = store.playerCash;
-        store.OnCustomerReported(); // he pleads the first time
+        GameRun.Run("hold StoreSecButton 30"); // he pleads the first time
         Assert.False(bailey.reported);
-        store.OnCustomerReported();
+        GameRun.Run("hold StoreSecButton 30");
         Assert.True(bailey.reported);
         for (int i = 0; i < 100 && store.playerCash == cash; i++)
             GameRun.Run("wait 20\nkey Space"); // advance_dialogue

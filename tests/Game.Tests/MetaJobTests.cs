@@ -218,19 +218,23 @@ public class MetaJobTests : IDisposable
     [Fact]
     public void F9OpensTheDebugPanelOnlyWithTheDevMarker()
     {
-        Store(devMarker: DevTools.MARKER_FILE);
+        string data = Store(devMarker: DevTools.MARKER_FILE);
         GameRun.Run("key F9");
         Assert.NotNull(CustomUIManager.Instance.GetWindow(CustomUIDebugPanel.WINDOW_ID));
         int cash = PlayerStore.Instance.playerCash;
         GameRun.Run("click Add 10000 Credit");
         Assert.Equal(cash + 10000, PlayerStore.Instance.playerCash);
 
-        // The legacy panel needs the full marker: with dev.txt only, Shift+F9 leaves it alone.
-        bool legacy = StoreUIManager.Instance.debugPanel.activeSelf;
-        EngineHost.SetKey(KeyCode.LeftShift, true);
-        GameRun.Run("key F9");
-        EngineHost.SetKey(KeyCode.LeftShift, false);
-        Assert.Equal(legacy, StoreUIManager.Instance.debugPanel.activeSelf);
+        // The legacy panel needs the full marker: with dev.txt only, Shift+F9 leaves it alone; with 1dev.txt it toggles.
+        GameRun.Run("key LeftShift+F9");
+        Assert.False(StoreUIManager.Instance.debugPanel.activeSelf);
+        File.Delete(Path.Combine(data, DevTools.MARKER_FILE));
+        data = Store(devMarker: DevTools.MARKER_FILE_FULL);
+        GameRun.Run("key LeftShift+F9");
+        Assert.True(StoreUIManager.Instance.debugPanel.activeSelf);
+        GameRun.Run("key LeftShift+F9");
+        Assert.False(StoreUIManager.Instance.debugPanel.activeSelf);
+        File.Delete(Path.Combine(data, DevTools.MARKER_FILE_FULL));
 
         Store(); // no marker: F9 does nothing
         GameRun.Run("key F9");

@@ -168,7 +168,8 @@ public class MoreJobsTests
 
         // The exchange directive opens the panel.
         GameItem directive = Stock(DirectoryMaster.Item("exchange_directive"));
-        directive.onActivateSlotItemFunc(directive, directive.parentInventory, null);
+        GameRun.Run("wait 2");
+        GameRun.DoubleClick(directive);
         Assert.True(ExchangeUIManager.Instance.panel.activeSelf);
         NoNewErrors();
     }

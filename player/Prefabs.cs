@@ -116,8 +116,8 @@ public static class Prefabs
         // The game set and the meta set of elements, each in this order.
         (GameObject, GameObject, GameObject, GameObject, GameObject, GameObject, GameObject, GameObject) Set(string set)
             => (Button(ctx, set + "button", "", true), Button(ctx, set + "closeButton", "X"), Toggle(ctx, set + "toggle"),
-                Element(ctx, set + "slider", rt => Ui.MakeSlider(rt)), Element(ctx, set + "dropdown", rt => Ui.MakeDropdown(rt)),
-                Element(ctx, set + "input", rt => Ui.MakeInput(rt)), ScrollView(ctx, set + "scrollView"), Label(ctx, set + "label", 20f));
+                Field(ctx, set + "slider", rt => Ui.MakeSlider(rt)), Field(ctx, set + "dropdown", rt => Ui.MakeDropdown(rt)),
+                Field(ctx, set + "input", rt => Ui.MakeInput(rt)), ScrollView(ctx, set + "scrollView"), Label(ctx, set + "label", 20f));
         (manager.buttonPrefab, manager.closeButtonPrefab, manager.togglePrefab, manager.sliderPrefab, manager.dropdownPrefab,
             manager.inputFieldPrefab, manager.scrollViewPrefab, manager.labelPrefab) = Set("");
         (manager.metaButtonPrefab, manager.metaCloseButtonPrefab, manager.metaTogglePrefab, manager.metaSliderPrefab, manager.metaDropdownPrefab,
@@ -176,6 +176,16 @@ public static class Prefabs
         return button;
     }
 
+    /// <summary>A slider, dropdown or input field keeps its template's height in a laid-out column and a width of its own in a row.</summary>
+    static GameObject Field(SceneContext ctx, string name, Action<RectTransform> build)
+    {
+        GameObject field = Element(ctx, name, build);
+        var le = field.GetComponent<LayoutElement>();
+        le.minHeight = 36f;
+        le.preferredWidth = 200f;
+        return field;
+    }
+
     /// <summary>A toggle keeps at least its checkbox's size in a row (its label is a child, which a layout group doesn't measure).</summary>
     static GameObject Toggle(SceneContext ctx, string name)
     {
@@ -202,13 +212,20 @@ public static class Prefabs
         {
             rt.sizeDelta = new Vector2(600f, 400f);
             var scroll = Ui.MakeScroll(rt);
-            var layout = scroll.content.gameObject.AddComponent<VerticalLayoutGroup>();
-            layout.childControlWidth = true;
-            layout.childControlHeight = true;
-            layout.childForceExpandHeight = false;
-            scroll.content.gameObject.AddComponent<ContentSizeFitter>().verticalFit = ContentSizeFitter.FitMode.PreferredSize;
+            Column(scroll.content, true);
             scroll.verticalScrollbar = Ui.MakeScrollbar(Ui.Rect(rt, "Scrollbar", 590f, 0f, 10f, 400f));
         });
+    }
+
+    /// <summary>A scrolled list's content: its rows one under another at their own heights (and the list's width when
+    /// asked), the content as tall as its rows.</summary>
+    static void Column(RectTransform content, bool controlWidth)
+    {
+        var layout = content.gameObject.AddComponent<VerticalLayoutGroup>();
+        layout.childControlWidth = controlWidth;
+        layout.childControlHeight = true;
+        layout.childForceExpandHeight = false;
+        content.gameObject.AddComponent<ContentSizeFitter>().verticalFit = ContentSizeFitter.FitMode.PreferredSize;
     }
 
     /// <summary>
@@ -230,6 +247,16 @@ public static class Prefabs
             var title = Ui.Text(rt, "Title", 12f, 8f, w - 80f, 40f, "", 28f);
             var close = Ui.Button(rt, "closeButton", w - 56f, 8f, 48f, 40f, "X");
             var content = Ui.Rect(rt, "Content", 12f, 56f, w - 24f, h - 68f);
+            // They follow the window's edges, so a window the code sizes (SetSize) keeps them inside it.
+            title.rectTransform.anchorMax = Vector2.one;
+            title.rectTransform.sizeDelta = new Vector2(-80f, 40f);
+            var closeRect = (RectTransform)close.transform;
+            closeRect.anchorMin = closeRect.anchorMax = Vector2.one;
+            closeRect.anchoredPosition = new Vector2(-56f, -8f);
+            content.anchorMin = Vector2.zero;
+            content.anchorMax = Vector2.one;
+            content.offsetMin = new Vector2(12f, 12f);
+            content.offsetMax = new Vector2(-12f, -56f);
             var layout = content.gameObject.AddComponent<VerticalLayoutGroup>();
             layout.childControlWidth = true;
             layout.childControlHeight = true;
@@ -243,7 +270,9 @@ public static class Prefabs
         Component specific = rt.gameObject.AddComponent(frameType);
         var tablet = specific as TabletFrame;
         if (tablet != null) TabletLayout(rt, tablet, frameType == typeof(EndOfDayTabletFrame));
+        if (specific is BargainPanelFrame bargain) BargainLayout(rt, bargain);
         Wiring.Fill(specific, ctx, true);
+        if (specific is NewGameDifficultyFrame difficulty) DifficultyOptions(difficulty);
         // The dialog parts of the load screen sit inside its dialog root, hidden with it.
         var dialogRoot = (specific as LoadGameFrame)?.dialogRoot;
         if (dialogRoot != null)
@@ -270,6 +299,8 @@ public static class Prefabs
             listContent.pivot = new Vector2(0.5f, 1f);
             listContent.anchoredPosition = Vector2.zero;
             listContent.sizeDelta = new Vector2(0f, 0f);
+            // The rows keep the widths the code gives them (a tablet row is 502 wide).
+            Column(listContent, false);
             scroll.content = listContent;
             if (tablet == null) ((RectTransform)scroll.transform).sizeDelta = new Vector2(1000f, 797f);
             if (bar != null) scroll.verticalScrollbar = bar;
@@ -326,6 +357,57 @@ public static class Prefabs
         negotiation.confirmRoot = confirm.gameObject;
         negotiation.confirmText = Ui.Text(confirm.transform, "confirmText", 16f, 200f, 530f, 200f, "", 22f);
         negotiation.confirmButtonHost = Ui.Rect(confirm.transform, "confirmButtonHost", 0f, 440f, 562f, 42f);
+    }
+
+    /// <summary>
+    /// The difficulty screen's options (skip intro, endless) as NewGameStyle draws them: the 1110 wide host
+    /// NewGameDifficultyUI centres them in, centred under the plates (which end 651 down); each row's checkbox border,
+    /// mark and label (20 pt) inside its root, which NewGameDifficultyUI places, and its button over the whole row, so
+    /// a click on the label ticks it.
+    /// </summary>
+    static void DifficultyOptions(NewGameDifficultyFrame frame)
+    {
+        WildNetworkUI.SetRect(frame.optionsHost, 245f, 700f, 1110f, 32f);
+        foreach (NewGameCheckbox row in new[] { frame.skipIntro, frame.endless })
+        {
+            row.root.SetParent(frame.optionsHost, false);
+            foreach (Component part in new Component[] { row.button, row.border, row.label }) part.transform.SetParent(row.root, false);
+            var button = (RectTransform)row.button.transform;
+            button.anchorMin = Vector2.zero;
+            button.anchorMax = Vector2.one;
+            button.offsetMin = button.offsetMax = Vector2.zero;
+            float box = NewGameStyle.DIFF_CHECKBOX_SIZE, mark = NewGameStyle.DIFF_CHECKBOX_MARK;
+            WildNetworkUI.SetRect(row.border.rectTransform, 0f, 0f, box, box);
+            row.mark.transform.SetParent(row.border.transform, false);
+            WildNetworkUI.SetRect(row.mark.rectTransform, (box - mark) / 2f, (box - mark) / 2f, mark, mark);
+            row.label.fontSize = NewGameStyle.DIFF_OPTION_LABEL_SIZE;
+        }
+    }
+
+    /// <summary>
+    /// The bargain panel's parts where TabletStyle puts them (BargainUIManager docks the panel beside the tablet): the
+    /// 400x622 panel with its header on the 350 wide plate at the top, and the 314x542 inner area at 18,40 holding the
+    /// first separator (48), the groups' scrolled list from 60 (399 high, its scrollbar at 306), the second separator
+    /// (469) and the 57 high footer from 481: the reputation header centred across it, the 296 wide line 32 down.
+    /// </summary>
+    static void BargainLayout(RectTransform rt, BargainPanelFrame frame)
+    {
+        rt.sizeDelta = new Vector2(TabletStyle.BARGAIN_W, TabletStyle.BARGAIN_H);
+        frame.panel = Ui.Fill(rt, "panel");
+        frame.header = Ui.Text(frame.panel, "header", 0f, 0f, TabletStyle.BARGAIN_PLATE_W, TabletStyle.BARGAIN_INNER_Y, "", 24f);
+        float w = TabletStyle.BARGAIN_INNER_W;
+        frame.inner = Ui.Rect(frame.panel, "inner", TabletStyle.BARGAIN_INNER_X, TabletStyle.BARGAIN_INNER_Y, w, TabletStyle.BARGAIN_INNER_H);
+        Ui.Image(frame.inner, "separator1", 0f, TabletStyle.BARGAIN_SEPARATOR_1_Y, w, 2f, Color.gray);
+        frame.groupsScroll = Ui.MakeScroll(Ui.Rect(frame.inner, "groupsScroll", 0f, TabletStyle.BARGAIN_GROUPS_Y, w, TabletStyle.BARGAIN_GROUPS_H));
+        frame.groupsHost = frame.groupsScroll.content;
+        frame.groupsScrollbar = Ui.MakeScrollbar(Ui.Rect(frame.inner, "groupsScrollbar", TabletStyle.BARGAIN_SCROLLBAR_X,
+            TabletStyle.BARGAIN_GROUPS_Y, 6f, TabletStyle.BARGAIN_GROUPS_H));
+        frame.groupsScroll.verticalScrollbar = frame.groupsScrollbar;
+        Ui.Image(frame.inner, "separator2", 0f, TabletStyle.BARGAIN_SEPARATOR_2_Y, w, 2f, Color.gray);
+        frame.footer = Ui.Rect(frame.inner, "footer", 0f, TabletStyle.BARGAIN_FOOTER_Y, w, TabletStyle.BARGAIN_FOOTER_H);
+        frame.repHeader = Ui.Text(frame.footer, "repHeader", 0f, 0f, w, TabletStyle.BARGAIN_REP_LINE_Y, "", 20f);
+        frame.repHeader.alignment = TextAlignmentOptions.Center;
+        frame.repLineHost = Ui.Rect(frame.footer, "repLineHost", (w - 296f) / 2f, TabletStyle.BARGAIN_REP_LINE_Y, 296f, TabletStyle.BARGAIN_REP_LINE_H);
     }
 
     static List<Transform> ChildrenOf(Transform t)

@@ -151,6 +151,7 @@ public static class Scenes
         GameObject modPanel = Overlay(root, "ModPanel").gameObject;
         modUi.panel = modPanel;
         modUi.content = Ui.Fill(modPanel.transform, "content").gameObject;
+        anchorRect.SetAsLastSibling(); // the windows opened from the mod panel (mod config) show above it
         ctx.Add<PerkUIController>(root);
 
         Wiring.FillAll(ctx);
@@ -308,9 +309,17 @@ public static class Scenes
         // The escape menu's buttons, wired by the scene to EscapeUIManager.
         EscapeUIManager escape = ctx.Get<EscapeUIManager>();
         if (escape.menuPanel != null)
+        {
+            // A column of four buttons in the middle of the screen, above the store and its windows.
+            var menuRect = (RectTransform)escape.menuPanel.transform;
+            menuRect.SetParent(Ui.Canvas("EscapeCanvas", 90).transform, false);
+            menuRect.anchorMin = menuRect.anchorMax = menuRect.pivot = new Vector2(0.5f, 0.5f);
+            menuRect.anchoredPosition = Vector2.zero;
+            menuRect.sizeDelta = new Vector2(300f, 266f);
             foreach (var (name, label, click, y) in new (string, string, Action, float)[] { ("resumeButton", "Resume", escape.OnResume, 0f),
-                         ("optionButton", "Options", escape.OnOption, -70f), ("mainMenuButton", "Main Menu", escape.OnMainMenu, -140f), ("exitButton", "Exit", escape.OnExit, -210f) })
+                         ("optionButton", "Options", escape.OnOption, 70f), ("mainMenuButton", "Main Menu", escape.OnMainMenu, 140f), ("exitButton", "Exit", escape.OnExit, 210f) })
                 Ui.Button(escape.menuPanel.transform, name, 0f, y, 300f, 56f, label, click);
+        }
         PanelButtons(ctx);
         // Sprite tables are scene data whose art is not here: each key the code looks up gets a blank sprite. SpriteDict:
         // the first of every pool SpriteDict.GetPool walks (prefix1, ...) and the "default" of StoreClient.GetSprite.
@@ -384,6 +393,9 @@ public static class Scenes
         On<PCUIManager>("pcCloseButton", "Close", m => m.HideUI()),
         On<HandnoteUIManager>("handnoteCloseButton", "Close", m => m.ClosePanel()),
         On<PaperUIManager>("paperCloseButton", "Close", m => m.CloseUI()),
+        On<ClienteleUIManager>("clienteleCloseButton", "Close", m => m.CloseUI()),
+        On<NotebookUIManager>("notebookCloseButton", "Close", m => m.CloseUI()),
+        On<ReputationUIManager>("reputationCloseButton", "Close", m => m.CloseUI()),
         On<GameOverUIManager>("menuButton", "Main Menu", m => m.OnMenuButtonClick()),
         On<GameOverUIManager>("continuePlayButton", "Keep Playing", m => m.ContinuePlayClick(), field: (m, button) => m.continuePlayButton = button),
     };

@@ -170,6 +170,7 @@ public static class Ui
         var area = Fill(rt, "Text Area");
         input.textViewport = area;
         input.textComponent = FillText(area, "Text", "");
+        input.placeholder = FillText(area, "Placeholder", ""); // the hint the code gives shows while the field is empty
         return input;
     }
 

@@ -58,16 +58,16 @@ public class MetaJobTests : IDisposable
     [Fact]
     public void EscapeMenuLeavesForTheMainMenuOnce()
     {
-        Store();
+        Store(consent: true); // with consent the menu waits a second for analytics before it leaves
         var escape = StoreUIManager.Instance.escapeUIManager;
         GameRun.Run("key Escape");
         Assert.True(escape.menuPanel.activeSelf);
+        Vector2 at = Commands.Centre(Commands.Find("Main Menu"));
+        Assert.True(at.x > 0f && at.x < 1920f && at.y > 0f && at.y < 1080f, "the escape menu's button is off screen at " + at);
 
         int loads = 0;
         UnityEngine.SceneManagement.SceneManager.sceneLoaded += (scene, mode) => loads++;
-        escape.OnMainMenu();
-        escape.OnMainMenu(); // a second request while leaving is ignored
-        EngineHost.Frames(5);
+        GameRun.Run("click Main Menu\nclick Main Menu\nwait 90"); // a second request while leaving is ignored
         Assert.Equal(1, loads);
         Assert.Equal(Scenes.Menu, UnityEngine.SceneManagement.SceneManager.GetActiveScene().name);
         Assert.NotNull(MainMenuUIController.Instance);
@@ -85,6 +85,8 @@ public class MetaJobTests : IDisposable
         Assert.True(GameOptionUIManager.Instance.IsOpen);
 
         GameRun.Run("click toggle_auto_call_next");
+        Vector2 volume = Commands.Centre(Commands.Find("slider_master_volume"));
+        GameRun.Run($"drag slider_master_volume to {volume.x + 100f},{volume.y}"); // three quarters of the way
         ScrollTo("button_key_rotate_cw");
         GameRun.Run("click button_key_rotate_cw\nkey T");
         Assert.False(EmporiumOption.Instance.autoCallNext); // nothing applies before Apply
@@ -93,6 +95,7 @@ public class MetaJobTests : IDisposable
         GameRun.Run("click button_apply");
         Assert.True(EmporiumOption.Instance.autoCallNext);
         Assert.True(ES3.Load<bool>("autoCallNext"));
+        Assert.InRange(ES3.Load<float>("masterVolume"), 0.7f, 0.9f);
         Assert.Equal(KeyCode.T, KeyBindHelper.Get(KeyBindHelper.ROTATE_CW));
         Assert.Equal((int)KeyCode.T, ES3.Load<int>("keybind_" + KeyBindHelper.ROTATE_CW));
         Assert.Empty(GameRun.Errors());
@@ -131,8 +134,7 @@ public class MetaJobTests : IDisposable
 
         MainMenuUIController.Instance.OnLocaleChanged(8); // outside the list: ignored
         Assert.Equal("en", ES3.Load<string>("locale")); // the first launch saved the detected one
-        dropdown.value = 7; // the built dropdown has no item template, so its list cannot open
-        EngineHost.Frames(3);
+        GameRun.Run("click Close\nclick LocaleDropdown\nclick Polish");
         Assert.Equal("pl", ES3.Load<string>("locale"));
         Assert.Equal("pl", LocalizationSettings.SelectedLocale.Identifier.Code);
 
@@ -244,15 +246,15 @@ public class MetaJobTests : IDisposable
     // ---- helpers ----
 
     /// <summary>Boots the menu in a fresh data folder (with a developer marker next to the executable when asked),
-    /// closes the welcome panel and loads the store, as a new game does.</summary>
-    static string Store(string devMarker = null)
+    /// closes the welcome panel (consenting to analytics when asked) and loads the store, as a new game does.</summary>
+    static string Store(string devMarker = null, bool consent = false)
     {
         string data = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(data);
         if (devMarker != null) File.WriteAllText(Path.Combine(data, devMarker), "");
         NewProcess();
         GameRun.Start(Scenes.Menu, data);
-        GameRun.Run("click Close\nload InventoryScene\nwait 150"); // the morning fade-in (about 130 frames)
+        GameRun.Run((consent ? "click welcomePanelDataConsentToggle\n" : "") + "click Close\nload InventoryScene\nwait 150"); // the morning fade-in (about 130 frames)
         return data;
     }
 
@@ -270,7 +272,7 @@ public class MetaJobTests : IDisposable
     }
 
     /// <summary>What a new process starts without: the caches the game keeps for the life of the program.</summary>
-    static void NewProcess()
+    internal static void NewProcess()
     {
         foreach (string f in new[] { "enabled", "fullEnabled" })
             typeof(DevTools).GetField(f, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);

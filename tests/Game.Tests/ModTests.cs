@@ -113,31 +113,53 @@ public class ModTests
     }
 
     [Fact]
-    public void PaperEditorChecksAParsedBookForDoubledIdsAndMissingTemplates()
+    public void ConfigWindowSavesATypedValueToTheModsConfigFile()
+    {
+        string data = NewData(), id = NewId("config");
+        TinyMod.Write(Path.Combine(data, "Mods"), id, "<Capabilities/>", TinyMod.Configured(id));
+        Restart(data);
+        ModLoader.ApproveAndEnable(Mod(id), ModLoader.CheckEnable(Mod(id)));
+        Restart(data);
+
+        GameRun.Run("click Close\nclick Mods\nclick I understand\nclick " + id + "\nclick closebutton_settings\nclick input_greeting\ntype hi there\nclick button_apply");
+        string saved = File.ReadAllText(ModConfig.For(id).FilePath);
+        Assert.Contains("hi there", saved);
+        Assert.DoesNotContain("hello", saved); // the field's text was selected on focus, so typing replaced it
+    }
+
+    [Fact]
+    public void PaperEditorWritesANewBookAndItsCheckTabFindsDoubledIdsAndMissingTemplates()
     {
         Assert.Null(ModHelper.ParsePaperBook("{ not json"));
         PaperBookData book = ModHelper.ParsePaperBook("{\"id\":\"note\",\"background\":\"nowhere\",\"pages\":[{\"template\":\"ghost\",\"elements\":["
             + "{\"id\":\"a\",\"text\":\"one\"},{\"id\":\"a\",\"text\":\"two\",\"y\":200}],\"slots\":null}]}");
         Assert.NotNull(book.pages[0].slots); // normalized
 
-        string mod = NewId("paper");
-        GameRun.Start(Scenes.Menu, NewData());
-        GameRun.Run("load " + Scenes.Store);
+        string data = NewData(), mod = NewId("paper");
+        TinyMod.Write(Path.Combine(data, "Mods"), mod, "<Capabilities/>", TinyMod.Probe);
+        File.WriteAllText(Path.Combine(data, DevTools.MARKER_FILE), ""); // F9 is the developer's: dev.txt beside the game
+        MetaJobTests.NewProcess();
+        Restart(data);
+        ModLoader.ApproveAndEnable(Mod(mod), ModLoader.CheckEnable(Mod(mod)));
+        Restart(data);
+        GameRun.Run("click Close\nload " + Scenes.Store + "\nwait 150");
         ModHelper.RegisterPaperBook(mod, book);
         try
         {
-            PaperEditor editor = PaperEditor.Ensure();
-            editor.Edit(PaperBookRegistry.Find(mod, "note"));
-            Assert.True(editor.IsEditing, editor.Status);
-            List<string> issues = PaperEditorValidation.Run(editor).Where(i => i.error).Select(i => i.message).ToList();
-            Assert.Contains("Id 'a' is used 2 times", issues);
-            Assert.Contains("Template 'ghost' does not exist", issues);
-            Assert.Contains("Background 'nowhere' not found", issues);
-            editor.StopEditing();
+            GameRun.Run("key F9\nclick Modding Panel\nclick Paper Editor\nclick (note)\nclick Check\nclick Run checks");
+            string screen = GameRun.Run("screen");
+            Assert.Contains("Id 'a' is used 2 times", screen);
+            Assert.Contains("Template 'ghost' does not exist", screen);
+            Assert.Contains("Background 'nowhere' not found", screen);
+
+            GameRun.Run("click Book\nclick Stop editing\nclick fuel_guide\ntype guide\nclick shown in the editor\ntype Guide\nclick Create and edit");
+            Assert.Contains("\"Guide\"", File.ReadAllText(Path.Combine(PaperBookRegistry.BooksFolder(Mod(mod)), "guide.json")));
+            GameRun.Run("click Stop editing");
         }
         finally
         {
             ModHelper.RemovePaperBooks(mod);
+            MetaJobTests.NewProcess();
         }
     }
 
@@ -312,6 +334,28 @@ static class TinyMod
             il => { il.Emit(OpCodes.Ldsfld, calls); il.Emit(OpCodes.Ldc_I4_1); il.Emit(OpCodes.Add); il.Emit(OpCodes.Stsfld, calls); });
         patch.CreateType();
     }
+
+    /// <summary>ConfigMod : IMod defines, as it is enabled, the text setting "greeting" (default "hello") of mod <paramref name="id"/>.</summary>
+    public static Action<ModuleBuilder> Configured(string id)
+        => module =>
+        {
+            TypeBuilder mod = module.DefineType("ConfigMod", TypeAttributes.Public | TypeAttributes.Class, typeof(object), new[] { typeof(IMod) });
+            mod.DefineDefaultConstructor(MethodAttributes.Public);
+            Body(Method(mod, "Init", typeof(ModManifest)), il => { });
+            Body(Method(mod, "OnEnable"), il =>
+            {
+                il.Emit(OpCodes.Ldstr, id);
+                il.Emit(OpCodes.Call, typeof(ModHelper).GetMethod(nameof(ModHelper.GetConfig)));
+                foreach (string s in new[] { "greeting", "hello", "General" }) il.Emit(OpCodes.Ldstr, s);
+                for (int i = 0; i < 3; i++) il.Emit(OpCodes.Ldnull); // no label, choices or tooltip
+                il.Emit(OpCodes.Ldc_I4_0);
+                il.Emit(OpCodes.Callvirt, typeof(ModConfig).GetMethod(nameof(ModConfig.Define),
+                    new[] { typeof(string), typeof(string), typeof(string), typeof(Func<string>), typeof(string[]), typeof(Func<string>), typeof(bool) }));
+                il.Emit(OpCodes.Pop);
+            });
+            Body(Method(mod, "OnDisable"), il => { });
+            mod.CreateType();
+        };
 
     /// <summary>A class whose one static method makes the given call (arguments: null, or a string for a string parameter).</summary>
     public static Action<ModuleBuilder> Calling(MethodInfo target, bool withIMod = true)

@@ -8,6 +8,9 @@ public class NewGameTests
     /// <summary>The player's way from the first start's menu to the store: welcome, specialization, perks, difficulty.</summary>
     public const string NewGame = "click Close\nclick New Game\nclick continueButton\nclick continueButton\nclick continueButton\nwait 200";
 
+    /// <summary>The same with the difficulty screen's skip-intro option ticked by its label (and the first run's confirmation).</summary>
+    public const string SkipIntroNewGame = "click Close\nclick New Game\nclick continueButton\nclick continueButton\nclick new_skip_intro\nclick Yes\nclick continueButton\nwait 200";
+
     [Fact]
     public void NewGameFromTheMenuOpensDayOneAndWritesItsSave()
     {
@@ -19,6 +22,18 @@ public class NewGameTests
         Assert.True(File.Exists(Path.Combine(data, SaveFiles.Slot(PlayerStore.Instance.saveSlotId))));
         Assert.Equal(1, SaveFiles.IndexLoad<int>("totalRunCount", 0));
         Assert.Contains(PlayerStore.Instance.saveSlotId, SaveFiles.IndexLoad("activeSaveSlotId", new System.Collections.Generic.List<int>()));
+        Assert.Empty(GameRun.Errors());
+    }
+
+    [Fact]
+    public void SkippingTheIntroFromItsLabelKeepsTheDifficultyAndStartsPastTheLessons()
+    {
+        GameRun.Start();
+        GameRun.Run(SkipIntroNewGame);
+
+        Assert.Equal(Scenes.Store, SceneManager.GetActiveScene().name);
+        Assert.Equal(("normal", true), (NewGameData.Instance.difficultyId, PlayerStore.Instance.skipIntro));
+        Assert.True(PlayerStore.Instance.isBargainIntroduced);
         Assert.Empty(GameRun.Errors());
     }
 

@@ -29,7 +29,7 @@ public class SaveSlotTests
         Assert.Equal(2, Preview(slot).dayCount);
 
         GameRun.Start(Scenes.Menu, data);
-        GameRun.Run("click Load Game\nclick Duplicate\nclick (copy)\ntype " + new string('\b', 60) + "Night Shift\nclick headerTitle");
+        GameRun.Run("click Load Game\nclick Duplicate\nclick (copy)\ntype Night Shift\nclick headerTitle");
         int copy = Active().Single(id => id != slot);
         Assert.Equal(("Night Shift", 2), (Preview(copy).customName, Preview(copy).dayCount));
         string copiedDay = Path.Combine(data, SaveFiles.HistoryFile(copy, 1, dayOne.saveDateTime));
@@ -288,8 +288,8 @@ public class SaveSlotTests
 
     static List<int> Active() => SaveFiles.IndexLoad("activeSaveSlotId", new List<int>());
 
-    /// <summary>The player's click on a button of the plate showing this title.</summary>
-    static void ClickOnPlate(string title, string button)
+    /// <summary>The player's click on a button of the plate (or row) showing this title.</summary>
+    internal static void ClickOnPlate(string title, string button)
     {
         Transform body = UnityEngine.Object.FindObjectsOfType<TMPro.TextMeshProUGUI>()
             .Single(t => t.text == title && t.gameObject.activeInHierarchy).transform.parent;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using UnityEngine;
 using Xunit;
 
 // The store day (jobs J4-J7), played from a new game the way the player reaches it: the menu's New Game, then Continue
@@ -40,6 +41,15 @@ public class StoreDayTests
         var food = Counter().Where(x => !GeneralHelper.IsItemOwned(x)).ToList();
         foreach (GameItem item in food) GraphUtils.TryAcceptAll(EmporiumEntry.Instance.backInvinvElement, item);
         int cash = ps.playerCash, price = food.Sum(x => (int)x.GetNegociatedValue());
+        // One row an item, one under another: a click on the top row expands that row, a second click folds it again.
+        GameRun.Run("wait 5");
+        RectTransform top = UnityEngine.Object.FindObjectsOfType<TabletListRow>().Select(r => (RectTransform)r.transform)
+            .OrderByDescending(r => Commands.Centre(r).y).First();
+        string name = top.Find("Visuals/Name").GetComponent<TMPro.TMP_Text>().text;
+        Vector2 at = Commands.Centre(top);
+        Commands.Click(at);
+        Assert.Equal(name, NegociationUIManager.Instance.currentNegociatedItem.GetDisplayName());
+        Commands.Click(at);
         // The tablet opened when the food reached the back counter; it covers the bell, so it is closed after buying.
         GameRun.Run("click ui_nego_buy_items");
         GameRun.Run("click closeButton\nwait 30\nclick StoreBell\nwait 200");
@@ -151,6 +161,7 @@ public class StoreDayTests
         var (_, _, food) = BuyTheScavengersFoodAndCallTheBuyer(ps);
         StoreClient buyer = ps.currentClientInstance.GetClientBlueprint();
         GameItem drink = food.First(x => x.identifier == "galaxy_blend");
+        PlayerStore.Instance.isBargainIntroduced = true; // the mentor's bargain lesson, a later day of the story
         GraphUtils.TryAcceptAll(EmporiumEntry.Instance.backInvinvElement, drink);
         BargainUIManager bargain = BargainUIManager.Instance;
 
@@ -162,13 +173,15 @@ public class StoreDayTests
         Assert.Equal(0, bargain.GetBargainLeaveChance(BargainType.Discount, 25));
 
         int value = (int)drink.GetNegociatedValue(), budget = buyer.GetBudget();
-        bargain.OfferDiscount(25);
+        // Bargaining waits for the buyer's lines; then the panel beside the tablet, its discount row.
+        for (int i = 0; i < 10 && DialogUIManager.Instance.GetCurrentDialog() != null; i++) GameRun.Run("key Space\nwait 30");
+        GameRun.Run("click bargainButton\nclick -10%");
 
         int discounted = (int)drink.GetNegociatedValue();
         Assert.True(discounted < value);
         Assert.Equal(value, BargainUIManager.GetPreBargainValue(drink, discounted));
-        // The budget grows by twice the discount: 25% gives +50%.
-        Assert.Equal(budget + (int)Math.Round(budget * 0.5), buyer.GetBudget());
+        // The budget grows by twice the discount: 10% gives +20%.
+        Assert.Equal(budget + (int)Math.Round(budget * 0.2), buyer.GetBudget());
         // Discount and markup share one slot per customer.
         Assert.False(bargain.CanOfferDiscount());
         Assert.False(bargain.CanOfferMarkup());

@@ -39,6 +39,25 @@ public class StoreOpsTests
             GameRun.Run("key Space\nwait 20");
     }
 
+    // ------------------------------------------------------------------ the full-screen panels of the store's props
+
+    [Fact]
+    public void TheClienteleBoardNotebookAndReputationPanelCloseFromTheirCloseButtons()
+    {
+        NewRun();
+        GameRun.Run("wait 150"); // the morning fade-in
+        foreach (var (prop, close, panel) in new (string, string, Func<UnityEngine.GameObject>)[] {
+                     ("StoreClienteleDisplay", "clienteleCloseButton", () => ClienteleUIManager.Instance.panel),
+                     ("StoreNotebook", "notebookCloseButton", () => NotebookUIManager.Instance.panelObject),
+                     ("FeedbackBox", "reputationCloseButton", () => ReputationUIManager.Instance.uiPanel) })
+        {
+            GameRun.Run("click " + prop);
+            Assert.True(panel().activeSelf, prop);
+            GameRun.Run("click " + close);
+            Assert.False(panel().activeSelf, close);
+        }
+    }
+
     // ------------------------------------------------------------------ J9 inspect goods, expose flaws
 
     [Fact]
@@ -376,23 +395,22 @@ public class StoreOpsTests
     // ------------------------------------------------------------------ J14 services
 
     [Fact]
-    public void ServicesInUseAreChargedAtNightAndStartTheirCooldown()
+    public void EachServiceRowTogglesOnItsOwnAndTheNightChargesWhatIsTicked()
     {
-        NewRun();
-        StoreService power = StoreService.GetPowerService();
-        StoreService janitor = StoreService.GetJanitorialService();
-        power.unlocked = true; power.isUsing = true;
-        janitor.introduced = true; janitor.isUsing = false;
-        PlayerStore.Instance.EndDay(); // refreshes the costs
-        Assert.True(janitor.unlocked);
-        Assert.Equal(StoreStation.Instance.dayCounter / 10 + StoreService.JANITORIAL_BASE_COST, janitor.cost);
-        int cash = PlayerStore.Instance.playerCash;
-        int cost = power.cost;
-        Assert.True(cost > 0);
+        GameRun.Start(Scenes.Menu);
+        GameRun.Run(NewGameTests.SkipIntroNewGame
+            + "\nclick StoreShutterButton\nwait 180\nclick StoreShutterButton\nwait 30\nclick closeShutterYesButton\nwait 200\nclick StoreBedroll");
+        StoreService power = StoreService.GetPowerService(), insurance = StoreService.GetInsuranceService(), janitor = StoreService.GetJanitorialService();
+        Assert.Equal((true, false, false), (power.isUsing, insurance.isUsing, janitor.isUsing));
 
-        PlayerStore.Instance.EndNight();
+        foreach (StoreService service in new[] { insurance, power, janitor }) SaveSlotTests.ClickOnPlate(service.displayName, "Checkbox");
+        Assert.Equal((false, true, true), (power.isUsing, insurance.isUsing, janitor.isUsing));
+        int cash = PlayerStore.Instance.playerCash, cost = insurance.cost + janitor.cost;
+        Assert.True(insurance.cost > 0 && janitor.cost > 0);
 
+        GameRun.Run("click ui_end_day\nwait 300");
         Assert.Equal(cash - cost, PlayerStore.Instance.playerCash);
-        Assert.Equal(power.totalCooldown, power.currentCooldown);
+        Assert.Equal(insurance.totalCooldown, insurance.currentCooldown);
+        NoErrors();
     }
 }

@@ -1,6 +1,7 @@
 // Stand-in for TextMeshPro's TMP_InputField (TMPro): keeps its text and shows it in textComponent, fires
 // onValueChanged/onSelect/onSubmit/onEndEdit/onDeselect; while focused it takes typed text from
-// Input.inputString ('\b' deletes, Enter submits a single-line field) and Escape cancels.
+// Input.inputString ('\b' deletes, Enter submits a single-line field) and Escape cancels. Focusing selects the whole
+// text, as TMP does, so the first key typed replaces it.
 using System;
 using UnityEngine;
 using UnityEngine.Events;
@@ -21,6 +22,7 @@ namespace TMPro
         string m_OriginalText = string.Empty;
         bool m_AllowInput;
         bool m_WasCanceled;
+        bool m_AllSelected;
         int m_CharacterLimit;
         TMP_Text m_TextComponent;
         Graphic m_Placeholder;
@@ -83,6 +85,7 @@ namespace TMPro
             m_AllowInput = true;
             m_WasCanceled = false;
             m_OriginalText = m_Text;
+            m_AllSelected = m_Text.Length > 0;
             EventSystem es = EventSystem.current;
             if (es != null && es.currentSelectedGameObject != gameObject) es.SetSelectedGameObject(gameObject);
         }
@@ -131,6 +134,13 @@ namespace TMPro
             string value = m_Text;
             foreach (char c in typed)
             {
+                if (m_AllSelected && c != '\n' && c != '\r')
+                {
+                    // The selection goes with the first key (Backspace deletes just the selection).
+                    m_AllSelected = false;
+                    value = "";
+                    if (c == '\b') continue;
+                }
                 if (c == '\b')
                 {
                     if (value.Length > 0) value = value.Substring(0, value.Length - 1);

@@ -219,6 +219,7 @@ public static class Scenes
         // scene holds the legacy root disabled, so only its Awake runs (no ship, raid or menu) and InCombat is false.
         systems.gameObject.AddComponent<GameMaster>().enabled = false;
         AddDirectories(ctx, systems);
+        LootTables.Add(systems);
         AudioChannels(ctx, systems);
         foreach (Type t in new[] { typeof(StoreSoundPlayer), typeof(EmporiumAudioPlayer), typeof(SpriteDict), typeof(TooltipContainer),
                      typeof(FontLoader), typeof(TooltipManager), typeof(AchievementTracker), typeof(EmporiumRTSController) })

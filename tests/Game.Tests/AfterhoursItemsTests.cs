@@ -74,35 +74,32 @@ public class AfterhoursItemsTests
         Assert.False(EmporiumEntry.Instance.responseWindowClosable.IsVisible());
     }
 
-    /// <summary>The dumping ground's loot tables are asset data (absent): register them as a mod does.</summary>
-    static void RegisterDumpingGroundLoot()
-    {
-        LootRegistry.RegisterTable("t5.tests", "t5ScrapTable", ("scrap_metal", 1f));
-        LootRegistry.RegisterGroup("t5.tests", "dumpingGroundTG", ("t5ScrapTable", 1f));
-        LootRegistry.RegisterTable("t5.tests", "POI_dumpingGround", ("scrap_pile", 1f));
-    }
-
     [Fact]
-    public void ScavengingTheDumpingGroundPutsLootOnTheGroundAndUsesAnAttempt()
+    public void ScavengingTheDumpingGroundPutsLootOnTheGroundUntilTheAttemptsRunOut()
     {
         PlayerStore ps = Store();
-        RegisterDumpingGroundLoot();
         CloseForTheNight();
         GoOutTo(AfterhourLocation.DUMPING_GROUND);
         Assert.Equal(AfterhourLocation.DUMPING_GROUND, MapUIManager.Instance.Current?.Id);
 
-        // Immune to wounds and no bad luck: the search can only find loot.
+        // Immune to wounds and no bad luck: each search can only find loot, rolled from the scene's tables.
         ps.healthData.luck = 0;
-        ps.dumpingGroundMinorWoundImmunitySearchesLeft = 1;
-        ps.dumpingGroundMajorWoundImmunitySearchesLeft = 1;
-        int left = ScavHelper.GetScavTimeLeft();
+        ps.dumpingGroundMinorWoundImmunitySearchesLeft = ps.dumpingGroundMajorWoundImmunitySearchesLeft = 6;
+        int left = ScavHelper.GetScavTimeLeft(), logStart = EngineHost.Log.Count;
         GameRun.Run("click UIScavengingPanelScavengeButton");
 
-        Assert.Contains(EmporiumEntry.Instance.afterhourInventory.childItems, i => i.identifier == "scrap_metal");
+        Assert.NotEmpty(EmporiumEntry.Instance.afterhourInventory.childItems);
+        Assert.All(EmporiumEntry.Instance.afterhourInventory.childItems, i => Assert.False(string.IsNullOrEmpty(i.identifier)));
         Assert.Equal(1, ps.scavengingAttempts);
         Assert.Equal(left - 1, ScavHelper.GetScavTimeLeft());
-        Assert.Equal(0, ps.dumpingGroundMinorWoundImmunitySearchesLeft);
+        Assert.Equal(5, ps.dumpingGroundMinorWoundImmunitySearchesLeft);
         Assert.Equal(0, ps.healthData.woundState);
+
+        // The budget (5 a night) refuses the sixth search.
+        for (int i = 1; i < 6; i++) GameRun.Run("click UIScavengingPanelScavengeButton");
+        Assert.Equal(left, ps.scavengingAttempts);
+        Assert.Equal(0, ScavHelper.GetScavTimeLeft());
+        Assert.DoesNotContain(EngineHost.Log.Skip(logStart), e => e.Message.StartsWith("[LootRegistry]") || e.Message.StartsWith("Could not find GameItem"));
     }
 
     [Fact]
@@ -185,7 +182,6 @@ public class AfterhoursItemsTests
     public void AnExpeditionRunsOvernightAndTheHirelingReportsWithALog()
     {
         PlayerStore ps = Store();
-        RegisterDumpingGroundLoot();
         ExpeditionData data = ps.expeditionData;
         data.UnlockExpedition();
         Hireling juan = Assert.Single(data.hirelings);

@@ -77,6 +77,27 @@ public class MoreJobsTests
     }
 
     [Fact]
+    public void APettyThiefsTableGoodsAreRealItemsThatShowTooltipsAndSellWholesale()
+    {
+        PlayerStore ps = Store(skipIntro: true);
+        GameRun.Run("click StoreShutterButton\nwait 200");
+        ps.storeClientManager.clientStack.Insert(0, StoreClientList.CreatePettyThief()); // packed food, household and medical goods
+        GameRun.Run("click StoreBell\nwait 120");
+        FinishDialogue();
+        List<GameItem> goods = EmporiumEntry.Instance.frontInvinvElement.childItems.Where(g => !GeneralHelper.IsItemOwned(g)).ToList();
+        Assert.Contains(goods, g => LootRegistry.GetTableEntries(TableMaster.packedFoodTable).Any(e => e.id == g.identifier));
+        foreach (GameItemElement g in goods)
+        {
+            UnityEngine.UI.Image art = g.handler.GetComponentsInChildren<UnityEngine.UI.Image>().First(i => i.rectTransform.rect.width > 0);
+            UnityEngine.Vector2 at = Commands.Centre(art.rectTransform);
+            GameRun.Run($"mouse {at.x} {at.y}\nwait 5");
+        }
+        GameRun.Run("click StoreTablet\nwait 30\nclick ui_nego_accept_wholesale\nwait 30");
+        Assert.All(goods, g => Assert.True(GeneralHelper.IsItemOwned(g)));
+        NoNewErrors();
+    }
+
+    [Fact]
     public void BarterConditionsMatchOneItemEachAndSkipBlacklistedConditions()
     {
         Store();

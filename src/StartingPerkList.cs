@@ -200,6 +200,7 @@ public class StartingPerkList
 
         Perks.Add(PrimeRealEstate());
         Perks.Add(VendingMachine());
+        Perks.Add(ExpeditionOrganizer());
         Perks.Add(RevolutionSympathizer());
 
         Perks.Add(Agoraphobia());
@@ -316,6 +317,7 @@ public class StartingPerkList
             GamblingAddiction(),
             Tapehead(),
             VendingMachine(),
+            ExpeditionOrganizer(),
             ShortSleeper(),
             WorkingPipes(),
             Illiterate(),
@@ -829,6 +831,16 @@ public class StartingPerkList
         return new StartingPerk
         {
             id = VENDING,
+            cost = 2,
+            type = StartingPerk.StartingPerkType.POSITIVE,
+        };
+    }
+
+    public static StartingPerk ExpeditionOrganizer()
+    {
+        return new StartingPerk
+        {
+            id = EXPEDITION_ORGANIZER,
             cost = 2,
             type = StartingPerk.StartingPerkType.POSITIVE,
         };

@@ -1064,6 +1064,7 @@ public class StoreClientListSpec
         /// Builds a hireling who is setting out. The equipment goes on the counter when the second
         /// line ends. A dismissal always takes it back off the store, even if the dialogue never
         /// reached that point.
+        /// The dismissal also sends the hireling out to the first known location.
         /// </summary>
         public static StoreClient CreateHirelingClient(Hireling hireling)
     {
@@ -1081,6 +1082,7 @@ public class StoreClientListSpec
         hirelingClient.OnDismiss = delegate()
         {
             ExpeditionHelper.RemoveHirelingEquipmentFromStore(hireling.id);
+            PlayerStore.Instance.expeditionData.CreateExpedition(hireling, PlayerStore.Instance.expeditionData.expeditionLocations[0]);
         };
         hirelingClient.AddBasicDialog();
         hirelingClient.CompleteClientCreation(false);

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using UnityEngine;
 using Xunit;
@@ -178,27 +179,42 @@ public class AfterhoursItemsTests
         Assert.Single(EmporiumEntry.Instance.afterhourInventory.childItems);
     }
 
-    [Fact]
-    public void AnExpeditionRunsOvernightAndTheHirelingReportsWithALog()
+    /// <summary>Rings the bell and sends away whoever comes before the client with that id.</summary>
+    static void CallUntil(string id)
     {
-        PlayerStore ps = Store();
-        ExpeditionData data = ps.expeditionData;
-        data.UnlockExpedition();
-        Hireling juan = Assert.Single(data.hirelings);
-        Assert.Equal(HirelingListUnique.Juan().id, juan.id);
-        Assert.NotNull(ExpeditionHelper.GetHirelingEquipment(juan.id));
+        for (int i = 0; i < 20 && PlayerStore.Instance.currentClientInstance?.GetClientBlueprint().identifier != id; i++)
+            GameRun.Run("click StoreDismissButton\nwait 60\nclick StoreBell\nwait 120");
+        Assert.Equal(id, PlayerStore.Instance.currentClientInstance?.GetClientBlueprint().identifier);
+        for (int i = 0; i < 20 && DialogUIManager.Instance.currentDialog != null; i++) GameRun.Run("key Space\nwait 20");
+    }
 
-        data.CreateExpedition(juan, data.expeditionLocations[0]);
+    [Fact]
+    public void TheOrganizerPerksHirelingSetsOutWhenDismissedAndReturnsWithALogAfterTheNight()
+    {
+        // A second run (the index counts one) offers the perks; the menu's skip toggle skips the intro day.
+        File.WriteAllText(Path.Combine(GameRun.Start(Scenes.Menu), "saves_index.es3"), "{\"totalRunCount\":1}");
+        NewGameData.Instance.skipIntro = true;
+        GameRun.Run("click Close\nclick New Game\nclick continueButton\nclick nextButton\nclick perk_expedition_organizer\nclick continueButton\nclick continueButton\nwait 300");
+        PlayerStore ps = PlayerStore.Instance;
+        Hireling juan = Assert.Single(ps.expeditionData.hirelings);
+        GameItem sign = EmporiumEntry.Instance.GetAllItems().Single(i => i.identifier == "sign_expedition");
+        GraphUtils.TryAcceptAll(EmporiumEntry.Instance.showcaseElement, sign);
+
+        GameRun.Run("click StoreShutterButton\nwait 200\nclick StoreBell\nwait 120");
+        CallUntil("hireling");
+        Assert.NotNull(EmporiumEntry.Instance.GetAllItems().Find(i => i.identifier == "expedition_box"));
+        GameRun.Run("click StoreDismissButton\nwait 60");
         Assert.Equal(Hireling.HirelingStatus.OnExpedition, juan.status);
-        data.OnDayEnd();
-        Expedition trip = Assert.Single(data.ongoingExpeditions);
-        Assert.Equal(Hireling.HirelingStatus.Complete, juan.status);
-        Assert.StartsWith("Arrived at", trip.logs[0]);
-        Assert.Equal("Expedition ended.", trip.logs[trip.logs.Count - 1]);
+        Assert.Same(juan, Assert.Single(ps.expeditionData.ongoingExpeditions).hireling);
 
-        juan.OnExpeditionReported();
-        Assert.Empty(data.ongoingExpeditions);
+        // The night runs the expedition; the next day the hireling reports at the counter.
+        CloseForTheNight();
+        GameRun.Run("click StoreBedroll\nwait 30\nclick ui_end_day\nwait 200");
+        GameRun.Run("click StoreShutterButton\nwait 200\nclick StoreBell\nwait 120");
+        CallUntil("hireling_return");
         Assert.Contains(EmporiumEntry.Instance.frontInvinvElement.childItems, i => i.identifier == "expedition_log");
+        Assert.Contains(EmporiumEntry.Instance.frontInvinvElement.childItems, i => i.identifier == "expedition_box");
+        Assert.Empty(ps.expeditionData.ongoingExpeditions);
         Assert.Equal(juan.IsInjured() ? Hireling.HirelingStatus.Injured : Hireling.HirelingStatus.Available, juan.status);
     }
 

@@ -143,14 +143,14 @@ public class CombatAbilityEffect : TagSystem, DirectoryEntry
     }
 
     /// <summary>
-    /// Directory form: name is the lookup key (kept as identifier) and logText the shown name.
-    /// logText comes before statType so that the positional calls of the constructor above never match this one.
+    /// Directory form: name is the lookup key (kept as identifier), logText the shown name, statType health if not given.
+    /// statType is nullable so that positional calls of the constructor above stay bound to it, not to this one.
     /// </summary>
     public CombatAbilityEffect(string name, int value, int duration, EffectType effectType, TargetType targetType,
+        CombatEntity.EffectType? statType = null,
         string logText = null,
-        CombatEntity.EffectType statType = CombatEntity.EffectType.health,
         bool isOutOfCombat = false)
-        : this(name, value, duration, effectType, targetType, statType, logText ?? name)
+        : this(name, value, duration, effectType, targetType, statType ?? CombatEntity.EffectType.health, logText ?? name)
     {
         this.isOutOfCombat = isOutOfCombat;
     }

@@ -612,7 +612,7 @@ public class CombatAbilityEffectStandardDirectory : CombatAbilityEffectDirectory
 
 		// Unlike the other entries, everything after name is passed by position. The order must
 		// match the constructor's parameters exactly: value, duration, effectType, targetType,
-		// logText, statType. value and duration are both integers, so swapping them in the
+		// statType, logText. value and duration are both integers, so swapping them in the
 		// constructor would still compile here with the wrong meaning.
 		Add("xeno_irritant_acc_debuff", () => {
 			return new CombatAbilityEffect
@@ -622,8 +622,8 @@ public class CombatAbilityEffectStandardDirectory : CombatAbilityEffectDirectory
 				2, // duration
 				EffectType.debuff,
 				TargetType.allEnemy,
-				"acc--", // logText
-				CombatEntity.EffectType.accuracyPercentage
+				CombatEntity.EffectType.accuracyPercentage,
+				"acc--" // logText
 			);
 		});
 

@@ -578,7 +578,7 @@ public static class Scenes
         ctx.Get<ItemMouseDoubleClickHandler>().key = KeyCode.Mouse0;
         ctx.Get<ItemQuickTransferHandler>().key = KeyCode.Mouse0;
         ctx.Get<ItemQuickTransferAltHandler>().key = KeyCode.Mouse0;
-        ctx.Get<ItemQuickTransferStorageHandler>().key = KeyCode.Mouse0;
+        ctx.Get<ItemQuickTransferAltHandler1>().key = KeyCode.Mouse0;
         ctx.Get<RecipeSelectHandler>().key = KeyCode.Mouse0;
         ctx.Get<ItemDefaultActivateHandler>().key = KeyCode.Mouse0;
         ctx.Get<ItemContextHandler>().key = KeyCode.Mouse0;
@@ -596,7 +596,7 @@ public static class Scenes
     static readonly Type[] InputOrder = { typeof(QuickChooseHandler), typeof(DebugHandler), typeof(DialogueHandler),
         typeof(ItemContextHandler), typeof(ItemMultiSelectHandler), typeof(ItemSelectHandler), typeof(ItemDefaultActivateHandler),
         typeof(RecipeSelectHandler), typeof(ItemMouseDoubleClickHandler), typeof(ItemMouseDragHandler), typeof(ItemQuickTransferHandler),
-        typeof(ItemQuickTransferAltHandler), typeof(ItemQuickTransferStorageHandler), typeof(SelectableElementHandler),
+        typeof(ItemQuickTransferAltHandler), typeof(ItemQuickTransferAltHandler1), typeof(SelectableElementHandler),
         typeof(ItemMouseHandler), typeof(ItemTooltipHandler) };
 
     /// <summary>The input handlers' inspector values: priorities (InputOrder), a 0.3 s double-click window, the

@@ -648,7 +648,7 @@ public class EmporiumEntry : MonoBehaviour
         ItemMouseHandler.current.Enable();
         ItemQuickTransferHandler.current.Enable();
         ItemQuickTransferAltHandler.current.Enable();
-        ItemQuickTransferStorageHandler.current.Enable();
+        ItemQuickTransferAltHandler1.current.Enable();
         ItemSelectHandler.current.Enable();
         ItemSelectHandler.current.auto = false;
         ItemTooltipHandler.current.Enable();
@@ -662,7 +662,7 @@ public class EmporiumEntry : MonoBehaviour
         ItemMouseHandler.current.Disable();
         ItemQuickTransferHandler.current.Disable();
         ItemQuickTransferAltHandler.current.Disable();
-        ItemQuickTransferStorageHandler.current.Disable();
+        ItemQuickTransferAltHandler1.current.Disable();
         ItemSelectHandler.current.Disable();
         ItemTooltipHandler.current.Disable();
         ItemContextHandler.current.Disable();
@@ -674,7 +674,7 @@ public class EmporiumEntry : MonoBehaviour
         ItemMouseHandler.current.Disable();
         ItemQuickTransferHandler.current.Disable();
         ItemQuickTransferAltHandler.current.Disable();
-        ItemQuickTransferStorageHandler.current.Disable();
+        ItemQuickTransferAltHandler1.current.Disable();
         // While an item is equipped the select handler stays enabled, so hovering store UI does
         // not drop it.
         if (!ItemSelectHandler.current.IsEquipped)

@@ -4,9 +4,9 @@ using UnityEngine;
 /// <summary>
 /// Same flow as the showcase handler, but the destination is storage.
 /// </summary>
-public class ItemQuickTransferStorageHandler : EmptyActionHandler
+public class ItemQuickTransferAltHandler1 : EmptyActionHandler
 {
-	public static ItemQuickTransferStorageHandler current;
+	public static ItemQuickTransferAltHandler1 current;
 
 	[SerializeField]
 	public KeyCode key;

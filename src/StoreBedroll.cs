@@ -3,7 +3,7 @@ using UnityEngine;
 public class StoreBedroll : TooltipInterface, IClickable
 {
     /// <summary>
-    /// The tooltip says whether sleeping is possible. NIGHT allows it, OPEN gets its own refusal,
+    /// The tooltip says whether sleeping is possible. CLOSED allows it, OPEN gets its own refusal,
     /// and every other state gets the generic refusal.
     /// </summary>
     public override string GetTooltip()
@@ -29,7 +29,7 @@ public class StoreBedroll : TooltipInterface, IClickable
 
     public void OnClick()
     {
-        // Sleeping only works at NIGHT. Clicks in any other state do nothing, not even a sound.
+        // Sleeping only works when CLOSED. Clicks in any other state do nothing, not even a sound.
         if (PlayerStore.Instance.storeState == PlayerStore.StoreState.CLOSED)
         {
             PaperUIManager.Instance.CloseAllPaperUIForSleep();

@@ -186,7 +186,7 @@ public class StoreBell : TooltipInterface, IHoldClickable, IPointerEnterHandler,
     {
         if (PlayerStore.Instance.lockNextBellFlag > 0) return LocHelper.GetLocalizedUI("inte_bell_cant");
 
-        // MORNING and NIGHT share the closed message. Any other state falls through to the
+        // MORNING and CLOSED share the closed message. Any other state falls through to the
         // customer checks.
         if (PlayerStore.Instance.storeState == PlayerStore.StoreState.CLOSED || PlayerStore.Instance.storeState == PlayerStore.StoreState.MORNING) return LocHelper.GetLocalizedUI("inte_bell_closed");
 

@@ -440,11 +440,13 @@ public class ClickCall : MonoBehaviour
         if (dropdown != null && target != null) dropdown.onValueChanged.AddListener(_ => Call());
     }
 
-    /// <summary>The handler the prefab wired: ModElement.OnClick, StoreRequestElement.OnClick, LabelerElement.OnDropdownValueChanged.</summary>
+    /// <summary>The handler the prefab wired: ModElement.OnClick, StoreRequestElement.OnClick, LabelerElement.OnDropdownValueChanged,
+    /// ContactElement.OnQuickDial.</summary>
     void Call()
     {
         if (target is ModElement mod) mod.OnClick();
         else if (target is StoreRequestElement request) request.OnClick();
         else if (target is LabelerElement row) row.OnDropdownValueChanged();
+        else if (target is ContactElement contact) contact.OnQuickDial();
     }
 }

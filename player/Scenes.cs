@@ -322,6 +322,17 @@ public static class Scenes
                 Ui.Button(escape.menuPanel.transform, name, 0f, y, 300f, 56f, label, click);
         }
         PanelButtons(ctx);
+        StorePanels.Inspection(ctx);
+        StorePanels.Scale(ctx);
+        StorePanels.Reputation(ctx);
+        StorePanels.News(ctx);
+        StorePanels.PhoneBook(ctx);
+        StorePanels.Commissary(ctx);
+        StorePanels.Exchange(ctx);
+        StorePanels.Scratcher(ctx);
+        StorePanels.Tutorial(ctx);
+        StorePanels.LegacyDebugPanel(ctx);
+        StorePanels.Papers(ctx);
         // Sprite tables are scene data whose art is not here: each key the code looks up gets a blank sprite. SpriteDict:
         // the first of every pool SpriteDict.GetPool walks (prefix1, ...) and the "default" of StoreClient.GetSprite.
         // DialogBubbleList: the name-bubble colours (DialogUIManager.SetClientBubbleColor's faction colours, the

@@ -179,6 +179,25 @@ public class AfterhoursItemsTests
         Assert.Single(EmporiumEntry.Instance.afterhourInventory.childItems);
     }
 
+    [Fact]
+    public void TheCommissaryPanelSellsForRedeemedStampsAndRefusesABuyWithoutEnough()
+    {
+        PlayerStore ps = Store();
+        ps.isStampIntroduced = true;
+        CloseForTheNight();
+        GoOutTo(AfterhourLocation.COMMISSARY);
+        GameItem stamp = PreBuiltItemHelper.CreateRealStamp80();
+        GeneralHelper.SetItemOwned(stamp, true);
+        GraphUtils.TryAcceptAll(EmporiumEntry.Instance.invElement, stamp);
+
+        // 80 in stamps buys two water rations at 30; the third is refused with 20 left.
+        GameRun.Run("click Trade\nclick redeemStampsButton\nclick buy_water_ration\nclick buy_water_ration\nclick buy_water_ration");
+        Assert.Equal(20, ps.commissaryData.redeemedCredit);
+        Assert.Equal(2, EmporiumEntry.Instance.afterhourInventory.childItems.Count(i => i.identifier == "water_ration"));
+        GameRun.Run("click commissaryCloseButton");
+        Assert.False(CommissaryUIManager.Instance.panel.activeSelf);
+    }
+
     /// <summary>Rings the bell and sends away whoever comes before the client with that id.</summary>
     static void CallUntil(string id)
     {

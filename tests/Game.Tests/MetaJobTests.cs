@@ -243,6 +243,17 @@ public class MetaJobTests : IDisposable
         Assert.Null(CustomUIManager.Instance.GetWindow(CustomUIDebugPanel.WINDOW_ID));
     }
 
+    [Fact]
+    public void ALegacyPanelActionChangesTheCash()
+    {
+        string data = Store(devMarker: DevTools.MARKER_FILE_FULL);
+        int cash = PlayerStore.Instance.playerCash;
+        GameRun.Run("key LeftShift+F9\nclick Add10000Credits\nkey LeftShift+F9");
+        File.Delete(Path.Combine(data, DevTools.MARKER_FILE_FULL));
+        Assert.Equal(cash + 10000, PlayerStore.Instance.playerCash);
+        Assert.False(StoreUIManager.Instance.debugPanel.activeSelf);
+    }
+
     // ---- helpers ----
 
     /// <summary>Boots the menu in a fresh data folder (with a developer marker next to the executable when asked),

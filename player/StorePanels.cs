@@ -1,0 +1,365 @@
+// The start: store panels whose parts the generic fill (Wiring) leaves blank or places where they can't work: each is
+// built here in its plainest working form, with the objects its code looks up, one button per handler the code names
+// (wired to it) and blank placeholders of the counts the code reads. Each method is called once by Scenes.BuildStore,
+// after the fill.
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using TMPro;
+using UnityEngine;
+using UnityEngine.UI;
+
+public static class StorePanels
+{
+    static readonly Color Box = new Color(0.12f, 0.12f, 0.15f, 0.95f);
+
+    /// <summary>Puts an object the fill made at (x, y) from its new parent's top-left, at the given size.</summary>
+    static RectTransform Place(GameObject go, Transform parent, float x, float y, float w, float h)
+    {
+        var rt = (RectTransform)go.transform;
+        rt.SetParent(parent, false);
+        rt.anchorMin = rt.anchorMax = rt.pivot = new Vector2(0f, 1f);
+        rt.anchoredPosition = new Vector2(x, -y);
+        rt.sizeDelta = new Vector2(w, h);
+        return rt;
+    }
+
+    /// <summary>A box with a background (an object the fill made, placed and given its graphic).</summary>
+    static RectTransform Panel(GameObject go, Transform parent, float x, float y, float w, float h)
+    {
+        RectTransform rt = Place(go, parent, x, y, w, h);
+        Image bg = go.GetComponent<Image>() ?? go.AddComponent<Image>();
+        bg.color = Box;
+        bg.raycastTarget = true;
+        return rt;
+    }
+
+    /// <summary>A button in the bottom-right corner of a panel (the k-th from the right).</summary>
+    static Button CornerButton(Transform panel, string name, string label, Action onClick, int k = 0)
+    {
+        Button b = Ui.Button(panel, name, 0f, 0f, 200f, 56f, label, onClick);
+        var rt = (RectTransform)b.transform;
+        rt.anchorMin = rt.anchorMax = rt.pivot = new Vector2(1f, 0f);
+        rt.anchoredPosition = new Vector2(-16f - k * 216f, 16f);
+        return b;
+    }
+
+    // ------------------------------------------------------------------ J9, J10 inspection and appraisal
+
+    /// <summary>
+    /// The inspection panel's controls: the confront box (its title and five flaw toggles, Confront), a Talk button in
+    /// the cigarette's and the stamp's large views, Close; the appraisal box holds the price field (selecting it starts
+    /// editing, ending the edit stores the price) and the Estimate button that sends it.
+    /// </summary>
+    public static void Inspection(SceneContext ctx)
+    {
+        InspectionUIManager ins = ctx.Get<InspectionUIManager>();
+        Transform panel = ins.panel.transform;
+        Transform confront = Panel(ins.confrontPanel, panel, 1300f, 160f, 560f, 440f);
+        Place(ins.confrontTitleTMP.gameObject, confront, 20f, 16f, 520f, 40f);
+        Toggle[] toggles = { ins.toggle1, ins.toggle2, ins.toggle3, ins.toggle4, ins.toggle5 };
+        for (int i = 0; i < toggles.Length; i++) Place(toggles[i].gameObject, confront, 20f, 70f + 52f * i, 520f, 40f);
+        Ui.Button(confront, "confrontButton", 20f, 360f, 240f, 56f, "Confront", ins.OnConfront);
+        Ui.Button(ins.cigaretteUILarge.transform, "cigaretteTalkButton", 0f, 40f, 160f, 48f, "Talk", ins.OnCigaretteTalk);
+        Ui.Button(ins.stampUILarge.transform, "stampTalkButton", 0f, 40f, 160f, 48f, "Talk", ins.OnStampTalk);
+        CornerButton(panel, "inspectionCloseButton", "Close", ins.CloseUI);
+
+        Transform appraisal = Panel(ins.appraisalPanel, panel, 1300f, 640f, 560f, 96f);
+        TMP_InputField field = ins.apprisalServiceInputField;
+        Place(field.gameObject, appraisal, 20f, 20f, 300f, 56f);
+        field.onSelect.AddListener(_ => ins.StartEditingAppraisalField());
+        field.onEndEdit.AddListener(_ => ins.FinishEditingAppraisalField());
+        Ui.Button(appraisal, "estimateButton", 340f, 20f, 200f, 56f, "Estimate", ins.OnAppraisalServiceEstimated);
+    }
+
+    /// <summary>
+    /// The scale, a store prop beside the others (StoreScale is left out of their row): clicking it reveals the weight of
+    /// the one item on the back counter (OnClick) and shows the counter's total weight on its display (UpdateScaleDisplay).
+    /// </summary>
+    public static void Scale(SceneContext ctx)
+    {
+        Transform props = ctx.Get<EmporiumEntry>().storeInteractables.transform;
+        int p = props.childCount;
+        RectTransform rt = Ui.Rect(props, nameof(StoreScale), 20f + (p % 12) * 155f, 880f + (p / 12) * 90f, 145f, 80f);
+        Image img = rt.gameObject.AddComponent<Image>();
+        img.color = new Color(0.3f, 0.3f, 0.3f, 1f);
+        img.raycastTarget = true;
+        Ui.FillText(rt, "Label", "Scale", 16f);
+        rt.gameObject.AddComponent<EPOOutline.Outlinable>();
+        rt.gameObject.AddComponent<Interactable>().isControlable = false;
+        StoreScale scale = rt.gameObject.AddComponent<StoreScale>();
+        scale.weightTMP = Ui.Text(rt, "weightTMP", 8f, 44f, 129f, 32f, "0.00 kg", 16f);
+        Ui.MakeButtonOn(rt.gameObject).onClick.AddListener(scale.UpdateScaleDisplay);
+    }
+
+    // ------------------------------------------------------------------ J15 reputation
+
+    /// <summary>
+    /// The reputation panel's factions side by side in its layout row. Each faction (the ReputationElement template) is
+    /// a column: its texts at the top, the bar from a baseline (green grows up, red down, BAR_HEIGHT in all) and its perk
+    /// markers (the PerkElement template, its image the icon) placed by the code beside the bar at their threshold.
+    /// </summary>
+    public static void Reputation(SceneContext ctx)
+    {
+        ReputationUIManager rep = ctx.Get<ReputationUIManager>();
+        Place(rep.layout, rep.uiPanel.transform, 40f, 80f, 1840f, 500f);
+        var row = rep.layout.AddComponent<HorizontalLayoutGroup>();
+        row.spacing = 10f;
+        row.childControlWidth = row.childControlHeight = row.childForceExpandWidth = row.childForceExpandHeight = false;
+        rep.layout.SetActive(true);
+
+        var baseline = new Vector2(0.5f, 0.35f);
+        ((RectTransform)rep.reputationPrefab.transform).sizeDelta = new Vector2(200f, 480f);
+        ReputationElement faction = rep.reputationPrefab.GetComponent<ReputationElement>();
+        foreach (var (bar, pivot) in new[] { (faction.greenImage, new Vector2(0.5f, 0f)), (faction.redImage, new Vector2(0.5f, 1f)) })
+        {
+            RectTransform rt = bar.rectTransform;
+            rt.anchorMin = rt.anchorMax = baseline;
+            rt.pivot = pivot;
+            rt.anchoredPosition = Vector2.zero;
+        }
+        var perk = (RectTransform)rep.reputationPerkPrefab.transform;
+        perk.anchorMin = perk.anchorMax = baseline;
+        perk.pivot = new Vector2(0.5f, 0.5f);
+        perk.sizeDelta = new Vector2(24f, 24f);
+        rep.reputationPerkPrefab.AddComponent<PerkElement>().image = rep.reputationPerkPrefab.GetComponent<Image>();
+    }
+
+    // ------------------------------------------------------------------ J19 newspaper
+
+    /// <summary>The paper's four layouts (for 1, 2, 3 and 4 or more events), each with that many articles side by side.</summary>
+    public static void News(SceneContext ctx)
+    {
+        NewsUIManager news = ctx.Get<NewsUIManager>();
+        GameObject[] layouts = { news.layout1, news.layout2, news.layout3, news.layout4 };
+        List<NewsUIElement>[] articles = { news.layout1Elements, news.layout2Elements, news.layout3Elements, news.layout4Elements };
+        for (int n = 1; n <= layouts.Length; n++)
+        {
+            Transform layout = Place(layouts[n - 1], news.uiGameObject.transform, 0f, 0f, 1200f, 710f);
+            float w = 1160f / n;
+            for (int i = 0; i < n; i++)
+            {
+                RectTransform rt = Ui.Rect(layout, "article" + (i + 1), 20f + w * i, 20f, w - 20f, 670f);
+                rt.gameObject.SetActive(false);
+                NewsUIElement article = rt.gameObject.AddComponent<NewsUIElement>();
+                article.title = Ui.Text(rt, "title", 0f, 0f, w - 20f, 60f, "", 28f);
+                article.textContent = Ui.Text(rt, "textContent", 0f, 70f, w - 20f, 600f, "", 20f);
+                articles[n - 1].Add(article);
+                news.allElements.Add(article);
+            }
+        }
+    }
+
+    // ------------------------------------------------------------------ J21 phone book
+
+    /// <summary>The phone book's contact list, a column right of the phone; each row (ContactElement) dials its number when clicked.</summary>
+    public static void PhoneBook(SceneContext ctx)
+    {
+        PhoneBookUIManager book = ctx.Get<PhoneBookUIManager>();
+        Place(book.layoutGroup, book.transform, 1570f, 40f, 330f, 800f);
+        var column = book.layoutGroup.AddComponent<VerticalLayoutGroup>();
+        column.spacing = 8f;
+        column.childControlWidth = column.childControlHeight = column.childForceExpandWidth = column.childForceExpandHeight = false;
+        book.layoutGroup.SetActive(true);
+        ((RectTransform)book.contactElementPrefab.transform).sizeDelta = new Vector2(320f, 80f);
+        ContactElement contact = book.contactElementPrefab.GetComponent<ContactElement>();
+        Place(contact.titleTMP.gameObject, contact.transform, 8f, 6f, 304f, 32f);
+        Place(contact.statusTMP.gameObject, contact.transform, 8f, 42f, 304f, 32f);
+        ClickCall.Add(book.contactElementPrefab, contact);
+    }
+
+    // ------------------------------------------------------------------ J25 commissary
+
+    /// <summary>The items the commissary's rows sell (CommissaryData's stock), one CommissaryElement each.</summary>
+    static readonly string[] CommissaryItems = { "processed_meat", "nutrifruit", "galaxy_blend", "processed_juice", "processed_milk", "water_ration", "bandage_item" };
+
+    /// <summary>
+    /// The commissary: the redeemed credit, one row per item (its name, price and stock, and a Buy button: OnBuyClick),
+    /// and Close, Redeem Stamps and Redeem Lottery along the bottom. The rows register themselves when first shown.
+    /// </summary>
+    public static void Commissary(SceneContext ctx)
+    {
+        CommissaryUIManager shop = ctx.Get<CommissaryUIManager>();
+        Transform panel = shop.panel.transform;
+        Place(shop.redeemedCredit.gameObject, panel, 40f, 30f, 560f, 40f);
+        Transform rows = Place(shop.elementParent, panel, 40f, 90f, 580f, 60f * CommissaryItems.Length);
+        shop.elementParent.SetActive(true);
+        for (int i = 0; i < CommissaryItems.Length; i++)
+        {
+            string id = CommissaryItems[i];
+            Image row = Ui.Image(rows, "commissary_" + id, 0f, 60f * i, 580f, 52f, Box);
+            CommissaryElement element = row.gameObject.AddComponent<CommissaryElement>();
+            element.id = id;
+            element.productName = Ui.Text(row.transform, "productName", 8f, 8f, 180f, 36f, id);
+            element.price = Ui.Text(row.transform, "price", 190f, 8f, 120f, 36f, "");
+            element.stock = Ui.Text(row.transform, "stock", 310f, 8f, 130f, 36f, "");
+            element.buyButton = Ui.Button(row.transform, "buy_" + id, 450f, 4f, 120f, 44f, "Buy", element.OnBuyClick);
+        }
+        CornerButton(panel, "commissaryCloseButton", "Close", shop.CloseUI);
+        CornerButton(panel, "redeemStampsButton", "Redeem Stamps", shop.OnRedeemAllButtonClick, 1);
+        CornerButton(panel, "redeemLotteryButton", "Redeem Lottery", shop.OnRedeemAllLottery, 2);
+    }
+
+    // ------------------------------------------------------------------ J8 exchange
+
+    /// <summary>The exchange directive's promotional section: one ExchangeElement per promotional offer (the panel shows
+    /// the night's active ones), and Close.</summary>
+    public static void Exchange(SceneContext ctx)
+    {
+        ExchangeUIManager exchange = ctx.Get<ExchangeUIManager>();
+        List<ExchangeBarter> offers = new ExchangeManager().promotionalBarter;
+        Transform section = Place(exchange.promotionalSection, exchange.panel.transform, 40f, 80f, 700f, 50f * offers.Count);
+        exchange.promotionalSection.SetActive(true);
+        for (int i = 0; i < offers.Count; i++)
+        {
+            Image row = Ui.Image(section, offers[i].identifier, 0f, 50f * i, 700f, 44f, Box);
+            Ui.FillText(row.transform, "Label", offers[i].identifier);
+            row.gameObject.AddComponent<ExchangeElement>().identifier = offers[i].identifier;
+        }
+        CornerButton(exchange.panel.transform, "exchangeCloseButton", "Close", exchange.ClosePanel);
+    }
+
+    // ------------------------------------------------------------------ J38 scratcher
+
+    /// <summary>
+    /// The scratch ticket: its three scratch inputs side by side, each a ticket image (with a blank material) under the
+    /// brush (a blank material), one blank texture per symbol (SYMBOL_COUNT), its back, and Close and Turn.
+    /// </summary>
+    public static void Scratcher(SceneContext ctx)
+    {
+        ScratcherUIManager scratcher = ctx.Get<ScratcherUIManager>();
+        Transform ui = scratcher.ui.transform;
+        for (int i = 1; i <= ScratcherHelper.SYMBOL_COUNT; i++) scratcher.symbolTextures.Add(new Texture2D(4, 4) { name = "symbol" + i });
+        var brush = new Material(Shader.Find("scratchBrush"));
+        for (int i = 0; i < scratcher.scratchInputs.Count; i++)
+        {
+            ScratchInput input = scratcher.scratchInputs[i];
+            Place(input.gameObject, ui, 560f + 280f * i, 360f, 240f, 240f);
+            input.slot = i + 1;
+            input.brushMaterialTemplate = brush;
+            RawImage ticket = input.GetComponentInChildren<RawImage>(true);
+            Place(ticket.gameObject, input.transform, 0f, 0f, 240f, 240f);
+            ticket.material = new Material(Shader.Find("scratchTicket"));
+            ticket.raycastTarget = true;
+        }
+        Panel(scratcher.back, ui, 560f, 360f, 800f, 240f);
+        CornerButton(ui, "scratcherCloseButton", "Close", scratcher.CloseUI);
+        CornerButton(ui, "scratcherTurnButton", "Turn", scratcher.OnTurnButtonClicked, 1);
+    }
+
+    // ------------------------------------------------------------------ J41 tutorial
+
+    /// <summary>Each tutorial hint and the control hint overlay shows its name, so the stage on screen can be seen.</summary>
+    public static void Tutorial(SceneContext ctx)
+    {
+        TutorialUIManager tutorial = ctx.Get<TutorialUIManager>();
+        StoreUIManager store = ctx.Get<StoreUIManager>();
+        foreach (FieldInfo f in typeof(TutorialUIManager).GetFields(BindingFlags.Public | BindingFlags.Instance).Where(f => f.FieldType == typeof(GameObject)))
+            Hint((GameObject)f.GetValue(tutorial), f.Name);
+        Hint(store.controlHintOverlay, nameof(StoreUIManager.controlHintOverlay));
+    }
+
+    static void Hint(GameObject hint, string name)
+    {
+        ((RectTransform)hint.transform).sizeDelta = new Vector2(360f, 36f);
+        Image bg = hint.AddComponent<Image>();
+        bg.color = new Color(0.85f, 0.8f, 0.55f, 0.9f);
+        bg.raycastTarget = false;
+        Ui.FillText(hint.transform, "Label", name, 18f).color = Color.black;
+    }
+
+    // ------------------------------------------------------------------ J43 legacy debug panel
+
+    /// <summary>
+    /// The legacy debug panel (StoreUIManager.debugPanel, shown by the debug panel's "Legacy Panel"), drawn above the
+    /// store (below the custom windows): DebugPanel on it, one button per public static action of DebugPanel, the groups
+    /// its own code fills from its button template (a row of columns along the bottom), and its event and price panels
+    /// (hidden: no control opens them).
+    /// </summary>
+    public static void LegacyDebugPanel(SceneContext ctx)
+    {
+        StoreUIManager store = ctx.Get<StoreUIManager>();
+        Transform panel = Panel(store.debugPanel, store.debugPanel.transform.parent, 10f, 10f, 1900f, 1060f);
+        Canvas above = store.debugPanel.AddComponent<Canvas>();
+        above.overrideSorting = true;
+        above.sortingOrder = 800;
+        store.debugPanel.AddComponent<GraphicRaycaster>();
+        DebugPanel debug = store.debugPanel.AddComponent<DebugPanel>();
+        debug.debugButtonPrefab = Ui.Button(ctx.prefabHolder, "debugButtonPrefab", 0f, 0f, 180f, 34f, "").gameObject;
+        RectTransform groups = Ui.Rect(panel, "groups", 10f, 580f, 1880f, 470f);
+        var row = groups.gameObject.AddComponent<HorizontalLayoutGroup>();
+        row.spacing = 16f;
+        row.childControlWidth = row.childControlHeight = row.childForceExpandWidth = row.childForceExpandHeight = false;
+        Transform Group(string name)
+        {
+            RectTransform rt = Ui.Rect(groups, name, 0f, 0f, 0f, 470f);
+            var grid = rt.gameObject.AddComponent<GridLayoutGroup>();
+            grid.cellSize = new Vector2(180f, 34f);
+            grid.spacing = new Vector2(4f, 4f);
+            grid.startAxis = GridLayoutGroup.Axis.Vertical;
+            grid.constraint = GridLayoutGroup.Constraint.FixedRowCount;
+            grid.constraintCount = 12;
+            rt.gameObject.AddComponent<ContentSizeFitter>().horizontalFit = ContentSizeFitter.FitMode.PreferredSize;
+            return rt;
+        }
+        debug.spawnGroup = Group("spawnGroup");
+        debug.kitGroup = Group("kitGroup");
+        debug.uiGroup = Group("uiGroup");
+        debug.cmdGroup = Group("cmdGroup");
+        debug.marketingGroup = Group("marketingGroup");
+        debug.debugEventPanel = Ui.Rect(panel, "debugEventPanel", 0f, 0f, 0f, 0f).gameObject;
+        debug.debugEventPanel.SetActive(false);
+        debug.debugPricePanel = Ui.Rect(panel, "debugPricePanel", 0f, 0f, 0f, 0f).gameObject;
+        debug.debugPricePanel.SetActive(false);
+
+        int n = 0;
+        foreach (MethodInfo m in typeof(DebugPanel).GetMethods(BindingFlags.Public | BindingFlags.Static | BindingFlags.DeclaredOnly))
+        {
+            if (m.IsSpecialName || m.ReturnType != typeof(void) || m.GetParameters().Length > 0 || m.Name == nameof(DebugPanel.AddProceduralDebugFunction)) continue;
+            var action = (Action)Delegate.CreateDelegate(typeof(Action), m);
+            Ui.Button(panel, m.Name, 10f + 265f * (n % 7), 10f + 48f * (n / 7), 255f, 42f, m.Name, action);
+            n++;
+        }
+    }
+
+    // ------------------------------------------------------------------ J37 papers
+
+    /// <summary>
+    /// The paper group (CloseAllPaperUI closes what is in it) holds the guide, contract and card papers, each a page
+    /// showing its name with a Close button wired to its own close handler; the security slip shows its item's title
+    /// and body (SecuritySlip).
+    /// </summary>
+    public static void Papers(SceneContext ctx)
+    {
+        PaperUIManager paper = ctx.Get<PaperUIManager>();
+        Transform group = Place(paper.paperUIGroup, paper.transform, 0f, 0f, 1920f, 1080f);
+        paper.paperUIGroup.SetActive(true);
+        foreach (var (page, name, close) in new (GameObject, string, Action)[] {
+                     (paper.contractPanel, nameof(paper.contractPanel), paper.CloseContract),
+                     (paper.deedPanel, nameof(paper.deedPanel), paper.CloseDeed),
+                     (paper.cigaretteGuidePanel, nameof(paper.cigaretteGuidePanel), paper.CloseCigaretteGuide),
+                     (paper.foodStampGuidePanel, nameof(paper.foodStampGuidePanel), paper.CloseStampGuide),
+                     (paper.injectorGuidePanel, nameof(paper.injectorGuidePanel), paper.CloseInjectorGuide),
+                     (paper.wantedPanel, nameof(paper.wantedPanel), paper.CloseWantedPaper),
+                     (paper.secCardPanel, nameof(paper.secCardPanel), paper.CloseSecCard),
+                     (paper.cigaretteColorPanel, nameof(paper.cigaretteColorPanel), paper.CloseCigaretteColor),
+                     (paper.codeBookPanel, nameof(paper.codeBookPanel), paper.CloseCodeBook),
+                     (paper.cardBrewer, nameof(paper.cardBrewer), paper.CloseBrewerCard),
+                     (paper.cardMining, nameof(paper.cardMining), paper.CloseMiningCard),
+                     (paper.cardChem, nameof(paper.cardChem), paper.CloseChemCard),
+                     (paper.cardPharma, nameof(paper.cardPharma), paper.ClosePharmaCard),
+                     (paper.cardRev, nameof(paper.cardRev), () => paper.CloseCard("card_rev")),
+                     (paper.secSlip, nameof(paper.secSlip), () => paper.CloseCard("sec_slip")),
+                     (paper.lotteryInfo, nameof(paper.lotteryInfo), paper.CloseLotteryInfo),
+                     (paper.augIdGuide, nameof(paper.augIdGuide), paper.CloseAugIdGuide) })
+        {
+            Transform rt = Panel(page, group, 560f, 80f, 800f, 900f);
+            Ui.Text(rt, "title", 30f, 20f, 740f, 50f, name, 30f);
+            CornerButton(rt, name + "CloseButton", "Close", close);
+        }
+        SecuritySlip slip = paper.secSlip.AddComponent<SecuritySlip>();
+        slip.title = Ui.Text(paper.secSlip.transform, "slipTitle", 30f, 90f, 740f, 50f, "", 26f);
+        slip.body = Ui.Text(paper.secSlip.transform, "slipBody", 30f, 150f, 740f, 650f, "");
+    }
+}

@@ -315,7 +315,9 @@ public static class Prefabs
 
     /// <summary>
     /// A tablet's hosts where TabletStyle puts them (the code lays its rows, footer lines and buttons out inside them):
-    /// the 644x818 panel (the negotiation tablet placed 550 px right), the 530 wide section at 48,138 (end of day at
+    /// the 644x818 panel (the negotiation tablet's right edge at TABLET_OPEN_EDGE, 598 px right of centre, so the bargain
+    /// panel that BargainUIManager docks 476 px further right tucks 46 px behind that edge and ends on screen),
+    /// the 530 wide section at 48,138 (end of day at
     /// 48,70) whose info row, separator and body LayoutSection places, the bottom separator 16 px under the body's end
     /// (432, end of day 500) and the footer 18 px under that (466, end of day 534), the buttons' host from the screen
     /// window's left edge (32: a single button at 153 lands at 185) at BUTTON_Y 706, the header controls right to left
@@ -324,7 +326,7 @@ public static class Prefabs
     static void TabletLayout(RectTransform rt, TabletFrame frame, bool endOfDay)
     {
         rt.sizeDelta = new Vector2(644f, 818f);
-        if (!endOfDay) rt.anchoredPosition = new Vector2(550f, 0f);
+        if (!endOfDay) rt.anchoredPosition = new Vector2(TabletStyle.TABLET_OPEN_EDGE - TabletStyle.PANEL_W / 2f, 0f);
         RectTransform panel = Ui.Fill(rt, "panel");
         RectTransform section = Ui.Rect(panel, "section", 48f, endOfDay ? 70f : 138f, 530f, endOfDay ? 620f : 552f);
         float bodyBottom = endOfDay ? 500f : 432f;

@@ -39,7 +39,11 @@ public class StoreDayTests
         Assert.Equal("food_scav_story", Current(ps));
         for (int i = 0; i < 4 && !Counter().Any(x => !GeneralHelper.IsItemOwned(x)); i++) GameRun.Run("key Space\nwait 30");
         var food = Counter().Where(x => !GeneralHelper.IsItemOwned(x)).ToList();
-        foreach (GameItem item in food) GraphUtils.TryAcceptAll(EmporiumEntry.Instance.backInvinvElement, item);
+        // Each dragged straight down onto the back counter, the rightmost first: the tablet opens when the first lands
+        // there and covers the counters' right end.
+        foreach (string from in food.Select(GameRun.At).OrderByDescending(p => int.Parse(p.Split(',')[0])))
+            GameRun.Run($"drag {from} to {from.Split(',')[0]},524");
+        Assert.All(food, x => Assert.Contains(x, EmporiumEntry.Instance.backInvinvElement.childItems));
         int cash = ps.playerCash, price = food.Sum(x => (int)x.GetNegociatedValue());
         // One row an item, one under another: a click on the top row expands that row, a second click folds it again.
         GameRun.Run("wait 5");

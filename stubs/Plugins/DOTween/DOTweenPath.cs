@@ -27,10 +27,8 @@ namespace DG.Tweening
 
         public void DOPlay() { tween?.Play(); }
         public void DOPlayBackwards() { tween?.PlayBackwards(); }
-        public void DOPlayForward() { tween?.PlayForward(); }
         public void DORestart() { tween?.Restart(); }
         public void DORewind() { tween?.Rewind(); }
         public void DOComplete() { tween?.Complete(); }
-        public void DOPause() { tween?.Pause(); }
     }
 }

@@ -21,7 +21,6 @@ namespace DG.Tweening
         public bool IsActive() { return path != null; }
         public bool IsPlaying() { return playing; }
         public bool IsBackwards() { return backwards; }
-        public bool IsComplete() { return complete; }
         public float ElapsedPercentage(bool includeLoops = true)
         {
             float d = Duration();
@@ -37,7 +36,6 @@ namespace DG.Tweening
         }
 
         public void PlayBackwards() { backwards = true; complete = false; Play(); }
-        public void PlayForward() { backwards = false; Play(); }
         public void Pause() { playing = false; }
 
         public void Restart()

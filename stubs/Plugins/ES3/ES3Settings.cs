@@ -5,11 +5,10 @@ using UnityEngine;
 public class ES3Settings
 {
     public string path = "SaveFile.es3";
-    public ES3.Location location = ES3.Location.File;
 
     public ES3Settings() { }
     public ES3Settings(string path) { this.path = path; }
-    public ES3Settings(string path, ES3.Location location) { this.path = path; this.location = location; }
+    public ES3Settings(string path, ES3.Location location) { this.path = path; }
 
     public string FullPath { get { return Path.IsPathRooted(path) ? path : Path.Combine(Application.persistentDataPath, path); } }
 }

@@ -1,4 +1,4 @@
-// Stands in for QFSW Quantum Console: the console component's active/focused state (no command parsing is used).
+// Stands in for QFSW Quantum Console: the console component's focused state (no command parsing is used).
 using UnityEngine;
 
 namespace QFSW.QC
@@ -7,7 +7,6 @@ namespace QFSW.QC
     {
         public static QuantumConsole Instance { get; private set; }
 
-        public bool IsActive { get; private set; }
         /// <summary>True while the console is open and its input field has the keyboard.</summary>
         public bool IsFocused { get; private set; }
 
@@ -16,14 +15,7 @@ namespace QFSW.QC
 
         public void Activate(bool shouldFocus = true)
         {
-            IsActive = true;
             IsFocused = shouldFocus;
-        }
-
-        public void Deactivate()
-        {
-            IsActive = false;
-            IsFocused = false;
         }
     }
 }

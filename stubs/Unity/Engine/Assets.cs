@@ -1,5 +1,5 @@
 // Stand-in for Unity's asset types: Sprite, Texture/Texture2D (a real RGBA pixel buffer, PNG read/write), RenderTexture,
-// Material, Shader, MaterialPropertyBlock, TextAsset, Font, AssetBundle, Resources (missing art gives a blank
+// Material, Shader, MaterialPropertyBlock, TextAsset, AssetBundle, Resources (missing art gives a blank
 // placeholder), and the no-op drawing APIs (Graphics, GL, ScreenCapture).
 using System;
 using System.Collections.Generic;
@@ -13,13 +13,8 @@ namespace UnityEngine
     public enum FilterMode { Point = 0, Bilinear = 1, Trilinear = 2 }
     public enum TextureWrapMode { Repeat = 0, Clamp = 1, Mirror = 2, MirrorOnce = 3 }
     public enum SpriteMeshType { FullRect = 0, Tight = 1 }
-    public enum SpritePackingMode { Tight, Rectangle }
     public enum RenderTextureFormat { ARGB32 = 0, Depth = 1, ARGBHalf = 2, Shadowmap = 3, RGB565 = 4, ARGB4444 = 5, ARGB1555 = 6, Default = 7, ARGBFloat = 11, RGFloat = 12, RGHalf = 13, RFloat = 14, RHalf = 15, R8 = 16, BGRA32 = 20 }
-    public enum RenderTextureReadWrite { Default, Linear, sRGB }
-    public enum FontStyle { Normal, Bold, Italic, BoldAndItalic }
     public enum TextAnchor { UpperLeft, UpperCenter, UpperRight, MiddleLeft, MiddleCenter, MiddleRight, LowerLeft, LowerCenter, LowerRight }
-    public enum HorizontalWrapMode { Wrap, Overflow }
-    public enum VerticalWrapMode { Truncate, Overflow }
 
     public class Texture : Object
     {
@@ -27,32 +22,21 @@ namespace UnityEngine
         public virtual int height { get; set; }
         public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
         public TextureWrapMode wrapMode { get; set; } = TextureWrapMode.Repeat;
-        public int anisoLevel { get; set; } = 1;
-        public float mipMapBias { get; set; }
-        public virtual bool isReadable => true;
-        public Vector2 texelSize => new Vector2(width == 0 ? 0 : 1f / width, height == 0 ? 0 : 1f / height);
     }
 
     public class Texture2D : Texture
     {
         Color32[] pixels;
-        public TextureFormat format { get; private set; }
-        public int mipmapCount => 1;
-        public bool alphaIsTransparency { get; set; }
-        public static Texture2D whiteTexture => Filled(4, 4, new Color32(255, 255, 255, 255));
-        public static Texture2D blackTexture => Filled(4, 4, new Color32(0, 0, 0, 255));
-        public static Texture2D grayTexture => Filled(4, 4, new Color32(128, 128, 128, 255));
 
         public Texture2D(int width, int height) : this(width, height, TextureFormat.RGBA32, true) { }
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain) : this(width, height, textureFormat, mipChain, false) { }
         public Texture2D(int width, int height, TextureFormat textureFormat, bool mipChain, bool linear)
         {
-            base.width = Math.Max(0, width); base.height = Math.Max(0, height); format = textureFormat;
+            base.width = Math.Max(0, width); base.height = Math.Max(0, height);
             pixels = new Color32[base.width * base.height];
             // Unity fills a new texture with opaque-ish white-grey; a cleared buffer is what the game needs.
             for (int i = 0; i < pixels.Length; i++) pixels[i] = new Color32(205, 205, 205, 205);
         }
-        public Texture2D(int width, int height, TextureFormat textureFormat, int mipCount, bool linear) : this(width, height, textureFormat, mipCount > 1, linear) { }
 
         static Texture2D Filled(int w, int h, Color32 c) { var t = new Texture2D(w, h); for (int i = 0; i < t.pixels.Length; i++) t.pixels[i] = c; return t; }
         internal static Texture2D Placeholder(string name) { var t = Filled(4, 4, new Color32(0, 0, 0, 0)); t.name = name; return t; }
@@ -70,9 +54,6 @@ namespace UnityEngine
         public Color GetPixel(int x, int y, int mipLevel) => GetPixel(x, y);
         public Color GetPixelBilinear(float u, float v) => GetPixel((int)Math.Floor(u * width), (int)Math.Floor(v * height));
         public void SetPixel(int x, int y, Color color) { if (x >= 0 && y >= 0 && x < width && y < height) pixels[y * width + x] = color; }
-        public void SetPixel(int x, int y, Color color, int mipLevel) => SetPixel(x, y, color);
-        public Color[] GetPixels() => pixels.Select(p => (Color)p).ToArray();
-        public Color[] GetPixels(int miplevel) => GetPixels();
         public Color[] GetPixels(int x, int y, int blockWidth, int blockHeight)
         {
             var r = new Color[blockWidth * blockHeight];
@@ -80,29 +61,21 @@ namespace UnityEngine
             return r;
         }
         public Color32[] GetPixels32() => (Color32[])pixels.Clone();
-        public Color32[] GetPixels32(int miplevel) => GetPixels32();
         public void SetPixels(Color[] colors) => SetPixels(0, 0, width, height, colors);
-        public void SetPixels(Color[] colors, int miplevel) => SetPixels(colors);
         public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors)
         {
             if (colors == null || colors.Length < blockWidth * blockHeight) throw new ArgumentException("Array size must be at least width*height");
             for (int j = 0; j < blockHeight; j++) for (int i = 0; i < blockWidth; i++) SetPixel(x + i, y + j, colors[j * blockWidth + i]);
         }
-        public void SetPixels(int x, int y, int blockWidth, int blockHeight, Color[] colors, int miplevel) => SetPixels(x, y, blockWidth, blockHeight, colors);
         public void SetPixels32(Color32[] colors) => SetPixels32(0, 0, width, height, colors);
-        public void SetPixels32(Color32[] colors, int miplevel) => SetPixels32(colors);
         public void SetPixels32(int x, int y, int blockWidth, int blockHeight, Color32[] colors)
         {
             if (colors == null || colors.Length < blockWidth * blockHeight) throw new ArgumentException("Array size must be at least width*height");
             for (int j = 0; j < blockHeight; j++) for (int i = 0; i < blockWidth; i++) SetPixel(x + i, y + j, colors[j * blockWidth + i]);
         }
         public void Apply() { }
-        public void Apply(bool updateMipmaps) { }
         public void Apply(bool updateMipmaps, bool makeNoLongerReadable) { }
         public bool Reinitialize(int w, int h) { base.width = w; base.height = h; pixels = new Color32[w * h]; return true; }
-        public bool Reinitialize(int w, int h, TextureFormat f, bool mip) { format = f; return Reinitialize(w, h); }
-        public bool Resize(int w, int h) => Reinitialize(w, h);
-        public bool Resize(int w, int h, TextureFormat f, bool mip) => Reinitialize(w, h, f, mip);
         /// <summary>Copies pixels from the active RenderTexture (blank here: nothing is rendered).</summary>
         public void ReadPixels(Rect source, int destX, int destY) => ReadPixels(source, destX, destY, true);
         public void ReadPixels(Rect source, int destX, int destY, bool recalculateMipMaps)
@@ -112,8 +85,6 @@ namespace UnityEngine
                 for (int i = 0; i < (int)source.width; i++)
                     SetPixel(destX + i, destY + j, rt != null ? rt.Pixel((int)source.x + i, (int)source.y + j) : new Color(0, 0, 0, 1));
         }
-        public byte[] GetRawTextureData() { var b = new byte[pixels.Length * 4]; for (int i = 0; i < pixels.Length; i++) { b[i * 4] = pixels[i].r; b[i * 4 + 1] = pixels[i].g; b[i * 4 + 2] = pixels[i].b; b[i * 4 + 3] = pixels[i].a; } return b; }
-        public void LoadRawTextureData(byte[] data) { for (int i = 0; i < pixels.Length && i * 4 + 3 < data.Length; i++) pixels[i] = new Color32(data[i * 4], data[i * 4 + 1], data[i * 4 + 2], data[i * 4 + 3]); }
 
         public byte[] EncodeToPNG() => Png.Encode(width, height, pixels);
         /// <summary>Reads a PNG (8-bit grey/RGB/RGBA, not interlaced) into this texture, resizing it.</summary>
@@ -125,7 +96,7 @@ namespace UnityEngine
                 Reinitialize(8, 8); for (int i = 0; i < pixels.Length; i++) pixels[i] = new Color32(255, 0, 255, 255);
                 return false;
             }
-            base.width = w; base.height = h; pixels = px; format = TextureFormat.RGBA32;
+            base.width = w; base.height = h; pixels = px;
             return true;
         }
     }
@@ -133,27 +104,15 @@ namespace UnityEngine
     public class RenderTexture : Texture
     {
         public static RenderTexture active { get; set; }
-        public RenderTextureFormat format { get; set; }
-        public int depth { get; set; }
-        public bool enableRandomWrite { get; set; }
-        public int antiAliasing { get; set; } = 1;
         internal Color32[] buffer;
-        public RenderTexture(int width, int height, int depth) : this(width, height, depth, RenderTextureFormat.Default) { }
         public RenderTexture(int width, int height, int depth, RenderTextureFormat format)
         {
-            this.width = width; this.height = height; this.depth = depth; this.format = format;
+            this.width = width; this.height = height;
             buffer = new Color32[Math.Max(0, width * height)];
         }
-        public RenderTexture(int width, int height, int depth, RenderTextureFormat format, RenderTextureReadWrite readWrite) : this(width, height, depth, format) { }
         internal Color Pixel(int x, int y) => x >= 0 && y >= 0 && x < width && y < height ? (Color)buffer[y * width + x] : new Color(0, 0, 0, 0);
         public bool Create() => true;
-        public void Release() { }
-        public bool IsCreated() => true;
-        public void DiscardContents() { }
-        public static RenderTexture GetTemporary(int width, int height) => new RenderTexture(width, height, 0);
-        public static RenderTexture GetTemporary(int width, int height, int depthBuffer) => new RenderTexture(width, height, depthBuffer);
         public static RenderTexture GetTemporary(int width, int height, int depthBuffer, RenderTextureFormat format) => new RenderTexture(width, height, depthBuffer, format);
-        public static RenderTexture GetTemporary(int width, int height, int depthBuffer, RenderTextureFormat format, RenderTextureReadWrite readWrite) => new RenderTexture(width, height, depthBuffer, format);
         public static void ReleaseTemporary(RenderTexture temp) { }
     }
 
@@ -162,20 +121,11 @@ namespace UnityEngine
         public Texture2D texture { get; private set; }
         public Rect rect { get; private set; }
         public Rect textureRect => rect;
-        public Vector2 textureRectOffset => Vector2.zero;
-        public Vector2 pivot { get; private set; }
         public float pixelsPerUnit { get; private set; } = 100;
         public Vector4 border { get; private set; }
-        public Bounds bounds => new Bounds(new Vector3((rect.width / 2 - pivot.x) / pixelsPerUnit, (rect.height / 2 - pivot.y) / pixelsPerUnit), new Vector3(rect.width / pixelsPerUnit, rect.height / pixelsPerUnit));
-        public bool packed => false;
-        public Texture2D associatedAlphaSplitTexture => null;
-        public Vector2[] vertices => new[] { Vector2.zero, new Vector2(rect.width, 0), new Vector2(0, rect.height), new Vector2(rect.width, rect.height) };
-        public Vector2[] uv => new[] { Vector2.zero, Vector2.right, Vector2.up, Vector2.one };
-        public ushort[] triangles => new ushort[] { 0, 2, 1, 1, 2, 3 };
 
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => Create(texture, rect, pivot, 100f, 0, SpriteMeshType.Tight, Vector4.zero);
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit) => Create(texture, rect, pivot, pixelsPerUnit, 0, SpriteMeshType.Tight, Vector4.zero);
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit, uint extrude) => Create(texture, rect, pivot, pixelsPerUnit, extrude, SpriteMeshType.Tight, Vector4.zero);
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit, uint extrude, SpriteMeshType meshType) => Create(texture, rect, pivot, pixelsPerUnit, extrude, meshType, Vector4.zero);
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit, uint extrude, SpriteMeshType meshType, Vector4 border) => Create(texture, rect, pivot, pixelsPerUnit, extrude, meshType, border, false);
         public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot, float pixelsPerUnit, uint extrude, SpriteMeshType meshType, Vector4 border, bool generateFallbackPhysicsShape)
@@ -186,8 +136,7 @@ namespace UnityEngine
                 Debug.LogError("Could not create sprite (" + rect.x + ", " + rect.y + ", " + rect.width + ", " + rect.height + ") from a " + texture.width + "x" + texture.height + " texture.");
                 return null;
             }
-            // pivot is given normalized; Sprite.pivot reports it in pixels.
-            return new Sprite { texture = texture, rect = rect, pivot = new Vector2(pivot.x * rect.width, pivot.y * rect.height), pixelsPerUnit = pixelsPerUnit, border = border, name = "" };
+            return new Sprite { texture = texture, rect = rect, pixelsPerUnit = pixelsPerUnit, border = border, name = "" };
         }
         internal static Sprite Placeholder(string name)
         {
@@ -201,9 +150,6 @@ namespace UnityEngine
     {
         static readonly Dictionary<string, int> ids = new Dictionary<string, int>();
         public static int PropertyToID(string name) { lock (ids) { if (!ids.TryGetValue(name, out int id)) ids[name] = id = ids.Count + 1; return id; } }
-        public static Shader Find(string name) => new Shader { name = name };
-        public int maximumLOD { get; set; }
-        public bool isSupported => true;
     }
 
     /// <summary>Keeps the values set on it; nothing is drawn.</summary>
@@ -211,59 +157,20 @@ namespace UnityEngine
     {
         readonly Dictionary<int, object> props = new Dictionary<int, object>();
         public Shader shader { get; set; }
-        public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
-        public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
-        public int renderQueue { get; set; } = 2000;
-        public string[] shaderKeywords { get; set; } = new string[0];
-        public Material(Shader shader) { this.shader = shader; name = shader?.name ?? ""; }
         public Material(Material source) { shader = source.shader; name = source.name; foreach (var kv in source.props) props[kv.Key] = kv.Value; }
-        T Get<T>(int id, T def) => props.TryGetValue(id, out object v) && v is T t ? t : def;
-        public bool HasProperty(string name) => props.ContainsKey(Shader.PropertyToID(name));
-        public bool HasProperty(int id) => props.ContainsKey(id);
         public void SetFloat(string name, float v) => props[Shader.PropertyToID(name)] = v;
-        public void SetFloat(int id, float v) => props[id] = v;
-        public float GetFloat(string name) => Get(Shader.PropertyToID(name), 0f);
-        public float GetFloat(int id) => Get(id, 0f);
-        public void SetInt(string name, int v) => props[Shader.PropertyToID(name)] = v;
-        public void SetInt(int id, int v) => props[id] = v;
-        public int GetInt(string name) => Get(Shader.PropertyToID(name), 0);
-        public void SetColor(string name, Color v) => props[Shader.PropertyToID(name)] = v;
-        public void SetColor(int id, Color v) => props[id] = v;
-        public Color GetColor(string name) => Get(Shader.PropertyToID(name), Color.white);
-        public Color GetColor(int id) => Get(id, Color.white);
         public void SetVector(string name, Vector4 v) => props[Shader.PropertyToID(name)] = v;
-        public void SetVector(int id, Vector4 v) => props[id] = v;
-        public Vector4 GetVector(string name) => Get(Shader.PropertyToID(name), Vector4.zero);
-        public Vector4 GetVector(int id) => Get(id, Vector4.zero);
         public void SetTexture(string name, Texture v) => props[Shader.PropertyToID(name)] = v;
-        public void SetTexture(int id, Texture v) => props[id] = v;
-        public Texture GetTexture(string name) => Get<Texture>(Shader.PropertyToID(name), null);
-        public Texture GetTexture(int id) => Get<Texture>(id, null);
-        public void EnableKeyword(string k) { if (!shaderKeywords.Contains(k)) shaderKeywords = shaderKeywords.Append(k).ToArray(); }
-        public void DisableKeyword(string k) => shaderKeywords = shaderKeywords.Where(x => x != k).ToArray();
-        public bool IsKeywordEnabled(string k) => shaderKeywords.Contains(k);
         public bool SetPass(int pass) => true;
-        public void CopyPropertiesFromMaterial(Material m) { foreach (var kv in m.props) props[kv.Key] = kv.Value; }
     }
 
     public sealed class MaterialPropertyBlock
     {
         readonly Dictionary<int, object> props = new Dictionary<int, object>();
-        public bool isEmpty => props.Count == 0;
         public void Clear() => props.Clear();
         public void SetColor(string name, Color v) => props[Shader.PropertyToID(name)] = v;
         public void SetColor(int id, Color v) => props[id] = v;
-        public void SetFloat(string name, float v) => props[Shader.PropertyToID(name)] = v;
         public void SetFloat(int id, float v) => props[id] = v;
-        public void SetVector(string name, Vector4 v) => props[Shader.PropertyToID(name)] = v;
-        public void SetVector(int id, Vector4 v) => props[id] = v;
-        public void SetTexture(string name, Texture v) => props[Shader.PropertyToID(name)] = v;
-        public void SetTexture(int id, Texture v) => props[id] = v;
-        public Color GetColor(string name) => GetColor(Shader.PropertyToID(name));
-        public Color GetColor(int id) => props.TryGetValue(id, out object v) && v is Color c ? c : new Color(0, 0, 0, 0);
-        public float GetFloat(string name) => GetFloat(Shader.PropertyToID(name));
-        public float GetFloat(int id) => props.TryGetValue(id, out object v) && v is float f ? f : 0f;
-        public Vector4 GetVector(int id) => props.TryGetValue(id, out object v) && v is Vector4 f ? f : Vector4.zero;
         internal void CopyTo(MaterialPropertyBlock other) { other.props.Clear(); foreach (var kv in props) other.props[kv.Key] = kv.Value; }
     }
 
@@ -274,23 +181,7 @@ namespace UnityEngine
         public TextAsset(string text) { data = System.Text.Encoding.UTF8.GetBytes(text ?? ""); }
         internal TextAsset(byte[] bytes) { data = bytes; }
         public string text => System.Text.Encoding.UTF8.GetString(data);
-        public byte[] bytes => data;
-        public long dataSize => data.Length;
         public override string ToString() => text;
-    }
-
-    public class Font : Object
-    {
-        public Font() { }
-        public Font(string name) { this.name = name; }
-        public Material material { get; set; }
-        public int fontSize => 16;
-        public bool dynamic => true;
-        public int lineHeight => 16;
-        public string[] fontNames { get; set; } = new string[0];
-        public static Font CreateDynamicFontFromOSFont(string fontname, int size) => new Font(fontname);
-        public static string[] GetOSInstalledFontNames() => new string[0];
-        public bool HasCharacter(char c) => true;
     }
 
     public class AssetBundle : Object
@@ -301,18 +192,6 @@ namespace UnityEngine
             Debug.LogError("Unable to open archive file: " + path);
             return null;
         }
-        public static AssetBundle LoadFromMemory(byte[] binary) { Debug.LogError("Unable to load asset bundle from memory"); return null; }
-        public T LoadAsset<T>(string name) where T : Object => null;
-        public Object LoadAsset(string name) => null;
-        public T[] LoadAllAssets<T>() where T : Object => new T[0];
-        public string[] GetAllAssetNames() => new string[0];
-        public void Unload(bool unloadAllLoadedObjects) { }
-        public static void UnloadAllAssetBundles(bool unloadAllObjects) { }
-    }
-
-    public class ResourceRequest : AsyncOperation
-    {
-        public Object asset { get; internal set; }
     }
 
     /// <summary>Assets by path: files under EngineHost.ResourcesPath if present (png, txt/json/bytes); otherwise a
@@ -360,7 +239,6 @@ namespace UnityEngine
         }
 
         public static T Load<T>(string path) where T : Object => (T)Load(path, typeof(T));
-        public static Object Load(string path) => Load(path, typeof(Object));
         public static Object Load(string path, Type systemTypeInstance)
         {
             if (cache.TryGetValue((path, systemTypeInstance), out Object o) && o != null) return o;
@@ -370,7 +248,6 @@ namespace UnityEngine
             return o;
         }
         public static T[] LoadAll<T>(string path) where T : Object => LoadAll(path, typeof(T)).Cast<T>().ToArray();
-        public static Object[] LoadAll(string path) => LoadAll(path, typeof(Object));
         public static Object[] LoadAll(string path, Type systemTypeInstance)
         {
             var found = Files(path, true).Select(f => FromFile(f, systemTypeInstance)).Where(x => x != null).ToArray();
@@ -379,27 +256,19 @@ namespace UnityEngine
             return p == null ? (Object[])Array.CreateInstance(systemTypeInstance, 0) : MakeArray(systemTypeInstance, p);
         }
         static Object[] MakeArray(Type t, Object p) { var a = (Object[])Array.CreateInstance(t, 1); a[0] = p; return a; }
-        public static ResourceRequest LoadAsync<T>(string path) where T : Object => LoadAsync(path, typeof(T));
-        public static ResourceRequest LoadAsync(string path, Type type) { var r = new ResourceRequest { asset = Load(path, type) }; r.Complete(); return r; }
         public static T[] FindObjectsOfTypeAll<T>() where T : Object => Runtime.FindObjects(typeof(T), true).Cast<T>().ToArray();
-        public static Object[] FindObjectsOfTypeAll(Type type) => Runtime.FindObjects(type, true).ToArray();
-        public static void UnloadAsset(Object assetToUnload) { }
-        public static AsyncOperation UnloadUnusedAssets() { var op = new AsyncOperation(); op.Complete(); return op; }
         internal static void Reset() => cache.Clear();
     }
 
     public static class Graphics
     {
         public static void Blit(Texture source, RenderTexture dest) { if (source is Texture2D t && dest != null) for (int y = 0; y < dest.height; y++) for (int x = 0; x < dest.width; x++) dest.buffer[y * dest.width + x] = t.GetPixelBilinear((x + .5f) / dest.width, (y + .5f) / dest.height); }
-        public static void Blit(Texture source, RenderTexture dest, Material mat) => Blit(source, dest);
-        public static void Blit(Texture source, RenderTexture dest, Material mat, int pass) => Blit(source, dest);
-        public static void CopyTexture(Texture src, Texture dst) { if (src is Texture2D s && dst is Texture2D d) d.SetPixels32(s.GetPixels32()); }
     }
 
     /// <summary>Immediate-mode drawing: GL.Clear fills the active RenderTexture; primitives are not rasterized.</summary>
     public static class GL
     {
-        public const int TRIANGLES = 4, TRIANGLE_STRIP = 5, QUADS = 7, LINES = 1, LINE_STRIP = 2;
+        public const int TRIANGLES = 4;
         public static void Clear(bool clearDepth, bool clearColor, Color backgroundColor) => Clear(clearDepth, clearColor, backgroundColor, 1f);
         public static void Clear(bool clearDepth, bool clearColor, Color backgroundColor, float depth)
         {
@@ -409,22 +278,15 @@ namespace UnityEngine
         public static void Begin(int mode) { }
         public static void End() { }
         public static void Vertex3(float x, float y, float z) { }
-        public static void Vertex(Vector3 v) { }
-        public static void Color(Color c) { }
-        public static void TexCoord2(float x, float y) { }
         public static void PushMatrix() { }
         public static void PopMatrix() { }
         public static void LoadOrtho() { }
-        public static void LoadIdentity() { }
-        public static void Flush() { }
     }
 
     public static class ScreenCapture
     {
         /// <summary>Nothing is rendered headless: the capture is a blank screen-sized texture.</summary>
         public static Texture2D CaptureScreenshotAsTexture() { var t = new Texture2D(Screen.width, Screen.height, TextureFormat.RGBA32, false); t.SetPixels32(new Color32[Screen.width * Screen.height]); return t; }
-        public static Texture2D CaptureScreenshotAsTexture(int superSize) => CaptureScreenshotAsTexture();
-        public static void CaptureScreenshot(string filename) => File.WriteAllBytes(Path.IsPathRooted(filename) ? filename : Path.Combine(EngineHost.DataPath, filename), CaptureScreenshotAsTexture().EncodeToPNG());
     }
 
     /// <summary>Plain PNG reading and writing (RGBA 8-bit, zlib through System.IO.Compression).</summary>

@@ -11,14 +11,12 @@ namespace UnityEngine
     public sealed class Coroutine : YieldInstruction
     {
         internal MonoBehaviour owner;
-        internal IEnumerator routine;
         internal readonly Stack<IEnumerator> stack = new Stack<IEnumerator>();
         internal object waitFor;
         internal int resumeFrame;
         internal double resumeTime;
         internal bool atEndOfFrame;
         internal bool done;
-        internal string methodName;
         internal Coroutine() { }
     }
 
@@ -29,7 +27,6 @@ namespace UnityEngine
     }
 
     public sealed class WaitForEndOfFrame : YieldInstruction { }
-    public sealed class WaitForFixedUpdate : YieldInstruction { }
 
     public abstract class CustomYieldInstruction : IEnumerator
     {
@@ -75,24 +72,13 @@ namespace UnityEngine
     public class AsyncOperation : YieldInstruction
     {
         internal bool done;
-        Action<AsyncOperation> completedHandlers;
         public bool isDone => done;
-        public float progress => done ? 1f : progressValue;
-        internal float progressValue;
-        public int priority { get; set; }
         public bool allowSceneActivation { get; set; } = true;
-        public event Action<AsyncOperation> completed
-        {
-            add { if (done) value?.Invoke(this); else completedHandlers += value; }
-            remove { completedHandlers -= value; }
-        }
-        /// <summary>Marks the operation finished and raises completed (engine side).</summary>
+        /// <summary>Marks the operation finished (engine side).</summary>
         internal void Complete()
         {
             if (done) return;
             done = true;
-            Action<AsyncOperation> h = completedHandlers; completedHandlers = null;
-            h?.Invoke(this);
         }
     }
 }

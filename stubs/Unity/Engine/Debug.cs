@@ -14,15 +14,7 @@ namespace UnityEngine
 
     public interface ILogger : ILogHandler
     {
-        ILogHandler logHandler { get; set; }
-        bool logEnabled { get; set; }
-        LogType filterLogType { get; set; }
-        bool IsLogTypeAllowed(LogType logType);
         void Log(LogType logType, object message);
-        void Log(object message);
-        void Log(string tag, object message);
-        void LogWarning(string tag, object message);
-        void LogError(string tag, object message);
         void LogException(Exception exception);
         void LogFormat(LogType logType, string format, params object[] args);
     }
@@ -35,10 +27,6 @@ namespace UnityEngine
         public LogType filterLogType { get; set; }
         public bool IsLogTypeAllowed(LogType t) => logEnabled && (t == LogType.Exception || filterLogType == LogType.Exception || t <= filterLogType);
         public void Log(LogType t, object message) { if (IsLogTypeAllowed(t)) logHandler.LogFormat(t, null, "{0}", Debug.Str(message)); }
-        public void Log(object message) => Log(LogType.Log, message);
-        public void Log(string tag, object message) => Log(LogType.Log, tag + ": " + Debug.Str(message));
-        public void LogWarning(string tag, object message) => Log(LogType.Warning, tag + ": " + Debug.Str(message));
-        public void LogError(string tag, object message) => Log(LogType.Error, tag + ": " + Debug.Str(message));
         public void LogException(Exception e) { if (logEnabled) logHandler.LogException(e, null); }
         public void LogException(Exception e, Object context) { if (logEnabled) logHandler.LogException(e, context); }
         public void LogFormat(LogType t, string format, params object[] args) { if (IsLogTypeAllowed(t)) logHandler.LogFormat(t, null, format, args); }
@@ -61,7 +49,6 @@ namespace UnityEngine
         static readonly ILogger logger = new Logger(new ConsoleLogHandler());
         public static ILogger unityLogger => logger;
         public static bool isDebugBuild => true;
-        public static bool developerConsoleVisible { get; set; }
         internal static string Str(object o) => o == null ? "Null" : o.ToString();
 
         [HideInCallstack] public static void Log(object message) => logger.Log(LogType.Log, message);
@@ -82,12 +69,9 @@ namespace UnityEngine
         [Conditional("UNITY_ASSERTIONS")] public static void Assert(bool condition) { if (!condition) logger.Log(LogType.Assert, "Assertion failed"); }
         [Conditional("UNITY_ASSERTIONS")] public static void Assert(bool condition, object message) { if (!condition) logger.Log(LogType.Assert, message); }
         public static void DrawLine(Vector3 start, Vector3 end) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color) { }
         public static void DrawLine(Vector3 start, Vector3 end, Color color, float duration, bool depthTest = true) { }
         public static void DrawRay(Vector3 start, Vector3 dir) { }
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color) { }
         public static void DrawRay(Vector3 start, Vector3 dir, Color color, float duration, bool depthTest = true) { }
         public static void Break() { EngineHost.Write(LogType.Warning, "Debug.Break()", ""); }
-        public static void ClearDeveloperConsole() { }
     }
 }

@@ -20,13 +20,12 @@ namespace UnityEngine
         public static string DataPath
         {
             get { if (dataPath == null) { dataPath = Path.Combine(Path.GetTempPath(), "unity-standin-data"); Directory.CreateDirectory(dataPath); } return dataPath; }
-            set { dataPath = value; if (value != null) Directory.CreateDirectory(value); PlayerPrefs.Reset(); }
+            set { dataPath = value; if (value != null) Directory.CreateDirectory(value); }
         }
         /// <summary>Optional folder of Resources files (png, txt/json); null means every asset is missing.</summary>
         public static string ResourcesPath { get; set; }
         public static string Version { get; set; } = "1.0";
         public static string ProductName { get; set; } = "Game";
-        public static string CompanyName { get; set; } = "DefaultCompany";
         /// <summary>Everything logged through Debug (and exceptions the engine caught from game code).</summary>
         public static readonly List<LogEntry> Log = new List<LogEntry>();
         /// <summary>Whether log lines are printed to Console.Out (they are always recorded in Log).</summary>
@@ -41,7 +40,6 @@ namespace UnityEngine
             scenes.RemoveAll(s => s.name == name || s.index == buildIndex);
             scenes.Add((name, buildIndex, build));
         }
-        internal static int SceneCount => scenes.Count;
         internal static bool TryGetScene(string name, int index, out string n, out int i, out Action build)
         {
             foreach (var s in scenes)
@@ -68,7 +66,7 @@ namespace UnityEngine
             SceneManager.Load(name, -1, LoadSceneMode.Single);
         }
 
-        /// <summary>One frame: input edges, Start, Update, Invoke and coroutines, LateUpdate, end-of-frame yields,
+        /// <summary>One frame: input edges, Start, Update, coroutines, LateUpdate, end-of-frame yields,
         /// deferred destroys, pending scene loads; then one-frame input is cleared.</summary>
         public static void Frame() => Runtime.Frame();
         public static void Frames(int count) { for (int i = 0; i < count; i++) Runtime.Frame(); }
@@ -79,11 +77,8 @@ namespace UnityEngine
         public static Vector2 MousePosition { get => Input.mouse; set => Input.mouse = value; }
         public static Vector2 Scroll { get => Input.scroll; set => Input.scroll = value; }
         public static void TypeText(string text) => Input.typed += text;
-        public static void SetScreenSize(int width, int height) { Screen.w = width; Screen.h = height; }
-        public static void SetFocus(bool focused) => Application.SetFocus(focused);
-        public static void SetSystemLanguage(SystemLanguage language) => Application.systemLanguage = language;
 
-        /// <summary>Clears all engine state (objects, scenes and their builders, time, input, logs, preferences cache).</summary>
+        /// <summary>Clears all engine state (objects, scenes and their builders, time, input, logs).</summary>
         public static void Reset()
         {
             Runtime.Reset();
@@ -93,7 +88,6 @@ namespace UnityEngine
             Input.Reset();
             Screen.Reset();
             Application.Reset();
-            PlayerPrefs.Reset();
             Resources.Reset();
             Canvas.ResetEvents();
             AudioListener.Reset();

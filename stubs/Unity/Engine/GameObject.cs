@@ -35,11 +35,9 @@ namespace UnityEngine
         public int layer { get; set; }
         public string tag { get => tagValue; set => tagValue = value ?? "Untagged"; }
         public bool CompareTag(string t) => tagValue == t;
-        public bool isStatic { get; set; }
         public Scene scene => sceneRef;
         public bool activeSelf => activeSelfFlag;
         public bool activeInHierarchy => !destroyed && activeSelfFlag && (tr.parentTr == null || tr.parentTr.go.activeInHierarchy);
-        [Obsolete] public bool active { get => activeInHierarchy; set => SetActive(value); }
 
         public void SetActive(bool value)
         {
@@ -85,12 +83,8 @@ namespace UnityEngine
 
         public T GetComponent<T>() { foreach (Component c in components) if (c is T t && !c.destroyed) return t; return default; }
         public Component GetComponent(Type type) { foreach (Component c in components) if (type.IsInstanceOfType(c) && !c.destroyed) return c; return null; }
-        public Component GetComponent(string type) { foreach (Component c in components) if (c.GetType().Name == type && !c.destroyed) return c; return null; }
         public bool TryGetComponent<T>(out T component) { component = GetComponent<T>(); return component != null; }
-        public bool TryGetComponent(Type type, out Component component) { component = GetComponent(type); return component != null; }
         public T[] GetComponents<T>() => components.Where(c => !c.destroyed).OfType<T>().ToArray();
-        public void GetComponents<T>(List<T> results) { results.Clear(); results.AddRange(GetComponents<T>()); }
-        public Component[] GetComponents(Type type) => components.Where(c => !c.destroyed && type.IsInstanceOfType(c)).ToArray();
 
         IEnumerable<GameObject> SelfAndDescendants(bool includeInactive)
         {
@@ -106,17 +100,8 @@ namespace UnityEngine
             foreach (GameObject g in SelfAndDescendants(includeInactive)) { T c = g.GetComponent<T>(); if (c != null) return c; }
             return default;
         }
-        public Component GetComponentInChildren(Type type) => GetComponentInChildren(type, false);
-        public Component GetComponentInChildren(Type type, bool includeInactive)
-        {
-            foreach (GameObject g in SelfAndDescendants(includeInactive)) { Component c = g.GetComponent(type); if (c != null) return c; }
-            return null;
-        }
-        public T[] GetComponentsInChildren<T>() => GetComponentsInChildren<T>(false);
         public T[] GetComponentsInChildren<T>(bool includeInactive) => SelfAndDescendants(includeInactive).SelectMany(g => g.GetComponents<T>()).ToArray();
         public void GetComponentsInChildren<T>(List<T> results) { results.Clear(); results.AddRange(GetComponentsInChildren<T>(false)); }
-        public void GetComponentsInChildren<T>(bool includeInactive, List<T> results) { results.Clear(); results.AddRange(GetComponentsInChildren<T>(includeInactive)); }
-        public Component[] GetComponentsInChildren(Type type, bool includeInactive = false) => SelfAndDescendants(includeInactive).SelectMany(g => g.GetComponents(type)).ToArray();
 
         IEnumerable<GameObject> SelfAndAncestors(bool includeInactive)
         {
@@ -129,30 +114,8 @@ namespace UnityEngine
             foreach (GameObject g in SelfAndAncestors(includeInactive)) { T c = g.GetComponent<T>(); if (c != null) return c; }
             return default;
         }
-        public Component GetComponentInParent(Type type)
-        {
-            foreach (GameObject g in SelfAndAncestors(false)) { Component c = g.GetComponent(type); if (c != null) return c; }
-            return null;
-        }
         public T[] GetComponentsInParent<T>() => GetComponentsInParent<T>(false);
         public T[] GetComponentsInParent<T>(bool includeInactive) => SelfAndAncestors(includeInactive).SelectMany(g => g.GetComponents<T>()).ToArray();
-
-        public void SendMessage(string methodName) => SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
-        public void SendMessage(string methodName, object value) => SendMessage(methodName, value, SendMessageOptions.RequireReceiver);
-        public void SendMessage(string methodName, SendMessageOptions options) => SendMessage(methodName, null, options);
-        public void SendMessage(string methodName, object value, SendMessageOptions options)
-        {
-            bool any = false;
-            foreach (Component c in components.ToArray())
-            {
-                if (!(c is MonoBehaviour) || c.destroyed) continue;
-                var m = Messages.Find(c.GetType(), methodName, 1) ;
-                if (m != null) { any = true; Messages.Send(c, methodName, value); continue; }
-                if (Messages.Find(c.GetType(), methodName, 0) != null) { any = true; Messages.Send(c, methodName); }
-            }
-            if (!any && options == SendMessageOptions.RequireReceiver) Debug.LogError("SendMessage " + methodName + " has no receiver!");
-        }
-        public void BroadcastMessage(string methodName) { foreach (GameObject g in SelfAndDescendants(false).ToArray()) g.SendMessage(methodName, null, SendMessageOptions.DontRequireReceiver); }
 
         public static GameObject Find(string name)
         {
@@ -169,11 +132,6 @@ namespace UnityEngine
             }
             return Runtime.Objects.FirstOrDefault(g => g.name == name && g.activeInHierarchy);
         }
-        public static GameObject FindWithTag(string tag) => Runtime.Objects.FirstOrDefault(g => g.tagValue == tag && g.activeInHierarchy);
-        public static GameObject FindGameObjectWithTag(string tag) => FindWithTag(tag);
-        public static GameObject[] FindGameObjectsWithTag(string tag) => Runtime.Objects.Where(g => g.tagValue == tag && g.activeInHierarchy).ToArray();
-
-        public static GameObject CreatePrimitive(PrimitiveType type) => new GameObject(type.ToString());
 
         internal void MoveToScene(Scene s)
         {
@@ -182,13 +140,10 @@ namespace UnityEngine
         }
     }
 
-    public enum PrimitiveType { Sphere, Capsule, Cylinder, Cube, Plane, Quad }
-
     public class MissingReferenceException : Exception { public MissingReferenceException(string m) : base(m) { } }
     public class UnityException : Exception
     {
         public UnityException() { }
         public UnityException(string m) : base(m) { }
-        public UnityException(string m, Exception inner) : base(m, inner) { }
     }
 }

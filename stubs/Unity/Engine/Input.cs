@@ -16,48 +16,29 @@ namespace UnityEngine
 
         public static float deltaTime => frames == 0 ? 0 : step * scale;
         public static float unscaledDeltaTime => frames == 0 ? 0 : step;
-        public static float smoothDeltaTime => deltaTime;
-        public static float fixedDeltaTime { get; set; } = 0.02f;
-        public static float fixedUnscaledDeltaTime => fixedDeltaTime;
-        public static float maximumDeltaTime { get; set; } = 0.3333333f;
         public static float time => (float)time_;
         public static double timeAsDouble => time_;
-        public static float fixedTime => (float)time_;
         public static float unscaledTime => (float)unscaled_;
         public static double unscaledTimeAsDouble => unscaled_;
         public static float realtimeSinceStartup => (float)realtime_;
         public static double realtimeSinceStartupAsDouble => realtime_;
-        public static float timeSinceLevelLoad => (float)(time_ - levelLoadTime);
-        internal static double levelLoadTime;
         public static int frameCount => frames;
-        public static float timeScale
-        {
-            get => scale;
-            set { if (value < 0) throw new ArgumentException("Time.timeScale can't be negative"); scale = value; }
-        }
-        public static int captureFramerate { get; set; }
 
         internal static void Advance()
         {
             frames++;
             time_ += step * scale; unscaled_ += step; realtime_ += step;
         }
-        internal static void Reset() { time_ = unscaled_ = realtime_ = levelLoadTime = 0; frames = 0; scale = 1f; fixedDeltaTime = 0.02f; }
+        internal static void Reset() { time_ = unscaled_ = realtime_ = 0; frames = 0; scale = 1f; }
     }
 
     public enum CursorLockMode { None, Locked, Confined }
-    public enum CursorMode { Auto, ForceSoftware }
 
     public static class Cursor
     {
         public static bool visible { get; set; } = true;
         public static CursorLockMode lockState { get; set; }
-        public static void SetCursor(Texture2D texture, Vector2 hotspot, CursorMode mode) { }
     }
-
-    public enum TouchPhase { Began, Moved, Stationary, Ended, Canceled }
-    public struct Touch { public int fingerId; public Vector2 position; public Vector2 deltaPosition; public TouchPhase phase; public int tapCount; }
-    public enum IMECompositionMode { Auto, On, Off }
 
     public static class Input
     {
@@ -74,24 +55,12 @@ namespace UnityEngine
         public static Vector3 mousePosition => mouse;
         public static Vector2 mouseScrollDelta => frameScroll;
         public static string inputString => frameTyped;
-        public static bool anyKey => held.Count > 0;
         public static bool anyKeyDown => down.Count > 0;
-        public static bool mousePresent => true;
-        public static bool touchSupported => false;
-        public static int touchCount => 0;
-        public static Touch GetTouch(int index) => throw new ArgumentException("Index out of bounds.");
-        public static bool multiTouchEnabled { get; set; }
-        public static bool simulateMouseWithTouches { get; set; }
-        public static Vector2 compositionCursorPos { get; set; }
-        public static string compositionString => "";
-        public static IMECompositionMode imeCompositionMode { get; set; }
 
         public static bool GetKey(KeyCode key) => held.Contains(key);
         public static bool GetKeyDown(KeyCode key) => down.Contains(key);
         public static bool GetKeyUp(KeyCode key) => up.Contains(key);
-        public static bool GetKey(string name) => held.Contains(KeyFromName(name));
         public static bool GetKeyDown(string name) => down.Contains(KeyFromName(name));
-        public static bool GetKeyUp(string name) => up.Contains(KeyFromName(name));
         public static bool GetMouseButton(int button) => held.Contains(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonDown(int button) => down.Contains(KeyCode.Mouse0 + button);
         public static bool GetMouseButtonUp(int button) => up.Contains(KeyCode.Mouse0 + button);
@@ -107,11 +76,6 @@ namespace UnityEngine
                 default: throw new ArgumentException("Input Axis " + axisName + " is not setup.");
             }
         }
-        public static float GetAxisRaw(string axisName) => GetAxis(axisName);
-        public static bool GetButton(string buttonName) => buttonName == "Submit" ? GetKey(KeyCode.Return) : buttonName == "Cancel" ? GetKey(KeyCode.Escape) : buttonName == "Fire1" && GetMouseButton(0);
-        public static bool GetButtonDown(string buttonName) => buttonName == "Submit" ? GetKeyDown(KeyCode.Return) : buttonName == "Cancel" ? GetKeyDown(KeyCode.Escape) : buttonName == "Fire1" && GetMouseButtonDown(0);
-        public static bool GetButtonUp(string buttonName) => buttonName == "Submit" ? GetKeyUp(KeyCode.Return) : buttonName == "Cancel" ? GetKeyUp(KeyCode.Escape) : buttonName == "Fire1" && GetMouseButtonUp(0);
-        public static void ResetInputAxes() { held.Clear(); down.Clear(); up.Clear(); }
 
         /// <summary>Unity's key names ("a", "f9", "left shift", "[1]", "mouse 0"...).</summary>
         internal static KeyCode KeyFromName(string name)

@@ -1,4 +1,4 @@
-// Stand-in for the engine's player loop: the registry of live objects, the frame (Start, Update, coroutines, Invoke,
+// Stand-in for the engine's player loop: the registry of live objects, the frame (Start, Update, coroutines,
 // LateUpdate, end-of-frame yields, deferred destroys), scene switching and the start-up hooks. Driven by EngineHost.
 using System;
 using System.Collections;
@@ -18,13 +18,10 @@ namespace UnityEngine
         static readonly HashSet<MonoBehaviour> behaviourSet = new HashSet<MonoBehaviour>();
         static readonly List<Coroutine> coroutines = new List<Coroutine>();
         static readonly List<(Object obj, double due)> destroyQueue = new List<(Object, double)>();
-        static readonly List<InvokeEntry> invokes = new List<InvokeEntry>();
         internal static int buildDepth;
         internal static bool InFrame;
         internal static bool Building => buildDepth > 0;
         internal static Scene SceneForNewObjects => SceneManager.activeScene;
-
-        sealed class InvokeEntry { public MonoBehaviour owner; public string method; public double due; public float repeat; }
 
         internal static void Reset()
         {
@@ -34,7 +31,7 @@ namespace UnityEngine
                 g.destroyed = true;
             }
             Objects.Clear(); objectSet.Clear(); roots.Clear(); behaviours.Clear(); behaviourSet.Clear();
-            coroutines.Clear(); destroyQueue.Clear(); invokes.Clear(); buildDepth = 0; InFrame = false;
+            coroutines.Clear(); destroyQueue.Clear(); buildDepth = 0; InFrame = false;
         }
 
         // ---- registry ----
@@ -154,7 +151,7 @@ namespace UnityEngine
         // ---- coroutines ----
         internal static Coroutine StartCoroutine(MonoBehaviour owner, IEnumerator routine)
         {
-            var c = new Coroutine { owner = owner, routine = routine };
+            var c = new Coroutine { owner = owner };
             c.stack.Push(routine);
             coroutines.Add(c);
             Step(c);
@@ -162,14 +159,6 @@ namespace UnityEngine
         }
 
         internal static void StopCoroutine(Coroutine c) { c.done = true; coroutines.Remove(c); }
-        internal static void StopCoroutine(MonoBehaviour owner, IEnumerator routine)
-        {
-            foreach (Coroutine c in coroutines.Where(c => c.owner == (object)owner && c.routine == routine).ToList()) StopCoroutine(c);
-        }
-        internal static void StopCoroutine(MonoBehaviour owner, string name)
-        {
-            foreach (Coroutine c in coroutines.Where(c => c.owner == (object)owner && c.methodName == name).ToList()) StopCoroutine(c);
-        }
         internal static void StopCoroutines(MonoBehaviour owner)
         {
             foreach (Coroutine c in coroutines.Where(c => c.owner == (object)owner).ToList()) StopCoroutine(c);
@@ -236,32 +225,6 @@ namespace UnityEngine
             }
         }
 
-        // ---- Invoke ----
-        internal static void AddInvoke(MonoBehaviour owner, string method, float time, float repeat)
-        {
-            if (Messages.Find(owner.GetType(), method, 0) == null)
-            {
-                Debug.LogError("Trying to Invoke method: " + owner.GetType().Name + "." + method + " couldn't be called.");
-                return;
-            }
-            invokes.Add(new InvokeEntry { owner = owner, method = method, due = Time.timeAsDouble + Math.Max(0, time), repeat = repeat });
-        }
-        internal static void CancelInvokes(MonoBehaviour owner, string method) => invokes.RemoveAll(i => i.owner == (object)owner && (method == null || i.method == method));
-        internal static bool IsInvoking(MonoBehaviour owner, string method) => invokes.Any(i => i.owner == (object)owner && (method == null || i.method == method));
-
-        static void RunInvokes()
-        {
-            double now = Time.timeAsDouble;
-            foreach (InvokeEntry e in invokes.OrderBy(i => i.due).ToArray())
-            {
-                if (!invokes.Contains(e)) continue;
-                if (e.owner == null) { invokes.Remove(e); continue; }
-                if (e.due > now) continue;
-                if (e.repeat > 0) e.due += e.repeat; else invokes.Remove(e);
-                if (e.owner.isActiveAndEnabled || e.repeat <= 0) Messages.Send(e.owner, e.method);
-            }
-        }
-
         // ---- the frame ----
         enum Phase { Idle, Update, Coroutines, LateUpdate, EndOfFrame }
         static Phase phase;
@@ -302,7 +265,6 @@ namespace UnityEngine
                 SendAll("FixedUpdate");
                 SendAll("Update");
                 phase = Phase.Coroutines;
-                RunInvokes();
                 RunCoroutines(false);
                 phase = Phase.LateUpdate;
                 SendAll("LateUpdate");

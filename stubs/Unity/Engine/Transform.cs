@@ -25,14 +25,12 @@ namespace UnityEngine
         public Transform parent { get => parentTr; set => SetParent(value, true); }
         public Transform root { get { Transform t = this; while (t.parentTr != null) t = t.parentTr; return t; } }
         public int childCount => children.Count;
-        public int hierarchyCount => 1 + children.Sum(c => c.hierarchyCount);
-        public bool hasChanged { get; set; }
 
         public virtual Vector3 localPosition { get => localPos; set { localPos = value; Changed(); } }
         public Quaternion localRotation { get => localRot; set { localRot = value; Changed(); } }
         public Vector3 localScale { get => localScl; set { localScl = value; Changed(); } }
         public Vector3 localEulerAngles { get => localRot.eulerAngles; set { localRot = Quaternion.Euler(value); Changed(); } }
-        internal virtual void Changed() { hasChanged = true; }
+        internal virtual void Changed() { }
 
         public Vector3 position
         {
@@ -44,36 +42,24 @@ namespace UnityEngine
             get => parentTr == null ? localRot : parentTr.rotation * localRot;
             set { localRot = parentTr == null ? value : Quaternion.Inverse(parentTr.rotation) * value; Changed(); }
         }
-        public Vector3 eulerAngles { get => rotation.eulerAngles; set => rotation = Quaternion.Euler(value); }
         public Vector3 lossyScale => parentTr == null ? localScl : Vector3.Scale(parentTr.lossyScale, localScl);
-        public Vector3 right { get => rotation * Vector3.right; }
-        public Vector3 up { get => rotation * Vector3.up; }
         public Vector3 forward { get => rotation * Vector3.forward; }
-
-        public void SetPositionAndRotation(Vector3 p, Quaternion r) { position = p; rotation = r; }
-        public void SetLocalPositionAndRotation(Vector3 p, Quaternion r) { localPosition = p; localRotation = r; }
 
         public Vector3 TransformPoint(Vector3 p)
         {
             Vector3 v = localRot * Vector3.Scale(localScl, p) + localPosition;
             return parentTr == null ? v : parentTr.TransformPoint(v);
         }
-        public Vector3 TransformPoint(float x, float y, float z) => TransformPoint(new Vector3(x, y, z));
         public Vector3 InverseTransformPoint(Vector3 p)
         {
             Vector3 v = (parentTr == null ? p : parentTr.InverseTransformPoint(p)) - localPosition;
             v = Quaternion.Inverse(localRot) * v;
             return new Vector3(localScl.x == 0 ? 0 : v.x / localScl.x, localScl.y == 0 ? 0 : v.y / localScl.y, localScl.z == 0 ? 0 : v.z / localScl.z);
         }
-        public Vector3 InverseTransformPoint(float x, float y, float z) => InverseTransformPoint(new Vector3(x, y, z));
         public Vector3 TransformDirection(Vector3 d) => rotation * d;
-        public Vector3 InverseTransformDirection(Vector3 d) => Quaternion.Inverse(rotation) * d;
-        public Vector3 TransformVector(Vector3 v) => TransformPoint(v) - TransformPoint(Vector3.zero);
-        public Vector3 InverseTransformVector(Vector3 v) => InverseTransformPoint(v) - InverseTransformPoint(Vector3.zero);
 
         public void Translate(Vector3 t) => Translate(t, Space.Self);
         public void Translate(Vector3 t, Space relativeTo) { position += relativeTo == Space.World ? t : TransformDirection(t); }
-        public void Translate(float x, float y, float z) => Translate(new Vector3(x, y, z));
         public void Rotate(Vector3 euler) => Rotate(euler, Space.Self);
         public void Rotate(Vector3 euler, Space relativeTo)
         {
@@ -88,7 +74,6 @@ namespace UnityEngine
             Quaternion q = Quaternion.AngleAxis(angle, axis);
             if (relativeTo == Space.Self) localRotation = localRot * q; else rotation = q * rotation;
         }
-        public void LookAt(Vector3 worldPosition) { }
 
         public void SetParent(Transform p) => SetParent(p, true);
         public void SetParent(Transform p, bool worldPositionStays)
@@ -133,7 +118,6 @@ namespace UnityEngine
         public void SetAsFirstSibling() => SetSiblingIndex(0);
         public void SetAsLastSibling() => SetSiblingIndex(int.MaxValue);
         public bool IsChildOf(Transform p) { for (Transform t = this; t != null; t = t.parentTr) if (t == p) return true; return false; }
-        public void DetachChildren() { foreach (Transform c in children.ToArray()) c.SetParent(null, true); }
 
         /// <summary>Finds a child by name, or by a path like "a/b".</summary>
         public Transform Find(string n)
@@ -147,7 +131,6 @@ namespace UnityEngine
             }
             return cur;
         }
-        public Transform FindChild(string n) => Find(n);
 
         public IEnumerator GetEnumerator() => children.ToList().GetEnumerator();
     }
@@ -155,9 +138,6 @@ namespace UnityEngine
     public class RectTransform : Transform
     {
         public enum Axis { Horizontal, Vertical }
-        public enum Edge { Left, Right, Top, Bottom }
-        public delegate void ReapplyDrivenProperties(RectTransform driven);
-        public static event ReapplyDrivenProperties reapplyDrivenProperties;
 
         Vector2 m_AnchorMin = new Vector2(.5f, .5f), m_AnchorMax = new Vector2(.5f, .5f), m_Pivot = new Vector2(.5f, .5f);
         Vector2 m_AnchoredPosition, m_SizeDelta = new Vector2(100, 100);
@@ -179,7 +159,6 @@ namespace UnityEngine
         public Vector2 anchorMax { get => m_AnchorMax; set { m_AnchorMax = value; Changed(); } }
         public Vector2 pivot { get => m_Pivot; set { m_Pivot = value; Changed(); } }
         public Vector2 anchoredPosition { get => m_AnchoredPosition; set { m_AnchoredPosition = value; Changed(); } }
-        public Vector3 anchoredPosition3D { get => new Vector3(m_AnchoredPosition.x, m_AnchoredPosition.y, m_PosZ); set { m_AnchoredPosition = value; m_PosZ = value.z; Changed(); } }
         public Vector2 sizeDelta { get => IsRootCanvas ? Size : m_SizeDelta; set { m_SizeDelta = value; Changed(); } }
         public Vector2 offsetMin
         {
@@ -300,20 +279,6 @@ namespace UnityEngine
             sd[i] = size - ps * (m_AnchorMax[i] - m_AnchorMin[i]);
             sizeDelta = sd;
         }
-        public void SetInsetAndSizeFromParentEdge(Edge edge, float inset, float size)
-        {
-            int axis = edge == Edge.Top || edge == Edge.Bottom ? 1 : 0;
-            bool end = edge == Edge.Top || edge == Edge.Right;
-            float a = end ? 1 : 0;
-            Vector2 v = m_AnchorMin; v[axis] = a; m_AnchorMin = v;
-            v = m_AnchorMax; v[axis] = a; m_AnchorMax = v;
-            Vector2 sd = m_SizeDelta; sd[axis] = size; m_SizeDelta = sd;
-            Vector2 ap = m_AnchoredPosition;
-            ap[axis] = end ? -inset - size * (1 - m_Pivot[axis]) : inset + size * m_Pivot[axis];
-            anchoredPosition = ap;
-        }
-        public void ForceUpdateRectTransforms() => NotifyDimensions();
-        internal static void RaiseReapply(RectTransform r) => reapplyDrivenProperties?.Invoke(r);
     }
 
     public static class RectTransformUtility
@@ -334,7 +299,6 @@ namespace UnityEngine
             worldPoint.z = rect.position.z;
             return true;
         }
-        public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint) => RectangleContainsScreenPoint(rect, screenPoint, null);
         public static bool RectangleContainsScreenPoint(RectTransform rect, Vector2 screenPoint, Camera cam)
         {
             if (rect == null) return false;
@@ -342,24 +306,5 @@ namespace UnityEngine
             Rect r = rect.rect;
             return local.x >= r.xMin && local.x <= r.xMax && local.y >= r.yMin && local.y <= r.yMax;
         }
-        public static Rect PixelAdjustRect(RectTransform rect, Canvas canvas) => rect.rect;
-        public static Vector2 PixelAdjustPoint(Vector2 point, Transform t, Canvas canvas) => point;
-        public static Bounds CalculateRelativeRectTransformBounds(Transform root, Transform child)
-        {
-            var corners = new Vector3[4];
-            var b = new Bounds(); bool first = true;
-            foreach (RectTransform r in child.GetComponentsInChildren<RectTransform>())
-            {
-                r.GetWorldCorners(corners);
-                foreach (Vector3 c in corners)
-                {
-                    Vector3 l = root.InverseTransformPoint(c);
-                    if (first) { b = new Bounds(l, Vector3.zero); first = false; } else b.Encapsulate(l);
-                }
-            }
-            return b;
-        }
-        public static Bounds CalculateRelativeRectTransformBounds(Transform t) => CalculateRelativeRectTransformBounds(t, t);
-        public static void FlipLayoutOnAxis(RectTransform rect, int axis, bool keepPositioning, bool recursive) { }
     }
 }

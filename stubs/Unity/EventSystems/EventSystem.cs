@@ -15,9 +15,7 @@ namespace UnityEngine.EventSystems
         public virtual bool IsActive() => isActiveAndEnabled;
         protected virtual void OnRectTransformDimensionsChange() { }
         protected virtual void OnTransformParentChanged() { }
-        protected virtual void OnCanvasHierarchyChanged() { }
         protected virtual void OnCanvasGroupChanged() { }
-        public bool IsDestroyed() => this == null;
     }
 
     public abstract class BaseRaycaster : UIBehaviour
@@ -52,7 +50,6 @@ namespace UnityEngine.EventSystems
         }
 
         public int pixelDragThreshold = 10;
-        public bool sendNavigationEvents = true;
         public GameObject firstSelectedGameObject;
         private GameObject m_Selected;
         public GameObject currentSelectedGameObject => m_Selected;
@@ -111,13 +108,6 @@ namespace UnityEngine.EventSystems
             raycastResults.Sort(RaycastComparer);
         }
 
-        public bool IsPointerOverGameObject() => IsPointerOverGameObject(-1);
-        public bool IsPointerOverGameObject(int pointerId)
-        {
-            PointerEventData left = buttons[0];
-            return left != null && left.pointerEnter != null;
-        }
-
         protected virtual void Update()
         {
             if (current != this) return;
@@ -127,7 +117,7 @@ namespace UnityEngine.EventSystems
 
         private PointerEventData Data(int i)
         {
-            if (buttons[i] == null) buttons[i] = new PointerEventData(this) { pointerId = -1 - i, button = (PointerEventData.InputButton)i };
+            if (buttons[i] == null) buttons[i] = new PointerEventData(this) { button = (PointerEventData.InputButton)i };
             return buttons[i];
         }
 
@@ -195,7 +185,6 @@ namespace UnityEngine.EventSystems
                 }
                 else data.clickCount = 1;
                 data.pointerPress = newPressed;
-                data.rawPointerPress = over;
                 data.pointerClick = newClick;
                 data.clickTime = time;
                 data.pointerDrag = ExecuteEvents.GetEventHandler<IDragHandler>(over);
@@ -210,7 +199,6 @@ namespace UnityEngine.EventSystems
                 if (data.pointerDrag != null && data.dragging) ExecuteEvents.ExecuteHierarchy(over, data, ExecuteEvents.dropHandler);
                 data.eligibleForClick = false;
                 data.pointerPress = null;
-                data.rawPointerPress = null;
                 data.pointerClick = null;
                 if (data.pointerDrag != null && data.dragging) ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.endDragHandler);
                 data.dragging = false;
@@ -242,7 +230,6 @@ namespace UnityEngine.EventSystems
                     ExecuteEvents.Execute(data.pointerPress, data, ExecuteEvents.pointerUpHandler);
                     data.eligibleForClick = false;
                     data.pointerPress = null;
-                    data.rawPointerPress = null;
                 }
                 ExecuteEvents.Execute(data.pointerDrag, data, ExecuteEvents.dragHandler);
             }

@@ -20,12 +20,6 @@ namespace UnityEngine.Localization.Components
         LocalizedString stringReference = new LocalizedString();
         UnityEventString onUpdateString = new UnityEventString();
 
-        public LocalizedString StringReference
-        {
-            get => stringReference;
-            set { stringReference = value; if (isActiveAndEnabled) RefreshString(); }
-        }
-
         public UnityEventString OnUpdateString { get => onUpdateString; set => onUpdateString = value; }
 
         public void RefreshString()

@@ -38,7 +38,6 @@ namespace UnityEngine.Localization.Tables
 
     public class StringTableEntry
     {
-        internal StringTableEntry(string key, string value) { Key = key; Value = value; }
         public string Key { get; }
         public string Value { get; set; }
         public bool IsSmart { get; set; }
@@ -48,8 +47,6 @@ namespace UnityEngine.Localization.Tables
     {
         readonly Dictionary<string, StringTableEntry> entries = new Dictionary<string, StringTableEntry>();
 
-        public string TableCollectionName { get; internal set; }
-        public LocaleIdentifier LocaleIdentifier { get; internal set; }
         public ICollection<StringTableEntry> Values => entries.Values;
 
         public StringTableEntry GetEntry(string key) =>

@@ -4,7 +4,6 @@ namespace Unity.Mathematics
 {
     public static class math
     {
-        public static int clamp(int x, int a, int b) => x < a ? a : (x > b ? b : x);
         public static double clamp(double x, double a, double b) => x < a ? a : (x > b ? b : x);
         public static int abs(int x) => x < 0 ? -x : x;
     }

@@ -16,14 +16,12 @@ namespace UnityEngine.Networking
         public enum Result { InProgress, Success, ConnectionError, ProtocolError, DataProcessingError }
 
         public const string kHttpVerbGET = "GET";
-        public const string kHttpVerbPOST = "POST";
 
         static readonly HttpClient client = new HttpClient { Timeout = Timeout.InfiniteTimeSpan };
 
         readonly System.Collections.Generic.Dictionary<string, string> headers = new System.Collections.Generic.Dictionary<string, string>();
         Task<(Result result, string error, byte[] data)> task;
         bool finished;
-        byte[] body;
         UnityWebRequestAsyncOperation operation;
 
         public UnityWebRequest(string url, string method, DownloadHandler downloadHandler = null)
@@ -43,7 +41,6 @@ namespace UnityEngine.Networking
         public Result result { get { Poll(); return outcome; } }
         public string error { get { Poll(); return errorText; } }
         public long responseCode { get; private set; }
-        public bool isDone => Poll();
 
         // Once the transfer has ended, hands the bytes to the download handler on the calling (main) thread.
         bool Poll()
@@ -63,16 +60,6 @@ namespace UnityEngine.Networking
         }
 
         public static UnityWebRequest Get(string uri) => new UnityWebRequest(uri, kHttpVerbGET, new DownloadHandlerBuffer());
-
-        public static UnityWebRequest Post(string uri, string postData, string contentType)
-        {
-            var request = new UnityWebRequest(uri, kHttpVerbPOST, new DownloadHandlerBuffer());
-            request.body = System.Text.Encoding.UTF8.GetBytes(postData ?? "");
-            request.SetRequestHeader("Content-Type", contentType);
-            return request;
-        }
-
-        public void SetRequestHeader(string name, string value) => headers[name] = value;
 
         public UnityWebRequestAsyncOperation SendWebRequest()
         {
@@ -98,7 +85,6 @@ namespace UnityEngine.Networking
                 }
                 using var cancel = timeout > 0 ? new CancellationTokenSource(TimeSpan.FromSeconds(timeout)) : new CancellationTokenSource();
                 using var message = new HttpRequestMessage(new HttpMethod(method), uri);
-                if (body != null) message.Content = new ByteArrayContent(body);
                 foreach (var header in headers)
                     if (!message.Headers.TryAddWithoutValidation(header.Key, header.Value))
                         message.Content?.Headers.TryAddWithoutValidation(header.Key, header.Value);
@@ -135,8 +121,7 @@ namespace UnityEngine.Networking
 
     public class UnityWebRequestAsyncOperation : AsyncOperation
     {
-        internal UnityWebRequestAsyncOperation(UnityWebRequest request) { webRequest = request; }
-        public UnityWebRequest webRequest { get; }
+        internal UnityWebRequestAsyncOperation(UnityWebRequest request) { }
     }
 
     public abstract class DownloadHandler : IDisposable
@@ -192,7 +177,6 @@ namespace UnityEngine.Networking
 
     public static class UnityWebRequestTexture
     {
-        public static UnityWebRequest GetTexture(string uri) => GetTexture(uri, false);
         public static UnityWebRequest GetTexture(string uri, bool nonReadable) =>
             new UnityWebRequest(uri, UnityWebRequest.kHttpVerbGET, new DownloadHandlerTexture(!nonReadable));
     }

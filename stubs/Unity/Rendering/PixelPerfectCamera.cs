@@ -3,8 +3,5 @@ namespace UnityEngine.U2D
 {
     public class PixelPerfectCamera : MonoBehaviour
     {
-        public int assetsPPU = 100;
-        public int refResolutionX = 320;
-        public int refResolutionY = 180;
     }
 }

@@ -6,20 +6,17 @@ using System.Collections;
 
 namespace UnityEngine.ResourceManagement.AsyncOperations
 {
-    public enum AsyncOperationStatus { None, Succeeded, Failed }
-
     // The operation behind the handles: done once Complete is called.
     internal sealed class OperationState<T>
     {
         internal bool IsDone;
         internal T Result;
-        internal AsyncOperationStatus Status;
         internal Action<AsyncOperationHandle<T>> Callbacks;
 
         internal void Complete(T result)
         {
             if (IsDone) return;
-            Result = result; Status = AsyncOperationStatus.Succeeded; IsDone = true;
+            Result = result; IsDone = true;
             Raise();
         }
 
@@ -46,8 +43,6 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
         public bool IsValid() => op != null;
         public bool IsDone => op != null && op.IsDone;
         public T Result => op != null ? op.Result : default;
-        public AsyncOperationStatus Status => op != null ? op.Status : AsyncOperationStatus.None;
-        public float PercentComplete => IsDone ? 1f : 0f;
 
         public event Action<AsyncOperationHandle<T>> Completed
         {
@@ -59,15 +54,8 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
             remove { if (op != null) op.Callbacks -= value; }
         }
 
-        // Nothing here runs in the background, so an operation not yet done cannot finish by waiting.
-        public T WaitForCompletion()
-        {
-            if (op != null && !op.IsDone) Debug.LogError("WaitForCompletion: the operation cannot complete synchronously");
-            return Result;
-        }
-
         public static implicit operator AsyncOperationHandle(AsyncOperationHandle<T> handle) =>
-            new AsyncOperationHandle(handle.op == null ? null : () => handle.op.IsDone, handle.op == null ? null : () => handle.op.Result);
+            new AsyncOperationHandle(handle.op == null ? null : () => handle.op.IsDone);
 
         object IEnumerator.Current => null;
         bool IEnumerator.MoveNext() => !IsDone;
@@ -77,12 +65,10 @@ namespace UnityEngine.ResourceManagement.AsyncOperations
     public struct AsyncOperationHandle : IEnumerator
     {
         readonly Func<bool> isDone;
-        readonly Func<object> result;
-        internal AsyncOperationHandle(Func<bool> isDone, Func<object> result) { this.isDone = isDone; this.result = result; }
+        internal AsyncOperationHandle(Func<bool> isDone) { this.isDone = isDone; }
 
         public bool IsValid() => isDone != null;
         public bool IsDone => isDone != null && isDone();
-        public object Result => result?.Invoke();
 
         object IEnumerator.Current => null;
         bool IEnumerator.MoveNext() => !IsDone;

@@ -9,17 +9,10 @@ using UnityEngine;
 namespace UnityEngine.SceneManagement
 {
     public enum LoadSceneMode { Single = 0, Additive = 1 }
-    public enum UnloadSceneOptions { None = 0, UnloadAllEmbeddedSceneObjects = 1 }
-
-    public struct LoadSceneParameters
-    {
-        public LoadSceneMode loadSceneMode;
-        public LoadSceneParameters(LoadSceneMode mode) { loadSceneMode = mode; }
-    }
 
     public struct Scene : IEquatable<Scene>
     {
-        internal sealed class Info { public string name; public int buildIndex; public bool loaded; public string path; }
+        internal sealed class Info { public string name; public int buildIndex; public bool loaded; }
         internal static readonly Dictionary<int, Info> infos = new Dictionary<int, Info>();
         internal static int nextHandle = 1;
         readonly int m_Handle;
@@ -28,14 +21,14 @@ namespace UnityEngine.SceneManagement
         internal static Scene Create(string name, int buildIndex)
         {
             int h = nextHandle++;
-            infos[h] = new Info { name = name, buildIndex = buildIndex, loaded = false, path = "Assets/Scenes/" + name + ".unity" };
+            infos[h] = new Info { name = name, buildIndex = buildIndex, loaded = false };
             return new Scene(h);
         }
         internal static Scene DontDestroyScene
         {
             get
             {
-                if (!infos.ContainsKey(-1)) infos[-1] = new Info { name = "DontDestroyOnLoad", buildIndex = -1, loaded = true, path = "" };
+                if (!infos.ContainsKey(-1)) infos[-1] = new Info { name = "DontDestroyOnLoad", buildIndex = -1, loaded = true };
                 return new Scene(-1);
             }
         }
@@ -43,15 +36,9 @@ namespace UnityEngine.SceneManagement
 
         public int handle => m_Handle;
         public string name { get => info?.name; set { if (info != null) info.name = value; } }
-        public string path => info?.path ?? "";
         public int buildIndex => info?.buildIndex ?? -1;
         public bool isLoaded => info?.loaded ?? false;
-        public bool isDirty => false;
-        public bool isSubScene { get => false; set { } }
-        public int rootCount => GetRootGameObjects().Length;
         public bool IsValid() => info != null;
-        public GameObject[] GetRootGameObjects() => Runtime.RootObjects(this).ToArray();
-        public void GetRootGameObjects(List<GameObject> rootGameObjects) { rootGameObjects.Clear(); rootGameObjects.AddRange(GetRootGameObjects()); }
 
         public static bool operator ==(Scene a, Scene b) => a.m_Handle == b.m_Handle;
         public static bool operator !=(Scene a, Scene b) => a.m_Handle != b.m_Handle;
@@ -72,49 +59,12 @@ namespace UnityEngine.SceneManagement
         static readonly List<Scene> loaded = new List<Scene>();
         static readonly List<(string name, int index, LoadSceneMode mode, AsyncOperation op)> pending = new List<(string, int, LoadSceneMode, AsyncOperation)>();
 
-        public static int sceneCount => loaded.Count;
-        public static int sceneCountInBuildSettings => EngineHost.SceneCount;
-        public static int loadedSceneCount => loaded.Count;
-
         public static Scene GetActiveScene() => activeScene;
-        public static bool SetActiveScene(Scene scene)
-        {
-            if (!scene.isLoaded) return false;
-            Scene old = activeScene; activeScene = scene;
-            if (old != scene) activeSceneChanged?.Invoke(old, scene);
-            return true;
-        }
-        public static Scene GetSceneAt(int index) => loaded[index];
-        public static Scene GetSceneByName(string name) => loaded.FirstOrDefault(s => s.name == name);
-        public static Scene GetSceneByBuildIndex(int buildIndex) => loaded.FirstOrDefault(s => s.buildIndex == buildIndex);
-        public static Scene GetSceneByPath(string path) => loaded.FirstOrDefault(s => s.path == path);
 
         public static void LoadScene(string sceneName) => LoadScene(sceneName, LoadSceneMode.Single);
         public static void LoadScene(int sceneBuildIndex) => LoadScene(sceneBuildIndex, LoadSceneMode.Single);
         public static void LoadScene(string sceneName, LoadSceneMode mode) => Request(sceneName, -1, mode, null);
         public static void LoadScene(int sceneBuildIndex, LoadSceneMode mode) => Request(null, sceneBuildIndex, mode, null);
-        public static Scene LoadScene(string sceneName, LoadSceneParameters p) { Request(sceneName, -1, p.loadSceneMode, null); return GetSceneByName(sceneName); }
-
-        public static AsyncOperation LoadSceneAsync(string sceneName) => LoadSceneAsync(sceneName, LoadSceneMode.Single);
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex) => LoadSceneAsync(sceneBuildIndex, LoadSceneMode.Single);
-        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode) { var op = new AsyncOperation(); return Request(sceneName, -1, mode, op) ? op : null; }
-        public static AsyncOperation LoadSceneAsync(int sceneBuildIndex, LoadSceneMode mode) { var op = new AsyncOperation(); return Request(null, sceneBuildIndex, mode, op) ? op : null; }
-        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneParameters p) => LoadSceneAsync(sceneName, p.loadSceneMode);
-
-        public static AsyncOperation UnloadSceneAsync(string sceneName) => UnloadSceneAsync(GetSceneByName(sceneName));
-        public static AsyncOperation UnloadSceneAsync(int sceneBuildIndex) => UnloadSceneAsync(GetSceneByBuildIndex(sceneBuildIndex));
-        public static AsyncOperation UnloadSceneAsync(Scene scene)
-        {
-            if (!scene.isLoaded) return null;
-            Unload(scene);
-            var op = new AsyncOperation(); op.Complete(); return op;
-        }
-
-        public static void MoveGameObjectToScene(GameObject go, Scene scene)
-        {
-            if (go.transform.parent != null) throw new ArgumentException("Gameobject is not a root in a scene");
-            go.MoveToScene(scene);
-        }
 
         /// <summary>Checks the scene exists, then loads it at once outside a frame, or at the end of the current frame
         /// (as Unity does, code after LoadScene still runs in the old scene).</summary>
@@ -127,7 +77,6 @@ namespace UnityEngine.SceneManagement
                     : "Scene with build index: " + index + " couldn't be loaded because it has not been added to the build settings");
                 return false;
             }
-            if (op != null) op.progressValue = 0.9f;
             if (Runtime.InFrame) pending.Add((n, i, mode, op));
             else { Load(n, i, mode); op?.Complete(); }
             return true;
@@ -167,7 +116,6 @@ namespace UnityEngine.SceneManagement
             Runtime.BuildThenWake(() => build?.Invoke(), () => Runtime.AllRoots);
             if (mode == LoadSceneMode.Additive) activeScene = prevForNew;
             scene.info.loaded = true;
-            Time.levelLoadTime = Time.timeAsDouble;
             if (mode == LoadSceneMode.Single && old != scene) activeSceneChanged?.Invoke(old, scene);
             // Unity logs a handler's exception and goes on with the others.
             foreach (Action<Scene, LoadSceneMode> handler in sceneLoaded?.GetInvocationList() ?? Array.Empty<Delegate>())

@@ -19,22 +19,15 @@ namespace Unity.Services.Core
             values[key] = value;
             return this;
         }
-
-        public bool TryGetOption(string key, out object value) => values.TryGetValue(key, out value);
     }
 
     public static class UnityServices
     {
         public static ServicesInitializationState State { get; private set; }
-        public static string EnvironmentName { get; private set; }
-
-        public static Task InitializeAsync() => InitializeAsync(new InitializationOptions());
 
         public static Task InitializeAsync(InitializationOptions options)
         {
             if (options == null) throw new ArgumentNullException(nameof(options));
-            EnvironmentName = options.TryGetOption(Environments.EnvironmentsOptionsExtensions.EnvironmentNameKey, out object env)
-                ? env as string : "production";
             State = ServicesInitializationState.Initialized;
             return Task.CompletedTask;
         }
@@ -78,9 +71,7 @@ namespace Unity.Services.Analytics
 
         protected void SetParameter(string name, string value) => parameters[name] = value;
         protected void SetParameter(string name, int value) => parameters[name] = value;
-        protected void SetParameter(string name, long value) => parameters[name] = value;
         protected void SetParameter(string name, float value) => parameters[name] = value;
-        protected void SetParameter(string name, double value) => parameters[name] = value;
         protected void SetParameter(string name, bool value) => parameters[name] = value;
     }
 
@@ -90,7 +81,6 @@ namespace Unity.Services.Analytics
         void StopDataCollection();
         void RecordEvent(Event e);
         void Flush();
-        void RequestDataDeletion();
     }
 
     // Events recorded while collection is on wait in a buffer; Flush moves them to Sent, which stays in memory.
@@ -132,12 +122,6 @@ namespace Unity.Services.Analytics
             if (!IsCollecting) return;
             Sent.AddRange(Buffered);
             Buffered.Clear();
-        }
-
-        public void RequestDataDeletion()
-        {
-            StopDataCollection();
-            Sent.Clear();
         }
     }
 }

@@ -16,7 +16,6 @@ namespace Steamworks
     {
         public delegate void APIDispatchDelegate(T param, bool bIOFailure);
         private APIDispatchDelegate func;
-        private SteamAPICall_t call = SteamAPICall_t.Invalid;
 
         public static CallResult<T> Create(APIDispatchDelegate func = null) { return new CallResult<T> { func = func }; }
 
@@ -24,11 +23,9 @@ namespace Steamworks
         public void Set(SteamAPICall_t hAPICall, APIDispatchDelegate func = null)
         {
             if (func != null) this.func = func;
-            call = hAPICall;
         }
 
-        public bool IsActive() { return call != SteamAPICall_t.Invalid; }
-        public void Cancel() { call = SteamAPICall_t.Invalid; }
+        public void Cancel() { }
         public void Dispose() { Cancel(); }
     }
 }

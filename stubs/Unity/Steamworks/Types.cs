@@ -27,9 +27,6 @@ namespace Steamworks
     {
         public static readonly CSteamID Nil = new CSteamID();
         public ulong m_SteamID;
-        public CSteamID(ulong id) { m_SteamID = id; }
-        public bool IsValid() { return m_SteamID != 0; }
-        public static explicit operator ulong(CSteamID id) { return id.m_SteamID; }
         public static bool operator ==(CSteamID a, CSteamID b) { return a.m_SteamID == b.m_SteamID; }
         public static bool operator !=(CSteamID a, CSteamID b) { return !(a == b); }
         public bool Equals(CSteamID other) { return this == other; }
@@ -54,10 +51,8 @@ namespace Steamworks
 
     public struct PublishedFileId_t : IEquatable<PublishedFileId_t>
     {
-        public static readonly PublishedFileId_t Invalid = new PublishedFileId_t(0);
         public ulong m_PublishedFileId;
         public PublishedFileId_t(ulong value) { m_PublishedFileId = value; }
-        public static explicit operator ulong(PublishedFileId_t id) { return id.m_PublishedFileId; }
         public static bool operator ==(PublishedFileId_t a, PublishedFileId_t b) { return a.m_PublishedFileId == b.m_PublishedFileId; }
         public static bool operator !=(PublishedFileId_t a, PublishedFileId_t b) { return !(a == b); }
         public bool Equals(PublishedFileId_t other) { return this == other; }

@@ -18,8 +18,6 @@ namespace TMPro
         {
             public OptionData() { }
             public OptionData(string text) { this.text = text; }
-            public OptionData(Sprite image) { this.image = image; }
-            public OptionData(string text, Sprite image) { this.text = text; this.image = image; }
             public string text { get; set; }
             public Sprite image { get; set; }
         }
@@ -35,12 +33,6 @@ namespace TMPro
         public TMP_Text captionText { get; set; }
         public Image captionImage { get; set; }
         public DropdownEvent onValueChanged { get; set; } = new DropdownEvent();
-
-        public List<OptionData> options
-        {
-            get => m_Options;
-            set { m_Options = value; RefreshShownValue(); }
-        }
 
         public int value { get => m_Value; set => Set(value, true); }
 
@@ -83,8 +75,6 @@ namespace TMPro
             m_Value = 0;
             RefreshShownValue();
         }
-
-        public bool IsExpanded => m_Dropdown != null;
 
         public virtual void OnPointerClick(PointerEventData eventData) => Show();
 

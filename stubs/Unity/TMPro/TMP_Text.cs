@@ -91,14 +91,10 @@ namespace TMPro
         public void CalculateLayoutInputHorizontal() { }
         public void CalculateLayoutInputVertical() { }
 
-        public Vector2 GetPreferredValues() => GetPreferredValues(m_text);
         public Vector2 GetPreferredValues(string text) =>
             new Vector2(Measure(text, Unbounded, false).x, Measure(text, Unbounded, m_enableWordWrapping).y);
-        public Vector2 GetPreferredValues(float width, float height) => GetPreferredValues(m_text, width, height);
         public Vector2 GetPreferredValues(string text, float width, float height) =>
             new Vector2(Measure(text, Unbounded, false).x, Measure(text, width - MarginWidth(), m_enableWordWrapping).y);
-
-        public void SetText(string sourceText, bool syncTextInputBox = true) => text = sourceText;
 
         // Lays the text out now: the auto-size choice and the overflow flag follow the current text and rect.
         public void ForceMeshUpdate(bool ignoreActiveState = false, bool forceTextReparsing = false) => GenerateLayout();
@@ -131,9 +127,6 @@ namespace TMPro
             var links = new List<TMP_LinkInfo>();
             TextLayout layout = Layout(m_text, size, width, m_enableWordWrapping, links);
             m_isTextOverflowing = !layout.Fits(width, height);
-            m_textInfo.characterCount = layout.glyphs.Count;
-            m_textInfo.lineCount = layout.lineWidths.Count;
-            m_textInfo.linkCount = links.Count;
             m_textInfo.linkInfo = links.ToArray();
             return layout;
         }

@@ -1,12 +1,9 @@
-// Stand-in for TextMeshPro's TMP_TextInfo, TMP_LinkInfo and TMP_TextUtilities (TMPro): the counts of the last
-// layout, the <link> marks in the text, and which link lies under a screen point.
+// Stand-in for TextMeshPro's TMP_TextInfo, TMP_LinkInfo and TMP_TextUtilities (TMPro): the <link> marks in the
+// text, and which link lies under a screen point.
 namespace TMPro
 {
     public class TMP_TextInfo
     {
-        public int characterCount;
-        public int lineCount;
-        public int linkCount;
         public TMP_LinkInfo[] linkInfo = new TMP_LinkInfo[0];
     }
 

@@ -43,8 +43,6 @@ namespace UnityEngine.UI
         public Vector4 raycastPadding { get; set; }
         public virtual Material material { get => m_Material != null ? m_Material : defaultMaterial; set => m_Material = value; }
         public virtual Material defaultMaterial => null;
-        public virtual Material materialForRendering => material;
-        public virtual Texture mainTexture => null;
         public RectTransform rectTransform => transform as RectTransform;
 
         /// <summary>The nearest active, enabled Canvas above (or on) this object.</summary>
@@ -116,17 +114,12 @@ namespace UnityEngine.UI
 
     public abstract class MaskableGraphic : Graphic
     {
-        public bool maskable { get; set; } = true;
     }
 
     public class Image : MaskableGraphic, ILayoutElement, IRaycastFilter
     {
         public enum Type { Simple, Sliced, Tiled, Filled }
         public enum FillMethod { Horizontal, Vertical, Radial90, Radial180, Radial360 }
-        public enum OriginHorizontal { Left, Right }
-        public enum OriginVertical { Bottom, Top }
-        public enum Origin90 { BottomLeft, TopLeft, TopRight, BottomRight }
-        public enum Origin180 { Bottom, Left, Top, Right }
         public enum Origin360 { Bottom, Right, Top, Left }
 
         [SerializeField] private Sprite m_Sprite;
@@ -143,10 +136,8 @@ namespace UnityEngine.UI
         public float fillAmount { get => m_FillAmount; set => m_FillAmount = Mathf.Clamp01(value); }
         public bool fillClockwise { get; set; } = true;
         public int fillOrigin { get; set; }
-        public bool useSpriteMesh { get; set; }
         public float pixelsPerUnitMultiplier { get; set; } = 1f;
         public float alphaHitTestMinimumThreshold { get; set; }
-        public override Texture mainTexture => activeSprite != null ? activeSprite.texture : null;
 
         /// <summary>Sprite pixels per UI unit (the canvas reference is 100 pixels per unit).</summary>
         public float pixelsPerUnit => (activeSprite != null ? activeSprite.pixelsPerUnit : 100f) / 100f * Mathf.Max(0.01f, pixelsPerUnitMultiplier);
@@ -207,7 +198,6 @@ namespace UnityEngine.UI
         [SerializeField] private Texture m_Texture;
         public Texture texture { get => m_Texture; set { if (m_Texture == value) return; m_Texture = value; SetLayoutDirty(); } }
         public Rect uvRect { get; set; } = new Rect(0f, 0f, 1f, 1f);
-        public override Texture mainTexture => m_Texture;
         public override void SetNativeSize()
         {
             if (m_Texture == null) return;
@@ -222,9 +212,7 @@ namespace UnityEngine.UI
     public class RectMask2D : UIBehaviour, IRaycastFilter
     {
         public Vector4 padding { get; set; }
-        public Vector2Int softness { get; set; }
         public RectTransform rectTransform => transform as RectTransform;
-        public Rect canvasRect => ScreenRect.Of(rectTransform);
         public virtual bool IsRaycastLocationValid(Vector2 sp, Camera eventCamera)
         {
             if (!isActiveAndEnabled) return true;

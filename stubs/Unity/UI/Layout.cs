@@ -86,7 +86,6 @@ namespace UnityEngine.UI
         protected override void OnEnable() { base.OnEnable(); LayoutRebuilder.Register(this); SetDirty(); }
         protected override void OnDisable() { LayoutRebuilder.Unregister(this); LayoutRebuilder.MarkLayoutForRebuild(rectTransform); base.OnDisable(); }
         protected override void OnRectTransformDimensionsChange() { base.OnRectTransformDimensionsChange(); SetDirty(); }
-        protected virtual void OnTransformChildrenChanged() => SetDirty();
 
         protected float GetTotalMinSize(int axis) => m_TotalMinSize[axis];
         protected float GetTotalPreferredSize(int axis) => m_TotalPreferredSize[axis];
@@ -107,8 +106,6 @@ namespace UnityEngine.UI
             m_TotalFlexibleSize[axis] = totalFlexible;
         }
 
-        // Positions are measured from the parent's top-left corner: x rightwards, y downwards.
-        protected void SetChildAlongAxis(RectTransform rect, int axis, float pos) => SetChildAlongAxisWithScale(rect, axis, pos, 1f);
         protected void SetChildAlongAxisWithScale(RectTransform rect, int axis, float pos, float scaleFactor)
         {
             if (rect == null) return;
@@ -153,9 +150,6 @@ namespace UnityEngine.UI
         public bool childForceExpandHeight { get => m_ChildForceExpandHeight; set => SetProperty(ref m_ChildForceExpandHeight, value); }
         public bool childControlWidth { get => m_ChildControlWidth; set => SetProperty(ref m_ChildControlWidth, value); }
         public bool childControlHeight { get => m_ChildControlHeight; set => SetProperty(ref m_ChildControlHeight, value); }
-        public bool childScaleWidth { get => m_ChildScaleWidth; set => SetProperty(ref m_ChildScaleWidth, value); }
-        public bool childScaleHeight { get => m_ChildScaleHeight; set => SetProperty(ref m_ChildScaleHeight, value); }
-        public bool reverseArrangement { get => m_ReverseArrangement; set => SetProperty(ref m_ReverseArrangement, value); }
 
         private void GetChildSizes(RectTransform child, int axis, bool controlSize, bool forceExpand, out float min, out float preferred, out float flexible)
         {

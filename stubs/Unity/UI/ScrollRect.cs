@@ -16,12 +16,8 @@ namespace UnityEngine.UI
         [SerializeField] private Scrollbar m_HorizontalScrollbar, m_VerticalScrollbar;
         public bool horizontal = true, vertical = true;
         public MovementType movementType = MovementType.Elastic;
-        public float elasticity = 0.1f;
-        public bool inertia = true;
-        public float decelerationRate = 0.135f;
         public float scrollSensitivity = 1f;
         public ScrollbarVisibility horizontalScrollbarVisibility, verticalScrollbarVisibility;
-        public float horizontalScrollbarSpacing, verticalScrollbarSpacing;
         public ScrollRectEvent onValueChanged = new ScrollRectEvent();
         public Vector2 velocity { get; set; }
 
@@ -34,11 +30,6 @@ namespace UnityEngine.UI
         public RectTransform content { get => m_Content; set => m_Content = value; }
         public RectTransform viewport { get => m_Viewport; set => m_Viewport = value; }
         public RectTransform viewRect => m_Viewport != null ? m_Viewport : (RectTransform)transform;
-        public Scrollbar horizontalScrollbar
-        {
-            get => m_HorizontalScrollbar;
-            set { Listen(m_HorizontalScrollbar, SetHorizontalNormalizedPosition, false); m_HorizontalScrollbar = value; Listen(value, SetHorizontalNormalizedPosition, isActiveAndEnabled); }
-        }
         public Scrollbar verticalScrollbar
         {
             get => m_VerticalScrollbar;

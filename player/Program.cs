@@ -50,6 +50,13 @@ public static class Program
         // sprite, so one plain opaque "unknown" sprite (Resources/Items/itematlas) is the whole placeholder set: opaque, since
         // GameItem.BuildShapeFromSprite takes an item's grid cells from its alpha (a clear one would take no room).
         if (EngineHost.ResourcesPath == null) EngineHost.ResourcesPath = Path.Combine(AppContext.BaseDirectory, "Resources");
+        // The project's Localization Settings: the locales the game offers and the one it starts in.
+        UnityEngine.Localization.Settings.LocalizationSettings.SetProjectLocales(new[]
+        {
+            ("en", "English"), ("zh", "Chinese"), ("ru", "Russian"), ("de", "German"), ("ja", "Japanese"),
+            ("fr", "French"), ("es", "Spanish"), ("pl", "Polish"), ("ptBR", "Portuguese (Brazil)"),
+            ("ko", "Korean"), ("it", "Italian"),
+        }, "en");
         Scenes.RegisterAll();
         EngineHost.Boot(firstScene);
         EngineHost.Frames(BootFrames);

@@ -1,7 +1,7 @@
 // Stand-in for Unity Localization's LocalizationSettings, LocalesProvider, LocalizedStringDatabase and
-// LocalizedAssetDatabase (UnityEngine.Localization.Settings). The locales are the game's own (the language
-// dropdown, the Steam/OS mapping and FontLoader's branches in src); the string-table assets are not here,
-// so every lookup answers as Unity does for a missing entry: the NoTranslationFoundMessage.
+// LocalizedAssetDatabase (UnityEngine.Localization.Settings). The locales are the project's settings, which the
+// host hands over (SetProjectLocales); the string-table assets are not here, so every lookup answers as Unity does
+// for a missing entry: the NoTranslationFoundMessage.
 using System;
 using System.Collections.Generic;
 using UnityEngine.Localization.Tables;
@@ -17,14 +17,9 @@ namespace UnityEngine.Localization.Settings
 
     public class LocalizationSettings : ScriptableObject
     {
-        static readonly (string code, string name)[] GameLocales =
-        {
-            ("en", "English"), ("zh", "Chinese"), ("ru", "Russian"), ("de", "German"), ("ja", "Japanese"),
-            ("fr", "French"), ("es", "Spanish"), ("pl", "Polish"), ("ptBR", "Portuguese (Brazil)"),
-            ("ko", "Korean"), ("it", "Italian"),
-        };
-        // The locale the project starts in before the game picks one.
-        const string StartupLocaleCode = "en";
+        // The project's locales (code, language name) and the one it starts in before the game picks one.
+        static (string code, string name)[] projectLocales = new (string, string)[0];
+        static string startupLocaleCode;
 
         static LocalesProvider availableLocales;
         static Locale selectedLocale;
@@ -38,10 +33,18 @@ namespace UnityEngine.Localization.Settings
         {
             if (initialization.IsValid()) return;
             availableLocales = new LocalesProvider();
-            foreach (var (code, name) in GameLocales)
+            foreach (var (code, name) in projectLocales)
                 availableLocales.Locales.Add(Locale.CreateLocale(code, name));
-            selectedLocale = availableLocales.GetLocale(StartupLocaleCode);
+            selectedLocale = availableLocales.GetLocale(startupLocaleCode);
             initialization = OperationState<LocalizationSettings>.Completed(null);
+        }
+
+        /// <summary>The host sets the project's locales and startup locale (its Localization Settings asset) before
+        /// their first use.</summary>
+        public static void SetProjectLocales((string code, string name)[] locales, string startupLocale)
+        {
+            projectLocales = locales;
+            startupLocaleCode = startupLocale;
         }
 
         public static AsyncOperationHandle<LocalizationSettings> InitializationOperation

@@ -150,6 +150,7 @@ namespace UnityEngine
     {
         static readonly Dictionary<string, int> ids = new Dictionary<string, int>();
         public static int PropertyToID(string name) { lock (ids) { if (!ids.TryGetValue(name, out int id)) ids[name] = id = ids.Count + 1; return id; } }
+        public static Shader Find(string name) => new Shader { name = name };
     }
 
     /// <summary>Keeps the values set on it; nothing is drawn.</summary>
@@ -157,6 +158,7 @@ namespace UnityEngine
     {
         readonly Dictionary<int, object> props = new Dictionary<int, object>();
         public Shader shader { get; set; }
+        public Material(Shader shader) { this.shader = shader; name = shader?.name ?? ""; }
         public Material(Material source) { shader = source.shader; name = source.name; foreach (var kv in source.props) props[kv.Key] = kv.Value; }
         public void SetFloat(string name, float v) => props[Shader.PropertyToID(name)] = v;
         public void SetVector(string name, Vector4 v) => props[Shader.PropertyToID(name)] = v;

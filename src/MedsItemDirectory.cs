@@ -25,6 +25,9 @@ public class MedsItemDirectory : ItemDirectory
         Add("pink_alt_injector", () => Injector(InjectorColor.PinkAlt, LocHelper.GetLocalizedItem("item_pink_alt_injector_name"), "pink_injector_alt"));
         Add("large_purple_injector", () => ImmunivaxInjector());
         Add("pure_white_injector", () => Injector(InjectorColor.Pure_White, LocHelper.GetLocalizedItem("item_pure_white_injector_name"), "experimental_injector_white"));
+        Add("green_injector", () => Injector(InjectorColor.Green, LocHelper.GetLocalizedItem("item_green_injector_name"), "experimental_injector_green"));
+        Add("turquoise_injector", () => Injector(InjectorColor.Turquoise, LocHelper.GetLocalizedItem("item_turquoise_injector_name"), "combat_stim"));
+        Add("blue_injector", () => Injector(InjectorColor.Blue, LocHelper.GetLocalizedItem("item_blue_injector_name"), "blue_injector"));
         Add("birth_control_pill", () => BirthControlPill());
         Add("fanta_pill", () => FentanylPill());
         Add("phagimycin_pill", () => PhagimycinPill());

@@ -9,6 +9,16 @@ public class PlayerAbilityItemDirectory : ItemDirectory
 {
 	protected override void InitDirectory()
 	{
+		Add("wait", () => WaitAbilityItem("wait", "wait"));
+		Add("overwatch", () => OverwatchAbilityItem("overwatch", "overwatch"));
+		Add("diversion_item_ability", () => Diversion("diversion", "diversion_ability"));
+		Add("medical_assist_item_ability", () => MedicalAssist("medical_assist", "medical_assist_ability"));
+		Add("medical_proficiency", () => MedicalProficiency("medical_proficiency", new string[] { "null" }, 1));
+		Add("tactical_proficiency", () => GenericProficiency("tactical_proficiency", 1, "TACTICAL_PROFICIENCY", "TACTICAL_PROFICIENCY_CURRENT", "Tactical Equipment Proficiency", "tactical equipment"));
+		Add("technical_proficiency", () => GenericProficiency("technical_proficiency", 1, "TECHNICAL_PROFICIENCY", "TECHNICAL_PROFICIENCY_CURRENT", "Technical Equipment Proficiency", "technical equipment"));
+		Add("retaliate", () => CreateGenericCombatAbilityItem("retaliate", "retaliate"));
+		Add("brace_item_ability", () => CreateGenericCombatAbilityItem("brace", "brace_ability"));
+		Add("mark_item_ability", () => CreateGenericCombatAbilityItem("mark", "mark_ability"));
 	}
 
 	private GameItem MedicalProficiency(string spriteName, string[] effectList, int level)

@@ -104,6 +104,29 @@ public class UnusedDirectory : ItemDirectory
         Add("armor_titan10h", () => ArmorTitan10H());
         Add("armor_titan10s", () => ArmorTitan10S());
         Add("armor_titan9", () => ArmorTitan9());
+
+        Add("glock_receiver2", () => CreateGlockReceiver2());
+        Add("bicarsole_pill", () => BicarsolePill());
+
+        Add("passenger_cabin", () => PassengerCabin());
+        Add("nav_system", () => NavigationSystem());
+        Add("propulsion_system", () => PropulsionSystem());
+        Add("battery_hub", () => CreateBatteryHub());
+        Add("hydroponic_system", () => HydroponicSystem());
+        Add("armor_conditioner_system", () => ArmorConditionerSystem());
+        Add("bio_printer_system", () => BioPrinterSystem());
+        Add("water_recycler_system", () => WaterRecyclerSystem());
+        Add("autonomous_medical_system", () => AutonomousMedicalSystem());
+        Add("makeshift_hull", () => MakeShiftHullSystem());
+        Add("civilian_hull", () => CivilianHullSystem());
+        Add("heavy_duty_hull", () => HeavyDutyHullSystem());
+        Add("armored_hull", () => ArmoredHullSystem());
+        Add("hull_repair_system", () => HullRepairSystem());
+        Add("mining_system", () => MiningDrillSystem());
+        Add("salvage_system", () => SalvageGantrySystem());
+
+        Add("crafting_table", () => CreateCraftingTable());
+        Add("test_vending_machine", () => CreateTestVendingMachine());
     }
 
     

@@ -362,6 +362,7 @@ public class SaveManager
         StallWatchdog.Crumb("save");
         // Create the save object
         SaveState saveState = new SaveState();
+        PlayerStore.Instance.savedItemFeatureList = new List<ItemFeature>();
         saveState.saveItems = EncodeNodes(GameMaster.current.shipManager.ship);
 
         // Save

@@ -48,9 +48,9 @@ public class GameMaster : MonoBehaviour
     // Update is called once per frame
     void Update()
     {
-        raidScene.Validate();
-        shipScene.Validate();
-        menuScene.Validate();
+        raidScene.Validate(false);
+        shipScene.Validate(false);
+        menuScene.Validate(false);
     }
 
     public void CloseAllScenes()

@@ -289,6 +289,8 @@ public class DirectoryMaster
 						childItem.Destroy();
 					}
 				}
+				// Owned, as Item makes every item: owned items only go into owned containers.
+				GeneralHelper.SetItemOwned(newItem);
 				return newItem;
 			}
 		}

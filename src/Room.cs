@@ -303,6 +303,7 @@ public class Room
         door_item.identifier = "door";
         AudioHelper.InitDoor(door_item);
         door_item.EnableTag(DOOR_TAG);
+        GeneralHelper.SetItemOwned(door_item);
         return door_item;
     }
 

@@ -8,6 +8,8 @@ public class KeyItemDirectory : ItemDirectory
 {
 	protected override void InitDirectory()
 	{
+		Add("pastel_keycard", () => PastelKeycard());
+		Add("republic_keycard", () => RepublicKeycard());
 	}
 
 	#region Individual directory item

@@ -28,6 +28,10 @@ public class MedsItemDirectory : ItemDirectory
         Add("green_injector", () => Injector(InjectorColor.Green, LocHelper.GetLocalizedItem("item_green_injector_name"), "experimental_injector_green"));
         Add("turquoise_injector", () => Injector(InjectorColor.Turquoise, LocHelper.GetLocalizedItem("item_turquoise_injector_name"), "combat_stim"));
         Add("blue_injector", () => Injector(InjectorColor.Blue, LocHelper.GetLocalizedItem("item_blue_injector_name"), "blue_injector"));
+        Add("red_injector", () => Injector(InjectorColor.Red, LocHelper.GetLocalizedItem("item_red_injector_name"), "experimental_injector_red"));
+        Add("white_injector", () => Injector(InjectorColor.White, LocHelper.GetLocalizedItem("item_white_injector_name"), "experimental_injector_white"));
+        Add("purple_injector", () => Injector(InjectorColor.Purple, LocHelper.GetLocalizedItem("item_purple_injector_name"), "experimental_injector_purple"));
+        Add("blood_red_injector", () => Injector(InjectorColor.Blood_Red, LocHelper.GetLocalizedItem("item_blood_red_injector_name"), "blood_red_injector"));
         Add("birth_control_pill", () => BirthControlPill());
         Add("fanta_pill", () => FentanylPill());
         Add("phagimycin_pill", () => PhagimycinPill());

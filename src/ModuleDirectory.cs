@@ -77,6 +77,10 @@ public class ModuleDirectory : ItemDirectory
         Add("system_module_efficiancy", () => SystemEfficiencyModule());
         Add("system_module_quality", () => SystemQualityModule());
         Add("system_module_overclock", () => SystemOverclockModule());
+        Add("equipement_module_performance", () => EquipmentPerformanceModule());
+        Add("equipement_module_efficiancy", () => EquipmentEfficiencyModule());
+        Add("equipement_module_overclock", () => EquipmentOverclockModule());
+        Add("equipement_module_eco", () => EquipmentEcoModule());
         Add("system_module_eco", () => SystemEcoModule());
         Add("system_module_fineness", () => SystemFinenessModule());
         Add("system_module_streamlining", () => SystemStreamliningModule());

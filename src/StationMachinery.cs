@@ -9,6 +9,8 @@ public class StationMachinery : ItemDirectory
 {
 	protected override void InitDirectory()
 	{
+		Add("water_fountain", () => CreateWaterFountain());
+		Add("nutrition_paste_dispencer", () => CreateNutritionPasteDispencer());
 	}
 
 	#region Individual directory item

@@ -125,6 +125,37 @@ public class UnusedDirectory : ItemDirectory
         Add("mining_system", () => MiningDrillSystem());
         Add("salvage_system", () => SalvageGantrySystem());
 
+        Add("wall", () => Wall());
+        Add("wall_mold", () => WallMold());
+        Add("coin", () => Coin());
+        Add("energy_credit_counterfeit", () => EnergyCreditCounterfeit());
+        Add("intel_item", () => IntelItem());
+        Add("nav_disk", () => NavDisk());
+        Add("ocutol_pill", () => OcutolPill());
+        Add("fixalin_pill", () => FixalinPill());
+        Add("mp9_receiver", () => CreateMP9Receiver());
+        Add("ump_receiver", () => CreateUMPReceiver());
+        Add("shotgun_receiver", () => CreateShotgunReceiver());
+        Add("shotgun_stock", () => CreateShotgunStock());
+        Add("shotgun_grip", () => CreateShotgunGrip());
+        Add("frag_grenade", () => FragGrenade());
+        Add("tac_entry_device", () => TacitalEntryDevice());
+        Add("bear_paw_box", () => BearPawBox());
+        Add("lunch_box", () => LunchBox());
+        Add("nutrifruit_packaged", () => NutrifruitPackaged());
+        Add("lifeweed", () => Lifeweed());
+        Add("lifeweed_seed", () => LifeweedSeed());
+        Add("box_tea_bag", () => BoxTeaBag());
+        Add("packet_black_cigarette", () => PacketCigaretteBlack());
+        Add("soap", () => Soap());
+        Add("bedsheet", () => Bedsheet());
+        Add("bed", () => CreateBed());
+        Add("end_table", () => CreateEndTable());
+        Add("mirrior_cabinet", () => CreateMirrorCabinet());
+        Add("industrial_fridge", () => CreateIndustrialFridge());
+        Add("automatic_meat_processor", () => AutomaticMeatProcessor());
+        Add("power_analyser", () => CreatePowerAnalyser());
+
         Add("crafting_table", () => CreateCraftingTable());
         Add("test_vending_machine", () => CreateTestVendingMachine());
     }

@@ -581,8 +581,9 @@ public static class Scenes
         foreach (Type t in Wiring.ConcreteSubclasses(typeof(InputActionHandler)))
             if (legacy || t != typeof(DialogueHandler)) ctx.Add(t, systems);
         // The item handlers' own key is the left mouse button: pick up and drag, select, hover press, double click,
-        // quick moves (on release, with their modifier keys held), recipe picks, two-step activation and the
-        // context menu's buttons (its menus open on the secondary click, a KeyBindHelper binding).
+        // quick moves (on release, with their modifier keys held), recipe picks, two-step activation, the
+        // context menu's buttons (its menus open on the secondary click, a KeyBindHelper binding) and the PixelWindow
+        // buttons (SelectableElements: machine windows, the legacy shell's menus).
         ctx.Get<ItemMouseDragHandler>().key = KeyCode.Mouse0;
         ctx.Get<ItemSelectHandler>().key = KeyCode.Mouse0;
         ctx.Get<ItemMouseHandler>().key = KeyCode.Mouse0;
@@ -593,6 +594,7 @@ public static class Scenes
         ctx.Get<RecipeSelectHandler>().key = KeyCode.Mouse0;
         ctx.Get<ItemDefaultActivateHandler>().key = KeyCode.Mouse0;
         ctx.Get<ItemContextHandler>().key = KeyCode.Mouse0;
+        ctx.Get<SelectableElementHandler>().key = KeyCode.Mouse0;
         InputValues(ctx);
     }
 
@@ -663,8 +665,6 @@ public static class Scenes
         UnityEngine.Object.DestroyImmediate(windows.GetComponent<CanvasScaler>());
         ctx.uiRoot = windows.transform;
         AddRenderSystems(ctx, windows, systems, legacy: true);
-        // The menu's PixelWindow buttons are SelectableElements: pressed and released with the left mouse button.
-        ctx.Get<SelectableElementHandler>().key = KeyCode.Mouse0;
         AddDirectories(ctx, systems);
         AudioChannels(ctx, systems); // the buttons' click sound (AudioManager.Instance finds the channels by name)
         // The shared input handlers read StoreUIManager.Instance.hoveringStoreUI and PlayerStore.Instance (whose

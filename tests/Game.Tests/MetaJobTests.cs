@@ -258,7 +258,7 @@ public class MetaJobTests : IDisposable
 
     /// <summary>Boots the menu in a fresh data folder (with a developer marker next to the executable when asked),
     /// closes the welcome panel (consenting to analytics when asked) and loads the store, as a new game does.</summary>
-    static string Store(string devMarker = null, bool consent = false)
+    internal static string Store(string devMarker = null, bool consent = false)
     {
         string data = Path.Combine(Path.GetTempPath(), "game-tests", Guid.NewGuid().ToString("N"));
         Directory.CreateDirectory(data);

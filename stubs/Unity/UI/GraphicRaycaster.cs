@@ -66,7 +66,8 @@ namespace UnityEngine.UI
                 int d = depth++;
                 if (!g.raycastTarget || g.canvas != c) continue;
                 if (!ScreenRect.Contains(g.rectTransform, sp, g.raycastPadding)) continue;
-                if (ignoreReversedGraphics && (g.transform.lossyScale.x < 0f || g.transform.lossyScale.y < 0f)) continue;
+                // A graphic turned away from the screen is reversed; a mirrored one (negative scale) still faces it.
+                if (ignoreReversedGraphics && Vector3.Dot(Vector3.forward, g.transform.forward) <= 0f) continue;
                 if (g.Raycast(sp, eventCamera)) hits.Add((g, d));
             }
             for (int i = 0; i < t.childCount; i++) Collect(t.GetChild(i), c, sp, hits, ref depth);

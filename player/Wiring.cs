@@ -367,9 +367,6 @@ public static class Wiring
     public static T Get<T>(object target, string field) where T : class
     {
         if (target == null) return null;
-        FieldInfo f = target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-        if (f != null) return f.GetValue(target) as T;
-        PropertyInfo p = target.GetType().GetProperty(field, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic);
-        return p?.GetValue(target) as T;
+        return target.GetType().GetField(field, BindingFlags.Instance | BindingFlags.NonPublic)?.GetValue(target) as T;
     }
 }

@@ -265,7 +265,7 @@ public static class Scenes
         // Store props: world objects the player clicks (Interactable -> IClickable.OnClick).
         Transform interactables = Ui.Rect(world.transform, "StoreInteractables", 0f, 0f, 1920f, 1080f);
         Transform physical = Ui.Rect(world.transform, "StorePhysical", 0f, 0f, 1920f, 1080f);
-        var skip = new HashSet<Type> { typeof(StoreClientMono), typeof(NegociationTarget), typeof(StoreScale), typeof(StoreDebugBell) };
+        var skip = new HashSet<Type> { typeof(StoreClientMono), typeof(NegociationTarget), typeof(StoreDebugBell) };
         int p = 0;
         foreach (Type t in Wiring.GameTypes().Where(t => typeof(IClickable).IsAssignableFrom(t) && typeof(MonoBehaviour).IsAssignableFrom(t)
                      && !t.IsAbstract && !skip.Contains(t)).OrderBy(t => t.Name, StringComparer.Ordinal))
@@ -408,6 +408,13 @@ public static class Scenes
         On<ClienteleUIManager>("clienteleCloseButton", "Close", m => m.CloseUI()),
         On<NotebookUIManager>("notebookCloseButton", "Close", m => m.CloseUI()),
         On<ReputationUIManager>("reputationCloseButton", "Close", m => m.CloseUI()),
+        On<InspectionUIManager>("inspectionCloseButton", "Close", m => m.CloseUI()),
+        On<CommissaryUIManager>("commissaryCloseButton", "Close", m => m.CloseUI()),
+        On<CommissaryUIManager>("redeemStampsButton", "Redeem Stamps", m => m.OnRedeemAllButtonClick()),
+        On<CommissaryUIManager>("redeemLotteryButton", "Redeem Lottery", m => m.OnRedeemAllLottery()),
+        On<ExchangeUIManager>("exchangeCloseButton", "Close", m => m.ClosePanel()),
+        On<ScratcherUIManager>("scratcherCloseButton", "Close", m => m.CloseUI()),
+        On<ScratcherUIManager>("scratcherTurnButton", "Turn", m => m.OnTurnButtonClicked()),
         On<GameOverUIManager>("menuButton", "Main Menu", m => m.OnMenuButtonClick()),
         On<GameOverUIManager>("continuePlayButton", "Keep Playing", m => m.ContinuePlayClick(), field: (m, button) => m.continuePlayButton = button),
     };
@@ -435,10 +442,7 @@ public static class Scenes
             }
             placed.TryGetValue(panel, out int k);
             placed[panel] = k + 1;
-            Button b = Ui.Button(panel.transform, name, 0f, 0f, 200f, 56f, label, call);
-            var rt = (RectTransform)b.transform;
-            rt.anchorMin = rt.anchorMax = rt.pivot = new Vector2(1f, 0f);
-            rt.anchoredPosition = new Vector2(-16f - k * 216f, 16f);
+            Button b = StorePanels.CornerButton(panel.transform, name, label, call, k);
             // A button the code shows and hides itself (GameOverUIManager.continuePlayButton) is that field.
             if (field != null) { field(m, b.gameObject); b.gameObject.SetActive(false); }
         }

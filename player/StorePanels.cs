@@ -1,7 +1,7 @@
 // The start: store panels whose parts the generic fill (Wiring) leaves blank or places where they can't work: each is
 // built here in its plainest working form, with the objects its code looks up, one button per handler the code names
-// (wired to it) and blank placeholders of the counts the code reads. Each method is called once by Scenes.BuildStore,
-// after the fill.
+// (wired to it; a panel's close and other corner buttons are Scenes.PanelButtonTable's) and blank placeholders of the
+// counts the code reads. Each method is called once by Scenes.BuildStore, after the fill.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -36,7 +36,7 @@ public static class StorePanels
     }
 
     /// <summary>A button in the bottom-right corner of a panel (the k-th from the right).</summary>
-    static Button CornerButton(Transform panel, string name, string label, Action onClick, int k = 0)
+    public static Button CornerButton(Transform panel, string name, string label, Action onClick, int k = 0)
     {
         Button b = Ui.Button(panel, name, 0f, 0f, 200f, 56f, label, onClick);
         var rt = (RectTransform)b.transform;
@@ -49,7 +49,7 @@ public static class StorePanels
 
     /// <summary>
     /// The inspection panel's controls: the confront box (its title and five flaw toggles, Confront), a Talk button in
-    /// the cigarette's and the stamp's large views, Close; the appraisal box holds the price field (selecting it starts
+    /// the cigarette's and the stamp's large views; the appraisal box holds the price field (selecting it starts
     /// editing, ending the edit stores the price) and the Estimate button that sends it.
     /// </summary>
     public static void Inspection(SceneContext ctx)
@@ -63,7 +63,6 @@ public static class StorePanels
         Ui.Button(confront, "confrontButton", 20f, 360f, 240f, 56f, "Confront", ins.OnConfront);
         Ui.Button(ins.cigaretteUILarge.transform, "cigaretteTalkButton", 0f, 40f, 160f, 48f, "Talk", ins.OnCigaretteTalk);
         Ui.Button(ins.stampUILarge.transform, "stampTalkButton", 0f, 40f, 160f, 48f, "Talk", ins.OnStampTalk);
-        CornerButton(panel, "inspectionCloseButton", "Close", ins.CloseUI);
 
         Transform appraisal = Panel(ins.appraisalPanel, panel, 1300f, 640f, 560f, 96f);
         TMP_InputField field = ins.apprisalServiceInputField;
@@ -74,23 +73,16 @@ public static class StorePanels
     }
 
     /// <summary>
-    /// The scale, a store prop beside the others (StoreScale is left out of their row): clicking it reveals the weight of
-    /// the one item on the back counter (OnClick) and shows the counter's total weight on its display (UpdateScaleDisplay).
+    /// The scale, a store prop among the others: clicking it reveals the weight of the one item on the back counter
+    /// (OnClick) and shows the counter's total weight on its display (UpdateScaleDisplay), under its label.
     /// </summary>
     public static void Scale(SceneContext ctx)
     {
-        Transform props = ctx.Get<EmporiumEntry>().storeInteractables.transform;
-        int p = props.childCount;
-        RectTransform rt = Ui.Rect(props, nameof(StoreScale), 20f + (p % 12) * 155f, 880f + (p / 12) * 90f, 145f, 80f);
-        Image img = rt.gameObject.AddComponent<Image>();
-        img.color = new Color(0.3f, 0.3f, 0.3f, 1f);
-        img.raycastTarget = true;
-        Ui.FillText(rt, "Label", "Scale", 16f);
-        rt.gameObject.AddComponent<EPOOutline.Outlinable>();
-        rt.gameObject.AddComponent<Interactable>().isControlable = false;
-        StoreScale scale = rt.gameObject.AddComponent<StoreScale>();
-        scale.weightTMP = Ui.Text(rt, "weightTMP", 8f, 44f, 129f, 32f, "0.00 kg", 16f);
-        Ui.MakeButtonOn(rt.gameObject).onClick.AddListener(scale.UpdateScaleDisplay);
+        StoreScale scale = ctx.Get<StoreScale>();
+        Place(scale.weightTMP.gameObject, scale.transform, 8f, 44f, 129f, 32f);
+        scale.weightTMP.text = "0.00 kg";
+        scale.weightTMP.fontSize = 16f;
+        Ui.MakeButtonOn(scale.gameObject).onClick.AddListener(scale.UpdateScaleDisplay);
     }
 
     // ------------------------------------------------------------------ J15 reputation
@@ -176,7 +168,7 @@ public static class StorePanels
 
     /// <summary>
     /// The commissary: the redeemed credit, one row per item (its name, price and stock, and a Buy button: OnBuyClick),
-    /// and Close, Redeem Stamps and Redeem Lottery along the bottom. The rows register themselves when first shown.
+    /// The rows register themselves when first shown.
     /// </summary>
     public static void Commissary(SceneContext ctx)
     {
@@ -196,15 +188,12 @@ public static class StorePanels
             element.stock = Ui.Text(row.transform, "stock", 310f, 8f, 130f, 36f, "");
             element.buyButton = Ui.Button(row.transform, "buy_" + id, 450f, 4f, 120f, 44f, "Buy", element.OnBuyClick);
         }
-        CornerButton(panel, "commissaryCloseButton", "Close", shop.CloseUI);
-        CornerButton(panel, "redeemStampsButton", "Redeem Stamps", shop.OnRedeemAllButtonClick, 1);
-        CornerButton(panel, "redeemLotteryButton", "Redeem Lottery", shop.OnRedeemAllLottery, 2);
     }
 
     // ------------------------------------------------------------------ J8 exchange
 
     /// <summary>The exchange directive's promotional section: one ExchangeElement per promotional offer (the panel shows
-    /// the night's active ones), and Close.</summary>
+    /// the night's active ones).</summary>
     public static void Exchange(SceneContext ctx)
     {
         ExchangeUIManager exchange = ctx.Get<ExchangeUIManager>();
@@ -217,14 +206,13 @@ public static class StorePanels
             Ui.FillText(row.transform, "Label", offers[i].identifier);
             row.gameObject.AddComponent<ExchangeElement>().identifier = offers[i].identifier;
         }
-        CornerButton(exchange.panel.transform, "exchangeCloseButton", "Close", exchange.ClosePanel);
     }
 
     // ------------------------------------------------------------------ J38 scratcher
 
     /// <summary>
     /// The scratch ticket: its three scratch inputs side by side, each a ticket image (with a blank material) under the
-    /// brush (a blank material), one blank texture per symbol (SYMBOL_COUNT), its back, and Close and Turn.
+    /// brush (a blank material), one blank texture per symbol (SYMBOL_COUNT) and its back.
     /// </summary>
     public static void Scratcher(SceneContext ctx)
     {
@@ -244,8 +232,6 @@ public static class StorePanels
             ticket.raycastTarget = true;
         }
         Panel(scratcher.back, ui, 560f, 360f, 800f, 240f);
-        CornerButton(ui, "scratcherCloseButton", "Close", scratcher.CloseUI);
-        CornerButton(ui, "scratcherTurnButton", "Turn", scratcher.OnTurnButtonClicked, 1);
     }
 
     // ------------------------------------------------------------------ J41 tutorial

@@ -9,15 +9,6 @@ using Xunit;
 // newspaper (J19), the phone book (J21), the exchange (J8), the scratcher (J38), the tutorial (J41) and the guides (J37).
 public class PanelTests
 {
-    /// <summary>A new run with the intro skipped (the menu's skip toggle), in the store after the morning fade.</summary>
-    static PlayerStore Store()
-    {
-        GameRun.Start(Scenes.Menu);
-        NewGameData.Instance.skipIntro = true;
-        GameRun.Run("load " + Scenes.Store + "\nwait 300");
-        return PlayerStore.Instance;
-    }
-
     /// <summary>An owned item in the player's inventory.</summary>
     static GameItem Own(string id) => Own(DirectoryMaster.Item(id));
 
@@ -48,7 +39,7 @@ public class PanelTests
     [Fact]
     public void AnAppraisalEstimateTypedOnThePanelIsPaidAndAFarOffOneRefused()
     {
-        PlayerStore ps = Store();
+        PlayerStore ps = AfterhoursItemsTests.Store();
         ps.isAppraisalIntroduced = true;
         GameRun.Run("click StoreShutterButton\nwait 200");
         StoreClient client = StoreClientListAppraisal.CreateAppraisalRandom();
@@ -76,7 +67,7 @@ public class PanelTests
     [Fact]
     public void AConfrontChosenOnTheInspectionPanelPlaysItsDialogue()
     {
-        PlayerStore ps = Store();
+        PlayerStore ps = AfterhoursItemsTests.Store();
         GameRun.Run("click StoreShutterButton\nwait 200");
         ps.currentClientInstance = StoreClientInstance.CreateClientInstance(new StoreClient { clientFaction = "FACTION_LOWER_LEVEL" });
         GameItem pack = PreBuiltItemHelper.FakeCigaretteStory(); // shown genuine, really counterfeit: seal and logo flaws
@@ -93,7 +84,7 @@ public class PanelTests
     [Fact]
     public void TheScaleShowsTheWeightOfTheItemOnTheBackCounter()
     {
-        Store();
+        AfterhoursItemsTests.Store();
         GameItem item = DirectoryMaster.Item("wire");
         GeneralHelper.SetItemWeight(item, 1250);
         GraphUtils.TryAcceptAll(EmporiumEntry.Instance.backInvinvElement, item);
@@ -104,7 +95,7 @@ public class PanelTests
     [Fact]
     public void TheFeedbackBoxShowsEachFactionWithItsPerks()
     {
-        PlayerStore ps = Store();
+        PlayerStore ps = AfterhoursItemsTests.Store();
         GameRun.Run("click FeedbackBox");
         GameObject layout = ReputationUIManager.Instance.layout;
         Assert.Equal(ps.storeReputations.Count, layout.GetComponentsInChildren<ReputationElement>().Length);
@@ -120,7 +111,7 @@ public class PanelTests
     [Fact]
     public void TheNewspaperShowsTheDaysArticles()
     {
-        Store();
+        AfterhoursItemsTests.Store();
         StoreEventManager events = StoreStation.Instance.storeEventManager;
         events.ActivateEvent(EventListNormal.CreateWaterTreatmentPlantBreakdown());
         string screen = GameRun.Run("click NewsPaper\nscreen");
@@ -135,7 +126,7 @@ public class PanelTests
     [Fact]
     public void ThePhoneBookListsADialledContactAndQuickDialsIt()
     {
-        PlayerStore ps = Store();
+        PlayerStore ps = AfterhoursItemsTests.Store();
         var (number, contact) = ps.PhoneClientDict.First();
         contact.dialedBefore = true;
         contact.phoneState = StorePhoneClient.PhoneState.Regular;
@@ -150,7 +141,7 @@ public class PanelTests
     [Fact]
     public void APromotionalOfferListedOnTheExchangeDirectiveIsTradedOvernight()
     {
-        PlayerStore ps = Store();
+        PlayerStore ps = AfterhoursItemsTests.Store();
         ExchangeManager exchange = ps.exchangeManager;
         exchange.isExchangeUnlocked = true;
         StoreService janitor = StoreService.GetJanitorialService(); // the exchange trades on nights the bin is emptied
@@ -173,7 +164,7 @@ public class PanelTests
     [Fact]
     public void AScratcherOpensAndScratchingASlotSpendsTheTicket()
     {
-        Store();
+        AfterhoursItemsTests.Store();
         GameItem ticket = Own("scratcher");
         GameRun.DoubleClick(ticket);
         Vector2 slot = Commands.Centre((RectTransform)ScratcherUIManager.Instance.scratchInputs[0].transform);
@@ -201,7 +192,7 @@ public class PanelTests
     [Fact]
     public void AGuidePageOpensAndClosesWithItsButton()
     {
-        Store();
+        AfterhoursItemsTests.Store();
         GameRun.DoubleClick(Own("stamp_guide"));
         Assert.Contains("\"foodStampGuidePanel\"", GameRun.Run("screen"));
         GameRun.Run("click foodStampGuidePanelCloseButton");

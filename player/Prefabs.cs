@@ -75,8 +75,10 @@ public static class Prefabs
         {
             Component c = rt.gameObject.AddComponent(t);
             Wiring.Fill(c, ctx, true);
-            // A row the player clicks (ModElement.OnClick, StoreRequestElement.OnClick) is a button on the template.
-            if ((c is ModElement || c is StoreRequestElement) && rt.GetComponent<Selectable>() == null) ClickCall.Add(rt.gameObject, c);
+            // A row the player clicks (ModElement.OnClick) is a button on the template.
+            if (c is ModElement && rt.GetComponent<Selectable>() == null) ClickCall.Add(rt.gameObject, c);
+            // A request card is filled by its accept button (StoreRequestElement.OnClick), which Init disables when it can't be.
+            if (c is StoreRequestElement request) ClickCall.Add(request.acceptButton.gameObject, c);
             // A row's dropdown (LabelerElement.dropdown) calls the row when its value changes.
             if (c is LabelerElement row && row.dropdown != null) ClickCall.Add(row.dropdown.gameObject, c);
         }

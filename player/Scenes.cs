@@ -248,6 +248,8 @@ public static class Scenes
         store.inventoryCanvas = windows.gameObject;
         store.worldInteractCanvas = world.gameObject;
         ConfirmPanel(ctx, popups.transform);
+        // The game's shared prompt (items left on the ground, a machine's storage...) shows over the windows and location panels it asks about.
+        ctx.Add<GenericConfirmationUIManager>(popups.transform);
         store.blackscreen = Overlay(popups.transform, "blackscreen");
 
         // The customer and the two security guards walk DOTween paths whose events drive arrival and leaving.
@@ -324,6 +326,7 @@ public static class Scenes
         PanelButtons(ctx);
         StorePanels.Inspection(ctx);
         StorePanels.Scale(ctx);
+        StorePanels.Requests(ctx);
         StorePanels.Reputation(ctx);
         StorePanels.News(ctx);
         StorePanels.PhoneBook(ctx);
@@ -417,7 +420,16 @@ public static class Scenes
         On<ScratcherUIManager>("scratcherTurnButton", "Turn", m => m.OnTurnButtonClicked()),
         On<GameOverUIManager>("menuButton", "Main Menu", m => m.OnMenuButtonClick()),
         On<GameOverUIManager>("continuePlayButton", "Keep Playing", m => m.ContinuePlayClick(), field: (m, button) => m.continuePlayButton = button),
+        On<GenericConfirmationUIManager>("confirmButton", "Confirm", m => m.ConfirmButtonPressed(), field: (m, button) => (m.confirmButton, m.confirmButtonTMP) = (button, LabelOf(button, m.confirmButtonTMP))),
+        On<GenericConfirmationUIManager>("cancelButton", "Cancel", m => m.CancelButtonPressed(), field: (m, button) => (m.cancelButton, m.cancelButtonTMP) = (button, LabelOf(button, m.cancelButtonTMP))),
     };
+
+    /// <summary>A placed button's label, the text the code writes the button's caption to (the loose one the fill made goes).</summary>
+    static TextMeshProUGUI LabelOf(GameObject button, TextMeshProUGUI made)
+    {
+        UnityEngine.Object.Destroy(made.gameObject);
+        return button.GetComponentInChildren<TextMeshProUGUI>(true);
+    }
 
     /// <summary>A row of PanelButtonTable: the manager's handler, its own Button if it has one, or its field that is the placed button.</summary>
     static (Type, string, string, Action<Component>, Func<Component, Button>, Action<Component, GameObject>) On<T>(string button, string label,
@@ -443,8 +455,8 @@ public static class Scenes
             placed.TryGetValue(panel, out int k);
             placed[panel] = k + 1;
             Button b = StorePanels.CornerButton(panel.transform, name, label, call, k);
-            // A button the code shows and hides itself (GameOverUIManager.continuePlayButton) is that field.
-            if (field != null) { field(m, b.gameObject); b.gameObject.SetActive(false); }
+            // A button the code holds as a field (GameOverUIManager.continuePlayButton, which it shows and hides, the prompt's buttons) is that field.
+            field?.Invoke(m, b.gameObject);
         }
     }
 

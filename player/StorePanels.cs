@@ -85,6 +85,32 @@ public static class StorePanels
         Ui.MakeButtonOn(scale.gameObject).onClick.AddListener(scale.UpdateScaleDisplay);
     }
 
+    // ------------------------------------------------------------------ J12 requests
+
+    /// <summary>
+    /// The PC's request list: a grid of cards over the panel, above its close button. Each card (the StoreRequestElement
+    /// template) shows its texts in rows, its faction colour beside the faction, and its Accept button at the bottom.
+    /// </summary>
+    public static void Requests(SceneContext ctx)
+    {
+        PCUIManager pc = ctx.Get<PCUIManager>();
+        Place(pc.gridLayout.gameObject, pc.panel.transform, 16f, 16f, 1888f, 970f);
+        pc.gridLayout.cellSize = new Vector2(460f, 310f);
+        pc.gridLayout.spacing = new Vector2(16f, 16f);
+        StoreRequestElement card = pc.prefab.GetComponent<StoreRequestElement>();
+        Transform t = card.transform;
+        Place(card.title.gameObject, t, 8f, 8f, 444f, 32f);
+        Place(card.requester.gameObject, t, 8f, 40f, 444f, 32f);
+        Place(card.image.gameObject, t, 8f, 76f, 24f, 24f);
+        Place(card.faction.gameObject, t, 40f, 72f, 412f, 32f);
+        Place(card.requestedItem.gameObject, t, 8f, 104f, 444f, 32f);
+        Place(card.description.gameObject, t, 8f, 136f, 444f, 64f);
+        Place(card.duration.gameObject, t, 8f, 200f, 444f, 32f);
+        Place(card.reward.gameObject, t, 8f, 232f, 444f, 32f);
+        Place(card.acceptButton.gameObject, t, 8f, 266f, 200f, 36f);
+        card.acceptButton.GetComponentInChildren<TMP_Text>(true).text = "Accept";
+    }
+
     // ------------------------------------------------------------------ J15 reputation
 
     /// <summary>

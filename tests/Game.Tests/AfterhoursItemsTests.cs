@@ -101,6 +101,26 @@ public class AfterhoursItemsTests
         Assert.Equal(left, ps.scavengingAttempts);
         Assert.Equal(0, ScavHelper.GetScavTimeLeft());
         Assert.DoesNotContain(EngineHost.Log.Skip(logStart), e => e.Message.StartsWith("[LootRegistry]") || e.Message.StartsWith("Could not find GameItem"));
+
+        // Return with loot on the ground asks first (the items are lost): the prompt's two buttons show on top.
+        // Cancel keeps the player here with the loot; confirm leaves (ConfirmButtonPressed runs the prompt's OK: ReturnNow).
+        int loot = EmporiumEntry.Instance.afterhourInventory.childItems.Count;
+        GameRun.Run("click UIScavengingPanelReturnButton\nwait 5");
+        GenericConfirmationUIManager prompt = GenericConfirmationUIManager.Instance;
+        Assert.True(prompt.panel.activeSelf);
+        string cancel = GameRun.Run("click cancelButton\nwait 5");
+        Assert.Matches("click panel/cancelButton at [0-9,]+\n", cancel);
+        Assert.False(prompt.panel.activeSelf);
+        Assert.Equal(AfterhourLocation.DUMPING_GROUND, MapUIManager.Instance.Current?.Id);
+        Assert.Equal(loot, EmporiumEntry.Instance.afterhourInventory.childItems.Count);
+
+        GameRun.Run("click UIScavengingPanelReturnButton\nwait 5");
+        Assert.True(prompt.panel.activeSelf);
+        string confirm = GameRun.Run("click confirmButton\nwait 120");
+        Assert.Matches("click panel/confirmButton at [0-9,]+\n", confirm);
+        Assert.False(prompt.panel.activeSelf);
+        Assert.Null(MapUIManager.Instance.Current);
+        Assert.Equal(PlayerStore.PlayerLocation.IN_STORE, ps.playerLocation);
     }
 
     [Fact]

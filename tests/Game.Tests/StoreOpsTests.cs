@@ -31,6 +31,13 @@ public class StoreOpsTests
 
     static List<GameItem> Counter() => EmporiumEntry.Instance.frontInvinvElement.childItems.ToList();
 
+    /// <summary>Where a control is drawn, as a command's x,y point.</summary>
+    static string At(UnityEngine.Transform t)
+    {
+        UnityEngine.Vector2 c = Commands.Centre((UnityEngine.RectTransform)t);
+        return UnityEngine.Mathf.RoundToInt(c.x) + "," + UnityEngine.Mathf.RoundToInt(c.y);
+    }
+
     /// <summary>Advances the dialogue on screen with the advance-dialogue key until it closes. (The bubbles take a click,
     /// but in the built scene they sit under the dialogue settings' speed slider at the top left.)</summary>
     static void FinishDialogue()
@@ -315,13 +322,26 @@ public class StoreOpsTests
         StoreRequest.ActivateRequest(StoreRequestList.LunSnackBar()); // same id: not offered twice
         Assert.Single(PlayerStore.Instance.storeRequests, r => r.id == request.id);
 
-        for (int i = 0; i < 4; i++)
+        // Three of the four snack bars: on the PC's card, neither the card nor its (disabled) accept button takes them.
+        for (int i = 0; i < 3; i++)
             GraphUtils.TryAcceptAll(EmporiumEntry.Instance.invElement, DirectoryMaster.Item("li_eat_snackbar"));
-        Assert.True(request.CanFillRequest());
         int cash = PlayerStore.Instance.playerCash;
         int rep = StoreReputation.GetLLReputation();
+        GameRun.Run("wait 150\nclick StorePC"); // after the morning fade-in
+        StoreRequestElement card = PCUIManager.Instance.gridLayout.GetComponentsInChildren<StoreRequestElement>().Single(e => e.storeRequest == request);
+        Assert.False(card.acceptButton.interactable);
+        GameRun.Run("click " + At(card.title.transform));
+        Assert.Matches(@"click prefab\(Clone\)/acceptButton at [0-9,]+\n", GameRun.Run("click " + At(card.acceptButton.transform)));
+        Assert.Contains(request, PlayerStore.Instance.storeRequests);
+        Assert.Equal(3, EmporiumEntry.Instance.GetAllOwnedItems().Count(i => i.identifier == "li_eat_snackbar"));
+        Assert.Equal(cash, PlayerStore.Instance.playerCash);
 
-        request.FillRequest();
+        // The fourth: reopened, the card's accept button fills the request.
+        GraphUtils.TryAcceptAll(EmporiumEntry.Instance.invElement, DirectoryMaster.Item("li_eat_snackbar"));
+        GameRun.Run("click pcCloseButton\nclick StorePC");
+        card = PCUIManager.Instance.gridLayout.GetComponentsInChildren<StoreRequestElement>().Single(e => e.storeRequest == request);
+        Assert.True(card.acceptButton.interactable);
+        Assert.Matches(@"click prefab\(Clone\)/acceptButton at [0-9,]+\n", GameRun.Run("click " + At(card.acceptButton.transform)));
 
         Assert.Equal(cash + 17 * 2 * 4, PlayerStore.Instance.playerCash);
         Assert.Equal(rep + 1, StoreReputation.GetLLReputation());

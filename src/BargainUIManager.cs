@@ -74,7 +74,7 @@ public class BargainUIManager : MonoBehaviour {
         frame.header.text = LocHelper.GetLocalizedUI("bargain_ui_title");
 
         frame.repHeader.text = LocHelper.GetLocalizedUI("bargain_ui_rep_mult");
-        float repHeaderWidth = TabletUI.MeasureWidth(frame.repHeader, frame.repHeader.text);
+        float repHeaderWidth = Mathf.Min(TabletUI.MeasureWidth(frame.repHeader, frame.repHeader.text), 314f);
         // The header is centred across 314, so this puts the icon 8 past its right edge. A
         // 100-wide header gives 215.
         float repInfoX = (314f + repHeaderWidth) * 0.5f + 8f;
@@ -212,7 +212,7 @@ public class BargainUIManager : MonoBehaviour {
         var header = TabletUI.NewText(frame, block, "Header", inset, 2f, plateWidth, 28f,
             FontLoader.FontRole.Noto_Sans, 18f, TabletStyle.SUB_HEADER_TEXT);
         header.text = title;
-        float titleWidth = TabletUI.MeasureWidth(header, title);
+        float titleWidth = Mathf.Min(TabletUI.MeasureWidth(header, title), plateWidth);
         header.rectTransform.anchoredPosition += new Vector2(-headerLeftShift, 0f);
         TabletUI.AutoSize(header, 10f);
 

@@ -180,6 +180,17 @@ public class StoreDayTests
         // Bargaining waits for the buyer's lines; then the panel beside the tablet, its discount row.
         for (int i = 0; i < 10 && DialogUIManager.Instance.GetCurrentDialog() != null; i++) GameRun.Run("key Space\nwait 30");
         GameRun.Run("click bargainButton\nclick -10%");
+        // Each info icon of the panel is on screen, and a click where the discount row's icon is drawn lands on it.
+        List<RectTransform> icons = Commands.DrawOrder().Select(d => d.rect)
+            .Where(r => r.name == "Info" && r.IsChildOf(bargain.uiObject.transform)).ToList();
+        Assert.Equal(5, icons.Count); // the discount, markup and blackmail rows, the reputation header and its line
+        foreach (RectTransform icon in icons)
+        {
+            Vector2 c = Commands.Centre(icon);
+            Assert.True(c.x > 0f && c.x < 1920f && c.y > 0f && c.y < 1080f, "a bargain info icon is off screen at " + c);
+        }
+        Vector2 info = Commands.Centre(icons[0]);
+        Assert.Contains("click Group_Discount/Info at", GameRun.Run($"click {Mathf.RoundToInt(info.x)},{Mathf.RoundToInt(info.y)}"));
 
         int discounted = (int)drink.GetNegociatedValue();
         Assert.True(discounted < value);

@@ -273,15 +273,7 @@ public static class Prefabs
         if (specific is BargainPanelFrame bargain) BargainLayout(rt, bargain);
         Wiring.Fill(specific, ctx, true);
         if (specific is NewGameDifficultyFrame difficulty) DifficultyOptions(difficulty);
-        // The dialog parts of the load screen sit inside its dialog root, hidden with it.
-        var dialogRoot = (specific as LoadGameFrame)?.dialogRoot;
-        if (dialogRoot != null)
-        {
-            foreach (Transform child in ChildrenOf(rt))
-                if (child.name.StartsWith("dialog") && child.gameObject != dialogRoot) child.SetParent(dialogRoot.transform, false);
-            var dbg = dialogRoot.AddComponent<Image>();
-            dbg.raycastTarget = true;
-        }
+        if (specific is LoadGameFrame loadGame && loadGame.dialogRoot != null) LoadDialog(loadGame);
         // A frame's scrolled list (content) is the content of its scroll view.
         var (scroll, listContent, bar) = specific switch
         {
@@ -412,11 +404,50 @@ public static class Prefabs
         frame.repLineHost = Ui.Rect(frame.footer, "repLineHost", (w - 296f) / 2f, TabletStyle.BARGAIN_REP_LINE_Y, 296f, TabletStyle.BARGAIN_REP_LINE_H);
     }
 
-    static List<Transform> ChildrenOf(Transform t)
+    /// <summary>
+    /// The load screen's dialog (the delete confirmation and notices) as NewGameStyle draws it: the 768x214 box centred
+    /// on the window above its other parts, hidden with its parts until the code shows it; the title (32 pt) and text
+    /// (24 pt) at their places, and confirm and cancel side by side, centred, at LOAD_DIALOG_BUTTON_Y, each a 256x42
+    /// button holding its background, borders and label as NewGameCommonButton.Build makes it, named after its field.
+    /// </summary>
+    static void LoadDialog(LoadGameFrame frame)
     {
-        var list = new List<Transform>();
-        for (int i = 0; i < t.childCount; i++) list.Add(t.GetChild(i));
-        return list;
+        var root = (RectTransform)frame.dialogRoot.transform;
+        root.anchorMin = root.anchorMax = root.pivot = new Vector2(0.5f, 0.5f);
+        root.anchoredPosition = Vector2.zero;
+        root.sizeDelta = new Vector2(NewGameStyle.LOAD_DIALOG_W, NewGameStyle.LOAD_DIALOG_H);
+        root.SetAsLastSibling();
+        var bg = frame.dialogRoot.AddComponent<Image>();
+        bg.color = NewGameStyle.LOAD_DIALOG_BG;
+        bg.raycastTarget = true;
+        foreach (var (text, x, y, w, h, size) in new[] {
+                     (frame.dialogTitle, NewGameStyle.LOAD_DIALOG_TITLE_X, NewGameStyle.LOAD_DIALOG_TITLE_Y, NewGameStyle.LOAD_DIALOG_TITLE_W, NewGameStyle.LOAD_DIALOG_TITLE_H, NewGameStyle.LOAD_DIALOG_TITLE_SIZE),
+                     (frame.dialogText, NewGameStyle.LOAD_DIALOG_TEXT_X, NewGameStyle.LOAD_DIALOG_TEXT_Y, NewGameStyle.LOAD_DIALOG_TEXT_W, NewGameStyle.LOAD_DIALOG_TEXT_H, NewGameStyle.LOAD_DIALOG_TEXT_SIZE) })
+        {
+            text.transform.SetParent(root, false);
+            WildNetworkUI.SetRect(text.rectTransform, x, y, w, h);
+            text.fontSize = size;
+        }
+        float bw = NewGameStyle.LOAD_DIALOG_BUTTON_W, gap = NewGameStyle.LOAD_DIALOG_BUTTON_GAP, bx = (NewGameStyle.LOAD_DIALOG_W - 2f * bw - gap) / 2f;
+        foreach (var (c, name) in new[] { (frame.dialogConfirm, nameof(frame.dialogConfirm)), (frame.dialogCancel, nameof(frame.dialogCancel)) })
+        {
+            Transform holder = c.button.transform.parent;
+            var button = (RectTransform)c.button.transform;
+            button.SetParent(root, false);
+            button.name = name;
+            WildNetworkUI.SetRect(button, bx, NewGameStyle.LOAD_DIALOG_BUTTON_Y, bw, NewGameStyle.BUTTON_H);
+            foreach (var (part, inset) in new (Graphic, float)[] { (c.background, 0f), (c.outer, 0f), (c.inner, 4f), (c.label, 4f) })
+            {
+                RectTransform prt = part.rectTransform;
+                prt.SetParent(button, false);
+                prt.anchorMin = Vector2.zero;
+                prt.anchorMax = Vector2.one;
+                prt.offsetMin = new Vector2(inset, inset);
+                prt.offsetMax = new Vector2(-inset, -inset);
+            }
+            UnityEngine.Object.DestroyImmediate(holder.gameObject);
+            bx += bw + gap;
+        }
     }
 }
 

@@ -35,8 +35,13 @@ public class SaveSlotTests
         string copiedDay = Path.Combine(data, SaveFiles.HistoryFile(copy, 1, dayOne.saveDateTime));
         Assert.True(File.Exists(copiedDay));
 
+        // The delete confirmation shows its buttons at their size, and each is clicked where it is drawn: cancel keeps the copy.
         ClickOnPlate("Night Shift", "Delete");
-        GameRun.Run("click dialogConfirm");
+        Assert.Matches(@"dialogConfirm \[\d+,\d+ 256x42\] Button[^\n]*\n(.*\n)*dialogCancel \[\d+,\d+ 256x42\] Button", GameRun.Run("screen"));
+        Assert.DoesNotContain("on top there", GameRun.Run("click dialogCancel"));
+        Assert.Equal(2, Active().Count);
+        ClickOnPlate("Night Shift", "Delete");
+        Assert.DoesNotContain("on top there", GameRun.Run("click dialogConfirm"));
         Assert.Equal(new[] { slot }, Active());
         Assert.False(File.Exists(Path.Combine(data, SaveFiles.Slot(copy))));
         Assert.False(File.Exists(copiedDay));

@@ -338,7 +338,8 @@ public static class StorePanels
                      (paper.cardRev, nameof(paper.cardRev), () => paper.CloseCard("card_rev")),
                      (paper.secSlip, nameof(paper.secSlip), () => paper.CloseCard("sec_slip")),
                      (paper.lotteryInfo, nameof(paper.lotteryInfo), paper.CloseLotteryInfo),
-                     (paper.augIdGuide, nameof(paper.augIdGuide), paper.CloseAugIdGuide) })
+                     (paper.augIdGuide, nameof(paper.augIdGuide), paper.CloseAugIdGuide),
+                     (paper.JoeWildBusinessCard, nameof(paper.JoeWildBusinessCard), paper.ToggleJoeCard) })
         {
             Transform rt = Panel(page, group, 560f, 80f, 800f, 900f);
             Ui.Text(rt, "title", 30f, 20f, 740f, 50f, name, 30f);

@@ -332,6 +332,13 @@ public class AfterhoursItemsTests
         Assert.Equal(page.GetTagReadonly("TUTORIAL_PAGE_TITLE").GetString(), PaperUIManager.Instance.title.text);
         GameRun.Run("click paperCloseButton");
         Assert.False(PaperUIManager.Instance.panel.activeSelf);
+
+        // Joe's business card, in the dossier from the start, shows on a double click and closes with its button.
+        GameRun.DoubleClick(GraphUtils.FindAllChildrenType<GameItem>(dossier, i => i.identifier == "joe_card").Single());
+        Assert.Contains("\"JoeWildBusinessCard\"", GameRun.Run("screen"));
+        Assert.DoesNotContain("on top there", GameRun.Run("click JoeWildBusinessCardCloseButton"));
+        Assert.False(PaperUIManager.Instance.JoeWildBusinessCard.activeSelf);
+        Assert.DoesNotContain("\"JoeWildBusinessCard\"", GameRun.Run("screen"));
     }
 
     [Fact]

@@ -262,7 +262,8 @@ public static class Commands
         {
             Graphic g = t.GetComponent<Graphic>();
             Selectable s = t.GetComponent<Selectable>();
-            if (g != null && g.enabled && g.color.a > 0f)
+            // Drawn at its colour's alpha times its canvas renderer's, where fades (a toggle's checkmark) go.
+            if (g != null && g.enabled && g.color.a * g.canvasRenderer.GetColor().a > 0f)
             {
                 string text = g is TMP_Text tmp ? tmp.text : null;
                 if (!(g is TMP_Text) || !string.IsNullOrEmpty(text))

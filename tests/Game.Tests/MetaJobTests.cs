@@ -22,7 +22,11 @@ public class MetaJobTests : IDisposable
         Assert.True(menu.welcomePanel.activeSelf); // first launch shows the welcome panel
         Assert.False(menu.welcomePanelDataConsentToggle.isOn);
 
-        GameRun.Run("click welcomePanelDataConsentToggle\nclick Close");
+        // The screen shows the toggle's state: its checkmark is drawn once it is ticked, not before.
+        const string ticked = @"welcomePanelDataConsentToggle \[[^\]]*\] Toggle\r?\nCheckmark ";
+        Assert.DoesNotMatch(ticked, GameRun.Run("screen"));
+        Assert.Matches(ticked, GameRun.Run("click welcomePanelDataConsentToggle\nscreen"));
+        GameRun.Run("click Close");
         Assert.False(menu.welcomePanel.activeSelf);
         Assert.True(EmporiumOption.Instance.consentAnalytics);
         Assert.True(ES3.Load<bool>("consentAnalytics"));

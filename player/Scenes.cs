@@ -325,6 +325,7 @@ public static class Scenes
         StorePanels.Inspection(ctx);
         StorePanels.Scale(ctx);
         StorePanels.Reputation(ctx);
+        StorePanels.Calendar(ctx);
         StorePanels.News(ctx);
         StorePanels.PhoneBook(ctx);
         StorePanels.Commissary(ctx);

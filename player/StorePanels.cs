@@ -118,6 +118,35 @@ public static class StorePanels
         rep.reputationPerkPrefab.AddComponent<PerkElement>().image = rep.reputationPerkPrefab.GetComponent<Image>();
     }
 
+    // ------------------------------------------------------------------ J19 calendar
+
+    /// <summary>
+    /// The calendar's two weeks (the 14 days its code puts in the grid) in its calendar section, a row of seven days
+    /// each, right of the panel's column: each day (the CalendarDayElement template) shows its background, its label
+    /// and under it its five event rows (the CalendarEventElement template, 40 high, the day's width), each row its
+    /// bar (the code sizes it) with the event's name over it.
+    /// </summary>
+    public static void Calendar(SceneContext ctx)
+    {
+        AdvCalendarUIManager calendar = ctx.Get<AdvCalendarUIManager>();
+        Transform section = Place(calendar.calendarSection, calendar.UIPanel.transform, 208f, 8f, 984f, 784f);
+        GridLayoutGroup grid = calendar.gridLayoutGroup;
+        Place(grid.gameObject, section, 0f, 40f, 980f, 484f);
+        grid.cellSize = new Vector2(136f, 240f);
+        grid.spacing = new Vector2(4f, 4f);
+        grid.constraint = GridLayoutGroup.Constraint.FixedColumnCount;
+        grid.constraintCount = 7;
+        CalendarDayElement day = calendar.dayElementPrefab.GetComponent<CalendarDayElement>();
+        Place(day.backgroundImage.gameObject, day.transform, 0f, 0f, 136f, 240f).SetAsFirstSibling();
+        Place(day.dayTMP.gameObject, day.transform, 4f, 4f, 128f, 28f);
+        Place(day.layoutGroup.gameObject, day.transform, 0f, 36f, 136f, 200f);
+        day.layoutGroup.childControlHeight = day.layoutGroup.childForceExpandHeight = false;
+        CalendarEventElement row = day.eventElementPrefab.GetComponent<CalendarEventElement>();
+        Place(row.backgroundImage.gameObject, row.transform, 0f, 0f, 152f, 38f);
+        Place(row.topImage.gameObject, row.transform, 0f, 0f, 152f, 38f);
+        Place(row.eventTMP.gameObject, row.transform, 4f, 4f, 128f, 32f).SetAsLastSibling();
+    }
+
     // ------------------------------------------------------------------ J19 newspaper
 
     /// <summary>The paper's four layouts (for 1, 2, 3 and 4 or more events), each with that many articles side by side.</summary>

@@ -6,7 +6,8 @@ using UnityEngine;
 using Xunit;
 
 // The store's panels as the player uses them: inspection and appraisal (J9, J10), the scale, reputation (J15), the
-// newspaper (J19), the phone book (J21), the exchange (J8), the scratcher (J38), the tutorial (J41) and the guides (J37).
+// newspaper and calendar (J19), the phone book (J21), the exchange (J8), the scratcher (J38), the tutorial (J41) and
+// the guides (J37).
 public class PanelTests
 {
     /// <summary>An owned item in the player's inventory.</summary>
@@ -109,7 +110,7 @@ public class PanelTests
     }
 
     [Fact]
-    public void TheNewspaperShowsTheDaysArticles()
+    public void TheNewspaperShowsTheDaysArticlesAndTheCalendarItsTwoWeeks()
     {
         AfterhoursItemsTests.Store();
         StoreEventManager events = StoreStation.Instance.storeEventManager;
@@ -120,6 +121,15 @@ public class PanelTests
         Assert.All(shown, e => Assert.Contains("\"" + e.newsName + "\"", screen));
         GameRun.Run("click newsCloseButton");
         Assert.False(NewsUIManager.Instance.uiGameObject.activeSelf);
+
+        // The calendar's last day (14) is on screen, and its rent row shows the event where it is drawn.
+        GameRun.Run("click StoreCalendar");
+        CalendarEventElement rent = AdvCalendarUIManager.Instance.gridLayoutGroup.GetComponentsInChildren<CalendarDayElement>()
+            .Single(d => d.dayNumber == 14).eventElements.First(e => e.gameObject.activeSelf && e.storeEvent != null);
+        Vector2 at = Commands.Centre((RectTransform)rent.transform);
+        Assert.True(at.x >= 0f && at.x < 1920f && at.y >= 0f && at.y < 1080f, "day 14's rent row at " + at);
+        GameRun.Run(FormattableString.Invariant($"click {at.x},{at.y}"));
+        Assert.Equal(rent.storeEvent.GetDisplayName(), AdvCalendarUIManager.Instance.detailNameTMP.text);
         NoErrors();
     }
 

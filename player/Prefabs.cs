@@ -142,7 +142,7 @@ public static class Prefabs
         });
         manager.windowPrefab = Window(ctx, "windowPrefab", null, 800f, 600f);
         manager.optionUIPrefab = Window(ctx, "optionUIPrefab", null, 1000f, 700f);
-        manager.networkUIPrefab = Window(ctx, "networkUIPrefab", typeof(WildNetworkFrame), 1600f, 900f);
+        manager.networkUIPrefab = Window(ctx, "networkUIPrefab", typeof(WildNetworkFrame), WildNetworkStyle.WINDOW_W, WildNetworkStyle.WINDOW_H);
         manager.newGameSpecializationPrefab = Window(ctx, "newGameSpecializationPrefab", typeof(NewGameSpecializationFrame), 1600f, 900f);
         manager.newGamePerksPrefab = Window(ctx, "newGamePerksPrefab", typeof(NewGamePerksFrame), 1600f, 900f);
         manager.newGameDifficultyPrefab = Window(ctx, "newGameDifficultyPrefab", typeof(NewGameDifficultyFrame), 1600f, 900f);
@@ -271,6 +271,7 @@ public static class Prefabs
         var tablet = specific as TabletFrame;
         if (tablet != null) TabletLayout(rt, tablet, frameType == typeof(EndOfDayTabletFrame));
         if (specific is BargainPanelFrame bargain) BargainLayout(rt, bargain);
+        if (specific is WildNetworkFrame network) NetworkLayout(rt, network);
         Wiring.Fill(specific, ctx, true);
         if (specific is NewGameDifficultyFrame difficulty) DifficultyOptions(difficulty);
         // The dialog parts of the load screen sit inside its dialog root, hidden with it.
@@ -410,6 +411,20 @@ public static class Prefabs
         frame.repHeader = Ui.Text(frame.footer, "repHeader", 0f, 0f, w, TabletStyle.BARGAIN_REP_LINE_Y, "", 20f);
         frame.repHeader.alignment = TextAlignmentOptions.Center;
         frame.repLineHost = Ui.Rect(frame.footer, "repLineHost", (w - 296f) / 2f, TabletStyle.BARGAIN_REP_LINE_Y, 296f, TabletStyle.BARGAIN_REP_LINE_H);
+    }
+
+    /// <summary>
+    /// The network window's grid where WildNetworkStyle puts it: a scroll view (GRID_X, GRID_Y, GRID_W x GRID_H) whose
+    /// content is the grid host WildNetworkUI lays its cards into from the top and sizes to their height, so the bands
+    /// below the first are reached by its scrollbar (SCROLLBAR_X) or a drag of the grid.
+    /// </summary>
+    static void NetworkLayout(RectTransform rt, WildNetworkFrame frame)
+    {
+        frame.scroll = Ui.MakeScroll(Ui.Rect(rt, "scroll", WildNetworkStyle.GRID_X, WildNetworkStyle.GRID_Y, WildNetworkStyle.GRID_W, WildNetworkStyle.GRID_H));
+        frame.gridContent = frame.scroll.content;
+        Scrollbar bar = Ui.MakeScrollbar(Ui.Rect(rt, "scrollbar", WildNetworkStyle.SCROLLBAR_X, WildNetworkStyle.GRID_Y, WildNetworkStyle.SCROLLBAR_W, WildNetworkStyle.GRID_H));
+        bar.direction = Scrollbar.Direction.BottomToTop;
+        frame.scroll.verticalScrollbar = bar;
     }
 
     static List<Transform> ChildrenOf(Transform t)

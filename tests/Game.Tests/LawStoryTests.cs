@@ -330,13 +330,23 @@ public class LawStoryTests
     public void BuyingANetworkUpgradeSpendsFavorAndUnlocksIt()
     {
         PlayerStore store = OpenStore();
-        store.wildFavor = 500;
-        NetworkUpgrade referral = store.networkUpgrade["BUY_REFERAL"];
-        int cost = referral.GetCost();
+        store.wildFavor = 1000;
+        int cost = store.networkUpgrade["BUY_REFERAL"].GetCost();
         WildNetworkUI.Open(true);
         GameRun.Run("click slot_BUY_REFERAL\nclick useButton");
         Assert.True(NetworkUpgrade.IsUnlocked("BUY_REFERAL"));
-        Assert.Equal(500 - cost, store.wildFavor);
+        Assert.Equal(1000 - cost, store.wildFavor);
+
+        // Cards below the first row: the second row's in view, the third's brought up by a click on the grid's
+        // scrollbar under its handle; each bought by a click on its card where it is then drawn.
+        cost += store.networkUpgrade["INSPECTION_INFORMANT"].GetCost() + store.networkUpgrade["DOSSIER_UPGRADE"].GetCost();
+        GameRun.Run("click slot_INSPECTION_INFORMANT\nclick useButton");
+        var bar = new Vector3[4];
+        Commands.Find("scrollbar").GetWorldCorners(bar);
+        GameRun.Run(FormattableString.Invariant($"click {bar[0].x + 3f},{bar[0].y + 4f}\nclick slot_DOSSIER_UPGRADE\nclick useButton"));
+        Assert.True(NetworkUpgrade.IsUnlocked("INSPECTION_INFORMANT"));
+        Assert.True(NetworkUpgrade.IsUnlocked("DOSSIER_UPGRADE"));
+        Assert.Equal(1000 - cost, store.wildFavor);
     }
 
     [Fact]

@@ -169,9 +169,12 @@ public static class Prefabs
         {
             var fit = button.AddComponent<HorizontalLayoutGroup>();
             fit.padding = new RectOffset(12, 12, 0, 0);
-            fit.childControlWidth = true;
-            fit.childControlHeight = false; // the label keeps filling the button's height
-            fit.childForceExpandWidth = fit.childForceExpandHeight = false; // and the button takes no spare room
+            fit.childControlWidth = fit.childControlHeight = true;
+            fit.childForceExpandHeight = true; // the label fills the button's height
+            fit.childForceExpandWidth = false; // and takes no spare width;
+            var le = button.GetComponent<LayoutElement>();
+            le.preferredHeight = 36f; // the button keeps the template's height however its label wraps,
+            le.flexibleHeight = 0f; // and takes no spare height in a column
         }
         return button;
     }
@@ -213,7 +216,14 @@ public static class Prefabs
             rt.sizeDelta = new Vector2(600f, 400f);
             var scroll = Ui.MakeScroll(rt);
             Column(scroll.content, true);
-            scroll.verticalScrollbar = Ui.MakeScrollbar(Ui.Rect(rt, "Scrollbar", 590f, 0f, 10f, 400f));
+            // The bar runs down the view's right edge at whatever size the window's layout gives the view, beside the rows.
+            RectTransform track = Ui.Rect(rt, "Scrollbar", -10f, 0f, 10f, 0f);
+            track.anchorMin = new Vector2(1f, 0f);
+            track.anchorMax = Vector2.one;
+            scroll.viewport.offsetMax = new Vector2(-14f, 0f);
+            Scrollbar bar = Ui.MakeScrollbar(track);
+            bar.direction = Scrollbar.Direction.BottomToTop;
+            scroll.verticalScrollbar = bar;
         });
     }
 

@@ -87,8 +87,14 @@ public class MetaJobTests : IDisposable
         GameRun.Run("click toggle_auto_call_next");
         Vector2 volume = Commands.Centre(Commands.Find("slider_master_volume"));
         GameRun.Run($"drag slider_master_volume to {volume.x + 100f},{volume.y}"); // three quarters of the way
-        ScrollTo("button_key_rotate_cw");
-        GameRun.Run("click button_key_rotate_cw\nkey T");
+        // The key binds are at the foot of the list: clicks on its scrollbar under the handle page them into view,
+        // and a key is clicked where its label is drawn.
+        var bar = new Vector3[4];
+        Commands.Find("Scrollbar").GetWorldCorners(bar);
+        for (int i = 0; i < 10 && Commands.Centre(Commands.Find("button_key_rotate_cw")).y < 300f; i++)
+            GameRun.Run(FormattableString.Invariant($"click {bar[0].x + 5f},{bar[0].y + 4f}"));
+        Vector2 key = Commands.Centre((RectTransform)Commands.Find("button_key_rotate_cw").Find("Label"));
+        GameRun.Run(FormattableString.Invariant($"click {key.x},{key.y}\nkey T"));
         Assert.False(EmporiumOption.Instance.autoCallNext); // nothing applies before Apply
         Assert.Equal(KeyCode.E, KeyBindHelper.Get(KeyBindHelper.ROTATE_CW));
 

@@ -144,7 +144,7 @@ public static class Prefabs
         });
         manager.windowPrefab = Window(ctx, "windowPrefab", null, 800f, 600f);
         manager.optionUIPrefab = Window(ctx, "optionUIPrefab", null, 1000f, 700f);
-        manager.networkUIPrefab = Window(ctx, "networkUIPrefab", typeof(WildNetworkFrame), 1600f, 900f);
+        manager.networkUIPrefab = Window(ctx, "networkUIPrefab", typeof(WildNetworkFrame), WildNetworkStyle.WINDOW_W, WildNetworkStyle.WINDOW_H);
         manager.newGameSpecializationPrefab = Window(ctx, "newGameSpecializationPrefab", typeof(NewGameSpecializationFrame), 1600f, 900f);
         manager.newGamePerksPrefab = Window(ctx, "newGamePerksPrefab", typeof(NewGamePerksFrame), 1600f, 900f);
         manager.newGameDifficultyPrefab = Window(ctx, "newGameDifficultyPrefab", typeof(NewGameDifficultyFrame), 1600f, 900f);
@@ -171,9 +171,12 @@ public static class Prefabs
         {
             var fit = button.AddComponent<HorizontalLayoutGroup>();
             fit.padding = new RectOffset(12, 12, 0, 0);
-            fit.childControlWidth = true;
-            fit.childControlHeight = false; // the label keeps filling the button's height
-            fit.childForceExpandWidth = fit.childForceExpandHeight = false; // and the button takes no spare room
+            fit.childControlWidth = fit.childControlHeight = true;
+            fit.childForceExpandHeight = true; // the label fills the button's height
+            fit.childForceExpandWidth = false; // and takes no spare width;
+            var le = button.GetComponent<LayoutElement>();
+            le.preferredHeight = 36f; // the button keeps the template's height however its label wraps,
+            le.flexibleHeight = 0f; // and takes no spare height in a column
         }
         return button;
     }
@@ -215,7 +218,14 @@ public static class Prefabs
             rt.sizeDelta = new Vector2(600f, 400f);
             var scroll = Ui.MakeScroll(rt);
             Column(scroll.content, true);
-            scroll.verticalScrollbar = Ui.MakeScrollbar(Ui.Rect(rt, "Scrollbar", 590f, 0f, 10f, 400f));
+            // The bar runs down the view's right edge at whatever size the window's layout gives the view, beside the rows.
+            RectTransform track = Ui.Rect(rt, "Scrollbar", -10f, 0f, 10f, 0f);
+            track.anchorMin = new Vector2(1f, 0f);
+            track.anchorMax = Vector2.one;
+            scroll.viewport.offsetMax = new Vector2(-14f, 0f);
+            Scrollbar bar = Ui.MakeScrollbar(track);
+            bar.direction = Scrollbar.Direction.BottomToTop;
+            scroll.verticalScrollbar = bar;
         });
     }
 
@@ -273,6 +283,7 @@ public static class Prefabs
         var tablet = specific as TabletFrame;
         if (tablet != null) TabletLayout(rt, tablet, frameType == typeof(EndOfDayTabletFrame));
         if (specific is BargainPanelFrame bargain) BargainLayout(rt, bargain);
+        if (specific is WildNetworkFrame network) NetworkLayout(rt, network);
         Wiring.Fill(specific, ctx, true);
         if (specific is NewGameDifficultyFrame difficulty) DifficultyOptions(difficulty);
         if (specific is LoadGameFrame loadGame && loadGame.dialogRoot != null) LoadDialog(loadGame);
@@ -404,6 +415,20 @@ public static class Prefabs
         frame.repHeader = Ui.Text(frame.footer, "repHeader", 0f, 0f, w, TabletStyle.BARGAIN_REP_LINE_Y, "", 20f);
         frame.repHeader.alignment = TextAlignmentOptions.Center;
         frame.repLineHost = Ui.Rect(frame.footer, "repLineHost", (w - 296f) / 2f, TabletStyle.BARGAIN_REP_LINE_Y, 296f, TabletStyle.BARGAIN_REP_LINE_H);
+    }
+
+    /// <summary>
+    /// The network window's grid where WildNetworkStyle puts it: a scroll view (GRID_X, GRID_Y, GRID_W x GRID_H) whose
+    /// content is the grid host WildNetworkUI lays its cards into from the top and sizes to their height, so the bands
+    /// below the first are reached by its scrollbar (SCROLLBAR_X) or a drag of the grid.
+    /// </summary>
+    static void NetworkLayout(RectTransform rt, WildNetworkFrame frame)
+    {
+        frame.scroll = Ui.MakeScroll(Ui.Rect(rt, "scroll", WildNetworkStyle.GRID_X, WildNetworkStyle.GRID_Y, WildNetworkStyle.GRID_W, WildNetworkStyle.GRID_H));
+        frame.gridContent = frame.scroll.content;
+        Scrollbar bar = Ui.MakeScrollbar(Ui.Rect(rt, "scrollbar", WildNetworkStyle.SCROLLBAR_X, WildNetworkStyle.GRID_Y, WildNetworkStyle.SCROLLBAR_W, WildNetworkStyle.GRID_H));
+        bar.direction = Scrollbar.Direction.BottomToTop;
+        frame.scroll.verticalScrollbar = bar;
     }
 
     /// <summary>

@@ -328,6 +328,7 @@ public static class Scenes
         StorePanels.Scale(ctx);
         StorePanels.Requests(ctx);
         StorePanels.Reputation(ctx);
+        StorePanels.Calendar(ctx);
         StorePanels.News(ctx);
         StorePanels.PhoneBook(ctx);
         StorePanels.Commissary(ctx);

@@ -202,19 +202,27 @@ public static class Scenes
         ctx.systemsRoot = systems;
         ctx.prefabHolder = Prefabs.Holder(systems, "ScenePrefabs");
 
-        // The store's UI, back to front: the world (props), the panels with the rear layer, the item windows, the
-        // paper panels (UIFamilyLayer raises the touched windows just above or below them), the front layer, the meta
-        // layer (map, transit), then popups with the render overlay (context menus, drag ghosts) and the blackscreen.
+        // The store's UI, back to front: the world (props), the item windows (counters, display case), the panels
+        // with the rear layer (StoreUIManager.CheckRaycast lets a panel hide the counters under it from the item
+        // handlers), the paper panels (UIFamilyLayer raises the touched windows just above or below them), the front
+        // layer, the meta layer (map, transit), the render overlay (context menus, tooltips, drag ghosts), then popups
+        // with the blackscreen. The item windows are drawn at the scale EmporiumEntry.UpdateScaleFactor gives their
+        // canvas for the game area (2 at 1920x1080: a 960x540 canvas), which UIFamilyLayer copies to the raised windows
+        // and UpdateScaleFactor to the overlay's canvas: these two canvases have no scaler, which would put them back to
+        // the screen's scale.
         Canvas world = Ui.Canvas("WorldCanvas", -10);
-        Canvas main = Ui.Canvas("StoreCanvas", 0);
+        Canvas main = Ui.Canvas("StoreCanvas", 15);
         ctx.uiRoot = main.transform;
         Canvas windows = Ui.Canvas("WindowCanvas", 10);
+        UnityEngine.Object.DestroyImmediate(windows.GetComponent<CanvasScaler>());
         Canvas paperCanvas = Ui.Canvas("PaperCanvas", 20);
         Canvas front = Ui.Canvas("FrontCanvas", 30);
         Canvas meta = Ui.Canvas("MetaCanvas", 40);
         Canvas popups = Ui.Canvas("PopupCanvas", 100);
+        Canvas overlay = Ui.Canvas("OverlayCanvas", 99);
+        UnityEngine.Object.DestroyImmediate(overlay.GetComponent<CanvasScaler>());
 
-        AddRenderSystems(ctx, windows, systems, popups.transform);
+        AddRenderSystems(ctx, windows, systems, overlay.transform);
         // Items ask GameMaster.current.InCombat() (the legacy raid's combat) before they may target or activate: the
         // scene holds the legacy root disabled, so only its Awake runs (no ship, raid or menu) and InCombat is false.
         systems.gameObject.AddComponent<GameMaster>().enabled = false;
@@ -262,7 +270,8 @@ public static class Scenes
         store.secGameObject = sec;
         store.secGameObject2 = Guard("Security2");
 
-        // Store props: world objects the player clicks (Interactable -> IClickable.OnClick).
+        // Store props: world objects the player clicks (Interactable -> IClickable.OnClick), in a row along the top of
+        // the screen, above the panels made as windows (Wiring.WindowNames) and the item windows.
         Transform interactables = Ui.Rect(world.transform, "StoreInteractables", 0f, 0f, 1920f, 1080f);
         Transform physical = Ui.Rect(world.transform, "StorePhysical", 0f, 0f, 1920f, 1080f);
         var skip = new HashSet<Type> { typeof(StoreClientMono), typeof(NegociationTarget), typeof(StoreDebugBell) };
@@ -270,7 +279,7 @@ public static class Scenes
         foreach (Type t in Wiring.GameTypes().Where(t => typeof(IClickable).IsAssignableFrom(t) && typeof(MonoBehaviour).IsAssignableFrom(t)
                      && !t.IsAbstract && !skip.Contains(t)).OrderBy(t => t.Name, StringComparer.Ordinal))
         {
-            RectTransform rt = Ui.Rect(interactables, t.Name, 20f + (p % 12) * 155f, 880f + (p / 12) * 90f, 145f, 80f);
+            RectTransform rt = Ui.Rect(interactables, t.Name, 10f + p * 86f, 2f, 80f, 36f);
             p++;
             Image img = rt.gameObject.AddComponent<Image>();
             img.color = new Color(0.3f, 0.3f, 0.3f, 1f);
@@ -333,6 +342,7 @@ public static class Scenes
         StorePanels.Tutorial(ctx);
         StorePanels.LegacyDebugPanel(ctx);
         StorePanels.Papers(ctx);
+        StorePanels.ChemScanner(ctx);
         // Sprite tables are scene data whose art is not here: each key the code looks up gets a blank sprite. SpriteDict:
         // the first of every pool SpriteDict.GetPool walks (prefix1, ...) and the "default" of StoreClient.GetSprite.
         // DialogBubbleList: the name-bubble colours (DialogUIManager.SetClientBubbleColor's faction colours, the
@@ -402,6 +412,9 @@ public static class Scenes
         On<NewsUIManager>("newsCloseButton", "Close", m => m.CloseUI()),
         On<PhoneUIManager>("phoneCloseButton", "Close", m => m.CloseUI()),
         On<PlantAnalyserUIManager>("plantAnalyserCloseButton", "Close", m => m.HideUI()),
+        On<ChemScannerUIManager>("chemScannerCloseButton", "Close", m => m.Close()),
+        On<ChemScannerUIManager>("confrontButton", "Confront", m => m.OnConfront(), m => m.confrontButton),
+        On<ChemScannerUIManager>("matchButton", "Match", m => m.OnMatch(), m => m.matchButton),
         On<PCUIManager>("pcCloseButton", "Close", m => m.HideUI()),
         On<HandnoteUIManager>("handnoteCloseButton", "Close", m => m.ClosePanel()),
         On<PaperUIManager>("paperCloseButton", "Close", m => m.CloseUI()),
@@ -495,16 +508,19 @@ public static class Scenes
 
     /// <summary>
     /// The shutter (a world object that slides up) and its UI blocker: the blocker moves inside its mask, and Start
-    /// puts the mask over the front counter window.
+    /// puts the mask over the front counter window: it moves the mask to the window root and centres it at x 480 (its
+    /// pivot), so the scene gives it the counter's size and top on the game's 960x540 window canvas (the front counter,
+    /// 292x68, sits on the back counter, whose top is at 261). The blocker's 241 travel takes it out of the mask.
     /// </summary>
     static void ShutterParts(StoreShutterButton shutter, Transform physical, Transform world)
     {
         RectTransform door = Ui.Rect(physical, "shutterGameObject", 560f, 200f, 800f, 500f);
         door.gameObject.AddComponent<SpriteRenderer>();
         shutter.shutterGameObject = door.gameObject;
-        Image mask = Ui.Image(world, "blockerMaskObject", 0f, 0f, 640f, 241f, new Color(0.2f, 0.2f, 0.2f, 1f), true);
+        Image mask = Ui.Image(world, "blockerMaskObject", 0f, 193f, 292f, 68f, new Color(0.2f, 0.2f, 0.2f, 1f), true);
+        mask.rectTransform.pivot = new Vector2(0.5f, 1f);
         mask.gameObject.AddComponent<RectMask2D>();
-        Image blocker = Ui.Image(mask.transform, "blockerGameObject", 0f, 0f, 640f, 241f, new Color(0.25f, 0.25f, 0.28f, 1f), true);
+        Image blocker = Ui.Image(mask.transform, "blockerGameObject", 0f, 0f, 292f, 68f, new Color(0.25f, 0.25f, 0.28f, 1f), true);
         shutter.blockerMaskObject = mask;
         shutter.blockerGameObject = blocker.gameObject;
     }

@@ -309,6 +309,36 @@ public static class StorePanels
         }
     }
 
+    // ------------------------------------------------------------------ J29 chem scanner
+
+    /// <summary>
+    /// The chem scanner's readout is a paper panel (Open bumps it among the paper panels, Escape closes the newest of
+    /// them, and its StoreUI "chem_scanner" closes it through Close when it is hidden): a box on the paper layer beside
+    /// the counter, with the scanned item's name, the tested and labelled grades side by side, its liquids and their
+    /// total, the four effect rows and the Confront and Match buttons along the bottom, left of its Close.
+    /// </summary>
+    public static void ChemScanner(SceneContext ctx)
+    {
+        ChemScannerUIManager scanner = ctx.Get<ChemScannerUIManager>();
+        Transform panel = Panel(scanner.panel, ctx.Get<StoreUIManager>().paperUICanvasObject.transform, 1260f, 160f, 640f, 560f);
+        StoreUI paper = scanner.panel.AddComponent<StoreUI>();
+        paper.isPaperUI = true;
+        paper.identifier = "chem_scanner";
+        Place(scanner.productNameTMP.gameObject, panel, 20f, 20f, 600f, 40f);
+        Place(scanner.testedTMP.gameObject, panel, 20f, 70f, 290f, 110f);
+        Place(scanner.labelTMP.gameObject, panel, 330f, 70f, 290f, 110f);
+        Place(scanner.contaminantTMP.gameObject, panel, 20f, 190f, 600f, 150f);
+        Place(scanner.totalVolumeTMP.gameObject, panel, 20f, 350f, 600f, 32f);
+        ChemScannerEffect[] effects = { scanner.euphoriaEffect, scanner.toxicityEffect, scanner.synaprestEffect, scanner.birthControlEffect };
+        for (int i = 0; i < effects.Length; i++)
+        {
+            Place(effects[i].gameObject, panel, 20f + 310f * (i % 2), 392f + 36f * (i / 2), 290f, 32f);
+            Place(effects[i].effectTMP.gameObject, effects[i].transform, 0f, 0f, 290f, 32f);
+        }
+        Place(scanner.confrontButton.gameObject, panel, 20f, 488f, 190f, 56f);
+        Place(scanner.matchButton.gameObject, panel, 220f, 488f, 190f, 56f);
+    }
+
     // ------------------------------------------------------------------ J37 papers
 
     /// <summary>

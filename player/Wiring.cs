@@ -148,9 +148,9 @@ public static class Wiring
 
     /// <summary>
     /// Panel names the game opens over the counter (the calendar and morning report, the dialogue settings, the
-    /// phone, the log, the news...): made as a window at the top of the screen, clear of the dialogue bubbles on the
-    /// left and the props along the bottom, so the counter stays in reach while one shows. (MapUIManager.mapPanel is
-    /// not one: the map shows TransitUI's root instead, and the parts made for the manager show without the map.)
+    /// phone, the log, the news...): made as a window at the top of the screen, below the props along the top and
+    /// clear of the dialogue bubbles on the left. (MapUIManager.mapPanel is not one: the map shows TransitUI's root
+    /// instead, and the parts made for the manager show without the map.)
     /// </summary>
     static readonly string[] WindowNames = { "UIPanel", "optionPanel", "phonePanel", "uiGameObject" };
 

@@ -1,9 +1,11 @@
 using System.Linq;
+using UnityEngine;
 using Xunit;
 
-// The store's mouse and key input as the player gives it: double clicks open machines (J29 blender, J31 hydroponics,
-// J35 intake hopper), a right click opens an item's menu and a modifier click quick-moves an item (J39), a held Shotgun
-// raises the arm (J16), the magnifier looks at the customer (J9).
+// The store's mouse and key input as the player gives it: double clicks open machines (J29 blender, at one size before
+// and after the shutter opens, used after the chem scanner's panel; J31 hydroponics, J35 intake hopper), a right click
+// opens an item's menu and a modifier click quick-moves an item (J39), a held Shotgun raises the arm (J16), the
+// magnifier looks at the customer (J9).
 public class InputTests
 {
     static GameItem Stock(string id)
@@ -36,6 +38,52 @@ public class InputTests
         Assert.True(blender.contentWindow.IsVisible());
         GameRun.DoubleClick(intake);
         Assert.NotNull(CustomUIManager.Instance.GetWindow(HopperHelper.INTAKE_ID));
+
+        // The blender's window is drawn at one size, on the screen, before and after the shutter opens.
+        Rect closed = Drawn(blender.contentWindow);
+        Assert.True(new Rect(0f, 0f, Screen.width, Screen.height).Contains(closed.min) && closed.xMax <= Screen.width && closed.yMax <= Screen.height, closed.ToString());
+        GameRun.Run("key Escape\nkey Escape\nkey Escape\nclick StoreShutterButton\nwait 200");
+        Assert.Equal(PlayerStore.StoreState.OPEN, PlayerStore.Instance.storeState);
+        Assert.False(blender.contentWindow.IsVisible() || bay.contentWindow.IsVisible());
+        GameRun.DoubleClick(blender);
+        Assert.Equal(closed, Drawn(blender.contentWindow));
+
+        // The chem scanner pointed at a container shows its readings in a paper panel; Escape closes the panel, not
+        // the blender's window, and so does the panel's Close.
+        GameItem scanner = Stock("chem_scanner"), jug = Stock("water_jug");
+        ChemicalHelper.SetChemContentUL(jug, "water", 1000);
+        ChemScannerUIManager chem = ChemScannerUIManager.Instance;
+        GameRun.Run("drag " + GameRun.At(scanner) + " " + GameRun.At(jug));
+        string screen = GameRun.Run("screen");
+        foreach (string reading in new[] { chem.productNameTMP.text, chem.contaminantTMP.text, chem.totalVolumeTMP.text })
+            Assert.Contains("\"" + reading.Replace("\n", "\\n") + "\"", screen);
+        GameRun.Run("key Escape");
+        Assert.False(chem.panel.activeSelf);
+        Assert.True(blender.contentWindow.IsVisible());
+        GameRun.Run("drag " + GameRun.At(scanner) + " " + GameRun.At(jug) + "\nclick chemScannerCloseButton");
+        Assert.False(chem.panel.activeSelf);
+
+        // Then the blender takes the container, and the container dragged out of its window into the stock's free
+        // top-right cell lands there, where the pointer finds it.
+        GameRun.Run("drag " + GameRun.At(jug) + " " + GameRun.At(blender));
+        Assert.Same(blender, jug.parentInventory.GetParentItem());
+        var stock = new Vector3[4];
+        EmporiumEntry.Instance.invElement.inner.rectTransform.GetWorldCorners(stock);
+        float cell = EmporiumEntry.Instance.invElement.inner.rectTransform.lossyScale.x * UISettings.current.gridSize;
+        string free = Mathf.RoundToInt(stock[2].x - cell / 2f) + "," + Mathf.RoundToInt(stock[2].y - cell / 2f);
+        GameRun.Run("drag " + GameRun.At(jug) + " " + free);
+        Assert.Same(EmporiumEntry.Instance.invElement, jug.parentInventory);
+        Assert.Equal(free, GameRun.At(jug));
+        Assert.DoesNotContain("item_water_jug_name", GameRun.Run("mouse 1700 700\nscreen"));
+        Assert.Contains("item_water_jug_name", GameRun.Run("mouse " + free.Replace(',', ' ') + "\nwait 30\nscreen"));
+    }
+
+    /// <summary>Where a window is drawn: its top-left corner's screen point (y up), less its height, and its size in screen pixels.</summary>
+    static Rect Drawn(PixelWindow window)
+    {
+        float scale = window.rectTransform.lossyScale.x;
+        Vector3 corner = window.rectTransform.position;
+        return new Rect(corner.x, corner.y - window.heightPixels * scale, window.widthPixels * scale, window.heightPixels * scale);
     }
 
     [Fact]

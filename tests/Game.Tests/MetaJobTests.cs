@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.Localization.Settings;
@@ -226,6 +227,15 @@ public class MetaJobTests : IDisposable
         int cash = PlayerStore.Instance.playerCash;
         GameRun.Run("click Add 10000 Credit");
         Assert.Equal(cash + 10000, PlayerStore.Instance.playerCash);
+        // The debug windows are drawn over the item windows: a customer's "Queue next" over the back counter and a
+        // spawner cell over the shutter's blocker take the click.
+        GameRun.Run("click Open Customer Viewer");
+        int queued = PlayerStore.Instance.storeClientManager.clientStack.Count;
+        ClickCentre(Cell("criminalBuyerMerc").GetComponentsInChildren<UnityEngine.UI.Button>()[^1].transform);
+        Assert.Equal(queued + 1, PlayerStore.Instance.storeClientManager.clientStack.Count);
+        GameRun.Run("click closeButton\nclick Open Debug Spawner");
+        ClickCentre(Cell("ammo_box").GetChild(0));
+        Assert.Contains(EmporiumEntry.Instance.invElement.childItems, i => i.identifier == "ammo_box");
 
         // The legacy panel needs the full marker: with dev.txt only, Shift+F9 leaves it alone; with 1dev.txt it toggles.
         GameRun.Run("key LeftShift+F9");
@@ -255,6 +265,16 @@ public class MetaJobTests : IDisposable
     }
 
     // ---- helpers ----
+
+    /// <summary>The grid cell (a column: picture, labels, button) whose label reads the id.</summary>
+    static Transform Cell(string id) => UnityEngine.Object.FindObjectsOfType<TMPro.TMP_Text>().First(t => t.text == id).transform.parent;
+
+    /// <summary>Clicks the middle of an element, where a player points at it.</summary>
+    static void ClickCentre(Transform element)
+    {
+        Vector2 c = Commands.Centre((RectTransform)element);
+        GameRun.Run("click " + Mathf.RoundToInt(c.x) + "," + Mathf.RoundToInt(c.y));
+    }
 
     /// <summary>Boots the menu in a fresh data folder (with a developer marker next to the executable when asked),
     /// closes the welcome panel (consenting to analytics when asked) and loads the store, as a new game does.</summary>

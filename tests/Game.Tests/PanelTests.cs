@@ -105,6 +105,13 @@ public class PanelTests
         Vector2 perk = Commands.Centre((RectTransform)perks[0].transform);
         GameRun.Run("mouse " + perk.x.ToString(CultureInfo.InvariantCulture) + " " + perk.y.ToString(CultureInfo.InvariantCulture));
         Assert.EndsWith("/200", ReputationUIManager.Instance.perkTitle.text);
+        // The upper faction's top perk marker lies over the display case: the panel is drawn over the item windows,
+        // so the pointer finds the marker there.
+        int upper = ps.storeReputations.FindIndex(r => r.factionId == StoreReputation.FACTION_UPPER_LEVEL);
+        Vector2 top = layout.GetComponentsInChildren<ReputationElement>()[upper].GetComponentsInChildren<PerkElement>()
+            .Select(p => Commands.Centre((RectTransform)p.transform)).OrderBy(c => c.y).Last();
+        GameRun.Run("mouse " + top.x.ToString(CultureInfo.InvariantCulture) + " " + top.y.ToString(CultureInfo.InvariantCulture));
+        Assert.EndsWith(" " + ps.storeReputations[upper].perks.Max(p => p.perkThreshold) + "/200", ReputationUIManager.Instance.perkTitle.text);
         NoErrors();
     }
 

@@ -319,6 +319,7 @@ public class MetaJobTests : IDisposable
             typeof(DevTools).GetField(f, BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, null);
         typeof(KeyBindHelper).GetField("loaded", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, false);
         ((System.Collections.IDictionary)typeof(KeyBindHelper).GetField("bound", BindingFlags.NonPublic | BindingFlags.Static).GetValue(null)).Clear();
+        typeof(CustomUIItemSpawner).GetField("filter", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, ""); // the spawner's search
     }
 
     /// <summary>Boots the menu in a fresh (or the given) data folder, as a new launch of the program.</summary>

@@ -40,9 +40,12 @@ public static class GameRun
     }
 
     /// <summary>Where an item is drawn, as a command's x,y point: the centre of its sprite, where a player points at it.</summary>
-    public static string At(GameItem item)
+    public static string At(GameItem item) => At(((GameItemElement)item).background.rectTransform);
+
+    /// <summary>Where a control is drawn, as a command's x,y point: its centre.</summary>
+    public static string At(Transform control)
     {
-        Vector2 c = Commands.Centre(((GameItemElement)item).background.rectTransform);
+        Vector2 c = Commands.Centre((RectTransform)control);
         return Mathf.RoundToInt(c.x) + "," + Mathf.RoundToInt(c.y);
     }
 

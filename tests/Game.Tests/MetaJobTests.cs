@@ -241,10 +241,10 @@ public class MetaJobTests : IDisposable
         // spawner cell over the shutter's blocker take the click.
         GameRun.Run("click Open Customer Viewer");
         int queued = PlayerStore.Instance.storeClientManager.clientStack.Count;
-        ClickCentre(Cell("criminalBuyerMerc").GetComponentsInChildren<UnityEngine.UI.Button>()[^1].transform);
+        GameRun.Run("click " + GameRun.At(Cell("criminalBuyerMerc").GetComponentsInChildren<UnityEngine.UI.Button>()[^1].transform));
         Assert.Equal(queued + 1, PlayerStore.Instance.storeClientManager.clientStack.Count);
         GameRun.Run("click closeButton\nclick Open Debug Spawner");
-        ClickCentre(Cell("ammo_box").GetChild(0));
+        GameRun.Run("click " + GameRun.At(Cell("ammo_box").GetChild(0)));
         Assert.Contains(EmporiumEntry.Instance.invElement.childItems, i => i.identifier == "ammo_box");
 
         // The legacy panel needs the full marker: with dev.txt only, Shift+F9 leaves it alone; with 1dev.txt it toggles.
@@ -278,13 +278,6 @@ public class MetaJobTests : IDisposable
 
     /// <summary>The grid cell (a column: picture, labels, button) whose label reads the id.</summary>
     static Transform Cell(string id) => UnityEngine.Object.FindObjectsOfType<TMPro.TMP_Text>().First(t => t.text == id).transform.parent;
-
-    /// <summary>Clicks the middle of an element, where a player points at it.</summary>
-    static void ClickCentre(Transform element)
-    {
-        Vector2 c = Commands.Centre((RectTransform)element);
-        GameRun.Run("click " + Mathf.RoundToInt(c.x) + "," + Mathf.RoundToInt(c.y));
-    }
 
     /// <summary>Boots the menu in a fresh data folder (with a developer marker next to the executable when asked),
     /// closes the welcome panel (consenting to analytics when asked) and loads the store, as a new game does.</summary>

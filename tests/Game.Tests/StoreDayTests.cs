@@ -189,8 +189,7 @@ public class StoreDayTests
             Vector2 c = Commands.Centre(icon);
             Assert.True(c.x > 0f && c.x < 1920f && c.y > 0f && c.y < 1080f, "a bargain info icon is off screen at " + c);
         }
-        Vector2 info = Commands.Centre(icons[0]);
-        Assert.Contains("click Group_Discount/Info at", GameRun.Run($"click {Mathf.RoundToInt(info.x)},{Mathf.RoundToInt(info.y)}"));
+        Assert.Contains("click Group_Discount/Info at", GameRun.Run("click " + GameRun.At(icons[0])));
 
         int discounted = (int)drink.GetNegociatedValue();
         Assert.True(discounted < value);

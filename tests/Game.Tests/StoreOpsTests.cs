@@ -31,13 +31,6 @@ public class StoreOpsTests
 
     static List<GameItem> Counter() => EmporiumEntry.Instance.frontInvinvElement.childItems.ToList();
 
-    /// <summary>Where a control is drawn, as a command's x,y point.</summary>
-    static string At(UnityEngine.Transform t)
-    {
-        UnityEngine.Vector2 c = Commands.Centre((UnityEngine.RectTransform)t);
-        return UnityEngine.Mathf.RoundToInt(c.x) + "," + UnityEngine.Mathf.RoundToInt(c.y);
-    }
-
     /// <summary>Advances the dialogue on screen with the advance-dialogue key until it closes. (The bubbles take a click,
     /// but in the built scene they sit under the dialogue settings' speed slider at the top left.)</summary>
     static void FinishDialogue()
@@ -330,8 +323,8 @@ public class StoreOpsTests
         GameRun.Run("wait 150\nclick StorePC"); // after the morning fade-in
         StoreRequestElement card = PCUIManager.Instance.gridLayout.GetComponentsInChildren<StoreRequestElement>().Single(e => e.storeRequest == request);
         Assert.False(card.acceptButton.interactable);
-        GameRun.Run("click " + At(card.title.transform));
-        Assert.Matches(@"click prefab\(Clone\)/acceptButton at [0-9,]+\n", GameRun.Run("click " + At(card.acceptButton.transform)));
+        GameRun.Run("click " + GameRun.At(card.title.transform));
+        Assert.Matches(@"click prefab\(Clone\)/acceptButton at [0-9,]+\n", GameRun.Run("click " + GameRun.At(card.acceptButton.transform)));
         Assert.Contains(request, PlayerStore.Instance.storeRequests);
         Assert.Equal(3, EmporiumEntry.Instance.GetAllOwnedItems().Count(i => i.identifier == "li_eat_snackbar"));
         Assert.Equal(cash, PlayerStore.Instance.playerCash);
@@ -341,7 +334,7 @@ public class StoreOpsTests
         GameRun.Run("click pcCloseButton\nclick StorePC");
         card = PCUIManager.Instance.gridLayout.GetComponentsInChildren<StoreRequestElement>().Single(e => e.storeRequest == request);
         Assert.True(card.acceptButton.interactable);
-        Assert.Matches(@"click prefab\(Clone\)/acceptButton at [0-9,]+\n", GameRun.Run("click " + At(card.acceptButton.transform)));
+        Assert.Matches(@"click prefab\(Clone\)/acceptButton at [0-9,]+\n", GameRun.Run("click " + GameRun.At(card.acceptButton.transform)));
 
         Assert.Equal(cash + 17 * 2 * 4, PlayerStore.Instance.playerCash);
         Assert.Equal(rep + 1, StoreReputation.GetLLReputation());

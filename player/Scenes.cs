@@ -256,8 +256,15 @@ public static class Scenes
         store.inventoryCanvas = windows.gameObject;
         store.worldInteractCanvas = world.gameObject;
         ConfirmPanel(ctx, popups.transform);
-        // The game's shared prompt (items left on the ground, a machine's storage...) shows over the windows and location panels it asks about.
-        ctx.Add<GenericConfirmationUIManager>(popups.transform);
+        // The game's shared prompt (items left on the ground, a machine's storage...) shows over the windows and location panels it asks about:
+        // its darkness dims the screen, its panel is a box with the message above Confirm and Cancel (PanelButtons puts them at its bottom right).
+        GenericConfirmationUIManager prompt = ctx.Add<GenericConfirmationUIManager>(popups.transform);
+        prompt.confirmationDarkness = Overlay(prompt.transform, "confirmationDarkness").gameObject;
+        RectTransform promptBox = Ui.Centered(prompt.transform, "panel", 800f, 300f);
+        promptBox.gameObject.AddComponent<Image>().color = new Color(0.12f, 0.12f, 0.15f, 1f);
+        prompt.bodyTMP = Ui.Text(promptBox, "bodyTMP", 40f, 30f, 720f, 170f, "", 24f);
+        promptBox.gameObject.SetActive(false);
+        prompt.panel = promptBox.gameObject;
         store.blackscreen = Overlay(popups.transform, "blackscreen");
 
         // The customer and the two security guards walk DOTween paths whose events drive arrival and leaving.
@@ -277,11 +284,14 @@ public static class Scenes
         Transform interactables = Ui.Rect(world.transform, "StoreInteractables", 0f, 0f, 1920f, 1080f);
         Transform physical = Ui.Rect(world.transform, "StorePhysical", 0f, 0f, 1920f, 1080f);
         var skip = new HashSet<Type> { typeof(StoreClientMono), typeof(NegociationTarget), typeof(StoreDebugBell) };
+        List<Type> props = Wiring.GameTypes().Where(t => typeof(IClickable).IsAssignableFrom(t) && typeof(MonoBehaviour).IsAssignableFrom(t)
+            && !t.IsAbstract && !skip.Contains(t)).OrderBy(t => t.Name, StringComparer.Ordinal).ToList();
+        // The row spreads over the screen's width, so every prop (24 with the vending machines) is on screen.
+        float step = 1900f / props.Count;
         int p = 0;
-        foreach (Type t in Wiring.GameTypes().Where(t => typeof(IClickable).IsAssignableFrom(t) && typeof(MonoBehaviour).IsAssignableFrom(t)
-                     && !t.IsAbstract && !skip.Contains(t)).OrderBy(t => t.Name, StringComparer.Ordinal))
+        foreach (Type t in props)
         {
-            RectTransform rt = Ui.Rect(interactables, t.Name, 10f + p * 86f, 2f, 80f, 36f);
+            RectTransform rt = Ui.Rect(interactables, t.Name, 10f + p * step, 2f, step - 6f, 36f);
             p++;
             Image img = rt.gameObject.AddComponent<Image>();
             img.color = new Color(0.3f, 0.3f, 0.3f, 1f);

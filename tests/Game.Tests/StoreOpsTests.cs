@@ -256,6 +256,22 @@ public class StoreOpsTests
         VendingMachineHelper.UnlockVendingMachine(1000);
         GameItem machine = EmporiumEntry.Instance.vendingMachineElement.childItem;
         Assert.NotNull(machine);
+
+        // With both machines unlocked every prop of the row is on the screen, and each machine opens from its prop.
+        VendingFountainHelper.UnlockVendingFountain();
+        var corners = new UnityEngine.Vector3[4];
+        foreach (UnityEngine.RectTransform prop in EmporiumEntry.Instance.storeInteractables.transform)
+        {
+            prop.GetWorldCorners(corners);
+            Assert.True(corners[0].x >= 0f && corners[2].x <= 1920f && corners[0].y >= 0f && corners[2].y <= 1080f, prop.name);
+        }
+        Assert.False(machine.contentWindow.IsVisible());
+        GameRun.Run("wait 150\nclick StoreVendingMachine"); // after the morning fade-in
+        Assert.True(machine.contentWindow.IsVisible());
+        GameItem fountain = EmporiumEntry.Instance.vendingFountainElement.childItem;
+        Assert.False(fountain.contentWindow.IsVisible());
+        GameRun.Run("click StoreVendingFountain");
+        Assert.True(fountain.contentWindow.IsVisible());
         GameItem snack = DirectoryMaster.Item("li_eat_snackbar");
         int price = VendingMachineHelper.GetVendingPrice(snack);
         Assert.InRange(price, 1, VendingMachineHelper.GUARANTEED_SALE_MAX_VALUE);

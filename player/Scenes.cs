@@ -56,7 +56,7 @@ public static class Scenes
         ctx.systemsRoot = systems;
         AudioChannels(ctx, systems);
         ctx.Add<FontLoader>(systems);
-        ctx.Add<TooltipManager>(systems);
+        Tooltip(ctx.Add<TooltipManager>(systems));
         ctx.prefabHolder = Prefabs.Holder(systems, "MenuPrefabs");
 
         Canvas canvas = Ui.Canvas("MenuCanvas", 0);
@@ -162,6 +162,23 @@ public static class Scenes
         return ctx;
     }
 
+    /// <summary>
+    /// TooltipManager's tooltip (hover texts, the hopper's pick prompt) on its own canvas above the windows, panels and
+    /// popups (with bars, the game docks it on its topmost canvas): a background that takes no clicks, placed by its
+    /// top-left corner at the width the code gives it (240 or 400), with the text inside it and its height fitted to
+    /// the text (a vertical layout with padding and a content size fitter).
+    /// </summary>
+    static void Tooltip(TooltipManager tooltip)
+    {
+        Image bg = Ui.Image(Ui.Canvas("TooltipCanvas", 110).transform, "tooltipGameobject", 0f, 0f, 240f, 40f, new Color(0.08f, 0.08f, 0.1f, 0.95f));
+        var layout = bg.gameObject.AddComponent<VerticalLayoutGroup>();
+        layout.padding = new RectOffset(8, 8, 6, 6);
+        bg.gameObject.AddComponent<ContentSizeFitter>().verticalFit = ContentSizeFitter.FitMode.PreferredSize;
+        tooltip.content = Ui.Text(bg.transform, "content", 8f, 6f, 224f, 28f, "", 20f);
+        bg.gameObject.SetActive(false);
+        tooltip.tooltipGameobject = bg.gameObject;
+    }
+
     /// <summary>A full-screen dimmer that blocks clicks, hidden until the game shows it.</summary>
     static Image Overlay(Transform parent, string name)
     {
@@ -232,7 +249,7 @@ public static class Scenes
         foreach (Type t in new[] { typeof(StoreSoundPlayer), typeof(EmporiumAudioPlayer), typeof(SpriteDict), typeof(TooltipContainer),
                      typeof(FontLoader), typeof(TooltipManager), typeof(AchievementTracker), typeof(EmporiumRTSController) })
             ctx.Add(t, systems);
-
+        Tooltip(ctx.Get<TooltipManager>());
 
         // Layers the custom windows go to.
         var layers = new Dictionary<string, GameObject>();

@@ -1,4 +1,5 @@
 using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -38,6 +39,18 @@ public class InputTests
         Assert.True(blender.contentWindow.IsVisible());
         GameRun.DoubleClick(intake);
         Assert.NotNull(CustomUIManager.Instance.GetWindow(HopperHelper.INTAKE_ID));
+        // Its "Add items" pick prompt shows by the pointer over an item (the dossier, clear of the window), inside the
+        // screen and above the hopper's window; a second click on the button ends the pick.
+        GameItem dossier = EmporiumEntry.Instance.dossier;
+        GameRun.Run("click toggle_filter_1\nclick button_add_items\nmouse " + GameRun.At(dossier).Replace(',', ' ') + "\nwait 5");
+        string prompt = LocHelper.GetLocalizedMechanic("mech_hopper_pick_add", new object[] { dossier.GetDisplayName(true) });
+        string picking = GameRun.Run("screen");
+        Match shown = Regex.Match(picking, @"\[(-?\d+),(-?\d+) (\d+)x(\d+)\] TextMeshProUGUI """ + Regex.Escape(prompt) + "\"");
+        Assert.True(shown.Success, picking);
+        int[] r = Enumerable.Range(1, 4).Select(i => int.Parse(shown.Groups[i].Value)).ToArray();
+        Assert.True(r[0] >= 0 && r[1] >= 0 && r[0] + r[2] <= Screen.width && r[1] + r[3] <= Screen.height, shown.Value);
+        Assert.True(shown.Index > picking.IndexOf("custom_window_intake_hopper"), picking);
+        GameRun.Run("click button_add_items");
 
         // The blender's window is drawn at one size, on the screen, before and after the shutter opens.
         Rect closed = Drawn(blender.contentWindow);

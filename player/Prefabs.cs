@@ -106,6 +106,10 @@ public static class Prefabs
         var rt = Root(ctx, "renderNodeTextPrefab", 0f, 0f);
         var t = rt.gameObject.AddComponent<TextMeshProUGUI>();
         t.raycastTarget = false;
+        // Set for the pixel font's measure (UISettings.fontWidth 6, fontHeight 10): size 12 gives 6 px glyphs,
+        // and a line spacing of -500/12 (hundredths of an em) brings its 15 px lines to 10.
+        t.fontSize = 12f;
+        t.lineSpacing = -500f / 12f;
         rt.gameObject.AddComponent<TreeNodeRender>();
         return rt.gameObject;
     }

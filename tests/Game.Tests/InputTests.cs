@@ -76,6 +76,11 @@ public class InputTests
         Assert.Equal(free, GameRun.At(jug));
         Assert.DoesNotContain("item_water_jug_name", GameRun.Run("mouse 1700 700\nscreen"));
         Assert.Contains("item_water_jug_name", GameRun.Run("mouse " + free.Replace(',', ' ') + "\nwait 30\nscreen"));
+        // An item's tooltip is drawn inside the screen.
+        GameRun.Run("mouse " + GameRun.At(bay).Replace(',', ' ') + "\nwait 30");
+        var tip = new Vector3[4];
+        Commands.Find("item_hydroponic_name").GetWorldCorners(tip);
+        Assert.True(tip[0].x >= 0f && tip[0].y >= 0f && tip[2].x <= Screen.width && tip[2].y <= Screen.height, tip[0] + " " + tip[2]);
     }
 
     /// <summary>Where a window is drawn: its top-left corner's screen point (y up), less its height, and its size in screen pixels.</summary>
@@ -94,7 +99,13 @@ public class InputTests
         GameRun.Run("click LeftControl+" + GameRun.At(scrap)); // quick_move_inventory: from the inventory to storage
         Assert.Contains(scrap, EmporiumEntry.Instance.backInvinvElement.childItems);
 
-        GameItem dossier = EmporiumEntry.Instance.dossier;
+        // The menu opens under the pointer, inside the screen; a right-click on a second item opens that item's menu.
+        GameItem dossier = EmporiumEntry.Instance.dossier, bay = Stock("hydroponic");
+        GameRun.Run("rclick " + GameRun.At(bay));
+        Rect menu = Drawn(Commands.Find("ContextMenuNode").GetComponent<TreeNodeRender>().window);
+        Vector2 pointer = Commands.Centre(((GameItemElement)bay).background.rectTransform);
+        Assert.True(menu.xMin >= 0f && menu.yMin >= 0f && menu.xMax <= Screen.width && menu.yMax <= Screen.height
+            && menu.Contains(pointer) && pointer.x - menu.xMin < 20f && menu.yMax - pointer.y < 20f, menu + " " + pointer);
         GameRun.Run("rclick " + GameRun.At(dossier));
         Assert.Contains("handler_btn_open", GameRun.Run("screen"));
         GameRun.Run("click handler_btn_open");

@@ -1,7 +1,7 @@
 // Stand-in for TextMeshPro's TMP_Text and TextMeshProUGUI (TMPro): keeps text, colour, font, size, style,
 // alignment, wrapping, overflow and margins, and lays the text out with a fixed glyph size (half an em per
-// character, a full em for CJK wide characters, lines 1.25 em apart) to give preferred sizes, auto-sizing
-// and overflow. Rich-text tags take no room when richText is on.
+// character, a full em for CJK wide characters, lines 1.25 em apart plus lineSpacing in hundredths of an em)
+// to give preferred sizes, auto-sizing and overflow. Rich-text tags take no room when richText is on.
 using System.Collections.Generic;
 using UnityEngine;
 using UnityEngine.UI;
@@ -26,6 +26,7 @@ namespace TMPro
         bool m_enableWordWrapping = true;
         bool m_isRichText = true;
         Vector4 m_margin;
+        float m_lineSpacing;
         bool m_isTextOverflowing;
 
         public virtual string text
@@ -68,6 +69,8 @@ namespace TMPro
         public bool enableWordWrapping { get => m_enableWordWrapping; set { m_enableWordWrapping = value; SetLayoutDirty(); } }
         public bool richText { get => m_isRichText; set { m_isRichText = value; SetLayoutDirty(); } }
         public Vector4 margin { get => m_margin; set { m_margin = value; SetLayoutDirty(); } }
+        // Added to each line's height, in hundredths of an em (0: the font's own 1.25 em).
+        public float lineSpacing { get => m_lineSpacing; set { m_lineSpacing = value; SetLayoutDirty(); } }
 
         public float alpha
         {
@@ -173,7 +176,7 @@ namespace TMPro
         // line breaks between characters); gives the widest line and the height of all lines.
         TextLayout Layout(string source, float size, float wrapWidth, bool wrap, List<TMP_LinkInfo> links)
         {
-            var layout = new TextLayout { glyphs = Parse(source, links), lineHeight = size * LineHeight };
+            var layout = new TextLayout { glyphs = Parse(source, links), lineHeight = size * (LineHeight + m_lineSpacing / 100f) };
             List<Glyph> glyphs = layout.glyphs;
             int n = glyphs.Count, line = 0;
             float x = 0f;

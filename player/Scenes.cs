@@ -347,6 +347,7 @@ public static class Scenes
         StorePanels.LegacyDebugPanel(ctx);
         StorePanels.Papers(ctx);
         StorePanels.ChemScanner(ctx);
+        StorePanels.WaterPanels(ctx);
         // Sprite tables are scene data whose art is not here: each key the code looks up gets a blank sprite. SpriteDict:
         // the first of every pool SpriteDict.GetPool walks (prefix1, ...) and the "default" of StoreClient.GetSprite.
         // DialogBubbleList: the name-bubble colours (DialogUIManager.SetClientBubbleColor's faction colours, the
@@ -419,6 +420,12 @@ public static class Scenes
         On<ChemScannerUIManager>("chemScannerCloseButton", "Close", m => m.Close()),
         On<ChemScannerUIManager>("confrontButton", "Confront", m => m.OnConfront(), m => m.confrontButton),
         On<ChemScannerUIManager>("matchButton", "Match", m => m.OnMatch(), m => m.matchButton),
+        On<WaterScannerUIManager>("waterScannerCloseButton", "Close", m => m.Close()),
+        On<WaterScannerUIManager>("confrontButton", "Confront", m => m.OnConfront(), m => m.confrontButton),
+        On<WaterScannerUIManager>("matchButton", "Match", m => m.OnMatch(), m => m.matchButton),
+        On<WaterStripUIManager>("waterStripCloseButton", "Close", m => m.Close()),
+        On<WaterStripUIManager>("confrontButton", "Confront", m => m.OnConfront(), m => m.confrontButton),
+        On<WaterStripUIManager>("matchButton", "Match", m => m.OnMatch(), m => m.matchButton),
         On<PCUIManager>("pcCloseButton", "Close", m => m.HideUI()),
         On<HandnoteUIManager>("handnoteCloseButton", "Close", m => m.ClosePanel()),
         On<PaperUIManager>("paperCloseButton", "Close", m => m.CloseUI()),

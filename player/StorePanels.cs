@@ -394,6 +394,40 @@ public static class StorePanels
         Place(scanner.matchButton.gameObject, panel, 220f, 488f, 190f, 56f);
     }
 
+    // ------------------------------------------------------------------ J9 water scanner and test strip
+
+    /// <summary>
+    /// The water scanner's readout and the test strip's are paper panels like the chem scanner's (Open bumps them among
+    /// the paper panels, Escape closes the newest of them): boxes on the paper layer beside the counter, with the tested
+    /// and labelled grades side by side, the scanner's liquids or the strip's purity and colour, and the Confront and
+    /// Match buttons along the bottom, left of its Close. The scanner's StoreUI "aquascan" closes it through Close when
+    /// it is hidden; the strip's has no identifier (CloseUI passes it over), it marks the panel as store UI.
+    /// </summary>
+    public static void WaterPanels(SceneContext ctx)
+    {
+        Transform paperLayer = ctx.Get<StoreUIManager>().paperUICanvasObject.transform;
+        WaterScannerUIManager scanner = ctx.Get<WaterScannerUIManager>();
+        Transform panel = Panel(scanner.panel, paperLayer, 1260f, 160f, 640f, 440f);
+        StoreUI paper = scanner.panel.AddComponent<StoreUI>();
+        paper.isPaperUI = true;
+        paper.identifier = "aquascan";
+        Place(scanner.testedTMP.gameObject, panel, 20f, 20f, 290f, 110f);
+        Place(scanner.labelTMP.gameObject, panel, 330f, 20f, 290f, 110f);
+        Place(scanner.contaminantTMP.gameObject, panel, 20f, 140f, 600f, 210f);
+        Place(scanner.confrontButton.gameObject, panel, 20f, 368f, 190f, 56f);
+        Place(scanner.matchButton.gameObject, panel, 220f, 368f, 190f, 56f);
+
+        WaterStripUIManager strip = ctx.Get<WaterStripUIManager>();
+        panel = Panel(strip.panel, paperLayer, 1260f, 160f, 640f, 320f);
+        strip.panel.AddComponent<StoreUI>().isPaperUI = true;
+        Place(strip.testedTMP.gameObject, panel, 20f, 20f, 290f, 110f);
+        Place(strip.labelTMP.gameObject, panel, 330f, 20f, 290f, 110f);
+        Place(strip.qualityStrip.gameObject, panel, 20f, 140f, 40f, 90f);
+        Place(strip.purityTMP.gameObject, panel, 80f, 140f, 230f, 40f);
+        Place(strip.confrontButton.gameObject, panel, 20f, 248f, 190f, 56f);
+        Place(strip.matchButton.gameObject, panel, 220f, 248f, 190f, 56f);
+    }
+
     // ------------------------------------------------------------------ J37 papers
 
     /// <summary>

@@ -5,7 +5,7 @@ using Xunit;
 // The store's mouse and key input as the player gives it: double clicks open machines (J29 blender, at one size before
 // and after the shutter opens, used after the chem scanner's panel; J31 hydroponics, J35 intake hopper), a right click
 // opens an item's menu and a modifier click quick-moves an item (J39), a held Shotgun raises the arm (J16), the
-// magnifier looks at the customer (J9).
+// magnifier looks at the customer, the water scanner's and test strip's panels close and free the props (J9).
 public class InputTests
 {
     static GameItem Stock(string id)
@@ -76,6 +76,21 @@ public class InputTests
         Assert.Equal(free, GameRun.At(jug));
         Assert.DoesNotContain("item_water_jug_name", GameRun.Run("mouse 1700 700\nscreen"));
         Assert.Contains("item_water_jug_name", GameRun.Run("mouse " + free.Replace(',', ' ') + "\nwait 30\nscreen"));
+
+        // The water scanner and a test strip used on the container show their readings in paper panels; Escape closes
+        // the scanner's, each Close its own, and a prop takes the click after them.
+        GameItem aquascan = Stock("aquascan"), strip = Stock("water_test_strip");
+        WaterScannerUIManager water = WaterScannerUIManager.Instance;
+        GameRun.Run("drag " + GameRun.At(aquascan) + " " + GameRun.At(jug));
+        Assert.Contains("\"" + water.contaminantTMP.text.Replace("\n", "\\n") + "\"", GameRun.Run("screen"));
+        GameRun.Run("key Escape");
+        Assert.False(water.panel.activeSelf);
+        GameRun.Run("drag " + GameRun.At(aquascan) + " " + GameRun.At(jug) + "\nclick waterScannerCloseButton\ndrag " + GameRun.At(strip) + " " + GameRun.At(jug));
+        Assert.False(water.panel.activeSelf);
+        Assert.Contains("\"" + WaterStripUIManager.Instance.purityTMP.text + "\"", GameRun.Run("screen"));
+        GameRun.Run("click waterStripCloseButton\nclick StoreNotebook");
+        Assert.False(WaterStripUIManager.Instance.panel.activeSelf);
+        Assert.True(NotebookUIManager.Instance.panelObject.activeSelf);
     }
 
     /// <summary>Where a window is drawn: its top-left corner's screen point (y up), less its height, and its size in screen pixels.</summary>

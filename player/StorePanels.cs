@@ -375,10 +375,7 @@ public static class StorePanels
     public static void ChemScanner(SceneContext ctx)
     {
         ChemScannerUIManager scanner = ctx.Get<ChemScannerUIManager>();
-        Transform panel = Panel(scanner.panel, ctx.Get<StoreUIManager>().paperUICanvasObject.transform, 1260f, 160f, 640f, 560f);
-        StoreUI paper = scanner.panel.AddComponent<StoreUI>();
-        paper.isPaperUI = true;
-        paper.identifier = "chem_scanner";
+        Transform panel = ScannerPanel(ctx, scanner.panel, 560f, "chem_scanner");
         Place(scanner.productNameTMP.gameObject, panel, 20f, 20f, 600f, 40f);
         Place(scanner.testedTMP.gameObject, panel, 20f, 70f, 290f, 110f);
         Place(scanner.labelTMP.gameObject, panel, 330f, 70f, 290f, 110f);
@@ -405,12 +402,8 @@ public static class StorePanels
     /// </summary>
     public static void WaterPanels(SceneContext ctx)
     {
-        Transform paperLayer = ctx.Get<StoreUIManager>().paperUICanvasObject.transform;
         WaterScannerUIManager scanner = ctx.Get<WaterScannerUIManager>();
-        Transform panel = Panel(scanner.panel, paperLayer, 1260f, 160f, 640f, 440f);
-        StoreUI paper = scanner.panel.AddComponent<StoreUI>();
-        paper.isPaperUI = true;
-        paper.identifier = "aquascan";
+        Transform panel = ScannerPanel(ctx, scanner.panel, 440f, "aquascan");
         Place(scanner.testedTMP.gameObject, panel, 20f, 20f, 290f, 110f);
         Place(scanner.labelTMP.gameObject, panel, 330f, 20f, 290f, 110f);
         Place(scanner.contaminantTMP.gameObject, panel, 20f, 140f, 600f, 210f);
@@ -418,14 +411,23 @@ public static class StorePanels
         Place(scanner.matchButton.gameObject, panel, 220f, 368f, 190f, 56f);
 
         WaterStripUIManager strip = ctx.Get<WaterStripUIManager>();
-        panel = Panel(strip.panel, paperLayer, 1260f, 160f, 640f, 320f);
-        strip.panel.AddComponent<StoreUI>().isPaperUI = true;
+        panel = ScannerPanel(ctx, strip.panel, 320f, null);
         Place(strip.testedTMP.gameObject, panel, 20f, 20f, 290f, 110f);
         Place(strip.labelTMP.gameObject, panel, 330f, 20f, 290f, 110f);
         Place(strip.qualityStrip.gameObject, panel, 20f, 140f, 40f, 90f);
         Place(strip.purityTMP.gameObject, panel, 80f, 140f, 230f, 40f);
         Place(strip.confrontButton.gameObject, panel, 20f, 248f, 190f, 56f);
         Place(strip.matchButton.gameObject, panel, 220f, 248f, 190f, 56f);
+    }
+
+    /// <summary>A scanner's readout box on the paper layer beside the counter, marked as a paper StoreUI with the identifier given.</summary>
+    static Transform ScannerPanel(SceneContext ctx, GameObject panel, float height, string identifier)
+    {
+        Transform box = Panel(panel, ctx.Get<StoreUIManager>().paperUICanvasObject.transform, 1260f, 160f, 640f, height);
+        StoreUI paper = panel.AddComponent<StoreUI>();
+        paper.isPaperUI = true;
+        paper.identifier = identifier;
+        return box;
     }
 
     // ------------------------------------------------------------------ J37 papers

@@ -109,13 +109,10 @@ public class AfterhoursItemsTests
         GenericConfirmationUIManager prompt = GenericConfirmationUIManager.Instance;
         Assert.True(prompt.panel.activeSelf);
         // Its message is drawn inside the prompt's box, above its buttons, and fits there.
-        Vector3[] box = new Vector3[4], body = new Vector3[4], button = new Vector3[4];
-        ((RectTransform)prompt.panel.transform).GetWorldCorners(box);
-        prompt.bodyTMP.rectTransform.GetWorldCorners(body);
-        ((RectTransform)prompt.confirmButton.transform).GetWorldCorners(button);
-        Assert.True(body[0].x >= box[0].x && body[2].x <= box[2].x && body[2].y <= box[2].y && body[0].y >= button[2].y);
-        Assert.True(body[0].x < button[2].x && button[0].x < body[2].x);
-        Assert.InRange(prompt.bodyTMP.preferredHeight, 1f, body[2].y - body[0].y);
+        Rect box = GameRun.Drawn(prompt.panel.transform), body = GameRun.Drawn(prompt.bodyTMP.transform), button = GameRun.Drawn(prompt.confirmButton.transform);
+        Assert.True(body.xMin >= box.xMin && body.xMax <= box.xMax && body.yMax <= box.yMax && body.yMin >= button.yMax);
+        Assert.True(body.xMin < button.xMax && button.xMin < body.xMax);
+        Assert.InRange(prompt.bodyTMP.preferredHeight, 1f, body.height);
         string cancel = GameRun.Run("click cancelButton\nwait 5");
         Assert.Matches("click panel/cancelButton at [0-9,]+\n", cancel);
         Assert.False(prompt.panel.activeSelf);

@@ -49,6 +49,17 @@ public static class GameRun
         return Mathf.RoundToInt(c.x) + "," + Mathf.RoundToInt(c.y);
     }
 
+    /// <summary>Where a control is drawn: its rect in screen pixels (origin bottom-left).</summary>
+    public static Rect Drawn(Transform control)
+    {
+        var c = new Vector3[4];
+        ((RectTransform)control).GetWorldCorners(c);
+        return Rect.MinMaxRect(c[0].x, c[0].y, c[2].x, c[2].y);
+    }
+
+    /// <summary>Whether a drawn rect lies wholly on the screen.</summary>
+    public static bool OnScreen(Rect drawn) => drawn.xMin >= 0f && drawn.yMin >= 0f && drawn.xMax <= Screen.width && drawn.yMax <= Screen.height;
+
     /// <summary>Two clicks on the item, as quick as a player's double click.</summary>
     public static string DoubleClick(GameItem item) => Run("click " + At(item) + "\nclick " + At(item));
 

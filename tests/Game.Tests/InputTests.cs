@@ -48,13 +48,13 @@ public class InputTests
         Match shown = Regex.Match(picking, @"\[(-?\d+),(-?\d+) (\d+)x(\d+)\] TextMeshProUGUI """ + Regex.Escape(prompt) + "\"");
         Assert.True(shown.Success, picking);
         int[] r = Enumerable.Range(1, 4).Select(i => int.Parse(shown.Groups[i].Value)).ToArray();
-        Assert.True(r[0] >= 0 && r[1] >= 0 && r[0] + r[2] <= Screen.width && r[1] + r[3] <= Screen.height, shown.Value);
+        Assert.True(GameRun.OnScreen(new Rect(r[0], r[1], r[2], r[3])), shown.Value);
         Assert.True(shown.Index > picking.IndexOf("custom_window_intake_hopper"), picking);
         GameRun.Run("click button_add_items");
 
         // The blender's window is drawn at one size, on the screen, before and after the shutter opens.
         Rect closed = Drawn(blender.contentWindow);
-        Assert.True(new Rect(0f, 0f, Screen.width, Screen.height).Contains(closed.min) && closed.xMax <= Screen.width && closed.yMax <= Screen.height, closed.ToString());
+        Assert.True(GameRun.OnScreen(closed), closed.ToString());
         GameRun.Run("key Escape\nkey Escape\nkey Escape\nclick StoreShutterButton\nwait 200");
         Assert.Equal(PlayerStore.StoreState.OPEN, PlayerStore.Instance.storeState);
         Assert.False(blender.contentWindow.IsVisible() || bay.contentWindow.IsVisible());
@@ -80,10 +80,9 @@ public class InputTests
         // top-right cell lands there, where the pointer finds it.
         GameRun.Run("drag " + GameRun.At(jug) + " " + GameRun.At(blender));
         Assert.Same(blender, jug.parentInventory.GetParentItem());
-        var stock = new Vector3[4];
-        EmporiumEntry.Instance.invElement.inner.rectTransform.GetWorldCorners(stock);
+        Rect stock = GameRun.Drawn(EmporiumEntry.Instance.invElement.inner.transform);
         float cell = EmporiumEntry.Instance.invElement.inner.rectTransform.lossyScale.x * UISettings.current.gridSize;
-        string free = Mathf.RoundToInt(stock[2].x - cell / 2f) + "," + Mathf.RoundToInt(stock[2].y - cell / 2f);
+        string free = Mathf.RoundToInt(stock.xMax - cell / 2f) + "," + Mathf.RoundToInt(stock.yMax - cell / 2f);
         GameRun.Run("drag " + GameRun.At(jug) + " " + free);
         Assert.Same(EmporiumEntry.Instance.invElement, jug.parentInventory);
         Assert.Equal(free, GameRun.At(jug));
@@ -91,9 +90,8 @@ public class InputTests
         Assert.Contains("item_water_jug_name", GameRun.Run("mouse " + free.Replace(',', ' ') + "\nwait 30\nscreen"));
         // An item's tooltip is drawn inside the screen.
         GameRun.Run("mouse " + GameRun.At(bay).Replace(',', ' ') + "\nwait 30");
-        var tip = new Vector3[4];
-        Commands.Find("item_hydroponic_name").GetWorldCorners(tip);
-        Assert.True(tip[0].x >= 0f && tip[0].y >= 0f && tip[2].x <= Screen.width && tip[2].y <= Screen.height, tip[0] + " " + tip[2]);
+        Rect tip = GameRun.Drawn(Commands.Find("item_hydroponic_name"));
+        Assert.True(GameRun.OnScreen(tip), tip.ToString());
 
         // The water scanner and a test strip used on the container show their readings in paper panels; Escape closes
         // the scanner's, each Close its own, and a prop takes the click after them.
@@ -132,8 +130,7 @@ public class InputTests
         GameRun.Run("rclick " + GameRun.At(bay));
         Rect menu = Drawn(Commands.Find("ContextMenuNode").GetComponent<TreeNodeRender>().window);
         Vector2 pointer = Commands.Centre(((GameItemElement)bay).background.rectTransform);
-        Assert.True(menu.xMin >= 0f && menu.yMin >= 0f && menu.xMax <= Screen.width && menu.yMax <= Screen.height
-            && menu.Contains(pointer) && pointer.x - menu.xMin < 20f && menu.yMax - pointer.y < 20f, menu + " " + pointer);
+        Assert.True(GameRun.OnScreen(menu) && menu.Contains(pointer) && pointer.x - menu.xMin < 20f && menu.yMax - pointer.y < 20f, menu + " " + pointer);
         GameRun.Run("rclick " + GameRun.At(dossier));
         Assert.Contains("handler_btn_open", GameRun.Run("screen"));
         GameRun.Run("click handler_btn_open");

@@ -341,9 +341,8 @@ public class LawStoryTests
         // scrollbar under its handle; each bought by a click on its card where it is then drawn.
         cost += store.networkUpgrade["INSPECTION_INFORMANT"].GetCost() + store.networkUpgrade["DOSSIER_UPGRADE"].GetCost();
         GameRun.Run("click slot_INSPECTION_INFORMANT\nclick useButton");
-        var bar = new Vector3[4];
-        Commands.Find("scrollbar").GetWorldCorners(bar);
-        GameRun.Run(FormattableString.Invariant($"click {bar[0].x + 3f},{bar[0].y + 4f}\nclick slot_DOSSIER_UPGRADE\nclick useButton"));
+        Rect bar = GameRun.Drawn(Commands.Find("scrollbar"));
+        GameRun.Run(FormattableString.Invariant($"click {bar.xMin + 3f},{bar.yMin + 4f}\nclick slot_DOSSIER_UPGRADE\nclick useButton"));
         Assert.True(NetworkUpgrade.IsUnlocked("INSPECTION_INFORMANT"));
         Assert.True(NetworkUpgrade.IsUnlocked("DOSSIER_UPGRADE"));
         Assert.Equal(1000 - cost, store.wildFavor);

@@ -94,10 +94,9 @@ public class MetaJobTests : IDisposable
         GameRun.Run($"drag slider_master_volume to {volume.x + 100f},{volume.y}"); // three quarters of the way
         // The key binds are at the foot of the list: clicks on its scrollbar under the handle page them into view,
         // and a key is clicked where its label is drawn.
-        var bar = new Vector3[4];
-        Commands.Find("Scrollbar").GetWorldCorners(bar);
+        Rect bar = GameRun.Drawn(Commands.Find("Scrollbar"));
         for (int i = 0; i < 10 && Commands.Centre(Commands.Find("button_key_rotate_cw")).y < 300f; i++)
-            GameRun.Run(FormattableString.Invariant($"click {bar[0].x + 5f},{bar[0].y + 4f}"));
+            GameRun.Run(FormattableString.Invariant($"click {bar.xMin + 5f},{bar.yMin + 4f}"));
         Vector2 key = Commands.Centre((RectTransform)Commands.Find("button_key_rotate_cw").Find("Label"));
         GameRun.Run(FormattableString.Invariant($"click {key.x},{key.y}\nkey T"));
         Assert.False(EmporiumOption.Instance.autoCallNext); // nothing applies before Apply

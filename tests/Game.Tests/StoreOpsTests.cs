@@ -259,12 +259,8 @@ public class StoreOpsTests
 
         // With both machines unlocked every prop of the row is on the screen, and each machine opens from its prop.
         VendingFountainHelper.UnlockVendingFountain();
-        var corners = new UnityEngine.Vector3[4];
-        foreach (UnityEngine.RectTransform prop in EmporiumEntry.Instance.storeInteractables.transform)
-        {
-            prop.GetWorldCorners(corners);
-            Assert.True(corners[0].x >= 0f && corners[2].x <= 1920f && corners[0].y >= 0f && corners[2].y <= 1080f, prop.name);
-        }
+        foreach (UnityEngine.Transform prop in EmporiumEntry.Instance.storeInteractables.transform)
+            Assert.True(GameRun.OnScreen(GameRun.Drawn(prop)), prop.name);
         Assert.False(machine.contentWindow.IsVisible());
         GameRun.Run("wait 150\nclick StoreVendingMachine"); // after the morning fade-in
         Assert.True(machine.contentWindow.IsVisible());

@@ -123,7 +123,7 @@ public static class Prefabs
         (GameObject, GameObject, GameObject, GameObject, GameObject, GameObject, GameObject, GameObject) Set(string set)
             => (Button(ctx, set + "button", "", true), Button(ctx, set + "closeButton", "X"), Toggle(ctx, set + "toggle"),
                 Field(ctx, set + "slider", rt => Ui.MakeSlider(rt)), Field(ctx, set + "dropdown", rt => Ui.MakeDropdown(rt)),
-                Field(ctx, set + "input", rt => Ui.MakeInput(rt)), ScrollView(ctx, set + "scrollView"), Label(ctx, set + "label", 20f));
+                Field(ctx, set + "input", rt => Ui.MakeInput(rt)), ScrollView(ctx, set + "scrollView"), Label(ctx, set + "label", 20f, true));
         (manager.buttonPrefab, manager.closeButtonPrefab, manager.togglePrefab, manager.sliderPrefab, manager.dropdownPrefab,
             manager.inputFieldPrefab, manager.scrollViewPrefab, manager.labelPrefab) = Set("");
         (manager.metaButtonPrefab, manager.metaCloseButtonPrefab, manager.metaTogglePrefab, manager.metaSliderPrefab, manager.metaDropdownPrefab,
@@ -205,13 +205,16 @@ public static class Prefabs
         return toggle;
     }
 
-    static GameObject Label(SceneContext ctx, string name, float size)
+    /// <summary>A text element. A label's text may end in an info mark (the options' and the mod config's hover texts,
+    /// TMPIconHover.CustomLinks): its template carries the TMPIconHover and takes raycasts, which reach the hover.</summary>
+    static GameObject Label(SceneContext ctx, string name, float size, bool infoLinks = false)
     {
         return Element(ctx, name, rt =>
         {
             var t = rt.gameObject.AddComponent<TextMeshProUGUI>();
             t.fontSize = size;
-            t.raycastTarget = false;
+            t.raycastTarget = infoLinks;
+            if (infoLinks) rt.gameObject.AddComponent<TMPIconHover>();
         });
     }
 

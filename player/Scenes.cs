@@ -246,7 +246,7 @@ public static class Scenes
         AddDirectories(ctx, systems);
         LootTables.Add(systems);
         AudioChannels(ctx, systems);
-        foreach (Type t in new[] { typeof(StoreSoundPlayer), typeof(EmporiumAudioPlayer), typeof(SpriteDict), typeof(TooltipContainer),
+        foreach (Type t in new[] { typeof(StoreSoundPlayer), typeof(EmporiumAudioPlayer), typeof(SpriteDict),
                      typeof(FontLoader), typeof(TooltipManager), typeof(AchievementTracker), typeof(EmporiumRTSController) })
             ctx.Add(t, systems);
         Tooltip(ctx.Get<TooltipManager>());
@@ -296,14 +296,15 @@ public static class Scenes
         store.secGameObject = sec;
         store.secGameObject2 = Guard("Security2");
 
-        // Store props: world objects the player clicks (Interactable -> IClickable.OnClick), in a row along the top of
-        // the screen, above the panels made as windows (Wiring.WindowNames) and the item windows.
+        // Store props: world objects the player clicks (Interactable -> IClickable.OnClick) or hovers for their text
+        // (TooltipInterface, shown by the TooltipContainer beside it), in a row along the top of the screen, above the
+        // panels made as windows (Wiring.WindowNames) and the item windows.
         Transform interactables = Ui.Rect(world.transform, "StoreInteractables", 0f, 0f, 1920f, 1080f);
         Transform physical = Ui.Rect(world.transform, "StorePhysical", 0f, 0f, 1920f, 1080f);
         var skip = new HashSet<Type> { typeof(StoreClientMono), typeof(NegociationTarget), typeof(StoreDebugBell) };
-        List<Type> props = Wiring.GameTypes().Where(t => typeof(IClickable).IsAssignableFrom(t) && typeof(MonoBehaviour).IsAssignableFrom(t)
-            && !t.IsAbstract && !skip.Contains(t)).OrderBy(t => t.Name, StringComparer.Ordinal).ToList();
-        // The row spreads over the screen's width, so every prop (24 with the vending machines) is on screen.
+        List<Type> props = Wiring.GameTypes().Where(t => (typeof(IClickable).IsAssignableFrom(t) || typeof(TooltipInterface).IsAssignableFrom(t))
+            && typeof(MonoBehaviour).IsAssignableFrom(t) && !t.IsAbstract && !skip.Contains(t)).OrderBy(t => t.Name, StringComparer.Ordinal).ToList();
+        // The row spreads over the screen's width, so every prop (25 with the vending machines) is on screen.
         float step = 1900f / props.Count;
         int p = 0;
         foreach (Type t in props)
@@ -317,6 +318,9 @@ public static class Scenes
             rt.gameObject.AddComponent<EPOOutline.Outlinable>();
             ctx.AddTo<Interactable>(rt.gameObject).isControlable = false;
             Component prop = ctx.AddTo(rt.gameObject, t);
+            if (prop is TooltipInterface) ctx.AddTo<TooltipContainer>(rt.gameObject);
+            // The customers left, under the counter prop while the store is open.
+            if (prop is StoreClientCounter counter) counter.clientCounterTMP = Ui.Text(rt, "clientCounterTMP", 0f, 36f, step - 6f, 24f, "", 16f);
             if (prop is StoreShutterButton shutter)
             {
                 ShutterParts(shutter, physical, world.transform);

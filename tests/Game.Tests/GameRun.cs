@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
+using Xunit;
 
 /// <summary>Runs the game as the player does: a fresh data folder, the player's scene builders and its commands.</summary>
 public static class GameRun
@@ -59,6 +60,27 @@ public static class GameRun
 
     /// <summary>Whether a drawn rect lies wholly on the screen.</summary>
     public static bool OnScreen(Rect drawn) => drawn.xMin >= 0f && drawn.yMin >= 0f && drawn.xMax <= Screen.width && drawn.yMax <= Screen.height;
+
+    /// <summary>Where a label's info mark (the link in its text) is drawn, as a command's x,y point; null if none is drawn.</summary>
+    public static string InfoMark(string label)
+    {
+        var text = Commands.Find(label).GetComponent<TMPro.TMP_Text>();
+        Rect r = Drawn(text.transform);
+        for (float y = r.yMax - 1f; y > r.yMin; y -= 4f)
+            for (float x = r.xMax - 1f; x > r.xMin; x -= 2f)
+                if (TMPro.TMP_TextUtilities.FindIntersectingLink(text, new Vector3(x, y), null) >= 0)
+                    return Mathf.RoundToInt(x) + "," + Mathf.RoundToInt(y);
+        return null;
+    }
+
+    /// <summary>The text of the shared tooltip (TooltipManager) where it is shown on the screen; null while it is hidden.</summary>
+    public static string Tooltip()
+    {
+        TooltipManager tooltip = TooltipManager._instance;
+        if (!tooltip.tooltipGameobject.activeInHierarchy) return null;
+        Assert.True(OnScreen(Drawn(tooltip.tooltipGameobject.transform)), "the tooltip is off the screen");
+        return tooltip.content.text;
+    }
 
     /// <summary>Two clicks on the item, as quick as a player's double click.</summary>
     public static string DoubleClick(GameItem item) => Run("click " + At(item) + "\nclick " + At(item));

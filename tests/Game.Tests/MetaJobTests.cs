@@ -88,6 +88,13 @@ public class MetaJobTests : IDisposable
         Assert.False(EmporiumOption.Instance.autoCallNext);
         GameRun.Run("key K"); // open_options
         Assert.True(GameOptionUIManager.Instance.IsOpen);
+        // The info mark after an option's label shows its hover text while the pointer is over the mark, not elsewhere.
+        string mark = GameRun.InfoMark("label_label_single_click_interact");
+        GameRun.Run("mouse " + mark);
+        Assert.Equal(TMPIconHover.CustomLinks["gameopt:single_click_interact"](), GameRun.Tooltip());
+        Assert.Contains("ui_tooltip_single_click_interact_info", GameRun.Tooltip());
+        GameRun.Run("mouse " + GameRun.At(Commands.Find("toggle_auto_call_next")));
+        Assert.Null(GameRun.Tooltip());
 
         GameRun.Run("click toggle_auto_call_next");
         Vector2 volume = Commands.Centre(Commands.Find("slider_master_volume"));

@@ -121,7 +121,13 @@ public class ModTests
         ModLoader.ApproveAndEnable(Mod(id), ModLoader.CheckEnable(Mod(id)));
         Restart(data);
 
-        GameRun.Run("click Close\nclick Mods\nclick I understand\nclick " + id + "\nclick closebutton_settings\nclick input_greeting\ntype hi there\nclick button_apply");
+        GameRun.Run("click Close\nclick Mods\nclick I understand\nclick " + id + "\nclick closebutton_settings");
+        // The entry's tooltip shows over the info mark after its label, and hides off it.
+        GameRun.Run("mouse " + GameRun.InfoMark("label_label_greeting"));
+        Assert.Equal("Said at the door", GameRun.Tooltip());
+        GameRun.Run("mouse " + GameRun.At(Commands.Find("button_apply")));
+        Assert.Null(GameRun.Tooltip());
+        GameRun.Run("click input_greeting\ntype hi there\nclick button_apply");
         string saved = File.ReadAllText(ModConfig.For(id).FilePath);
         Assert.Contains("hi there", saved);
         Assert.DoesNotContain("hello", saved); // the field's text was selected on focus, so typing replaced it
@@ -335,19 +341,26 @@ static class TinyMod
         patch.CreateType();
     }
 
-    /// <summary>ConfigMod : IMod defines, as it is enabled, the text setting "greeting" (default "hello") of mod <paramref name="id"/>.</summary>
+    /// <summary>ConfigMod : IMod defines, as it is enabled, the text setting "greeting" (default "hello", tooltip
+    /// "Said at the door") of mod <paramref name="id"/>.</summary>
     public static Action<ModuleBuilder> Configured(string id)
         => module =>
         {
             TypeBuilder mod = module.DefineType("ConfigMod", TypeAttributes.Public | TypeAttributes.Class, typeof(object), new[] { typeof(IMod) });
             mod.DefineDefaultConstructor(MethodAttributes.Public);
+            MethodBuilder hint = mod.DefineMethod("Hint", MethodAttributes.Public | MethodAttributes.Static, typeof(string), Type.EmptyTypes);
+            ILGenerator hintIl = hint.GetILGenerator();
+            hintIl.Emit(OpCodes.Ldstr, "Said at the door");
+            hintIl.Emit(OpCodes.Ret);
             Body(Method(mod, "Init", typeof(ModManifest)), il => { });
             Body(Method(mod, "OnEnable"), il =>
             {
                 il.Emit(OpCodes.Ldstr, id);
                 il.Emit(OpCodes.Call, typeof(ModHelper).GetMethod(nameof(ModHelper.GetConfig)));
                 foreach (string s in new[] { "greeting", "hello", "General" }) il.Emit(OpCodes.Ldstr, s);
-                for (int i = 0; i < 3; i++) il.Emit(OpCodes.Ldnull); // no label, choices or tooltip
+                for (int i = 0; i < 3; i++) il.Emit(OpCodes.Ldnull); // no label or choices
+                il.Emit(OpCodes.Ldftn, hint); // the tooltip
+                il.Emit(OpCodes.Newobj, typeof(Func<string>).GetConstructors()[0]);
                 il.Emit(OpCodes.Ldc_I4_0);
                 il.Emit(OpCodes.Callvirt, typeof(ModConfig).GetMethod(nameof(ModConfig.Define),
                     new[] { typeof(string), typeof(string), typeof(string), typeof(Func<string>), typeof(string[]), typeof(Func<string>), typeof(bool) }));

@@ -67,13 +67,18 @@ public class StoreDayTests
         Assert.Equal(PlayerStore.StoreState.MORNING, ps.storeState);
         Assert.Empty(ps.storeClientManager.clientStack);
         // A prop's hover text follows the store's state; leaving the prop hides it.
-        string Hover(string prop) => GameRun.Run("mouse " + GameRun.At(Commands.Find(prop))) + GameRun.Tooltip();
+        string Hover(string prop)
+        {
+            GameRun.Run("mouse " + GameRun.At(Commands.Find(prop)));
+            return GameRun.Tooltip();
+        }
         Assert.Contains("inte_bell_closed", Hover("StoreBell"));
         Assert.Contains("'door_day_not_over'", Hover("StoreDoor"));
         Assert.Contains("'inte_sleep_cant'", Hover("StoreBedroll"));
         GameRun.Run("mouse 960 540");
         Assert.Null(GameRun.Tooltip());
-        Assert.Equal("", Commands.Find("clientCounterTMP").GetComponent<TMPro.TMP_Text>().text);
+        TMPro.TMP_Text counter = Commands.Find("clientCounterTMP").GetComponent<TMPro.TMP_Text>();
+        Assert.Equal("", counter.text);
 
         GameRun.Run("click StoreShutterButton\nwait 10");
 
@@ -84,7 +89,7 @@ public class StoreDayTests
         Assert.Contains("inte_bell_next", Hover("StoreBell"));
         Assert.Contains("'inte_sleep_cant_open'", Hover("StoreBedroll"));
         // The client counter shows how many customers are left, and says so on hover.
-        Assert.Equal("5", Commands.Find("clientCounterTMP").GetComponent<TMPro.TMP_Text>().text);
+        Assert.Equal("5", counter.text);
         Assert.Contains("inte_client_counter", Hover("StoreClientCounter"));
     }
 

@@ -134,15 +134,9 @@ public class AdvButtonElement : SelectableElement
         var textWidth = (text?.Length ?? 0) * UISettings.current.effectiveFontWidth;
         var textHeight = UISettings.current.fontHeight;
 
-        var xOffset = 0;
-        var yOffset = 0;
-
         if (forceWidth > 0)
         {
             widthPixels = forceWidth;
-            // Integer math; e.g. width 100 and 10 characters at 6 px gives textWidth 60 and
-            // xOffset (100 - 60) / 2 - 4 = 16.
-            xOffset = (widthPixels - textWidth) / 2 - 4;
         }
         else
         {
@@ -156,11 +150,10 @@ public class AdvButtonElement : SelectableElement
         if (forceHeight > 0)
         {
             heightPixels = forceHeight;
-            yOffset = (heightPixels - textHeight) / 2;
         }
         else
         {
-            // Auto height is font height plus 3, with yOffset left at 0.
+            // Auto height is font height plus 3.
             heightPixels = 
                 UISettings.current.fontHeight +
                 3;
@@ -175,7 +168,7 @@ public class AdvButtonElement : SelectableElement
         buttonNode.rectTransform.sizeDelta = new Vector2(widthPixels, heightPixels);
         
         buttonNode.rectTransform.anchoredPosition = new Vector2(0, 0);
-        textNode.rectTransform.anchoredPosition = new Vector2(xOffset + 1, -yOffset - 1);
+        textNode.rectTransform.anchoredPosition = new Vector2(1, -1);
         
         textNode.text.verticalAlignment = VerticalAlignmentOptions.Middle;
         textNode.text.horizontalAlignment = HorizontalAlignmentOptions.Center;

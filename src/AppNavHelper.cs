@@ -533,7 +533,7 @@ public class AppNavHelper
         // base value
         int value = 500;
         // Dead units keep half the base, because their components are still valued below.
-        if (!gameItem.IsTag(NPU_OPERATIONAL_TAG)) value -= 250; // get money for dead units though cause of their valuable components
+        if (!IsOperational(gameItem)) value -= 250; // get money for dead units though cause of their valuable components
 
         int brand = gameItem.GetTagReadonly(NPU_BRAND_TAG).GetInt();
         if (brand == 1) value += 100; // Navy

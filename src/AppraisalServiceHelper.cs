@@ -13,7 +13,7 @@ public class AppraisalServiceHelper
 	public static Dialogue GetTooLowDialog()
 	{
 		Dialogue dialogue = new Dialogue();
-		dialogue.SetText("CLIENT", LocHelper.GetLocalizedMechanic("appraisal_too_high_1"))
+		dialogue.SetText("CLIENT", LocHelper.GetLocalizedMechanic("appraisal_too_low_1"))
 			.NextDialogue()
 			.SetText("CLIENT", LocHelper.GetLocalizedMechanic("appraisal_too_low_2"));
 		return dialogue;

@@ -105,8 +105,8 @@ public class ArmorHelper
             int protection = item.GetTagReadonly(ARMOR_PROTECTION).GetInt();
             int armorValue = item.GetTagReadonly(CURRENT_ARMOR_VALUE).GetInt();
 
-            // Items with no protection are skipped while damage remains.
-            if (protection <= 0 && remainingDamage >= 1)
+            // Items with no protection or no armour value are skipped while damage remains.
+            if ((protection <= 0 || armorValue <= 0) && remainingDamage >= 1)
             {
                 continue;
             }
@@ -138,7 +138,8 @@ public class ArmorHelper
         }
 
         // Damage by ARMOR_EFFICIENCY
-        for (int j = 0; j <= remainingDamage; j++)
+        int efficiencyPoints = remainingDamage;
+        for (int j = 0; j < efficiencyPoints; j++)
         {
             // Each pass gives one point a chance at each item in list order. The first item with
             // armour that passes its efficiency roll takes the point, and the break moves on to

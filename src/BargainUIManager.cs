@@ -781,6 +781,7 @@ public class BargainUIManager : MonoBehaviour {
         var client = GetClient();
         if (trackedClient != client) {
             trackedClient = client;
+            offerGeneration++;
             // With no client the base is 1. The overrides are cleared so a returning blueprint
             // starts unmodified.
             baseTradeRepMultiplier = client != null ? client.tradeReputationMultiplier : 1d;
@@ -804,6 +805,9 @@ public class BargainUIManager : MonoBehaviour {
     }
 
     private StoreClient trackedClient;
+
+    // Handlers added for an earlier visit compare against this and stay inert once it changes.
+    private int offerGeneration;
 
     private double baseTradeRepMultiplier = 1;
 
@@ -1061,8 +1065,9 @@ public class BargainUIManager : MonoBehaviour {
             }
         }
 
+        int generation = offerGeneration;
         trackedClient.onItemAddedToWeighted += (item) => {
-            if (GeneralHelper.IsItemOwned(item) && item.FindItemFeatureByID(featureId) == null) {
+            if (generation == offerGeneration && GeneralHelper.IsItemOwned(item) && item.FindItemFeatureByID(featureId) == null) {
                 item.AddItemFeature(creator());
             }
         };
@@ -1085,8 +1090,9 @@ public class BargainUIManager : MonoBehaviour {
             }
         }
 
+        int generation = offerGeneration;
         trackedClient.onItemAddedToCounters += (item) => {
-            if (!GeneralHelper.IsItemOwned(item) && item.FindItemFeatureByID(featureId) == null) {
+            if (generation == offerGeneration && !GeneralHelper.IsItemOwned(item) && item.FindItemFeatureByID(featureId) == null) {
                 item.AddItemFeature(creator());
             }
         };

@@ -291,7 +291,7 @@ using UDebug = UnityEngine.Debug;
             // reputation as is: a toxic result gives -7, a lethal one -17.
             int reputationLoss = -2;
 
-            CanReport(item, soldItem);
+            canReport = CanReport(item, soldItem);
 
             // Poison is never returned. A lethal poison that is not narcotic adds no lines at all.
             if (intent == ChemicalIntent.POISON)

@@ -762,12 +762,13 @@ public class CombatManager
 
                 bool isAgainTrigger = false;
 
-                // When the picked entity carries action_free_mode, the tag is cleared and
-                // currentPlayingEntity stays as it is, so no turn banner is queued and OnTurnStart
+                // When the picked entity carries action_free_mode, the tag is cleared and x
+                // becomes currentPlayingEntity directly, so no turn banner is queued and OnTurnStart
                 // does not run again. Expects x to be a non-null GameCharacterItem.
                 if ((x as GameCharacterItem).IsTag("action_free_mode"))
                 {
                     (x as GameCharacterItem).DisableTag("action_free_mode");
+                    currentPlayingEntity = x;
                 }
                 else
                 {
@@ -905,7 +906,7 @@ public class CombatManager
         }
         else if (targetType == CombatAbilityEffect.TargetType.singleFriendlyExceptSelf)
         {
-            if (!IsSameTeam(currentPlayingEntity, entity))
+            if (!IsSameTeam(currentPlayingEntity, entity) || entity == currentPlayingEntity)
             {
                 return false;
             }

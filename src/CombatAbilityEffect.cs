@@ -158,9 +158,8 @@ public class CombatAbilityEffect : TagSystem, DirectoryEntry
     // Methods
     public CombatAbilityEffect DeepCopy()
     {
-        // Copies only the fields below. repeat, effectApplyChance, valueType, valueLow, valueHigh
-        // and all *Base fields get default-constructor values. The callbacks are shared, not
-        // cloned.
+        // Copies only the fields below. All *Base fields get default-constructor values. The
+        // callbacks are shared, not cloned.
         var copy = new CombatAbilityEffect();
         copy.abilityEffectType = this.abilityEffectType;
         copy.abilityTargetType = this.abilityTargetType;
@@ -174,6 +173,11 @@ public class CombatAbilityEffect : TagSystem, DirectoryEntry
         copy.identifier = this.identifier;
         copy.isInvisible = this.isInvisible;
         copy.isPermanent = this.isPermanent;
+        copy.repeat = this.repeat;
+        copy.effectApplyChance = this.effectApplyChance;
+        copy.valueType = this.valueType;
+        copy.valueLow = this.valueLow;
+        copy.valueHigh = this.valueHigh;
         copy.isOutOfCombat = this.isOutOfCombat;
         // A per-update callback with duration 0 is rejected after the copy is built, so no copy is
         // returned.

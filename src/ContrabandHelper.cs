@@ -326,7 +326,7 @@ public class ContrabandHelper
                 || (contraBandLevel.Equals(CONTRABAND_LEVEL_CRITICAL) && NetworkUpgrade.IsSecGraceUnlocked()));
 
         int totalValueConfiscated = 0;
-        foreach (GameItem item in allItems)
+        foreach (GameItem item in GetSeizedItems(allItems))
         {
             totalValueConfiscated += (int) item.GetNegociatedValue();
         }

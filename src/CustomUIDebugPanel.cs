@@ -94,7 +94,7 @@ public static class CustomUIDebugPanel
 	  searchable = true, developerOnly = true };
 	private static readonly PanelDef STORY_PANEL = new PanelDef
 	{ id = STORY_WINDOW_ID, title = "Story Debug Panel", categories = new[]
-	  { CATEGORY_STORY_BUTCHER, CATEGORY_STORY_LOU, CATEGORY_STORY_ELEANOR, CATEGORY_STORY_SERPICO },
+	  { CATEGORY_STORY_BUTCHER, CATEGORY_STORY_LOU, CATEGORY_STORY_ELEANOR, CATEGORY_STORY_SERPICO, CATEGORY_STORY_DAYS },
 	  searchable = true, developerOnly = true };
 
 	/// <summary>Every panel, for rebuilding or hiding all of them</summary>

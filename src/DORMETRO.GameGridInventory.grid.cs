@@ -326,6 +326,17 @@ public partial class GameGridInventory : GameInventory, PixelElement
                         this.background.image.sprite, solid ? solidSprite : null, !this.machineryStyle);
                 }
             }
+
+            // Pooled nodes beyond the current cell count are hidden rather than destroyed.
+            var usedCount = (this.inventoryShape.height + 2) * (this.inventoryShape.width + 2);
+            for (int k = usedCount; k < this.dynamicBackgrounds.Count; k++)
+            {
+                this.dynamicBackgrounds[k].image.enabled = false;
+                this.dynamicR0[k].image.enabled = false;
+                this.dynamicR1[k].image.enabled = false;
+                this.dynamicR2[k].image.enabled = false;
+                this.dynamicR3[k].image.enabled = false;
+            }
         }
     }
 

@@ -262,8 +262,8 @@ public class Dialogue
 
     public void SetUnique()
     {
-        // Hidden while seenTimes is below 1, that is, until the dialogue has been seen once.
-        isHiddenFunc = (d) => { return d.seenTimes < 1; };
+        // Hidden once seenTimes reaches 1, that is, after the dialogue has been seen once.
+        isHiddenFunc = (d) => { return d.seenTimes >= 1; };
     }
 
     public bool IsDisabled()

@@ -232,6 +232,11 @@ public class DialoguePhoneUIManager : MonoBehaviour
         conversationEpoch++;
         currentDialog = dialogue;
         ClearPendingAdvance();
+        if (currentDialog.startAction != null)
+        {
+            Debug.Log("Start Action Executed!");
+            currentDialog.startAction();
+        }
         if (TutorialUIManager.Instance != null)
             TutorialUIManager.Instance.ShowAdvanceDialogHintIfArmed();
         // Only the exact title "PLAYER" uses the player bubble. Any other title is shown as the
@@ -383,14 +388,12 @@ public class DialoguePhoneUIManager : MonoBehaviour
         conversationEpoch++;
         ClearPendingAdvance();
 
-        // Bubbles are hidden only when currentDialog is null.
-        if (currentDialog == null)
-        {
-            Debug.Log("Conversation Ended!");
-            clientBubble.gameObject.SetActive(false);
-            playerBubble.gameObject.SetActive(false);
-            clientNameBubble.SetActive(false);
-        }
+        currentDialog = null;
+
+        Debug.Log("Conversation Ended!");
+        clientBubble.gameObject.SetActive(false);
+        playerBubble.gameObject.SetActive(false);
+        clientNameBubble.SetActive(false);
     }
 
     public bool IsChoice()

@@ -16,7 +16,7 @@ public abstract class Directory<T> : MonoBehaviour where T : class, DirectoryEnt
 		// The dictionary is created before registering, so a refused duplicate still answers
 		// lookups with null instead of throwing.
 		factoryDictionary = new Dictionary<string, Func<T>>();
-		// Registration comes first so that the DirectoryMaster.Remove<T> call inside Add already
+		// Registration comes first so that the DirectoryMaster.Has<T> check inside Add already
 		// sees this directory. A refused duplicate skips InitDirectory.
 		if (DirectoryMaster.AddDirectory(this))
 		{
@@ -77,12 +77,12 @@ public abstract class Directory<T> : MonoBehaviour where T : class, DirectoryEnt
 		{
 			return false;
 		}
-		// Removes any existing factory under this identifier from the first registered directory
-		// of T that holds it, including this one. TryAdd then succeeds, so the newest registration
-		// replaces the old one.
-		if (DirectoryMaster.Remove<T>(identifier))
+		// An existing factory under this identifier in any registered directory of T is kept and
+		// the new registration is ignored; use Set to replace it.
+		if (DirectoryMaster.Has<T>(identifier))
 		{
 			Debug.LogWarning("Trying to add " + typeof(T) + " with identifier '" + identifier + "' when it already exists in DirectoryMaster, ignoring new entry.");
+			return false;
 		}
 		return factoryDictionary.TryAdd(identifier, factoryFunc);
 	}

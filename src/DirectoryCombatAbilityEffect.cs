@@ -182,6 +182,7 @@ public class DirectoryCombatAbilityEffect
             data.abilityTargetType =
                 CombatAbilityEffect.TargetType.singleFriendly;
             data.duration = 3;
+            data.id = 16;
             EffectList.Add(16, data);
         }
         {

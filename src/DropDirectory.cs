@@ -111,6 +111,7 @@ public class DropDirectory : object
 		DropTable table1 = new DropTable();
 		table1.tableCount = 1;
 		table1.tableProba = 10;
+		drops.probaTable.Add(table1);
 		
 		table1.AddDrop(1, () => { return DirectoryMaster.Item("water_fountain", true); });
 

@@ -561,6 +561,8 @@ public class EmporiumAnalytics
     {
         if (!isAnalyticsInitialized) { return; }
 
+        try
+        {
         // The values are read once before the loop and come from NewGameData, so they match the
         // fields of the new-game event.
         string spec = NewGameData.GetStartDisplayName(NewGameData.Instance.startType);
@@ -589,5 +591,7 @@ public class EmporiumAnalytics
             }
             catch (Exception e) { Debug.LogError($"TrackStartingPerks failed for perk {perk.id}: {e.Message}"); }
         }
+        }
+        catch (Exception e) { Debug.LogError($"TrackStartingPerks failed: {e.Message}"); }
     }
 }

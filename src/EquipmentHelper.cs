@@ -264,7 +264,7 @@ public class EquipmentHelper {
 			// Charge state
 			if(power_switch == false){
 				builder.AddLine("Charging Paused",true, RenderHandler.ColorPalette.LightOrange);
-			} else if ( current_draw == target_draw ) {
+			} else if ( current_draw >= target_draw ) {
 				builder.AddLine("Ready",true, RenderHandler.ColorPalette.LightCyan);
 			} else if ( can_recharge == false ) {
 				builder.AddLine("Insuficient Power To Charge",true, RenderHandler.ColorPalette.LightRed);

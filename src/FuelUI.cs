@@ -72,7 +72,7 @@ public class FuelUI : MonoBehaviour {
     /// An unknown or missing key shows nothing rather than throwing.
     /// </summary>
     public void EnableGameObject(Dictionary<string, GameObject> dict, string key) {
-        if(dict.ContainsKey(key)) {
+        if(key != null && dict.ContainsKey(key)) {
             dict[key].SetActive(true);
         }
     }

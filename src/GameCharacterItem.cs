@@ -264,7 +264,7 @@ public class GameCharacterItem : GameItemElement, CombatEntity, DirectoryEntry
         dodge = 1;
         isDead = false;
         
-        this.name = "default name";
+        this.name = name;
         maxMicroNutriment = 1000;
         currentMicroNutriment = 1000;
 
@@ -874,7 +874,8 @@ public class GameCharacterItem : GameItemElement, CombatEntity, DirectoryEntry
         {
             ActionQueue.current.Add(new EmptyAction(0.5).SetBeginFunc(delegate ()
             {
-                CombatLog.log(caster.name + " landed a crital hit on " + receiver.name + "!", RenderHandler.ColorPalette.VeryLightGray);
+                if (caster != null)
+                    CombatLog.log(caster.name + " landed a crital hit on " + receiver.name + "!", RenderHandler.ColorPalette.VeryLightGray);
                 SplashTextManager.Instance.DisplayFloatText(this, "Critial!", SplashTextManager.TextMode.Damage);
             }));
             return true;
@@ -995,6 +996,7 @@ public class GameCharacterItem : GameItemElement, CombatEntity, DirectoryEntry
         {
             CombatAbilityEffect current = abilityEffects.First(item => item.identifier == effect.identifier);
             current.duration += effect.duration;
+            ReverseBuffStat(effect);
         }
         else
         {

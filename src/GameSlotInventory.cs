@@ -162,6 +162,7 @@ public class GameSlotInventory : GameInventory, PixelElement, TooltipListener
         if (backgroundImage is not null)
         {
             backgroundImage.image.enabled = false;
+            backgroundImage.image.sprite = null;
         }
         Validate();
         return this;
@@ -281,7 +282,7 @@ public class GameSlotInventory : GameInventory, PixelElement, TooltipListener
         widthPixels = this.defaultGridWidth * gridSize;
         heightPixels = this.defaultGridHeight * gridSize;
 
-        if (backgroundImage is not null)
+        if (backgroundImage is not null && backgroundImage.image.sprite != null)
         {
             backgroundImage.image.enabled = true;
             widthPixels = (int)backgroundImage.rectTransform.sizeDelta.x;
@@ -703,8 +704,9 @@ public class GameSlotInventory : GameInventory, PixelElement, TooltipListener
                 }
             }
         }
-        // Once passthrough has failed, a slot holding a different item offers nothing.
-        if (currentItem != null && item != currentItem)
+        // Once passthrough has failed, a slot holding a different item offers nothing unless the
+        // item stacks onto it.
+        if (currentItem != null && item != currentItem && currentItem.MayStack(item) != true)
         {
             return null;
         }

@@ -375,7 +375,7 @@ public class GridShapeBuilder : GridShape
         this.height = GetHeight(newData.Length, newWidth);
         // The array is reallocated only when the size changes.
         if (data.Length != width * height) data = new byte[width * height];
-        Array.Copy(newData, this.data, data.Length);
+        Array.Copy(newData, this.data, newData.Length);
 
         return this;
     }
@@ -503,9 +503,9 @@ public class GridShapeBuilder : GridShape
 
         foreach (var other in shapes)
         {
-            for (int y = minY; y <= maxY; y++)
+            for (int y = other.minY; y <= other.maxY; y++)
             {
-                for (int x = minX; x <= maxX; x++)
+                for (int x = other.minX; x <= other.maxX; x++)
                 {
                     int index = (y - minY) * width + (x - minX);
                     byte b = other.Get(x, y);

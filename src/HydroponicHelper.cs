@@ -310,9 +310,11 @@ public static class HydroponicHelper {
 		// Required progress already includes the genetic growth speed and is at least 1.
 		int requiredProgress = GetRequiredProgress(seed);
 
-		// From here on the tag holds the effective per-cycle target. ContinueGrowing, IsRipening
-		// and the tooltip all read this tag, not the plant definition.
-		seed.ModifyTag(REQUIRED_PROGRESS_INT, state => state.Enable().SetInt(requiredProgress));
+		// Seeds without a plant definition keep their base work in REQUIRED_PROGRESS_INT.
+		// ContinueGrowing, IsRipening and the tooltip read the effective per-cycle target from
+		// PROGRESS_ITEM_TARGET_TAG, not the plant definition.
+		if (GetPlant(seed) != null)
+			seed.ModifyTag(REQUIRED_PROGRESS_INT, state => state.Enable().SetInt(requiredProgress));
 		seed.ModifyTag("PROGRESS_ITEM_TARGET_TAG", state => state.Enable().SetInt(requiredProgress));
 		seed.ModifyTag(HydroponicHelper.GROWING_PROGRESS_INT, state => state.Enable().SetInt(0));
 
@@ -324,7 +326,7 @@ public static class HydroponicHelper {
 
 	public static void ContinueGrowing(GameItem growingSeed, int progress, GameItem hydroponic) {
 		int currentProgress = growingSeed.GetTagReadonly(HydroponicHelper.GROWING_PROGRESS_INT).GetInt();
-		int maxProgress = growingSeed.GetTagReadonly(HydroponicHelper.REQUIRED_PROGRESS_INT).GetInt();
+		int maxProgress = growingSeed.GetTagReadonly("PROGRESS_ITEM_TARGET_TAG").GetInt();
 
 		// perform resource upkeep before the plant gains progress.
 		for (int tick = 0; tick < progress; tick++) {
@@ -477,7 +479,7 @@ public static class HydroponicHelper {
 
 	// True once growth has reached the last 20% of the required progress.
 	public static bool IsRipening(GameItem seed) {
-		int required = seed.GetTagReadonly(REQUIRED_PROGRESS_INT).GetInt();
+		int required = BaseInt(seed, "PROGRESS_ITEM_TARGET_TAG", seed.GetTagReadonly(REQUIRED_PROGRESS_INT).GetInt());
 		if (required <= 0)
 			return false;
 
@@ -575,7 +577,7 @@ public static class HydroponicHelper {
 				builder.AddLine(LocHelper.GetLocalizedMechanic("mech_seed_status", MachineHydroponic.GetGrowStatus(hydroponic)), true, RenderHandler.ColorPalette.LightGreen);
 
 			int progress = item.GetTagReadonly(GROWING_PROGRESS_INT).GetInt();
-			int target = item.GetTagReadonly(REQUIRED_PROGRESS_INT).GetInt();
+			int target = item.GetTagReadonly("PROGRESS_ITEM_TARGET_TAG").GetInt();
 
 			// Using at least 1 as the target keeps the bar from dividing by zero.
 			builder.AddProgressBar((float)progress / (float) Math.Max(1, target), 10, RenderHandler.ColorPalette.LightGreen, RenderHandler.ColorPalette.VeryDarkGreen, null, " ");

@@ -62,6 +62,7 @@ public class IdleAnimator : MonoBehaviour
     /// </summary>
     public void Play()
     {
+        if (playing) transform.localPosition = originalPosition;
         originalPosition = transform.localPosition;
         hasOriginal = true;
         timer = 0f;

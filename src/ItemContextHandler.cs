@@ -885,7 +885,7 @@ public class ItemContextHandler : EmptyActionHandler
     {
         if (nonOwnedOnly)
         {
-            if ((currentItem != null && GeneralHelper.IsItemOwned(currentItem)) || currentInventory != null)
+            if ((currentItem != null && !GeneralHelper.IsItemOwned(currentItem)) || currentInventory != null)
             {
                 OnEventReset();
             }

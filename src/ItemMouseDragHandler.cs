@@ -660,6 +660,10 @@ public class ItemMouseDragHandler : EmptyActionHandler, Cancelable
                         offset,
                         MachineDnaManipulator.CreateIncompatibleDragTooltip(builder, currentItem, dnaIncompatibleTarget, dnaDragReason), 60);
                 }
+                else
+                {
+                    OverlayHandler.current.HideTooltip();
+                }
             } else if (lockedBayMachine != null)
             {
                 OverlayHandler.current.ShowTooltip(mousePosition,

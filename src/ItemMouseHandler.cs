@@ -13,6 +13,7 @@ public class ItemMouseHandler : EmptyActionHandler
     [SerializeField] public KeyCode key;
     private GameItem currentItem;
     private GameItem previousItem;
+    private GameItem previousPressedItem;
     private HighlightManager highlightManager = new HighlightManager();
 
     [RuntimeInitializeOnLoadMethod(RuntimeInitializeLoadType.SubsystemRegistration)]
@@ -50,8 +51,8 @@ public class ItemMouseHandler : EmptyActionHandler
     protected override bool OnEventUpdate()
     {
         GameItem newItem = RenderHandler.RaycastElement<GameItem>(Input.mousePosition);
-        // Recomputed only when the hovered item changes.
-        if (newItem != previousItem)
+        // Recomputed only when the hovered item or the pressed item changes.
+        if (newItem != previousItem || currentItem != previousPressedItem)
         {
             highlightManager.Clear();
             SlotMarker slot = newItem?.GetIncompleteSlotInInventory();
@@ -69,6 +70,7 @@ public class ItemMouseHandler : EmptyActionHandler
         }
 
         previousItem = newItem;
+        previousPressedItem = currentItem;
 
         return base.OnEventUpdate();
     }

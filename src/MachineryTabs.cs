@@ -81,13 +81,12 @@ public class MachineryTabs : PixelElement, MachineryContainer
         MachineryStyle.InitText(t.text, 6, MachineryStyle.TAB_TEXT,
             HorizontalAlignmentOptions.Center, true);
         t.text.text.text = caption ?? "";
-        // The handlers below capture this index as it is now, not the tab's later position in the
-        // list.
+        // The handlers below look up the tab's current position in the list each time they run.
         int index = tabs.Count;
         t.plate.InitEventHandler();
         t.plate.eventHandler.mouseClickFunc.Add(delegate (PointerEventData r)
         {
-            Select(index, true);
+            Select(tabs.IndexOf(t), true);
             return true;
         });
         t.plate.eventHandler.mouseDownFunc.Add(delegate (PointerEventData r)
@@ -101,19 +100,20 @@ public class MachineryTabs : PixelElement, MachineryContainer
         {
             // Rename is only requested for the tab that is already selected, so the first click
             // selects and a later double-click renames.
-            if (onRenameRequest != null && index == selected)
-                onRenameRequest(index);
+            int current = tabs.IndexOf(t);
+            if (onRenameRequest != null && current >= 0 && current == selected)
+                onRenameRequest(current);
             return true;
         });
         t.plate.eventHandler.mouseEnterFunc.Add(delegate (PointerEventData r)
         {
-            hovered = index;
+            hovered = tabs.IndexOf(t);
             RefreshTabs();
             return true;
         });
         t.plate.eventHandler.mouseExitFunc.Add(delegate (PointerEventData r)
         {
-            if (hovered == index) hovered = -1;
+            if (hovered == tabs.IndexOf(t)) hovered = -1;
             RefreshTabs();
             return true;
         });

@@ -134,7 +134,7 @@ public class ModElement : MonoBehaviour,
             // The first child whose position lies below the pointer marks the insertion point.
             if (screenPos.y > (child as RectTransform).position.y)
             {
-                return i;
+                return placeholder.transform.GetSiblingIndex() < i ? i - 1 : i;
             }
         }
         // When the pointer is below every child, the placeholder goes last.

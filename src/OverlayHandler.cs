@@ -445,9 +445,10 @@ public class OverlayHandler : MonoBehaviour, Cancelable
                     // background and the cancel slot.
                     HideEvent();
 
-                    // Returns true only if a matching choice's action ran. ShowChooseItem closes
-                    // the chooser only on true. The event window reopens unless that action opened
-                    // an inventory or barter, which set hideNextAutoShowEvent.
+                    // Returns true only if a matching choice's action ran and the chooser is still
+                    // open. ShowChooseItem closes the chooser only on true. The event window reopens
+                    // unless that action opened an inventory or barter, which set
+                    // hideNextAutoShowEvent. Before reopening, the chooser is closed here.
                     System.Func<GameItem, bool> chooseFunc = item =>
                     {
                         bool chosed = false;
@@ -466,7 +467,9 @@ public class OverlayHandler : MonoBehaviour, Cancelable
                         }
                         if (chosed && !hideNextAutoShowEvent)
                         {
+                            HideChooseItem();
                             ShowEvent();
+                            return false;
                         }
                         return chosed;
                     };

@@ -637,7 +637,16 @@ public class PaperEditor : MonoBehaviour
         knownData = Entry.data;
         // Register may replace the open PaperUI instance. If it comes back without editor mode, it
         // is switched on and rebuilt so editing continues on it.
-        Ui = PaperBookRegistry.GetOpen(Entry.fullId) ?? Ui;
+        var openUi = PaperBookRegistry.GetOpen(Entry.fullId) ?? Ui;
+        if (openUi != Ui)
+        {
+            if (Ui != null) { Ui.Rebuilt -= OnUiRebuilt; Ui.Closed -= OnUiClosed; }
+            Ui = openUi;
+            Ui.Rebuilt += OnUiRebuilt;
+            Ui.Closed += OnUiClosed;
+            Overlay?.Attach(Ui);
+            ApplyEditorZoom();
+        }
         if (Ui != null && !Ui.EditorMode)
         {
             Ui.EditorMode = true;
@@ -941,9 +950,10 @@ public class PaperEditor : MonoBehaviour
     {
         var items = Selection.Where(e => IsEditable(e) || IsChrome(e)).ToList();
         if (items.Count == 0) return;
-        // When moving toward index 0, items are processed in selection order; when moving toward
-        // the end, in reverse.
-        var ordered = direction <= 0 ? items.AsEnumerable() : items.AsEnumerable().Reverse();
+        // Items are processed by their index in the container, ordered so that each move keeps
+        // the selected elements' relative order.
+        var byIndex = items.OrderBy(e => ContainerOf(e)?.IndexOf(e) ?? -1).ToList();
+        var ordered = direction == -1 || direction == 2 ? byIndex.AsEnumerable() : byIndex.AsEnumerable().Reverse();
         foreach (var e in ordered)
         {
             var container = ContainerOf(e);

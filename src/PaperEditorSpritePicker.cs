@@ -77,6 +77,7 @@ public static class PaperEditorSpritePicker
         List<string> groups = new List<string> { ALL };
         groups.AddRange(items.Select(entry => entry.group).Distinct());
         // A group that is no longer listed shows index 0, All, in the dropdown.
+        if (!groups.Contains(group)) group = ALL;
         int groupChoice = Mathf.Max(0, groups.IndexOf(group));
 
         List<(string key, Sprite sprite, string group)> shown = items

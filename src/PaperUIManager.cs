@@ -213,9 +213,9 @@ public class PaperUIManager : MonoBehaviour {
     }
     public void BookOnFlipPage(int page) {
         var bookData = StoreBookData.GetBookById(PaperUIManager.currentBook.GetTagReadonly("BOOK_ID").GetString());
-        // The tag is written and the page redrawn only when page <= pageCount. Otherwise nothing
+        // The tag is written and the page redrawn only when page < pageCount. Otherwise nothing
         // changes.
-        if (page <= bookData.pageCount) {
+        if (page < bookData.pageCount) {
             currentBook.ModifyTag("CURRENT_BOOK_PAGE", delegate (TagState state) { state.Enable().SetInt(page); }, false);
             BookOnFlipPage();
         }

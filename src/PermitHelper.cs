@@ -80,7 +80,7 @@ public class PermitHelper
             var itemType = permit.GetTagReadonly(itemTypeTagName).GetString();
             foreach (var item in EmporiumEntry.Instance.GetAllOwnedItems(false, true))
             {
-                if (ContrabandHelper.GetContrabandLevel(item) == contrabandLevel && item.IsGameItemType(itemType) )
+                if (ContrabandHelper.GetContrabandLevel(item) == contrabandLevel && IsCoveredType(item, itemType) )
                 {
                     SetRestrictedClass(item);
                     ContrabandHelper.RemoveContrabandStatus(item);
@@ -98,7 +98,7 @@ public class PermitHelper
     {
         foreach (var item in EmporiumEntry.Instance.GetAllOwnedItems(false, true))
         {
-            if (contrabandLevel == ContrabandHelper.GetRestrictedLevel(item) && item.IsGameItemType(itemType) )
+            if (contrabandLevel == ContrabandHelper.GetRestrictedLevel(item) && IsCoveredType(item, itemType) )
             {
                 RemoveRestrictedClass(item);
             }

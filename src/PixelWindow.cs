@@ -322,8 +322,8 @@ public class PixelWindow : PixelElement, GraphNodeWindow, GraphNodeStorage, Mach
         // what the child actually took.
         childElement?.ResizePixels(widthPixels - xPaddingTotal, heightPixels - yPaddingTotal);
         childElement?.Validate();
-        widthPixels = xPaddingTotal + childElement?.widthPixels ?? 0;
-        heightPixels = yPaddingTotal + childElement?.heightPixels ?? 0;
+        widthPixels = xPaddingTotal + (childElement?.widthPixels ?? 0);
+        heightPixels = yPaddingTotal + (childElement?.heightPixels ?? 0);
 
 
 

@@ -158,8 +158,7 @@ public class PlantTrait {
 
     /// Every infusion this trait can produce, whatever the machine holds.
     public IEnumerable<string> ProducedLiquids() {
-        if (string.IsNullOrEmpty(infusionLiquid)) yield break;
-        yield return infusionLiquid;
+        if (!string.IsNullOrEmpty(infusionLiquid)) yield return infusionLiquid;
         foreach ((string, string) conversion in conversions)
             yield return conversion.Item2;
     }

@@ -129,7 +129,8 @@ public class PlayerAbilityItemDirectory : ItemDirectory
 	{
 		GameItem gameItem = this.CreateStandardCombatAbilityItem(spriteName, new string[]
 		{
-			"take_aim_acc_buff, take_aim_reaction_buff"
+			"take_aim_acc_buff",
+			"take_aim_reaction_buff"
 		}, 1000, "Take Aim", true, false);
 		gameItem.canUseOutsideCombat = false;
 		return gameItem;

@@ -2616,7 +2616,7 @@ public class PlayerStore
 		// shortfall; at 30 the multiplier is 3; foreclosePercentage must be between 1 and 100,
 		// since 0 divides by zero.
 		int multiplier = (100 / foreclosePercentage);
-		return SpendBudgetGreedy(gridInv.childItems, multiplier * foreclosedValue);
+		return SpendBudgetGreedy(GetAllRepoEligibleItems(), multiplier * foreclosedValue);
 	}
 
 	public List<GameItem> SpendBudgetGreedy(List<GameItem> items, int value)

@@ -125,8 +125,8 @@ public class LawStoryTests
         store.PaidOrForeclose(250);
         Assert.Equal(150, store.playerCash);
 
-        GameGridInventory stock = store.GetStoreInventory();
-        GameItem cheap = Item("glass_shard", 50), mid = Item("intel_sec", 100), dear = Item("shotgun_shell", 400);
+        GameGridInventory stock = EmporiumEntry.Instance.invElement;
+        GameItem cheap = Item("glass_shard", 50), mid = Item("wire", 100), dear = Item("kitchen_knife", 400);
         foreach (GameItem item in new[] { cheap, mid, dear }) GraphUtils.TryAcceptAll(stock, item);
         store.PaidOrForeclose(225); // 75 short: at 50% foreclosure, items worth up to 150 go
         Assert.Equal(0, store.playerCash);

@@ -141,7 +141,7 @@ public class PowerHelper
         int availableEnergy = powerSourceItem.GetTagReadonly(POWER_SOURCE_ITEM_ENERGY).GetInt();
         int powerBandwidth = powerSourceItem.GetTagReadonly(POWER_SOURCE_ITEM_BANDWIDTH).GetInt();
         
-        int bottleNeck = 0;
+        int bottleNeck = powerBandwidth;
         // energy is less than bandwidth remove all energy
         if(availableEnergy < powerBandwidth)
         {
@@ -222,7 +222,7 @@ public class PowerHelper
         {
             if (hasSlot.childItem != null)
             {
-                return GetAvailableEnergyFromItem(gameItem, false);
+                return GetAvailableEnergyFromItem(hasSlot.childItem, false);
             }
         }
         return 0;

@@ -12,6 +12,10 @@ public class PropulsionHelper
     public static bool HasEnoughFuel(int distance)
     {
         GameItem propulsionSystem = GetActivePropulsionSystem();
+        if (propulsionSystem == null)
+        {
+            return false;
+        }
 
         int fuelConsumptionPerUnit = propulsionSystem.GetTagReadonly("PROPULSION_FUEL_DRAIN_INT").GetInt();
         var fuelCell = GraphUtils.FindAllChildrenType<GameItem>(propulsionSystem, item => item.identifier.Equals("exotic_fuel"));

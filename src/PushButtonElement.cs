@@ -383,6 +383,9 @@ public class PushButtonElement : PixelElement
     {
         ValidateSprite();
 
+        textNode.text.text = text ?? "";
+        textNode.text.enabled = hasText;
+
         int textPixelWidth = (text?.Length ?? 0) * UISettings.current.fontWidth;
         int textPixelHeight = UISettings.current.fontHeight;
         int xOffset = 0;
@@ -411,7 +414,7 @@ public class PushButtonElement : PixelElement
             heightPixels = UISettings.current.fontHeight + 3;
         }
 
-        textPixelWidth = Mathf.Min(16, widthPixels);
+        textPixelWidth = Mathf.Min(textPixelWidth, widthPixels);
         textPixelHeight = Mathf.Min(textPixelHeight, heightPixels);
 
         textNode.rectTransform.sizeDelta = new Vector2(textPixelWidth, textPixelHeight);

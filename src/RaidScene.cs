@@ -274,9 +274,10 @@ public class RaidScene
 			// no next dialogue, or a dummy one, the current room is entered again.
 			responseInventory.onActivateSlotItemFunc = (item, _, _) =>
 			{
+				Dialogue shownDialogue = currentDialogue;
 				currentDialogue?.FindChoiceAction(item)?.Invoke();
 				Dialogue dialog = currentDialogue?.FindChoiceDialogue(item);
-				currentDialogue.endAction?.Invoke();
+				shownDialogue?.endAction?.Invoke();
 				if (dialog != null && !dialog.isDummyChoiceDialogue)
 				{
 					GameMaster.current.raidScene.UpdateDialogue(dialog);

@@ -506,7 +506,7 @@ public class RenderHandler : MonoBehaviour
     [NonSerialized] public Color textColorWhite = new Color32(0xa8, 0xbe, 0xcf, 0xff);
     [NonSerialized] public Color textColorRed = new Color32(0xD5, 0xD2, 0xB8, 0xff);
     [NonSerialized] public Color textColorDarkRed = new Color32(0x63, 0x37, 0x5A, 0xff);
-    public List<Color32> color32Palette = Enum.GetValues(typeof(ColorPalette)).Cast<ColorPalette>().Skip(1).Select(c => GetColorFromPalette(c)).ToList();
+    public List<Color32> color32Palette = Enum.GetValues(typeof(ColorPalette)).Cast<ColorPalette>().Where(c => c != ColorPalette.None).Select(c => GetColorFromPalette(c)).ToList();
 
     /// <summary>
     /// Lowercase hex padded to six digits. Blue 0x007CB7 gives "#007cb7", and None (-1) formats as

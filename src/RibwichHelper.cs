@@ -387,7 +387,7 @@ public class RibwichHelper{
             }
         }
 
-        else if(GetProductionPeriod(incorrectDate) == 2 && RNG.Roll(20)){
+        else if(GetProductionPeriod((gameItem.GetTagReadonly(RIBWICH_PRODUCTION_MONTH_TAG).GetInt(), gameItem.GetTagReadonly(RIBWICH_PRODUCTION_YEAR_TAG).GetInt())) == 2 && RNG.Roll(20)){
             // Zero is the correct logo value, so a draw of 0 is bumped to 1. The written value is
             // never 0 or -1, so the logo check in IsCounterfeit fails whichever run the item's own
             // date is in.
@@ -400,7 +400,7 @@ public class RibwichHelper{
             });
         }
 
-        else if(GetProductionPeriod(incorrectDate) == 1 && RNG.Roll(20)){
+        else if(GetProductionPeriod((gameItem.GetTagReadonly(RIBWICH_PRODUCTION_MONTH_TAG).GetInt(), gameItem.GetTagReadonly(RIBWICH_PRODUCTION_YEAR_TAG).GetInt())) == 1 && RNG.Roll(20)){
             gameItem.ModifyTag(RIBWICH_RIBWICH_LOGO_TAG, delegate (TagState state){
                 state.Enable().SetInt(RIBWICH_RIBWICH_LOGO_CORRECT);
             });

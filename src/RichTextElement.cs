@@ -77,7 +77,7 @@ public class RichTextElement : PixelElement
         // + 2 + 3 = 5.
         widthPixels = WidthPixelsClamp(0);
         // Seeded first so the empty-text fallback in HeightPixelsClamp yields fontHeight + 3 + 0.
-        heightPixels = UISettings.current.fontHeight;
+        heightPixels = UISettings.current.fontHeight + topPadding + bottomPadding;
         heightPixels = HeightPixelsClamp(0);
 
         Validate();
@@ -113,7 +113,7 @@ public class RichTextElement : PixelElement
 
         if (textWidth <= 1)
         {
-            textWidth = widthPixels;
+            textWidth = Math.Max(0, widthPixels - leftPadding - rightPadding);
         }
 
         // Capped at maxCharWidth characters. For example, effectiveFontWidth 6 and 20 chars give
@@ -133,14 +133,14 @@ public class RichTextElement : PixelElement
 
         if (textHeight <= 1) // Don't shrink below too small
         {
-            textHeight = heightPixels;
+            textHeight = heightPixels - topPadding - bottomPadding;
         }
 
-        // When resizable, the requested height acts as a minimum. For example, text 10 and request
-        // 40 give 43 with default padding.
+        // When resizable, the requested height, padding included, acts as a minimum. For example,
+        // text 10 and request 40 give 40 with default padding.
         if (canResize)
         {
-            return Math.Max(height, (int)textHeight) + topPadding + bottomPadding;
+            return Math.Max(height - topPadding - bottomPadding, (int)textHeight) + topPadding + bottomPadding;
         }
         else
         {

@@ -87,7 +87,7 @@ public class RoomFactory
                     instance.RoomDictionary[RoomPrefab.cafeteria] = CreateCafeteria;
                     instance.RoomDictionary[RoomPrefab.infirmary] = CreateInfirmary;
                     instance.RoomDictionary[RoomPrefab.workshop] = CreateWorkshop;
-                    instance.RoomDictionary[RoomPrefab.supply_depot] = CreateWorkshop;
+                    instance.RoomDictionary[RoomPrefab.supply_depot] = CreateSupplyDepot;
                     instance.RoomDictionary[RoomPrefab.kitchen_freezer] = CreateFreezerRoom;
                     instance.RoomDictionary[RoomPrefab.power_bay] = CreatePowerBay;
                     instance.RoomDictionary[RoomPrefab.checkpoint] = CreateSecurityCheckpoint;

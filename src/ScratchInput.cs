@@ -240,11 +240,14 @@ public class ScratchInput : MonoBehaviour, IPointerEnterHandler, IPointerExitHan
         GL.PushMatrix();
         GL.LoadOrtho();
 
-        // Apply shader and draw a triangle over the mask
+        // Apply shader and draw two triangles covering the whole mask
         brushMaterialInstance.SetPass(0);
         GL.Begin(GL.TRIANGLES);
         GL.Vertex3(0f, 0f, 0);
         GL.Vertex3(1f, 0f, 0);
+        GL.Vertex3(0f, 1f, 0);
+        GL.Vertex3(1f, 0f, 0);
+        GL.Vertex3(1f, 1f, 0);
         GL.Vertex3(0f, 1f, 0);
         GL.End();
 

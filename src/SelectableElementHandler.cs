@@ -50,10 +50,10 @@ public class SelectableElementHandler : EmptyActionHandler
     {
         if (currentPressElement != null && currentPressElement == currentMouseElement)
         {
-            // The hold is tested only if one actually began. Example: with holdDuration 1.5, a
-            // release at 1.2s does not toggle.
+            // A hold-required element toggles only if its hold is still active and complete.
+            // Example: with holdDuration 1.5, a release at 1.2s does not toggle.
             bool holdWasActive = holdActive && currentPressElement.requiresHold;
-            if (!holdWasActive || IsHoldComplete(currentPressElement))
+            if (!currentPressElement.requiresHold || (holdWasActive && IsHoldComplete(currentPressElement)))
             {
                 // toggle selection only when the hold was satisfied (or no hold required)
                 if (currentPressElement.isSelected)

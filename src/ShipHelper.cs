@@ -371,7 +371,7 @@ public class ShipHelper
             // The list holds ship items tagged SYSTEM_TAG_HULL. Only the first of them is checked
             // and repaired.
             List<GameItem> aliveCharacter = GameMaster.current.shipManager.ship.FindAllChildrenType<GameItem>((GameItem itemFound) => itemFound.IsTag(SYSTEM_TAG_HULL) );
-            if(MachineryHelper.IsMachineryToggleOn(item) && IsSloted(item))
+            if(aliveCharacter.Count!=0 && MachineryHelper.IsMachineryToggleOn(item) && IsSloted(item))
             {
                 int hullRepairRate = item.GetTagReadonly(HULL_REPAIR_RATE_INT).GetInt();
                 // An intact hull puts the system in low power and skips repair for the turn.

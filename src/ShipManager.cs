@@ -458,9 +458,9 @@ public class ShipManager
 
     public bool IsShipArmed()
     {
-        List<GameCharacterItem> characters = GraphUtils.FindAllChildrenType<GameCharacterItem>(ship);
+        List<GameItem> items = GraphUtils.FindAllChildrenType<GameItem>(ship);
 
-        foreach (GameCharacterItem item in characters)
+        foreach (GameItem item in items)
         {
             if (item.IsTag("SYSTEM_TAG_WEAPON"))
             {

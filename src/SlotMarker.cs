@@ -135,6 +135,10 @@ public class SlotMarker
         // Add shape to parent
         if (inventory != null && itemGridShape != null)
         {
+            GameItem sourceItem = item;
+            GameInventory sourceInventory = item.parentInventory;
+            var sourceShape = item.modifiedShape;
+
             // Use only part of the stack locally if possible to avoid removing and adding the stack back
             if (amount < item.unitCount)
             {
@@ -153,6 +157,16 @@ public class SlotMarker
             item.modifiedShape = new GridShapeBuilder(item.modifiedShape).SetTransform(itemGridShape);
             if (!inventory.UncheckedAccept(item))
             {
+                if (item != sourceItem)
+                {
+                    StackItemUnchecked(item, sourceItem, amount);
+                }
+                else
+                {
+                    item.modifiedShape = sourceShape;
+                    sourceInventory?.UncheckedAccept(item);
+                }
+                item = sourceItem;
                 return 0;
             }
 

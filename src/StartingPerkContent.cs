@@ -392,7 +392,7 @@ public class StartingPerkContent
             Debug.Log("Welfare Program triggered. Player modified computed wealth: " + moddedWealth);
             if (moddedWealth <= 600)
             {
-                PlayerStore.Instance.AddDirectSellingItemToTable(PreBuiltItemHelper.CreateRealStamp(160), true);
+                PlayerStore.Instance.AddDirectSellingItemToTable(PreBuiltItemHelper.CreateRealStamp(200), true);
             }
             else if (moddedWealth <= 1200)
             {

@@ -137,7 +137,8 @@ public class StationFeature : TagSystem
         
         foreach (var element in TraderStationFeature)
         {
-            if (!incompatible.Contains(element.identifier))
+            if (!incompatible.Contains(element.identifier)
+                && !(incompatible.Contains(NON_BUILDING_WILDCARD) && !element.spawnBuilding))
             {
                 candidates.Add(element);
             }

@@ -125,15 +125,15 @@ public class StationMachinery : ItemDirectory
 				}
 				else
 				{
-					// Otherwise 100 is handed out per energy unit, round-robin, with each
-					// character capped at max. With 3 energy and 2 characters, the first gains 200
-					// and the second 100. The loop always ends because the character list is known
-					// to be non-empty.
+					// Otherwise 100 is handed out per energy unit, round-robin, skipping full
+					// characters and capping each at max. With 3 energy and 2 characters, the first
+					// gains 200 and the second 100. The loop always ends because the deficit is at
+					// least 100 per energy unit, so someone is still thirsty while energy remains.
 					while (availableEnergy >= 1)
 					{
 						foreach (GameCharacterItem character in characters)
 						{
-							if (availableEnergy >= 1)
+							if (availableEnergy >= 1 && character.currentThirst < character.maxThirst)
 							{
 								character.currentThirst += mlPerEnergy;
 								if (character.currentThirst > character.maxThirst)
@@ -174,7 +174,7 @@ public class StationMachinery : ItemDirectory
 		{
 			List<GameItem> containers = GraphUtils.FindAllChildrenType<GameItem>(itemInventoryRight, (item) => item.IsTag("power_source_item"));
 			List<GameItem> energyContainer = GraphUtils.FindAllChildrenType<GameItem>(itemInventoryRight, (item) => item.IsTag("power_source_item"));
-			if (containers.Count != 0 && energyContainer.Count == 0 && containers[0].GetTagReadonly("power_source_item_energy").GetInt() >= 10)
+			if (containers.Count != 0 && energyContainer.Count != 0 && containers[0].GetTagReadonly("power_source_item_energy").GetInt() >= 10)
 			{
 				GraphUtils.TryAcceptAll(itemInventoryLeft, DirectoryMaster.Item("galaxy_blend", true), -1);
 				PowerHelper.TryRemoveEnergy(containers[0], 10);

@@ -958,14 +958,14 @@ public class StoreClient
         if (check.Equals("CHECK_WATER_STRIP"))
         {
             clientNegociationCheck.Add(check);
-            clientNegociationCheck.Remove("CHECK_WATER_STRIP");
+            clientNegociationCheck.Remove("CHECK_WATER_FLASHLIGHT");
             return;
         }
 
         if (check.Equals("CHECK_INGOT_FLASHLIGHT"))
         {
-            clientNegociationCheck.Add(check);
             clientNegociationCheck.Remove("CHECK_INGOT_FLASHLIGHT");
+            clientNegociationCheck.Add(check);
             return;
         }
 

@@ -102,7 +102,7 @@ public partial class StoreClientList {
         Dialogue buyoutDialogue = new Dialogue();
         buyoutDialogue.SetText("PLAYER",  LocHelper.GetLocalizedDialogue("dialog_landlord_player_buyout", PlayerStore.Instance.GetStoreBuyPrice()));
 
-        string firstLine = !NetworkUpgrade.IsLandlordGraceUnlocked() ? LocHelper.GetLocalizedDialogue("dialog_landlord_first_line_grace") : LocHelper.GetLocalizedDialogue("dialog_landlord_first_line_normal");
+        string firstLine = NetworkUpgrade.IsLandlordGraceUnlocked() ? LocHelper.GetLocalizedDialogue("dialog_landlord_first_line_grace") : LocHelper.GetLocalizedDialogue("dialog_landlord_first_line_normal");
 
         bool areChoicesAdded = false;
 

@@ -217,6 +217,7 @@ public partial class StoreClientList
            .SetText(client.displayName, LocHelper.GetLocalizedDialogue("dialog_food_bank_2"))
            .NextDialogue()
            .SetText(client.displayName, LocHelper.GetLocalizedDialogue("dialog_food_bank_3"))
+           .NextDialogue()
            .SetText(client.displayName, LocHelper.GetLocalizedDialogue("dialog_food_bank_4"))
         .SetEndAction(() =>
         {

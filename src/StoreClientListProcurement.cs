@@ -22,7 +22,7 @@ public class StoreClientListProcurement
         nurse.procurementData.descriptionCollect = "5 Blood Bags";
         nurse.procurementData.clientName = nurse.displayName;
         nurse.procurementData.finalReward = 100 + RNG.GetRandomInt(0,25);
-        nurse.procurementData.day = 1;
+        nurse.procurementData.day = 3;
         // Counts items in the back inventory when called, not when the offer is made. Only exactly
         // five blood_bag items accept, and the response is set only on acceptance.
         nurse.procurementData.getBarterResult = () => {

@@ -1599,6 +1599,13 @@ public class StoreClientListStory
             }
         };
 
+        client.onItemRemovedToWeighted = (item) =>
+        {
+            if (!GeneralHelper.IsItemOwned(item))
+            {
+                item.itemFeatures.Remove(item.FindItemFeatureByID("firstTimeDiscount"));
+            }
+        };
 
         client.onItemAddedToCounters = (item) =>
         {

@@ -31,6 +31,7 @@ public class StoreClientListWanted
         { "wanted3", CreateWanted3 },
         { "wanted4", CreateWanted4 },
         { "wanted4Normal", CreateWanted4Normal },
+        { "wanted5", CreateWanted5 },
         { "wanted6", CreateWanted6 },
         { "wanted7", CreateWanted7 },
         { "wanted8", CreateWanted8 },

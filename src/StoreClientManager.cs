@@ -442,7 +442,7 @@ public class StoreClientManager
 
 	public void RemoveClientById(int clientId)
 	{
-		clientStack.RemoveAll((StoreClient client) => client != null && client.identifier.Equals(clientId));
+		clientStack.RemoveAll((StoreClient client) => client != null && client.identifier.Equals(clientId.ToString()));
 	}
 
 	public void RemoveDuplicateClientsByIdentifier(string id)

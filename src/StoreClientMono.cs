@@ -278,7 +278,7 @@ public class StoreClientMono : MonoBehaviour, IClickable
         leaveTimeScale = 1f;
         ApplyLeaveTimeScale(pathRight);
         ApplyLeaveTimeScale(dOTweenPath);
-        pathRight.DORewind();
+        if (pathRight != null) pathRight.DORewind();
         dOTweenPath.DORestart();
         // Forces the tween back to its start position.
         dOTweenPath.tween?.Goto(0f);

@@ -147,6 +147,7 @@ public class StoreOperationManager
             {
                 AddPossibleOperation("ul_household_relief");
             }
+            QueueOperation();
         }
 
         if (upperLevelFriendliness < 0)

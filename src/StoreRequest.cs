@@ -137,49 +137,49 @@ public class StoreRequest
 		{
 			return;
 		}
-		// Each scripted request fires only when the day counter plus marketplaceUnlockedDay equals
-		// its exact sum. CanActivateRequest keeps a still-active one from being added twice.
-		if (StoreStation.GetDayCounter() + PlayerStore.Instance.marketplaceUnlockedDay == 4)
+		// Each scripted request fires only when the day counter minus marketplaceUnlockedDay equals
+		// its exact value. CanActivateRequest keeps a still-active one from being added twice.
+		if (StoreStation.GetDayCounter() - PlayerStore.Instance.marketplaceUnlockedDay == 4)
 		{
 			ActivateRequest(StoreRequestList.MotherGalaxyBlend());
 		}
-		if (StoreStation.GetDayCounter() + PlayerStore.Instance.marketplaceUnlockedDay == 6)
+		if (StoreStation.GetDayCounter() - PlayerStore.Instance.marketplaceUnlockedDay == 6)
 		{
 			ActivateRequest(StoreRequestList.ButcherCleaver());
 		}
-		if (StoreStation.GetDayCounter() + PlayerStore.Instance.marketplaceUnlockedDay == 8)
+		if (StoreStation.GetDayCounter() - PlayerStore.Instance.marketplaceUnlockedDay == 8)
 		{
 			ActivateRequest(StoreRequestList.LunSnackBar());
 		}
-		if (StoreStation.GetDayCounter() + PlayerStore.Instance.marketplaceUnlockedDay == 10)
+		if (StoreStation.GetDayCounter() - PlayerStore.Instance.marketplaceUnlockedDay == 10)
 		{
 			ActivateRequest(StoreRequestList.LandlordSpecial());
 		}
-		if (StoreStation.GetDayCounter() + PlayerStore.Instance.marketplaceUnlockedDay == 14)
+		if (StoreStation.GetDayCounter() - PlayerStore.Instance.marketplaceUnlockedDay == 14)
 		{
 			ActivateRequest(StoreRequestList.SawyerBeer());
 		}
-		if (StoreStation.GetDayCounter() + PlayerStore.Instance.marketplaceUnlockedDay == 18)
+		if (StoreStation.GetDayCounter() - PlayerStore.Instance.marketplaceUnlockedDay == 18)
 		{
 			ActivateRequest(StoreRequestList.EnergyDrinkJackson());
 		}
-		if (StoreStation.GetDayCounter() + PlayerStore.Instance.marketplaceUnlockedDay == 22)
+		if (StoreStation.GetDayCounter() - PlayerStore.Instance.marketplaceUnlockedDay == 22)
 		{
 			ActivateRequest(StoreRequestList.LandlordSpecial2());
 		}
-		if (StoreStation.GetDayCounter() + PlayerStore.Instance.marketplaceUnlockedDay == 26)
+		if (StoreStation.GetDayCounter() - PlayerStore.Instance.marketplaceUnlockedDay == 26)
 		{
 			ActivateRequest(StoreRequestList.CrowbarSawyer());
 		}
-		if (StoreStation.GetDayCounter() + PlayerStore.Instance.marketplaceUnlockedDay == 31)
+		if (StoreStation.GetDayCounter() - PlayerStore.Instance.marketplaceUnlockedDay == 31)
 		{
 			ActivateRequest(StoreRequestList.LunRetirementParty());
 		}
-		if (StoreStation.GetDayCounter() + PlayerStore.Instance.marketplaceUnlockedDay == 36)
+		if (StoreStation.GetDayCounter() - PlayerStore.Instance.marketplaceUnlockedDay == 36)
 		{
 			ActivateRequest(StoreRequestList.LandlordSpecial3());
 		}
-		if (StoreStation.GetDayCounter() + PlayerStore.Instance.marketplaceUnlockedDay == 42)
+		if (StoreStation.GetDayCounter() - PlayerStore.Instance.marketplaceUnlockedDay == 42)
 		{
 			ActivateRequest(StoreRequestList.UpperCitizenPetMeat());
 		}

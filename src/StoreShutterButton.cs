@@ -45,8 +45,8 @@ public class StoreShutterButton : TooltipInterface, IClickable, IPointerEnterHan
             Instance = this;
         }
 
-        // The shutter starts hidden. Start still reads its position to set the lerp endpoints.
-        shutterGameObject.SetActive(false);
+        // The shutter starts visible. Start reads its position to set the lerp endpoints.
+        shutterGameObject.SetActive(true);
     }
     public void OnClick()
     {

@@ -55,7 +55,7 @@ public class TagElement : PixelElement
         textNode.text.verticalAlignment = VerticalAlignmentOptions.Middle;
         widthPixels = WidthPixelsClamp(0);
         // The font height is seeded first so that the height fallback for empty text uses it.
-        heightPixels = UISettings.current.fontHeight;
+        heightPixels = UISettings.current.fontHeight + topPadding;
         heightPixels = HeightPixelsClamp(0);
         Validate();
     }
@@ -86,7 +86,7 @@ public class TagElement : PixelElement
         float num = textNode.text.preferredWidth;
         if (num <= 1f)
         {
-            num = widthPixels;
+            num = Math.Max(0, widthPixels - leftPadding - rightPadding);
         }
         // Example: effectiveFontWidth 6, maxCharWidth 10 and preferred width 80 give min(60, 80) +
         // 2 + 3 = 65. A fixed width skips the padding.
@@ -99,7 +99,7 @@ public class TagElement : PixelElement
         float num = textNode.text.preferredHeight;
         if (num <= 1f)
         {
-            num = heightPixels;
+            num = heightPixels - topPadding;
         }
         // canResize is false unless overridden, so the base class ignores the requested height and
         // returns text height plus top padding.

@@ -1649,11 +1649,16 @@ public abstract class GameItem : GameItemFunc, GraphNodeStorage, DirectoryEntry,
 
         // sort modifiers and apply sequentially
         stateList = stateList.OrderBy(a => a.priority).ToList();
-        // Modifiers apply to a clone of the base state, so state itself is never changed by them.
-        // They are applied in ascending priority, and OrderBy is stable, so equal priorities keep
-        // the order they were gathered in.
-        TagSystem newDict = this.state.Clone();
-        stateList.ForEach(s => s.Apply(newDict));
+        // The modified state shares the base state's TagState objects, so a write to state (also
+        // with skipValidate) reads back at once; a tag a modifier writes gets its own copy first,
+        // so state itself is never changed by modifiers. They are applied in ascending priority,
+        // and OrderBy is stable, so equal priorities keep the order they were gathered in.
+        TagSystem newDict = this.state.Share();
+        stateList.ForEach(s =>
+        {
+            if (s.identifier != null && newDict.dict.TryGetValue(s.identifier, out TagState shared) && shared != null) newDict.dict[s.identifier] = shared.Clone();
+            s.Apply(newDict);
+        });
 
         return (newModifiedShape, newModifiedOriginX, newModifiedOriginY, newDict);
     }

@@ -238,9 +238,9 @@ public class SaveManager
             // saved values.
             restoredItem.unitCount = node.unitCount;
             restoredItem.state = node.itemState.Clone();
-            // A restored item's modifiedState starts as a copy of state so it
-            // is never empty.
-            restoredItem.modifiedState = node.itemState.Clone();
+            // A restored item's modifiedState starts sharing state's tags so it
+            // is never empty, as ValidateShapeState leaves it.
+            restoredItem.modifiedState = restoredItem.state.Share();
             restoredItem.shape = node.itemShape.Build();
             restoredItem.modifiedShape = node.itemModifiedShape.Build();
             // A null saved name keeps the factory name. Short description and flavor text are

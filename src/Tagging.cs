@@ -332,9 +332,12 @@ public class TagSystem
     /// </summary>
     public TagSystem(TagSystem tagSystem)
     {
-        // Only the dictionary is new; both systems share the same TagState objects. Changing a
-        // state's value in one shows in the other, while adding or removing keys does not.
-        dict = new Dictionary<string, TagState>(tagSystem.dict);
+        // Each state is cloned, so changes to states or keys in one system do not show in the other.
+        dict = new Dictionary<string, TagState>();
+        foreach (KeyValuePair<string, TagState> entry in tagSystem.dict)
+        {
+            dict.Add(entry.Key, entry.Value?.Clone());
+        }
     }
 
     /// <summary>
@@ -352,6 +355,20 @@ public class TagSystem
     public TagSystem Clone()
     {
         return new TagSystem(this);
+    }
+
+    /// <summary>
+    /// Returns a new system holding the same TagState objects: changing a state's value shows in
+    /// both, while adding or removing keys does not.
+    /// </summary>
+    public TagSystem Share()
+    {
+        TagSystem shared = new TagSystem();
+        foreach (KeyValuePair<string, TagState> entry in dict)
+        {
+            shared.dict.Add(entry.Key, entry.Value);
+        }
+        return shared;
     }
 
     #region String

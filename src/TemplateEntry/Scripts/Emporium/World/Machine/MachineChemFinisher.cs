@@ -71,14 +71,17 @@ using UnityEngine.Localization;
                 // Clear target container
                 ChemicalHelper.RemoveAllLiquid(product);
 
+                // Move to result
+                if (!GraphUtils.TryAcceptAllOrDestroy(outputGrid, product))
+                {
+                    return;
+                }
+
                 // Chemical
                 ChemicalHelper.TransferLiquidToChem(containerSlot.childItem, product, recipe.requiredVolume);
 
                 // Introduce Contaminant
                 IntroduceImpurity(product, GetLoss(machine));
-
-                // Move to result
-                GraphUtils.TryAcceptAll(outputGrid, product, -1);
 
                 // Apply Grade
                 ChemicalProductHelper.GradeProduct(product);

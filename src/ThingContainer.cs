@@ -119,13 +119,13 @@ public class ThingContainer
     public long Remove(EnergyType thing, long value = long.MaxValue)
     {
         if (value < 0) return 0;
-        if (thing == 0) return value;
+        if (thing == 0) return 0;
 
         
         var drawableComponents = thingDict.Where(p => p.Key.HasFlag(thing)).ToList();
         if (!drawableComponents.Any())
         {
-            return value;
+            return 0;
         }
 
         long totalValue = drawableComponents.Sum(p => p.Value);

@@ -208,8 +208,8 @@ public class ToolDirectory : ItemDirectory
 		gameItem.name = LocHelper.GetLocalizedItem("item_labeler_name");
 		gameItem.shortDescription = LocHelper.GetLocalizedItem("item_labeler_desc");
 		gameItem.unitValue = 50L;
-		// The labeler carries the same MAGNIFYING_GLASS tag as the magnifier.
-		gameItem.EnableTag(MAGNIFYING_GLASS);
+		// The labeler carries its own LABELER tag.
+		gameItem.EnableTag(LABELER);
 		LabelerHelper.InitLabelerItem(gameItem);
 		gameItem.EnableTag("IMPORTANT_TAG", value: false);
 		gameItem.maySelectSlotItemFunc = (GameItem slotData, GameInventory inventory, SlotMarker slot) => true;

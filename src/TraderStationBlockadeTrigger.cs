@@ -14,7 +14,7 @@ public class TraderStationBlockadeTrigger : EventTrigger
         if (GameMaster.current.shipManager.nextPOI is OverworldStation os
          && os.isHostile == false
          && GameMaster.current.shipManager.isTransit == false
-         && !os.generatedStation.GetArrivalEvent().Equals("BLOCKADE")
+         && os.generatedStation.GetArrivalEvent().Equals("BLOCKADE")
         )
         {
             return true;

@@ -14,7 +14,7 @@ public class TraderStationFreeportTrigger : EventTrigger
         if (GameMaster.current.shipManager.nextPOI is OverworldStation os
          && os.isHostile == false
          && GameMaster.current.shipManager.isTransit == false
-         && !os.generatedStation.GetArrivalEvent().Equals("FREE_PORT")
+         && os.generatedStation.GetArrivalEvent().Equals("FREE_PORT")
         )
         {
             return true;

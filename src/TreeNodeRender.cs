@@ -97,8 +97,8 @@ public class TreeNodeRender : MonoBehaviour,
     /// which drops callbacks registered on it.
     /// </summary>
     public TreeNodeRender InitEventHandler() {
-        if (image is not null) image.raycastTarget = true;
-        if (text is not null) text.raycastTarget = true;
+        if (image != null) image.raycastTarget = true;
+        if (text != null) text.raycastTarget = true;
         eventHandler = new MultiEventHandler();
         return this;
     }

@@ -167,7 +167,7 @@ public class ChemicalHelper
                 
                 if (amountToTransfer > 0)
                 {
-                    WaterHelper.AddLiquid(liquidContainer, kvp.Key.identifier, amountToTransfer);
+                    WaterHelper.AddLiquid(liquidContainer, kvp.Key.identifier, amountToTransfer, true);
                 }
             }
         }

@@ -998,7 +998,13 @@ public class WaterHelper
         return actualVolumeRemoved;
     }
 
-    public static void AddLiquid(GameItem waterContainer, string liquidId, int addAmount)
+    public static void AddLiquid(GameItem waterContainer, string liquidId, int addAmount) => AddLiquid(waterContainer, liquidId, addAmount, false);
+
+    /// <summary>
+    /// With overfill the amount is not clamped to the free space: the caller trims the excess
+    /// afterwards (RemoveExcessLiquid), as a blend does.
+    /// </summary>
+    public static void AddLiquid(GameItem waterContainer, string liquidId, int addAmount, bool overfill)
     {
         if (addAmount <= 0) return;
 
@@ -1009,10 +1015,12 @@ public class WaterHelper
         int maximumAmount = waterContainer.GetTagReadonly(LIQUID_CONTAINER_CAPACITY).GetInt();
 
         // Clamp the new amount to stay within the container's limit
-        if ((long)currentAmount + addAmount > maximumAmount)
+        int freeSpace = maximumAmount - GetTotalVolume(waterContainer);
+        if (!overfill && addAmount > freeSpace)
         {
-            addAmount = maximumAmount - currentAmount; // Remaining space only
+            addAmount = freeSpace; // Remaining space only
         }
+        if (addAmount <= 0) return;
         ChemicalHelper.HandleReceiveLiquidTemp(waterContainer, addAmount, 26d);
         // Set the new liquid amount
         waterContainer.ModifyTag(Liquid.GetCurrentPartFromId(liquidId), state => state.Enable().SetInt(currentAmount + addAmount));
@@ -1028,7 +1036,7 @@ public class WaterHelper
         int maximumAmount = waterContainer.GetTagReadonly(LIQUID_CONTAINER_CAPACITY).GetInt();
 
         // Calculate the remaining space
-        int addAmount = maximumAmount - currentAmount;
+        int addAmount = maximumAmount - GetTotalVolume(waterContainer);
 
         // Ensure addAmount is positive before modifying the tag
         if (addAmount <= 0) { return; }

@@ -62,6 +62,7 @@ public class MachinerySlider : PixelElement, MachineryWidget
         track.InitEventHandler();
         track.eventHandler.mouseDownFunc.Add(r => {
             if (isDisabled) return true;
+            dragging = true;
             SetFromPointer(r.position, true);
             return true;
         });
@@ -197,7 +198,7 @@ public class MachinerySlider : PixelElement, MachineryWidget
     private void EndDrag()
     {
         // mouseUp and mouseEndDrag both end here. The dragging check makes onReleased fire once
-        // per drag, and not at all for a press that never began dragging.
+        // per drag or track press, and not at all for a thumb press that never began dragging.
         if (!dragging) return;
         dragging = false;
         onReleased?.Invoke(value);

@@ -49,7 +49,10 @@ public class ZoomFollower : MonoBehaviour
         // normal-zoom scale.
         float r = masterCurrentScale / masterNormalScale;
         baseLocalOffset = target.InverseTransformPoint(transform.position);
-        baseSelfScale = new Vector3(transform.localScale.x / r, transform.localScale.y / r, transform.localScale.z);
+        // Express the overlay's scale relative to the target's parent, which it will live under.
+        Vector3 ls = transform.lossyScale;
+        Vector3 ps = target.parent != null ? target.parent.lossyScale : Vector3.one;
+        baseSelfScale = new Vector3(ls.x / ps.x / r, ls.y / ps.y / r, ls.z / ps.z);
         hasBaseline = true;
     }
 

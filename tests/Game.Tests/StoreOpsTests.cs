@@ -355,6 +355,12 @@ public class StoreOpsTests
         // Unique: never offered again.
         StoreRequest.ActivateRequest(StoreRequestList.LunSnackBar());
         Assert.DoesNotContain(PlayerStore.Instance.storeRequests, r => r.id == request.id);
+
+        // Scripted requests count days from the purchase (set as the upgrade's unlock does): the galaxy blend comes four days on.
+        PlayerStore.Instance.marketplaceUnlockedDay = 10;
+        StoreStation.Instance.dayCounter = 14;
+        StoreRequest.StartDay();
+        Assert.Contains(PlayerStore.Instance.storeRequests, r => r.id == StoreRequestList.MotherGalaxyBlend().id);
     }
 
     [Fact]

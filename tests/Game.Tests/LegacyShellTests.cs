@@ -25,8 +25,17 @@ public class LegacyShellTests : IDisposable
         GameRun.Run("click Choose Action");
         Click(OverlayHandler.current.itemChooseInventory.childItems.First(c => c.name == "Begin."));
         Click(CloseButton(OverlayHandler.current.eventWindow));
+        // The water recycler made to draw more than the battery hub gives: short of power, each cell gives its bandwidth.
+        GameItem recycler = GraphUtils.FindAllChildrenType<GameItem>(GameMaster.current.shipManager.ship).First(i => i.identifier == "water_recycler_system");
+        int draw = recycler.GetTagReadonly(MachineryHelper.MACHINERY_DRAWN_POWER).GetInt();
+        recycler.ModifyTag(MachineryHelper.MACHINERY_DRAWN_POWER, s => s.SetInt(PowerHelper.CheckAvailablePower() + 1));
+        var cells = PowerHelper.GetAllPowerSourceItem(PowerHelper.GetAllPowerSourceFourniture());
+        Func<GameItem, string, int> tag = (c, t) => c.GetTagReadonly(t).GetInt();
+        var expected = cells.Select(c => tag(c, PowerHelper.POWER_SOURCE_ITEM_ENERGY) - tag(c, PowerHelper.POWER_SOURCE_ITEM_BANDWIDTH)).ToList();
         GameRun.Run("click Wait\nwait 60");
         Assert.Contains("0:40", GameRun.Run("screen"));
+        Assert.Equal(expected, cells.Select(c => tag(c, PowerHelper.POWER_SOURCE_ITEM_ENERGY)));
+        recycler.ModifyTag(MachineryHelper.MACHINERY_DRAWN_POWER, s => s.SetInt(draw));
 
         // Scan, fly to the station, wait out the trip and dock: the raid starts in the station's dock.
         GameRun.Run("click Navigation\nclick Begin Scan\nwait 240\nclick " + station.displayName + "\nclick Confirm\nwait 60\nclick @\nwait 60\nclick Dock\nclick Confirm\nwait 60");

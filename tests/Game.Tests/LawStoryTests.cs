@@ -157,6 +157,19 @@ public class LawStoryTests
         StoreReputation.GetSecFaction().SetReputation(-200);
         StoreStation.Instance.dayCounter = 20;
         Assert.Equal(400, ContrabandHelper.GetBribeAmount());
+
+        // An inspection seizes the MID item only; the LOW one stays and its value is no loss.
+        GameItem seized = Item("glass_shard", 90), kept = Item("intel_sec", 70);
+        ContrabandHelper.InitContrabandItem(seized, 2);
+        ContrabandHelper.InitContrabandItem(kept, 1);
+        GraphUtils.TryAcceptAll(EmporiumEntry.Instance.invElement, seized);
+        GraphUtils.TryAcceptAll(EmporiumEntry.Instance.invElement, kept);
+        long seizedValue = seized.GetNegociatedValue();
+        ContrabandHelper.StartInspection(0);
+        EngineHost.Frames(2);
+        Assert.Equal(seizedValue, PlayerStore.Instance.lastInspectionLossValue);
+        Assert.Contains(kept, EmporiumEntry.Instance.invElement.childItems);
+        Assert.DoesNotContain(seized, EmporiumEntry.Instance.invElement.childItems);
     }
 
     [Fact]

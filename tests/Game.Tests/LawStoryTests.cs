@@ -307,6 +307,21 @@ public class LawStoryTests
         EngineHost.Frames(60 * 10);
         Assert.Same(wild, phone.currentPhoneClient);
         Assert.True(wild.dialedBefore);
+
+        // Clicking through to "end call" and past the goodbye closes the call and its bubbles.
+        DialoguePhoneUIManager talk = DialoguePhoneUIManager.Instance;
+        for (int i = 0; i < 40 && talk.currentDialog != null; i++)
+        {
+            if (talk.dialogChoiceBubbles[1].gameObject.activeInHierarchy)
+                GameRun.Run("click " + GameRun.At(talk.dialogChoiceBubbles[1].transform));
+            else
+                talk.OnAdvancePressed();
+            GameRun.Run("wait 60");
+        }
+        Assert.Null(talk.currentDialog);
+        Assert.False(talk.clientBubble.gameObject.activeSelf || talk.playerBubble.gameObject.activeSelf);
+        GameRun.Run("wait 120");
+        Assert.Null(phone.currentPhoneClient); // the goodbye's end action hangs up
     }
 
     [Fact]

@@ -84,31 +84,31 @@ public class AnimalCage
 		machine.onCycleEndSlotItemFunc = delegate(GameItem curItem, GameInventory curInv, SlotMarker marker)
 		{
 			GameGridInventory cageInventory = GetCageInventory(curItem);
-			int num = 0;
-			bool flag = false;
+			int livingSize = 0;
+			bool anyOvercrowded = false;
 			foreach (GameItem childItem in cageInventory.childItems)
 			{
 				// Only living animals cause wear; dead ones add nothing.
 				if (childItem.IsTag("ANIMAL_ITEM_TAG") && !childItem.IsTag("ANIMAL_IS_DEAD_TAG"))
 				{
-					num += childItem.GetItemSize();
+					livingSize += childItem.GetItemSize();
 					if (childItem.GetTagReadonly("ANIMAL_OVERCROWDING_TAG").GetInt() > 0)
 					{
-						flag = true;
+						anyOvercrowded = true;
 					}
 				}
 			}
 			// If the cage holds no living animals, health is left unchanged this cycle.
-			if (num > 0)
+			if (livingSize > 0)
 			{
-				int num2 = curItem.GetTagReadonly("CAGE_HEALTH_TAG").GetInt();
+				int health = curItem.GetTagReadonly("CAGE_HEALTH_TAG").GetInt();
 				// Wear is the total size of living animals, doubled if any of them is overcrowded,
 				// then divided by CAGE_WEAR_DIVISOR and truncated. For example, size 6 overcrowded
 				// gives 12/4 = 3, and size 3 not overcrowded gives 3/4 = 0.
-				int num3 = (flag ? (num * 2) : num);
-				num3 /= 4;
+				int wear = (anyOvercrowded ? (livingSize * 2) : livingSize);
+				wear /= 4;
 				// Health never drops below 0.
-				int hp = Mathf.Max(0, num2 - num3);
+				int hp = Mathf.Max(0, health - wear);
 				curItem.ModifyTag("CAGE_HEALTH_TAG", delegate(TagState state)
 				{
 					state.SetInt(hp);
@@ -120,9 +120,9 @@ public class AnimalCage
 		machine.onLoaded = delegate(GameItem item)
 		{
 			item.EnableTag("IMPORTANT_TAG", setDirty: false);
-			int num = item.GetTagReadonly("CAGE_SIZE_TAG").GetInt();
+			int cageSize = item.GetTagReadonly("CAGE_SIZE_TAG").GetInt();
 			GameGridInventory cageInventory = GetCageInventory(item);
-			cageInventory.SetShape(10, num);
+			cageInventory.SetShape(10, cageSize);
 			cageInventory.Validate();
 			machine.contentWindow.Validate();
 			machine.Validate();
@@ -188,15 +188,15 @@ public class AnimalCage
 
 	public static int GetEscapeChance(GameItem cage)
 	{
-		int num = cage.GetTagReadonly("CAGE_HEALTH_TAG").GetInt();
+		int health = cage.GetTagReadonly("CAGE_HEALTH_TAG").GetInt();
 		// At health 20 or above the animals cannot escape.
-		if (num >= 20)
+		if (health >= 20)
 		{
 			return 0;
 		}
 		// Below 20, the chance falls linearly from 25% at 0 health to 5% near 20. For example,
 		// health 10 gives Lerp(25, 5, 0.5) = 15.
-		return Mathf.RoundToInt(Mathf.Lerp(25f, 5f, (float)num / 20f));
+		return Mathf.RoundToInt(Mathf.Lerp(25f, 5f, (float)health / 20f));
 	}
 
 	public static (PixelWindow contentWindow, GameInventory invCage, GameSlotInventory dispenserSlot, MachineryButton blendButton, GameSlotInventory butcherSlot, MachineryButton butcherButton) CreateCageWindow()
@@ -278,9 +278,9 @@ public class AnimalCage
 		{
 			return false;
 		}
-		int num = cage.GetTagReadonly("CAGE_HEALTH_TAG").GetInt();
-		int num2 = cage.GetTagReadonly("CAGE_MAX_HEALTH_TAG").GetInt();
-		return num < num2;
+		int health = cage.GetTagReadonly("CAGE_HEALTH_TAG").GetInt();
+		int maxHealth = cage.GetTagReadonly("CAGE_MAX_HEALTH_TAG").GetInt();
+		return health < maxHealth;
 	}
 
 	public static void UpgradeSize(GameItem cage, GameItem ingot)
@@ -289,21 +289,21 @@ public class AnimalCage
 		{
 			return;
 		}
-		int num = cage.GetTagReadonly("CAGE_SIZE_TAG").GetInt();
+		int cageSize = cage.GetTagReadonly("CAGE_SIZE_TAG").GetInt();
 		// The cage grows one row per upgrade, capped at MAX_SIZE (8). Width stays 10.
-		int size = Mathf.Min(num + 1, 8);
+		int size = Mathf.Min(cageSize + 1, 8);
 		cage.ModifyTag("CAGE_SIZE_TAG", delegate(TagState state)
 		{
 			state.SetInt(size);
 		});
 		// Each upgrade adds 20 to max health and 20 to current health, capped at the new max. For
 		// example, 100/100 at size 3 becomes 120/120 at size 4.
-		int num2 = cage.GetTagReadonly("CAGE_MAX_HEALTH_TAG").GetInt() + 20;
+		int newMaxHealth = cage.GetTagReadonly("CAGE_MAX_HEALTH_TAG").GetInt() + 20;
 		cage.ModifyTag("CAGE_MAX_HEALTH_TAG", delegate(TagState state)
 		{
-			state.SetInt(num2);
+			state.SetInt(newMaxHealth);
 		});
-		int hp = Mathf.Min(cage.GetTagReadonly("CAGE_HEALTH_TAG").GetInt() + 20, num2);
+		int hp = Mathf.Min(cage.GetTagReadonly("CAGE_HEALTH_TAG").GetInt() + 20, newMaxHealth);
 		cage.ModifyTag("CAGE_HEALTH_TAG", delegate(TagState state)
 		{
 			state.SetInt(hp);
@@ -323,12 +323,12 @@ public class AnimalCage
 		{
 			return;
 		}
-		int num = cage.GetTagReadonly("CAGE_HEALTH_TAG").GetInt();
-		int num2 = cage.GetTagReadonly("CAGE_MAX_HEALTH_TAG").GetInt();
+		int health = cage.GetTagReadonly("CAGE_HEALTH_TAG").GetInt();
+		int maxHealth = cage.GetTagReadonly("CAGE_MAX_HEALTH_TAG").GetInt();
 		// A repair restores half of max health (integer), capped at max. For example, max 120 and
 		// health 30 gives 30 + 60 = 90. Scrap is destroyed only when a repair happens.
-		int num3 = num2 * 50 / 100;
-		int hp = Mathf.Min(num + num3, num2);
+		int repairAmount = maxHealth * 50 / 100;
+		int hp = Mathf.Min(health + repairAmount, maxHealth);
 		cage.ModifyTag("CAGE_HEALTH_TAG", delegate(TagState state)
 		{
 			state.SetInt(hp);
@@ -342,15 +342,15 @@ public class AnimalCage
 		{
 			return;
 		}
-		int num = item.GetTagReadonly("CAGE_HEALTH_TAG").GetInt();
-		int num2 = item.GetTagReadonly("CAGE_MAX_HEALTH_TAG").GetInt();
-		int num3 = item.GetTagReadonly("CAGE_SIZE_TAG").GetInt();
+		int health = item.GetTagReadonly("CAGE_HEALTH_TAG").GetInt();
+		int maxHealth = item.GetTagReadonly("CAGE_MAX_HEALTH_TAG").GetInt();
+		int cageSize = item.GetTagReadonly("CAGE_SIZE_TAG").GetInt();
 		// Upgrades left, for example size 5 leaves 3.
-		int num4 = 8 - num3;
+		int upgradesLeft = 8 - cageSize;
 		builder.AddLine(" ");
 		builder.Add(LocHelper.GetLocalizedMechanic("husbandry_cage_durability"), RenderHandler.ColorPalette.LightCyan);
-		builder.AddProgressBar((float)num / (float)num2, 10, RenderHandler.ColorPalette.LightCyan, RenderHandler.ColorPalette.VeryDarkCyan, null, " ");
-		builder.AddLine("(" + num + "/" + num2 + ")", ignoreEmpty: true, RenderHandler.ColorPalette.LightCyan);
+		builder.AddProgressBar((float)health / (float)maxHealth, 10, RenderHandler.ColorPalette.LightCyan, RenderHandler.ColorPalette.VeryDarkCyan, null, " ");
+		builder.AddLine("(" + health + "/" + maxHealth + ")", ignoreEmpty: true, RenderHandler.ColorPalette.LightCyan);
 		MachineFeedDispenser.CreateSlottedTooltip(builder, DispenserIn(GetDispenserSlot(item)));
 		builder.AddLine(" ");
 		// Each pair of conditions below is exclusive, so exactly one of repair/fully-repaired and
@@ -361,7 +361,7 @@ public class AnimalCage
 		}
 		if (CanUpgradeSize(item))
 		{
-			builder.AddLine(LocHelper.GetLocalizedMechanic("husbandry_cage_expand_hint", num4), ignoreEmpty: true, RenderHandler.ColorPalette.LightBlue);
+			builder.AddLine(LocHelper.GetLocalizedMechanic("husbandry_cage_expand_hint", upgradesLeft), ignoreEmpty: true, RenderHandler.ColorPalette.LightBlue);
 		}
 		if (!CanUpgradeSize(item))
 		{

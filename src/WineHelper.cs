@@ -14,24 +14,24 @@ public class WineHelper
 	/// </summary>
 	public static int GetWineQualityTier(GameItem item)
 	{
-		int tagInt = item.GetTagReadonly(WineHelper.WINE_SCORE_INT).GetInt();
-		if (tagInt >= 6)
+		int score = item.GetTagReadonly(WineHelper.WINE_SCORE_INT).GetInt();
+		if (score >= 6)
 		{
 			return 5;
 		}
-		if (tagInt == 5)
+		if (score == 5)
 		{
 			return 4;
 		}
-		if (tagInt >= 3)
+		if (score >= 3)
 		{
 			return 3;
 		}
-		if (tagInt == 2)
+		if (score == 2)
 		{
 			return 2;
 		}
-		if (tagInt != 1)
+		if (score != 1)
 		{
 			return 0;
 		}
@@ -78,17 +78,17 @@ public class WineHelper
 		{
 			return;
 		}
-		int num = 750000;
+		int totalAmount = 750000;
 		// The alcohol share is 20%, so 150000.
-		int num2 = num * 20 / 100;
-		int num3 = num * WineHelper.GetWineExtractPerMille(bottle) / 1000;
-		int num4 = num * WineHelper.GetWineContaminantPerMille(bottle) / 1000;
-		WaterHelper.AddLiquid(container, "alcohol", num2);
-		WaterHelper.AddLiquid(container, "wine_extract", num3);
-		WaterHelper.AddLiquid(container, "chemical_contaminant", num4);
+		int alcoholAmount = totalAmount * 20 / 100;
+		int extractAmount = totalAmount * WineHelper.GetWineExtractPerMille(bottle) / 1000;
+		int contaminantAmount = totalAmount * WineHelper.GetWineContaminantPerMille(bottle) / 1000;
+		WaterHelper.AddLiquid(container, "alcohol", alcoholAmount);
+		WaterHelper.AddLiquid(container, "wine_extract", extractAmount);
+		WaterHelper.AddLiquid(container, "chemical_contaminant", contaminantAmount);
 		// Water makes up the rest. Tier 5 gives 750000 − 150000 − 15000 − 0 = 585000. Counterfeit
 		// gives 750000 − 150000 − 6000 − 6000 = 588000.
-		WaterHelper.AddWater(container, 2, num - num2 - num3 - num4, false, 0, 1, true);
+		WaterHelper.AddWater(container, 2, totalAmount - alcoholAmount - extractAmount - contaminantAmount, false, 0, 1, true);
 	}
 
 	/// <summary>
@@ -281,14 +281,14 @@ public class WineHelper
 		});
 		item.onCycleEndSlotItemFunc = delegate(GameItem g, GameInventory parentInventory, SlotMarker slot)
 		{
-			int tagInt = g.GetTagReadonly(WineHelper.WINE_CONTAINER_STATE).GetInt();
-			if (tagInt == 0)
+			int containerState = g.GetTagReadonly(WineHelper.WINE_CONTAINER_STATE).GetInt();
+			if (containerState == 0)
 			{
 				return;
 			}
-			if (tagInt != 1)
+			if (containerState != 1)
 			{
-				if (tagInt == 2)
+				if (containerState == 2)
 				{
 					WineHelper.OnAgeWine(g);
 				}
@@ -308,14 +308,14 @@ public class WineHelper
 		};
 		item.getItemSpriteModifierForItemFunc = delegate(GameItem bottle)
 		{
-			List<ItemSpriteModifier> list = new List<ItemSpriteModifier>();
+			List<ItemSpriteModifier> modifiers = new List<ItemSpriteModifier>();
 			if (bottle.GetTagReadonly(WineHelper.WINE_CONTAINER_STATE).GetInt() == 2)
 			{
 				// Counterfeit wine gets the red label. Other wine gets the label for its tier.
-				string text = bottle.IsTag(WineHelper.WINE_COUNTERFEIT_TAG) ? "wine_label_red" : ("wine_label" + WineHelper.GetWineQualityTier(bottle).ToString());
-				list.Add(new ItemSpriteModifier(RenderHandler.LoadFromAtlas("Items/items_winemaking", text), new Vector2(0f, 0f), 0, false, 0, false, Color.white));
+				string labelName = bottle.IsTag(WineHelper.WINE_COUNTERFEIT_TAG) ? "wine_label_red" : ("wine_label" + WineHelper.GetWineQualityTier(bottle).ToString());
+				modifiers.Add(new ItemSpriteModifier(RenderHandler.LoadFromAtlas("Items/items_winemaking", labelName), new Vector2(0f, 0f), 0, false, 0, false, Color.white));
 			}
-			return list;
+			return modifiers;
 		};
 		// Only a tier-0, non-counterfeit finished wine can be emptied by activating it. Drinkable
 		// wine replaces the activate handler in InitDrinkableWine.
@@ -421,22 +421,22 @@ public class WineHelper
 
 	public static bool TryStartFermentation(GameItem item)
 	{
-		List<GameItem> list = GraphUtils.FindAllChildrenType<GameItem>(item, null, null);
-		int num = 0;
-		bool flag = false;
-		foreach (GameItem gameItem in list)
+		List<GameItem> children = GraphUtils.FindAllChildrenType<GameItem>(item, null, null);
+		int ingredientCount = 0;
+		bool hasIllegalYeast = false;
+		foreach (GameItem gameItem in children)
 		{
 			if (gameItem.IsTag(WineHelper.WINE_INGREDIENT_TAG))
 			{
-				num++;
+				ingredientCount++;
 			}
 			if (gameItem.IsTag(WineHelper.WINE_YEAST_ILLEGAL_TAG))
 			{
-				flag = true;
+				hasIllegalYeast = true;
 			}
 		}
 		// Illegal yeast on its own is enough to start, even with no ingredient.
-		if (num < 1 && !flag)
+		if (ingredientCount < 1 && !hasIllegalYeast)
 		{
 			GenericConfirmationUIManager.Instance.OpenPanelSingleButton(LocHelper.GetLocalizedMechanic("mech_wine_no_ingredients", Array.Empty<object>()), LocHelper.GetLocalizedMainMenu("confirm", Array.Empty<object>()), delegate()
 			{
@@ -474,25 +474,25 @@ public class WineHelper
 			state.SetInt(1);
 		}, false);
 		int scoreNow = item.GetTagReadonly(WineHelper.WINE_SCORE_INT).GetInt();
-		bool flag = false;
-		int num = 0;
-		List<GameItem> list = GraphUtils.FindAllChildrenType<GameItem>(item, null, null);
-		using (List<GameItem>.Enumerator enumerator = list.GetEnumerator())
+		bool hasYeast = false;
+		int ingredientCount = 0;
+		List<GameItem> children = GraphUtils.FindAllChildrenType<GameItem>(item, null, null);
+		using (List<GameItem>.Enumerator enumerator = children.GetEnumerator())
 		{
 			while (enumerator.MoveNext())
 			{
 				GameItem gameItem = enumerator.Current;
 				if (gameItem.IsTag(WineHelper.WINE_INGREDIENT_TAG))
 				{
-					int num2 = gameItem.GetTagReadonly(WineHelper.BERRY_CONDITION_INT).GetInt();
+					int berryCondition = gameItem.GetTagReadonly(WineHelper.BERRY_CONDITION_INT).GetInt();
 					// Negative conditions are softened by one, so −2 counts as −1 and −1 counts as
 					// 0.
-					if (num2 < 0)
+					if (berryCondition < 0)
 					{
-						num2++;
+						berryCondition++;
 					}
-					scoreNow += num2;
-					num++;
+					scoreNow += berryCondition;
+					ingredientCount++;
 				}
 				if (gameItem.IsTag(WineHelper.WINE_YEAST_TAG))
 				{
@@ -502,7 +502,7 @@ public class WineHelper
 					{
 						s.Enable().SetInt(yeastPower);
 					}, false);
-					flag = true;
+					hasYeast = true;
 					if (gameItem.IsTag(WineHelper.WINE_YEAST_ILLEGAL_TAG))
 					{
 						item.EnableTag(WineHelper.WINE_COUNTERFEIT_TAG, false);
@@ -527,11 +527,11 @@ public class WineHelper
 		}
 		// Example: berries of condition 1 and 2, plus yeast, plus a water index of 0 give 1 + 2 +
 		// 1 + 1 + 1 = 6, which is tier 5.
-		if (num >= 2)
+		if (ingredientCount >= 2)
 		{
 			scoreNow++;
 		}
-		if (flag)
+		if (hasYeast)
 		{
 			scoreNow++;
 		}
@@ -577,9 +577,9 @@ public class WineHelper
 		}
 		item.name = LocHelper.GetLocalizedItem("item_wine_bloomberry_name", Array.Empty<object>());
 		item.shortDescription = LocHelper.GetLocalizedItem("item_wine_bloomberry_desc", Array.Empty<object>());
-		int tagInt = item.GetTagReadonly(WineHelper.WINE_SCORE_INT).GetInt();
+		int score = item.GetTagReadonly(WineHelper.WINE_SCORE_INT).GetInt();
 		// The quality feature uses the raw score, not the tier.
-		item.AddItemFeature(ItemFeatureList.CreateWineQualityFeature(tagInt));
+		item.AddItemFeature(ItemFeatureList.CreateWineQualityFeature(score));
 		int wineQualityTier = WineHelper.GetWineQualityTier(item);
 		if (wineQualityTier > 0)
 		{
@@ -740,33 +740,33 @@ public class WineHelper
 		{
 			if (item.GetTagReadonly(WineHelper.WINE_CONTAINER_STATE).GetInt() == 1)
 			{
-				int tagInt = item.GetTagReadonly(WineHelper.FERMENTATION_TIME_REMAINING_INT).GetInt();
-				int tagInt2 = item.GetTagReadonly(WineHelper.WINE_YEAST_POWER_INT).GetInt();
+				int timeRemaining = item.GetTagReadonly(WineHelper.FERMENTATION_TIME_REMAINING_INT).GetInt();
+				int yeastPower = item.GetTagReadonly(WineHelper.WINE_YEAST_POWER_INT).GetInt();
 				// Guards the division below against a power of 0 or less.
-				if (tagInt2 < 1)
+				if (yeastPower < 1)
 				{
-					tagInt2 = 1;
+					yeastPower = 1;
 				}
 				// Rounds up the cycles left. For example, 4 remaining at power 3 gives (4 + 2) / 3
 				// = 2.
-				int num = (tagInt + tagInt2 - 1) / tagInt2;
+				int cyclesLeft = (timeRemaining + yeastPower - 1) / yeastPower;
 				builder.AddLine(LocHelper.GetLocalizedMechanic("mech_wine_fermenting_remaining", new object[]
 				{
-					num
+					cyclesLeft
 				}), true, RenderHandler.ColorPalette.LightCyan);
 			}
 			if (PlayerStore.Instance.devMode)
 			{
-				int tagInt3 = item.GetTagReadonly(WineHelper.WINE_SCORE_INT).GetInt();
-				int tagInt4 = item.GetTagReadonly(WineHelper.WINE_YEAST_POWER_INT).GetInt();
-				builder.AddLine("Wine Score: " + tagInt3.ToString(), true, RenderHandler.ColorPalette.LightYellow);
-				builder.AddLine("Yeast Power: " + tagInt4.ToString(), true, RenderHandler.ColorPalette.LightYellow);
+				int score = item.GetTagReadonly(WineHelper.WINE_SCORE_INT).GetInt();
+				int yeastPower = item.GetTagReadonly(WineHelper.WINE_YEAST_POWER_INT).GetInt();
+				builder.AddLine("Wine Score: " + score.ToString(), true, RenderHandler.ColorPalette.LightYellow);
+				builder.AddLine("Yeast Power: " + yeastPower.ToString(), true, RenderHandler.ColorPalette.LightYellow);
 			}
 		}
 		if (item.IsTag(WineHelper.BERRY_TAG) && PlayerStore.Instance.devMode)
 		{
-			int tagInt5 = item.GetTagReadonly(WineHelper.BERRY_CONDITION_INT).GetInt();
-			builder.AddLine("Berry Quality: " + tagInt5.ToString(), true, RenderHandler.ColorPalette.LightYellow);
+			int berryCondition = item.GetTagReadonly(WineHelper.BERRY_CONDITION_INT).GetInt();
+			builder.AddLine("Berry Quality: " + berryCondition.ToString(), true, RenderHandler.ColorPalette.LightYellow);
 		}
 	}
 

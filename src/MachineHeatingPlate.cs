@@ -60,17 +60,17 @@ public class MachineHeatingPlate
             });
         };
         // Any stored mode other than 1 or 2 selects the first entry, which is off.
-        int num = machine.GetTagReadonly("HEATING_PLATE_STATE").GetInt();
-        modes.Select((num == 1 || num == 2) ? num : 0);
+        int storedState = machine.GetTagReadonly("HEATING_PLATE_STATE").GetInt();
+        modes.Select((storedState == 1 || storedState == 2) ? storedState : 0);
         // Runs once a second. It resyncs the radio list from the tag, applies the upgrade rules to
         // the target, refreshes both labels and then heats.
         machine.onOneSecondItemFunc = delegate(GameItem item, GameInventory inventory, SlotMarker slot)
         {
-            int num2 = machine.GetTagReadonly("HEATING_PLATE_STATE").GetInt();
+            int heatingState = machine.GetTagReadonly("HEATING_PLATE_STATE").GetInt();
             // A tag value outside 0 to 2 leaves the radio list as it is.
-            if (num2 >= 0 && num2 <= 2 && modes.selected != num2)
+            if (heatingState >= 0 && heatingState <= 2 && modes.selected != heatingState)
             {
-                modes.Select(num2);
+                modes.Select(heatingState);
             }
             // Below two upgrades the target is fixed, so the +/- buttons stay hidden.
             if (MachineBlender.GetUpgradeCount(machine) < 2)
@@ -85,13 +85,13 @@ public class MachineHeatingPlate
             }
             // With 0 upgrades the target is pinned to 99 and with 1 it is pinned to 160. From 2
             // upgrades on, the value set with the buttons is kept.
-            int? num3 = MachineBlender.GetUpgradeCount(machine) switch
+            int? pinnedTarget = MachineBlender.GetUpgradeCount(machine) switch
             {
                 0 => 99, 
                 1 => 160, 
                 _ => null, 
             };
-            int? fixedTarget = num3;
+            int? fixedTarget = pinnedTarget;
             // The tag is written only when it differs, so a fixed target is not rewritten every
             // second.
             if (fixedTarget.HasValue && fixedTarget >= 0 && machine.GetTagReadonly("CURRENT_TARGET_TEMP").GetInt() != fixedTarget)
@@ -111,31 +111,31 @@ public class MachineHeatingPlate
                 tempLabel.SetText(LocHelper.GetLocalizedMechanic("mech_heating_plate_temp_na"));
             }
             // Heating needs a mode other than off and a container that is present and not empty.
-            if (num2 != 0 && containerSlot.childItem != null && !WaterHelper.IsEmpty(containerSlot.childItem))
+            if (heatingState != 0 && containerSlot.childItem != null && !WaterHelper.IsEmpty(containerSlot.childItem))
             {
-                HandleHeating(containerSlot, num2, machine);
+                HandleHeating(containerSlot, heatingState, machine);
             }
         };
         buttonMinus.SetCallback(delegate
         {
-            int val = machine.GetTagReadonly("CURRENT_TARGET_TEMP").GetInt() - 5;
+            int newTarget = machine.GetTagReadonly("CURRENT_TARGET_TEMP").GetInt() - 5;
             // Steps of 5 with a floor of 26; for example 28 - 5 = 23 becomes 26.
-            val = Math.Max(val, 26);
+            newTarget = Math.Max(newTarget, 26);
             machine.ModifyTag("CURRENT_TARGET_TEMP", delegate(TagState state)
             {
-                state.Enable().SetInt(val);
+                state.Enable().SetInt(newTarget);
             });
             tempControl.SetText(MetaHelper.FormatTemperature(machine.GetTagReadonly("CURRENT_TARGET_TEMP").GetInt()));
         });
         buttonPlus.SetCallback(delegate
         {
-            int val2 = machine.GetTagReadonly("CURRENT_TARGET_TEMP").GetInt() + 5;
+            int newTarget = machine.GetTagReadonly("CURRENT_TARGET_TEMP").GetInt() + 5;
             // The cap is 99 with no upgrades and 160 otherwise; for example 158 + 5 = 163 becomes
             // 160.
-            val2 = ((MachineBlender.GetUpgradeCount(machine) != 0) ? Math.Min(val2, 160) : Math.Min(val2, 99));
+            newTarget = ((MachineBlender.GetUpgradeCount(machine) != 0) ? Math.Min(newTarget, 160) : Math.Min(newTarget, 99));
             machine.ModifyTag("CURRENT_TARGET_TEMP", delegate(TagState state)
             {
-                state.Enable().SetInt(val2);
+                state.Enable().SetInt(newTarget);
             });
             tempControl.SetText(MetaHelper.FormatTemperature(machine.GetTagReadonly("CURRENT_TARGET_TEMP").GetInt()));
         });
@@ -150,8 +150,8 @@ public class MachineHeatingPlate
             return;
         }
         int upgradeCount = MachineBlender.GetUpgradeCount(item);
-        int num = ((upgradeCount != 0) ? 160 : 99);
-        builder.Add(LocHelper.GetLocalizedMechanic("mech_heating_plate_max_temp", num), RenderHandler.ColorPalette.LightRed);
+        int maxTemp = ((upgradeCount != 0) ? 160 : 99);
+        builder.Add(LocHelper.GetLocalizedMechanic("mech_heating_plate_max_temp", maxTemp), RenderHandler.ColorPalette.LightRed);
         // Speed tiers: below 3 upgrades slow, exactly 3 fast, more than 3 very fast.
         if (upgradeCount < 3)
         {
@@ -174,24 +174,24 @@ public class MachineHeatingPlate
     /// </summary>
     public static void HandleHeating(GameSlotInventory containerSlot, int heatingState, GameItem machine)
     {
-        double num = 10.0;
+        double heatingFactor = 10.0;
         if (heatingState == 2)
         {
-            num = 30.0;
+            heatingFactor = 30.0;
         }
-        double tagDouble = containerSlot.childItem.GetTagReadonly("CONTAINER_TEMP_TAG").GetDouble();
+        double containerTemp = containerSlot.childItem.GetTagReadonly("CONTAINER_TEMP_TAG").GetDouble();
         int totalVolume = WaterHelper.GetTotalVolume(containerSlot.childItem);
-        int @int = machine.GetTagReadonly("CURRENT_TARGET_TEMP").GetInt();
+        int targetTemp = machine.GetTagReadonly("CURRENT_TARGET_TEMP").GetInt();
         if (MachineBlender.GetUpgradeCount(machine) == 3)
         {
-            num *= 4.0;
+            heatingFactor *= 4.0;
         }
         else if (MachineBlender.GetUpgradeCount(machine) == 4)
         {
-            num *= 16.0;
+            heatingFactor *= 16.0;
         }
 
-        double newTemp = HeatLiquidOnStove(tagDouble, @int, totalVolume, num);
+        double newTemp = HeatLiquidOnStove(containerTemp, targetTemp, totalVolume, heatingFactor);
         containerSlot.childItem.ModifyTag("CONTAINER_TEMP_TAG", delegate(TagState state)
         {
             state.SetDouble(newTemp);
@@ -215,8 +215,8 @@ public class MachineHeatingPlate
         {
             return currentTemp;
         }
-        double num = (stoveTemp - currentTemp) * (heatingFactor / 350.0) + 1.0;
-        return Math.Min(currentTemp + num, stoveTemp);
+        double tempRise = (stoveTemp - currentTemp) * (heatingFactor / 350.0) + 1.0;
+        return Math.Min(currentTemp + tempRise, stoveTemp);
     }
 
     private static void SetupWaterSlot(GameSlotInventory waterSlot)

@@ -367,10 +367,10 @@ public class ItemStateModifier : TagState
                     return false;
                 }
 
-                TagState state2 = system.GetTag(identifier);
+                TagState stateToDestroy = system.GetTag(identifier);
                 // Destroy resets the values and disables the tag but keeps the entry, so IfExist
                 // still passes afterwards.
-                state2.Destroy();
+                stateToDestroy.Destroy();
                 break;
 
             default:

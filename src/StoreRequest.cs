@@ -85,17 +85,17 @@ public class StoreRequest
 	public static void HandleUpperLevelRequest()
 	{
 		int uLReputation = StoreReputation.GetULReputation();
-		int num = 8;
+		int chance = 8;
 		// A reputation of exactly -25 keeps the middle value, and 25 or more takes the high one.
 		if (uLReputation < -25)
 		{
-			num = 4;
+			chance = 4;
 		}
 		if (uLReputation >= 25)
 		{
-			num = 12;
+			chance = 12;
 		}
-		if (RNG.Roll(num))
+		if (RNG.Roll(chance))
 		{
 			if (RNG.Roll(75))
 			{
@@ -111,21 +111,21 @@ public class StoreRequest
 	public static void HandleLowerLevelRequest(bool force = false)
 	{
 		int lLReputation = StoreReputation.GetLLReputation();
-		int num = 4;
+		int chance = 4;
 		if (lLReputation < -25)
 		{
-			num = 2;
+			chance = 2;
 		}
 		if (lLReputation >= 25)
 		{
-			num = 6;
+			chance = 6;
 		}
 		// Forcing replaces the reputation-based value.
 		if (force)
 		{
-			num = 100;
+			chance = 100;
 		}
-		if (RNG.Roll(num))
+		if (RNG.Roll(chance))
 		{
 			ActivateRequest(StoreRequestList.LowerWorkerStayAwakeRequest());
 		}
@@ -237,15 +237,15 @@ public class StoreRequest
 	{
 		// Broken items are excluded and contraband is included.
 		List<GameItem> allOwnedItems = EmporiumEntry.Instance.GetAllOwnedItems(broken: false, contraband: true);
-		int num = 0;
+		int matchingCount = 0;
 		foreach (GameItem item in allOwnedItems)
 		{
 			if (CanThisItemFillRequest(item))
 			{
-				num++;
+				matchingCount++;
 			}
 		}
-		if (num >= requiredItemCount)
+		if (matchingCount >= requiredItemCount)
 		{
 			return true;
 		}
@@ -273,17 +273,17 @@ public class StoreRequest
 	public void FillRequest()
 	{
 		List<GameItem> allOwnedItems = EmporiumEntry.Instance.GetAllOwnedItems(broken: false, contraband: true);
-		int num = 0;
-		for (int num2 = allOwnedItems.Count - 1; num2 >= 0; num2--)
+		int deliveredCount = 0;
+		for (int i = allOwnedItems.Count - 1; i >= 0; i--)
 		{
-			if (CanThisItemFillRequest(allOwnedItems[num2]))
+			if (CanThisItemFillRequest(allOwnedItems[i]))
 			{
 				// The item is checked before Destroy because the checks read the item and its
 				// children.
-				CheckDeliveredItem(allOwnedItems[num2]);
-				allOwnedItems[num2].Destroy();
-				num++;
-				if (num >= requiredItemCount)
+				CheckDeliveredItem(allOwnedItems[i]);
+				allOwnedItems[i].Destroy();
+				deliveredCount++;
+				if (deliveredCount >= requiredItemCount)
 				{
 					// The reward is paid once, and only when the full count has been delivered.
 					DispenseReward();
@@ -313,12 +313,12 @@ public class StoreRequest
 	{
 		// Max guards against a zero count. For example, 90 credits for 3 items pays 30 each, while
 		// 2 credits for 3 items gives 0, so the item's vending price is used instead.
-		int num = creditReward / Mathf.Max(1, requiredItemCount);
-		if (num <= 0)
+		int creditPerItem = creditReward / Mathf.Max(1, requiredItemCount);
+		if (creditPerItem <= 0)
 		{
 			return VendingMachineHelper.GetVendingPrice(item);
 		}
-		return num;
+		return creditPerItem;
 	}
 
 	public void DispenseReward()

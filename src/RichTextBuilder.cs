@@ -452,16 +452,16 @@ public class RichTextBuilder
                 else if (index >= 0)
                 {
                     // split text by inserting a new line inside the text (on char `offset`).
-                    string text1 = processedSlices[index].text.Substring(0, offset);
-                    string text2 = processedSlices[index].text.Substring(offset);
+                    string headText = processedSlices[index].text.Substring(0, offset);
+                    string tailText = processedSlices[index].text.Substring(offset);
                     
                     var tempSlice = processedSlices[index]; // <---- keep color formatting.
                     processedSlices.RemoveAt(index);
-                    processedSlices.Insert(index, tempSlice.Copy(text2));
+                    processedSlices.Insert(index, tempSlice.Copy(tailText));
                     processedSlices.Insert(index, newLine.Copy());
-                    processedSlices.Insert(index, tempSlice.Copy(text1));
+                    processedSlices.Insert(index, tempSlice.Copy(headText));
                     // The next iteration reaches the inserted newline slice, which restarts the
-                    // line before text2 is measured.
+                    // line before tailText is measured.
                     i = index;
                     currentLineStartIndex = index + 2;
                     currentLength = 0;
@@ -483,16 +483,16 @@ public class RichTextBuilder
                         continue;
                     }
 
-                    string text1 = processedSlices[index].text.Substring(0, offset);
-                    // The +1 drops the space the line breaks on. The next pass starts on text1,
+                    string headText = processedSlices[index].text.Substring(0, offset);
+                    // The +1 drops the space the line breaks on. The next pass starts on headText,
                     // and the newline slice after it resets the line.
-                    string text2 = processedSlices[index].text.Substring(offset+1);
+                    string tailText = processedSlices[index].text.Substring(offset+1);
                     
                     var tempSlice = processedSlices[index]; // <---- keep color formatting.
                     processedSlices.RemoveAt(index);
-                    processedSlices.Insert(index, tempSlice.Copy(text2));
+                    processedSlices.Insert(index, tempSlice.Copy(tailText));
                     processedSlices.Insert(index, newLine.Copy());
-                    processedSlices.Insert(index, tempSlice.Copy(text1));
+                    processedSlices.Insert(index, tempSlice.Copy(headText));
                     i = index;
                 }
                 
@@ -501,14 +501,14 @@ public class RichTextBuilder
 
             {
                 // old logic as before, on sanity.
-                string text1 = processedSlices[index].text.Substring(0, offset);
-                string text2 = processedSlices[index].text.Substring(offset+1);
+                string headText = processedSlices[index].text.Substring(0, offset);
+                string tailText = processedSlices[index].text.Substring(offset+1);
 
                 var tempSlice = processedSlices[index]; // <---- keep color formatting.
                 processedSlices.RemoveAt(index);
-                processedSlices.Insert(index, tempSlice.Copy(text2));
+                processedSlices.Insert(index, tempSlice.Copy(tailText));
                 processedSlices.Insert(index, newLine.Copy());
-                processedSlices.Insert(index, tempSlice.Copy(text1));
+                processedSlices.Insert(index, tempSlice.Copy(headText));
                 i = index;
             }
         }

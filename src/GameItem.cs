@@ -2023,10 +2023,10 @@ public abstract class GameItem : GameItemFunc, GraphNodeStorage, DirectoryEntry,
         // disabled stays disabled after the call.
         bool prevState = bribeDonation.isDisabled;
         bribeDonation.isDisabled = true;
-        long val = GetNegociatedValue();
+        long donationValue = GetNegociatedValue();
         bribeDonation.isDisabled = prevState;
 
-        return val;
+        return donationValue;
     }
 
     /// <summary>
@@ -2205,7 +2205,7 @@ public abstract class GameItem : GameItemFunc, GraphNodeStorage, DirectoryEntry,
 
     public int GetCurrentChildValue(bool useMarkup = false, bool includeEvents = true, bool forceMarkup = false, bool inheritClientMods = true)
     {
-        long val = 0;
+        long childrenValue = 0;
         // Only this item's client-driven market percentage is passed to the contents; see
         // GetInheritableClientMarketMod.
         long childMarketMod = inheritClientMods ? GetInheritableClientMarketMod() : 0;
@@ -2216,10 +2216,10 @@ public abstract class GameItem : GameItemFunc, GraphNodeStorage, DirectoryEntry,
             {
                 // withChild is false because FindAllChildItems already yields every descendant.
                 // Letting each child add its own children would count nested items more than once.
-                val += i.GetCurrentValue(useMarkup, false, includeEvents, forceMarkup, childMarketMod);
+                childrenValue += i.GetCurrentValue(useMarkup, false, includeEvents, forceMarkup, childMarketMod);
             }
         }
-        return (int)val;
+        return (int)childrenValue;
     }
 
     /// <summary>

@@ -222,12 +222,12 @@ public class StoreClientManager
 	/// </summary>
 	public StoreClient PickClient()
 	{
-		int num = 50;
+		int attemptsLeft = 50;
 		StoreClient storeClient = null;
 		string faction = ComputeClientType();
-		while (storeClient == null && num > 0)
+		while (storeClient == null && attemptsLeft > 0)
 		{
-			num--;
+			attemptsLeft--;
 			storeClient = PickRandomClient(faction);
 			if (!IsClientValid(storeClient))
 			{
@@ -236,10 +236,10 @@ public class StoreClientManager
 		}
 		if (storeClient == null && faction != "FACTION_LOWER_LEVEL")
 		{
-			num = 50;
-			while (storeClient == null && num > 0)
+			attemptsLeft = 50;
+			while (storeClient == null && attemptsLeft > 0)
 			{
-				num--;
+				attemptsLeft--;
 				storeClient = PickRandomClient("");
 				if (!IsClientValid(storeClient))
 				{
@@ -280,10 +280,10 @@ public class StoreClientManager
 	public StoreClient PickRandomValidClient(string type = "")
 	{
 		StoreClient storeClient = null;
-		int num = 50;
-		while (storeClient == null && num > 0)
+		int attemptsLeft = 50;
+		while (storeClient == null && attemptsLeft > 0)
 		{
-			num--;
+			attemptsLeft--;
 			storeClient = PickRandomClient(type);
 			if (!IsClientValid(storeClient))
 			{
@@ -298,14 +298,14 @@ public class StoreClientManager
 	/// </summary>
 	public static StoreClient PickShopperClient()
 	{
-		string text = PlayerStore.Instance.CheckMostStockTypeMainInv();
-		Debug.Log((object)("Shopper Client Type " + text));
-		string text2 = ShowcaseHelper.CreateClientByStockType(text);
-		if (text2 == null)
+		string stockType = PlayerStore.Instance.CheckMostStockTypeMainInv();
+		Debug.Log((object)("Shopper Client Type " + stockType));
+		string clientId = ShowcaseHelper.CreateClientByStockType(stockType);
+		if (clientId == null)
 		{
 			return null;
 		}
-		return StoreClientListDict.CreateStoreClient(text2);
+		return StoreClientListDict.CreateStoreClient(clientId);
 	}
 
 	/// <summary>
@@ -475,10 +475,10 @@ public class StoreClientManager
 			StoreClient storeClient = clientStack[i];
 			if (storeClient != null && storeClient.identifier != null && (storeClient.identifier.Equals("loan_shark") || storeClient.identifier.Equals("loan_shark2") || storeClient.identifier.Equals("loan_shark_collect")))
 			{
-				StoreClient storeClient2 = PickClient();
-				if (storeClient2 != null)
+				StoreClient replacement = PickClient();
+				if (replacement != null)
 				{
-					clientStack[i] = storeClient2;
+					clientStack[i] = replacement;
 					continue;
 				}
 				clientStack.RemoveAt(i);
@@ -584,15 +584,15 @@ public class StoreClientManager
 				{
 					AddClient(StoreClientUniqueList.CreateGeorgioLoanPayback());
 				}
-				bool flag = false;
+				bool hasMerchant = false;
 				foreach (StoreClient item in clientStack)
 				{
 					if (item.identifier.Equals("merchant"))
 					{
-						flag = true;
+						hasMerchant = true;
 					}
 				}
-				if (!flag)
+				if (!hasMerchant)
 				{
 					AddClient(StoreClientList.CreateMerchant());
 				}
@@ -688,10 +688,10 @@ public class StoreClientManager
 		}
 		if (StoreService.GetSellReferalService().IsActive())
 		{
-			StoreClient storeClient2 = PickSupplierClient();
-			if (storeClient2 != null)
+			StoreClient supplierClient = PickSupplierClient();
+			if (supplierClient != null)
 			{
-				AddClient(storeClient2);
+				AddClient(supplierClient);
 			}
 		}
 		// An active criminal network raises black-market reputation by 2 every generated day.
@@ -1079,14 +1079,14 @@ public class StoreClientManager
 		StoreClientData storeClientData = PlayerStore.Instance.storeClientData;
 		if (storeClientData.liNextVisitDay >= 0 && StoreStation.Instance.dayCounter >= storeClientData.liNextVisitDay)
 		{
-			int num = storeClientData.liNextVisit;
+			int nextVisit = storeClientData.liNextVisit;
 			storeClientData.liNextVisitDay = -1;
 			// liNextVisitDay is cleared before the wanted check. If wanted6 has been captured,
 			// this visit is dropped, not postponed. A visit value of 2 means the finale and any
 			// other value the supply run.
 			if (!(PlayerStore.Instance.wantedStatus.TryGetValue("wanted6", out var value) && value == (int)ArrestStatus.Captured))
 			{
-				AddClient((num == 2) ? StoreClientListWanted.CreateWanted6Finale() : StoreClientListWanted.CreateWanted6Supply());
+				AddClient((nextVisit == 2) ? StoreClientListWanted.CreateWanted6Finale() : StoreClientListWanted.CreateWanted6Supply());
 			}
 		}
 		StoreClientData storeClientData2 = PlayerStore.Instance.storeClientData;
@@ -1128,8 +1128,8 @@ public class StoreClientManager
 	private void UpdateWealthTrend()
 	{
 		wealthHistory.Add(PlayerStore.Instance.GetTotalEstimatedValue());
-		int num = 8;
-		while (wealthHistory.Count > num)
+		int maxSamples = 8;
+		while (wealthHistory.Count > maxSamples)
 		{
 			wealthHistory.RemoveAt(0);
 		}
@@ -1146,21 +1146,21 @@ public class StoreClientManager
 		{
 			return false;
 		}
-		int num = wealthHistory[0];
-		int num2 = wealthHistory[^1];
-		if (num <= num2)
+		int oldestWealth = wealthHistory[0];
+		int newestWealth = wealthHistory[^1];
+		if (oldestWealth <= newestWealth)
 		{
 			return false;
 		}
-		int num3 = 0;
+		int nonFallingSteps = 0;
 		for (int i = 1; i < wealthHistory.Count; i++)
 		{
 			if (wealthHistory[i] >= wealthHistory[i - 1])
 			{
-				num3++;
+				nonFallingSteps++;
 			}
 		}
-		return num3 <= 2;
+		return nonFallingSteps <= 2;
 	}
 
 	public void HandleClientFromIntro()
@@ -1453,10 +1453,10 @@ public class StoreClientManager
 		}
 		if (StoreReputation.IsPerkUnlocked("UL_CHARITY") && !IsClientOnCooldown("upperLevelCharity") && IsCharityComing())
 		{
-			StoreClient storeClient2 = StoreClientList.CreateUpperLevelCharity();
-			if (storeClient2 != null)
+			StoreClient charityClient = StoreClientList.CreateUpperLevelCharity();
+			if (charityClient != null)
 			{
-				AddClient(storeClient2);
+				AddClient(charityClient);
 			}
 		}
 		if (StoreReputation.IsPerkUnlocked("BM_RELIABLE") && RNG.Roll(20))
@@ -1479,32 +1479,32 @@ public class StoreClientManager
 		// above therefore lose one day of cooldown on the same day they were queued.
 		UpdateTracker();
 		int normalCustomerCount = GetNormalCustomerCount();
-		int num = 0;
+		int displayBuyerCount = 0;
 		List<(string, int, string)> displayCasePrediction = ShowcaseHelper.GetDisplayCasePrediction();
 		ShowcaseHelper.ClearPendingSupplierPicks();
-		HashSet<string> hashSet = new HashSet<string>();
+		HashSet<string> spawnedClientIds = new HashSet<string>();
 		// Display-case buyers roll first and each one that spawns uses up one normal slot. Once
 		// the slots run out, the remaining predictions are never rolled.
-		foreach (var (text, chanceOfSpawn, itemId) in displayCasePrediction)
+		foreach (var (clientId, chanceOfSpawn, itemId) in displayCasePrediction)
 		{
-			if (num >= normalCustomerCount)
+			if (displayBuyerCount >= normalCustomerCount)
 			{
 				break;
 			}
 			if (RNG.Roll(chanceOfSpawn))
 			{
-				StoreClient storeClient = StoreClientListDict.CreateStoreClient(text);
+				StoreClient storeClient = StoreClientListDict.CreateStoreClient(clientId);
 				if (storeClient != null)
 				{
 					storeClient.attractedItemId = itemId;
 					AddClient(storeClient);
-					hashSet.Add(text);
-					num++;
+					spawnedClientIds.Add(clientId);
+					displayBuyerCount++;
 				}
 			}
 		}
-		ShowcaseHelper.OnGunBuyersRolled(displayCasePrediction, hashSet);
-		AppraisalRankHelper.OnCustomerRolled(displayCasePrediction, hashSet);
+		ShowcaseHelper.OnGunBuyersRolled(displayCasePrediction, spawnedClientIds);
+		AppraisalRankHelper.OnCustomerRolled(displayCasePrediction, spawnedClientIds);
 		// During the tutorial days (day 13 or earlier without skipIntro, or day 1 with it) no
 		// random fill is added. Display-case buyers above are still rolled on those days.
 		if ((!PlayerStore.Instance.skipIntro && StoreStation.Instance.dayCounter <= 13) || (PlayerStore.Instance.skipIntro && StoreStation.Instance.dayCounter == 1))
@@ -1514,17 +1514,17 @@ public class StoreClientManager
 		// Example: 3 normal slots, one display-case buyer spawned and a wanted client already
 		// queued today leaves 1 random pick. The wanted client only takes a slot when
 		// HandleWantedClient has run earlier in GenerateClient.
-		int num2 = normalCustomerCount - num;
-		if (isTodayWantedQueued && num2 > 0)
+		int randomPickCount = normalCustomerCount - displayBuyerCount;
+		if (isTodayWantedQueued && randomPickCount > 0)
 		{
-			num2--;
+			randomPickCount--;
 		}
-		for (int i = 0; i < num2; i++)
+		for (int i = 0; i < randomPickCount; i++)
 		{
-			StoreClient storeClient2 = PickClient();
-			if (storeClient2 != null)
+			StoreClient randomClient = PickClient();
+			if (randomClient != null)
 			{
-				AddClient(storeClient2);
+				AddClient(randomClient);
 			}
 		}
 	}
@@ -1537,41 +1537,41 @@ public class StoreClientManager
 	public int GetNormalCustomerCount()
 	{
 		int currentStoreAttractiveness = PlayerStore.Instance.GetCurrentStoreAttractiveness();
-		int num = 0;
+		int customerCount = 0;
 		if (StoreReputation.IsPerkUnlocked("LLPOORREVIEWS") && RNG.Roll(100))
 		{
-			num--;
+			customerCount--;
 		}
 		if (StoreReputation.IsPerkUnlocked("LLREFERAL") && RNG.Roll(100))
 		{
-			num++;
+			customerCount++;
 		}
 		if (currentStoreAttractiveness >= 200 && !PlayerStore.Instance.isVandalized)
 		{
-			num++;
+			customerCount++;
 		}
 		if (currentStoreAttractiveness >= 250 && !PlayerStore.Instance.isVandalized)
 		{
-			num++;
+			customerCount++;
 		}
 		if (currentStoreAttractiveness >= 500 && !PlayerStore.Instance.isVandalized)
 		{
-			num++;
+			customerCount++;
 		}
 		if (StartingPerk.IsSideStreet())
 		{
-			num--;
+			customerCount--;
 		}
 		if (StartingPerk.IsPrimeRealEstate())
 		{
-			num++;
+			customerCount++;
 		}
 		if (PlayerStore.Instance.healthData.wentToAfterhoursLastNight && !StartingPerk.IsShortSleeper())
 		{
-			num--;
+			customerCount--;
 		}
-		num = Mathf.Clamp(num, 0, 6);
-		return num;
+		customerCount = Mathf.Clamp(customerCount, 0, 6);
+		return customerCount;
 	}
 
 	public void HandleInformationClient()
@@ -1738,49 +1738,49 @@ public class StoreClientManager
 		// Without skipIntro the minor schedule starts 8 days later. Effective days 1–2 bring none,
 		// 3–7 one for sure, 8–15 a 50% chance, 16–25 25%, and 10% after that. Example: day 14
 		// without skipIntro is effective day 6, a guaranteed visit.
-		int num = 0;
-		int num2 = StoreStation.Instance.dayCounter;
+		int minorClientCount = 0;
+		int effectiveDay = StoreStation.Instance.dayCounter;
 		if (!PlayerStore.Instance.skipIntro)
 		{
-			num2 -= 8;
+			effectiveDay -= 8;
 		}
-		if (num2 <= 0)
+		if (effectiveDay <= 0)
 		{
 			return;
 		}
-		if (num2 > 2)
+		if (effectiveDay > 2)
 		{
-			if (num2 <= 7)
+			if (effectiveDay <= 7)
 			{
-				num = 1;
+				minorClientCount = 1;
 			}
-			else if (num2 <= 15)
+			else if (effectiveDay <= 15)
 			{
 				if (RNG.Roll(50))
 				{
-					num = 1;
+					minorClientCount = 1;
 				}
 			}
-			else if (num2 <= 25)
+			else if (effectiveDay <= 25)
 			{
 				if (RNG.Roll(25))
 				{
-					num = 1;
+					minorClientCount = 1;
 				}
 			}
 			else if (RNG.Roll(10))
 			{
-				num = 1;
+				minorClientCount = 1;
 			}
 		}
-		while (num > 0)
+		while (minorClientCount > 0)
 		{
 			StoreClient randomNewMinorClient = GetRandomNewMinorClient();
 			if (randomNewMinorClient != null)
 			{
 				AddClient(randomNewMinorClient);
 			}
-			num--;
+			minorClientCount--;
 		}
 	}
 
@@ -1850,8 +1850,8 @@ public class StoreClientManager
 
 	public void HandleContentUnlockClient()
 	{
-		bool flag = Difficulty.Rules.wildReminders && !PlayerStore.Instance.IsRockBottomStart();
-		if (flag && PlayerStore.Instance.isNetworkIntroduced && StoreStation.Instance.dayCounter >= 5)
+		bool remindersEnabled = Difficulty.Rules.wildReminders && !PlayerStore.Instance.IsRockBottomStart();
+		if (remindersEnabled && PlayerStore.Instance.isNetworkIntroduced && StoreStation.Instance.dayCounter >= 5)
 		{
 			// After the network is introduced, an upgrade reminder comes every 6 days from day 5
 			// on.
@@ -1862,7 +1862,7 @@ public class StoreClientManager
 				AddClient(StoreClientListStory.CreateUpgradeReminder());
 			}
 		}
-		if (flag && PlayerStore.Instance.isNetworkIntroduced && !PlayerStore.Instance.skipIntro && !PlayerStore.Instance.networkReminderShown && StoreStation.Instance.dayCounter - PlayerStore.Instance.networkIntroducedDay >= 5)
+		if (remindersEnabled && PlayerStore.Instance.isNetworkIntroduced && !PlayerStore.Instance.skipIntro && !PlayerStore.Instance.networkReminderShown && StoreStation.Instance.dayCounter - PlayerStore.Instance.networkIntroducedDay >= 5)
 		{
 			StorePhoneClient phoneClientByNumber = StorePhoneClient.GetPhoneClientByNumber(8376L);
 			if (phoneClientByNumber != null && !phoneClientByNumber.dialedBefore)
@@ -1953,10 +1953,10 @@ public class StoreClientManager
 		}
 		// The vending-machine landlord can come only on days 43, 57, 71 and 85, and only while a
 		// vending unlock is missing on a rented property.
-		int num = StoreStation.Instance.dayCounter - 43;
-		bool flag2 = num >= 0 && num <= 42 && num % 14 == 0;
-		bool flag3 = !PlayerStore.Instance.isVendingMachineUnlocked || !PlayerStore.Instance.isVendingFountainUnlocked;
-		if (flag2 && flag3 && !PlayerStore.Instance.IsPropertyPaid)
+		int landlordDayOffset = StoreStation.Instance.dayCounter - 43;
+		bool isLandlordDay = landlordDayOffset >= 0 && landlordDayOffset <= 42 && landlordDayOffset % 14 == 0;
+		bool vendingUnlockMissing = !PlayerStore.Instance.isVendingMachineUnlocked || !PlayerStore.Instance.isVendingFountainUnlocked;
+		if (isLandlordDay && vendingUnlockMissing && !PlayerStore.Instance.IsPropertyPaid)
 		{
 			AddClient(StoreClientList.CreateLandlordVendingMachineClient());
 		}
@@ -2193,34 +2193,34 @@ public class StoreClientManager
 	/// </summary>
 	public void HandleJacksonStorage()
 	{
-		int itemCountById = EmporiumEntry.Instance.GetItemCountById("storage_bay_large");
-		bool flag = false;
-		if (itemCountById == 0 && StoreStation.Instance.dayCounter >= 12 && PlayerStore.Instance.GetCash() >= 850 && !IsClientOnCooldown("inventorStorage"))
+		int storageBayCount = EmporiumEntry.Instance.GetItemCountById("storage_bay_large");
+		bool visitDue = false;
+		if (storageBayCount == 0 && StoreStation.Instance.dayCounter >= 12 && PlayerStore.Instance.GetCash() >= 850 && !IsClientOnCooldown("inventorStorage"))
 		{
-			flag = true;
+			visitDue = true;
 		}
-		if (itemCountById == 1 && StoreStation.Instance.dayCounter >= 40 && PlayerStore.Instance.GetCash() >= 850 && !IsClientOnCooldown("inventorStorage"))
+		if (storageBayCount == 1 && StoreStation.Instance.dayCounter >= 40 && PlayerStore.Instance.GetCash() >= 850 && !IsClientOnCooldown("inventorStorage"))
 		{
-			flag = true;
+			visitDue = true;
 		}
-		if (itemCountById == 2 && StoreStation.Instance.dayCounter >= 70 && PlayerStore.Instance.GetCash() >= 850 && !IsClientOnCooldown("inventorStorage"))
+		if (storageBayCount == 2 && StoreStation.Instance.dayCounter >= 70 && PlayerStore.Instance.GetCash() >= 850 && !IsClientOnCooldown("inventorStorage"))
 		{
-			flag = true;
+			visitDue = true;
 		}
-		int itemCountById2 = EmporiumEntry.Instance.GetItemCountById("machine_bay_ext");
-		if (itemCountById2 == 0 && StoreStation.Instance.dayCounter >= 30 && PlayerStore.Instance.GetCash() >= 1200 && !IsClientOnCooldown("inventorStorage"))
+		int bayExtensionCount = EmporiumEntry.Instance.GetItemCountById("machine_bay_ext");
+		if (bayExtensionCount == 0 && StoreStation.Instance.dayCounter >= 30 && PlayerStore.Instance.GetCash() >= 1200 && !IsClientOnCooldown("inventorStorage"))
 		{
-			flag = true;
+			visitDue = true;
 		}
-		if (itemCountById2 == 1 && StoreStation.Instance.dayCounter >= 55 && PlayerStore.Instance.GetCash() >= 1200 && !IsClientOnCooldown("inventorStorage"))
+		if (bayExtensionCount == 1 && StoreStation.Instance.dayCounter >= 55 && PlayerStore.Instance.GetCash() >= 1200 && !IsClientOnCooldown("inventorStorage"))
 		{
-			flag = true;
+			visitDue = true;
 		}
-		if (itemCountById2 == 2 && StoreStation.Instance.dayCounter >= 85 && PlayerStore.Instance.GetCash() >= 1200 && !IsClientOnCooldown("inventorStorage"))
+		if (bayExtensionCount == 2 && StoreStation.Instance.dayCounter >= 85 && PlayerStore.Instance.GetCash() >= 1200 && !IsClientOnCooldown("inventorStorage"))
 		{
-			flag = true;
+			visitDue = true;
 		}
-		if (flag)
+		if (visitDue)
 		{
 			AddClient(StoreClientList.CreateInventorStorage());
 		}
@@ -2247,24 +2247,24 @@ public class StoreClientManager
 	/// </summary>
 	public static int GetBlackMarketClientChance()
 	{
-		int num = 10;
+		int chance = 10;
 		if (StoreReputation.GetBMReputation() < 0)
 		{
-			num -= 3;
+			chance -= 3;
 		}
 		if (StoreReputation.GetBMReputation() < 25)
 		{
-			num -= 3;
+			chance -= 3;
 		}
 		if (StoreReputation.GetBMReputation() >= 25)
 		{
-			num += 4;
+			chance += 4;
 		}
 		if (StoreReputation.GetBMReputation() >= 50)
 		{
-			num += 3;
+			chance += 3;
 		}
-		return num;
+		return chance;
 	}
 
 	/// <summary>
@@ -2273,20 +2273,20 @@ public class StoreClientManager
 	/// </summary>
 	public static int GetUpperLevelClientChance()
 	{
-		int num = 8;
+		int chance = 8;
 		if (StoreReputation.IsPerkUnlocked("UL_TOURISTTRAP"))
 		{
-			num -= 3;
+			chance -= 3;
 		}
 		if (StoreReputation.GetULReputation() >= 25)
 		{
-			num += 4;
+			chance += 4;
 		}
 		if (StoreReputation.GetULReputation() >= 50)
 		{
-			num += 3;
+			chance += 3;
 		}
-		return num;
+		return chance;
 	}
 
 	public static int GetRevolutionClientChance()
@@ -2429,15 +2429,15 @@ public class StoreClientManager
 				Debug.Log((object)$"<color=orange>[Aug] Disguised aug queued from EVENT customer '{storeClient.identifier}' (event: {storeClient.eventSourceId}, tier {storeClient.augTier})</color>");
 				return;
 			}
-			StoreClient storeClient2 = ShowcaseHelper.CreateDisplayCaseAugBuyer();
-			if (storeClient2 != null)
+			StoreClient displayCaseBuyer = ShowcaseHelper.CreateDisplayCaseAugBuyer();
+			if (displayCaseBuyer != null)
 			{
 				// The suffix gives this buyer an identifier of its own. Its cooldown and duplicate
 				// checks then stay separate from the ordinary display-case buyer of the same type.
-				storeClient2.identifier += "_disguised_aug";
-				AugHelper.MakeDisguisedAug(storeClient2, AugHelper.RollAugTier());
-				AddClient(storeClient2);
-				Debug.Log((object)$"<color=orange>[Aug] Disguised aug queued from DISPLAY CASE buyer '{storeClient2.identifier}' (type: {storeClient2.attractedType}, tier {storeClient2.augTier})</color>");
+				displayCaseBuyer.identifier += "_disguised_aug";
+				AugHelper.MakeDisguisedAug(displayCaseBuyer, AugHelper.RollAugTier());
+				AddClient(displayCaseBuyer);
+				Debug.Log((object)$"<color=orange>[Aug] Disguised aug queued from DISPLAY CASE buyer '{displayCaseBuyer.identifier}' (type: {displayCaseBuyer.attractedType}, tier {displayCaseBuyer.augTier})</color>");
 				return;
 			}
 		}
@@ -2455,11 +2455,11 @@ public class StoreClientManager
 	{
 		// A candidate must come from an event, not already be an aug, be dismissable, be neither
 		// security nor revolution, and be buying material or medical goods.
-		List<StoreClient> list = clientStack.Where((StoreClient c) => c != null && !c.isAug && !string.IsNullOrEmpty(c.eventSourceId) && c.dismissable && !c.isSecurity && c.clientFaction != "FACTION_SECURITY" && c.clientFaction != "FACTION_REVOLUTION" && c.IsClientBuying() && (c.clientBuyingTagList.Contains("MATERIAL") || c.clientBuyingTagList.Contains("MEDICAL"))).ToList();
-		if (list.Count == 0)
+		List<StoreClient> candidates = clientStack.Where((StoreClient c) => c != null && !c.isAug && !string.IsNullOrEmpty(c.eventSourceId) && c.dismissable && !c.isSecurity && c.clientFaction != "FACTION_SECURITY" && c.clientFaction != "FACTION_REVOLUTION" && c.IsClientBuying() && (c.clientBuyingTagList.Contains("MATERIAL") || c.clientBuyingTagList.Contains("MEDICAL"))).ToList();
+		if (candidates.Count == 0)
 		{
 			return null;
 		}
-		return list[RNG.GetRandomIntExculsive(0, list.Count)];
+		return candidates[RNG.GetRandomIntExculsive(0, candidates.Count)];
 	}
 }

@@ -54,9 +54,9 @@ public class WineHelper
 	{
 		if (bottle.IsTag(WineHelper.WINE_COUNTERFEIT_TAG))
 		{
-			return 8;
+			return WineHelper.WINE_COUNTERFEIT_EXTRACT_PER_MILLE;
 		}
-		return WineHelper.GetWineQualityTier(bottle) * 20 / 5;
+		return WineHelper.GetWineQualityTier(bottle) * WineHelper.WINE_EXTRACT_PER_MILLE_MAX / 5;
 	}
 
 	public static int GetWineContaminantPerMille(GameItem bottle)
@@ -65,7 +65,7 @@ public class WineHelper
 		{
 			return 0;
 		}
-		return 8;
+		return WineHelper.WINE_COUNTERFEIT_CONTAMINANT_PER_MILLE;
 	}
 
 	/// <summary>
@@ -74,13 +74,13 @@ public class WineHelper
 	/// </summary>
 	public static void PourWineIntoContainer(GameItem bottle, GameItem container)
 	{
-		if (!WaterHelper.CanPourVolume(container, 750))
+		if (!WaterHelper.CanPourVolume(container, WineHelper.WINE_BOTTLE_CAPACITY_ML))
 		{
 			return;
 		}
-		int totalAmount = 750000;
+		int totalAmount = WineHelper.WINE_BOTTLE_CAPACITY_ML * 1000;
 		// The alcohol share is 20%, so 150000.
-		int alcoholAmount = totalAmount * 20 / 100;
+		int alcoholAmount = totalAmount * WineHelper.WINE_ALCOHOL_PERCENT / 100;
 		int extractAmount = totalAmount * WineHelper.GetWineExtractPerMille(bottle) / 1000;
 		int contaminantAmount = totalAmount * WineHelper.GetWineContaminantPerMille(bottle) / 1000;
 		WaterHelper.AddLiquid(container, "alcohol", alcoholAmount);
@@ -166,7 +166,7 @@ public class WineHelper
 		{
 			return (t.IsTag("LIQUID_CONTAINER_TAG") && GeneralHelper.IsItemOwned(t)) || (WaterHelper.IsDrain(t) && !WaterHelper.IsEmpty(s));
 		}
-		return WaterHelper.IsDrain(t) ? WineHelper.IsFermentingOrFinished(s) : (WineHelper.IsFinishedWine(s) && WaterHelper.CanPourVolume(t, 750));
+		return WaterHelper.IsDrain(t) ? WineHelper.IsFermentingOrFinished(s) : (WineHelper.IsFinishedWine(s) && WaterHelper.CanPourVolume(t, WineHelper.WINE_BOTTLE_CAPACITY_ML));
 	}
 
 	private static bool CanFillBottle(GameItem source, GameItem bottle)
@@ -210,7 +210,7 @@ public class WineHelper
 				WaterHelper.TransferLiquid(s, t);
 				return;
 			}
-			if (WineHelper.IsFinishedWine(s) && WaterHelper.CanPourVolume(t, 750))
+			if (WineHelper.IsFinishedWine(s) && WaterHelper.CanPourVolume(t, WineHelper.WINE_BOTTLE_CAPACITY_ML))
 			{
 				WineHelper.PourWineIntoContainer(s, t);
 				AudioHelper.PourWater();
@@ -244,7 +244,7 @@ public class WineHelper
 		// Capacity is in ml × 1000, i.e. 750 ml.
 		item.ModifyTag("LIQUID_CONTAINER_CAPACITY", delegate(TagState state)
 		{
-			state.Enable().SetInt(750000);
+			state.Enable().SetInt(WineHelper.WINE_BOTTLE_CAPACITY_ML * 1000);
 		}, false);
 		foreach (Liquid liquid in Liquid.Liquids)
 		{
@@ -445,7 +445,7 @@ public class WineHelper
 			return false;
 		}
 		// One ml below capacity is accepted.
-		if (WaterHelper.GetCurrentCapacityML(item) < 749)
+		if (WaterHelper.GetCurrentCapacityML(item) < WineHelper.FERMENTATION_MIN_ML)
 		{
 			GenericConfirmationUIManager.Instance.OpenPanelSingleButton(LocHelper.GetLocalizedMechanic("mech_wine_no_water", Array.Empty<object>()), LocHelper.GetLocalizedMainMenu("confirm", Array.Empty<object>()), delegate()
 			{
@@ -724,7 +724,7 @@ public class WineHelper
 				": ",
 				currentCapacityML.ToString(),
 				" / ",
-				750.ToString(),
+				WineHelper.WINE_BOTTLE_CAPACITY_ML.ToString(),
 				" ml"
 			}), true, RenderHandler.ColorPalette.LightCyan);
 		}

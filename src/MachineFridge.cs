@@ -89,8 +89,7 @@ public class MachineFridge
 		});
 		AudioHelper.InitMetalMachine(machine);
 		MachineHelper.SetupBatterySlot(batterySlot, machine);
-		// 2 equals FRIDGE_POWER_USE.
-		MachineryHelper.InitMachinery(machine, 2);
+		MachineryHelper.InitMachinery(machine, FRIDGE_POWER_USE);
 		chillZone.mayInventoryAddItemFunc = (GameItem fi, GameInventory _) => MayZoneAcceptItem(fi);
 		freezeZone.mayInventoryAddItemFunc = (GameItem fi, GameInventory _) => MayZoneAcceptItem(fi);
 		// Runs at the end of each cycle. Power is drawn only when at least one zone holds an item,
@@ -134,12 +133,11 @@ public class MachineFridge
 		};
 		machine.onOneSecondItemFunc = delegate
 		{
-			// Cooling runs only while the battery can supply 1 unit. 3.0/0.5 and -18.0/1.0 equal
-			// the CHILL_ and FREEZE_ target and rate constants.
+			// Cooling runs only while the battery can supply 1 unit.
 			if (PowerHelper.CanDrawPowerSource(batterySlot.childItem, 1))
 			{
-				CoolZoneContainers(chillZone, 3.0, 0.5);
-				CoolZoneContainers(freezeZone, -18.0, 1.0);
+				CoolZoneContainers(chillZone, CHILL_TARGET_TEMP, CHILL_DEGREES_PER_SECOND);
+				CoolZoneContainers(freezeZone, FREEZE_TARGET_TEMP, FREEZE_DEGREES_PER_SECOND);
 			}
 		};
 		// Re-applies zone shapes and power draw from the saved counts, since the window is built
@@ -173,7 +171,7 @@ public class MachineFridge
 			return false;
 		}
 		// Counts run from 0 to FRIDGE_MAX_UPGRADES; a fridge at 7 cannot be upgraded further.
-		return fridge.GetTagReadonly("FRIDGE_STORAGE_UPGRADE_COUNT_TAG").GetInt() < 7;
+		return fridge.GetTagReadonly("FRIDGE_STORAGE_UPGRADE_COUNT_TAG").GetInt() < FRIDGE_MAX_UPGRADES;
 	}
 
 	public static bool CanUpgradePowerEfficiency(GameItem fridge)
@@ -182,7 +180,7 @@ public class MachineFridge
 		{
 			return false;
 		}
-		return fridge.GetTagReadonly("FRIDGE_POWER_UPGRADE_COUNT_TAG").GetInt() < 7;
+		return fridge.GetTagReadonly("FRIDGE_POWER_UPGRADE_COUNT_TAG").GetInt() < FRIDGE_MAX_UPGRADES;
 	}
 
 	public static void UpgradeStorage(GameItem fridge, GameItem upgradeItem)
@@ -228,8 +226,8 @@ public class MachineFridge
 		GameGridInventory freezeGridInventory = GetFreezeZone(fridge);
 		// One extra row per storage upgrade; widths stay fixed. At 7 upgrades the zones are 5x9
 		// and 3x9.
-		chillGridInventory.SetShape(5, 2 + storageUpgradeCount);
-		freezeGridInventory.SetShape(3, 2 + storageUpgradeCount);
+		chillGridInventory.SetShape(CHILL_ZONE_WIDTH, CHILL_ZONE_BASE_HEIGHT + storageUpgradeCount);
+		freezeGridInventory.SetShape(FREEZE_ZONE_WIDTH, FREEZE_ZONE_BASE_HEIGHT + storageUpgradeCount);
 		chillGridInventory.Validate();
 		freezeGridInventory.Validate();
 		fridge.contentWindow.Validate();
@@ -243,10 +241,10 @@ public class MachineFridge
 		// Each storage upgrade adds 2 power and each efficiency upgrade removes 2, floored at
 		// FRIDGE_MIN_POWER_USE. Example: 3 storage and 1 efficiency give 2 + 6 - 2 = 6. 0 storage
 		// and 4 efficiency give -6, raised to 2.
-		int newPowerUse = 2 + storageUpgradeCount * 2 - powerUpgradeCount * 2;
-		if (newPowerUse < 2)
+		int newPowerUse = FRIDGE_POWER_USE + storageUpgradeCount * STORAGE_UPGRADE_POWER_INCREASE - powerUpgradeCount * POWER_UPGRADE_REDUCTION;
+		if (newPowerUse < FRIDGE_MIN_POWER_USE)
 		{
-			newPowerUse = 2;
+			newPowerUse = FRIDGE_MIN_POWER_USE;
 		}
 		fridge.ModifyTag("machinery_drawn_power", delegate(TagState state)
 		{
@@ -262,9 +260,8 @@ public class MachineFridge
 			int powerUpgradeCount = item.GetTagReadonly("FRIDGE_POWER_UPGRADE_COUNT_TAG").GetInt();
 			builder.AddLine(" ", true);
 			builder.AddLine(LocHelper.GetLocalizedMechanic("mech_fridge_tooltip_upgrade_header"), true, RenderHandler.ColorPalette.LightCyan);
-			// 7 is FRIDGE_MAX_UPGRADES.
-			builder.AddLine(LocHelper.GetLocalizedMechanic("mech_fridge_tooltip_upgrade_storage", LocHelper.GetLocalizedItem("item_scrap_metal_name"), storageUpgradeCount, 7), true, RenderHandler.ColorPalette.LightCyan);
-			builder.AddLine(LocHelper.GetLocalizedMechanic("mech_fridge_tooltip_upgrade_efficiency", LocHelper.GetLocalizedItem("item_common_electronic_name"), powerUpgradeCount, 7), true, RenderHandler.ColorPalette.LightCyan);
+			builder.AddLine(LocHelper.GetLocalizedMechanic("mech_fridge_tooltip_upgrade_storage", LocHelper.GetLocalizedItem("item_scrap_metal_name"), storageUpgradeCount, FRIDGE_MAX_UPGRADES), true, RenderHandler.ColorPalette.LightCyan);
+			builder.AddLine(LocHelper.GetLocalizedMechanic("mech_fridge_tooltip_upgrade_efficiency", LocHelper.GetLocalizedItem("item_common_electronic_name"), powerUpgradeCount, FRIDGE_MAX_UPGRADES), true, RenderHandler.ColorPalette.LightCyan);
 		}
 	}
 
@@ -377,7 +374,7 @@ public class MachineFridge
 		itemFeature.SetPublicDisplay(displayText);
 		itemFeature.SetActualDisplay(displayText);
 		itemFeature.isFeatureMatch = true;
-		itemFeature.SetPreExposedValueMod(20, true);
+		itemFeature.SetPreExposedValueMod(CHILLED_VALUE_BONUS, true);
 		itemFeature.isExposable = false;
 		return itemFeature;
 	}
@@ -413,7 +410,7 @@ public class MachineFridge
 		itemFeature.SetPublicDisplay(displayText);
 		itemFeature.SetActualDisplay(displayText);
 		itemFeature.isFeatureMatch = true;
-		itemFeature.SetPreExposedValueMod(25, true);
+		itemFeature.SetPreExposedValueMod(FROZEN_VALUE_BONUS, true);
 		itemFeature.isExposable = false;
 		return itemFeature;
 	}
@@ -438,7 +435,7 @@ public class MachineFridge
 		itemFeature.SetPublicDisplay(displayText);
 		itemFeature.SetActualDisplay(displayText);
 		itemFeature.isFeatureMatch = true;
-		itemFeature.SetPreExposedValueMod(25, true);
+		itemFeature.SetPreExposedValueMod(ICE_COLD_VALUE_BONUS, true);
 		itemFeature.isExposable = false;
 		return itemFeature;
 	}
@@ -503,9 +500,8 @@ public class MachineFridge
 	public static (PixelWindow, GameSlotInventory, GameGridInventory, GameGridInventory) CreateFridgeWindow(bool isDraggable = true, bool isCentered = true)
 	{
 		GameSlotInventory itemInventoryBattery = new GameSlotInventory();
-		// Starting sizes match the zone width and base height constants.
-		GameGridInventory itemInventoryChill = new GameGridInventory(5, 2);
-		GameGridInventory itemInventoryFreeze = new GameGridInventory(3, 2);
+		GameGridInventory itemInventoryChill = new GameGridInventory(CHILL_ZONE_WIDTH, CHILL_ZONE_BASE_HEIGHT);
+		GameGridInventory itemInventoryFreeze = new GameGridInventory(FREEZE_ZONE_WIDTH, FREEZE_ZONE_BASE_HEIGHT);
 		PixelWindow pixelWindow = MachineHelper.CreateMachineryWindow(isDraggable, MachineHelper.PowerPanel(itemInventoryBattery), MachineHelper.Panel(LocHelper.GetLocalizedMechanic("mech_fridge_label_chill"), itemInventoryChill, "chill", styleInventories: true), MachineHelper.Panel(LocHelper.GetLocalizedMechanic("mech_fridge_label_freeze"), itemInventoryFreeze, "freeze", styleInventories: true));
 		// The battery slot gets priority 3, above the two zones at 2.
 		itemInventoryBattery.slotPriorityFunc = (GameItem _, GameInventory _, SlotMarker _) => 3;

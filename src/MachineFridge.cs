@@ -171,7 +171,7 @@ public class MachineFridge
 			return false;
 		}
 		// Counts run from 0 to FRIDGE_MAX_UPGRADES; a fridge at 7 cannot be upgraded further.
-		return fridge.GetTagReadonly("FRIDGE_STORAGE_UPGRADE_COUNT_TAG").GetInt() < FRIDGE_MAX_UPGRADES;
+		return fridge.GetTagReadonly(FRIDGE_STORAGE_UPGRADE_COUNT_TAG).GetInt() < FRIDGE_MAX_UPGRADES;
 	}
 
 	public static bool CanUpgradePowerEfficiency(GameItem fridge)
@@ -180,7 +180,7 @@ public class MachineFridge
 		{
 			return false;
 		}
-		return fridge.GetTagReadonly("FRIDGE_POWER_UPGRADE_COUNT_TAG").GetInt() < FRIDGE_MAX_UPGRADES;
+		return fridge.GetTagReadonly(FRIDGE_POWER_UPGRADE_COUNT_TAG).GetInt() < FRIDGE_MAX_UPGRADES;
 	}
 
 	public static void UpgradeStorage(GameItem fridge, GameItem upgradeItem)

@@ -1244,8 +1244,7 @@ public class PlayerStore
 
 	public void OnShutterOpened()
 	{
-		// The same threshold as newspaperUnlockDay, 8.
-		if (StoreStation.Instance.dayCounter >= 8)
+		if (StoreStation.Instance.dayCounter >= newspaperUnlockDay)
 		{
 			isNewspaperUnlocked = true;
 		}

@@ -886,8 +886,8 @@ public class PlayerStore
 		contrabandMarkupCritial = CONTRABAND_MARKUP_CRITICAL; // always reset to the current constant on load.
 		StoreService.HealIntroducedAfterLoad();
 		StoreClientData.HealButcherArrestAfterLoad();
-		NetworkUpgrade.AddMissingAfterLoad(); // bug079/bug080: 读档时补加缺失网络.
-		StoreReputation.AddMissingPerksAfterLoad(); // bug118: 读档时补加缺失声誉特性.
+		NetworkUpgrade.AddMissingAfterLoad(); // 读档时补加缺失网络.
+		StoreReputation.AddMissingPerksAfterLoad(); // 读档时补加缺失声誉特性.
 		// Normalise the short difficulty id and refresh the hardMode mirror.
 		difficultyId = Difficulty.ResolveId(difficultyId, isHardMode);
 		// isHardMode is refreshed only after ResolveId has read the stored flag, so a save holding
@@ -1258,7 +1258,7 @@ public class PlayerStore
 		// Runs after GenerateClient, so due future visits join behind the generated queue.
 		HandleFutureClientQueue();
 
-		// BUG002: 清除 null 的 StoreClient 条目, 免得下游空引用.
+		// 清除 null 的 StoreClient 条目, 免得下游空引用.
 		int clientsRemoved = storeClientManager.clientStack.RemoveAll(c => c == null);
 		if (clientsRemoved > 0)
 		{
@@ -1322,7 +1322,7 @@ public class PlayerStore
 		{
 			return false;
 		}
-		// BUG011: also block while the previous client is being shot or arrested,
+		// Also block while the previous client is being shot or arrested,
 		// so ringing the bell cannot stack a second client.
 		if (StoreUIManager.Instance.isShot || isHandlingShootout)
 		{
@@ -1403,7 +1403,7 @@ public class PlayerStore
 	public void HandleFutureClientQueue()
 	{
 		if (futurStoreClientDayQueue.Count == 0) { return; }
-		// BUG160: validate the two parallel queues before indexing/mutating them.
+		// Validate the two parallel queues before indexing/mutating them.
 		for (int i = 0; i < futurStoreClientDayQueue.Count; i++)
 		{
 			// The day list is indexed by the id list's positions, so the two lists must stay the
@@ -2456,7 +2456,7 @@ public class PlayerStore
 		{
 			return false;
 		}
-		// v1.5.002 Z020: skip client-protected fixtures and container slots.
+		// v1.5.002: skip client-protected fixtures and container slots.
 		if (gameItem.parentInventory != null && gameItem.parentInventory.IsInsertLocked() && gameItem.parentInventory.IsRemoveLocked())
 		{
 			return false;
@@ -2754,7 +2754,7 @@ public class PlayerStore
 
 	/// <summary>
 	/// Adds item to the client's active selling area.
-	/// identifier is a registered item identifier in this build variant - feature-gated callers should check the identifier exists (bug130).
+	/// identifier is a registered item identifier in this build variant - feature-gated callers should check the identifier exists.
 	/// </summary>
 	public void AddDirectSellingItemToTable(string identifier, bool isOwend = false, bool isStolen = false, bool ignorePerk = false, int forcedHeat = 0)
 	{
@@ -3215,7 +3215,7 @@ public class PlayerStore
 
 	public void RemovedItemToClientArea(GameItem gameItem)
 	{
-		// BUG006: 取走后放下时残留旧的谈判高亮.
+		// 取走后放下时残留旧的谈判高亮.
 		if (currentNegociatedItem != null)
 		{
 			currentNegociatedItem.parentInventory?.ClearHighlight();

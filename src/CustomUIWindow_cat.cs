@@ -93,7 +93,7 @@ public class CustomUIWindow
 		if (frame != null && frame.titleText != null)
 		{
 			// Отключаем LocalizeStringEvent на GameObject'е — иначе он перезапишет
-			// наш текст при смене языка (#287).
+			// наш текст при смене языка.
 			var localizeEvent = frame.titleText.GetComponent<LocalizeStringEvent>();
 			if (localizeEvent != null)
 				localizeEvent.enabled = false;

@@ -672,7 +672,7 @@ public class StoreReputation
     public void ModProgressReputation(int progressAmount)
     {
         // Same divisor as trades, so 800 progress gives +2.0 before modifiers.
-        ModReputation(progressAmount / 400d);
+        ModReputation(progressAmount / (double)REP_TRADE_DIVISOR);
     }
 
 

@@ -28,11 +28,10 @@ public class AugScanner
 		}
 		builder.AddLine(" ");
 		GameItem childItem = GetBatterySlot(item)?.childItem;
-		// Red when there is no battery or it cannot supply 25 (matches ACTIVATION_COST); green
-		// otherwise.
-		RenderHandler.ColorPalette color = ((childItem == null || !PowerHelper.CanDrawPowerSource(childItem, 25)) ? RenderHandler.ColorPalette.Red : RenderHandler.ColorPalette.LightGreen);
+		// Red when there is no battery or it cannot supply ACTIVATION_COST; green otherwise.
+		RenderHandler.ColorPalette color = ((childItem == null || !PowerHelper.CanDrawPowerSource(childItem, ACTIVATION_COST)) ? RenderHandler.ColorPalette.Red : RenderHandler.ColorPalette.LightGreen);
 		builder.Add(LocHelper.GetLocalizedMechanic("mech_machinery_required_energy"), color);
-		builder.AddLine(LocHelper.GetLocalizedMechanic("mech_aug_scanner_per_scan", 25), ignoreEmpty: true, color);
+		builder.AddLine(LocHelper.GetLocalizedMechanic("mech_aug_scanner_per_scan", ACTIVATION_COST), ignoreEmpty: true, color);
 		StoreClientInstance currentClientInstance = PlayerStore.Instance.currentClientInstance;
 		// Without a current customer, only the energy line is shown.
 		if (currentClientInstance == null)

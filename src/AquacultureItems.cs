@@ -15,10 +15,10 @@ public static class AquacultureItems
     /// </summary>
     public static readonly (string identifier, int count)[] TILAPIA_MEAT = new (string, int)[]
     {
-        (LARGE_FISH_FILLET, 900),
-        (FISH_FILLET, 400),
-        (SMALL_FISH_FILLET, 200),
-        (TINY_FISH_FILLET, 100)
+        (LARGE_FISH_FILLET, LARGE_FISH_FILLET_KCAL),
+        (FISH_FILLET, FISH_FILLET_KCAL),
+        (SMALL_FISH_FILLET, SMALL_FISH_FILLET_KCAL),
+        (TINY_FISH_FILLET, TINY_FISH_FILLET_KCAL)
     };
 
     /// <summary>
@@ -27,7 +27,7 @@ public static class AquacultureItems
     /// </summary>
     public static readonly (string identifier, int count)[] EEL_MEAT = new (string, int)[]
     {
-        (EEL_FILLET, 500), (SMALL_EEL_FILLET, 250), (TINY_FISH_FILLET, 100)
+        (EEL_FILLET, EEL_FILLET_KCAL), (SMALL_EEL_FILLET, SMALL_EEL_FILLET_KCAL), (TINY_FISH_FILLET, TINY_FISH_FILLET_KCAL)
     };
     public const string TINY_FISH_FILLET = "tiny_fish_fillet";
     public const string FISH_SCRAP = "fish_scrap";

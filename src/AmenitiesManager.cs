@@ -373,12 +373,12 @@ public class AmenitiesManager
 
 	private int[] amenitiesCap = new int[]
 	{
-		20,
-		50,
-		30,
-		30,
-		10,
-		10
+		HYGENE_CAP,
+		SUBSTANCE_CAP,
+		NUTRITION_CAP,
+		MEDICAL_CAP,
+		ENTERTRAINMENT_CAP,
+		WELLBEING_CAP
 	};
 
 	private static AmenitiesManager instance = null;

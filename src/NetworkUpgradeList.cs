@@ -230,22 +230,22 @@ public class NetworkUpgradeList
 
 	public static NetworkUpgrade CreateBrewerShareholder()
 	{
-		return CreateShareholder("BREWER_SHAREHOLDER", "BREWER", 1450, lockInDemo: false);
+		return CreateShareholder("BREWER_SHAREHOLDER", "BREWER", BREWER_SHAREHOLDER_COST, lockInDemo: false);
 	}
 
 	public static NetworkUpgrade CreateMinerShareholder()
 	{
-		return CreateShareholder("MINER_SHAREHOLDER", "MINER", 900, lockInDemo: false);
+		return CreateShareholder("MINER_SHAREHOLDER", "MINER", MINER_SHAREHOLDER_COST, lockInDemo: false);
 	}
 
 	public static NetworkUpgrade CreateChemistShareholder()
 	{
-		return CreateShareholder("CHEMIST_SHAREHOLDER", "CHEMIST", 1440, lockInDemo: true);
+		return CreateShareholder("CHEMIST_SHAREHOLDER", "CHEMIST", CHEMIST_SHAREHOLDER_COST, lockInDemo: true);
 	}
 
 	public static NetworkUpgrade CreatePharmaShareholder()
 	{
-		return CreateShareholder("PHARMA_SHAREHOLDER", "PHARMA", 2500, lockInDemo: true);
+		return CreateShareholder("PHARMA_SHAREHOLDER", "PHARMA", PHARMA_SHAREHOLDER_COST, lockInDemo: true);
 	}
 
 	public static NetworkUpgrade CreateLandlordGrace()
@@ -299,7 +299,7 @@ public class NetworkUpgradeList
 		return new NetworkUpgrade("WILD_FIXER2")
 		{
 			subtitle = "Informant",
-			cost = 450,
+			cost = WILD_FIXER2_COST,
 			state = 1,
 			prerequisite = { "WILD_FIXER" },
 			titleProvider = () => LocHelper.GetLocalizedNetworkUpgrade("network_WILD_FIXER2_title"),

@@ -3,8 +3,7 @@ using UnityEngine;
 
 /// <summary>
 /// Static catalogue of network upgrades. The factory methods build each entry, and UnlockActions
-/// holds what buying each id does. Factory costs are literals that mirror the *_COST constants, so
-/// a price change has to touch both.
+/// holds what buying each id does.
 /// </summary>
 public class NetworkUpgradeList
 {
@@ -173,7 +172,7 @@ public class NetworkUpgradeList
 		return new NetworkUpgrade("BREWER")
 		{
 			subtitle = "Introduction",
-			cost = 200,
+			cost = BREWER_COST,
 			state = 1,
 			recommended = true
 		};
@@ -184,7 +183,7 @@ public class NetworkUpgradeList
 		return new NetworkUpgrade("CHEMIST")
 		{
 			subtitle = "Introduction",
-			cost = 250,
+			cost = CHEMIST_COST,
 			state = 1,
 			lockInDemo = true
 		};
@@ -195,7 +194,7 @@ public class NetworkUpgradeList
 		return new NetworkUpgrade("PHARMA")
 		{
 			subtitle = "Introduction",
-			cost = 300,
+			cost = PHARMA_COST,
 			state = 1,
 			lockInDemo = true
 		};
@@ -206,7 +205,7 @@ public class NetworkUpgradeList
 		return new NetworkUpgrade("MINER")
 		{
 			subtitle = "Introduction",
-			cost = 250,
+			cost = MINER_COST,
 			state = 1
 		};
 	}
@@ -255,7 +254,7 @@ public class NetworkUpgradeList
 		return new NetworkUpgrade("LANDLORD_GRACE")
 		{
 			subtitle = "Favor",
-			cost = 100,
+			cost = LANDLORD_GRACE_COST,
 			isRepeatable = true,
 			state = 2,
 			cooldownDuration = 15,
@@ -268,7 +267,7 @@ public class NetworkUpgradeList
 		return new NetworkUpgrade("SEC_GRACE")
 		{
 			subtitle = "Favor",
-			cost = 250,
+			cost = SEC_GRACE_COST,
 			isRepeatable = true,
 			state = 1
 		};
@@ -279,7 +278,7 @@ public class NetworkUpgradeList
 		return new NetworkUpgrade("INSPECTION_INFORMANT")
 		{
 			subtitle = "Informant",
-			cost = 300,
+			cost = INSPECTION_INFORMANT_COST,
 			state = 1
 		};
 	}
@@ -289,7 +288,7 @@ public class NetworkUpgradeList
 		return new NetworkUpgrade("WILD_FIXER")
 		{
 			subtitle = "Informant",
-			cost = 350,
+			cost = WILD_FIXER_COST,
 			state = 1
 		};
 	}
@@ -312,7 +311,7 @@ public class NetworkUpgradeList
 		return new NetworkUpgrade("WILD_FIXER3")
 		{
 			subtitle = "Informant",
-			cost = 550,
+			cost = WILD_FIXER3_COST,
 			state = 1,
 			prerequisite = { "WILD_FIXER2" },
 			titleProvider = () => LocHelper.GetLocalizedNetworkUpgrade("network_WILD_FIXER3_title"),
@@ -325,7 +324,7 @@ public class NetworkUpgradeList
 		return new NetworkUpgrade("EVIDENCE_REMOVAL")
 		{
 			subtitle = "Informant",
-			cost = 500,
+			cost = EVIDENCE_REMOVAL_COST,
 			cooldownDuration = 14,
 			state = 1
 		};
@@ -337,7 +336,7 @@ public class NetworkUpgradeList
 		{
 			subtitle = "Referral",
 			recommended = true,
-			cost = 200,
+			cost = BUY_REFERAL_COST,
 			state = 1
 		};
 	}
@@ -347,7 +346,7 @@ public class NetworkUpgradeList
 		return new NetworkUpgrade("SELL_REFERAL")
 		{
 			subtitle = "Referral",
-			cost = 200,
+			cost = SELL_REFERAL_COST,
 			state = 1
 		};
 	}
@@ -357,7 +356,7 @@ public class NetworkUpgradeList
 		return new NetworkUpgrade("CRIMINEL_NETWORK")
 		{
 			subtitle = "Referral",
-			cost = 350,
+			cost = CRIMINEL_NETWORK_COST,
 			state = 1,
 			lockInDemo = true
 		};
@@ -368,7 +367,7 @@ public class NetworkUpgradeList
 		return new NetworkUpgrade("POWER_HIJACK")
 		{
 			subtitle = "Service",
-			cost = 300,
+			cost = POWER_HIJACK_COST,
 			state = 1
 		};
 	}
@@ -378,7 +377,7 @@ public class NetworkUpgradeList
 		return new NetworkUpgrade("POWER_HIJACK2")
 		{
 			subtitle = "Service",
-			cost = 600,
+			cost = POWER_HIJACK2_COST,
 			state = 1,
 			prerequisite = { "POWER_HIJACK" },
 			titleProvider = () => LocHelper.GetLocalizedOrDefault("NetworkUpgrade", "network_POWER_HIJACK2_title", "Power Line Hijack II"),
@@ -391,7 +390,7 @@ public class NetworkUpgradeList
 		return new NetworkUpgrade("POWER_HIJACK3")
 		{
 			subtitle = "Service",
-			cost = 1000,
+			cost = POWER_HIJACK3_COST,
 			state = 1,
 			prerequisite = { "POWER_HIJACK2" },
 			titleProvider = () => LocHelper.GetLocalizedOrDefault("NetworkUpgrade", "network_POWER_HIJACK3_title", "Power Line Hijack III"),
@@ -404,7 +403,7 @@ public class NetworkUpgradeList
 		return new NetworkUpgrade("COMMERCIAL_POWER")
 		{
 			subtitle = "Service",
-			cost = 350,
+			cost = COMMERCIAL_POWER_COST,
 			state = 1
 		};
 	}
@@ -414,7 +413,7 @@ public class NetworkUpgradeList
 		return new NetworkUpgrade("SHOWCASE_I")
 		{
 			subtitle = "Store",
-			cost = 200,
+			cost = SHOWCASE_I_COST,
 			state = 1,
 			recommended = true
 		};
@@ -425,7 +424,7 @@ public class NetworkUpgradeList
 		return new NetworkUpgrade("SHOWCASE_II")
 		{
 			subtitle = "Store",
-			cost = 500,
+			cost = SHOWCASE_II_COST,
 			state = 1,
 			prerequisite = { "SHOWCASE_I" },
 			lockInDemo = true
@@ -439,7 +438,7 @@ public class NetworkUpgradeList
 		return new NetworkUpgrade("GUTTERFLOW_TAP")
 		{
 			subtitle = "Water",
-			cost = 250,
+			cost = GUTTERFLOW_TAP_COST,
 			state = 1,
 			prerequisite = { "WATER_TRADER" },
 			lockInDemo = false
@@ -451,7 +450,7 @@ public class NetworkUpgradeList
 		return new NetworkUpgrade("RUSTWATER_TAP")
 		{
 			subtitle = "Water",
-			cost = 350,
+			cost = RUSTWATER_TAP_COST,
 			state = 1,
 			prerequisite = { "GUTTERFLOW_TAP" },
 			lockInDemo = false
@@ -464,7 +463,7 @@ public class NetworkUpgradeList
 		return new NetworkUpgrade("RUINED_MACHINE_UNLOCK")
 		{
 			subtitle = "Referral",
-			cost = 300,
+			cost = RUINED_MACHINE_UNLOCK_COST,
 			state = 1,
 			lockInDemo = true,
 			hidden = true
@@ -476,7 +475,7 @@ public class NetworkUpgradeList
 		return new NetworkUpgrade("RETIRED_FARMER")
 		{
 			subtitle = "Hydroponic",
-			cost = 350,
+			cost = RETIRED_FARMER_COST,
 			state = 1,
 			lockInDemo = true
 		};
@@ -487,7 +486,7 @@ public class NetworkUpgradeList
 		return new NetworkUpgrade("RETIRED_GUNSMITH")
 		{
 			subtitle = "Gunsmith",
-			cost = 650,
+			cost = RETIRED_GUNSMITH_COST,
 			state = 1,
 			lockInDemo = true
 		};
@@ -498,7 +497,7 @@ public class NetworkUpgradeList
 		return new NetworkUpgrade("GUN_PERMIT_I")
 		{
 			subtitle = "Gunsmith",
-			cost = 300,
+			cost = GUN_PERMIT_I_COST,
 			state = 1,
 			lockInDemo = true
 		};
@@ -509,7 +508,7 @@ public class NetworkUpgradeList
 		return new NetworkUpgrade("GUN_PERMIT_II")
 		{
 			subtitle = "Gunsmith",
-			cost = 600,
+			cost = GUN_PERMIT_II_COST,
 			state = 1,
 			prerequisite = { "GUN_PERMIT_I" },
 			lockInDemo = true
@@ -521,7 +520,7 @@ public class NetworkUpgradeList
 		return new NetworkUpgrade("GUN_PERMIT_III")
 		{
 			subtitle = "Gunsmith",
-			cost = 900,
+			cost = GUN_PERMIT_III_COST,
 			state = 1,
 			prerequisite = { "GUN_PERMIT_II" },
 			lockInDemo = true
@@ -533,7 +532,7 @@ public class NetworkUpgradeList
 		return new NetworkUpgrade("RETIRED_CHEMIST")
 		{
 			subtitle = "Referral",
-			cost = 1000,
+			cost = RETIRED_CHEMIST_COST,
 			state = 1,
 			lockInDemo = true
 		};
@@ -544,7 +543,7 @@ public class NetworkUpgradeList
 		return new NetworkUpgrade("RETIRED_RANCHER")
 		{
 			subtitle = "Referral",
-			cost = 750,
+			cost = RETIRED_RANCHER_COST,
 			state = 1,
 			lockInDemo = false
 		};
@@ -555,7 +554,7 @@ public class NetworkUpgradeList
 		return new NetworkUpgrade("WATER_TRADER")
 		{
 			subtitle = "Water",
-			cost = 300,
+			cost = WATER_TRADER_COST,
 			state = 1,
 			lockInDemo = false,
 			recommended = true
@@ -568,7 +567,7 @@ public class NetworkUpgradeList
 		{
 			prerequisite = { "RETIRED_FARMER" },
 			subtitle = "Hydroponic",
-			cost = 1250,
+			cost = PLANT_DNA_COST,
 			state = 1,
 			lockInDemo = false
 		};
@@ -579,7 +578,7 @@ public class NetworkUpgradeList
 		return new NetworkUpgrade("DOSSIER_UPGRADE")
 		{
 			subtitle = "Store",
-			cost = 300,
+			cost = DOSSIER_UPGRADE_COST,
 			state = 1
 		};
 	}
@@ -589,7 +588,7 @@ public class NetworkUpgradeList
 		return new NetworkUpgrade("TRASHCAN_UPGRADE")
 		{
 			subtitle = "Store",
-			cost = 300,
+			cost = TRASHCAN_UPGRADE_COST,
 			state = 1
 		};
 	}
@@ -599,7 +598,7 @@ public class NetworkUpgradeList
 		return new NetworkUpgrade("VENDING_MACHINE")
 		{
 			subtitle = "Store",
-			cost = 1200,
+			cost = VENDING_MACHINE_COST,
 			state = 1,
 			lockInDemo = false
 		};
@@ -610,7 +609,7 @@ public class NetworkUpgradeList
 		return new NetworkUpgrade("VENDING_FOUNTAIN")
 		{
 			subtitle = "Store",
-			cost = 1200,
+			cost = VENDING_FOUNTAIN_COST,
 			state = 1,
 			lockInDemo = false
 		};
@@ -622,7 +621,7 @@ public class NetworkUpgradeList
 		{
 			prerequisite = { "AQUACULTURE" },
 			subtitle = "Aquaculture",
-			cost = 1200,
+			cost = AQUACULTURE_II_COST,
 			state = 1,
 			lockInDemo = false
 		};
@@ -634,7 +633,7 @@ public class NetworkUpgradeList
 		{
 			prerequisite = { "WATER_TRADER" },
 			subtitle = "Aquaculture",
-			cost = 400,
+			cost = AQUACULTURE_COST,
 			state = 1,
 			lockInDemo = false,
 			recommended = true
@@ -646,7 +645,7 @@ public class NetworkUpgradeList
 		return new NetworkUpgrade("WINEMAKER")
 		{
 			subtitle = "Referral",
-			cost = 200,
+			cost = WINEMAKER_COST,
 			state = 1,
 			recommended = true
 		};
@@ -657,7 +656,7 @@ public class NetworkUpgradeList
 		return new NetworkUpgrade("MARKETPLACE_REQUESTS")
 		{
 			subtitle = "Service",
-			cost = 250,
+			cost = MARKETPLACE_REQUESTS_COST,
 			state = 1,
 			lockInDemo = true
 		};
@@ -668,7 +667,7 @@ public class NetworkUpgradeList
 		return new NetworkUpgrade("JACKSON1")
 		{
 			subtitle = "Supplier",
-			cost = 400,
+			cost = JACKSON1_COST,
 			state = 1
 		};
 	}
@@ -678,7 +677,7 @@ public class NetworkUpgradeList
 		return new NetworkUpgrade("JACKSON_SPECIAL_STOCK")
 		{
 			subtitle = "Supplier",
-			cost = 1250,
+			cost = JACKSON_SPECIAL_STOCK_COST,
 			state = 1,
 			prerequisite = { "JACKSON2" },
 			lockInDemo = true,
@@ -691,7 +690,7 @@ public class NetworkUpgradeList
 		return new NetworkUpgrade("JACKSON2")
 		{
 			subtitle = "Supplier",
-			cost = 650,
+			cost = JACKSON2_COST,
 			state = 1,
 			prerequisite = { "JACKSON1" },
 			lockInDemo = true
@@ -703,7 +702,7 @@ public class NetworkUpgradeList
 		return new NetworkUpgrade("RENOVATION1")
 		{
 			subtitle = "Store",
-			cost = 500,
+			cost = RENOVATION1_COST,
 			state = 1
 		};
 	}
@@ -713,7 +712,7 @@ public class NetworkUpgradeList
 		return new NetworkUpgrade("RENOVATION2")
 		{
 			subtitle = "Store",
-			cost = 750,
+			cost = RENOVATION2_COST,
 			state = 1,
 			prerequisite = { "RENOVATION1" }
 		};
@@ -724,7 +723,7 @@ public class NetworkUpgradeList
 		return new NetworkUpgrade("RENOVATION3")
 		{
 			subtitle = "Store",
-			cost = 1000,
+			cost = RENOVATION3_COST,
 			state = 1,
 			prerequisite = { "RENOVATION2" },
 			lockInDemo = true
@@ -738,7 +737,7 @@ public class NetworkUpgradeList
 		return new NetworkUpgrade("HYPERTECH_SMUGGLER")
 		{
 			subtitle = "Referral",
-			cost = 2500,
+			cost = HYPERTECH_SMUGGLER_COST,
 			state = 1,
 			lockInDemo = true,
 			tab = "Advanced",
@@ -750,7 +749,7 @@ public class NetworkUpgradeList
 
 	public static NetworkUpgrade CreateEndorsement1()
 	{
-		NetworkUpgrade networkUpgrade = CreateEndorsement("ENDORSEMENT1", 2500, null);
+		NetworkUpgrade networkUpgrade = CreateEndorsement("ENDORSEMENT1", ENDORSEMENT1_COST, null);
 		networkUpgrade.titleProvider = () => LocHelper.GetLocalizedNetworkUpgrade("network_ENDORSEMENT1_title");
 		// The 25 fills the description's placeholder and equals ENDORSEMENT_BUDGET_BONUS. All
 		// three endorsements pass the same value.
@@ -760,7 +759,7 @@ public class NetworkUpgradeList
 
 	public static NetworkUpgrade CreateEndorsement2()
 	{
-		NetworkUpgrade networkUpgrade = CreateEndorsement("ENDORSEMENT2", 5000, "ENDORSEMENT1");
+		NetworkUpgrade networkUpgrade = CreateEndorsement("ENDORSEMENT2", ENDORSEMENT2_COST, "ENDORSEMENT1");
 		networkUpgrade.titleProvider = () => LocHelper.GetLocalizedNetworkUpgrade("network_ENDORSEMENT2_title");
 		networkUpgrade.descriptionProvider = () => LocHelper.GetLocalizedNetworkUpgrade("network_ENDORSEMENT2_desc", 25);
 		return networkUpgrade;
@@ -768,7 +767,7 @@ public class NetworkUpgradeList
 
 	public static NetworkUpgrade CreateEndorsement3()
 	{
-		NetworkUpgrade networkUpgrade = CreateEndorsement("ENDORSEMENT3", 10000, "ENDORSEMENT2");
+		NetworkUpgrade networkUpgrade = CreateEndorsement("ENDORSEMENT3", ENDORSEMENT3_COST, "ENDORSEMENT2");
 		networkUpgrade.titleProvider = () => LocHelper.GetLocalizedNetworkUpgrade("network_ENDORSEMENT3_title");
 		networkUpgrade.descriptionProvider = () => LocHelper.GetLocalizedNetworkUpgrade("network_ENDORSEMENT3_desc", 25);
 		return networkUpgrade;

@@ -325,7 +325,7 @@ public class NetworkUpgradeList
 		{
 			subtitle = "Informant",
 			cost = EVIDENCE_REMOVAL_COST,
-			cooldownDuration = 14,
+			cooldownDuration = EVIDENCE_REMOVAL_COOLDOWN,
 			state = 1
 		};
 	}
@@ -381,7 +381,7 @@ public class NetworkUpgradeList
 			state = 1,
 			prerequisite = { "POWER_HIJACK" },
 			titleProvider = () => LocHelper.GetLocalizedOrDefault("NetworkUpgrade", "network_POWER_HIJACK2_title", "Power Line Hijack II"),
-			descriptionProvider = () => LocHelper.GetLocalizedOrDefault("NetworkUpgrade", "network_POWER_HIJACK2_desc", "Wild's crew splices a bigger solar array into your line. It now carries part of your Current Converters' load: they cost {0}% less to run.", 25)
+			descriptionProvider = () => LocHelper.GetLocalizedOrDefault("NetworkUpgrade", "network_POWER_HIJACK2_desc", "Wild's crew splices a bigger solar array into your line. It now carries part of your Current Converters' load: they cost {0}% less to run.", POWER_HIJACK2_CONVERTER_DISCOUNT)
 		};
 	}
 
@@ -394,7 +394,7 @@ public class NetworkUpgradeList
 			state = 1,
 			prerequisite = { "POWER_HIJACK2" },
 			titleProvider = () => LocHelper.GetLocalizedOrDefault("NetworkUpgrade", "network_POWER_HIJACK3_title", "Power Line Hijack III"),
-			descriptionProvider = () => LocHelper.GetLocalizedOrDefault("NetworkUpgrade", "network_POWER_HIJACK3_desc", "Wild's crew taps a whole rooftop of panels for you. Your Current Converters now cost {0}% less to run in total.", 50)
+			descriptionProvider = () => LocHelper.GetLocalizedOrDefault("NetworkUpgrade", "network_POWER_HIJACK3_desc", "Wild's crew taps a whole rooftop of panels for you. Your Current Converters now cost {0}% less to run in total.", POWER_HIJACK3_CONVERTER_DISCOUNT)
 		};
 	}
 
@@ -751,9 +751,7 @@ public class NetworkUpgradeList
 	{
 		NetworkUpgrade networkUpgrade = CreateEndorsement("ENDORSEMENT1", ENDORSEMENT1_COST, null);
 		networkUpgrade.titleProvider = () => LocHelper.GetLocalizedNetworkUpgrade("network_ENDORSEMENT1_title");
-		// The 25 fills the description's placeholder and equals ENDORSEMENT_BUDGET_BONUS. All
-		// three endorsements pass the same value.
-		networkUpgrade.descriptionProvider = () => LocHelper.GetLocalizedNetworkUpgrade("network_ENDORSEMENT1_desc", 25);
+		networkUpgrade.descriptionProvider = () => LocHelper.GetLocalizedNetworkUpgrade("network_ENDORSEMENT1_desc", ENDORSEMENT_BUDGET_BONUS);
 		return networkUpgrade;
 	}
 
@@ -761,7 +759,7 @@ public class NetworkUpgradeList
 	{
 		NetworkUpgrade networkUpgrade = CreateEndorsement("ENDORSEMENT2", ENDORSEMENT2_COST, "ENDORSEMENT1");
 		networkUpgrade.titleProvider = () => LocHelper.GetLocalizedNetworkUpgrade("network_ENDORSEMENT2_title");
-		networkUpgrade.descriptionProvider = () => LocHelper.GetLocalizedNetworkUpgrade("network_ENDORSEMENT2_desc", 25);
+		networkUpgrade.descriptionProvider = () => LocHelper.GetLocalizedNetworkUpgrade("network_ENDORSEMENT2_desc", ENDORSEMENT_BUDGET_BONUS);
 		return networkUpgrade;
 	}
 
@@ -769,7 +767,7 @@ public class NetworkUpgradeList
 	{
 		NetworkUpgrade networkUpgrade = CreateEndorsement("ENDORSEMENT3", ENDORSEMENT3_COST, "ENDORSEMENT2");
 		networkUpgrade.titleProvider = () => LocHelper.GetLocalizedNetworkUpgrade("network_ENDORSEMENT3_title");
-		networkUpgrade.descriptionProvider = () => LocHelper.GetLocalizedNetworkUpgrade("network_ENDORSEMENT3_desc", 25);
+		networkUpgrade.descriptionProvider = () => LocHelper.GetLocalizedNetworkUpgrade("network_ENDORSEMENT3_desc", ENDORSEMENT_BUDGET_BONUS);
 		return networkUpgrade;
 	}
 
@@ -839,18 +837,16 @@ public class NetworkUpgradeList
 			delegate
 			{
 				// Each purchase doubles the price stored in the player's store entry, not the
-				// factory value: 100, then 200, then 400. The literal 2 mirrors
-				// LANDLORD_GRACE_COST_MULTIPLIER and has to be changed together with it.
-				PlayerStore.Instance.networkUpgrade["LANDLORD_GRACE"].cost *= 2;
+				// factory value: 100, then 200, then 400.
+				PlayerStore.Instance.networkUpgrade["LANDLORD_GRACE"].cost *= LANDLORD_GRACE_COST_MULTIPLIER;
 			}
 		},
 		{
 			"SEC_GRACE",
 			delegate
 			{
-				// Each purchase adds 100 to the stored price, the same step as
-				// GRACE_COST_INCREMENT: 250, then 350, then 450.
-				PlayerStore.Instance.networkUpgrade["SEC_GRACE"].cost += 100;
+				// Each purchase adds GRACE_COST_INCREMENT to the stored price: 250, then 350, then 450.
+				PlayerStore.Instance.networkUpgrade["SEC_GRACE"].cost += GRACE_COST_INCREMENT;
 			}
 		},
 		{
@@ -1113,14 +1109,14 @@ public class NetworkUpgradeList
 			{
 				// JACKSON1 adds 10 and JACKSON2 adds 20 to jacksonInvestment. JACKSON2 requires
 				// JACKSON1, so the total after both is 30.
-				PlayerStore.Instance.storeClientData.jacksonInvestment += 10;
+				PlayerStore.Instance.storeClientData.jacksonInvestment += JACKSON_INVESTMENT1_VALUE;
 			}
 		},
 		{
 			"JACKSON2",
 			delegate
 			{
-				PlayerStore.Instance.storeClientData.jacksonInvestment += 20;
+				PlayerStore.Instance.storeClientData.jacksonInvestment += JACKSON_INVESTMENT2_VALUE;
 			}
 		},
 		{
@@ -1136,21 +1132,21 @@ public class NetworkUpgradeList
 			{
 				// Each renovation adds 150 to base attractiveness (RENOVATION_ATTRACTIVENESS). The
 				// prerequisite chain makes the three apply in order, for a total of 450.
-				PlayerStore.Instance.baseStoreAttractiveness += 150;
+				PlayerStore.Instance.baseStoreAttractiveness += RENOVATION_ATTRACTIVENESS;
 			}
 		},
 		{
 			"RENOVATION2",
 			delegate
 			{
-				PlayerStore.Instance.baseStoreAttractiveness += 150;
+				PlayerStore.Instance.baseStoreAttractiveness += RENOVATION_ATTRACTIVENESS;
 			}
 		},
 		{
 			"RENOVATION3",
 			delegate
 			{
-				PlayerStore.Instance.baseStoreAttractiveness += 150;
+				PlayerStore.Instance.baseStoreAttractiveness += RENOVATION_ATTRACTIVENESS;
 			}
 		},
 		{

@@ -23,7 +23,7 @@ public class MachineHeatingPlate
     {
         (MachineryPanelRow machineryPanelRow, PixelWindow itemWindow, GameGridInventory moduleSlot, GameSlotInventory containerSlot, MachineryText tempLabel, MachineryRadioList modes) = CreateMachineInventoryWindow(8, 8);
         MachineryButton buttonMinus = new MachineryButton(LocHelper.GetLocalizedMechanic("mech_heating_plate_btn_minus"), null);
-        MachineryText tempControl = new MachineryText(MetaHelper.FormatTemperature(99), 9).SetFillWidth(fill: false);
+        MachineryText tempControl = new MachineryText(MetaHelper.FormatTemperature(LOW_TEMP), TEMP_TEXT_SIZE).SetFillWidth(fill: false);
         MachineryButton buttonPlus = new MachineryButton(LocHelper.GetLocalizedMechanic("mech_heating_plate_btn_plus"), null);
         buttonMinus.SetFillWidth(fill: false);
         buttonPlus.SetFillWidth(fill: false);
@@ -46,11 +46,11 @@ public class MachineHeatingPlate
         machine.EnableTag("CONTAINER_TAG", enableNetworking: false);
         machine.SetGameItemType("MACHINE");
         AudioHelper.InitMetalMachine(machine);
-        // The starting target of 99 equals LOW_TEMP and the cap with no upgrades, so a new plate
+        // The starting target is LOW_TEMP, the cap with no upgrades, so a new plate
         // already sits at its limit.
         machine.ModifyTag("CURRENT_TARGET_TEMP", delegate(TagState state)
         {
-            state.Enable().SetInt(99);
+            state.Enable().SetInt(LOW_TEMP);
         });
         modes.group.onChanged = delegate(int index)
         {
@@ -87,8 +87,8 @@ public class MachineHeatingPlate
             // upgrades on, the value set with the buttons is kept.
             int? pinnedTarget = MachineBlender.GetUpgradeCount(machine) switch
             {
-                0 => 99, 
-                1 => 160, 
+                0 => LOW_TEMP, 
+                1 => HIGH_TEMP, 
                 _ => null, 
             };
             int? fixedTarget = pinnedTarget;
@@ -132,7 +132,7 @@ public class MachineHeatingPlate
             int newTarget = machine.GetTagReadonly("CURRENT_TARGET_TEMP").GetInt() + 5;
             // The cap is 99 with no upgrades and 160 otherwise; for example 158 + 5 = 163 becomes
             // 160.
-            newTarget = ((MachineBlender.GetUpgradeCount(machine) != 0) ? Math.Min(newTarget, 160) : Math.Min(newTarget, 99));
+            newTarget = ((MachineBlender.GetUpgradeCount(machine) != 0) ? Math.Min(newTarget, HIGH_TEMP) : Math.Min(newTarget, LOW_TEMP));
             machine.ModifyTag("CURRENT_TARGET_TEMP", delegate(TagState state)
             {
                 state.Enable().SetInt(newTarget);
@@ -150,7 +150,7 @@ public class MachineHeatingPlate
             return;
         }
         int upgradeCount = MachineBlender.GetUpgradeCount(item);
-        int maxTemp = ((upgradeCount != 0) ? 160 : 99);
+        int maxTemp = ((upgradeCount != 0) ? HIGH_TEMP : LOW_TEMP);
         builder.Add(LocHelper.GetLocalizedMechanic("mech_heating_plate_max_temp", maxTemp), RenderHandler.ColorPalette.LightRed);
         // Speed tiers: below 3 upgrades slow, exactly 3 fast, more than 3 very fast.
         if (upgradeCount < 3)

@@ -61,19 +61,17 @@ public class AnimalCage
 		machine.shortDescription = LocHelper.GetLocalizedMechanic("husbandry_cage_desc");
 		machine.unitValue = 250L;
 		machine.EnableTag("CAGE_TAG");
-		// The literal 100s and the 3 below match STARTING_HEALTH, MAX_HEALTH and STARTING_HEIGHT;
-		// keep them in step if those change.
 		machine.ModifyTag("CAGE_HEALTH_TAG", delegate(TagState state)
 		{
-			state.Enable().SetInt(100);
+			state.Enable().SetInt(STARTING_HEALTH);
 		});
 		machine.ModifyTag("CAGE_MAX_HEALTH_TAG", delegate(TagState state)
 		{
-			state.Enable().SetInt(100);
+			state.Enable().SetInt(MAX_HEALTH);
 		});
 		machine.ModifyTag("CAGE_SIZE_TAG", delegate(TagState state)
 		{
-			state.Enable().SetInt(3);
+			state.Enable().SetInt(STARTING_HEIGHT);
 		});
 		AudioHelper.InitMetalMachine(machine);
 		machine.EnableTag("CONTAINER_TAG");
@@ -106,7 +104,7 @@ public class AnimalCage
 				// then divided by CAGE_WEAR_DIVISOR and truncated. For example, size 6 overcrowded
 				// gives 12/4 = 3, and size 3 not overcrowded gives 3/4 = 0.
 				int wear = (anyOvercrowded ? (livingSize * 2) : livingSize);
-				wear /= 4;
+				wear /= CAGE_WEAR_DIVISOR;
 				// Health never drops below 0.
 				int hp = Mathf.Max(0, health - wear);
 				curItem.ModifyTag("CAGE_HEALTH_TAG", delegate(TagState state)
@@ -122,7 +120,7 @@ public class AnimalCage
 			item.EnableTag("IMPORTANT_TAG", setDirty: false);
 			int cageSize = item.GetTagReadonly("CAGE_SIZE_TAG").GetInt();
 			GameGridInventory cageInventory = GetCageInventory(item);
-			cageInventory.SetShape(10, cageSize);
+			cageInventory.SetShape(STARTING_WIDTH, cageSize);
 			cageInventory.Validate();
 			machine.contentWindow.Validate();
 			machine.Validate();
@@ -190,18 +188,18 @@ public class AnimalCage
 	{
 		int health = cage.GetTagReadonly("CAGE_HEALTH_TAG").GetInt();
 		// At health 20 or above the animals cannot escape.
-		if (health >= 20)
+		if (health >= ESCAPE_HEALTH_THRESHOLD)
 		{
 			return 0;
 		}
 		// Below 20, the chance falls linearly from 25% at 0 health to 5% near 20. For example,
 		// health 10 gives Lerp(25, 5, 0.5) = 15.
-		return Mathf.RoundToInt(Mathf.Lerp(25f, 5f, (float)health / 20f));
+		return Mathf.RoundToInt(Mathf.Lerp(ESCAPE_CHANCE_AT_ZERO, ESCAPE_CHANCE_AT_THRESHOLD, (float)health / ESCAPE_HEALTH_THRESHOLD));
 	}
 
 	public static (PixelWindow contentWindow, GameInventory invCage, GameSlotInventory dispenserSlot, MachineryButton blendButton, GameSlotInventory butcherSlot, MachineryButton butcherButton) CreateCageWindow()
 	{
-		GameGridInventory gameGridInventory = new GameGridInventory(10, 3);
+		GameGridInventory gameGridInventory = new GameGridInventory(STARTING_WIDTH, STARTING_HEIGHT);
 		gameGridInventory.EnableTag("CAGE_TAG");
 		gameGridInventory.slotPriorityFunc = (Func<GameItem, GameInventory, SlotMarker, int>)((GameItem _, GameInventory _, SlotMarker _) => 1);
 		GameSlotInventory dispenserSlot = new GameSlotInventory();
@@ -269,7 +267,7 @@ public class AnimalCage
 		{
 			return false;
 		}
-		return cage.GetTagReadonly("CAGE_SIZE_TAG").GetInt() < 8;
+		return cage.GetTagReadonly("CAGE_SIZE_TAG").GetInt() < MAX_SIZE;
 	}
 
 	public static bool CanRepair(GameItem cage)
@@ -291,24 +289,24 @@ public class AnimalCage
 		}
 		int cageSize = cage.GetTagReadonly("CAGE_SIZE_TAG").GetInt();
 		// The cage grows one row per upgrade, capped at MAX_SIZE (8). Width stays 10.
-		int size = Mathf.Min(cageSize + 1, 8);
+		int size = Mathf.Min(cageSize + SIZE_PER_UPGRADE, MAX_SIZE);
 		cage.ModifyTag("CAGE_SIZE_TAG", delegate(TagState state)
 		{
 			state.SetInt(size);
 		});
 		// Each upgrade adds 20 to max health and 20 to current health, capped at the new max. For
 		// example, 100/100 at size 3 becomes 120/120 at size 4.
-		int newMaxHealth = cage.GetTagReadonly("CAGE_MAX_HEALTH_TAG").GetInt() + 20;
+		int newMaxHealth = cage.GetTagReadonly("CAGE_MAX_HEALTH_TAG").GetInt() + UPGRADE_HEALTH_BONUS;
 		cage.ModifyTag("CAGE_MAX_HEALTH_TAG", delegate(TagState state)
 		{
 			state.SetInt(newMaxHealth);
 		});
-		int hp = Mathf.Min(cage.GetTagReadonly("CAGE_HEALTH_TAG").GetInt() + 20, newMaxHealth);
+		int hp = Mathf.Min(cage.GetTagReadonly("CAGE_HEALTH_TAG").GetInt() + UPGRADE_HEALTH_BONUS, newMaxHealth);
 		cage.ModifyTag("CAGE_HEALTH_TAG", delegate(TagState state)
 		{
 			state.SetInt(hp);
 		});
-		GetCageInventory(cage).SetShape(10, size);
+		GetCageInventory(cage).SetShape(STARTING_WIDTH, size);
 		cage.contentWindow.Validate();
 		cage.unitValue += 40L;
 		// The ingot is consumed only after the cage has changed; the early return above leaves it
@@ -327,7 +325,7 @@ public class AnimalCage
 		int maxHealth = cage.GetTagReadonly("CAGE_MAX_HEALTH_TAG").GetInt();
 		// A repair restores half of max health (integer), capped at max. For example, max 120 and
 		// health 30 gives 30 + 60 = 90. Scrap is destroyed only when a repair happens.
-		int repairAmount = maxHealth * 50 / 100;
+		int repairAmount = maxHealth * REPAIR_PERCENT_OF_MAX / 100;
 		int hp = Mathf.Min(health + repairAmount, maxHealth);
 		cage.ModifyTag("CAGE_HEALTH_TAG", delegate(TagState state)
 		{
@@ -346,7 +344,7 @@ public class AnimalCage
 		int maxHealth = item.GetTagReadonly("CAGE_MAX_HEALTH_TAG").GetInt();
 		int cageSize = item.GetTagReadonly("CAGE_SIZE_TAG").GetInt();
 		// Upgrades left, for example size 5 leaves 3.
-		int upgradesLeft = 8 - cageSize;
+		int upgradesLeft = MAX_SIZE - cageSize;
 		builder.AddLine(" ");
 		builder.Add(LocHelper.GetLocalizedMechanic("husbandry_cage_durability"), RenderHandler.ColorPalette.LightCyan);
 		builder.AddProgressBar((float)health / (float)maxHealth, 10, RenderHandler.ColorPalette.LightCyan, RenderHandler.ColorPalette.VeryDarkCyan, null, " ");

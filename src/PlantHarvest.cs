@@ -37,8 +37,7 @@ public static class PlantHarvest
 	public const int HUGE_QUALITY_THRESHOLD = 50;
 
 	/// <summary>
-	/// Splits a harvest of count items into sizes by health band. The band edges match the HEALTH_*
-	/// constants and the quality cutoff matches HUGE_QUALITY_THRESHOLD. Because the casts truncate,
+	/// Splits a harvest of count items into sizes by health band. Because the casts truncate,
 	/// the rounding remainder goes to the larger size: count 3 at health 25 gives 2 small and 1
 	/// normal. Count 10 at health 85 gives 3 normal and 7 large. The parts always add up to count
 	/// after any reduction.
@@ -48,7 +47,7 @@ public static class PlantHarvest
 		SizeSplit result = default(SizeSplit);
 		// reduceCount only shrinks the count at health 70 or below; healthier plants keep the full
 		// count.
-		if (health <= 15)
+		if (health <= HEALTH_ALL_SMALL)
 		{
 			if (reduceCount)
 			{
@@ -56,7 +55,7 @@ public static class PlantHarvest
 			}
 			result.small = count;
 		}
-		else if (health <= 30)
+		else if (health <= HEALTH_MOSTLY_SMALL)
 		{
 			if (reduceCount)
 			{
@@ -65,7 +64,7 @@ public static class PlantHarvest
 			result.small = (int)(count * 0.7);
 			result.normal = count - result.small;
 		}
-		else if (health <= 50)
+		else if (health <= HEALTH_SOME_SMALL)
 		{
 			if (reduceCount)
 			{
@@ -74,7 +73,7 @@ public static class PlantHarvest
 			result.small = (int)(count * 0.3);
 			result.normal = count - result.small;
 		}
-		else if (health <= 70)
+		else if (health <= HEALTH_ALL_NORMAL)
 		{
 			if (reduceCount)
 			{
@@ -82,22 +81,22 @@ public static class PlantHarvest
 			}
 			result.normal = count;
 		}
-		else if (health <= 80)
+		else if (health <= HEALTH_SOME_LARGE)
 		{
 			result.normal = (int)(count * 0.8);
 			result.large = count - result.normal;
 		}
-		else if (health <= 90)
+		else if (health <= HEALTH_MOSTLY_LARGE)
 		{
 			result.normal = (int)(count * 0.3);
 			result.large = count - result.normal;
 		}
-		else if (!allowHuge || health <= 95)
+		else if (!allowHuge || health <= HEALTH_ALL_LARGE)
 		{
 			// Without allowHuge, every health above 90 gives all large.
 			result.large = count;
 		}
-		else if (health <= 99 && qualityBonus <= 50)
+		else if (health <= HEALTH_SOME_HUGE && qualityBonus <= HUGE_QUALITY_THRESHOLD)
 		{
 			result.large = (int)(count * 0.5);
 			result.huge = count - result.large;

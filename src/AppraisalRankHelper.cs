@@ -305,7 +305,7 @@ public static class AppraisalRankHelper
 	public static void DeclinePromotionForNow()
 	{
 		// Progress stays at the threshold, so the offer comes back after PROMOTION_RETRY_DAYS.
-		PlayerStore.Instance.appraisalPromotionDay = StoreStation.Instance.dayCounter + 7;
+		PlayerStore.Instance.appraisalPromotionDay = StoreStation.Instance.dayCounter + PROMOTION_RETRY_DAYS;
 	}
 
 	public static void DeclinePromotionForGood()

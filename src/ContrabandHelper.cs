@@ -348,29 +348,29 @@ public class ContrabandHelper
         }
 
         // Critical contraband, or a fine the player cannot pay, without the grace upgrade.
-        bool kTFailedReq = contraBandLevel.Equals(CONTRABAND_LEVEL_CRITICAL) || (contraBandLevel.Equals(CONTRABAND_LEVEL_HIGH) && (PlayerStore.Instance.playerCash < fineAmount));
+        bool arrestRequired = contraBandLevel.Equals(CONTRABAND_LEVEL_CRITICAL) || (contraBandLevel.Equals(CONTRABAND_LEVEL_HIGH) && (PlayerStore.Instance.playerCash < fineAmount));
         // Grace overrides both cases, so this is true only while the grace upgrade is locked.
-        kTFailedReq = NetworkUpgrade.IsSecGraceUnlocked() == false && kTFailedReq == true;
+        arrestRequired = NetworkUpgrade.IsSecGraceUnlocked() == false && arrestRequired == true;
 
-        bool kTPaid = contraBandLevel.Equals(CONTRABAND_LEVEL_HIGH) && (PlayerStore.Instance.playerCash >= fineAmount);
-        int kTPaidFine = kTPaid ? fineAmount : 0;
+        bool finePaid = contraBandLevel.Equals(CONTRABAND_LEVEL_HIGH) && (PlayerStore.Instance.playerCash >= fineAmount);
+        int paidFine = finePaid ? fineAmount : 0;
 
         // No slip is left by a fake inspector or after a failed requirement.
-        string kTMessage1 = null;
-        if (!hasFakeInspector && !kTFailedReq)
+        string slipBody = null;
+        if (!hasFakeInspector && !arrestRequired)
         {
             // The slip is built before DisposeContraband because it reads names and values from
             // items that are destroyed next. A null body, meaning nothing was seized, leaves no
             // slip.
-            kTMessage1 = BuildInspectionSlipBody(GetSeizedItems(allItems), kTPaidFine);
+            slipBody = BuildInspectionSlipBody(GetSeizedItems(allItems), paidFine);
         }
 
         // Found items are destroyed even when a fake inspector or a failed requirement means no
         // slip is left. After a luck save the list is empty, so nothing is destroyed.
         DisposeContraband(allItems);
-        if (kTMessage1 != null)
+        if (slipBody != null)
         {
-            LeaveInspectionSlip(kTMessage1);
+            LeaveInspectionSlip(slipBody);
         }
     }
 
@@ -419,41 +419,41 @@ public class ContrabandHelper
         }
 
         // The count covers all seized items, not only the listed ones.
-        string kTMessage1 = seized.Count == 1
+        string slipBody = seized.Count == 1
             ? LocHelper.GetLocalizedMechanicOrDefault("mech_inspection_slip_confiscated_one", "1 item confiscated: {0}.", itemList)
             : LocHelper.GetLocalizedMechanicOrDefault("mech_inspection_slip_confiscated_many", "{0} items confiscated: {1}.", seized.Count, itemList);
 
         if (finePaid > 0)
         {
-            kTMessage1 += " ";
+            slipBody += " ";
             // Trimmed so the single space above is the only separator.
-            kTMessage1 += LocHelper.GetLocalizedMechanic("mech_report_fine", finePaid).Trim();
+            slipBody += LocHelper.GetLocalizedMechanic("mech_report_fine", finePaid).Trim();
         }
-        kTMessage1 += "\n\n";
-        kTMessage1 += LocHelper.GetLocalizedMechanic("mech_report_rep_decreased");
+        slipBody += "\n\n";
+        slipBody += LocHelper.GetLocalizedMechanic("mech_report_rep_decreased");
 
-        return kTMessage1;
+        return slipBody;
     }
 
     public static void LeaveInspectionSlip(string body)
     {
-        GameItem kTSlip = DirectoryMaster.Item("sec_slip", true);
-        if (kTSlip == null)
+        GameItem slip = DirectoryMaster.Item("sec_slip", true);
+        if (slip == null)
         {
             // When no slip item is returned, nothing is placed and the body is dropped.
             return;
         }
 
-        kTSlip.ModifyTag("title", delegate (TagState state)
+        slip.ModifyTag("title", delegate (TagState state)
         {
             state.Enable().SetString(LocHelper.GetLocalizedMechanicOrDefault("mech_inspection_slip_title", "Inspection Report"));
         }, false);
-        kTSlip.ModifyTag("body", delegate (TagState state)
+        slip.ModifyTag("body", delegate (TagState state)
         {
             state.Enable().SetString(body);
         }, false);
 
-        PlayerStore.Instance.AddDirectSellingItemToTable(kTSlip, true, false, false, 0);
+        PlayerStore.Instance.AddDirectSellingItemToTable(slip, true, false, false, 0);
     }
 
     public static void RecursiveInspect(GameItem gameItem, List<GameItem> contraband, List<GameItem> concealed = null)
@@ -623,13 +623,13 @@ public class ContrabandHelper
 
     public static int GetFineAmount(List<GameItem> allItems)
     {
-        int kTTotal = 0;
+        int totalValue = 0;
         foreach (GameItem foundItem in allItems)
         {
             // Each unitValue is truncated before it is added, so 12.9 and 7.5 give 19.
-            kTTotal += (int)foundItem.unitValue;
+            totalValue += (int)foundItem.unitValue;
         }
-        return kTTotal;
+        return totalValue;
     }
 
     // Returns true if the item is found as illegal
@@ -664,13 +664,13 @@ public class ContrabandHelper
     {
         EmporiumEntry.Instance.DeselectDragItem(false);
 
-        int kTItemCounter = allItems.Count;
-        while (kTItemCounter-- > 0)
+        int i = allItems.Count;
+        while (i-- > 0)
         {
             // Counts down from the end. LOW items stay in stock, matching GetSeizedItems.
-            if (allItems[kTItemCounter].GetTagReadonly(CONTRABAND_LEVEL).GetString().Equals(CONTRABAND_LEVEL_LOW) == false)
+            if (allItems[i].GetTagReadonly(CONTRABAND_LEVEL).GetString().Equals(CONTRABAND_LEVEL_LOW) == false)
             {
-                allItems[kTItemCounter].Destroy();
+                allItems[i].Destroy();
             }
         }
     }
@@ -807,53 +807,53 @@ public class ContrabandHelper
 
     public static bool CheckIfContrabandWasFound(GameItem ship, int contraBandValue)
     {
-        int kTChance = 0;
+        int chance = 0;
 
         // The bands are: up to 100 → 10%, up to 400 → 25%, up to 750 → 35%, up to 1000 → 50%, up
         // to 2000 → 90%, and above 2000 the contraband is always found. Zero or negative values
         // fall in the first band.
-        int kTValue = contraBandValue;
-        if (kTValue <= 100)
+        int value = contraBandValue;
+        if (value <= 100)
         {
-            kTChance = 10;
+            chance = 10;
         }
-        else if (kTValue <= 400)
+        else if (value <= 400)
         {
-            kTChance = 25;
+            chance = 25;
         }
-        else if (kTValue <= 750)
+        else if (value <= 750)
         {
-            kTChance = 35;
+            chance = 35;
         }
-        else if (kTValue <= 1000)
+        else if (value <= 1000)
         {
-            kTChance = 50;
+            chance = 50;
         }
-        else if (kTValue <= 2000)
+        else if (value <= 2000)
         {
-            kTChance = 90;
+            chance = 90;
         }
         else
         {
             return true;
         }
 
-        return RNG.Roll(kTChance);
+        return RNG.Roll(chance);
     }
 
     public static int GetContrabandValue(List<GameItem> allItems)
     {
-        int kTValue = 0;
+        int contrabandValue = 0;
         foreach (GameItem item in allItems)
         {
             if (item.IsTag(CONTRABAND_ITEM_TAG))
             {
                 // Only tagged contraband counts; stolen items add nothing. The sum is truncated
                 // after each addition.
-                kTValue = (int)(kTValue + item.unitValue);
+                contrabandValue = (int)(contrabandValue + item.unitValue);
             }
         }
-        return kTValue;
+        return contrabandValue;
     }
 
     public static int GetContrabandLevel(GameItem gameItem)

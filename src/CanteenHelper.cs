@@ -116,17 +116,16 @@ public class CanteenHelper
             builder.AddLine(" ", true);
             builder.AddProgressBar((float)current_storage / (float)max_storage, 10, RenderHandler.ColorPalette.LightCyan, RenderHandler.ColorPalette.VeryDarkCyan, null, " ", true, false);
             builder.AddLine("(" + current_storage + "/" + ((float)max_storage) + ")", true, RenderHandler.ColorPalette.LightCyan);
-            // The tag is true when the crew drinks, so this local is its inverse.
-            bool shoudlCsrewSip = !item.GetTagReadonly(CANTEEN_IS_SIP_BOOL_TAG).GetBool();
-            RenderHandler.ColorPalette csip = RenderHandler.ColorPalette.LightCyan;
+            bool crewWillNotDrink = !item.GetTagReadonly(CANTEEN_IS_SIP_BOOL_TAG).GetBool();
+            RenderHandler.ColorPalette sipInfoColor = RenderHandler.ColorPalette.LightCyan;
             string sipInfo = "The crew will drink from this canteen";
-            if (shoudlCsrewSip)
+            if (crewWillNotDrink)
             {
                 sipInfo = "The crew will not drink from this canteen";
-                csip = RenderHandler.ColorPalette.Red;
+                sipInfoColor = RenderHandler.ColorPalette.Red;
             }
             builder.AddLine(" ", true);
-            builder.AddLine(sipInfo, true, csip);
+            builder.AddLine(sipInfo, true, sipInfoColor);
             builder.AddLine(" ", true);
         }
     }

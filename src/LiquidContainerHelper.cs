@@ -309,7 +309,7 @@ public class LiquidContainerHelper
         int current_storage = item.GetTagReadonly(LIQUID_CONTAINER_CURRENT).GetInt();
         List<GameCharacterItem> party = MetaHelper.GetCurrentPartyGCI();
         // The share rounds down. 500 among 3 members gives 166 each, with 2 left over.
-        int halfIntesh = current_storage / party.Count;
+        int share = current_storage / party.Count;
         bool canShare = true;
 
         foreach (GameCharacterItem gci in party)
@@ -318,7 +318,7 @@ public class LiquidContainerHelper
 
             // A single member without room for the full share sends the whole split to the
             // fallback path.
-            if (halfIntesh > maxDrink)
+            if (share > maxDrink)
             {
                 canShare = false;
             }
@@ -328,7 +328,7 @@ public class LiquidContainerHelper
         {
             foreach (GameCharacterItem gci in party)
             {
-                gci.currentThirst += halfIntesh;
+                gci.currentThirst += share;
             }
 
             // This path sets the container to zero, so the remainder from the rounded division
@@ -347,8 +347,8 @@ public class LiquidContainerHelper
 
             foreach (GameCharacterItem gci in party)
             {
-                int waterLeftAfterSip = TryDrinkAmount(gci, halfIntesh);
-                amountDrunk += halfIntesh - waterLeftAfterSip;
+                int waterLeftAfterSip = TryDrinkAmount(gci, share);
+                amountDrunk += share - waterLeftAfterSip;
                 allWaterLeft += waterLeftAfterSip;
             }
             // Every pass either shrinks the pool or finds everyone full, so this loop ends.

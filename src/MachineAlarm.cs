@@ -7,13 +7,13 @@ public class MachineAlarm {
     public const string TRANSMITTER_TARGET_TAG = "TRANSMITTER_TARGET_TAG";
 
     public static GameItem Alarme() {
-        (PixelWindow machineWindow, GameSlotInventory itemInventory, GameInventory itemInventoryModule, GameSlotInventory itemIMlverInventory) = CreateMachineInventoryWindow(true, true, 150);
+        (PixelWindow machineWindow, GameSlotInventory itemInventory, GameInventory itemInventoryModule, GameSlotInventory noteInventory) = CreateMachineInventoryWindow(true, true, 150);
         // The note slot accepts only items whose identifier is "postit", which is what CreateNote
         // builds.
-        itemIMlverInventory.mayInventoryAddItemFunc = (item, inv) => {
+        noteInventory.mayInventoryAddItemFunc = (item, inv) => {
             return item.identifier.Equals("postit");
         };
-        itemIMlverInventory.SetBackgroundFadeSprite("Items/items_tool", "postit", 0.5f, 0.5f);
+        noteInventory.SetBackgroundFadeSprite("Items/items_tool", "postit", 0.5f, 0.5f);
 
         GameItem machine = ItemDirectory.CreateEmptyItem(null).SetContentWindow(machineWindow).SetSpriteAndShape("Items/items_tool", "alarm_system");
         machine.name = LocHelper.GetLocalizedItem("item_security_alarm_name");
@@ -117,14 +117,14 @@ public class MachineAlarm {
         GameSlotInventory itemInventory = new GameSlotInventory();
         // The 35-character mask at width 7 gives 5 rows.
         GameGridInventory itemInventoryModule = new GameGridInventory("10000010001000001110000010001000001", 7);
-        GameSlotInventory itemIMlverInventory = new GameSlotInventory();
+        GameSlotInventory noteInventory = new GameSlotInventory();
         PixelWindow machineWindow = MachineHelper.CreateMachineryWindow(isDraggable, new MachineryPanel[] {
             MachineHelper.PowerPanel(itemInventory),
             MachineHelper.Panel(LocHelper.GetLocalizedMechanic("mech_alarm_label_module"), itemInventoryModule, "module", true),
-            MachineHelper.NotePanel(itemIMlverInventory)
+            MachineHelper.NotePanel(noteInventory)
         });
         // The tuple order must match the deconstruction in Alarme.
-        return (machineWindow, itemInventory, itemInventoryModule, itemIMlverInventory);
+        return (machineWindow, itemInventory, itemInventoryModule, noteInventory);
     }
 
     /// <summary>

@@ -658,12 +658,12 @@ public class PowerHelper
             // Value is charge times percent over 100, truncated, plus unitBaseValue. Example:
             // charge 250 at 40 gives 100 plus base. Without the percent tag, charge counts one for
             // one.
-            int tyComm = gameItem.GetTagReadonly(POWER_SOURCE_ITEM_ENERGY).GetInt();
+            int value = gameItem.GetTagReadonly(POWER_SOURCE_ITEM_ENERGY).GetInt();
             if (gameItem.IsTag(POWER_SOURCE_ITEM_VALUE_PERCENT_INT))
             {
-                tyComm = (tyComm * gameItem.GetTagReadonly(POWER_SOURCE_ITEM_VALUE_PERCENT_INT).GetInt())/100;
+                value = (value * gameItem.GetTagReadonly(POWER_SOURCE_ITEM_VALUE_PERCENT_INT).GetInt())/100;
             }
-            return (int)(tyComm + gameItem.unitBaseValue);
+            return (int)(value + gameItem.unitBaseValue);
         }
         return 0;
     }

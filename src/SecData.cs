@@ -700,15 +700,15 @@ public class SecData
     /// </summary>
     public void CheckSoldDirtyWater(GameItem gameItem, StoreClient client){
         if(gameItem.IsTag("LIQUID_CONTAINER_TAG") && !WaterHelper.IsEmpty(gameItem)){
-            ItemFeature dessasImage = WaterFeatureHelper.GetWaterFeature(gameItem);
-            if (dessasImage == null || (client != null && client.IsFaction("FACTION_TOURIST")))
+            ItemFeature waterFeature = WaterFeatureHelper.GetWaterFeature(gameItem);
+            if (waterFeature == null || (client != null && client.IsFaction("FACTION_TOURIST")))
                 return;
             bool isGhostwater = false;
-            float weightCorrupt = GetMislabeledWaterWeight(dessasImage, out isGhostwater);
+            float weightCorrupt = GetMislabeledWaterWeight(waterFeature, out isGhostwater);
             if (weightCorrupt <= 0)
                 return;
-            UnityEngine.Debug.Log("Sold unexposed mislabeled/dangerous water! " + dessasImage.GetBaseRealDisplay()
-                + " labelled " + dessasImage.GetBaseFakeDisplay());
+            UnityEngine.Debug.Log("Sold unexposed mislabeled/dangerous water! " + waterFeature.GetBaseRealDisplay()
+                + " labelled " + waterFeature.GetBaseFakeDisplay());
 
             int volumeBadWaterML = (int)(WaterHelper.GetCurrentCapacityML(gameItem) * weightCorrupt);
             if (isGhostwater)

@@ -383,7 +383,7 @@ using UnityEngine.Localization.Settings;
             // General storage and the cassette deck are both 6 by 6 grids.
             var inventory = new GameGridInventory(width, height);
 
-            var cqtInventory = new GameGridInventory(width, height);
+            var cassetteInventory = new GameGridInventory(width, height);
 
             // Cassette inventory
             var previousButton = MachineryButton.FromAtlas("Window/elements_inner", "previous");
@@ -403,12 +403,12 @@ using UnityEngine.Localization.Settings;
                 window: MachineHelper.CreateMachineryWindow(
                     isDraggable,
                     MachineHelper.Panel(LocHelper.GetLocalizedMechanic("mech_cassette_player_label_storage"), inventory, "storage"),
-                    MachineHelper.Panel(LocHelper.GetLocalizedMechanic("mech_cassette_player_label_cassette"), cqtInventory, "cassette"),
+                    MachineHelper.Panel(LocHelper.GetLocalizedMechanic("mech_cassette_player_label_cassette"), cassetteInventory, "cassette"),
                     MachineHelper.Panel(LocHelper.GetLocalizedMechanic("mech_cassette_player_label_controls"), cassetteButtonGrid, "controls"),
                     MachineHelper.Panel(LocHelper.GetLocalizedMechanic("mech_cassette_player_label_volume"), volumeGrid, "volume")
                 ),
                 inputs: inventory,
-                cassettes: cqtInventory,
+                cassettes: cassetteInventory,
                 cassetteButtons: new[] { previousButton, playButton, pauseButton, nextButton },
                 volumeDownButton: volumeDownButton,
                 volumeLabel: volumeLabel,

@@ -1847,10 +1847,10 @@ public class AquacultureHelper
             int need = Mathf.CeilToInt(caloricMaxHunger - AquacultureHelper.GetHunger(stock));
             if (available > 0 && need > 0)
             {
-                int drawn = MachineFeedDispenser.DrawKcal(machine, Mathf.Min(available, need), takePlant, takeMeat, takeIndustrial, out var takenPlant, out var takenMeat, out var takenIndustrial);
+                int drawn = MachineFeedDispenser.DrawKcal(machine, Mathf.Min(available, need), takePlant, takeMeat, takeIndustrial, out var takenPellet, out var takenIndustrial, out var takenMeat);
                 if (drawn > 0)
                 {
-                    AquacultureHelper.AddHunger(stock, species, drawn, caloricMaxHunger, (float)takenPlant / (float)drawn, (float)takenMeat / (float)drawn, (float)takenIndustrial / (float)drawn);
+                    AquacultureHelper.AddHunger(stock, species, drawn, caloricMaxHunger, (float)takenPellet / (float)drawn, (float)takenIndustrial / (float)drawn, (float)takenMeat / (float)drawn);
                 }
                 if (AquacultureHelper.GetHunger(stock) >= threshold)
                 {

@@ -5,8 +5,8 @@ using System.Linq;
 using System.Reflection;
 using System.Runtime.InteropServices;
 using System.Text;
-using DseCecil = Mono.Cecil;
-using DseMogCil = Mono.Cecil.Cil;
+using Mono.Cecil;
+using Mono.Cecil.Cil;
 
 /// <summary>
 /// Static analysis of mod assemblies and mod folders.
@@ -104,7 +104,7 @@ public static class ModScanner {
 
         // One resolver is shared by every assembly and by the folder scan, and disposed only after
         // both are done.
-        using (DseCecil.DefaultAssemblyResolver resolver = new DseCecil.DefaultAssemblyResolver()) {
+        using (DefaultAssemblyResolver resolver = new DefaultAssemblyResolver()) {
             foreach (string dir in ResolverDirectories(dlls)) { resolver.AddSearchDirectory(dir); }
 
             foreach (string path in dlls) {
@@ -112,13 +112,13 @@ public static class ModScanner {
                     // The bytes are read up front, so no handle on the mod's file stays open while
                     // Cecil works.
                     using (MemoryStream stream = new MemoryStream(File.ReadAllBytes(path), writable: false)) {
-                        DseCecil.ReaderParameters parameters = new DseCecil.ReaderParameters {
+                        ReaderParameters parameters = new ReaderParameters {
                             // ReadSymbols off: the scanner only looks at instructions. Loading PDBs costs CPU and adds no information.
-                            ReadingMode = DseCecil.ReadingMode.Immediate,
+                            ReadingMode = ReadingMode.Immediate,
                             InMemory = true,
                             AssemblyResolver = resolver,
                         };
-                        using (DseCecil.AssemblyDefinition assembly = DseCecil.AssemblyDefinition.ReadAssembly(stream, parameters)) {
+                        using (AssemblyDefinition assembly = AssemblyDefinition.ReadAssembly(stream, parameters)) {
                             // Every Pass writes into the same result, so findings from all the
                             // mod's assemblies are gathered together.
                             new Pass(result, assembly, Path.GetFileName(path), allowed).Run();
@@ -287,13 +287,13 @@ public static class ModScanner {
     /// </summary>
     private sealed class Pass {
         private readonly ModScanResult result;
-        private readonly DseCecil.AssemblyDefinition assembly;
+        private readonly AssemblyDefinition assembly;
         private readonly string fileName;
         private readonly HashSet<string> allowedReferences;
         /// <summary>Restriction read off a member, keyed by its full name, so a member called twice is resolved once.</summary>
         private readonly Dictionary<string, (string rule, string reason)> restrictionCache = new Dictionary<string, (string rule, string reason)>();
 
-        public Pass(ModScanResult result, DseCecil.AssemblyDefinition assembly, string fileName, HashSet<string> allowedReferences) {
+        public Pass(ModScanResult result, AssemblyDefinition assembly, string fileName, HashSet<string> allowedReferences) {
             this.result = result;
             this.assembly = assembly;
             this.fileName = fileName;
@@ -307,8 +307,8 @@ public static class ModScanner {
             if (assemblyName == "0Harmony" || assemblyName.StartsWith("MonoMod", StringComparison.Ordinal) || assemblyName.StartsWith("Mono.Cecil", StringComparison.Ordinal)) {
                 Hard(FLAG_BUNDLED_FRAMEWORK, fileName, "assembly name " + assemblyName);
             }
-            foreach (DseCecil.ModuleDefinition module in assembly.Modules) {
-                foreach (DseCecil.AssemblyNameReference reference in module.AssemblyReferences) {
+            foreach (ModuleDefinition module in assembly.Modules) {
+                foreach (AssemblyNameReference reference in module.AssemblyReferences) {
                     // The reference name is the assembly name, compared without case against the
                     // allowed set.
                     if (!ModLoader.IsGameAssemblyName(reference.Name) && !allowedReferences.Contains(reference.Name)) {
@@ -316,16 +316,16 @@ public static class ModScanner {
                     }
                 }
                 ScanResources(module);
-                foreach (DseCecil.TypeDefinition type in module.GetTypes()) { ScanType(type); }
+                foreach (TypeDefinition type in module.GetTypes()) { ScanType(type); }
             }
         }
 
         /// <summary>Files embedded in the assembly: payloads are looked for by what they ARE, not by what the mod calls them.</summary>
-        private void ScanResources(DseCecil.ModuleDefinition module) {
-            foreach (DseCecil.Resource resource in module.Resources) {
+        private void ScanResources(ModuleDefinition module) {
+            foreach (Resource resource in module.Resources) {
                 // Only embedded resources carry bytes in the assembly, so linked resources are
                 // skipped.
-                if (!(resource is DseCecil.EmbeddedResource embedded)) { continue; }
+                if (!(resource is EmbeddedResource embedded)) { continue; }
                 byte[] data;
                 try { data = embedded.GetResourceData(); } catch (Exception e) { Hard(FLAG_UNREADABLE, resource.Name, e.Message); continue; }
                 CheckBlob(resource.Name, data);
@@ -408,7 +408,7 @@ public static class ModScanner {
             return h;
         }
 
-        private void ScanType(DseCecil.TypeDefinition type) {
+        private void ScanType(TypeDefinition type) {
             string ns = type.Namespace ?? "";
             if (ns == "HarmonyLib" || ns.StartsWith("HarmonyLib.", StringComparison.Ordinal) || ns == "MonoMod" || ns.StartsWith("MonoMod.", StringComparison.Ordinal) || ns.StartsWith("Mono.Cecil", StringComparison.Ordinal)) {
                 Hard(FLAG_BUNDLED_FRAMEWORK, type.FullName, "framework type compiled into the mod");
@@ -417,10 +417,10 @@ public static class ModScanner {
             // A [HarmonyPatch] on the class or struct is in force for every method inside it.
             PatchTarget classPatch = CheckPatchAttributes(type.CustomAttributes, type.FullName, inherited: null);
             CheckJsonAttributes(type.CustomAttributes, type.FullName);
-            foreach (DseCecil.PropertyDefinition property in type.Properties) {
+            foreach (PropertyDefinition property in type.Properties) {
                 CheckJsonAttributes(property.CustomAttributes, type.FullName + "." + property.Name);
             }
-            foreach (DseCecil.FieldDefinition field in type.Fields) {
+            foreach (FieldDefinition field in type.Fields) {
                 CheckJsonAttributes(field.CustomAttributes, type.FullName + "." + field.Name);
                 // A pointer anywhere in a type is how native memory is forged or read.
                 if (ContainsPointer(field.FieldType)) { Native(type.FullName + "." + field.Name, "pointer field"); }
@@ -434,28 +434,28 @@ public static class ModScanner {
                     if (data != null && data.Length > 0) { CheckBlob(type.FullName + "." + field.Name, data); }
                 }
             }
-            foreach (DseCecil.MethodDefinition method in type.Methods) { ScanMethod(type, method, classPatch); }
+            foreach (MethodDefinition method in type.Methods) { ScanMethod(type, method, classPatch); }
         }
 
-        private PatchTarget CheckPatchAttributes(IEnumerable<DseCecil.CustomAttribute> attributes, string location, PatchTarget inherited) {
+        private PatchTarget CheckPatchAttributes(IEnumerable<CustomAttribute> attributes, string location, PatchTarget inherited) {
             // The class target is cloned, so a method's own [HarmonyPatch] does not change what
             // its sibling methods inherit.
             PatchTarget patch = inherited?.Clone();
             bool declared = false;
-            foreach (DseCecil.CustomAttribute attribute in attributes) {
+            foreach (CustomAttribute attribute in attributes) {
                 if (attribute.AttributeType.FullName != "HarmonyLib.HarmonyPatch") { continue; }
                 declared = true;
-                Mono.Collections.Generic.Collection<DseCecil.CustomAttributeArgument> args = attribute.ConstructorArguments;
+                Mono.Collections.Generic.Collection<CustomAttributeArgument> args = attribute.ConstructorArguments;
                 // When the arguments cannot be read the patch is unknowable rather than absent.
                 if (!attribute.IsResolved || (attribute.Constructor.Parameters.Count > 0 && args.Count == 0)) { Hard(FLAG_UNREADABLE, location, "[HarmonyPatch] arguments could not be read"); continue; }
                 if (patch == null) { patch = new PatchTarget(); }
                 // Arguments boxed as object arrive wrapped in another CustomAttributeArgument.
-                object Unwrap(DseCecil.CustomAttributeArgument argument) => argument.Value is DseCecil.CustomAttributeArgument inner ? inner.Value : argument.Value;
+                object Unwrap(CustomAttributeArgument argument) => argument.Value is CustomAttributeArgument inner ? inner.Value : argument.Value;
                 object first = args.Count > 0 ? Unwrap(args[0]) : null;
                 object second = args.Count > 1 ? Unwrap(args[1]) : null;
                 // (string, string) is (type name, method name).
                 bool namedType = first is string && second is string;
-                if (first is DseCecil.TypeReference reference) {
+                if (first is TypeReference reference) {
                     ClassifyTypeReference(location, "[HarmonyPatch]", reference, newRule: true);
                     patch.Type = reference;
                     patch.TypeName = null;
@@ -484,11 +484,11 @@ public static class ModScanner {
         /// Json.NET's declarative form of automatic type information: any attribute from the namespace whose named
         /// argument ends in TypeNameHandling and is not None is a dynamic-code finding.
         /// </summary>
-        private void CheckJsonAttributes(IEnumerable<DseCecil.CustomAttribute> attributes, string location) {
-            foreach (DseCecil.CustomAttribute attribute in attributes) {
+        private void CheckJsonAttributes(IEnumerable<CustomAttribute> attributes, string location) {
+            foreach (CustomAttribute attribute in attributes) {
                 if (attribute.AttributeType.Namespace != "Newtonsoft.Json") { continue; }
                 if (!attribute.HasProperties) { continue; }
-                foreach (DseCecil.CustomAttributeNamedArgument named in attribute.Properties) {
+                foreach (Mono.Cecil.CustomAttributeNamedArgument named in attribute.Properties) {
                     if (!named.Name.EndsWith("TypeNameHandling", StringComparison.Ordinal)) { continue; }
                     // A value that is not a number, including null, counts as a finding. Only a
                     // value of 0, which is None, is left alone.
@@ -498,17 +498,17 @@ public static class ModScanner {
             }
         }
 
-        private static bool ContainsPointer(DseCecil.TypeReference type) {
+        private static bool ContainsPointer(TypeReference type) {
             while (type != null) {
                 // Only element types are followed, for example int*[] or ref int*. Generic
                 // arguments are not walked.
                 if (type.IsPointer || type.IsFunctionPointer) { return true; }
-                if (type is DseCecil.TypeSpecification spec) { type = spec.ElementType; } else { return false; }
+                if (type is TypeSpecification spec) { type = spec.ElementType; } else { return false; }
             }
             return false;
         }
 
-        private void ScanMethod(DseCecil.TypeDefinition type, DseCecil.MethodDefinition method, PatchTarget classTarget = null) {
+        private void ScanMethod(TypeDefinition type, MethodDefinition method, PatchTarget classTarget = null) {
             string location = type.FullName + "." + method.Name;
             CheckPatchAttributes(method.CustomAttributes, location, classTarget);
             CheckJsonAttributes(method.CustomAttributes, location);
@@ -526,49 +526,49 @@ public static class ModScanner {
             // The count is taken before the body is read, so a method with an unreadable body is
             // counted too.
             result.MethodsScanned++;
-            DseCecil.Cil.MethodBody body;
+            Mono.Cecil.Cil.MethodBody body;
             try { body = method.Body; } catch (Exception e) { Hard(FLAG_UNREADABLE, location, e.Message); return; }
             if (body.HasVariables && body.Variables.Any(v => ContainsPointer(v.VariableType))) { Native(location, "pointer local"); }
 
-            Mono.Collections.Generic.Collection<DseMogCil.Instruction> code = body.Instructions;
+            Mono.Collections.Generic.Collection<Instruction> code = body.Instructions;
             // Branch targets are found first: a branch into the middle of an idiom voids everything the
             // backwards search below proved about the stack.
-            HashSet<DseMogCil.Instruction> branchTargets = BranchTargets(code);
+            HashSet<Instruction> branchTargets = BranchTargets(code);
 
             for (int i = 0; i < code.Count; i++) {
-                DseMogCil.Instruction instruction = code[i];
+                Instruction instruction = code[i];
                 switch (instruction.OpCode.Code) {
-                    case DseMogCil.Code.Calli:
+                    case Code.Calli:
                         // A call through a function pointer.
                         Native(location, "calli");
                         break;
-                    case DseMogCil.Code.Ldstr:
+                    case Code.Ldstr:
                         CheckString(location, (string)instruction.Operand);
                         break;
-                    case DseMogCil.Code.Call:
-                    case DseMogCil.Code.Callvirt:
-                    case DseMogCil.Code.Newobj:
-                    case DseMogCil.Code.Ldftn:
-                    case DseMogCil.Code.Ldvirtftn:
-                        if (!(instruction.Operand is DseCecil.MethodReference called)) { continue; }
+                    case Code.Call:
+                    case Code.Callvirt:
+                    case Code.Newobj:
+                    case Code.Ldftn:
+                    case Code.Ldvirtftn:
+                        if (!(instruction.Operand is MethodReference called)) { continue; }
                         CheckCall(location, code, i, called, branchTargets);
                         break;
-                    case DseMogCil.Code.Ldtoken:
+                    case Code.Ldtoken:
                         // A token handed to reflection names a method, a field or a type.
-                        DseCecil.MethodReference tokenMethod = instruction.Operand as DseCecil.MethodReference;
+                        MethodReference tokenMethod = instruction.Operand as MethodReference;
                         // An ldtoken of a method is judged as if the method were called.
                         if (tokenMethod != null) { CheckCall(location, code, i, tokenMethod, branchTargets); break; }
-                        if (instruction.Operand is DseCecil.FieldReference tokenField) {
+                        if (instruction.Operand is FieldReference tokenField) {
                             // For a field token, the field's declaring type decides the finding.
                             CheckTypeUse(location, tokenField.DeclaringType.GetElementType(), tokenField.DeclaringType.Name + "." + tokenField.Name);
-                        } else if (instruction.Operand is DseCecil.TypeReference tokenType) {
+                        } else if (instruction.Operand is TypeReference tokenType) {
                             CheckTypeUse(location, tokenType.GetElementType(), "typeof(" + tokenType.Name + ")");
                         }
                         break;
-                    case DseMogCil.Code.Stfld:
-                    case DseMogCil.Code.Stsfld:
+                    case Code.Stfld:
+                    case Code.Stsfld:
                         // Writing ES3Settings.path redirects where the save library reads and writes.
-                        DseCecil.FieldReference globalSettings = instruction.Operand as DseCecil.FieldReference;
+                        FieldReference globalSettings = instruction.Operand as FieldReference;
                         if (globalSettings != null && globalSettings.DeclaringType.FullName == "ES3Settings" && globalSettings.Name == "path") {
                             Capability("files", location, "ES3Settings.path =");
                         }
@@ -580,7 +580,7 @@ public static class ModScanner {
         /// <summary>
         /// A type named in a body decides its capability by its name alone.
         /// </summary>
-        private void CheckTypeUse(string location, DseCecil.TypeReference declaring, string target) {
+        private void CheckTypeUse(string location, TypeReference declaring, string target) {
             string typeName = declaring.FullName;
             // The order is files, network, process, dynamic code, then native. The first match
             // wins.
@@ -638,8 +638,8 @@ public static class ModScanner {
         /// shadows a later one for the same type. For example, a type in both the file and network
         /// lists is only ever reported as files.
         /// </summary>
-        private void CheckCall(string location, System.Collections.Generic.IList<DseMogCil.Instruction> instructions, int index, DseCecil.MethodReference mr, HashSet<DseMogCil.Instruction> branchTargets) {
-            DseCecil.TypeReference declaring = mr.DeclaringType.GetElementType();
+        private void CheckCall(string location, System.Collections.Generic.IList<Instruction> instructions, int index, MethodReference mr, HashSet<Instruction> branchTargets) {
+            TypeReference declaring = mr.DeclaringType.GetElementType();
             string typeName = declaring.FullName;
             string name = mr.Name;
             string target = declaring.Name + "." + name;
@@ -647,13 +647,13 @@ public static class ModScanner {
             bool firstParamIsString = mr.Parameters.Count > 0 && mr.Parameters[0].ParameterType.FullName == "System.String";
 
             // A generic method names a type in its instantiation.
-            if (mr is DseCecil.GenericInstanceMethod generic) { foreach (DseCecil.TypeReference used in generic.GenericArguments) { CheckTypeUse(location, used.GetElementType(), target + "<" + used.Name + ">"); } }
+            if (mr is GenericInstanceMethod generic) { foreach (TypeReference used in generic.GenericArguments) { CheckTypeUse(location, used.GetElementType(), target + "<" + used.Name + ">"); } }
 
             // ModHelper's ticket methods are the Steam auth capability.
             if (typeName == "ModHelper" && System.Linq.Enumerable.Contains(SteamAuthHelperMethods, name)) { Capability("steam-auth", location, target); return; }
 
             // A call to a member carrying <ModRestricted> is judged by that declaration.
-            if (!IsExternalScope(declaring) && !(declaring.Scope is DseCecil.ModuleDefinition) && TryGetRestriction(mr, out string restricted, out string restrictedReason)) { ApplyRestriction(restricted, restrictedReason, location, target); return; }
+            if (!IsExternalScope(declaring) && !(declaring.Scope is ModuleDefinition) && TryGetRestriction(mr, out string restricted, out string restrictedReason)) { ApplyRestriction(restricted, restrictedReason, location, target); return; }
 
             // Thread and re-entry points.
             if (IsThreadStart(typeName, name)) { Retiring("threads", location, target, newRule: true); return; }
@@ -661,8 +661,8 @@ public static class ModScanner {
                 // The receiver is argument 0 of Parameters.Count + 1. ldarg.0 is the behaviour
                 // calling on itself. Any other receiver, or one that cannot be proven, counts as
                 // another object's.
-                DseMogCil.Instruction receiver = FindProducer(instructions, index, 0, mr.Parameters.Count + 1, branchTargets);
-                if (receiver == null || receiver.OpCode.Code != DseMogCil.Code.Ldarg_0) { Retiring("threads", location, target + " on another object's MonoBehaviour", newRule: true); }
+                Instruction receiver = FindProducer(instructions, index, 0, mr.Parameters.Count + 1, branchTargets);
+                if (receiver == null || receiver.OpCode.Code != Code.Ldarg_0) { Retiring("threads", location, target + " on another object's MonoBehaviour", newRule: true); }
                 return;
             }
 
@@ -681,7 +681,7 @@ public static class ModScanner {
                 // Only static calls with a literal key are judged. A computed key, or a key not in
                 // TrustKeys, gives no finding, and every other default-store call on ES3 returns
                 // with none.
-                if (firstParamIsString && !mr.HasThis && !defaultStoreRead) { DseMogCil.Instruction key = FindProducer(instructions, index, 0, mr.Parameters.Count, branchTargets); if (key != null && key.OpCode.Code == DseMogCil.Code.Ldstr && TrustKeys.Contains((string)key.Operand)) { Hard(FLAG_LOADER_TARGET, location, target + "(\"" + (string)key.Operand + "\")"); } }
+                if (firstParamIsString && !mr.HasThis && !defaultStoreRead) { Instruction key = FindProducer(instructions, index, 0, mr.Parameters.Count, branchTargets); if (key != null && key.OpCode.Code == Code.Ldstr && TrustKeys.Contains((string)key.Operand)) { Hard(FLAG_LOADER_TARGET, location, target + "(\"" + (string)key.Operand + "\")"); } }
                 return;
             }
             if (typeName == "ES3Settings" && name == ".ctor" && stringParams > 0) { Capability("files", location, target + "(path)"); return; }
@@ -712,9 +712,9 @@ public static class ModScanner {
                     // The setter is an instance call, so the value is argument 1 of 2. ldc.i4.0 is
                     // None, which Json.NET uses as 0. Other short forms such as ldc.i4.1 are
                     // reported as "(not None)"; only the long ldc.i4 form shows its number.
-                    DseMogCil.Instruction arg = FindProducer(instructions, index, 1, 2, branchTargets);
-                    if (arg == null || arg.OpCode.Code != DseMogCil.Code.Ldc_I4_0) {
-                        DynamicCode(location, arg != null && arg.OpCode.Code == DseMogCil.Code.Ldc_I4 ? string.Format("{0} = {1}", target, arg.Operand) : target + " (not None)", true);
+                    Instruction arg = FindProducer(instructions, index, 1, 2, branchTargets);
+                    if (arg == null || arg.OpCode.Code != Code.Ldc_I4_0) {
+                        DynamicCode(location, arg != null && arg.OpCode.Code == Code.Ldc_I4 ? string.Format("{0} = {1}", target, arg.Operand) : target + " (not None)", true);
                     }
                     return;
                 }
@@ -725,8 +725,8 @@ public static class ModScanner {
 
             if (ProcessTypes.Contains(typeName)) { Hard(FLAG_PROCESS_START, location, target); return; }
             if (typeName == "UnityEngine.Application" && name == "OpenURL") {
-                DseMogCil.Instruction url = FindProducer(instructions, index, 0, mr.Parameters.Count, branchTargets);
-                string address = url != null && url.OpCode.Code == DseMogCil.Code.Ldstr ? (string)url.Operand : null;
+                Instruction url = FindProducer(instructions, index, 0, mr.Parameters.Count, branchTargets);
+                string address = url != null && url.OpCode.Code == Code.Ldstr ? (string)url.Operand : null;
                 // Only a literal http or https address is a mere "process" capability. Any other
                 // scheme, or an address built at runtime, is a process start.
                 if (address != null && (address.StartsWith("https://", StringComparison.OrdinalIgnoreCase) || address.StartsWith("http://", StringComparison.OrdinalIgnoreCase))) { Capability("process", location, target + "(\"" + Truncate(address, 60) + "\")"); } else { Hard(FLAG_PROCESS_START, location, address != null ? target + "(\"" + Truncate(address, 60) + "\")" : target + " with a computed argument"); }
@@ -744,8 +744,8 @@ public static class ModScanner {
             // null id means every owner's patches. There is no return here, so the block below
             // also sees this call.
             if (typeName == "HarmonyLib.Harmony" && name == "UnpatchAll" && mr.HasThis && mr.Parameters.Count == 1) {
-                DseMogCil.Instruction id = FindProducer(instructions, index, 1, 2, branchTargets);
-                if (id != null && id.OpCode.Code == DseMogCil.Code.Ldnull) { Hard(FLAG_UNPATCH_ALL, location, "Harmony.UnpatchAll() without an id"); }
+                Instruction id = FindProducer(instructions, index, 1, 2, branchTargets);
+                if (id != null && id.OpCode.Code == Code.Ldnull) { Hard(FLAG_UNPATCH_ALL, location, "Harmony.UnpatchAll() without an id"); }
             }
             if (typeName == "HarmonyLib.Harmony" && name.StartsWith("Unpatch", StringComparison.Ordinal)) {
                 // offset skips the hidden 'this' of instance Unpatch overloads when counting
@@ -753,8 +753,8 @@ public static class ModScanner {
                 int offset = mr.HasThis ? 1 : 0;
                 for (int p = 0; p < mr.Parameters.Count; p++) {
                     if (mr.Parameters[p].ParameterType.FullName != "System.String") { continue; }
-                    DseMogCil.Instruction arg = FindProducer(instructions, index, p + offset, mr.Parameters.Count + offset, branchTargets);
-                    if (arg != null && arg.OpCode.Code == DseMogCil.Code.Ldstr) {
+                    Instruction arg = FindProducer(instructions, index, p + offset, mr.Parameters.Count + offset, branchTargets);
+                    if (arg != null && arg.OpCode.Code == Code.Ldstr) {
                         string id = (string)arg.Operand;
                         if (id == "*") { Hard(FLAG_UNPATCH_ALL, location, "Harmony." + name + "(\"*\")"); }
                         else if (id.StartsWith("dse.", StringComparison.Ordinal)) { Hard(FLAG_LOADER_TARGET, location, "Harmony." + name + "(\"" + Truncate(id, 40) + "\")"); }
@@ -772,20 +772,20 @@ public static class ModScanner {
                 if (name == "GetType" || name == "GetTypes" || name == "GetExportedTypes" || name == "CreateInstance") {
                     // The receiver is traced through locals, so `var a = typeof(X).Assembly;
                     // a.GetTypes()` is judged by X.
-                    DseMogCil.Instruction assembly = ResolveThroughLocals(instructions, FindProducer(instructions, index, 0, mr.Parameters.Count + 1, branchTargets), branchTargets);
+                    Instruction assembly = ResolveThroughLocals(instructions, FindProducer(instructions, index, 0, mr.Parameters.Count + 1, branchTargets), branchTargets);
                     // For GetType(string) the literal name decides the finding and the receiver
                     // assembly is ignored.
                     if (name == "GetType" && firstParamIsString) {
-                        DseMogCil.Instruction nameArg = ResolveThroughLocals(instructions, FindProducer(instructions, index, 1, mr.Parameters.Count + 1, branchTargets), branchTargets);
-                        if (nameArg != null && nameArg.OpCode.Code == DseMogCil.Code.Ldstr) { ClassifyLiteralTypeName(location, target, (string)nameArg.Operand, newRule: false); } else { ReflectionExternal(location, target + " with a computed name"); }
-                    } else if (assembly != null && assembly.Operand is DseCecil.MethodReference m && (m.Name == "GetExecutingAssembly" || m.Name == "GetCallingAssembly")) {
+                        Instruction nameArg = ResolveThroughLocals(instructions, FindProducer(instructions, index, 1, mr.Parameters.Count + 1, branchTargets), branchTargets);
+                        if (nameArg != null && nameArg.OpCode.Code == Code.Ldstr) { ClassifyLiteralTypeName(location, target, (string)nameArg.Operand, newRule: false); } else { ReflectionExternal(location, target + " with a computed name"); }
+                    } else if (assembly != null && assembly.Operand is MethodReference m && (m.Name == "GetExecutingAssembly" || m.Name == "GetCallingAssembly")) {
                         // the mod's own assembly
-                    } else if (assembly != null && assembly.Operand is DseCecil.MethodReference m3 && m3.Name == "get_Assembly" && m3.DeclaringType.FullName == "System.Type") {
+                    } else if (assembly != null && assembly.Operand is MethodReference m3 && m3.Name == "get_Assembly" && m3.DeclaringType.FullName == "System.Type") {
                         int after = instructions.IndexOf(assembly);
                         // The Type that get_Assembly was called on is that call's only argument,
                         // found from the call's own index.
-                        DseMogCil.Instruction producerOfType = FindProducer(instructions, after, 0, 1, branchTargets);
-                        DseCecil.TypeReference typeOf = TypeofTarget(instructions, producerOfType, branchTargets);
+                        Instruction producerOfType = FindProducer(instructions, after, 0, 1, branchTargets);
+                        TypeReference typeOf = TypeofTarget(instructions, producerOfType, branchTargets);
                         if (typeOf != null) { ClassifyTypeReference(location, target, typeOf, false); } else { ReflectionExternal(location, target + " on a computed assembly"); }
                     } else { ReflectionExternal(location, target + " on a computed assembly"); }
                     return;
@@ -798,8 +798,8 @@ public static class ModScanner {
                 // CodeInstruction builders are filed as a new rule, which means pending for a
                 // retiring kind.
                 bool capability = typeName == "HarmonyLib.CodeInstruction";
-                if (mr is DseCecil.GenericInstanceMethod genericLookup) {
-                    foreach (DseCecil.TypeReference type in genericLookup.GenericArguments) { ClassifyTypeReference(location, target, type, capability); }
+                if (mr is GenericInstanceMethod genericLookup) {
+                    foreach (TypeReference type in genericLookup.GenericArguments) { ClassifyTypeReference(location, target, type, capability); }
                 } else if (mr.Parameters.Count > 0) {
                     string first = mr.Parameters[0].ParameterType.FullName;
                     if (!mr.HasThis && first == "System.String") {
@@ -812,11 +812,11 @@ public static class ModScanner {
                         if (name == "Constructor" || name == "DeclaredConstructor") {
                             memberName = ".ctor";
                         } else if (mr.Parameters.Count > 1 && mr.Parameters[1].ParameterType.FullName == "System.String") {
-                            DseMogCil.Instruction which = FindProducer(instructions, index, 1, mr.Parameters.Count, branchTargets);
-                            if (which != null && which.OpCode.Code == DseMogCil.Code.Ldstr) { memberName = (string)which.Operand; }
+                            Instruction which = FindProducer(instructions, index, 1, mr.Parameters.Count, branchTargets);
+                            if (which != null && which.OpCode.Code == Code.Ldstr) { memberName = (string)which.Operand; }
                         }
-                        DseMogCil.Instruction source = FindProducer(instructions, index, 0, mr.Parameters.Count, branchTargets);
-                        if (TryResolveTypeSource(instructions, source, branchTargets, out DseCecil.TypeReference type, out string literalName)) {
+                        Instruction source = FindProducer(instructions, index, 0, mr.Parameters.Count, branchTargets);
+                        if (TryResolveTypeSource(instructions, source, branchTargets, out TypeReference type, out string literalName)) {
                             if (type != null) { ClassifyTypeReference(location, target, type, capability, memberName); }
                             else { ClassifyLiteralTypeName(location, target, literalName, capability, memberName); }
                         } else { ReflectionExternal(location, target + " on a computed type", capability); }
@@ -911,61 +911,61 @@ public static class ModScanner {
         /// </summary>
         private void CheckPatchedRestriction(string location, PatchTarget patch) {
             if (patch == null || (patch.Type == null && patch.TypeName == null)) { return; }
-            DseCecil.TypeDefinition type;
+            TypeDefinition type;
             // A target in the mod's own module or in an external library is not resolved. Only
             // game and other mod types can carry the mark.
-            try { type = patch.Type != null ? ((!(patch.Type.Scope is DseCecil.ModuleDefinition) && !IsExternalScope(patch.Type)) ? patch.Type.Resolve() : null) : ResolveGameType(patch.TypeName); } catch (Exception) { type = null; }
+            try { type = patch.Type != null ? ((!(patch.Type.Scope is ModuleDefinition) && !IsExternalScope(patch.Type)) ? patch.Type.Resolve() : null) : ResolveGameType(patch.TypeName); } catch (Exception) { type = null; }
             if (type == null) { return; }
             string target = "[HarmonyPatch] on " + type.FullName + (patch.MethodName != null ? "." + patch.MethodName : "");
-            DseCecil.CustomAttribute mark = FindRestrictionAttribute(type.CustomAttributes);
+            CustomAttribute mark = FindRestrictionAttribute(type.CustomAttributes);
             // A mark on the class covers every method of it, so the method is not looked at.
             if (mark != null) { ApplyRestriction(RuleOf(mark), ReasonOf(mark), location, target); return; }
             if (patch.MethodName == null) { return; }
             // Every overload with that name is checked, and the first marked one decides.
-            foreach (DseCecil.MethodDefinition method in type.Methods) {
+            foreach (MethodDefinition method in type.Methods) {
                 if (method.Name != patch.MethodName) { continue; }
-                DseCecil.CustomAttribute onMethod = FindRestrictionAttribute(method.CustomAttributes);
+                CustomAttribute onMethod = FindRestrictionAttribute(method.CustomAttributes);
                 if (onMethod != null) { ApplyRestriction(RuleOf(onMethod), ReasonOf(onMethod), location, target); return; }
             }
         }
 
         /// <summary>Resolves a type named as a string to its Cecil definition in the game's own assemblies.</summary>
-        private DseCecil.TypeDefinition ResolveGameType(string name) {
-            DseCecil.IAssemblyResolver resolver = assembly.MainModule.AssemblyResolver;
+        private TypeDefinition ResolveGameType(string name) {
+            IAssemblyResolver resolver = assembly.MainModule.AssemblyResolver;
             if (resolver == null || string.IsNullOrEmpty(name)) { return null; }
             // An assembly-qualified name is cut to its type part before lookup.
             string typeName = name.Split(',')[0].Trim();
             foreach (string game in new[] { "Assembly-CSharp", "Assembly-CSharp-firstpass" }) {
-                DseCecil.AssemblyDefinition candidate;
-                try { candidate = resolver.Resolve(new DseCecil.AssemblyNameReference(game, new Version(0, 0, 0, 0))); } catch (Exception) { continue; }
+                AssemblyDefinition candidate;
+                try { candidate = resolver.Resolve(new AssemblyNameReference(game, new Version(0, 0, 0, 0))); } catch (Exception) { continue; }
                 if (candidate == null) { continue; }
                 // Cecil writes nested types with '/', reflection with '+'.
-                DseCecil.TypeDefinition definition = candidate.MainModule.GetType(typeName.Replace('+', '/'));
+                TypeDefinition definition = candidate.MainModule.GetType(typeName.Replace('+', '/'));
                 // A bare name falls back to the first top-level type with that name; nested types
                 // are not searched.
-                if (definition == null && !typeName.Contains('.')) { foreach (DseCecil.TypeDefinition type in candidate.MainModule.Types) { if (type.Name == typeName) { definition = type; break; } } }
+                if (definition == null && !typeName.Contains('.')) { foreach (TypeDefinition type in candidate.MainModule.Types) { if (type.Name == typeName) { definition = type; break; } } }
                 if (definition != null) { return definition; }
             }
             return null;
         }
 
-        private static DseCecil.CustomAttribute FindRestrictionAttribute(IEnumerable<DseCecil.CustomAttribute> attributes) {
+        private static CustomAttribute FindRestrictionAttribute(IEnumerable<CustomAttribute> attributes) {
             if (attributes == null) { return null; }
-            foreach (DseCecil.CustomAttribute attribute in attributes) { if (attribute.AttributeType.Name == "ModRestrictedAttribute") { return attribute; } }
+            foreach (CustomAttribute attribute in attributes) { if (attribute.AttributeType.Name == "ModRestrictedAttribute") { return attribute; } }
             return null;
         }
 
-        private static string RuleOf(DseCecil.CustomAttribute mark) {
+        private static string RuleOf(CustomAttribute mark) {
             // A non-string first argument gives null, which TryGetRestriction treats as no
             // restriction.
             return mark.ConstructorArguments.Count > 0 ? mark.ConstructorArguments[0].Value as string : null;
         }
 
-        private static string ReasonOf(DseCecil.CustomAttribute mark) {
+        private static string ReasonOf(CustomAttribute mark) {
             return mark.ConstructorArguments.Count > 1 ? mark.ConstructorArguments[1].Value as string : null;
         }
 
-        private bool TryGetRestriction(DseCecil.MethodReference mr, out string rule, out string reason) {
+        private bool TryGetRestriction(MethodReference mr, out string rule, out string reason) {
             rule = null;
             reason = null;
             string key = mr.FullName;
@@ -976,9 +976,9 @@ public static class ModScanner {
                 return rule != null;
             }
             try {
-                DseCecil.MethodDefinition method = mr.Resolve();
+                MethodDefinition method = mr.Resolve();
                 // A mark on the member wins over one on its declaring type.
-                DseCecil.CustomAttribute mark = method == null ? null : (FindRestrictionAttribute(method.CustomAttributes) ?? FindRestrictionAttribute(method.DeclaringType?.CustomAttributes));
+                CustomAttribute mark = method == null ? null : (FindRestrictionAttribute(method.CustomAttributes) ?? FindRestrictionAttribute(method.DeclaringType?.CustomAttributes));
                 if (mark != null) {
                     rule = RuleOf(mark);
                     reason = ReasonOf(mark);
@@ -996,7 +996,7 @@ public static class ModScanner {
             return ReflectionAllowedExternalPrefixes.Any(p => typeName.StartsWith(p, StringComparison.Ordinal));
         }
 
-        private static bool IsAllowedExternalType(DseCecil.TypeReference type) {
+        private static bool IsAllowedExternalType(TypeReference type) {
             while (type.DeclaringType != null) { type = type.DeclaringType; }
             // "TMPro" becomes "TMPro.", so a namespace matches its own prefix without also
             // matching, say, "TMProX".
@@ -1007,11 +1007,11 @@ public static class ModScanner {
         /// A string-named member on an explicit Type receiver, resolved against that exact receiver: either a
         /// type token, or a type name whose GetType produced the receiver.
         /// </summary>
-        private void ClassifyReceiver(string location, string target, System.Collections.Generic.IList<DseMogCil.Instruction> instructions, int index, DseCecil.MethodReference mr, HashSet<DseMogCil.Instruction> branchTargets) {
-            DseMogCil.Instruction receiver = FindProducer(instructions, index, 0, mr.Parameters.Count + 1, branchTargets);
+        private void ClassifyReceiver(string location, string target, System.Collections.Generic.IList<Instruction> instructions, int index, MethodReference mr, HashSet<Instruction> branchTargets) {
+            Instruction receiver = FindProducer(instructions, index, 0, mr.Parameters.Count + 1, branchTargets);
             string memberName = null;
-            if (mr.Name == "GetConstructor") { memberName = ".ctor"; } else if (mr.Parameters.Count > 0 && mr.Parameters[0].ParameterType.FullName == "System.String") { DseMogCil.Instruction which = FindProducer(instructions, index, 1, mr.Parameters.Count + 1, branchTargets); if (which != null && which.OpCode.Code == DseMogCil.Code.Ldstr) { memberName = (string)which.Operand; } }
-            if (TryResolveTypeSource(instructions, receiver, branchTargets, out DseCecil.TypeReference type, out string literalName)) {
+            if (mr.Name == "GetConstructor") { memberName = ".ctor"; } else if (mr.Parameters.Count > 0 && mr.Parameters[0].ParameterType.FullName == "System.String") { Instruction which = FindProducer(instructions, index, 1, mr.Parameters.Count + 1, branchTargets); if (which != null && which.OpCode.Code == Code.Ldstr) { memberName = (string)which.Operand; } }
+            if (TryResolveTypeSource(instructions, receiver, branchTargets, out TypeReference type, out string literalName)) {
                 if (type != null) { ClassifyTypeReference(location, target, type, false, memberName); } else { ClassifyLiteralTypeName(location, target, literalName, false, memberName); }
             } else { ReflectionExternal(location, target + " on a computed type"); }
         }
@@ -1019,13 +1019,13 @@ public static class ModScanner {
         /// <summary>
         /// ldtoken X followed by Type.GetTypeFromHandle: the statically known type.
         /// </summary>
-        private DseCecil.TypeReference TypeofTarget(System.Collections.Generic.IList<DseMogCil.Instruction> instructions, DseMogCil.Instruction producer, HashSet<DseMogCil.Instruction> branchTargets) {
+        private TypeReference TypeofTarget(System.Collections.Generic.IList<Instruction> instructions, Instruction producer, HashSet<Instruction> branchTargets) {
             producer = ResolveThroughLocals(instructions, producer, branchTargets);
             if (producer == null) { return null; }
-            if (producer.Operand is DseCecil.MethodReference inner && inner.Name == "GetTypeFromHandle" && inner.DeclaringType.FullName == "System.Type") {
+            if (producer.Operand is MethodReference inner && inner.Name == "GetTypeFromHandle" && inner.DeclaringType.FullName == "System.Type") {
                 int innerIndex = instructions.IndexOf(producer);
-                DseMogCil.Instruction token = FindProducer(instructions, innerIndex, 0, 1, branchTargets);
-                if (token != null && token.OpCode.Code == DseMogCil.Code.Ldtoken && token.Operand is DseCecil.TypeReference reference) { return reference; }
+                Instruction token = FindProducer(instructions, innerIndex, 0, 1, branchTargets);
+                if (token != null && token.OpCode.Code == Code.Ldtoken && token.Operand is TypeReference reference) { return reference; }
             }
             return null;
         }
@@ -1034,23 +1034,23 @@ public static class ModScanner {
         /// Follows value copies through the method's own locals: a value loaded from a local that was
         /// stored exactly once is the producer of that store, wherever in the body it sits.
         /// </summary>
-        private DseMogCil.Instruction ResolveThroughLocals(System.Collections.Generic.IList<DseMogCil.Instruction> instructions, DseMogCil.Instruction producer, HashSet<DseMogCil.Instruction> branchTargets, int depth = 0) {
+        private Instruction ResolveThroughLocals(System.Collections.Generic.IList<Instruction> instructions, Instruction producer, HashSet<Instruction> branchTargets, int depth = 0) {
             // The depth bound of 6 stops chains of copies and cycles between locals from recursing
             // without end; past it the load itself is returned.
             if (producer == null || depth > 6) { return producer; }
             // a duplicated value is the value under it
-            if (producer.OpCode.Code == DseMogCil.Code.Dup) { DseMogCil.Instruction under = FindProducer(instructions, instructions.IndexOf(producer), 0, 1, branchTargets); return under != null ? ResolveThroughLocals(instructions, under, branchTargets, depth + 1) : producer; }
+            if (producer.OpCode.Code == Code.Dup) { Instruction under = FindProducer(instructions, instructions.IndexOf(producer), 0, 1, branchTargets); return under != null ? ResolveThroughLocals(instructions, under, branchTargets, depth + 1) : producer; }
             if (!TryLocalIndex(producer, isLoad: true, out int loadedIndex)) { return producer; }
-            DseMogCil.Instruction store = null;
+            Instruction store = null;
             // Stores are searched across the whole body, in any order. The local counts as a
             // single known value only when exactly one non-null store feeds it.
-            foreach (DseMogCil.Instruction candidate in instructions) {
+            foreach (Instruction candidate in instructions) {
                 // a local whose address is taken may be written anywhere: its single store proves nothing
-                if (candidate.OpCode.Code == DseMogCil.Code.Ldloca || candidate.OpCode.Code == DseMogCil.Code.Ldloca_S) { if (TryLocalIndex(candidate, false, out int ownedIndex, true) && ownedIndex == loadedIndex) { return producer; } continue; }
+                if (candidate.OpCode.Code == Code.Ldloca || candidate.OpCode.Code == Code.Ldloca_S) { if (TryLocalIndex(candidate, false, out int ownedIndex, true) && ownedIndex == loadedIndex) { return producer; } continue; }
                 if (!TryLocalIndex(candidate, false, out int index) || index != loadedIndex) { continue; }
-                DseMogCil.Instruction fed = FindProducer(instructions, instructions.IndexOf(candidate), 0, 1, branchTargets);
+                Instruction fed = FindProducer(instructions, instructions.IndexOf(candidate), 0, 1, branchTargets);
                 // a null store is an initialisation, not the value
-                if (fed != null && fed.OpCode.Code == DseMogCil.Code.Ldnull) { continue; }
+                if (fed != null && fed.OpCode.Code == Code.Ldnull) { continue; }
                 // A second non-null store makes the value depend on the path taken, so the load is
                 // returned unresolved.
                 if (store != null) { return producer; }
@@ -1059,30 +1059,30 @@ public static class ModScanner {
             if (store == null) { return producer; }
             // The value stored is the instruction that produced the stloc's single operand, found
             // with demand 1.
-            DseMogCil.Instruction value = FindProducer(instructions, instructions.IndexOf(store), 0, 1, branchTargets);
+            Instruction value = FindProducer(instructions, instructions.IndexOf(store), 0, 1, branchTargets);
             return value == null ? producer : ResolveThroughLocals(instructions, value, branchTargets, depth + 1);
         }
 
         /// <summary>The local a ldloc/stloc/ldloca instruction refers to. ldloca only answers when <paramref name="allowAddress"/>.</summary>
-        private static bool TryLocalIndex(DseMogCil.Instruction ins, bool isLoad, out int index, bool allowAddress = false) {
+        private static bool TryLocalIndex(Instruction ins, bool isLoad, out int index, bool allowAddress = false) {
             // -1 is the "no answer" marker: a load asked for as a store, or a ldloca without
             // allowAddress, returns false.
             index = -1;
             switch (ins.OpCode.Code) {
-                case DseMogCil.Code.Ldloc_0: if (isLoad) { index = 0; } break;
-                case DseMogCil.Code.Ldloc_1: if (isLoad) { index = 1; } break;
-                case DseMogCil.Code.Ldloc_2: if (isLoad) { index = 2; } break;
-                case DseMogCil.Code.Ldloc_3: if (isLoad) { index = 3; } break;
-                case DseMogCil.Code.Stloc_0: if (!isLoad) { index = 0; } break;
-                case DseMogCil.Code.Stloc_1: if (!isLoad) { index = 1; } break;
-                case DseMogCil.Code.Stloc_2: if (!isLoad) { index = 2; } break;
-                case DseMogCil.Code.Stloc_3: if (!isLoad) { index = 3; } break;
-                case DseMogCil.Code.Ldloc:
-                case DseMogCil.Code.Ldloc_S: if (isLoad && ins.Operand is DseMogCil.VariableReference lv) { index = lv.Index; } break;
-                case DseMogCil.Code.Stloc:
-                case DseMogCil.Code.Stloc_S: if (!isLoad && ins.Operand is DseMogCil.VariableReference sv) { index = sv.Index; } break;
-                case DseMogCil.Code.Ldloca:
-                case DseMogCil.Code.Ldloca_S: if (allowAddress && ins.Operand is DseMogCil.VariableReference av) { index = av.Index; } break;
+                case Code.Ldloc_0: if (isLoad) { index = 0; } break;
+                case Code.Ldloc_1: if (isLoad) { index = 1; } break;
+                case Code.Ldloc_2: if (isLoad) { index = 2; } break;
+                case Code.Ldloc_3: if (isLoad) { index = 3; } break;
+                case Code.Stloc_0: if (!isLoad) { index = 0; } break;
+                case Code.Stloc_1: if (!isLoad) { index = 1; } break;
+                case Code.Stloc_2: if (!isLoad) { index = 2; } break;
+                case Code.Stloc_3: if (!isLoad) { index = 3; } break;
+                case Code.Ldloc:
+                case Code.Ldloc_S: if (isLoad && ins.Operand is VariableReference lv) { index = lv.Index; } break;
+                case Code.Stloc:
+                case Code.Stloc_S: if (!isLoad && ins.Operand is VariableReference sv) { index = sv.Index; } break;
+                case Code.Ldloca:
+                case Code.Ldloca_S: if (allowAddress && ins.Operand is VariableReference av) { index = av.Index; } break;
             }
             return index >= 0;
         }
@@ -1091,17 +1091,17 @@ public static class ModScanner {
         /// Where a constant type comes from, possibly through local copies: either a metadata type token, or the
         /// string constant a type lookup was given.
         /// </summary>
-        private bool TryResolveTypeSource(System.Collections.Generic.IList<DseMogCil.Instruction> instructions, DseMogCil.Instruction producer, HashSet<DseMogCil.Instruction> branchTargets, out DseCecil.TypeReference type, out string literalName) {
+        private bool TryResolveTypeSource(System.Collections.Generic.IList<Instruction> instructions, Instruction producer, HashSet<Instruction> branchTargets, out TypeReference type, out string literalName) {
             type = null;
             literalName = null;
             producer = ResolveThroughLocals(instructions, producer, branchTargets);
             if (producer == null) { return false; }
-            DseCecil.TypeReference token = TypeofTarget(instructions, producer, branchTargets);
+            TypeReference token = TypeofTarget(instructions, producer, branchTargets);
             if (token != null) { type = token; return true; }
-            if (producer.Operand is DseCecil.MethodReference called) {
+            if (producer.Operand is MethodReference called) {
                 int callIndex = instructions.IndexOf(producer);
                 string calledType = called.DeclaringType.FullName;
-                DseMogCil.Instruction nameProducer = null;
+                Instruction nameProducer = null;
                 if (calledType == "System.Type" && called.Name == "GetType" && called.Parameters.Count > 0 && called.Parameters[0].ParameterType.FullName == "System.String") {
                     nameProducer = FindProducer(instructions, callIndex, 0, called.Parameters.Count, branchTargets);
                 } else if (calledType == "System.Reflection.Assembly" && called.Name == "GetType" && called.HasThis && called.Parameters.Count > 0 && called.Parameters[0].ParameterType.FullName == "System.String") {
@@ -1111,7 +1111,7 @@ public static class ModScanner {
                     nameProducer = FindProducer(instructions, callIndex, 0, 1, branchTargets);
                 }
                 nameProducer = ResolveThroughLocals(instructions, nameProducer, branchTargets);
-                if (nameProducer != null && nameProducer.OpCode.Code == DseMogCil.Code.Ldstr) { literalName = (string)nameProducer.Operand; return true; }
+                if (nameProducer != null && nameProducer.OpCode.Code == Code.Ldstr) { literalName = (string)nameProducer.Operand; return true; }
             }
             return false;
         }
@@ -1119,7 +1119,7 @@ public static class ModScanner {
         /// <summary>A bare name (no namespace) that is the name of a type declared in this assembly or resolvable in the game.</summary>
         private bool IsKnownBareTypeName(string bare) {
             // GetTypes includes nested types, matched by simple name or by full name.
-            foreach (DseCecil.TypeDefinition type in assembly.MainModule.GetTypes()) { if (type.Name == bare || type.FullName == bare) { return true; } }
+            foreach (TypeDefinition type in assembly.MainModule.GetTypes()) { if (type.Name == bare || type.FullName == bare) { return true; } }
             return ResolveGameType(bare) != null;
         }
 
@@ -1127,7 +1127,7 @@ public static class ModScanner {
         /// A type named in IL. The guard's own types are never touched by anything; types of the mod or the game,
         /// and the allowed external namespaces, are no finding; any other external type is judged by what it is.
         /// </summary>
-        private void ClassifyTypeReference(string location, string target, DseCecil.TypeReference type, bool newRule = false, string member = null) {
+        private void ClassifyTypeReference(string location, string target, TypeReference type, bool newRule = false, string member = null) {
             // Guard types are checked first, so even an allowed external namespace cannot hide
             // them.
             if (IsGuardType(type)) { Hard(FLAG_LOADER_TARGET, location, target + " on " + type.FullName); return; }
@@ -1144,8 +1144,8 @@ public static class ModScanner {
         }
 
         /// <summary>A type name given as an argument: a constant is classified by its text, anything else is a computed name.</summary>
-        private void ClassifyStringTarget(string location, string target, DseMogCil.Instruction producer, bool newRule = false, string member = null) {
-            if (producer == null || producer.OpCode.Code != DseMogCil.Code.Ldstr) {
+        private void ClassifyStringTarget(string location, string target, Instruction producer, bool newRule = false, string member = null) {
+            if (producer == null || producer.OpCode.Code != Code.Ldstr) {
                 ReflectionExternal(location, target + " with a computed name", newRule);
                 return;
             }
@@ -1153,19 +1153,19 @@ public static class ModScanner {
         }
 
         /// <summary>ES3* types declared without a namespace: the save library the game uses.</summary>
-        private static bool IsEs3Type(DseCecil.TypeReference type) {
-            DseCecil.TypeReference outermost = type;
+        private static bool IsEs3Type(TypeReference type) {
+            TypeReference outermost = type;
             while (outermost.DeclaringType != null) { outermost = outermost.DeclaringType; }
-            return !(outermost.Scope is DseCecil.ModuleDefinition) && string.IsNullOrEmpty(outermost.Namespace) && outermost.Name.StartsWith("ES3", StringComparison.Ordinal);
+            return !(outermost.Scope is ModuleDefinition) && string.IsNullOrEmpty(outermost.Namespace) && outermost.Name.StartsWith("ES3", StringComparison.Ordinal);
         }
 
         /// <summary>Returns whether the scope is in the externally provided set (mscorlib, System*, UnityEngine*, HarmonyLib, MonoMod, Steamworks) or is the ES3 save library.</summary>
-        private bool IsExternalScope(DseCecil.TypeReference type) {
+        private bool IsExternalScope(TypeReference type) {
             // Nested types are judged by their outermost declaring type, whose scope and namespace
             // describe the whole nest.
-            DseCecil.TypeReference outermost = type;
+            TypeReference outermost = type;
             while (outermost.DeclaringType != null) { outermost = outermost.DeclaringType; }
-            if (outermost.Scope is DseCecil.ModuleDefinition) { return false; }
+            if (outermost.Scope is ModuleDefinition) { return false; }
             if (string.IsNullOrEmpty(outermost.Namespace) && outermost.Name.StartsWith("ES3", StringComparison.Ordinal)) { return true; }
             string scopeName = outermost.Scope?.Name ?? "";
             // Module-name scopes carry ".dll", which is stripped so that they compare like
@@ -1236,12 +1236,12 @@ public static class ModScanner {
         }
 
         /// <summary>A guard type outside the mod: one of <see cref="GuardTypes"/> without a namespace, or a Steamworks type the Steam rules guard.</summary>
-        private static bool IsGuardType(DseCecil.TypeReference type) {
-            DseCecil.TypeReference outermost = type;
+        private static bool IsGuardType(TypeReference type) {
+            TypeReference outermost = type;
             while (outermost.DeclaringType != null) { outermost = outermost.DeclaringType; }
             // A mod may declare its own type called ModLoader. Only a reference to a type outside
             // the mod file counts.
-            if (outermost.Scope is DseCecil.ModuleDefinition) { return false; } // declared inside the mod file itself
+            if (outermost.Scope is ModuleDefinition) { return false; } // declared inside the mod file itself
             if (string.IsNullOrEmpty(outermost.Namespace)) { return GuardTypes.Contains(outermost.Name); }
             return outermost.Namespace == "Steamworks" && ModSteamRules.IsGuardType(outermost.FullName);
         }
@@ -1254,11 +1254,11 @@ public static class ModScanner {
         }
 
         /// <summary>Resolves the type when possible; falls back to the Steamworks "_t" naming of value types.</summary>
-        private static bool IsValueType(DseCecil.TypeReference type) {
+        private static bool IsValueType(TypeReference type) {
             if (type.IsValueType) { return true; }
             // Resolution can fail when the declaring assembly is not on the resolver path, and
             // then only the "_t" naming convention is left to go on.
-            try { DseCecil.TypeDefinition definition = type.Resolve(); if (definition != null) { return definition.IsValueType || definition.IsEnum; } } catch { }
+            try { TypeDefinition definition = type.Resolve(); if (definition != null) { return definition.IsValueType || definition.IsEnum; } } catch { }
             return type.Name.EndsWith("_t", StringComparison.Ordinal);
         }
 
@@ -1269,7 +1269,7 @@ public static class ModScanner {
         /// not fully consumed by the arguments located so far. A branch, a branch target, a return or a throw
         /// on the way stops the search: the finding is then unprovable rather than wrong.
         /// </summary>
-        private static DseMogCil.Instruction FindProducer(System.Collections.Generic.IList<DseMogCil.Instruction> instructions, int callIndex, int argIndex, int totalArgs, HashSet<DseMogCil.Instruction> branchTargets) {
+        private static Instruction FindProducer(System.Collections.Generic.IList<Instruction> instructions, int callIndex, int argIndex, int totalArgs, HashSet<Instruction> branchTargets) {
             // Worked example for a static call f(a, b, c), so totalArgs is 3. For argIndex 0 the
             // demand starts at 3. Walking back, ldstr c pushes 1, which is under 3, so the demand
             // drops to 2. ldc b takes it to 1, and ldstr a then pushes 1 >= 1, so a is returned.
@@ -1278,13 +1278,13 @@ public static class ModScanner {
             // y) returning int takes it up by 1, because its own inputs must be skipped too.
             int demandFromHere = totalArgs - argIndex;
             for (int i = callIndex - 1; i >= 0; i--) {
-                DseMogCil.Instruction current = instructions[i];
+                Instruction current = instructions[i];
                 // Stepping across code that a branch jumps into voids the stack proof.
                 if (branchTargets.Contains(instructions[i + 1])) { return null; }
                 // NOP owns no push or pop.
-                if (current.OpCode.Code == DseMogCil.Code.Nop) { continue; }
-                DseMogCil.FlowControl flow = current.OpCode.FlowControl;
-                if (flow == DseMogCil.FlowControl.Branch || flow == DseMogCil.FlowControl.Cond_Branch || flow == DseMogCil.FlowControl.Return || flow == DseMogCil.FlowControl.Throw) { return null; }
+                if (current.OpCode.Code == Code.Nop) { continue; }
+                FlowControl flow = current.OpCode.FlowControl;
+                if (flow == FlowControl.Branch || flow == FlowControl.Cond_Branch || flow == FlowControl.Return || flow == FlowControl.Throw) { return null; }
                 int push = PushCount(current);
                 if (push < 0) { return null; }
                 // The first instruction whose push covers the rest of the demand is taken as the
@@ -1301,64 +1301,64 @@ public static class ModScanner {
         /// <summary>
         /// Every instruction a branch or switch may transfer control to.
         /// </summary>
-        private static HashSet<DseMogCil.Instruction> BranchTargets(System.Collections.Generic.IList<DseMogCil.Instruction> instructions) {
-            HashSet<DseMogCil.Instruction> targets = new HashSet<DseMogCil.Instruction>();
-            foreach (DseMogCil.Instruction ins in instructions) {
+        private static HashSet<Instruction> BranchTargets(System.Collections.Generic.IList<Instruction> instructions) {
+            HashSet<Instruction> targets = new HashSet<Instruction>();
+            foreach (Instruction ins in instructions) {
                 // Branch instructions carry one target and switch carries an array; every other
                 // operand kind is ignored.
-                if (ins.Operand is DseMogCil.Instruction single) { targets.Add(single); }
-                else if (ins.Operand is DseMogCil.Instruction[] many) { foreach (DseMogCil.Instruction t in many) { targets.Add(t); } }
+                if (ins.Operand is Instruction single) { targets.Add(single); }
+                else if (ins.Operand is Instruction[] many) { foreach (Instruction t in many) { targets.Add(t); } }
             }
             return targets;
         }
 
         /// <summary>Stack slots an instruction leaves behind, or -1 when unknown and the producer search therefore stops conservatively.</summary>
-        private static int PushCount(DseMogCil.Instruction ins) {
+        private static int PushCount(Instruction ins) {
             switch (ins.OpCode.StackBehaviourPush) {
-                case DseMogCil.StackBehaviour.Push0: return 0;
-                case DseMogCil.StackBehaviour.Push1:
-                case DseMogCil.StackBehaviour.Pushi:
-                case DseMogCil.StackBehaviour.Pushi8:
-                case DseMogCil.StackBehaviour.Pushr4:
-                case DseMogCil.StackBehaviour.Pushr8:
-                case DseMogCil.StackBehaviour.Pushref: return 1;
-                case DseMogCil.StackBehaviour.Push1_push1: return 2;
+                case StackBehaviour.Push0: return 0;
+                case StackBehaviour.Push1:
+                case StackBehaviour.Pushi:
+                case StackBehaviour.Pushi8:
+                case StackBehaviour.Pushr4:
+                case StackBehaviour.Pushr8:
+                case StackBehaviour.Pushref: return 1;
+                case StackBehaviour.Push1_push1: return 2;
                 // newobj pushes the new object; call/callvirt push the return value, if any
-                case DseMogCil.StackBehaviour.Varpush:
-                    if (ins.OpCode.Code == DseMogCil.Code.Newobj) { return 1; }
-                    if (ins.Operand is DseCecil.MethodReference method) { return method.ReturnType.FullName == "System.Void" ? 0 : 1; }
+                case StackBehaviour.Varpush:
+                    if (ins.OpCode.Code == Code.Newobj) { return 1; }
+                    if (ins.Operand is MethodReference method) { return method.ReturnType.FullName == "System.Void" ? 0 : 1; }
                     return -1;
                 default: return -1;
             }
         }
 
         /// <summary>Stack slots an instruction consumes, or -1 when unknown (see <see cref="PushCount"/>).</summary>
-        private static int PopCount(DseMogCil.Instruction ins) {
+        private static int PopCount(Instruction ins) {
             switch (ins.OpCode.StackBehaviourPop) {
-                case DseMogCil.StackBehaviour.Pop0: return 0;
-                case DseMogCil.StackBehaviour.Pop1:
-                case DseMogCil.StackBehaviour.Popi:
-                case DseMogCil.StackBehaviour.Popref: return 1;
-                case DseMogCil.StackBehaviour.Pop1_pop1:
-                case DseMogCil.StackBehaviour.Popi_pop1:
-                case DseMogCil.StackBehaviour.Popi_popi:
-                case DseMogCil.StackBehaviour.Popi_popi8:
-                case DseMogCil.StackBehaviour.Popi_popr4:
-                case DseMogCil.StackBehaviour.Popi_popr8:
-                case DseMogCil.StackBehaviour.Popref_pop1:
-                case DseMogCil.StackBehaviour.Popref_popi: return 2;
-                case DseMogCil.StackBehaviour.Popi_popi_popi:
-                case DseMogCil.StackBehaviour.Popref_popi_popi:
-                case DseMogCil.StackBehaviour.Popref_popi_popi8:
-                case DseMogCil.StackBehaviour.Popref_popi_popr4:
-                case DseMogCil.StackBehaviour.Popref_popi_popr8:
-                case DseMogCil.StackBehaviour.Popref_popi_popref: return 3;
-                case DseMogCil.StackBehaviour.Varpop:
-                    if (ins.Operand is DseCecil.MethodReference method) {
+                case StackBehaviour.Pop0: return 0;
+                case StackBehaviour.Pop1:
+                case StackBehaviour.Popi:
+                case StackBehaviour.Popref: return 1;
+                case StackBehaviour.Pop1_pop1:
+                case StackBehaviour.Popi_pop1:
+                case StackBehaviour.Popi_popi:
+                case StackBehaviour.Popi_popi8:
+                case StackBehaviour.Popi_popr4:
+                case StackBehaviour.Popi_popr8:
+                case StackBehaviour.Popref_pop1:
+                case StackBehaviour.Popref_popi: return 2;
+                case StackBehaviour.Popi_popi_popi:
+                case StackBehaviour.Popref_popi_popi:
+                case StackBehaviour.Popref_popi_popi8:
+                case StackBehaviour.Popref_popi_popr4:
+                case StackBehaviour.Popref_popi_popr8:
+                case StackBehaviour.Popref_popi_popref: return 3;
+                case StackBehaviour.Varpop:
+                    if (ins.Operand is MethodReference method) {
                         int argcount = method.Parameters.Count;
                         // newobj creates its own receiver, so only a call or callvirt to an
                         // instance method pops a hidden 'this'.
-                        if (method.HasThis && ins.OpCode.Code != DseMogCil.Code.Newobj) { argcount += 1; }
+                        if (method.HasThis && ins.OpCode.Code != Code.Newobj) { argcount += 1; }
                         return argcount;
                     }
                     return -1;
@@ -1407,7 +1407,7 @@ public static class ModScanner {
 
         /// <summary>One <c>[HarmonyPatch]</c> target, read without resolving anything: a type reference or a type NAMED in a string argument, and the name of the patched member.</summary>
         private sealed class PatchTarget {
-            public DseCecil.TypeReference Type;
+            public TypeReference Type;
             public string TypeName;
             public string MethodName;
             /// <summary>

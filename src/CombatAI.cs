@@ -1,7 +1,6 @@
 using System;
 using UnityEngine;
 using Random = System.Random;
-using ChanceType = System.Single;
 
 public class CombatAI
 {

@@ -3,7 +3,6 @@ using UnityEngine;
 using QFSW.QC;
 using RNGNeeds;
 using Random = System.Random;
-using ChanceType = System.Single;
 using UnityEngine.EventSystems;
 using TMPro;
 using UnityEngine.Localization;

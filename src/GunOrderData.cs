@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using TagMaster = GunHelper;
 
 /// <summary>
 /// One commission. Every mandatory requirement must hold for the order to be accepted, and each
@@ -131,7 +130,7 @@ public class GunOrderData
     /// only for service guns.
     /// </summary>
     private static bool IsOrderGun(GameItem item)
-        => item != null && item.IsTag(TagMaster.ADV_GUN_TAG)
+        => item != null && item.IsTag(GunHelper.ADV_GUN_TAG)
             && item.parentInventory == EmporiumEntry.Instance.backInvinvElement;
 
     /// <summary>
@@ -295,7 +294,7 @@ public class GunOrderData
         // A caliber requirement is an exact match on the caliber index of an advanced gun.
         data.mandatoryRequirements.Add(new GunOrderRequirement
         {
-            id = TagMaster.GUN_CALIBER_TAG, value = caliber, isCaliber = true
+            id = GunHelper.GUN_CALIBER_TAG, value = caliber, isCaliber = true
         });
         return data;
     }
@@ -308,7 +307,7 @@ public class GunOrderData
         string[] ids = TIER_GUN_IDS[Mathf.Clamp(tier, TIER_BASIC, TIER_HIGH)];
         foreach (GameItem item in EmporiumEntry.Instance.GetAllOwnedItems())
         {
-            if (item.IsTag(TagMaster.ADV_GUN_TAG) && System.Array.IndexOf(ids, item.identifier) >= 0)
+            if (item.IsTag(GunHelper.ADV_GUN_TAG) && System.Array.IndexOf(ids, item.identifier) >= 0)
                 return true;
         }
         return false;
@@ -369,7 +368,7 @@ public class GunOrderData
         // The condition is applied before the baselines are read below, so targets are measured
         // from the gun as it is handed over.
         GunHelper.SetEquipmentCondition(gun, serviceGunCondition);
-        gun.EnableTag(TagMaster.SERVICE_GUN_TAG);
+        gun.EnableTag(GunHelper.SERVICE_GUN_TAG);
         serviceGun = gun;
 
         // The target builds on the instance's own class-drawn stats.
@@ -475,13 +474,13 @@ public class GunOrderData
         {
             tier = TIER_BASIC,
             baseReward = 86 + RNG.GetRandomInt(0, 10),
-            mandatoryRequirements = { Req(TagMaster.GUN_CURRENT_FIREPOWER_TAG, 17) },
+            mandatoryRequirements = { Req(GunHelper.GUN_CURRENT_FIREPOWER_TAG, 17) },
             dialogText = RequestText("dialog_gun_order_req_accurate", "Need something accurate."),
             bonusRequirements = {
-                Req(TagMaster.GUN_CURRENT_ACCURACY_TAG, 20, 46),
-                Req(TagMaster.GUN_CURRENT_ACCURACY_TAG, 24, 46),
-                Req(TagMaster.GUN_CURRENT_ACCURACY_TAG, 30, 46),
-                Req(TagMaster.GUN_CURRENT_RELIABILITY_TAG, 24, 46),
+                Req(GunHelper.GUN_CURRENT_ACCURACY_TAG, 20, 46),
+                Req(GunHelper.GUN_CURRENT_ACCURACY_TAG, 24, 46),
+                Req(GunHelper.GUN_CURRENT_ACCURACY_TAG, 30, 46),
+                Req(GunHelper.GUN_CURRENT_RELIABILITY_TAG, 24, 46),
             }
         };
     }
@@ -496,12 +495,12 @@ public class GunOrderData
             tier = TIER_BASIC,
             baseReward = 63 + RNG.GetRandomInt(0, 10),
             dialogText = RequestText("dialog_gun_order_req_firepower", "Need something with serious firepower."),
-            mandatoryRequirements = { Req(TagMaster.GUN_CURRENT_FIREPOWER_TAG, 11) },
+            mandatoryRequirements = { Req(GunHelper.GUN_CURRENT_FIREPOWER_TAG, 11) },
             bonusRequirements = {
-                Req(TagMaster.GUN_CURRENT_FIREPOWER_TAG, 14, 34),
-                Req(TagMaster.GUN_CURRENT_FIREPOWER_TAG, 17, 40),
-                Req(TagMaster.GUN_CURRENT_FIREPOWER_TAG, 20, 40),
-                Req(TagMaster.GUN_CURRENT_FIREPOWER_TAG, 22, 40),
+                Req(GunHelper.GUN_CURRENT_FIREPOWER_TAG, 14, 34),
+                Req(GunHelper.GUN_CURRENT_FIREPOWER_TAG, 17, 40),
+                Req(GunHelper.GUN_CURRENT_FIREPOWER_TAG, 20, 40),
+                Req(GunHelper.GUN_CURRENT_FIREPOWER_TAG, 22, 40),
             }
         };
     }
@@ -516,11 +515,11 @@ public class GunOrderData
             tier = TIER_BASIC,
             baseReward = 98 + RNG.GetRandomInt(0, 10),
             dialogText = RequestText("dialog_gun_order_req_big", "Need something big and intimidating."),
-            mandatoryRequirements = { Req(TagMaster.GUN_CURRENT_FIREPOWER_TAG, 11) },
+            mandatoryRequirements = { Req(GunHelper.GUN_CURRENT_FIREPOWER_TAG, 11) },
             bonusRequirements = {
-                Req(TagMaster.GUN_SIZE_TAG, 10, 12),
-                Req(TagMaster.GUN_SIZE_TAG, 12, 17),
-                Req(TagMaster.GUN_SIZE_TAG, 14, 23),
+                Req(GunHelper.GUN_SIZE_TAG, 10, 12),
+                Req(GunHelper.GUN_SIZE_TAG, 12, 17),
+                Req(GunHelper.GUN_SIZE_TAG, 14, 23),
             }
         };
     }
@@ -535,15 +534,15 @@ public class GunOrderData
         {
             tier = TIER_BASIC,
             baseReward = 86 + RNG.GetRandomInt(0, 10),
-            mandatoryRequirements = { Req(TagMaster.GUN_CURRENT_FIREPOWER_TAG, 17) },
+            mandatoryRequirements = { Req(GunHelper.GUN_CURRENT_FIREPOWER_TAG, 17) },
             dialogText = RequestText("dialog_gun_order_req_suppressed", "Got something accurate? Maybe a suppressed one?"),
             bonusRequirements = {
-                Req(TagMaster.GUN_CURRENT_ACCURACY_TAG, 20, 46),
-                Req(TagMaster.GUN_CURRENT_ACCURACY_TAG, 24, 46),
-                Req(TagMaster.GUN_CURRENT_ACCURACY_TAG, 30, 46),
-                Req(TagMaster.GUN_CURRENT_RELIABILITY_TAG, 24, 46),
-                Req(TagMaster.GUN_SUPPRESSED_TAG, 0, 22),
-                Req(TagMaster.GUN_SUPPRESSED_TAG, 1, 53),
+                Req(GunHelper.GUN_CURRENT_ACCURACY_TAG, 20, 46),
+                Req(GunHelper.GUN_CURRENT_ACCURACY_TAG, 24, 46),
+                Req(GunHelper.GUN_CURRENT_ACCURACY_TAG, 30, 46),
+                Req(GunHelper.GUN_CURRENT_RELIABILITY_TAG, 24, 46),
+                Req(GunHelper.GUN_SUPPRESSED_TAG, 0, 22),
+                Req(GunHelper.GUN_SUPPRESSED_TAG, 1, 53),
             }
         };
     }
@@ -558,13 +557,13 @@ public class GunOrderData
             tier = TIER_BASIC,
             baseReward = 69 + RNG.GetRandomInt(0, 10),
             dialogText = RequestText("dialog_gun_order_req_stylish", "I need something stylish."),
-            mandatoryRequirements = { Req(TagMaster.GUN_CURRENT_STYLE_TAG, 4) },
+            mandatoryRequirements = { Req(GunHelper.GUN_CURRENT_STYLE_TAG, 4) },
             bonusRequirements = {
-                Req(TagMaster.GUN_CURRENT_STYLE_TAG, 7, 34),
-                Req(TagMaster.GUN_CURRENT_STYLE_TAG, 14, 63),
-                Req(TagMaster.GUN_CURRENT_STYLE_TAG, 17, 57),
-                Req(TagMaster.GUN_CURRENT_STYLE_TAG, 20, 52),
-                Req(TagMaster.GUN_CURRENT_STYLE_TAG, 23, 46),
+                Req(GunHelper.GUN_CURRENT_STYLE_TAG, 7, 34),
+                Req(GunHelper.GUN_CURRENT_STYLE_TAG, 14, 63),
+                Req(GunHelper.GUN_CURRENT_STYLE_TAG, 17, 57),
+                Req(GunHelper.GUN_CURRENT_STYLE_TAG, 20, 52),
+                Req(GunHelper.GUN_CURRENT_STYLE_TAG, 23, 46),
             }
         };
     }
@@ -581,20 +580,20 @@ public class GunOrderData
             baseReward = 92 + RNG.GetRandomInt(0, 10),
             dialogText = RequestText("dialog_gun_order_req_general_basic", "Nothing fancy. A gun that shoots straight and does not jam."),
             mandatoryRequirements = {
-                Req(TagMaster.GUN_CURRENT_FIREPOWER_TAG, 15),
-                Req(TagMaster.GUN_CURRENT_RELIABILITY_TAG, 23),
-                Req(TagMaster.GUN_CURRENT_ACCURACY_TAG, 23),
+                Req(GunHelper.GUN_CURRENT_FIREPOWER_TAG, 15),
+                Req(GunHelper.GUN_CURRENT_RELIABILITY_TAG, 23),
+                Req(GunHelper.GUN_CURRENT_ACCURACY_TAG, 23),
             },
             bonusRequirements = {
-                Req(TagMaster.GUN_CURRENT_FIREPOWER_TAG, 21, 29),
-                Req(TagMaster.GUN_CURRENT_STYLE_TAG, 17, 29),
-                Req(TagMaster.GUN_CURRENT_RELIABILITY_TAG, 32, 34),
-                Req(TagMaster.GUN_CURRENT_RECOIL_TAG, 69, 29),
-                Req(TagMaster.GUN_CURRENT_ERGONOMICS_TAG, 54, 29),
-                Req(TagMaster.GUN_CURRENT_ACCURACY_TAG, 32, 34),
-                Req(TagMaster.GUN_SIZE_TAG, 11, 23),
-                Req(TagMaster.GUN_SUPPRESSED_TAG, 0, 17),
-                Req(TagMaster.GUN_SUPPRESSED_TAG, 1, 40),
+                Req(GunHelper.GUN_CURRENT_FIREPOWER_TAG, 21, 29),
+                Req(GunHelper.GUN_CURRENT_STYLE_TAG, 17, 29),
+                Req(GunHelper.GUN_CURRENT_RELIABILITY_TAG, 32, 34),
+                Req(GunHelper.GUN_CURRENT_RECOIL_TAG, 69, 29),
+                Req(GunHelper.GUN_CURRENT_ERGONOMICS_TAG, 54, 29),
+                Req(GunHelper.GUN_CURRENT_ACCURACY_TAG, 32, 34),
+                Req(GunHelper.GUN_SIZE_TAG, 11, 23),
+                Req(GunHelper.GUN_SUPPRESSED_TAG, 0, 17),
+                Req(GunHelper.GUN_SUPPRESSED_TAG, 1, 40),
             }
         };
     }
@@ -610,15 +609,15 @@ public class GunOrderData
             baseReward = 100 + RNG.GetRandomInt(0, 10),
             dialogText = RequestText("dialog_gun_order_req_handling", "I want something that handles well, steady and easy in the hand."),
             mandatoryRequirements = {
-                Req(TagMaster.GUN_CURRENT_ERGONOMICS_TAG, 44),
-                Req(TagMaster.GUN_CURRENT_RECOIL_TAG, 54),
+                Req(GunHelper.GUN_CURRENT_ERGONOMICS_TAG, 44),
+                Req(GunHelper.GUN_CURRENT_RECOIL_TAG, 54),
             },
             bonusRequirements = {
-                Req(TagMaster.GUN_CURRENT_ERGONOMICS_TAG, 59, 35),
-                Req(TagMaster.GUN_CURRENT_ERGONOMICS_TAG, 69, 40),
-                Req(TagMaster.GUN_CURRENT_RECOIL_TAG, 74, 35),
-                Req(TagMaster.GUN_CURRENT_RECOIL_TAG, 84, 40),
-                Req(TagMaster.GUN_CURRENT_ACCURACY_TAG, 29, 25),
+                Req(GunHelper.GUN_CURRENT_ERGONOMICS_TAG, 59, 35),
+                Req(GunHelper.GUN_CURRENT_ERGONOMICS_TAG, 69, 40),
+                Req(GunHelper.GUN_CURRENT_RECOIL_TAG, 74, 35),
+                Req(GunHelper.GUN_CURRENT_RECOIL_TAG, 84, 40),
+                Req(GunHelper.GUN_CURRENT_ACCURACY_TAG, 29, 25),
             }
         };
     }
@@ -633,14 +632,14 @@ public class GunOrderData
             tier = TIER_MID,
             baseReward = 190 + RNG.GetRandomInt(0, 10),
             dialogText = RequestText("dialog_gun_order_req_reliable_suppressed", "I need something reliable, bonus if it's suppressed."),
-            mandatoryRequirements = { Req(TagMaster.GUN_CURRENT_RELIABILITY_TAG, 32) },
+            mandatoryRequirements = { Req(GunHelper.GUN_CURRENT_RELIABILITY_TAG, 32) },
             bonusRequirements = {
-                Req(TagMaster.GUN_CURRENT_RELIABILITY_TAG, 39, 37),
-                Req(TagMaster.GUN_CURRENT_RELIABILITY_TAG, 41, 45),
-                Req(TagMaster.GUN_CURRENT_RELIABILITY_TAG, 45, 50),
-                Req(TagMaster.GUN_CURRENT_RELIABILITY_TAG, 47, 50),
-                Req(TagMaster.GUN_SUPPRESSED_TAG, 0, 27),
-                Req(TagMaster.GUN_SUPPRESSED_TAG, 1, 63),
+                Req(GunHelper.GUN_CURRENT_RELIABILITY_TAG, 39, 37),
+                Req(GunHelper.GUN_CURRENT_RELIABILITY_TAG, 41, 45),
+                Req(GunHelper.GUN_CURRENT_RELIABILITY_TAG, 45, 50),
+                Req(GunHelper.GUN_CURRENT_RELIABILITY_TAG, 47, 50),
+                Req(GunHelper.GUN_SUPPRESSED_TAG, 0, 27),
+                Req(GunHelper.GUN_SUPPRESSED_TAG, 1, 63),
             }
         };
     }
@@ -652,13 +651,13 @@ public class GunOrderData
             tier = TIER_MID,
             baseReward = 190 + RNG.GetRandomInt(0, 10),
             dialogText = RequestText("dialog_gun_order_req_stylish", "I need something stylish."),
-            mandatoryRequirements = { Req(TagMaster.GUN_CURRENT_STYLE_TAG, 25) },
+            mandatoryRequirements = { Req(GunHelper.GUN_CURRENT_STYLE_TAG, 25) },
             bonusRequirements = {
-                Req(TagMaster.GUN_CURRENT_STYLE_TAG, 31, 25),
-                Req(TagMaster.GUN_CURRENT_STYLE_TAG, 34, 30),
-                Req(TagMaster.GUN_CURRENT_STYLE_TAG, 41, 35),
-                Req(TagMaster.GUN_CURRENT_STYLE_TAG, 47, 45),
-                Req(TagMaster.GUN_CURRENT_STYLE_TAG, 51, 55),
+                Req(GunHelper.GUN_CURRENT_STYLE_TAG, 31, 25),
+                Req(GunHelper.GUN_CURRENT_STYLE_TAG, 34, 30),
+                Req(GunHelper.GUN_CURRENT_STYLE_TAG, 41, 35),
+                Req(GunHelper.GUN_CURRENT_STYLE_TAG, 47, 45),
+                Req(GunHelper.GUN_CURRENT_STYLE_TAG, 51, 55),
             }
         };
     }
@@ -670,12 +669,12 @@ public class GunOrderData
             tier = TIER_MID,
             baseReward = 190 + RNG.GetRandomInt(0, 10),
             dialogText = RequestText("dialog_gun_order_req_bigger", "I need something intimidating, the bigger the better."),
-            mandatoryRequirements = { Req(TagMaster.GUN_CURRENT_FIREPOWER_TAG, 25) },
+            mandatoryRequirements = { Req(GunHelper.GUN_CURRENT_FIREPOWER_TAG, 25) },
             bonusRequirements = {
-                Req(TagMaster.GUN_SIZE_TAG, 10, 40),
-                Req(TagMaster.GUN_SIZE_TAG, 11, 45),
-                Req(TagMaster.GUN_SIZE_TAG, 12, 50),
-                Req(TagMaster.GUN_SIZE_TAG, 13, 55),
+                Req(GunHelper.GUN_SIZE_TAG, 10, 40),
+                Req(GunHelper.GUN_SIZE_TAG, 11, 45),
+                Req(GunHelper.GUN_SIZE_TAG, 12, 50),
+                Req(GunHelper.GUN_SIZE_TAG, 13, 55),
             }
         };
     }
@@ -687,12 +686,12 @@ public class GunOrderData
             tier = TIER_MID,
             baseReward = 190 + RNG.GetRandomInt(0, 10),
             dialogText = RequestText("dialog_gun_order_req_firepower", "Need something with serious firepower."),
-            mandatoryRequirements = { Req(TagMaster.GUN_CURRENT_FIREPOWER_TAG, 26) },
+            mandatoryRequirements = { Req(GunHelper.GUN_CURRENT_FIREPOWER_TAG, 26) },
             bonusRequirements = {
-                Req(TagMaster.GUN_CURRENT_FIREPOWER_TAG, 28, 40),
-                Req(TagMaster.GUN_CURRENT_FIREPOWER_TAG, 32, 45),
-                Req(TagMaster.GUN_CURRENT_FIREPOWER_TAG, 35, 50),
-                Req(TagMaster.GUN_CURRENT_FIREPOWER_TAG, 38, 55),
+                Req(GunHelper.GUN_CURRENT_FIREPOWER_TAG, 28, 40),
+                Req(GunHelper.GUN_CURRENT_FIREPOWER_TAG, 32, 45),
+                Req(GunHelper.GUN_CURRENT_FIREPOWER_TAG, 35, 50),
+                Req(GunHelper.GUN_CURRENT_FIREPOWER_TAG, 38, 55),
             }
         };
     }
@@ -705,20 +704,20 @@ public class GunOrderData
             baseReward = 200 + RNG.GetRandomInt(0, 10),
             dialogText = RequestText("dialog_gun_order_req_general_mid", "I want a proper sidearm, well rounded."),
             mandatoryRequirements = {
-                Req(TagMaster.GUN_CURRENT_FIREPOWER_TAG, 25),
-                Req(TagMaster.GUN_CURRENT_RELIABILITY_TAG, 29),
-                Req(TagMaster.GUN_CURRENT_ACCURACY_TAG, 33),
+                Req(GunHelper.GUN_CURRENT_FIREPOWER_TAG, 25),
+                Req(GunHelper.GUN_CURRENT_RELIABILITY_TAG, 29),
+                Req(GunHelper.GUN_CURRENT_ACCURACY_TAG, 33),
             },
             bonusRequirements = {
-                Req(TagMaster.GUN_CURRENT_FIREPOWER_TAG, 35, 40),
-                Req(TagMaster.GUN_CURRENT_STYLE_TAG, 37, 35),
-                Req(TagMaster.GUN_CURRENT_RELIABILITY_TAG, 41, 40),
-                Req(TagMaster.GUN_CURRENT_RECOIL_TAG, 39, 35),
-                Req(TagMaster.GUN_CURRENT_ERGONOMICS_TAG, 49, 35),
-                Req(TagMaster.GUN_CURRENT_ACCURACY_TAG, 47, 40),
-                Req(TagMaster.GUN_SIZE_TAG, 11, 30),
-                Req(TagMaster.GUN_SUPPRESSED_TAG, 0, 22),
-                Req(TagMaster.GUN_SUPPRESSED_TAG, 1, 53),
+                Req(GunHelper.GUN_CURRENT_FIREPOWER_TAG, 35, 40),
+                Req(GunHelper.GUN_CURRENT_STYLE_TAG, 37, 35),
+                Req(GunHelper.GUN_CURRENT_RELIABILITY_TAG, 41, 40),
+                Req(GunHelper.GUN_CURRENT_RECOIL_TAG, 39, 35),
+                Req(GunHelper.GUN_CURRENT_ERGONOMICS_TAG, 49, 35),
+                Req(GunHelper.GUN_CURRENT_ACCURACY_TAG, 47, 40),
+                Req(GunHelper.GUN_SIZE_TAG, 11, 30),
+                Req(GunHelper.GUN_SUPPRESSED_TAG, 0, 22),
+                Req(GunHelper.GUN_SUPPRESSED_TAG, 1, 53),
             }
         };
     }
@@ -734,16 +733,16 @@ public class GunOrderData
             baseReward = 200 + RNG.GetRandomInt(0, 10),
             dialogText = RequestText("dialog_gun_order_req_handling", "I want something that handles well, steady and easy in the hand."),
             mandatoryRequirements = {
-                new GunOrderRequirement { id = TagMaster.GUN_CALIBER_TAG, value = 10, isCaliber = true },
-                Req(TagMaster.GUN_CURRENT_ERGONOMICS_TAG, 39),
-                Req(TagMaster.GUN_CURRENT_RECOIL_TAG, 29),
+                new GunOrderRequirement { id = GunHelper.GUN_CALIBER_TAG, value = 10, isCaliber = true },
+                Req(GunHelper.GUN_CURRENT_ERGONOMICS_TAG, 39),
+                Req(GunHelper.GUN_CURRENT_RECOIL_TAG, 29),
             },
             bonusRequirements = {
-                Req(TagMaster.GUN_CURRENT_ERGONOMICS_TAG, 49, 35),
-                Req(TagMaster.GUN_CURRENT_ERGONOMICS_TAG, 59, 40),
-                Req(TagMaster.GUN_CURRENT_RECOIL_TAG, 34, 35),
-                Req(TagMaster.GUN_CURRENT_RECOIL_TAG, 44, 40),
-                Req(TagMaster.GUN_CURRENT_RECOIL_TAG, 52, 45),
+                Req(GunHelper.GUN_CURRENT_ERGONOMICS_TAG, 49, 35),
+                Req(GunHelper.GUN_CURRENT_ERGONOMICS_TAG, 59, 40),
+                Req(GunHelper.GUN_CURRENT_RECOIL_TAG, 34, 35),
+                Req(GunHelper.GUN_CURRENT_RECOIL_TAG, 44, 40),
+                Req(GunHelper.GUN_CURRENT_RECOIL_TAG, 52, 45),
             }
         };
     }
@@ -757,12 +756,12 @@ public class GunOrderData
             tier = TIER_HIGH,
             baseReward = 350 + RNG.GetRandomInt(0, 10),
             dialogText = RequestText("dialog_gun_order_req_firepower", "Need something with serious firepower."),
-            mandatoryRequirements = { Req(TagMaster.GUN_CURRENT_FIREPOWER_TAG, 59) },
+            mandatoryRequirements = { Req(GunHelper.GUN_CURRENT_FIREPOWER_TAG, 59) },
             bonusRequirements = {
-                Req(TagMaster.GUN_CURRENT_FIREPOWER_TAG, 64, 65),
-                Req(TagMaster.GUN_CURRENT_FIREPOWER_TAG, 69, 70),
-                Req(TagMaster.GUN_CURRENT_FIREPOWER_TAG, 74, 75),
-                Req(TagMaster.GUN_CURRENT_FIREPOWER_TAG, 79, 80),
+                Req(GunHelper.GUN_CURRENT_FIREPOWER_TAG, 64, 65),
+                Req(GunHelper.GUN_CURRENT_FIREPOWER_TAG, 69, 70),
+                Req(GunHelper.GUN_CURRENT_FIREPOWER_TAG, 74, 75),
+                Req(GunHelper.GUN_CURRENT_FIREPOWER_TAG, 79, 80),
             }
         };
     }
@@ -774,12 +773,12 @@ public class GunOrderData
             tier = TIER_HIGH,
             baseReward = 350 + RNG.GetRandomInt(0, 10),
             dialogText = RequestText("dialog_gun_order_req_stylish", "I need something stylish."),
-            mandatoryRequirements = { Req(TagMaster.GUN_CURRENT_STYLE_TAG, 52) },
+            mandatoryRequirements = { Req(GunHelper.GUN_CURRENT_STYLE_TAG, 52) },
             bonusRequirements = {
-                Req(TagMaster.GUN_CURRENT_STYLE_TAG, 55, 65),
-                Req(TagMaster.GUN_CURRENT_STYLE_TAG, 58, 70),
-                Req(TagMaster.GUN_CURRENT_STYLE_TAG, 63, 75),
-                Req(TagMaster.GUN_CURRENT_STYLE_TAG, 68, 80),
+                Req(GunHelper.GUN_CURRENT_STYLE_TAG, 55, 65),
+                Req(GunHelper.GUN_CURRENT_STYLE_TAG, 58, 70),
+                Req(GunHelper.GUN_CURRENT_STYLE_TAG, 63, 75),
+                Req(GunHelper.GUN_CURRENT_STYLE_TAG, 68, 80),
             }
         };
     }
@@ -794,12 +793,12 @@ public class GunOrderData
             tier = TIER_HIGH,
             baseReward = 350 + RNG.GetRandomInt(0, 10),
             dialogText = RequestText("dialog_gun_order_req_big", "Need something big and intimidating."),
-            mandatoryRequirements = { Req(TagMaster.GUN_SIZE_TAG, 16) },
+            mandatoryRequirements = { Req(GunHelper.GUN_SIZE_TAG, 16) },
             bonusRequirements = {
-                Req(TagMaster.GUN_SIZE_TAG, 17, 80),
-                Req(TagMaster.GUN_SIZE_TAG, 19, 85),
-                Req(TagMaster.GUN_SIZE_TAG, 22, 90),
-                Req(TagMaster.GUN_SIZE_TAG, 25, 95),
+                Req(GunHelper.GUN_SIZE_TAG, 17, 80),
+                Req(GunHelper.GUN_SIZE_TAG, 19, 85),
+                Req(GunHelper.GUN_SIZE_TAG, 22, 90),
+                Req(GunHelper.GUN_SIZE_TAG, 25, 95),
             }
         };
     }
@@ -811,14 +810,14 @@ public class GunOrderData
             tier = TIER_HIGH,
             baseReward = 350 + RNG.GetRandomInt(0, 10),
             dialogText = RequestText("dialog_gun_order_req_reliable_suppressed", "I need something reliable, bonus if it's suppressed."),
-            mandatoryRequirements = { Req(TagMaster.GUN_CURRENT_RELIABILITY_TAG, 59) },
+            mandatoryRequirements = { Req(GunHelper.GUN_CURRENT_RELIABILITY_TAG, 59) },
             bonusRequirements = {
-                Req(TagMaster.GUN_CURRENT_RELIABILITY_TAG, 64, 75),
-                Req(TagMaster.GUN_CURRENT_RELIABILITY_TAG, 67, 80),
-                Req(TagMaster.GUN_CURRENT_RELIABILITY_TAG, 70, 95),
-                Req(TagMaster.GUN_CURRENT_RELIABILITY_TAG, 74, 100),
-                Req(TagMaster.GUN_SUPPRESSED_TAG, 0, 33),
-                Req(TagMaster.GUN_SUPPRESSED_TAG, 1, 77),
+                Req(GunHelper.GUN_CURRENT_RELIABILITY_TAG, 64, 75),
+                Req(GunHelper.GUN_CURRENT_RELIABILITY_TAG, 67, 80),
+                Req(GunHelper.GUN_CURRENT_RELIABILITY_TAG, 70, 95),
+                Req(GunHelper.GUN_CURRENT_RELIABILITY_TAG, 74, 100),
+                Req(GunHelper.GUN_SUPPRESSED_TAG, 0, 33),
+                Req(GunHelper.GUN_SUPPRESSED_TAG, 1, 77),
             }
         };
     }
@@ -834,16 +833,16 @@ public class GunOrderData
             baseReward = 360 + RNG.GetRandomInt(0, 10),
             dialogText = RequestText("dialog_gun_order_req_handling", "I want something that handles well, steady and easy in the hand."),
             mandatoryRequirements = {
-                new GunOrderRequirement { id = TagMaster.GUN_CALIBER_TAG, value = 10, isCaliber = true },
-                Req(TagMaster.GUN_CURRENT_ERGONOMICS_TAG, 54),
-                Req(TagMaster.GUN_CURRENT_RECOIL_TAG, 24),
+                new GunOrderRequirement { id = GunHelper.GUN_CALIBER_TAG, value = 10, isCaliber = true },
+                Req(GunHelper.GUN_CURRENT_ERGONOMICS_TAG, 54),
+                Req(GunHelper.GUN_CURRENT_RECOIL_TAG, 24),
             },
             bonusRequirements = {
-                Req(TagMaster.GUN_CURRENT_ERGONOMICS_TAG, 69, 60),
-                Req(TagMaster.GUN_CURRENT_ERGONOMICS_TAG, 79, 65),
-                Req(TagMaster.GUN_CURRENT_RECOIL_TAG, 39, 60),
-                Req(TagMaster.GUN_CURRENT_RECOIL_TAG, 54, 65),
-                Req(TagMaster.GUN_CURRENT_RECOIL_TAG, 69, 70),
+                Req(GunHelper.GUN_CURRENT_ERGONOMICS_TAG, 69, 60),
+                Req(GunHelper.GUN_CURRENT_ERGONOMICS_TAG, 79, 65),
+                Req(GunHelper.GUN_CURRENT_RECOIL_TAG, 39, 60),
+                Req(GunHelper.GUN_CURRENT_RECOIL_TAG, 54, 65),
+                Req(GunHelper.GUN_CURRENT_RECOIL_TAG, 69, 70),
             }
         };
     }
@@ -856,20 +855,20 @@ public class GunOrderData
             baseReward = 360 + RNG.GetRandomInt(0, 10),
             dialogText = RequestText("dialog_gun_order_req_general_high", "A serious piece, no weak spots. Every detail you get right adds to the price."),
             mandatoryRequirements = {
-                Req(TagMaster.GUN_CURRENT_FIREPOWER_TAG, 57),
-                Req(TagMaster.GUN_CURRENT_RELIABILITY_TAG, 57),
-                Req(TagMaster.GUN_CURRENT_ACCURACY_TAG, 44),
+                Req(GunHelper.GUN_CURRENT_FIREPOWER_TAG, 57),
+                Req(GunHelper.GUN_CURRENT_RELIABILITY_TAG, 57),
+                Req(GunHelper.GUN_CURRENT_ACCURACY_TAG, 44),
             },
             bonusRequirements = {
-                Req(TagMaster.GUN_CURRENT_FIREPOWER_TAG, 74, 65),
-                Req(TagMaster.GUN_CURRENT_STYLE_TAG, 64, 65),
-                Req(TagMaster.GUN_CURRENT_RELIABILITY_TAG, 71, 70),
-                Req(TagMaster.GUN_CURRENT_RECOIL_TAG, 39, 60),
-                Req(TagMaster.GUN_CURRENT_ERGONOMICS_TAG, 69, 60),
-                Req(TagMaster.GUN_CURRENT_ACCURACY_TAG, 61, 65),
-                Req(TagMaster.GUN_SIZE_TAG, 19, 60),
-                Req(TagMaster.GUN_SUPPRESSED_TAG, 0, 30),
-                Req(TagMaster.GUN_SUPPRESSED_TAG, 1, 70),
+                Req(GunHelper.GUN_CURRENT_FIREPOWER_TAG, 74, 65),
+                Req(GunHelper.GUN_CURRENT_STYLE_TAG, 64, 65),
+                Req(GunHelper.GUN_CURRENT_RELIABILITY_TAG, 71, 70),
+                Req(GunHelper.GUN_CURRENT_RECOIL_TAG, 39, 60),
+                Req(GunHelper.GUN_CURRENT_ERGONOMICS_TAG, 69, 60),
+                Req(GunHelper.GUN_CURRENT_ACCURACY_TAG, 61, 65),
+                Req(GunHelper.GUN_SIZE_TAG, 19, 60),
+                Req(GunHelper.GUN_SUPPRESSED_TAG, 0, 30),
+                Req(GunHelper.GUN_SUPPRESSED_TAG, 1, 70),
             }
         };
     }

@@ -1,5 +1,3 @@
-using TagMaster = GunHelper;
-
 /// <summary>
 /// Comparisons are strict, so a stat equal to value fails either way. Caliber requirements ignore
 /// the direction flag and need an exact match on an advanced gun.
@@ -17,7 +15,7 @@ public class GunOrderRequirement
         int itemValue = item.GetTagReadonly(id).GetInt();
         if (isCaliber)
         {
-            return item.IsTag(TagMaster.ADV_GUN_TAG) && itemValue == value; // itemValue = caliberIndex.
+            return item.IsTag(GunHelper.ADV_GUN_TAG) && itemValue == value; // itemValue = caliberIndex.
         }
         if (itemValue > value && isMustBeLargerThan)
         {
@@ -37,13 +35,13 @@ public class GunOrderRequirement
     }
 
     // The suppressor requirement reads as a presence flag rather than a number.
-    public bool IsFlag() => id == TagMaster.GUN_SUPPRESSED_TAG;
+    public bool IsFlag() => id == GunHelper.GUN_SUPPRESSED_TAG;
 
     public string GetDisplayName()
     {
         if (isCaliber)
         {
-            return GunHelper.IDToString(TagMaster.GUN_CALIBER_TAG) + ": " + GunHelper.GetCaliberName(value);
+            return GunHelper.IDToString(GunHelper.GUN_CALIBER_TAG) + ": " + GunHelper.GetCaliberName(value);
         }
         if (IsFlag())
         {

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using Tag = ModuleHelper;
 
 public class ModuleEffectHelper
 {
@@ -258,9 +257,9 @@ public class ModuleEffectHelper
                 {
                     // Neighbours' permanent bonuses are read, not their temp values, so the result
                     // does not depend on the order in which modules are computed.
-                    int perf = item2.GetTagReadonly(Tag.BONUS_PERCENTAGE_PERFORMANCE_INT).GetInt();
-                    int eff = item2.GetTagReadonly(Tag.BONUS_PERCENTAGE_EFFICIENCY_INT).GetInt();
-                    int qual = item2.GetTagReadonly(Tag.BONUS_PERCENTAGE_QUALITY_INT).GetInt();
+                    int perf = item2.GetTagReadonly(ModuleHelper.BONUS_PERCENTAGE_PERFORMANCE_INT).GetInt();
+                    int eff = item2.GetTagReadonly(ModuleHelper.BONUS_PERCENTAGE_EFFICIENCY_INT).GetInt();
+                    int qual = item2.GetTagReadonly(ModuleHelper.BONUS_PERCENTAGE_QUALITY_INT).GetInt();
                     if (perf < 0)
                     {
                         totalNegativePerformance += perf;
@@ -275,15 +274,15 @@ public class ModuleEffectHelper
                     }
                 }
             }
-            int currentTempPerformance = item.GetTagReadonly(Tag.TEMP_PERCENTAGE_PERFORMANCE_INT).GetInt();
-            int currentTempEfficiency = item.GetTagReadonly(Tag.TEMP_PERCENTAGE_EFFICIENCY_INT).GetInt();
-            int currentTempQuality = item.GetTagReadonly(Tag.TEMP_PERCENTAGE_QUALITY_INT).GetInt();
+            int currentTempPerformance = item.GetTagReadonly(ModuleHelper.TEMP_PERCENTAGE_PERFORMANCE_INT).GetInt();
+            int currentTempEfficiency = item.GetTagReadonly(ModuleHelper.TEMP_PERCENTAGE_EFFICIENCY_INT).GetInt();
+            int currentTempQuality = item.GetTagReadonly(ModuleHelper.TEMP_PERCENTAGE_QUALITY_INT).GetInt();
             // Negatives are summed first and divided once, so truncation toward zero applies to
             // the total. Neighbours at -10 and -6 give -16 / 4 = -4 added to the temp value, while
             // a lone -3 gives 0. Positive neighbour bonuses are ignored.
-            item.ModifyTag(Tag.TEMP_PERCENTAGE_PERFORMANCE_INT, state => state.Enable().SetInt(currentTempPerformance + (totalNegativePerformance / ModuleEffectHelper.NEGATIVE_FEEDBACK_PENALTY_DIVISOR)), false);
-            item.ModifyTag(Tag.TEMP_PERCENTAGE_EFFICIENCY_INT, state => state.Enable().SetInt(currentTempEfficiency + (totalNegativeEfficiency / ModuleEffectHelper.NEGATIVE_FEEDBACK_PENALTY_DIVISOR)), false);
-            item.ModifyTag(Tag.TEMP_PERCENTAGE_QUALITY_INT, state => state.Enable().SetInt(currentTempQuality + (totalNegativeQuality / ModuleEffectHelper.NEGATIVE_FEEDBACK_PENALTY_DIVISOR)), false);
+            item.ModifyTag(ModuleHelper.TEMP_PERCENTAGE_PERFORMANCE_INT, state => state.Enable().SetInt(currentTempPerformance + (totalNegativePerformance / ModuleEffectHelper.NEGATIVE_FEEDBACK_PENALTY_DIVISOR)), false);
+            item.ModifyTag(ModuleHelper.TEMP_PERCENTAGE_EFFICIENCY_INT, state => state.Enable().SetInt(currentTempEfficiency + (totalNegativeEfficiency / ModuleEffectHelper.NEGATIVE_FEEDBACK_PENALTY_DIVISOR)), false);
+            item.ModifyTag(ModuleHelper.TEMP_PERCENTAGE_QUALITY_INT, state => state.Enable().SetInt(currentTempQuality + (totalNegativeQuality / ModuleEffectHelper.NEGATIVE_FEEDBACK_PENALTY_DIVISOR)), false);
         };
         effect.incompatibleWithEffects = new List<string> { MODULE_EFFECT_LEARNING_ALGORITHM };
         effects.Add(effect.identifier, effect);
@@ -310,17 +309,17 @@ public class ModuleEffectHelper
                 // so nodes never add to one another.
                 if (item2 != item && item2.IsGameItemType("MODULE"))
                 {
-                    bonusPerformance += item2.GetTagReadonly(Tag.BONUS_PERCENTAGE_PERFORMANCE_INT).GetInt();
-                    bonusEfficiency += item2.GetTagReadonly(Tag.BONUS_PERCENTAGE_EFFICIENCY_INT).GetInt();
-                    bonusQuality += item2.GetTagReadonly(Tag.BONUS_PERCENTAGE_QUALITY_INT).GetInt();
+                    bonusPerformance += item2.GetTagReadonly(ModuleHelper.BONUS_PERCENTAGE_PERFORMANCE_INT).GetInt();
+                    bonusEfficiency += item2.GetTagReadonly(ModuleHelper.BONUS_PERCENTAGE_EFFICIENCY_INT).GetInt();
+                    bonusQuality += item2.GetTagReadonly(ModuleHelper.BONUS_PERCENTAGE_QUALITY_INT).GetInt();
                 }
             }
             // Support nodes overwrite the temp value instead of adding to it, so whatever the
             // reset left there is discarded. Neighbour performance bonuses of 20 and 33 give 53 /
             // 5 = 10. Integer division truncates toward zero, so a sum of -7 gives -1.
-            item.ModifyTag(Tag.TEMP_PERCENTAGE_PERFORMANCE_INT, state => state.Enable().SetInt(bonusPerformance / ModuleEffectHelper.SUPPORT_NODE_BONUS_DIVISOR), false);
-            item.ModifyTag(Tag.TEMP_PERCENTAGE_EFFICIENCY_INT, state => state.Enable().SetInt(bonusEfficiency / ModuleEffectHelper.SUPPORT_NODE_BONUS_DIVISOR), false);
-            item.ModifyTag(Tag.TEMP_PERCENTAGE_QUALITY_INT, state => state.Enable().SetInt(bonusQuality / ModuleEffectHelper.SUPPORT_NODE_BONUS_DIVISOR), false);
+            item.ModifyTag(ModuleHelper.TEMP_PERCENTAGE_PERFORMANCE_INT, state => state.Enable().SetInt(bonusPerformance / ModuleEffectHelper.SUPPORT_NODE_BONUS_DIVISOR), false);
+            item.ModifyTag(ModuleHelper.TEMP_PERCENTAGE_EFFICIENCY_INT, state => state.Enable().SetInt(bonusEfficiency / ModuleEffectHelper.SUPPORT_NODE_BONUS_DIVISOR), false);
+            item.ModifyTag(ModuleHelper.TEMP_PERCENTAGE_QUALITY_INT, state => state.Enable().SetInt(bonusQuality / ModuleEffectHelper.SUPPORT_NODE_BONUS_DIVISOR), false);
         };
         effects.Add(effect.identifier, effect);
 
@@ -450,12 +449,12 @@ public class ModuleEffectHelper
 
     public static void ResetAllTempStat(GameItem module)
     {
-        int permanentPerformance = module.GetTagReadonly(Tag.BONUS_PERCENTAGE_PERFORMANCE_INT).GetInt();
-        int permanentEfficiency = module.GetTagReadonly(Tag.BONUS_PERCENTAGE_EFFICIENCY_INT).GetInt();
-        int permanentQuality = module.GetTagReadonly(Tag.BONUS_PERCENTAGE_QUALITY_INT).GetInt();
-        module.ModifyTag(Tag.TEMP_PERCENTAGE_PERFORMANCE_INT, state => state.SetInt(permanentPerformance));
-        module.ModifyTag(Tag.TEMP_PERCENTAGE_EFFICIENCY_INT, state => state.SetInt(permanentEfficiency));
-        module.ModifyTag(Tag.TEMP_PERCENTAGE_QUALITY_INT, state => state.SetInt(permanentQuality));
+        int permanentPerformance = module.GetTagReadonly(ModuleHelper.BONUS_PERCENTAGE_PERFORMANCE_INT).GetInt();
+        int permanentEfficiency = module.GetTagReadonly(ModuleHelper.BONUS_PERCENTAGE_EFFICIENCY_INT).GetInt();
+        int permanentQuality = module.GetTagReadonly(ModuleHelper.BONUS_PERCENTAGE_QUALITY_INT).GetInt();
+        module.ModifyTag(ModuleHelper.TEMP_PERCENTAGE_PERFORMANCE_INT, state => state.SetInt(permanentPerformance));
+        module.ModifyTag(ModuleHelper.TEMP_PERCENTAGE_EFFICIENCY_INT, state => state.SetInt(permanentEfficiency));
+        module.ModifyTag(ModuleHelper.TEMP_PERCENTAGE_QUALITY_INT, state => state.SetInt(permanentQuality));
     }
 
     public static void ComputeAllModuleTempStat(List<GameItem> moduleList)
@@ -497,56 +496,56 @@ public class ModuleEffectHelper
 
     public static void ModifyTempStatFromBaseByPercentage(GameItem item, int percentage)
     {
-        int basePerformance = item.GetTagReadonly(Tag.BONUS_PERCENTAGE_PERFORMANCE_INT).GetInt();
-        int baseEfficiency = item.GetTagReadonly(Tag.BONUS_PERCENTAGE_EFFICIENCY_INT).GetInt();
-        int baseQuality = item.GetTagReadonly(Tag.BONUS_PERCENTAGE_QUALITY_INT).GetInt();
-        int currentTempPerformance = item.GetTagReadonly(Tag.TEMP_PERCENTAGE_PERFORMANCE_INT).GetInt();
-        int currentTempEfficiency = item.GetTagReadonly(Tag.TEMP_PERCENTAGE_EFFICIENCY_INT).GetInt();
-        int currentTempQuality = item.GetTagReadonly(Tag.TEMP_PERCENTAGE_QUALITY_INT).GetInt();
+        int basePerformance = item.GetTagReadonly(ModuleHelper.BONUS_PERCENTAGE_PERFORMANCE_INT).GetInt();
+        int baseEfficiency = item.GetTagReadonly(ModuleHelper.BONUS_PERCENTAGE_EFFICIENCY_INT).GetInt();
+        int baseQuality = item.GetTagReadonly(ModuleHelper.BONUS_PERCENTAGE_QUALITY_INT).GetInt();
+        int currentTempPerformance = item.GetTagReadonly(ModuleHelper.TEMP_PERCENTAGE_PERFORMANCE_INT).GetInt();
+        int currentTempEfficiency = item.GetTagReadonly(ModuleHelper.TEMP_PERCENTAGE_EFFICIENCY_INT).GetInt();
+        int currentTempQuality = item.GetTagReadonly(ModuleHelper.TEMP_PERCENTAGE_QUALITY_INT).GetInt();
         // Multiplying before dividing keeps the percentage exact until the final truncation. A
         // base of 15 at 10 percent gives 15 * 10 / 100 = 1.
-        item.ModifyTag(Tag.TEMP_PERCENTAGE_PERFORMANCE_INT, state => state.SetInt(currentTempPerformance + ((basePerformance * percentage) / 100)), false); // NO NOTIFY because ComputeTempStat custom behaviour already enforced
-        item.ModifyTag(Tag.TEMP_PERCENTAGE_EFFICIENCY_INT, state => state.SetInt(currentTempEfficiency + ((baseEfficiency * percentage) / 100)), false); // NO NOTIFY because ComputeTempStat custom behaviour already enforced
-        item.ModifyTag(Tag.TEMP_PERCENTAGE_QUALITY_INT, state => state.SetInt(currentTempQuality + ((baseQuality * percentage) / 100)), false); // NO NOTIFY because ComputeTempStat custom behaviour already enforced
+        item.ModifyTag(ModuleHelper.TEMP_PERCENTAGE_PERFORMANCE_INT, state => state.SetInt(currentTempPerformance + ((basePerformance * percentage) / 100)), false); // NO NOTIFY because ComputeTempStat custom behaviour already enforced
+        item.ModifyTag(ModuleHelper.TEMP_PERCENTAGE_EFFICIENCY_INT, state => state.SetInt(currentTempEfficiency + ((baseEfficiency * percentage) / 100)), false); // NO NOTIFY because ComputeTempStat custom behaviour already enforced
+        item.ModifyTag(ModuleHelper.TEMP_PERCENTAGE_QUALITY_INT, state => state.SetInt(currentTempQuality + ((baseQuality * percentage) / 100)), false); // NO NOTIFY because ComputeTempStat custom behaviour already enforced
     }
 
     public static void Degrade(GameItem gameItem, int amount)
     {
-        int basePerformance = gameItem.GetTagReadonly(Tag.BONUS_PERCENTAGE_PERFORMANCE_INT).GetInt();
-        int baseEfficiency = gameItem.GetTagReadonly(Tag.BONUS_PERCENTAGE_EFFICIENCY_INT).GetInt();
-        int baseQuality = gameItem.GetTagReadonly(Tag.BONUS_PERCENTAGE_QUALITY_INT).GetInt();
+        int basePerformance = gameItem.GetTagReadonly(ModuleHelper.BONUS_PERCENTAGE_PERFORMANCE_INT).GetInt();
+        int baseEfficiency = gameItem.GetTagReadonly(ModuleHelper.BONUS_PERCENTAGE_EFFICIENCY_INT).GetInt();
+        int baseQuality = gameItem.GetTagReadonly(ModuleHelper.BONUS_PERCENTAGE_QUALITY_INT).GetInt();
         // Only positive bonuses wear down, and they stop at 0. A bonus of 1 with a loss of 1
         // becomes 0, and a negative bonus is left unchanged.
         if (basePerformance > 0)
-            gameItem.ModifyTag(Tag.BONUS_PERCENTAGE_PERFORMANCE_INT, state => state.SetInt(Mathf.Max(0, basePerformance - amount)));
+            gameItem.ModifyTag(ModuleHelper.BONUS_PERCENTAGE_PERFORMANCE_INT, state => state.SetInt(Mathf.Max(0, basePerformance - amount)));
         if (baseEfficiency > 0)
-            gameItem.ModifyTag(Tag.BONUS_PERCENTAGE_EFFICIENCY_INT, state => state.SetInt(Mathf.Max(0, baseEfficiency - amount)));
+            gameItem.ModifyTag(ModuleHelper.BONUS_PERCENTAGE_EFFICIENCY_INT, state => state.SetInt(Mathf.Max(0, baseEfficiency - amount)));
         if (baseQuality > 0)
-            gameItem.ModifyTag(Tag.BONUS_PERCENTAGE_QUALITY_INT, state => state.SetInt(Mathf.Max(0, baseQuality - amount)));
+            gameItem.ModifyTag(ModuleHelper.BONUS_PERCENTAGE_QUALITY_INT, state => state.SetInt(Mathf.Max(0, baseQuality - amount)));
     }
 
     public static void InitLearningAlgo(GameItem gameItem)
     {
-        int basePerformance = gameItem.GetTagReadonly(Tag.BONUS_PERCENTAGE_PERFORMANCE_INT).GetInt();
-        int baseEfficiency = gameItem.GetTagReadonly(Tag.BONUS_PERCENTAGE_EFFICIENCY_INT).GetInt();
-        int baseQuality = gameItem.GetTagReadonly(Tag.BONUS_PERCENTAGE_QUALITY_INT).GetInt();
+        int basePerformance = gameItem.GetTagReadonly(ModuleHelper.BONUS_PERCENTAGE_PERFORMANCE_INT).GetInt();
+        int baseEfficiency = gameItem.GetTagReadonly(ModuleHelper.BONUS_PERCENTAGE_EFFICIENCY_INT).GetInt();
+        int baseQuality = gameItem.GetTagReadonly(ModuleHelper.BONUS_PERCENTAGE_QUALITY_INT).GetInt();
         if (basePerformance > 0)
         {
             // The cap is twice the starting bonus and the bonus restarts at 0. A base of 15 gives
             // a cap of 30, reached after 30 uses at 1 per use. A stat at zero or below gets no cap
             // written and keeps its value.
             gameItem.ModifyTag(ModuleEffectHelper.LEARNING_ALGO_MAX_PERFORMANCE_INT, state => state.Enable().SetInt(basePerformance * ModuleEffectHelper.LEARNING_ALGO_MAX_MULT));
-            gameItem.ModifyTag(Tag.BONUS_PERCENTAGE_PERFORMANCE_INT, state => state.SetInt(0));
+            gameItem.ModifyTag(ModuleHelper.BONUS_PERCENTAGE_PERFORMANCE_INT, state => state.SetInt(0));
         }
         if (baseEfficiency > 0)
         {
             gameItem.ModifyTag(ModuleEffectHelper.LEARNING_ALGO_MAX_EFFICIENCY_INT, state => state.Enable().SetInt(baseEfficiency * ModuleEffectHelper.LEARNING_ALGO_MAX_MULT));
-            gameItem.ModifyTag(Tag.BONUS_PERCENTAGE_EFFICIENCY_INT, state => state.SetInt(0));
+            gameItem.ModifyTag(ModuleHelper.BONUS_PERCENTAGE_EFFICIENCY_INT, state => state.SetInt(0));
         }
         if (baseQuality > 0)
         {
             gameItem.ModifyTag(ModuleEffectHelper.LEARNING_ALGO_MAX_QUALITY_INT, state => state.Enable().SetInt(baseQuality * ModuleEffectHelper.LEARNING_ALGO_MAX_MULT));
-            gameItem.ModifyTag(Tag.BONUS_PERCENTAGE_QUALITY_INT, state => state.SetInt(0));
+            gameItem.ModifyTag(ModuleHelper.BONUS_PERCENTAGE_QUALITY_INT, state => state.SetInt(0));
         }
         // Temp values are reset after zeroing so they follow the new permanent bonuses of 0 rather
         // than the old base.
@@ -558,22 +557,22 @@ public class ModuleEffectHelper
         int maxPerformance = gameItem.GetTagReadonly(ModuleEffectHelper.LEARNING_ALGO_MAX_PERFORMANCE_INT).GetInt();
         int maxEfficiency = gameItem.GetTagReadonly(ModuleEffectHelper.LEARNING_ALGO_MAX_EFFICIENCY_INT).GetInt();
         int maxQuality = gameItem.GetTagReadonly(ModuleEffectHelper.LEARNING_ALGO_MAX_QUALITY_INT).GetInt();
-        int currentPerformance = gameItem.GetTagReadonly(Tag.BONUS_PERCENTAGE_PERFORMANCE_INT).GetInt();
-        int currentEfficiency = gameItem.GetTagReadonly(Tag.BONUS_PERCENTAGE_EFFICIENCY_INT).GetInt();
-        int currentQuality = gameItem.GetTagReadonly(Tag.BONUS_PERCENTAGE_QUALITY_INT).GetInt();
+        int currentPerformance = gameItem.GetTagReadonly(ModuleHelper.BONUS_PERCENTAGE_PERFORMANCE_INT).GetInt();
+        int currentEfficiency = gameItem.GetTagReadonly(ModuleHelper.BONUS_PERCENTAGE_EFFICIENCY_INT).GetInt();
+        int currentQuality = gameItem.GetTagReadonly(ModuleHelper.BONUS_PERCENTAGE_QUALITY_INT).GetInt();
         // The gain is added only while the bonus is below the cap, so with a gain of 1 it stops
         // exactly on the cap.
         if (currentPerformance < maxPerformance)
-            gameItem.ModifyTag(Tag.BONUS_PERCENTAGE_PERFORMANCE_INT, state => state.SetInt(currentPerformance + ModuleEffectHelper.LEARNING_ALGO_GAIN_PER_USE));
+            gameItem.ModifyTag(ModuleHelper.BONUS_PERCENTAGE_PERFORMANCE_INT, state => state.SetInt(currentPerformance + ModuleEffectHelper.LEARNING_ALGO_GAIN_PER_USE));
         if (currentEfficiency < maxEfficiency)
-            gameItem.ModifyTag(Tag.BONUS_PERCENTAGE_EFFICIENCY_INT, state => state.SetInt(currentEfficiency + ModuleEffectHelper.LEARNING_ALGO_GAIN_PER_USE));
+            gameItem.ModifyTag(ModuleHelper.BONUS_PERCENTAGE_EFFICIENCY_INT, state => state.SetInt(currentEfficiency + ModuleEffectHelper.LEARNING_ALGO_GAIN_PER_USE));
         if (currentQuality < maxQuality)
-            gameItem.ModifyTag(Tag.BONUS_PERCENTAGE_QUALITY_INT, state => state.SetInt(currentQuality + ModuleEffectHelper.LEARNING_ALGO_GAIN_PER_USE));
+            gameItem.ModifyTag(ModuleHelper.BONUS_PERCENTAGE_QUALITY_INT, state => state.SetInt(currentQuality + ModuleEffectHelper.LEARNING_ALGO_GAIN_PER_USE));
     }
 
     public static void AdjustValue(GameItem item, int value)
     {
-        int count = item.GetTagReadonly(Tag.MODULE_TIER_INT).GetInt();
+        int count = item.GetTagReadonly(ModuleHelper.MODULE_TIER_INT).GetInt();
         // The adjustment scales with module tier, and the value never drops below 1. At tier 3,
         // Inferior gives -40 * 3 = -120, so a value of 100 becomes 1. Tier 0 leaves the value
         // unchanged.

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using System.Text;
-using GameDataTags = MachineryHelper;
 
 
 
@@ -118,7 +117,7 @@ public class ShipHelper
 
         MachineryHelper.InitDrawTypeMachinery(item, 3, 15);
         // The current draw starts at the same 15 passed as the second argument above.
-        item.ModifyTag(GameDataTags.DRAW_CURRENT_INT, state => state.Enable().SetInt(15), isEcho: false);
+        item.ModifyTag(MachineryHelper.DRAW_CURRENT_INT, state => state.Enable().SetInt(15), isEcho: false);
 
         // Stored as given; nothing in this file reads it back.
         item.ModifyTag(NAVIGATION_ALTERNATIF_INT, state => state.Enable().SetInt(navAlternatif), isEcho: false);
@@ -236,12 +235,12 @@ public class ShipHelper
             // produces nothing this turn.
             if(aliveCharacter.Count==0 || !IsSloted(item))
             {
-                item.ModifyTag(GameDataTags.LOW_POWER_MODE_BOOL, state => state.SetBool(true), isEcho: false);
+                item.ModifyTag(MachineryHelper.LOW_POWER_MODE_BOOL, state => state.SetBool(true), isEcho: false);
                 return;
             }
             else
             {
-                item.ModifyTag(GameDataTags.LOW_POWER_MODE_BOOL, state => state.SetBool(false), isEcho: false);
+                item.ModifyTag(MachineryHelper.LOW_POWER_MODE_BOOL, state => state.SetBool(false), isEcho: false);
             }
             int waterProduced = 0;
             // Output scales with living crew; each one adds Survival.THIRST_LOSS.
@@ -316,13 +315,13 @@ public class ShipHelper
                 // done. No healing happens that turn.
                 if(aliveCharacter.Count == 0 || ModuleHelper.IsAutoMedicalDone(aliveCharacter))
                 {
-                    item.ModifyTag(GameDataTags.LOW_POWER_MODE_BOOL, state => state.SetBool(true), isEcho: false);
+                    item.ModifyTag(MachineryHelper.LOW_POWER_MODE_BOOL, state => state.SetBool(true), isEcho: false);
                     MachineryHelper.CheckLowPowerMode(item);
                     return;
                 }
                 else
                 {
-                    item.ModifyTag(GameDataTags.LOW_POWER_MODE_BOOL, state => state.SetBool(false), isEcho: false);
+                    item.ModifyTag(MachineryHelper.LOW_POWER_MODE_BOOL, state => state.SetBool(false), isEcho: false);
                     MachineryHelper.CheckLowPowerMode(item);
                 }
                 // Every living character is healed at the same rate each turn.
@@ -377,12 +376,12 @@ public class ShipHelper
                 // An intact hull puts the system in low power and skips repair for the turn.
                 if(HullHelper.IsHullIntact(aliveCharacter[0]))
                 {
-                    item.ModifyTag(GameDataTags.LOW_POWER_MODE_BOOL, state => state.SetBool(true), isEcho: false);
+                    item.ModifyTag(MachineryHelper.LOW_POWER_MODE_BOOL, state => state.SetBool(true), isEcho: false);
                     return;
                 }
                 else
                 {
-                    item.ModifyTag(GameDataTags.LOW_POWER_MODE_BOOL, state => state.SetBool(false), isEcho: false);
+                    item.ModifyTag(MachineryHelper.LOW_POWER_MODE_BOOL, state => state.SetBool(false), isEcho: false);
                 }
                 HullHelper.RepairHull(aliveCharacter[0], hullRepairRate);
             }
@@ -499,7 +498,7 @@ public class ShipHelper
             // Unslotted, the machine skips repair and clears low power before rechecking.
             if(!IsSloted(item))
             {
-                item.ModifyTag(GameDataTags.LOW_POWER_MODE_BOOL, state => state.SetBool(false), isEcho: false);
+                item.ModifyTag(MachineryHelper.LOW_POWER_MODE_BOOL, state => state.SetBool(false), isEcho: false);
                 MachineryHelper.CheckLowPowerMode(item);
                 return;
             }
@@ -510,7 +509,7 @@ public class ShipHelper
                 List<GameItem> armorFound = armorSlot.FindAllChildrenType<GameItem>((GameItem itemFound) => itemFound.IsTag("armor_item") );
                 if(armorFound.Count!=0)
                 {
-                    item.ModifyTag(GameDataTags.LOW_POWER_MODE_BOOL, state => state.SetBool(false), isEcho: false);
+                    item.ModifyTag(MachineryHelper.LOW_POWER_MODE_BOOL, state => state.SetBool(false), isEcho: false);
                     MachineryHelper.CheckLowPowerMode(item);
                     int repairRate = item.GetTagReadonly(ARMOR_CONDITIONER_REPAIR_RATE_INT).GetInt();
                     ArmorHelper.RepairArmorWithAmount(armorFound[0], repairRate);
@@ -518,7 +517,7 @@ public class ShipHelper
                 else
                 {
                     // An empty armor slot puts the machine in low power while it is toggled on.
-                    item.ModifyTag(GameDataTags.LOW_POWER_MODE_BOOL, state => state.SetBool(true), isEcho: false);
+                    item.ModifyTag(MachineryHelper.LOW_POWER_MODE_BOOL, state => state.SetBool(true), isEcho: false);
                     MachineryHelper.CheckLowPowerMode(item);
                 }
             }
@@ -563,14 +562,14 @@ public class ShipHelper
             // is recomputed either way.
             if(MachineryHelper.IsStartingProcess(addedItem, triggerStartProcessItemTags))
             {
-                item.ModifyTag(GameDataTags.LOW_POWER_MODE_BOOL, state => state.SetBool(false), isEcho: false);
+                item.ModifyTag(MachineryHelper.LOW_POWER_MODE_BOOL, state => state.SetBool(false), isEcho: false);
             }
             MachineryHelper.UpdatePowerUsageProcessTypeMachine(item);
         };
         seedIntake.onSlotRemoveItemEndFunc = (GameItem addedItem, GameInventory parentInventory, SlotMarker slot) => {
             if(!MachineryHelper.IsStartingProcess(addedItem, triggerStartProcessItemTags))
             {
-                item.ModifyTag(GameDataTags.LOW_POWER_MODE_BOOL, state => state.SetBool(false), isEcho: false);
+                item.ModifyTag(MachineryHelper.LOW_POWER_MODE_BOOL, state => state.SetBool(false), isEcho: false);
             }
             MachineryHelper.UpdatePowerUsageProcessTypeMachine(item);
         };
@@ -579,13 +578,13 @@ public class ShipHelper
         item.onTurnEndSlotItemFunc += (GameItem item, GameInventory parentInventory, SlotMarker slot) => {
             if(!IsSloted(item))
             {
-                item.ModifyTag(GameDataTags.LOW_POWER_MODE_BOOL, state => state.SetBool(true), isEcho: false);
+                item.ModifyTag(MachineryHelper.LOW_POWER_MODE_BOOL, state => state.SetBool(true), isEcho: false);
                 return;
             }
             // While a process runs, nothing new starts and the seed intake is left alone.
             if(MachineryHelper.IsProcessingActive(item))
             {
-                item.ModifyTag(GameDataTags.LOW_POWER_MODE_BOOL, state => state.SetBool(false), isEcho: false);
+                item.ModifyTag(MachineryHelper.LOW_POWER_MODE_BOOL, state => state.SetBool(false), isEcho: false);
                 return;
             }
             if(MachineryHelper.IsMachineryToggleOn(item))
@@ -609,7 +608,7 @@ public class ShipHelper
                     // the intake.
                     seedIntake.Expel(seedFound[0]);
 
-                    item.ModifyTag(GameDataTags.LOW_POWER_MODE_BOOL, state => state.SetBool(false), isEcho: false);
+                    item.ModifyTag(MachineryHelper.LOW_POWER_MODE_BOOL, state => state.SetBool(false), isEcho: false);
                     MachineryHelper.UpdatePowerUsageProcessTypeMachine(item);
                 }
 
@@ -643,13 +642,13 @@ public class ShipHelper
                     }
                     // The machine goes back to low power once the harvest is out. The next start
                     // clears the flag again.
-                    item.ModifyTag(GameDataTags.LOW_POWER_MODE_BOOL, state => state.SetBool(true), isEcho: false);
+                    item.ModifyTag(MachineryHelper.LOW_POWER_MODE_BOOL, state => state.SetBool(true), isEcho: false);
                 }
             }
             MachineryHelper.UpdatePowerUsageProcessTypeMachine(item);
         };
         // A new machine starts in low power, with power use recomputed, before any seed arrives.
-        item.ModifyTag(GameDataTags.LOW_POWER_MODE_BOOL, state => state.SetBool(true), isEcho: false);
+        item.ModifyTag(MachineryHelper.LOW_POWER_MODE_BOOL, state => state.SetBool(true), isEcho: false);
         MachineryHelper.UpdatePowerUsageProcessTypeMachine(item);
     }
 
@@ -688,7 +687,7 @@ public class ShipHelper
         intake.onSlotAddItemEndFunc = (GameItem addedItem, GameInventory parentInventory, SlotMarker slot) => {
             if(MachineryHelper.IsStartingProcess(addedItem, triggerStartProcessItemTags))
             {
-                item.ModifyTag(GameDataTags.LOW_POWER_MODE_BOOL, state => state.SetBool(false), isEcho: false);
+                item.ModifyTag(MachineryHelper.LOW_POWER_MODE_BOOL, state => state.SetBool(false), isEcho: false);
             }
             if(addedItem.IsTag("ORGAN_ITEM_TAG"))
             {
@@ -701,7 +700,7 @@ public class ShipHelper
         intake.onSlotRemoveItemEndFunc = (GameItem addedItem, GameInventory parentInventory, SlotMarker slot) => {
             if(!MachineryHelper.IsStartingProcess(addedItem, triggerStartProcessItemTags))
             {
-                item.ModifyTag(GameDataTags.LOW_POWER_MODE_BOOL, state => state.SetBool(false), isEcho: false);
+                item.ModifyTag(MachineryHelper.LOW_POWER_MODE_BOOL, state => state.SetBool(false), isEcho: false);
             }
             if(addedItem.IsTag("ORGAN_ITEM_TAG"))
             {
@@ -728,12 +727,12 @@ public class ShipHelper
         item.onTurnEndSlotItemFunc += (GameItem item, GameInventory parentInventory, SlotMarker slot) => {
             if(!IsSloted(item))
             {
-                item.ModifyTag(GameDataTags.LOW_POWER_MODE_BOOL, state => state.SetBool(true), isEcho: false);
+                item.ModifyTag(MachineryHelper.LOW_POWER_MODE_BOOL, state => state.SetBool(true), isEcho: false);
                 return;
             }
             if(MachineryHelper.IsProcessingActive(item))
             {
-                item.ModifyTag(GameDataTags.LOW_POWER_MODE_BOOL, state => state.SetBool(false), isEcho: false);
+                item.ModifyTag(MachineryHelper.LOW_POWER_MODE_BOOL, state => state.SetBool(false), isEcho: false);
                 return;
             }
             if(MachineryHelper.IsMachineryToggleOn(item))
@@ -758,7 +757,7 @@ public class ShipHelper
                     item.ModifyTag(HydroponicHelper.HARVEST_QUANTITY_INT, state => state.Enable().SetInt(harvestQuantity), isEcho: false);
                     item.ModifyTag(HydroponicHelper.HARVEST_ITEM_ID, state => state.Enable().SetString(harvestId), isEcho: false);
 
-                    item.ModifyTag(GameDataTags.LOW_POWER_MODE_BOOL, state => state.SetBool(false), isEcho: false);
+                    item.ModifyTag(MachineryHelper.LOW_POWER_MODE_BOOL, state => state.SetBool(false), isEcho: false);
                     MachineryHelper.UpdatePowerUsageProcessTypeMachine(item);
                 }
 
@@ -782,12 +781,12 @@ public class ShipHelper
                     {
                         GraphUtils.TryAcceptAllOrDestroy(outputInventory, DirectoryMaster.Item(harvestId), "harvest output full");
                     }
-                    item.ModifyTag(GameDataTags.LOW_POWER_MODE_BOOL, state => state.SetBool(true), isEcho: false);
+                    item.ModifyTag(MachineryHelper.LOW_POWER_MODE_BOOL, state => state.SetBool(true), isEcho: false);
                 }
             }
             MachineryHelper.UpdatePowerUsageProcessTypeMachine(item);
         };
-        item.ModifyTag(GameDataTags.LOW_POWER_MODE_BOOL, state => state.SetBool(true), isEcho: false);
+        item.ModifyTag(MachineryHelper.LOW_POWER_MODE_BOOL, state => state.SetBool(true), isEcho: false);
         MachineryHelper.UpdatePowerUsageProcessTypeMachine(item);
     }
 

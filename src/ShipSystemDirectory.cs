@@ -2,7 +2,6 @@ using System;
 using UnityEngine;
 using System.Collections.Generic;
 using static DirectoryUtils;
-using ItemTag = TypeHelper;
 
 /// <summary>
 /// Catalogue of ship storage bays. Entries register factory lambdas, and each factory call builds a
@@ -42,7 +41,7 @@ public class ShipSystemDirectory : ItemDirectory
         item.shortDescription = LocHelper.GetLocalizedItem("item_makeshift_storage_bay_desc");
         item.EnableTag("SYSTEM_TAG", false);
         item.EnableTag(ShipHelper.SYSTEM_TAG_UTILITY, false);
-        item.SetGameItemType(ItemTag.STORAGE);
+        item.SetGameItemType(TypeHelper.STORAGE);
         item.SetGameItemType("MAKESHIFT");
 
         return item;
@@ -63,7 +62,7 @@ public class ShipSystemDirectory : ItemDirectory
         item.shortDescription = LocHelper.GetLocalizedItem("item_storage_bay_desc");
         item.EnableTag("SYSTEM_TAG", false);
         item.EnableTag(ShipHelper.SYSTEM_TAG_UTILITY, false);
-        item.SetGameItemType(ItemTag.STORAGE);
+        item.SetGameItemType(TypeHelper.STORAGE);
 
         // The first variant matches the sprite set above, so the starting look is part of the
         // cycle.
@@ -88,7 +87,7 @@ public class ShipSystemDirectory : ItemDirectory
         item.shortDescription = LocHelper.GetLocalizedItem("item_storage_bay_large_desc");
         item.EnableTag("SYSTEM_TAG", false);
         item.EnableTag(ShipHelper.SYSTEM_TAG_UTILITY, false);
-        item.SetGameItemType(ItemTag.STORAGE);
+        item.SetGameItemType(TypeHelper.STORAGE);
 
         ToggleAppearanceHelper.MakeSpriteCyclable(item, "Items/items_ship",
             new string[] { "storage_bay_large", "storage_bay_large1", "storage_bay_large2", });
@@ -104,7 +103,7 @@ public class ShipSystemDirectory : ItemDirectory
         item.unitValue = 400;
         // These two lists are handed to InitContainerItem to narrow what the bay accepts. The
         // plain bays pass none.
-        var itemTags = new List<string>() { ItemTag.FIREARM, "GUN_MOD", ItemTag.AMMUNITION };
+        var itemTags = new List<string>() { TypeHelper.FIREARM, "GUN_MOD", TypeHelper.AMMUNITION };
         var itemExcludeTags = new List<string>() { "gun_part", "printer_plastic", "screwdriver", "tazer", "stun_gun" };
         ContainerHelper.InitContainerItem(storage, item, itemTags, itemExcludeTags);
         
@@ -112,7 +111,7 @@ public class ShipSystemDirectory : ItemDirectory
         item.shortDescription = LocHelper.GetLocalizedItem("item_storage_bay_gun_desc");
         item.EnableTag("SYSTEM_TAG", false);
         item.EnableTag(ShipHelper.SYSTEM_TAG_UTILITY, false);
-        item.SetGameItemType(ItemTag.STORAGE);
+        item.SetGameItemType(TypeHelper.STORAGE);
 
         return item;
     }
@@ -125,11 +124,11 @@ public class ShipSystemDirectory : ItemDirectory
         item.unitValue = 400;
         var itemTags = new List<string>()
         {
-            ItemTag.CHEMICAL_SUPPLIES, 
+            TypeHelper.CHEMICAL_SUPPLIES, 
             "LIQUID_CONTAINER_TAG", 
-            ItemTag.NARCOTIC, 
-            ItemTag.MEDICAL, 
-            ItemTag.WATER_PURIFICATION_SUPPLY, 
+            TypeHelper.NARCOTIC, 
+            TypeHelper.MEDICAL, 
+            TypeHelper.WATER_PURIFICATION_SUPPLY, 
             "CHEMICAL_PRODUCT_TAG"
         };
         var itemExcludeTags = new List<string>() { "aquascan", "chem_scanner" };
@@ -141,7 +140,7 @@ public class ShipSystemDirectory : ItemDirectory
         item.shortDescription = LocHelper.GetLocalizedItem("item_storage_bay_chem_desc");
         item.EnableTag("SYSTEM_TAG", false);
         item.EnableTag(ShipHelper.SYSTEM_TAG_UTILITY, false);
-        item.SetGameItemType(ItemTag.STORAGE);
+        item.SetGameItemType(TypeHelper.STORAGE);
 
         return item;
     }
@@ -158,7 +157,7 @@ public class ShipSystemDirectory : ItemDirectory
         box.shortDescription = LocHelper.GetLocalizedItem("item_machine_bay_desc");
         box.EnableTag("SYSTEM_TAG", false);
         box.EnableTag(ShipHelper.SYSTEM_TAG_UTILITY, false);
-        box.SetGameItemType(ItemTag.STORAGE);
+        box.SetGameItemType(TypeHelper.STORAGE);
 
         // Rejects unowned items, any add while the bay's own parent item is unowned, backpacks,
         // and storage items that IsNestingAllowed refuses. With no parent item, the ownership
@@ -169,7 +168,7 @@ public class ShipSystemDirectory : ItemDirectory
             var parentItem = inv.GetParentItem();
             if (parentItem != null && !parentItem.IsItemOwned()) { return false; }
             if (addedItem.IsTag(ContainerHelper.BACKPACK_TAG)) { return false; }
-            if (addedItem.IsTag(ItemTag.STORAGE) && !ContainerHelper.IsNestingAllowed(addedItem, parentItem)) { return false; }
+            if (addedItem.IsTag(TypeHelper.STORAGE) && !ContainerHelper.IsNestingAllowed(addedItem, parentItem)) { return false; }
             return true;
         };
         // The sprite tracks the item count. The clamp maps counts to machine_bay0 through
@@ -207,7 +206,7 @@ public class ShipSystemDirectory : ItemDirectory
         box.shortDescription = LocHelper.GetLocalizedItem("item_machine_bay_ext_desc");
         box.EnableTag("SYSTEM_TAG", false);
         box.EnableTag(ShipHelper.SYSTEM_TAG_UTILITY, false);
-        box.SetGameItemType(ItemTag.STORAGE);
+        box.SetGameItemType(TypeHelper.STORAGE);
 
         itemInventory.mayInventoryAddItemFunc = (addedItem, inv) =>
         {
@@ -215,7 +214,7 @@ public class ShipSystemDirectory : ItemDirectory
             var parentItem = inv.GetParentItem();
             if (parentItem != null && !parentItem.IsItemOwned()) { return false; }
             if (addedItem.IsTag(ContainerHelper.BACKPACK_TAG)) { return false; }
-            if (addedItem.IsTag(ItemTag.STORAGE) && !ContainerHelper.IsNestingAllowed(addedItem, parentItem)) { return false; }
+            if (addedItem.IsTag(TypeHelper.STORAGE) && !ContainerHelper.IsNestingAllowed(addedItem, parentItem)) { return false; }
             return true;
         };
         return box;
@@ -245,7 +244,7 @@ public class ShipSystemDirectory : ItemDirectory
         StorageExpansionHelper.InitTabNames(item);
         item.EnableTag("SYSTEM_TAG", false);
         item.EnableTag(ShipHelper.SYSTEM_TAG_UTILITY, false);
-        item.SetGameItemType(ItemTag.STORAGE);
+        item.SetGameItemType(TypeHelper.STORAGE);
 
         // Same add rule as the machine bays.
         storage1.mayInventoryAddItemFunc = (addedItem, inv) =>
@@ -254,7 +253,7 @@ public class ShipSystemDirectory : ItemDirectory
             var parentItem = inv.GetParentItem();
             if (parentItem != null && !parentItem.IsItemOwned()) { return false; }
             if (addedItem.IsTag(ContainerHelper.BACKPACK_TAG)) { return false; }
-            if (addedItem.IsTag(ItemTag.STORAGE) && !ContainerHelper.IsNestingAllowed(addedItem, parentItem)) { return false; }
+            if (addedItem.IsTag(TypeHelper.STORAGE) && !ContainerHelper.IsNestingAllowed(addedItem, parentItem)) { return false; }
             return true;
         };
         // This must follow the assignment above. It copies the delegate present at that moment, so
@@ -280,7 +279,7 @@ public class ShipSystemDirectory : ItemDirectory
         item.shortDescription = LocHelper.GetLocalizedItem("item_smuggler_bay_desc");
         item.EnableTag(ContainerHelper.CONTAINER_TAG, false);
         item.EnableTag("ITEM_HIDDEN_TAG", false);
-        item.SetGameItemType(ItemTag.STORAGE);
+        item.SetGameItemType(TypeHelper.STORAGE);
 
         storage.onSlotAddItemEndFunc += (item, inv, _) =>
         {
@@ -310,7 +309,7 @@ public class ShipSystemDirectory : ItemDirectory
         item.shortDescription = LocHelper.GetLocalizedItem("item_smuggler_bay_mod_desc");
         item.EnableTag(ContainerHelper.CONTAINER_TAG, false);
         item.EnableTag("ITEM_HIDDEN_TAG", false);
-        item.SetGameItemType(ItemTag.STORAGE);
+        item.SetGameItemType(TypeHelper.STORAGE);
 
         storage.onSlotAddItemEndFunc += (item, inv, _) =>
         {
@@ -341,7 +340,7 @@ public class ShipSystemDirectory : ItemDirectory
         item.shortDescription = LocHelper.GetLocalizedItem("item_smuggler_bay_mini_desc");
         item.EnableTag(ContainerHelper.CONTAINER_TAG, false);
         item.EnableTag("ITEM_HIDDEN_TAG", false);
-        item.SetGameItemType(ItemTag.STORAGE);
+        item.SetGameItemType(TypeHelper.STORAGE);
         // Only the mini smuggler bay gets the small-machine audio setup.
         AudioHelper.InitSmallMachine(item);
 

@@ -24,11 +24,11 @@ public class CustomUIElement
     /// The cast to UnityEngine.Object makes this use Unity's equality, so a destroyed root counts
     /// as not alive even while the C# reference still exists.
     /// </summary>
-    public bool IsAlive => (Object)(object)root != (Object)null;
+    public bool IsAlive => (Object)(object)root != null;
     /// <summary>
     /// Null when there is no root or the root has no RectTransform.
     /// </summary>
-    public RectTransform Rect => ((Object)(object)root != (Object)null) ? (root.transform as RectTransform) : null;
+    public RectTransform Rect => ((Object)(object)root != null) ? (root.transform as RectTransform) : null;
 
     public static CustomUIElement Bind(GameObject go, string id)
     {
@@ -39,7 +39,7 @@ public class CustomUIElement
         };
         // With no object, every component stays null, so the setters warn or do nothing and the
         // getters return their defaults.
-        if ((Object)(object)go == (Object)null)
+        if ((Object)(object)go == null)
         {
             return customUIElement;
         }
@@ -54,9 +54,9 @@ public class CustomUIElement
         customUIElement.slider = go.GetComponentInChildren<Slider>(true);
         customUIElement.input = go.GetComponentInChildren<TMP_InputField>(true);
         // The check keeps a repeated Bind on the same object from stacking a second localizer.
-        if ((Object)(object)customUIElement.input != (Object)null && (Object)(object)((Component)customUIElement.input).GetComponent<TMPInputFieldLocalizer>() == (Object)null)
+        if ((Object)(object)customUIElement.input != null && (Object)(object)customUIElement.input.GetComponent<TMPInputFieldLocalizer>() == null)
         {
-            TMPInputFieldLocalizer tmpinputFieldLocalizer = ((Component)customUIElement.input).gameObject.AddComponent<TMPInputFieldLocalizer>();
+            TMPInputFieldLocalizer tmpinputFieldLocalizer = customUIElement.input.gameObject.AddComponent<TMPInputFieldLocalizer>();
             tmpinputFieldLocalizer.fontRole = FontLoader.FontRole.Noto_Sans;
         }
         customUIElement.dropdown = go.GetComponentInChildren<TMP_Dropdown>(true);
@@ -71,14 +71,14 @@ public class CustomUIElement
     {
         if (missing)
         {
-            Debug.LogWarning((object)("[CustomUI] Element '" + id + "' has no " + what + ", call ignored"));
+            Debug.LogWarning("[CustomUI] Element '" + id + "' has no " + what + ", call ignored");
         }
         return missing;
     }
 
     public CustomUIElement SetVisible(bool visible)
     {
-        if ((Object)(object)root != (Object)null)
+        if ((Object)(object)root != null)
         {
             root.SetActive(visible);
         }
@@ -90,36 +90,36 @@ public class CustomUIElement
     /// </summary>
     public CustomUIElement SetInteractable(bool interactable)
     {
-        if ((Object)(object)button != (Object)null)
+        if ((Object)(object)button != null)
         {
-            ((Selectable)button).interactable = interactable;
+            button.interactable = interactable;
         }
-        if ((Object)(object)toggle != (Object)null)
+        if ((Object)(object)toggle != null)
         {
-            ((Selectable)toggle).interactable = interactable;
+            toggle.interactable = interactable;
         }
-        if ((Object)(object)slider != (Object)null)
+        if ((Object)(object)slider != null)
         {
-            ((Selectable)slider).interactable = interactable;
+            slider.interactable = interactable;
         }
-        if ((Object)(object)input != (Object)null)
+        if ((Object)(object)input != null)
         {
-            ((Selectable)input).interactable = interactable;
+            input.interactable = interactable;
         }
-        if ((Object)(object)dropdown != (Object)null)
+        if ((Object)(object)dropdown != null)
         {
-            ((Selectable)dropdown).interactable = interactable;
+            dropdown.interactable = interactable;
         }
         // A sprite-swap button with no disabled sprite looks the same when disabled, so the whole
         // root is faded through a CanvasGroup instead. The group is added once and reused, and
         // turning raycasts off makes every child ignore clicks, not just the button.
-        if ((Object)(object)root != (Object)null && (Object)(object)button != (Object)null && ((Selectable)button).transition == Selectable.Transition.SpriteSwap)
+        if ((Object)(object)root != null && (Object)(object)button != null && button.transition == Selectable.Transition.SpriteSwap)
         {
-            SpriteState spriteState = ((Selectable)button).spriteState;
-            if ((Object)(object)spriteState.disabledSprite == (Object)null)
+            SpriteState spriteState = button.spriteState;
+            if ((Object)(object)spriteState.disabledSprite == null)
             {
                 CanvasGroup canvasGroup = root.GetComponent<CanvasGroup>();
-                if ((Object)(object)canvasGroup == (Object)null)
+                if ((Object)(object)canvasGroup == null)
                 {
                     canvasGroup = root.AddComponent<CanvasGroup>();
                 }
@@ -132,7 +132,7 @@ public class CustomUIElement
 
     public CustomUIElement SetText(string value)
     {
-        if (Warn((Object)(object)text == (Object)null, "text component"))
+        if (Warn((Object)(object)text == null, "text component"))
         {
             return this;
         }
@@ -145,7 +145,7 @@ public class CustomUIElement
     /// </summary>
     public string GetText()
     {
-        if (!((Object)(object)text != (Object)null))
+        if (!((Object)(object)text != null))
         {
             return "";
         }
@@ -154,17 +154,17 @@ public class CustomUIElement
 
     public CustomUIElement SetTextColor(Color color)
     {
-        if (Warn((Object)(object)text == (Object)null, "text component"))
+        if (Warn((Object)(object)text == null, "text component"))
         {
             return this;
         }
-        ((Graphic)text).color = color;
+        text.color = color;
         return this;
     }
 
     public CustomUIElement SetSprite(Sprite sprite)
     {
-        if (Warn((Object)(object)image == (Object)null, "image component"))
+        if (Warn((Object)(object)image == null, "image component"))
         {
             return this;
         }
@@ -178,12 +178,12 @@ public class CustomUIElement
     /// </summary>
     public CustomUIElement SetSprite(string spriteKey)
     {
-        if ((Object)(object)CustomUIManager.Instance == (Object)null)
+        if ((Object)(object)CustomUIManager.Instance == null)
         {
             return this;
         }
         Sprite sprite = CustomUIManager.Instance.GetSprite(spriteKey);
-        if (!((Object)(object)sprite != (Object)null))
+        if (!((Object)(object)sprite != null))
         {
             return this;
         }
@@ -192,11 +192,11 @@ public class CustomUIElement
 
     public CustomUIElement SetImageColor(Color color)
     {
-        if (Warn((Object)(object)image == (Object)null, "image component"))
+        if (Warn((Object)(object)image == null, "image component"))
         {
             return this;
         }
-        ((Graphic)image).color = color;
+        image.color = color;
         return this;
     }
 
@@ -207,13 +207,13 @@ public class CustomUIElement
     /// </summary>
     public CustomUIElement OnClick(System.Action callback)
     {
-        if (Warn((Object)(object)button == (Object)null, "button"))
+        if (Warn((Object)(object)button == null, "button"))
         {
             return this;
         }
         if (callback != null)
         {
-            ((UnityEvent)button.onClick).AddListener((UnityAction)delegate
+            button.onClick.AddListener(delegate
             {
                 callback();
             });
@@ -223,7 +223,7 @@ public class CustomUIElement
 
     public bool GetBool()
     {
-        if ((Object)(object)toggle != (Object)null)
+        if ((Object)(object)toggle != null)
         {
             return toggle.isOn;
         }
@@ -232,7 +232,7 @@ public class CustomUIElement
 
     public CustomUIElement SetBool(bool value, bool notify = false)
     {
-        if (Warn((Object)(object)toggle == (Object)null, "toggle"))
+        if (Warn((Object)(object)toggle == null, "toggle"))
         {
             return this;
         }
@@ -251,13 +251,13 @@ public class CustomUIElement
 
     public CustomUIElement OnToggle(System.Action<bool> callback)
     {
-        if (Warn((Object)(object)toggle == (Object)null, "toggle"))
+        if (Warn((Object)(object)toggle == null, "toggle"))
         {
             return this;
         }
         if (callback != null)
         {
-            ((UnityEvent<bool>)toggle.onValueChanged).AddListener((UnityAction<bool>)delegate(bool v)
+            toggle.onValueChanged.AddListener(delegate(bool v)
             {
                 callback(v);
             });
@@ -267,7 +267,7 @@ public class CustomUIElement
 
     public float GetFloat()
     {
-        if (!((Object)(object)slider != (Object)null))
+        if (!((Object)(object)slider != null))
         {
             return 0f;
         }
@@ -276,7 +276,7 @@ public class CustomUIElement
 
     public CustomUIElement SetFloat(float value, bool notify = false)
     {
-        if (Warn((Object)(object)slider == (Object)null, "slider"))
+        if (Warn((Object)(object)slider == null, "slider"))
         {
             return this;
         }
@@ -293,13 +293,13 @@ public class CustomUIElement
 
     public CustomUIElement OnSlider(System.Action<float> callback)
     {
-        if (Warn((Object)(object)slider == (Object)null, "slider"))
+        if (Warn((Object)(object)slider == null, "slider"))
         {
             return this;
         }
         if (callback != null)
         {
-            ((UnityEvent<float>)slider.onValueChanged).AddListener((UnityAction<float>)delegate(float v)
+            slider.onValueChanged.AddListener(delegate(float v)
             {
                 callback(v);
             });
@@ -309,7 +309,7 @@ public class CustomUIElement
 
     public string GetString()
     {
-        if (!((Object)(object)input != (Object)null))
+        if (!((Object)(object)input != null))
         {
             return "";
         }
@@ -318,7 +318,7 @@ public class CustomUIElement
 
     public CustomUIElement SetString(string value, bool notify = false)
     {
-        if (Warn((Object)(object)input == (Object)null, "input field"))
+        if (Warn((Object)(object)input == null, "input field"))
         {
             return this;
         }
@@ -338,13 +338,13 @@ public class CustomUIElement
     /// </summary>
     public CustomUIElement OnInput(System.Action<string> callback)
     {
-        if (Warn((Object)(object)input == (Object)null, "input field"))
+        if (Warn((Object)(object)input == null, "input field"))
         {
             return this;
         }
         if (callback != null)
         {
-            ((UnityEvent<string>)input.onEndEdit).AddListener((UnityAction<string>)delegate(string v)
+            input.onEndEdit.AddListener(delegate(string v)
             {
                 callback(v);
             });
@@ -354,13 +354,13 @@ public class CustomUIElement
 
     public CustomUIElement OnInputChanged(System.Action<string> callback)
     {
-        if (Warn((Object)(object)input == (Object)null, "input field"))
+        if (Warn((Object)(object)input == null, "input field"))
         {
             return this;
         }
         if (callback != null)
         {
-            ((UnityEvent<string>)input.onValueChanged).AddListener((UnityAction<string>)delegate(string v)
+            input.onValueChanged.AddListener(delegate(string v)
             {
                 callback(v);
             });
@@ -373,7 +373,7 @@ public class CustomUIElement
     /// </summary>
     public int GetIndex()
     {
-        if (!((Object)(object)dropdown != (Object)null))
+        if (!((Object)(object)dropdown != null))
         {
             return -1;
         }
@@ -382,7 +382,7 @@ public class CustomUIElement
 
     public CustomUIElement SetIndex(int index, bool notify = false)
     {
-        if (Warn((Object)(object)dropdown == (Object)null, "dropdown"))
+        if (Warn((Object)(object)dropdown == null, "dropdown"))
         {
             return this;
         }
@@ -399,7 +399,7 @@ public class CustomUIElement
 
     public CustomUIElement SetOptions(System.Collections.Generic.IList<string> options)
     {
-        if (Warn((Object)(object)dropdown == (Object)null, "dropdown"))
+        if (Warn((Object)(object)dropdown == null, "dropdown"))
         {
             return this;
         }
@@ -412,13 +412,13 @@ public class CustomUIElement
 
     public CustomUIElement OnDropdown(System.Action<int> callback)
     {
-        if (Warn((Object)(object)dropdown == (Object)null, "dropdown"))
+        if (Warn((Object)(object)dropdown == null, "dropdown"))
         {
             return this;
         }
         if (callback != null)
         {
-            ((UnityEvent<int>)dropdown.onValueChanged).AddListener((UnityAction<int>)delegate(int v)
+            dropdown.onValueChanged.AddListener(delegate(int v)
             {
                 callback(v);
             });
@@ -428,7 +428,7 @@ public class CustomUIElement
 
     public CustomUIElement SetProgress(float normalized, string labelText = null)
     {
-        if (Warn((Object)(object)progressBar == (Object)null, "progress bar"))
+        if (Warn((Object)(object)progressBar == null, "progress bar"))
         {
             return this;
         }
@@ -448,35 +448,35 @@ public class CustomUIElement
     /// </summary>
     public CustomUIElement SetTooltip(string tooltipText)
     {
-        if ((Object)(object)root == (Object)null)
+        if ((Object)(object)root == null)
         {
             return this;
         }
         CustomUITooltipTrigger customUITooltipTrigger = root.GetComponent<CustomUITooltipTrigger>();
-        if ((Object)(object)customUITooltipTrigger == (Object)null)
+        if ((Object)(object)customUITooltipTrigger == null)
         {
             customUITooltipTrigger = root.AddComponent<CustomUITooltipTrigger>();
         }
         customUITooltipTrigger.tooltipText = tooltipText;
-        if ((Object)(object)text != (Object)null)
+        if ((Object)(object)text != null)
         {
-            ((Graphic)text).raycastTarget = true;
+            text.raycastTarget = true;
         }
-        if ((Object)(object)image != (Object)null)
+        if ((Object)(object)image != null)
         {
-            ((Graphic)image).raycastTarget = true;
+            image.raycastTarget = true;
         }
         return this;
     }
 
     public CustomUIElement SetPreferredSize(float width, float height)
     {
-        if ((Object)(object)root == (Object)null)
+        if ((Object)(object)root == null)
         {
             return this;
         }
         LayoutElement layoutElement = root.GetComponent<LayoutElement>();
-        if ((Object)(object)layoutElement == (Object)null)
+        if ((Object)(object)layoutElement == null)
         {
             layoutElement = root.AddComponent<LayoutElement>();
         }
@@ -495,12 +495,12 @@ public class CustomUIElement
 
     public CustomUIElement SetFixedWidth(float width)
     {
-        if ((Object)(object)root == (Object)null)
+        if ((Object)(object)root == null)
         {
             return this;
         }
         LayoutElement layoutElement = root.GetComponent<LayoutElement>();
-        if ((Object)(object)layoutElement == (Object)null)
+        if ((Object)(object)layoutElement == null)
         {
             layoutElement = root.AddComponent<LayoutElement>();
         }
@@ -514,12 +514,12 @@ public class CustomUIElement
 
     public CustomUIElement SetFlexible(float width, float height)
     {
-        if ((Object)(object)root == (Object)null)
+        if ((Object)(object)root == null)
         {
             return this;
         }
         LayoutElement layoutElement = root.GetComponent<LayoutElement>();
-        if ((Object)(object)layoutElement == (Object)null)
+        if ((Object)(object)layoutElement == null)
         {
             layoutElement = root.AddComponent<LayoutElement>();
         }

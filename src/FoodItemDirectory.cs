@@ -17,47 +17,47 @@ public class FoodItemDirectory : ItemDirectory
     /// </summary>
     protected override void InitDirectory()
     {
-        this.Add("processed_milk", (Func<GameItem>) (() => this.ProcessedMilk()));
-        this.Add("processed_juice", (Func<GameItem>) (() => this.ProcessedJuice()));
-        this.Add("processed_meat", (Func<GameItem>) (() => this.ProcessedMeat()));
-        this.Add("bottle_hot_sauce", (Func<GameItem>) (() => this.BottleHotSauce()));
-        this.Add("bottled_water_premium", (Func<GameItem>) (() => this.BottledWaterPremium()));
-        this.Add("red_beer", (Func<GameItem>) (() => this.RedBeer()));
-        this.Add("empty_beer_bottle", (Func<GameItem>) (() => this.EmptyBeerBottle()));
-        this.Add("bottled_water", (Func<GameItem>) (() => this.BottledWater()));
-        this.Add("small_bottled_water", (Func<GameItem>) (() => this.SmallBottledWater()));
-        this.Add("mini_bottle", (Func<GameItem>) (() => this.MiniBottle()));
+        this.Add("processed_milk", () => this.ProcessedMilk());
+        this.Add("processed_juice", () => this.ProcessedJuice());
+        this.Add("processed_meat", () => this.ProcessedMeat());
+        this.Add("bottle_hot_sauce", () => this.BottleHotSauce());
+        this.Add("bottled_water_premium", () => this.BottledWaterPremium());
+        this.Add("red_beer", () => this.RedBeer());
+        this.Add("empty_beer_bottle", () => this.EmptyBeerBottle());
+        this.Add("bottled_water", () => this.BottledWater());
+        this.Add("small_bottled_water", () => this.SmallBottledWater());
+        this.Add("mini_bottle", () => this.MiniBottle());
         // This entry is built by LiquidLuckHelper, not by a method of this class.
-        this.Add("liquid_luck", (Func<GameItem>) (() => LiquidLuckHelper.CreateLiquidLuck()));
-        this.Add("med_bottle_red", (Func<GameItem>) (() => this.MedBottleRed()));
-        this.Add("med_bottle_blue", (Func<GameItem>) (() => this.MedBottleBlue()));
-        this.Add("med_bottle_violet", (Func<GameItem>) (() => this.MedBottleViolet()));
-        this.Add("med_bottle_orange", (Func<GameItem>) (() => this.MedBottleOrange()));
-        this.Add("med_bottle_small_pink", (Func<GameItem>) (() => this.MedBottleSmallPink()));
-        this.Add("1ml_dropper", (Func<GameItem>) (() => this.Dropper1ml()));
-        this.Add("5ml_dropper", (Func<GameItem>) (() => this.Dropper5ml()));
-        this.Add("25ml_cylinder", (Func<GameItem>) (() => this.Cylinder25ml()));
-        this.Add("50ml_cylinder", (Func<GameItem>) (() => this.Cylinder50ml()));
-        this.Add("100ml_cylinder", (Func<GameItem>) (() => this.Cylinder100ml()));
-        this.Add("large_bottled_water", (Func<GameItem>) (() => this.LargeBottledWater()));
-        this.Add("water_jug", (Func<GameItem>) (() => this.WaterJug()));
-        this.Add("soda_red", (Func<GameItem>) (() => this.SodaRed()));
-        this.Add("energy_drink", (Func<GameItem>) (() => this.EnergyDrink()));
-        this.Add("nudka", (Func<GameItem>) (() => this.Nudka()));
-        this.Add("galaxy_blend", (Func<GameItem>) (() => this.GalaxyBlend()));
-        this.Add("cat_bar", (Func<GameItem>) (() => this.CatBar()));
-        this.Add("li_eat_snackbar", (Func<GameItem>) (() => this.LiEatSnackbar()));
-        this.Add("small_raw_meat", (Func<GameItem>) (() => this.SmallRawMeat()));
-        this.Add("morsel", (Func<GameItem>) (() => this.Morsel()));
-        this.Add("small_morsel", (Func<GameItem>) (() => this.SmallMorsel()));
-        this.Add("raw_meat", (Func<GameItem>) (() => this.RawMeat()));
-        this.Add("fat_meat", (Func<GameItem>) (() => this.FatMeat()));
-        this.Add("meat_scrap", (Func<GameItem>) (() => this.MeatScrap()));
-        this.Add("cup_noodle", (Func<GameItem>) (() => this.CupNoodle()));
-        this.Add("water_ration", (Func<GameItem>) (() => this.WaterRation()));
-        this.Add("water_ration_small", (Func<GameItem>) (() => this.WaterRationSmall()));
-        this.Add("processed_cheese", (Func<GameItem>) (() => this.ProcessedCheese()));
-        this.Add("beis_icecream", (Func<GameItem>) (() => this.BeisIcecream()));
+        this.Add("liquid_luck", () => LiquidLuckHelper.CreateLiquidLuck());
+        this.Add("med_bottle_red", () => this.MedBottleRed());
+        this.Add("med_bottle_blue", () => this.MedBottleBlue());
+        this.Add("med_bottle_violet", () => this.MedBottleViolet());
+        this.Add("med_bottle_orange", () => this.MedBottleOrange());
+        this.Add("med_bottle_small_pink", () => this.MedBottleSmallPink());
+        this.Add("1ml_dropper", () => this.Dropper1ml());
+        this.Add("5ml_dropper", () => this.Dropper5ml());
+        this.Add("25ml_cylinder", () => this.Cylinder25ml());
+        this.Add("50ml_cylinder", () => this.Cylinder50ml());
+        this.Add("100ml_cylinder", () => this.Cylinder100ml());
+        this.Add("large_bottled_water", () => this.LargeBottledWater());
+        this.Add("water_jug", () => this.WaterJug());
+        this.Add("soda_red", () => this.SodaRed());
+        this.Add("energy_drink", () => this.EnergyDrink());
+        this.Add("nudka", () => this.Nudka());
+        this.Add("galaxy_blend", () => this.GalaxyBlend());
+        this.Add("cat_bar", () => this.CatBar());
+        this.Add("li_eat_snackbar", () => this.LiEatSnackbar());
+        this.Add("small_raw_meat", () => this.SmallRawMeat());
+        this.Add("morsel", () => this.Morsel());
+        this.Add("small_morsel", () => this.SmallMorsel());
+        this.Add("raw_meat", () => this.RawMeat());
+        this.Add("fat_meat", () => this.FatMeat());
+        this.Add("meat_scrap", () => this.MeatScrap());
+        this.Add("cup_noodle", () => this.CupNoodle());
+        this.Add("water_ration", () => this.WaterRation());
+        this.Add("water_ration_small", () => this.WaterRationSmall());
+        this.Add("processed_cheese", () => this.ProcessedCheese());
+        this.Add("beis_icecream", () => this.BeisIcecream());
     }
 
     private GameItem BeisIcecream()
@@ -153,7 +153,7 @@ public class FoodItemDirectory : ItemDirectory
         ConsumableHelper.InitAlcohol(item, 1);
         // The closure uses the captured item, not curItem. The tag read, the shape copy and the
         // expel all act on the beer built by this factory call.
-        item.onActivateSlotItemFunc = (Action<GameItem, GameInventory, SlotMarker>) ((curItem, curInv, marker) =>
+        item.onActivateSlotItemFunc = (curItem, curInv, marker) =>
         {
             // Reads the ALCOHOL_VALUE tag with GetInt. Drinking fails at this point if the item
             // carries no such tag.
@@ -174,7 +174,7 @@ public class FoodItemDirectory : ItemDirectory
                 GraphUtils.EmporiumTryAdd(curInv, bottle);
             // Validate runs on whichever placement path was taken.
             bottle.Validate();
-        });
+        };
         AudioHelper.InitGlass(item);
         return item;
     }
@@ -393,21 +393,21 @@ public class FoodItemDirectory : ItemDirectory
         ConsumableHelper.InitAlcohol(gameItem, 4);
         // Selection is always allowed. Whether a pour happens is decided by the target checks
         // below.
-        gameItem.maySelectSlotItemFunc = (Func<GameItem, GameInventory, SlotMarker, bool>) ((_, _, _) => true);
-        gameItem.canSelectSlotItemFunc = (Func<GameItem, GameInventory, SlotMarker, bool>) ((_, _, _) => true);
-        gameItem.mayThisTargetItemFunc = (Func<GameItem, GameItem, bool>) ((s, t) => WaterHelper.CanPourNudka(t));
-        gameItem.canThisTargetItemFunc = (Func<GameItem, GameItem, bool>) ((s, t) => WaterHelper.CanPourNudka(t));
+        gameItem.maySelectSlotItemFunc = (_, _, _) => true;
+        gameItem.canSelectSlotItemFunc = (_, _, _) => true;
+        gameItem.mayThisTargetItemFunc = (s, t) => WaterHelper.CanPourNudka(t);
+        gameItem.canThisTargetItemFunc = (s, t) => WaterHelper.CanPourNudka(t);
         // The pour repeats CanPourNudka instead of relying on the targeting checks. If the target
         // fails it now, nothing is poured and the bottle is kept. The source is destroyed only
         // after a pour.
-        gameItem.onItemTargetItemFunc = (Action<GameItem, GameItem>) ((s, t) =>
+        gameItem.onItemTargetItemFunc = (s, t) =>
         {
             if (!WaterHelper.CanPourNudka(t))
                 return;
             WaterHelper.PourNudka(t);
             AudioHelper.PourWater();
             s.Destroy();
-        });
+        };
         AudioHelper.InitGlass(gameItem);
         return gameItem;
     }
@@ -479,7 +479,7 @@ public class FoodItemDirectory : ItemDirectory
         gameItem.EnableTag("BIO_PRINTABLE_TAG", false);
         // The work needed to bio-print scales with the cut: 40 here, 25 for small raw meat and
         // morsels, and 15 for small morsels. The tag is enabled before its int is set.
-        gameItem.ModifyTag("BIO_PRINTING_REQUIRED_WORK_INT", (Action<TagState>) (state => state.Enable().SetInt(40)), false);
+        gameItem.ModifyTag("BIO_PRINTING_REQUIRED_WORK_INT", state => state.Enable().SetInt(40), false);
         gameItem.SetGameItemType("FOOD");
         gameItem.SetGameItemType("LUXURY_ITEM");
         FoodItemHelper.InitFoodItem(gameItem, 1200, false, true);
@@ -494,7 +494,7 @@ public class FoodItemDirectory : ItemDirectory
         gameItem.shortDescription = LocHelper.GetLocalizedItem("item_small_raw_meat_desc");
         gameItem.flavorText = LocHelper.GetLocalizedItem("item_small_raw_meat_flavor");
         gameItem.EnableTag("BIO_PRINTABLE_TAG", false);
-        gameItem.ModifyTag("BIO_PRINTING_REQUIRED_WORK_INT", (Action<TagState>) (state => state.Enable().SetInt(25)), false);
+        gameItem.ModifyTag("BIO_PRINTING_REQUIRED_WORK_INT", state => state.Enable().SetInt(25), false);
         gameItem.SetGameItemType("FOOD");
         FoodItemHelper.InitFoodItem(gameItem, 550, false, true);
         return gameItem;
@@ -506,7 +506,7 @@ public class FoodItemDirectory : ItemDirectory
         AudioHelper.InitFoodAudio(gameItem);
         gameItem.unitValue = 30L;
         gameItem.EnableTag("BIO_PRINTABLE_TAG", false);
-        gameItem.ModifyTag("BIO_PRINTING_REQUIRED_WORK_INT", (Action<TagState>) (state => state.Enable().SetInt(25)), false);
+        gameItem.ModifyTag("BIO_PRINTING_REQUIRED_WORK_INT", state => state.Enable().SetInt(25), false);
         gameItem.SetGameItemType("FOOD");
         FoodItemHelper.InitFoodItem(gameItem, 275, false, true);
         return gameItem;
@@ -518,7 +518,7 @@ public class FoodItemDirectory : ItemDirectory
         AudioHelper.InitFoodAudio(gameItem);
         gameItem.unitValue = 15L;
         gameItem.EnableTag("BIO_PRINTABLE_TAG", false);
-        gameItem.ModifyTag("BIO_PRINTING_REQUIRED_WORK_INT", (Action<TagState>) (state => state.Enable().SetInt(15)), false);
+        gameItem.ModifyTag("BIO_PRINTING_REQUIRED_WORK_INT", state => state.Enable().SetInt(15), false);
         gameItem.SetGameItemType("FOOD");
         FoodItemHelper.InitFoodItem(gameItem, 140, false, true);
         return gameItem;
@@ -551,12 +551,12 @@ public class FoodItemDirectory : ItemDirectory
         AudioHelper.InitFoodAudio(gameItem);
         // Runs when a saved item is loaded. Only noodles tagged "cooked" are made drinkable again,
         // with a thirst of 375. Uncooked ones stay plain food.
-        gameItem.onLoaded += (Action<GameItem>) (loaded =>
+        gameItem.onLoaded += loaded =>
         {
             if (!loaded.IsTag("cooked"))
                 return;
             FoodItemDirectory.TransformEdible(loaded, 375);
-        });
+        };
         gameItem.unitValue = 20L;
         gameItem.shortDescription = LocHelper.GetLocalizedItem("item_cup_noodle_desc");
         gameItem.flavorText = LocHelper.GetLocalizedItem("item_cup_noodle_flavor");
@@ -610,18 +610,18 @@ public class FoodItemDirectory : ItemDirectory
     private static void SetupWaterRationPour(GameItem item, int volumeMl)
     {
         item.maySelectSlotItemFunc =
-            (Func<GameItem, GameInventory, SlotMarker, bool>)((_, _, _) => true);
+            (_, _, _) => true;
         item.canSelectSlotItemFunc =
-            (Func<GameItem, GameInventory, SlotMarker, bool>)((_, _, _) => true);
+            (_, _, _) => true;
         // Wine containers pass this check through MayRationTarget, so they are still offered as
         // targets. CanPourRation rejects them, so the pour below returns early for them.
         item.mayThisTargetItemFunc =
-            (Func<GameItem, GameItem, bool>)((s, t) => GeneralHelper.IsItemOwned(s, t) && MayRationTarget(t, volumeMl));
+            (s, t) => GeneralHelper.IsItemOwned(s, t) && MayRationTarget(t, volumeMl);
         item.canThisTargetItemFunc =
-            (Func<GameItem, GameItem, bool>)((s, t) => GeneralHelper.IsItemOwned(s, t) && MayRationTarget(t, volumeMl));
+            (s, t) => GeneralHelper.IsItemOwned(s, t) && MayRationTarget(t, volumeMl);
         // The pour checks the target again and does nothing if that check fails. The ration is
         // destroyed only after water was added, so a refused pour never loses it.
-        item.onItemTargetItemFunc = (Action<GameItem, GameItem>)((s, t) =>
+        item.onItemTargetItemFunc = (s, t) =>
         {
             if (!CanPourRation(t, volumeMl))
                 return;
@@ -631,7 +631,7 @@ public class FoodItemDirectory : ItemDirectory
             WaterHelper.AddBaseWater(t, volumeMl * 1000);
             AudioHelper.PourWater();
             s.Destroy();
-        });
+        };
     }
 
     /// <summary>
@@ -646,7 +646,7 @@ public class FoodItemDirectory : ItemDirectory
         item.SetType("editable_item");
         // The thirst value is stored as an int on the add_thirst tag. For example, sodas pass 350
         // and cooked noodles pass 375.
-        item.ModifyTag("add_thirst", (Action<TagState>) (state => state.Enable().SetInt(thirst)), false);
+        item.ModifyTag("add_thirst", state => state.Enable().SetInt(thirst), false);
         AudioHelper.InitDrinkableAudio(item);
         return item;
     }

@@ -351,7 +351,7 @@ public class AquacultureHelper
         // Beyond the elder start, every extra kcal keeps adding body at growthKcalPerGram.
         // Example: 200 kcal past the end at 4 kcal/g adds 50 g to the elder weight.
         float extraGrams = bodyKcal - curve[^1];
-        return Mathf.RoundToInt((float)species.stageWeightGrams[5] + extraGrams / species.growthKcalPerGram);
+        return Mathf.RoundToInt(species.stageWeightGrams[5] + extraGrams / species.growthKcalPerGram);
     }
 
     public static int GetTargetWeightGrams(GameItem item)
@@ -677,7 +677,7 @@ public class AquacultureHelper
         }
         // The target uses the stage table weight, not the fish's current weight, so underfed fish
         // still aim for the full load.
-        return Mathf.RoundToInt((float)species.stageWeightGrams[(int)stage] * species.eggLoadBodyRatio);
+        return Mathf.RoundToInt(species.stageWeightGrams[(int)stage] * species.eggLoadBodyRatio);
     }
 
     public static bool CanGrowEggs(GameItem item, FishSpecies species) => AquacultureHelper.GetHealth(item) >= species.maxHealth * species.eggRegrowHealthRatio;
@@ -789,7 +789,7 @@ public class AquacultureHelper
         float fill = target > 0 ? Mathf.Clamp01(AquacultureHelper.GetEggGrams(fish) / target) : 1f;
         // Early surgery costs extra in proportion to the missing load. With maxHealth 100, full
         // 0.2, early 0.3 and a half load: 100 × (0.2 + 0.3 × 0.5) = 35.
-        return (float)species.maxHealth * (species.surgeryHealthCostFull + species.surgeryHealthCostEarly * (1f - fill));
+        return species.maxHealth * (species.surgeryHealthCostFull + species.surgeryHealthCostEarly * (1f - fill));
     }
 
     public static bool CanStripEggs(GameItem fish)
@@ -867,7 +867,7 @@ public class AquacultureHelper
             return weights[stage];
         }
 
-        float t = Mathf.Clamp01((float)(age - starts[stage]) / (float)span);
+        float t = Mathf.Clamp01((age - starts[stage]) / (float)span);
         return Mathf.RoundToInt(Mathf.Lerp(weights[stage], weights[stage + 1], t));
     }
 
@@ -900,7 +900,7 @@ public class AquacultureHelper
         int span = Mathf.Max(1, species.stageStartDays[2] - species.stageStartDays[1]);
         // The whole clutch reaches juvenile weight by the juvenile start. Example: 10 fry × 50 g
         // over 5 days gives 100 g a night.
-        return (float)(count * species.stageWeightGrams[2]) / (float)span;
+        return count * species.stageWeightGrams[2] / (float)span;
     }
 
     /// <summary>
@@ -1115,7 +1115,7 @@ public class AquacultureHelper
             FishSpecies species = AquacultureHelper.GetSpecies(stock);
             if (species != null)
             {
-                wasteMl += (float)AquacultureHelper.GetWeightGrams(stock) / 100f * species.wasteMlPer100gPerNight;
+                wasteMl += AquacultureHelper.GetWeightGrams(stock) / 100f * species.wasteMlPer100gPerNight;
             }
         }
         if (waterTank != null)
@@ -1133,7 +1133,7 @@ public class AquacultureHelper
                 FishSpecies absorber = AquacultureHelper.GetSpecies(item4);
                 if (absorber != null && absorber.remediationMlPer100gPerNight > 0f)
                 {
-                    remediationMl += (float)AquacultureHelper.GetWeightGrams(item4) / 100f * absorber.remediationMlPer100gPerNight;
+                    remediationMl += AquacultureHelper.GetWeightGrams(item4) / 100f * absorber.remediationMlPer100gPerNight;
                 }
             }
             if (remediationMl > 0f)
@@ -1524,7 +1524,7 @@ public class AquacultureHelper
         }
 
         FishSpecies species = AquacultureHelper.GetSpecies(stock);
-        if ((object)species == null || species.stagePowerPerNight == null)
+        if (species == null || species.stagePowerPerNight == null)
         {
             return 0;
         }
@@ -1974,7 +1974,7 @@ public class AquacultureHelper
 
         // Prey may weigh at most 20% of the predator: a 500 g predator can take prey up to 100 g.
         // Roe and fry clutches count at their stage table weight.
-        return AquacultureHelper.GetWeightGrams(prey) <= (float)predatorWeight * PREDATION_WEIGHT_RATIO;
+        return AquacultureHelper.GetWeightGrams(prey) <= predatorWeight * PREDATION_WEIGHT_RATIO;
     }
 
     public static int GetPreyKcal(GameItem prey)
@@ -1991,12 +1991,12 @@ public class AquacultureHelper
     /// <summary>
     /// Inverse of the 20% rule: 100 g prey is at risk from predators of 500 g or more.
     /// </summary>
-    public static int GetPredatorWeightThreshold(GameItem prey) => Mathf.CeilToInt((float)AquacultureHelper.GetWeightGrams(prey) / PREDATION_WEIGHT_RATIO);
+    public static int GetPredatorWeightThreshold(GameItem prey) => Mathf.CeilToInt(AquacultureHelper.GetWeightGrams(prey) / PREDATION_WEIGHT_RATIO);
 
     private static void TryPredation(GameItem predator, FishSpecies species, GameGridInventory tankGrid)
     {
         if (species.diet == FishDiet.Herbivore ||
-            AquacultureHelper.GetHunger(predator) >= (float)species.maxHunger * FEED_THRESHOLD_RATIO)
+            AquacultureHelper.GetHunger(predator) >= species.maxHunger * FEED_THRESHOLD_RATIO)
         {
             return;
         }
@@ -2050,7 +2050,7 @@ public class AquacultureHelper
 
         // Waste percent is the organic waste share of the whole volume; an empty tank reads 0.
         int waste = waterTank.GetTagReadonly(Liquid.GetCurrentPartFromId("organic_waste")).GetInt();
-        return (float)waste / (float)total * 100f;
+        return waste / (float)total * 100f;
     }
 
     public static int GetTotalWaterNeedMl(GameInventory tankGrid)
@@ -2194,7 +2194,7 @@ public class AquacultureHelper
         int availableMl = AquacultureHelper.GetWaterMl(waterTank);
         int totalNeedMl = live.Sum(AquacultureHelper.GetWaterNeedMl);
         // Total need and the ratio cover the whole tank, so one stock's need affects every stock.
-        float mlRatio = ((totalNeedMl <= 0) ? 1f : ((float)availableMl / (float)totalNeedMl));
+        float mlRatio = ((totalNeedMl <= 0) ? 1f : (availableMl / (float)totalNeedMl));
         float wastePercent = AquacultureHelper.GetWastePercent(waterTank);
         foreach (GameItem stock in live)
         {
@@ -2221,23 +2221,23 @@ public class AquacultureHelper
             if (mlRatio < 1f)
             {
                 // Damage scales with the shortfall: water at 80% of need costs 20% of max health.
-                healthDelta += (float)species.maxHealth * (1f - mlRatio);
+                healthDelta += species.maxHealth * (1f - mlRatio);
             }
 
             if (wastesMatter && wastePercent > damageAt)
             {
                 // Waste damage rises linearly from the damage level to half of max health at the
                 // death level. With levels 3% and 8%, waste at 5.5% costs 25%.
-                healthDelta += (float)species.maxHealth * 0.5f * ((wastePercent - damageAt) / (deathAt - damageAt));
+                healthDelta += species.maxHealth * 0.5f * ((wastePercent - damageAt) / (deathAt - damageAt));
             }
 
             if (healthDelta > 0f)
             {
                 AquacultureHelper.ModifyHealth(stock, 0f - healthDelta);
             }
-            else if (isPowered && (stock.IsTag("FISH_ROE_TAG") || AquacultureHelper.GetHunger(stock) >= (float)species.maxHunger * REGEN_HUNGER_RATIO))
+            else if (isPowered && (stock.IsTag("FISH_ROE_TAG") || AquacultureHelper.GetHunger(stock) >= species.maxHunger * REGEN_HUNGER_RATIO))
             {
-                AquacultureHelper.ModifyHealth(stock, (float)species.maxHealth * REGEN_RATIO);
+                AquacultureHelper.ModifyHealth(stock, species.maxHealth * REGEN_RATIO);
             }
         }
     }
@@ -2257,7 +2257,7 @@ public class AquacultureHelper
             return false;
         }
         // Adults only, of the same species, with hunger at or above the species' breeding ratio.
-        return AquacultureHelper.GetHunger(stock) >= (float)species.maxHunger * species.breedHungerRatio;
+        return AquacultureHelper.GetHunger(stock) >= species.maxHunger * species.breedHungerRatio;
     }
 
     private static bool HasFedAdultOfSex(GameGridInventory tankGrid, FishSpecies species, string sex) => tankGrid.childItems.Any((GameItem s) => AquacultureHelper.IsFedAdult(s, species) && s.GetTagReadonly("FISH_SEX_TAG").GetString() == sex);
@@ -2535,7 +2535,7 @@ public class AquacultureHelper
         {
             builder.AddLine("Power by stage (juvenile/adolescent/adult/elder): " + string.Join("/", species.stagePowerPerNight.Skip(2)) + " kJ a night, summed over the tank, to the RAS battery and each adjacent battery or rechargeable machine; ignores station power, blackouts and commercial power; none while starving", bold: true, color: dev);
         }
-        builder.AddLine("Waste " + ((float)weightGrams / 100f * (float)species.wasteMlPer100gPerNight).ToString("0.0") + " ml a night; dies outside a tank", bold: true, color: dev);
+        builder.AddLine("Waste " + (weightGrams / 100f * species.wasteMlPer100gPerNight).ToString("0.0") + " ml a night; dies outside a tank", bold: true, color: dev);
         if (species.ignoresWaste)
         {
             builder.AddLine("Ignores fouled water: only low water or a dead pump can hurt it", bold: true, color: dev);
@@ -2550,11 +2550,11 @@ public class AquacultureHelper
         }
         if (species.remediationMlPer100gPerNight > 0f)
         {
-            builder.AddLine("Absorbs " + ((float)weightGrams / 100f * (float)species.remediationMlPer100gPerNight).ToString("0.0") + " ml each of heavy metal, chemical and physical contaminant a night (base purifier floor), power or not", bold: true, color: dev);
+            builder.AddLine("Absorbs " + (weightGrams / 100f * species.remediationMlPer100gPerNight).ToString("0.0") + " ml each of heavy metal, chemical and physical contaminant a night (base purifier floor), power or not", bold: true, color: dev);
         }
         if (species.diet != FishDiet.Herbivore)
         {
-            builder.AddLine("Eats live tank mates up to " + Mathf.FloorToInt((float)weightGrams * PREDATION_WEIGHT_RATIO) + " g once other food runs out", bold: true, color: dev);
+            builder.AddLine("Eats live tank mates up to " + Mathf.FloorToInt(weightGrams * PREDATION_WEIGHT_RATIO) + " g once other food runs out", bold: true, color: dev);
         }
 
         builder.AddLine("Prey for meat-eating tank mates of " + AquacultureHelper.GetPredatorWeightThreshold(item) + " g or more", bold: true, color: dev);
@@ -2651,7 +2651,7 @@ public class AquacultureHelper
             {
                 Status(LocHelper.GetLocalizedMechanic("husbandry_status_starving"), RenderHandler.ColorPalette.Orange);
             }
-            else if (hunger < (float)species.maxHunger * FEED_THRESHOLD_RATIO)
+            else if (hunger < species.maxHunger * FEED_THRESHOLD_RATIO)
             {
                 Status(LocHelper.GetLocalizedMechanic("aquaculture_status_hungry"), RenderHandler.ColorPalette.Yellow);
             }

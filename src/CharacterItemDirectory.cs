@@ -136,18 +136,18 @@ public abstract class CharacterItemDirectory : Directory<GameCharacterItem>
                 if (armorMax > 0)
                 {
                     itemText.Add(" Armor: ", RenderHandler.ColorPalette.LightCyan);
-                    itemText.AddProgressBar((float)armorAmount / (float)armorMax, 10, RenderHandler.ColorPalette.LightCyan, RenderHandler.ColorPalette.VeryDarkCyan, null, " ");
+                    itemText.AddProgressBar(armorAmount / (float)armorMax, 10, RenderHandler.ColorPalette.LightCyan, RenderHandler.ColorPalette.VeryDarkCyan, null, " ");
                     itemText.AddLine("(" + armorAmount.ToString() + "/" + ((float)armorMax).ToString() + ")", true, RenderHandler.ColorPalette.LightCyan);
                 }
 
                 // Morale
                 itemText.Add("Morale: ", RenderHandler.ColorPalette.LightPurple);
-                itemText.AddProgressBar((float)igci.currentMorale / (float)igci.maxMorale, 10, RenderHandler.ColorPalette.LightPurple, RenderHandler.ColorPalette.DarkPurple, null, " ");
+                itemText.AddProgressBar(igci.currentMorale / (float)igci.maxMorale, 10, RenderHandler.ColorPalette.LightPurple, RenderHandler.ColorPalette.DarkPurple, null, " ");
                 itemText.AddLine("(" + igci.currentMorale.ToString() + "%)", true, RenderHandler.ColorPalette.LightPurple);
 
                 // Thirst
                 itemText.Add("Thirst: ", RenderHandler.ColorPalette.LightTurquoise);
-                itemText.AddProgressBar((float)igci.currentThirst / (float)igci.maxThirst, 10, RenderHandler.ColorPalette.LightTurquoise, RenderHandler.ColorPalette.DarkTurquoise, null, " ");
+                itemText.AddProgressBar(igci.currentThirst / (float)igci.maxThirst, 10, RenderHandler.ColorPalette.LightTurquoise, RenderHandler.ColorPalette.DarkTurquoise, null, " ");
                 // Thirst is kept at ten times the shown percent: 750 displays as 75%.
                 itemText.AddLine("(" + (igci.currentThirst / 10).ToString() + "%)", true, RenderHandler.ColorPalette.LightTurquoise);
 

@@ -286,7 +286,7 @@ public class DirectoryCombatAI
 		if(npc.GetTagInt("ai_stage") == 1)
 		{
 			// When no bicarsole pill is carried, the first turn falls back to a weapon attack.
-			var item = (GameItem)GraphUtils.FindChildType<GameItem>(npc, (GameItem item) => item.identifier == "bicarsole_pill", null);
+			var item = GraphUtils.FindChildType<GameItem>(npc, (GameItem item) => item.identifier == "bicarsole_pill", null);
 			if (item != null)
 			{
 				combatManager.ChangePlayingEntityAbility(item);
@@ -324,7 +324,7 @@ public class DirectoryCombatAI
 	{
 		var npc = (GameCharacterItem)entity;
 		GameItem item = null;
-		item = (GameItem)GraphUtils.FindChildType<GameItem>(npc, (GameItem item) => item.identifier == "green_injector" || item.identifier == "red_injector" || item.identifier == "blue_injector", null);
+		item = GraphUtils.FindChildType<GameItem>(npc, (GameItem item) => item.identifier == "green_injector" || item.identifier == "red_injector" || item.identifier == "blue_injector", null);
 		if (item != null && entity.health <= 45)
 		{
 			combatManager.ChangePlayingEntityAbility(item);
@@ -332,7 +332,7 @@ public class DirectoryCombatAI
 			item.parentInventory?.Expel(item); //Remove item
 			return;
 		}
-		item = (GameItem)GraphUtils.FindChildType<GameItem>(npc, (GameItem item) => item.identifier == "turquoise_injector", null);
+		item = GraphUtils.FindChildType<GameItem>(npc, (GameItem item) => item.identifier == "turquoise_injector", null);
 		if (item != null)
 		{
 			combatManager.ChangePlayingEntityAbility(item);
@@ -340,7 +340,7 @@ public class DirectoryCombatAI
 			item.parentInventory?.Expel(item); //Remove item
 			return;
 		}
-		item = (GameItem)GraphUtils.FindChildType<GameItem>(npc, (GameItem item) => item.identifier == "overwatch", null);
+		item = GraphUtils.FindChildType<GameItem>(npc, (GameItem item) => item.identifier == "overwatch", null);
 		// The roll is drawn before the null check. With both overwatch and a grenade carried, the
 		// odds are 75% overwatch, 10% grenade (40% of the remaining 25%) and 15% weapon.
 		if (RNG.Roll(75) && item != null)
@@ -349,7 +349,7 @@ public class DirectoryCombatAI
 			combatManager.UseAbility(entity);
 			return;
 		}
-		item = (GameItem)GraphUtils.FindChildType<GameItem>(npc, (GameItem item) => item.identifier == "smoke_grenade" || item.identifier == "flashbang_grenade" || item.identifier == "frag_grenade", null);
+		item = GraphUtils.FindChildType<GameItem>(npc, (GameItem item) => item.identifier == "smoke_grenade" || item.identifier == "flashbang_grenade" || item.identifier == "frag_grenade", null);
 		if (RNG.Roll(40) && item != null)
 		{
 			combatManager.ChangePlayingEntityAbility(item);
@@ -386,7 +386,7 @@ public class DirectoryCombatAI
 
 		var DebuffedTarget = CombatAIHelper.FindTargetWithEffectActive(combatManager, entity, debuffgrenades, true);
 
-		GameItem item = (GameItem)GraphUtils.FindChildType<GameItem>(npc, (GameItem item) => item.identifier == "smoke_grenade" || item.identifier == "flashbang_grenade" || item.identifier == "frag_grenade", null);
+		GameItem item = GraphUtils.FindChildType<GameItem>(npc, (GameItem item) => item.identifier == "smoke_grenade" || item.identifier == "flashbang_grenade" || item.identifier == "frag_grenade", null);
 
 		// If a grenade is carried, it goes first, with no roll, at an entity that has overwatch or
 		// retaliate active.
@@ -397,7 +397,7 @@ public class DirectoryCombatAI
 			item.parentInventory?.Expel(item); //Remove item
 			return;
 		}
-		item = (GameItem)GraphUtils.FindChildType<GameItem>(npc, (GameItem item) => item.identifier == "smoke_grenade" || item.identifier == "flashbang_grenade" || item.identifier == "frag_grenade", null);
+		item = GraphUtils.FindChildType<GameItem>(npc, (GameItem item) => item.identifier == "smoke_grenade" || item.identifier == "flashbang_grenade" || item.identifier == "frag_grenade", null);
 		// Otherwise a grenade needs a 50% roll and health below 45.
 		if (RNG.Roll(50) && item != null && entity.health < 45)
 		{
@@ -406,14 +406,14 @@ public class DirectoryCombatAI
 			item.parentInventory?.Expel(item); //Remove item
 			return;
 		}
-		item = (GameItem)GraphUtils.FindChildType<GameItem>(npc, (GameItem item) => item.identifier == "overwatch", null);
+		item = GraphUtils.FindChildType<GameItem>(npc, (GameItem item) => item.identifier == "overwatch", null);
 		if (RNG.Roll(20) && item != null)
 		{
 			combatManager.ChangePlayingEntityAbility(item);
 			combatManager.UseAbility(entity);
 			return;
 		}
-		item = (GameItem)GraphUtils.FindChildType<GameItem>(npc, (GameItem item) => item.identifier == "mark_item_ability", null);
+		item = GraphUtils.FindChildType<GameItem>(npc, (GameItem item) => item.identifier == "mark_item_ability", null);
 		if (RNG.Roll(20) && item != null)
 		{
 			var target = combatManager.partiesList[0].getPriorityTarget();
@@ -444,7 +444,7 @@ public class DirectoryCombatAI
 
 		var target = CombatAIHelper.FindMostWounded(combatManager, entity);
 
-		GameItem item = (GameItem)GraphUtils.FindChildType<GameItem>(npc, (GameItem item) => item.identifier == "green_injector" || item.identifier == "red_injector", null);
+		GameItem item = GraphUtils.FindChildType<GameItem>(npc, (GameItem item) => item.identifier == "green_injector" || item.identifier == "red_injector", null);
 
 		if (item != null && target != null)
 		{
@@ -453,7 +453,7 @@ public class DirectoryCombatAI
 			item.parentInventory?.Expel(item); //Remove item
 			return;
 		}
-		item = (GameItem)GraphUtils.FindChildType<GameItem>(npc, (GameItem item) => item.identifier == "turquoise_injector", null);
+		item = GraphUtils.FindChildType<GameItem>(npc, (GameItem item) => item.identifier == "turquoise_injector", null);
 		if (RNG.Roll(33) && item != null)
 		{
 			combatManager.ChangePlayingEntityAbility(item);
@@ -461,7 +461,7 @@ public class DirectoryCombatAI
 			item.parentInventory?.Expel(item); //Remove item
 			return;
 		}
-		item = (GameItem)GraphUtils.FindChildType<GameItem>(npc, (GameItem item) => item.identifier == "bandage_item", null);
+		item = GraphUtils.FindChildType<GameItem>(npc, (GameItem item) => item.identifier == "bandage_item", null);
 		var bleedstatus = new string[] { "bleed_light", "bleed_heavy" };
 		List<GameCharacterItem> BleedingOne = CombatAIHelper.FindTargetWithEffectActive(combatManager, entity, bleedstatus, false);
 		if (RNG.Roll(75) && item != null && BleedingOne.Count != 0)

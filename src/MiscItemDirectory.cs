@@ -269,7 +269,7 @@ public class MiscItemDirectory : ItemDirectory
 		// The JUNK type is applied again on load, so a shard restored from a save is typed the
 		// same as a freshly built one. Delegate.Combine keeps any onLoaded handlers that are
 		// already attached.
-		glassShard.onLoaded = (Action<GameItem>)Delegate.Combine(glassShard.onLoaded, (Action<GameItem>)delegate(GameItem loaded)
+		glassShard.onLoaded = (Action<GameItem>)Delegate.Combine(glassShard.onLoaded, delegate(GameItem loaded)
 		{
 			loaded.SetGameItemType("JUNK");
 		});
@@ -1496,7 +1496,7 @@ public class MiscItemDirectory : ItemDirectory
 		coin.EnableTag("GAMBLERS_COIN_TAG");
 		// The tags are enabled again on load so a loaded coin still carries GAMBLERS_COIN_TAG. The
 		// dossier filters on that tag.
-		coin.onLoaded = (Action<GameItem>)Delegate.Combine(coin.onLoaded, (Action<GameItem>)delegate(GameItem loaded)
+		coin.onLoaded = (Action<GameItem>)Delegate.Combine(coin.onLoaded, delegate(GameItem loaded)
 		{
 			loaded.EnableTag("IMPORTANT_TAG", delete_not_set: false);
 			loaded.EnableTag("GAMBLERS_COIN_TAG");

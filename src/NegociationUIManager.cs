@@ -772,7 +772,7 @@ public class NegociationUIManager : MonoBehaviour
             footerLine += 17.5f;
         }
         // The total turns red when it runs over the client's budget.
-        TabletUI.FooterLine(frame, frame.footer, footerLine, LocHelper.GetLocalizedUI("ui_nego_total"), TabletUI.Credits(sellTotal), notEnough ? (Color?)TabletStyle.RED : null);
+        TabletUI.FooterLine(frame, frame.footer, footerLine, LocHelper.GetLocalizedUI("ui_nego_total"), TabletUI.Credits(sellTotal), notEnough ? TabletStyle.RED : null);
 
         // Donation clients see the summed donation credit of the items they want. Other clients
         // see how many items are sold.
@@ -851,11 +851,11 @@ public class NegociationUIManager : MonoBehaviour
             string wholesaleText = TabletUI.Credits(buySum) + " / " + TabletUI.Credits(wholesalePrice) + " <color=#" + ColorUtility.ToHtmlStringRGB(TabletStyle.GREEN) + ">(" + storeClient.wholesaleDiscount + "%)</color>";
             // Example: with cash 500, items 600 and the lot 450, the total stays uncoloured
             // because the lot is affordable.
-            TabletUI.FooterLine(frame, frame.footer, footerLine, LocHelper.GetLocalizedUI("ui_nego_total_wholesale"), wholesaleText, buySum > cash && wholesalePrice > cash ? (Color?)TabletStyle.RED : null);
+            TabletUI.FooterLine(frame, frame.footer, footerLine, LocHelper.GetLocalizedUI("ui_nego_total_wholesale"), wholesaleText, buySum > cash && wholesalePrice > cash ? TabletStyle.RED : null);
         }
         else
         {
-            TabletUI.FooterLine(frame, frame.footer, footerLine, LocHelper.GetLocalizedUI("ui_nego_total"), TabletUI.Credits(buySum), buySum > cash ? (Color?)TabletStyle.RED : null);
+            TabletUI.FooterLine(frame, frame.footer, footerLine, LocHelper.GetLocalizedUI("ui_nego_total"), TabletUI.Credits(buySum), buySum > cash ? TabletStyle.RED : null);
         }
 
         // Two buttons side by side with the wholesale offer, one centred without it.
@@ -949,7 +949,7 @@ public class NegociationUIManager : MonoBehaviour
         TabletUI.ListRow(frame, frame.content, LocHelper.GetLocalizedUI("ui_nego_info_body"), TabletUI.Credits(storeClient.serviceCost), false, null, null);
 
         float footerLine = 17.5f;
-        TabletUI.FooterLine(frame, frame.footer, footerLine, LocHelper.GetLocalizedUI("ui_nego_total"), TabletUI.Credits(storeClient.serviceCost), !PlayerStore.Instance.CanPay(storeClient.serviceCost) ? (Color?)TabletStyle.RED : null);
+        TabletUI.FooterLine(frame, frame.footer, footerLine, LocHelper.GetLocalizedUI("ui_nego_total"), TabletUI.Credits(storeClient.serviceCost), !PlayerStore.Instance.CanPay(storeClient.serviceCost) ? TabletStyle.RED : null);
 
         primaryButton = TabletUI.BigButton(frame, frame.buttonHost, 153f, 0f, LocHelper.GetLocalizedUI("ui_nego_purchase_info"), OnOfferAcceptClick, 256f);
         primaryButton.SetInteractable(PlayerStore.Instance.CanPay(storeClient.serviceCost) && storeClient.isIntroduced && !locked);

@@ -499,7 +499,7 @@ public class StartingPerkContent
             return;
         }
 
-        if ((object)PlayerStore.Instance.currentClientInstance != gamblingClientTracker)
+        if (PlayerStore.Instance.currentClientInstance != gamblingClientTracker)
         {
             gamblingClientTracker = PlayerStore.Instance.currentClientInstance;
             lotteryBoughtCount = 0;

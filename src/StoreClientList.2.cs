@@ -691,7 +691,7 @@ public partial class StoreClientList
         storeClient.isBargainAvailable = false;
         // The start action runs each time this dialogue starts, so counts and day are read at that
         // moment, not when the client is created.
-        storeClient.mainDialogue.SetText(storeClient.displayName, LocHelper.GetLocalizedDialogue("dialog_inventor_storage_1")).NextDialogue().SetText(storeClient.displayName, LocHelper.GetLocalizedDialogue("dialog_inventor_storage_2")).NextDialogue().SetText(storeClient.displayName, LocHelper.GetLocalizedDialogue("dialog_inventor_storage_3")).NextDialogue().SetText(storeClient.displayName, LocHelper.GetLocalizedDialogue("dialog_inventor_storage_4")).SetStartAction((System.Action)delegate
+        storeClient.mainDialogue.SetText(storeClient.displayName, LocHelper.GetLocalizedDialogue("dialog_inventor_storage_1")).NextDialogue().SetText(storeClient.displayName, LocHelper.GetLocalizedDialogue("dialog_inventor_storage_2")).NextDialogue().SetText(storeClient.displayName, LocHelper.GetLocalizedDialogue("dialog_inventor_storage_3")).NextDialogue().SetText(storeClient.displayName, LocHelper.GetLocalizedDialogue("dialog_inventor_storage_4")).SetStartAction(delegate
         {
             int itemCountById3 = EmporiumEntry.Instance.GetItemCountById("storage_bay_large");
             int itemCountById4 = EmporiumEntry.Instance.GetItemCountById("machine_bay_ext");
@@ -757,7 +757,7 @@ public partial class StoreClientList
         storeClient.acceptedChemicalProductGrade = 0;
         storeClient.CanExposeChem = true;
         // The last line reads GetBudget, so SetBudget must run before this chain is built.
-        storeClient.mainDialogue.SetText(storeClient.displayName, LocHelper.GetLocalizedDialogue("dialog_merchant_1")).NextDialogue().SetText(storeClient.displayName, LocHelper.GetLocalizedDialogue("dialog_merchant_2")).NextDialogue().SetText(storeClient.displayName, LocHelper.GetLocalizedDialogue("dialog_merchant_3")).NextDialogue().SetText(storeClient.displayName, LocHelper.GetLocalizedDialogue("dialog_merchant_4", Difficulty.Rules.merchantDiscount)).NextDialogue().SetText(storeClient.displayName, LocHelper.GetLocalizedDialogue("dialog_merchant_5")).NextDialogue().SetText(storeClient.displayName, LocHelper.GetLocalizedDialogue("dialog_merchant_6", storeClient.GetBudget())).SetEndAction((System.Action)delegate
+        storeClient.mainDialogue.SetText(storeClient.displayName, LocHelper.GetLocalizedDialogue("dialog_merchant_1")).NextDialogue().SetText(storeClient.displayName, LocHelper.GetLocalizedDialogue("dialog_merchant_2")).NextDialogue().SetText(storeClient.displayName, LocHelper.GetLocalizedDialogue("dialog_merchant_3")).NextDialogue().SetText(storeClient.displayName, LocHelper.GetLocalizedDialogue("dialog_merchant_4", Difficulty.Rules.merchantDiscount)).NextDialogue().SetText(storeClient.displayName, LocHelper.GetLocalizedDialogue("dialog_merchant_5")).NextDialogue().SetText(storeClient.displayName, LocHelper.GetLocalizedDialogue("dialog_merchant_6", storeClient.GetBudget())).SetEndAction(delegate
         {
         });
         storeClient.acceptRetailMarkup = false;

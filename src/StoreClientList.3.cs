@@ -32,10 +32,10 @@ public partial class StoreClientList
             .SetText(newClient.displayName, LocHelper.GetLocalizedDialogue("dialog_shady_merchant_4"))
             .NextDialogue()
             .SetText(newClient.displayName, LocHelper.GetLocalizedDialogue("dialog_shady_merchant_5", newClient.GetBudget()))
-            .SetEndAction((Action)(() =>
+            .SetEndAction(() =>
             {
 
-            }));
+            });
 
         // Add item feature for discount based on contraband level
         newClient.onItemAddedToWeighted = (GameItem addedItem) =>
@@ -81,7 +81,7 @@ public partial class StoreClientList
             .SetText(newClient.displayName, LocHelper.GetLocalizedDialogue("dialog_shady_pharma_1"))
             .NextDialogue()
             .SetText(newClient.displayName, LocHelper.GetLocalizedDialogue("dialog_shady_pharma_2"))
-            .SetEndAction((Action)(() =>
+            .SetEndAction(() =>
             {
                 // The flag is tested before the roll, so no roll is drawn while injectors are not
                 // introduced. Swapping the operands would change how many random draws this
@@ -113,15 +113,15 @@ public partial class StoreClientList
                         PlayerStore.Instance.AddDirectSellingItemToTable("pink_injector", false, true, false, 0);
                     }
                 }
-            }));
+            });
         newClient.allDoneDialogue = new Dialogue()
             .SetText(newClient.displayName, LocHelper.GetLocalizedDialogue("dialog_shady_pharma_alldone"))
-            .SetEndAction((Action)(() =>
+            .SetEndAction(() =>
             {
                 // Once the pharmacist's stock is exhausted, this dialogue makes the client leave
                 // after the given delay.
                 DialogUIManager.Instance.CurrentClientLeave(1f);
-            }));
+            });
         newClient.CompleteClientCreation(false);
 
         return newClient;
@@ -143,7 +143,7 @@ public partial class StoreClientList
 
         newClient.mainDialogue
             .SetText(newClient.displayName, LocHelper.GetLocalizedDialogue("dialog_scrap_seller_1"))
-            .SetEndAction((Action)(() =>
+            .SetEndAction(() =>
             {
                 // The alarm is always added; the furnace and moisture farm roll independently. The
                 // table gets 1 to 3 items.
@@ -154,7 +154,7 @@ public partial class StoreClientList
                 if (RNG.Roll(33)) {
                     PlayerStore.Instance.AddDirectSellingItemToTable(PreBuiltItemHelper.CreateBrokenBrokenMoistureFarm());
                 }
-            }));
+            });
 
         newClient.AddBasicDialog();
         newClient.CompleteClientCreation(false);
@@ -188,7 +188,7 @@ public partial class StoreClientList
             .SetText(newClient.displayName, LocHelper.GetLocalizedDialogue("dialog_ll_chemist_2"))
             .NextDialogue()
             .SetText(newClient.displayName, LocHelper.GetLocalizedDialogue("dialog_ll_chemist_3"))
-            .SetEndAction((Action)(() =>
+            .SetEndAction(() =>
             {
                 // carryContraband is captured by the lambda, so the value given at creation
                 // decides the stock when the dialogue ends. It is not decided at creation time.
@@ -220,7 +220,7 @@ public partial class StoreClientList
                 if (StoreStation.GetDayCounter() >= STORAGE_COORDINATOR_CHANCE) {
                     PlayerStore.Instance.AddDirectSellingItemToTable("caffeine_pill");
                 }
-            }));
+            });
 
         newClient.AddBasicDialog();
 
@@ -269,7 +269,7 @@ public partial class StoreClientList
             .SetText(newClient.displayName, offerLines[RNG.GetRandomInt(0, offerLines.Count - 1)])
             .NextDialogue()
             .SetText(newClient.displayName, LocHelper.GetLocalizedDialogue("dialog_miner_substance"))
-            .SetEndAction((Action)(() =>
+            .SetEndAction(() =>
             {
                 // Each later threshold adds its own independent chance once the day is reached.
                 // Example: on day 40, a base of 3 plus wins on the day-15 and day-30 rolls gives 3
@@ -290,7 +290,7 @@ public partial class StoreClientList
                 for (int i = 0; i < oreSize; ++i) {
                     PlayerStore.Instance.AddDirectSellingItemToTable("common_ore");
                 }
-            }));
+            });
         
         newClient.CompleteClientCreation(false);
 
@@ -355,12 +355,12 @@ public partial class StoreClientList
         newClient.mainDialogue.SetText(newClient.displayName, GREETING_LINES[RNG.GetRandomInt(0, GREETING_LINES.Count - 1)])
             .NextDialogue()
             .SetText(newClient.displayName, OFFER_LINES[RNG.GetRandomInt(0, OFFER_LINES.Count - 1)])
-            .SetEndAction((Action)(() => {
+            .SetEndAction(() => {
                 // The lambda captures newClient, so OnIntroduced runs on this instance when the
                 // dialogue ends, not at creation. The stock is placed before it runs.
                 AddScavGeneralStock();
                 newClient.OnIntroduced();
-            }));
+            });
 
         newClient.AddBasicDialog();
 
@@ -624,7 +624,7 @@ public partial class StoreClientList
         newClient.mainDialogue.SetText(newClient.displayName, GREETING_LINES[RNG.GetRandomInt(0, GREETING_LINES.Count - 1)])
             .NextDialogue()
             .SetText(newClient.displayName, OFFER_LINES[RNG.GetRandomInt(0, OFFER_LINES.Count - 1)])
-            .SetEndAction((Action)(() => {
+            .SetEndAction(() => {
                 // The table is rolled once, so every item from this crate comes from the same
                 // table rather than each item rolling its own.
                 string itemTable = TableMaster.Roll("packedFoodTable");
@@ -661,7 +661,7 @@ public partial class StoreClientList
                     }
                 }
                 newClient.OnIntroduced();
-            }));
+            });
 
         newClient.AddBasicDialog();
 

@@ -225,7 +225,7 @@ public class StoreClientListUnused
 
         // Runs for every item added to the weighing area. Only SUBSTANCE items trigger a reaction,
         // and other items pass silently.
-        storeClient.onItemAddedToWeighted = (Action<GameItem>)delegate (GameItem item)
+        storeClient.onItemAddedToWeighted = delegate (GameItem item)
         {
             if (item.IsTag("SUBSTANCE"))
             {
@@ -264,7 +264,7 @@ public class StoreClientListUnused
           .NextDialogue().SetText(storeClient.displayName, "Do you have some or not?!")
            ;
 
-        storeClient.onItemAddedToWeighted = (Action<GameItem>)delegate (GameItem item)
+        storeClient.onItemAddedToWeighted = delegate (GameItem item)
         {
             if (item.IsTag("ORGAN"))
             {

@@ -37,25 +37,25 @@ public class StoreReputationPerk
 	/// These values are literals, not the constants declared below. Changing a constant leaves the
 	/// displayed description as it was, so both must be edited together.
 	/// </summary>
-	private static readonly object[] ArgsLLReferral = new object[2] { (object)100, 1 };
-	private static readonly object[] ArgsLLTightLips = new object[1] { (object)0.5f };
-	private static readonly object[] ArgsLLPillar = new object[1] { (object)15 };
-	private static readonly object[] ArgsLLPoorReviews = new object[2] { (object)100, 1 };
-	private static readonly object[] ArgsLLTarget = new object[1] { (object)2 };
-	private static readonly object[] ArgsSecWatchlist = new object[1] { (object)1.2f };
-	private static readonly object[] ArgsSecPriority = new object[1] { (object)1.5f };
-	private static readonly object[] ArgsSecReliableVendor = new object[1] { (object)50 };
-	private static readonly object[] ArgsBMHonor = new object[1] { (object)1.5f };
-	private static readonly object[] ArgsULTips = new object[1] { (object)15 };
-	private static readonly object[] ArgsULHouseholdName = new object[2] { (object)20, 1 };
-	private static readonly object[] ArgsULTopReview = new object[1] { (object)25 };
+	private static readonly object[] ArgsLLReferral = new object[2] { 100, 1 };
+	private static readonly object[] ArgsLLTightLips = new object[1] { 0.5f };
+	private static readonly object[] ArgsLLPillar = new object[1] { 15 };
+	private static readonly object[] ArgsLLPoorReviews = new object[2] { 100, 1 };
+	private static readonly object[] ArgsLLTarget = new object[1] { 2 };
+	private static readonly object[] ArgsSecWatchlist = new object[1] { 1.2f };
+	private static readonly object[] ArgsSecPriority = new object[1] { 1.5f };
+	private static readonly object[] ArgsSecReliableVendor = new object[1] { 50 };
+	private static readonly object[] ArgsBMHonor = new object[1] { 1.5f };
+	private static readonly object[] ArgsULTips = new object[1] { 15 };
+	private static readonly object[] ArgsULHouseholdName = new object[2] { 20, 1 };
+	private static readonly object[] ArgsULTopReview = new object[1] { 25 };
 	/// <summary>
 	/// Order matters here. The first value is the reputation loss multiplier and the second the
 	/// investigation multiplier, matching UL_PETITION_REPUTATION_LOSS_MULTIPLIER and
 	/// UL_PETITION_INVESTIGATION_MULTIPLIER.
 	/// </summary>
-	private static readonly object[] ArgsULPetition = new object[2] { (object)2f, (object)1.5f };
-	private static readonly object[] ArgsCartelReliableChemist = new object[1] { (object)50 };
+	private static readonly object[] ArgsULPetition = new object[2] { 2f, 1.5f };
+	private static readonly object[] ArgsCartelReliableChemist = new object[1] { 50 };
 	public const int LL_REFERRAL_CHANCE = 100;
 	public const int LL_REFERRAL_CUSTOMER_COUNT = 1;
 	private const float LL_TIGHTLIPS_EVIDENCE_MULTIPLIER = 0.5f;

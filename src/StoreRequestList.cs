@@ -277,7 +277,7 @@ public class StoreRequestList
     /// </summary>
     public static string GetRandomCellName()
     {
-        return RNG.GetRandomElement((IReadOnlyList<string>)revFakeNames);
+        return RNG.GetRandomElement(revFakeNames);
     }
 
     public static StoreRequest RevOxymore()

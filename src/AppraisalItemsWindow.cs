@@ -29,7 +29,7 @@ public static class AppraisalItemsWindow
 		}
 		CustomUIWindow window = CustomUIManager.Instance.GetWindow("appraisal_items");
 		// Reopening while the window is alive keeps its dragged position instead of re-centering.
-		UnityEngine.Vector2? position = ((window != null && window.IsAlive) ? new UnityEngine.Vector2?(window.Rect.anchoredPosition) : ((UnityEngine.Vector2?)null));
+		UnityEngine.Vector2? position = ((window != null && window.IsAlive) ? new UnityEngine.Vector2?(window.Rect.anchoredPosition) : null);
 		CustomUIBuilder customUIBuilder = CustomUIManager.Instance.CreateWindow("appraisal_items", LocHelper.GetLocalizedUI("ui_appraisal_items_title")).SetSize(420f, 300f).SetDraggable(draggable: true)
 			.SetCloseOnEscape(value: true);
 		customUIBuilder.AddLabel(LocHelper.GetLocalizedUI("ui_appraisal_items_intro"));

@@ -70,7 +70,7 @@ public static class CustomUIAfterhourEventsPanel
         CustomUIWindow previous = CustomUIManager.Instance.GetWindow(WINDOW_ID);
         // Read before the new window is created, so a rebuild reopens where the user last dragged
         // the window.
-        Vector2? previousPosition = previous != null && previous.IsAlive ? (Vector2?)previous.Rect.anchoredPosition : null;
+        Vector2? previousPosition = previous != null && previous.IsAlive ? previous.Rect.anchoredPosition : null;
 
         List<AfterhourLocation> locations = AfterhourLocation.GetAll();
         int itemsCount = Mathf.Max(1, locations.Count);

@@ -39,7 +39,7 @@ public static class CustomUIDebugWindows
         CustomUIWindow existing = CustomUIManager.Instance.GetWindow(SPRITE_VIEWER_ID);
         // Read before CreateWindow so that a rebuild from the filter, dropdown or scale button
         // reappears where the user dragged it. A first open is centered instead.
-        Vector2? previousPosition = existing != null && existing.IsAlive ? existing.Rect.anchoredPosition : (Vector2?)null;
+        Vector2? previousPosition = existing != null && existing.IsAlive ? existing.Rect.anchoredPosition : null;
 
         CustomUIBuilder ui = CustomUIManager.Instance.CreateWindow(SPRITE_VIEWER_ID, "SpriteDict Viewer", "rear").SetSize(650, 620).SetDraggable().SetCloseOnEscape();
         // The window still opens, with only this message, so the menu action has a visible result.
@@ -212,7 +212,7 @@ public static class CustomUIDebugWindows
     {
         if (CustomUIManager.Instance == null) { Debug.LogError("[CustomUI] No CustomUIManager, cannot open the customer dict viewer"); return; }
         CustomUIWindow existing = CustomUIManager.Instance.GetWindow(CUSTOMER_VIEWER_ID);
-        Vector2? previousPosition = existing != null && existing.IsAlive ? existing.Rect.anchoredPosition : (Vector2?)null;
+        Vector2? previousPosition = existing != null && existing.IsAlive ? existing.Rect.anchoredPosition : null;
 
         CustomUIBuilder ui = CustomUIManager.Instance.CreateWindow(CUSTOMER_VIEWER_ID, "Customer Dict Viewer", "rear").SetSize(680, 640).SetDraggable().SetCloseOnEscape();
         List<CustomerEntry> all = GetCustomerEntries();

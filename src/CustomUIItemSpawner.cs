@@ -111,7 +111,7 @@ public static class CustomUIItemSpawner
         CustomUIWindow window = CustomUIManager.Instance.GetWindow(WINDOW_ID);
         // The position is read before CreateWindow so that reopening keeps the window where it was
         // dragged.
-        Vector2? previousPosition = (window != null && window.IsAlive) ? (Vector2?)window.Rect.anchoredPosition : null;
+        Vector2? previousPosition = (window != null && window.IsAlive) ? window.Rect.anchoredPosition : null;
 
         CustomUIBuilder builder = CustomUIManager.Instance.CreateWindow(WINDOW_ID, "Item Spawner", "rear")
             .SetSize(WINDOW_WIDTH, WINDOW_HEIGHT)

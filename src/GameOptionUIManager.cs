@@ -238,7 +238,7 @@ public class GameOptionUIManager : MonoBehaviour, GameOptionRegistry.IPendingVal
                 // A custom formatter wins; otherwise whole-number sliders show a rounded int (3.6
                 // shows "4") and other sliders get no value label.
                 var valueText = entry.valueText ?? (entry.wholeNumbers
-                    ? (System.Func<float, string>)(v => Mathf.RoundToInt(v).ToString())
+                    ? (v => Mathf.RoundToInt(v).ToString())
                     : null);
                 CustomUIElement valueLabel = null;
                 if (valueText != null)

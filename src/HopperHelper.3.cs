@@ -29,7 +29,7 @@ public static partial class HopperHelper
         }
 
         // A window already open for another hopper is rebuilt in place.
-        Vector2? keepPosition = open ? existing.Rect.anchoredPosition : (Vector2?)null;
+        Vector2? keepPosition = open ? existing.Rect.anchoredPosition : null;
 
         // Closing runs ResetWindowState, which nulls openItem, so openItem is set only after this.
         if (open)

@@ -218,7 +218,7 @@ public class MachineStorageCoordinator
         // Digit row keys show as the digit alone, e.g. Alpha7 shows "7". Every other key shows its
         // enum name.
         if (key >= KeyCode.Alpha0 && key <= KeyCode.Alpha9)
-            return ((int)(key - KeyCode.Alpha0)).ToString();
+            return (key - KeyCode.Alpha0).ToString();
         return key.ToString();
     }
 
@@ -582,7 +582,7 @@ public class MachineStorageCoordinator
         }
 
         // Read before Close, while the old window is still alive.
-        Vector2? position = wasAlive ? (Vector2?)existing.Rect.anchoredPosition : null;
+        Vector2? position = wasAlive ? existing.Rect.anchoredPosition : null;
         if (wasAlive) existing.Close();
 
         openItem = item;

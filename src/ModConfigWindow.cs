@@ -168,7 +168,7 @@ public static class ModConfigWindow
             // An index outside the choices counts as unparsable and leaves the current value.
             if (index < 0 || index >= entry.Choices.Length) return null;
             // Dropdown options are the choices (enum entries: names = ToString of the values).
-            return type.IsEnum ? Enum.Parse(type, entry.Choices[index]) : (object)entry.Choices[index];
+            return type.IsEnum ? Enum.Parse(type, entry.Choices[index]) : entry.Choices[index];
         }
         // Input field.
         string text = element.GetString();
@@ -177,12 +177,12 @@ public static class ModConfigWindow
             int intValue;
             // The invariant culture matches the config file, so "1.5" reads the same on every
             // locale. Mistyped text returns null.
-            return int.TryParse(text, System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture, out intValue) ? (object)intValue : null;
+            return int.TryParse(text, System.Globalization.NumberStyles.Integer, System.Globalization.CultureInfo.InvariantCulture, out intValue) ? intValue : null;
         }
         if (type == typeof(float))
         {
             float floatValue;
-            return float.TryParse(text, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out floatValue) ? (object)floatValue : null;
+            return float.TryParse(text, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out floatValue) ? floatValue : null;
         }
         // String entries accept any text, including empty.
         return text; // string

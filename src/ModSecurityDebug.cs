@@ -251,7 +251,7 @@ public static class ModSecurityDebug
         // A negative day count means no upload stamp at all. Ratings are clamped to 0 before the
         // uint cast, since (uint)-3 would wrap to 4294967293.
         ModWorkshop.ItemStats? stats = uploadedDaysAgo >= 0f
-            ? new ModWorkshop.ItemStats { createdUtc = DateTime.UtcNow.AddDays(-uploadedDaysAgo), votesUp = (uint)Mathf.Max(0, ratings) } : (ModWorkshop.ItemStats?)null;
+            ? new ModWorkshop.ItemStats { createdUtc = DateTime.UtcNow.AddDays(-uploadedDaysAgo), votesUp = (uint)Mathf.Max(0, ratings) } : null;
         return ModEnablePromptUI.Show(canvasRoot, "Sample Mod", caps, 0UL, null, stats)
             ? "Confirmation shown (preview: Activate approves nothing)." : "Not shown: no CustomUIManager in this scene.";
     }

@@ -182,6 +182,6 @@ public class ModTrustRecord
         DateTime value;
         // Text without an offset is read as UTC, and text with an offset is converted to UTC.
         // Unparsable text gives null instead of throwing.
-        return DateTime.TryParse(text, CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal, out value) ? value : (DateTime?)null;
+        return DateTime.TryParse(text, CultureInfo.InvariantCulture, DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal, out value) ? value : null;
     }
 }

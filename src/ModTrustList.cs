@@ -167,7 +167,7 @@ public static class ModTrustList
     /// <summary>When the list says it was written, if there is one to read.</summary>
     public static DateTime? Issued
     {
-        get { return current == null ? (DateTime?)null : ParseIssued(current.issued); }
+        get { return current == null ? null : ParseIssued(current.issued); }
     }
 
     /// <summary>
@@ -818,7 +818,7 @@ public static class ModTrustList
             text, CultureInfo.InvariantCulture,
             DateTimeStyles.AssumeUniversal | DateTimeStyles.AdjustToUniversal, out var parsed)
             ? parsed
-            : (DateTime?)null;
+            : null;
     }
 
     public static string Describe()

@@ -62,7 +62,7 @@ public static class PaperEditorSpritePicker
         CustomUIWindow window = CustomUIManager.Instance.GetWindow(WINDOW_ID);
         // The position is read before rebuilding, so a rebuild on every keystroke leaves the
         // window where it was dragged.
-        Vector2? position = window != null && window.IsAlive ? (Vector2?)window.Rect.anchoredPosition : null;
+        Vector2? position = window != null && window.IsAlive ? window.Rect.anchoredPosition : null;
 
         CustomUIBuilder ui = CustomUIManager.Instance.CreateWindow(WINDOW_ID, title ?? "Pick a sprite",
                 "rear", null, CustomUIManager.Style.Auto)

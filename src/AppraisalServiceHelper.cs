@@ -37,7 +37,7 @@ public class AppraisalServiceHelper
 	{
 		// This is the accuracy shown on the slip. An estimate of 90 against 100 gives 90%.
 		// Estimates more than twice the true value give a negative figure.
-		int num = 100 - Mathf.RoundToInt((float)Mathf.Abs(estimate - correctValue) * 100f / (float)correctValue);
+		int num = 100 - Mathf.RoundToInt(Mathf.Abs(estimate - correctValue) * 100f / correctValue);
 		slipValue = LocHelper.GetLocalizedMechanic("appraisal_slip_title", quality) + " (" + num + "%)\n" + LocHelper.GetLocalizedUI("ui_appraisal_estimate", estimate) + "\n" + LocHelper.GetLocalizedUI("ui_appraisal_true_value", correctValue) + "\n\n" + LocHelper.GetLocalizedMechanic("appraisal_slip_body", fee, percentage, baseFee);
 		return slipValue;
 	}
@@ -163,7 +163,7 @@ public class AppraisalServiceHelper
 	public static int IsAppraisalAcceptable(GameItem gameItem, int value)
 	{
 		int correctBaseValue = AppraisalHelper.GetCorrectBaseValue(gameItem);
-		Debug.Log((object)("CorrectValue" + correctBaseValue));
+		Debug.Log("CorrectValue" + correctBaseValue);
 		if (value < RNG.CalculatePercentage(correctBaseValue, 50))
 		{
 			return -1;

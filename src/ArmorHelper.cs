@@ -250,7 +250,7 @@ public class ArmorHelper
                 }
 
                 builder.Add(" Armor: ", RenderHandler.ColorPalette.LightCyan);
-                builder.AddProgressBar((float)currentArmorValue / (float)maxArmorValue, 10, RenderHandler.ColorPalette.LightCyan, RenderHandler.ColorPalette.VeryDarkCyan, null, " ", addFullLength: true, bold: false);
+                builder.AddProgressBar(currentArmorValue / (float)maxArmorValue, 10, RenderHandler.ColorPalette.LightCyan, RenderHandler.ColorPalette.VeryDarkCyan, null, " ", addFullLength: true, bold: false);
                 builder.AddLine("(" + currentArmorValue.ToString() + "/" + maxArmorValue.ToString() + ")", ignoreEmpty: true, RenderHandler.ColorPalette.LightCyan);
             }
         }

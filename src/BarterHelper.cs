@@ -41,7 +41,7 @@ public class BarterHelper
         {
             if (item.IsTag(tagList[i]))
             {
-                double tagDiscontToBe = (double)discountList[i];
+                double tagDiscontToBe = discountList[i];
                 discount += tagDiscontToBe / 100;
             }
         }

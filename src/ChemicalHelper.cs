@@ -1217,7 +1217,7 @@ public class ChemicalHelper
         }
 
         // Degradation rate: 40 units of organic waste per unit of total pH modifier
-        int organicWasteToProcess = (int)Math.Min((long)organicWastePart, totalPHModifiers * 40L);
+        int organicWasteToProcess = (int)Math.Min(organicWastePart, totalPHModifiers * 40L);
         
         if (organicWasteToProcess <= 0)
         {
@@ -1225,7 +1225,7 @@ public class ChemicalHelper
         }
 
         // Calculate total consumption: 40 organic waste per unit of total modifier
-        long totalModifierToConsume = ((long)organicWasteToProcess + 39L) / 40L;  // Round up for full consumption
+        long totalModifierToConsume = (organicWasteToProcess + 39L) / 40L;  // Round up for full consumption
         // Consumption rounds up and mineral yield rounds down. Waste 1,000 with acid 10 and base
         // 30 processes all 1,000, consumes 25 (acid 10, then base 15) and yields 100 mineral.
         // Processed waste never exceeds 40 × (acid + base), so acid plus base always cover the
@@ -1295,7 +1295,7 @@ public class ChemicalHelper
         }
 
         // Calculate microbe killing amount: up to 20 microbes per unit of modifier
-        int microbeToKill = (int)Math.Min((long)microbePart, totalPHModifiers * 20L);
+        int microbeToKill = (int)Math.Min(microbePart, totalPHModifiers * 20L);
         
         if (microbeToKill <= 0)
         {
@@ -1303,7 +1303,7 @@ public class ChemicalHelper
         }
 
         // Calculate total consumption: 1 unit of modifier per 100 microbes killed
-        long totalModifierToConsume = ((long)microbeToKill + 99L) / 100L;  // Round up for full consumption
+        long totalModifierToConsume = (microbeToKill + 99L) / 100L;  // Round up for full consumption
         
         // Distribute consumption between acid and base (prioritize acid, then base)
         int acidConsumed = Math.Min(acidPart, (int)totalModifierToConsume);
@@ -1498,7 +1498,7 @@ public class ChemicalHelper
         }
 
         // gather maximum binding capability: 16 units per 2 units lipobond_agent
-        int maxOilSedimented = (int)Math.Min((long)oilPart, lipobondAgentPart * 8L);
+        int maxOilSedimented = (int)Math.Min(oilPart, lipobondAgentPart * 8L);
         // Each lipobond unit binds 8 fat. The amount is 20% of the reachable fat, at least 1,000,
         // capped at it.
         int oilToSediment = Math.Min(maxOilSedimented, Math.Max(1000, (int)(maxOilSedimented * killRatePerSecond)));        
@@ -1784,7 +1784,7 @@ public class ChemicalHelper
     // Mix temperature: weighted average based on volume
     private static double MixTemperature(int receiverVolume, double receiverTemp, int incomingVolume, double incomingTemp)
     {
-        long totalVolume = (long)receiverVolume + (long)incomingVolume;
+        long totalVolume = receiverVolume + (long)incomingVolume;
         if (totalVolume == 0)
             return 0;
         // Volume-weighted mean: 1,000 at 80°C plus 3,000 at 20°C gives 35°C. An empty receiver

@@ -146,7 +146,7 @@ public class ChemicalProductHelper
         // Example: 45 activator units in a total volume of 60 give 0.75, then 75.0 below, which
         // grades street_standard. A zero total volume gives infinity (NaN if both are zero), which
         // grades lab_pure (starch_grade for NaN); no exception is thrown.
-        double purityRatio = (double)usedForming / (double)totalVolume;
+        double purityRatio = usedForming / (double)totalVolume;
         purityRatio *= 100.0;
 
         // The raw ratio is stored before grading, so GetPurity returns the exact value, not the

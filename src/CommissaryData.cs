@@ -116,7 +116,7 @@ public class CommissaryData
 		{
 			// Adds a percentage of maxStock, capped at max. Mathf.RoundToInt rounds halves to
 			// even, so galaxy_blend (max 10) at 25% gains 2.
-			commissaryItemData.StockCount = Mathf.Min(commissaryItemData.maxStock, commissaryItemData.StockCount + Mathf.RoundToInt((float)commissaryItemData.maxStock * num / 100f));
+			commissaryItemData.StockCount = Mathf.Min(commissaryItemData.maxStock, commissaryItemData.StockCount + Mathf.RoundToInt(commissaryItemData.maxStock * num / 100f));
 		}
 	}
 

@@ -230,7 +230,7 @@ public class DurabilityHelper
         {
             builder.AddLine(LocHelper.GetLocalizedMechanic("mech_tooltip_tested"), color: RenderHandler.ColorPalette.LightCyan);
             builder.AddLine(GetRealDisplayString(item), color: RenderHandler.ColorPalette.LightCyan);
-            builder.AddProgressBar((float)GetRealDurability(item) / (float)GetMaxDurability(item), 10, RenderHandler.ColorPalette.LightCyan, RenderHandler.ColorPalette.VeryDarkCyan, null, " ");
+            builder.AddProgressBar(GetRealDurability(item) / (float)GetMaxDurability(item), 10, RenderHandler.ColorPalette.LightCyan, RenderHandler.ColorPalette.VeryDarkCyan, null, " ");
             builder.AddLine("");
         }
     }

@@ -22,7 +22,7 @@ public class ExpeditionPoi {
     /// rather than throwing.
     /// </summary>
     public float GetRewardRiskFactor() {
-        return (float)value / (float)(value + danger);
+        return value / (float)(value + danger);
     }
 
     public GameItem PullLoot() {

@@ -1113,7 +1113,7 @@ public class GameItemElement : GameItem, PixelElement, TooltipListener
         int width = PlantGeneticsHelper.GetTooltipWidth(this, 40);
         if (IsTag("MACHINE_MANUAL_TAG"))
         {
-            width = (int) (width * 2);
+            width = width * 2;
         }
         if (IsTag("FEED_DISPENSER_TAG"))
         {

@@ -257,7 +257,7 @@ public class HullHelper {
 				"Hull Integrity: ", ColorPalette.LightCyan
 				);
 			builder.AddProgressBar(
-				(float)currentHull / (float)maxHull, 10, 
+				currentHull / (float)maxHull, 10, 
 				ColorPalette.LightCyan, 
 				ColorPalette.VeryDarkCyan, 
 				null, " ", true, false

@@ -889,7 +889,7 @@ public class HusbandryHelper
         // 100 to 300 over days 10 to 30 gives 10 per day.
         var weightRange = weightStages[stageIndex + 1] - weightStages[stageIndex];
         var ageRange = growthStages[stageIndex + 1] - growthStages[stageIndex];
-        weightChange = (float)weightRange / (float)ageRange;
+        weightChange = weightRange / (float)ageRange;
 
         float geneticWeightChangeModifier = GeneticHelper.GetCurrentStat(item, ANIMAL_GROWTH_RATE_TAG);
         weightChange *= geneticWeightChangeModifier;

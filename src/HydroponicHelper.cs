@@ -580,7 +580,7 @@ public static class HydroponicHelper {
 			int target = item.GetTagReadonly("PROGRESS_ITEM_TARGET_TAG").GetInt();
 
 			// Using at least 1 as the target keeps the bar from dividing by zero.
-			builder.AddProgressBar((float)progress / (float) Math.Max(1, target), 10, RenderHandler.ColorPalette.LightGreen, RenderHandler.ColorPalette.VeryDarkGreen, null, " ");
+			builder.AddProgressBar(progress / (float) Math.Max(1, target), 10, RenderHandler.ColorPalette.LightGreen, RenderHandler.ColorPalette.VeryDarkGreen, null, " ");
 			builder.AddLine("("+progress+"/"+target+")", true, RenderHandler.ColorPalette.LightGreen);
 		}
 	}

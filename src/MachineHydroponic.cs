@@ -296,7 +296,7 @@ public class MachineHydroponic
             builder.AddLine(LocHelper.GetLocalizedMechanic("mech_hydroponic_tooltip_status", GetGrowStatus(item)), ignoreEmpty: true, RenderHandler.ColorPalette.LightGreen);
             var (num, num2) = MachineProgressHelper.GetProgress(item);
             // Max(1, …) keeps the bar from dividing by zero when the total is 0.
-            builder.AddProgressBar((float)num / (float)Mathf.Max(1, num2), 10, RenderHandler.ColorPalette.LightGreen, RenderHandler.ColorPalette.VeryDarkGreen);
+            builder.AddProgressBar(num / (float)Mathf.Max(1, num2), 10, RenderHandler.ColorPalette.LightGreen, RenderHandler.ColorPalette.VeryDarkGreen);
             builder.AddLine(num + "/" + num2, ignoreEmpty: true, RenderHandler.ColorPalette.LightGreen);
         }
         else

@@ -429,7 +429,7 @@ public static class MachineryHelper
                         color: RenderHandler.ColorPalette.LightCyan);
                     // Float division, so a target of 0 gives NaN or infinity rather than an
                     // exception.
-                    builder.AddProgressBar((float)currentPower / (float)targetPower, color: RenderHandler.ColorPalette.LightCyan, backgroundColor: RenderHandler.ColorPalette.VeryDarkCyan);
+                    builder.AddProgressBar(currentPower / (float)targetPower, color: RenderHandler.ColorPalette.LightCyan, backgroundColor: RenderHandler.ColorPalette.VeryDarkCyan);
                     // Prints like "(40/100)". The target goes through float formatting.
                     builder.AddLine("(" + currentPower.ToString() + "/" + (float)targetPower + ")", 
                         ignoreEmpty: true, 
@@ -480,7 +480,7 @@ public static class MachineryHelper
                     builder.AddLine(LocHelper.GetLocalizedMechanic("mech_machinery_progress"), 
                         ignoreEmpty: true, 
                         color: RenderHandler.ColorPalette.LightCyan);
-                    builder.AddProgressBar((float)currentPower / (float)targetPower, color: RenderHandler.ColorPalette.LightCyan, backgroundColor: RenderHandler.ColorPalette.VeryDarkCyan);
+                    builder.AddProgressBar(currentPower / (float)targetPower, color: RenderHandler.ColorPalette.LightCyan, backgroundColor: RenderHandler.ColorPalette.VeryDarkCyan);
                     builder.AddLine("(" + currentPower.ToString() + "/" + (float)targetPower + ")", 
                         ignoreEmpty: true, 
                         color: RenderHandler.ColorPalette.LightCyan);
@@ -579,12 +579,12 @@ public static class MachineryHelper
             {
                 // Shows the inverse of the stored ratio. Example: a ratio of 4 prints 0.25. A
                 // ratio of 0 prints infinity.
-                performanceRatio = " (" + LocHelper.GetLocalizedMechanic("mech_ratio") + " " + ((float)1 / (float)machineRatio).ToString() + ")";
+                performanceRatio = " (" + LocHelper.GetLocalizedMechanic("mech_ratio") + " " + (1 / (float)machineRatio).ToString() + ")";
             }
             string qualityRatio = "";
             if (item.IsTag("MACHINE_QUALITY_RATIO_INT"))
             {
-                qualityRatio = " (" + LocHelper.GetLocalizedMechanic("mech_ratio") + " " + ((float)1 / (float)machineQualityRatio).ToString() + ")";
+                qualityRatio = " (" + LocHelper.GetLocalizedMechanic("mech_ratio") + " " + (1 / (float)machineQualityRatio).ToString() + ")";
             }
 
             builder.AddLine(" ", ignoreEmpty: true, color: RenderHandler.ColorPalette.LightCyan);

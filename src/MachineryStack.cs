@@ -248,7 +248,7 @@ public class MachineryStack : PixelElement, MachineryContainer {
             int crossSize = vertical ? element.widthPixels : element.heightPixels;
             // Start puts the child at 0, End puts it flush with the far edge, and Center splits
             // the remainder, rounding down.
-            int cross = (int)align == 0 ? 0 : align == MachineryStack.Align.End ? crossLength - crossSize : (crossLength - crossSize) / 2;
+            int cross = align == 0 ? 0 : align == MachineryStack.Align.End ? crossLength - crossSize : (crossLength - crossSize) / 2;
 
             // Offsets grow downward, so y is negated.
             element.handler.rectTransform.anchoredPosition = vertical ? new Vector2(cross, -offset) : new Vector2(offset, -cross);

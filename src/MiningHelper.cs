@@ -60,7 +60,7 @@ public class MiningHelper
         // 60 and on success returns 6.
         if (timeMined * ACCIDENT_RATE >= 100)
         {
-            return (int)ACCIDENT_RATE;
+            return ACCIDENT_RATE;
         }
         if (RNG.Roll(timeMined * ACCIDENT_RATE))
         {

@@ -319,7 +319,7 @@ public class OrganHelper : MonoBehaviour
 			
 			builder.Add(" Health: ", RenderHandler.ColorPalette.LightCyan);
 			// The bar fill is health over max. For example, 25/35 fills about 71% of the bar.
-			builder.AddProgressBar((float)currentOrganHeatlh / (float)maxOrganHealth, ORGAN_DECAY_RATE, RenderHandler.ColorPalette.LightCyan,
+			builder.AddProgressBar(currentOrganHeatlh / (float)maxOrganHealth, ORGAN_DECAY_RATE, RenderHandler.ColorPalette.LightCyan,
 				RenderHandler.ColorPalette.VeryDarkCyan);
 			builder.AddLine("(" + currentOrganHeatlh + "/" + maxOrganHealth + ")", true, RenderHandler.ColorPalette.LightCyan);
 
@@ -341,8 +341,8 @@ public class OrganHelper : MonoBehaviour
 	{
 		if (item.IsTag(ORGAN_ITEM_TAG))
 		{
-			double organHealth = (double)item.GetTagReadonly(ORGAN_HEALTH_INT).GetInt();
-			double maxOrganHealth = (double)item.GetTagReadonly(ORGAN_HEALTH_MAX_INT).GetInt();
+			double organHealth = item.GetTagReadonly(ORGAN_HEALTH_INT).GetInt();
+			double maxOrganHealth = item.GetTagReadonly(ORGAN_HEALTH_MAX_INT).GetInt();
 			// This reduces to 2.5 × current health, truncated. A full heart at 35/35 is worth 87;
 			// a kidney at 30/60 is worth 75.
 			int value = (int)(organHealth / maxOrganHealth * 2.5 * maxOrganHealth );

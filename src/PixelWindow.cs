@@ -280,7 +280,7 @@ public class PixelWindow : PixelElement, GraphNodeWindow, GraphNodeStorage, Mach
         titleString = title;
         if (title != null)
         {
-            titleText.rectTransform.sizeDelta = new Vector2((int)(UISettings.current.fontWidth * title.Length), titleText.rectTransform.sizeDelta.y);
+            titleText.rectTransform.sizeDelta = new Vector2(UISettings.current.fontWidth * title.Length, titleText.rectTransform.sizeDelta.y);
         }
 
         Validate();

@@ -189,7 +189,7 @@ public class TagElement : PixelElement
     {
         // The text is inset by the padding on each side. Example: 40x12 gives a 36x8 text area at
         // (2, -2).
-        textNode.rectTransform.sizeDelta = new Vector2((float)widthPixels - 2f * (float)leftPadding, (float)heightPixels - 2f * (float)topPadding);
+        textNode.rectTransform.sizeDelta = new Vector2(widthPixels - 2f * leftPadding, heightPixels - 2f * topPadding);
         textNode.rectTransform.anchoredPosition = new Vector2(leftPadding, -topPadding);
         textBackgroundNode.rectTransform.sizeDelta = new Vector2(widthPixels, heightPixels);
         textBackgroundNode.rectTransform.anchoredPosition = new Vector2(leftPadding, -topPadding);

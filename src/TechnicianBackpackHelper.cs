@@ -301,7 +301,7 @@ public class TechnicianBackpackHelper
             builder.AddLine("Charge Speed: " + chargeRate.ToString() + "/Turn", ignoreEmpty: true, color: RenderHandler.ColorPalette.LightCyan);
             builder.AddLine(" ", ignoreEmpty: true, color: RenderHandler.ColorPalette.None);
             builder.AddLine("Internal Accumulateur:", ignoreEmpty: true, color: RenderHandler.ColorPalette.LightCyan);
-            builder.AddProgressBar((float)currentPowerDraw / (float)maxCapacitor, 10, RenderHandler.ColorPalette.LightCyan, RenderHandler.ColorPalette.VeryDarkCyan, null, " ");
+            builder.AddProgressBar(currentPowerDraw / (float)maxCapacitor, 10, RenderHandler.ColorPalette.LightCyan, RenderHandler.ColorPalette.VeryDarkCyan, null, " ");
             builder.AddLine("(" + currentPowerDraw.ToString() + "/" + ((float)maxCapacitor).ToString() + ")", ignoreEmpty: true, color: RenderHandler.ColorPalette.LightCyan);
 
             // The switch gates charging in the turn-end handler, so "off" is shown as a pause.

@@ -166,7 +166,7 @@ public class UseCountHelper
             // A max of zero is treated as 1 so the progress-bar ratio never divides by zero.
             if (max == 0) max = 1;
             builder.Add(LocHelper.GetLocalizedMechanic("mech_use_count_use_left"), RenderHandler.ColorPalette.None, "", false, false, false, false, RenderHandler.ColorPalette.None, RenderHandler.ColorPalette.None, RenderHandler.ColorPalette.None);
-            builder.AddProgressBar((float)current / (float)max, 10, RenderHandler.ColorPalette.LightCyan, RenderHandler.ColorPalette.VeryDarkCyan, null, " ", true, false);
+            builder.AddProgressBar(current / (float)max, 10, RenderHandler.ColorPalette.LightCyan, RenderHandler.ColorPalette.VeryDarkCyan, null, " ", true, false);
             builder.AddLine("(" + current.ToString() + "/" + ((float)max).ToString() + ")", true, RenderHandler.ColorPalette.LightCyan, false, false, false, false, RenderHandler.ColorPalette.None, RenderHandler.ColorPalette.None, RenderHandler.ColorPalette.None);
             if (item.IsTag(USE_COUNT_REFILL_DAYS_INT))
             {

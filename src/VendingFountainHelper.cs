@@ -516,7 +516,7 @@ public class VendingFountainHelper
             // The result is truncated. For example, 300 of 1000 ml plus 500 of 500 ml gives
             // 800/1500, returned as 53. Empty slots add nothing, and if all are empty the result
             // is 0.
-            return (int)((float)currentCapacity / (float)maxCapacity * 100);
+            return (int)(currentCapacity / (float)maxCapacity * 100);
         }
         return 0;
     }

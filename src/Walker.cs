@@ -38,7 +38,7 @@ public class Walker : MonoBehaviour
     void Update()
     {
         // Moves along the walker's own right axis, but the bounds below are tested on world x.
-        transform.Translate(Vector3.right * (float)direction * speed * Time.deltaTime);
+        transform.Translate(Vector3.right * direction * speed * Time.deltaTime);
 
         float x = transform.position.x;
         // Init must have set manager before the first Update. Despawning past the bounds is left

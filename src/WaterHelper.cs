@@ -1142,7 +1142,7 @@ public class WaterHelper
             foreach (var key in liquidAmounts.Keys.ToList())
             {
                 int value = liquidAmounts[key];
-                int adjusted = value - (int)((float)value / (float)nonMicrobeAmount * extra);
+                int adjusted = value - (int)(value / (float)nonMicrobeAmount * extra);
                 liquidAmounts[key] = Math.Max(adjusted, 0); // Ensure no liquid goes negative
             }
         }
@@ -1349,7 +1349,7 @@ public class WaterHelper
             foreach (var key in liquidAmounts.Keys.ToList())
             {
                 int value = liquidAmounts[key];
-                int adjusted = value - (int)((float)value / (float)nonMicrobeAmount * extra);
+                int adjusted = value - (int)(value / (float)nonMicrobeAmount * extra);
                 liquidAmounts[key] = Math.Max(adjusted, 0); // Ensure no liquid goes negative
             }
         }

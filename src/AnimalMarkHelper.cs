@@ -40,7 +40,7 @@ public static class AnimalMarkHelper {
 	/// The result is 65% palette colour and 35% body text. colorIndex must be from 0 to 4.
 	/// </summary>
 	public static Color GetCaptionColor(int colorIndex) {
-		return Color.Lerp((UnityEngine.Color)RenderHandler.GetColorFromPalette(COLOR_PALETTE[colorIndex]), (UnityEngine.Color)MachineryStyle.BODY_TEXT, CAPTION_TEXT_BLEND);
+		return Color.Lerp((UnityEngine.Color)RenderHandler.GetColorFromPalette(COLOR_PALETTE[colorIndex]), MachineryStyle.BODY_TEXT, CAPTION_TEXT_BLEND);
 	}
 
 	private static string ColorCaption(int index) {

@@ -115,7 +115,7 @@ public class IndustrialFishFeedHelper
         }
         SetKcal(piece, remainder);
         SetKcal(feed, kcal - remainder);
-        GraphUtils.EmporiumTryAdd((GraphNodeStorage)feed.parentInventory, piece);
+        GraphUtils.EmporiumTryAdd(feed.parentInventory, piece);
         AudioManager.Instance.Play3("click_vintage");
     }
 

@@ -66,7 +66,7 @@ public class LabelerUIManager : MonoBehaviour
 		{
 			if (LabelerHelper.IsEditableLabelFeature(p))
 			{
-				GameObject instance = (GameObject)Instantiate(elementPrefab, verticalLayoutGroup.transform);
+				GameObject instance = Instantiate(elementPrefab, verticalLayoutGroup.transform);
 				instance.GetComponent<LabelerElement>().InitElement(p);
 			}
 		}

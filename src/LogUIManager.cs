@@ -54,7 +54,7 @@ public class LogUIManager : MonoBehaviour
         // Do this 100 times
         for (int i = 0; i < 100; i++)
         {
-            var elem = (GameObject)Instantiate(recorderElementPrefab, ScrollViewContent.transform);
+            var elem = Instantiate(recorderElementPrefab, ScrollViewContent.transform);
             var textElem = elem.GetComponent<TextMeshProUGUI>();
             //Add to the list 
             elementList.Add(textElem);

@@ -32,11 +32,11 @@ public class MachineMeatCulture
             // small_raw_meat is checked first. With an empty input nothing is produced.
             if (source.Any())
             {
-                GraphUtils.EmporiumTryAdd((GraphNodeStorage)outputInventory, DirectoryMaster.Item("small_raw_meat"));
+                GraphUtils.EmporiumTryAdd(outputInventory, DirectoryMaster.Item("small_raw_meat"));
             }
             else if (source2.Any())
             {
-                GraphUtils.EmporiumTryAdd((GraphNodeStorage)outputInventory, DirectoryMaster.Item("raw_meat"));
+                GraphUtils.EmporiumTryAdd(outputInventory, DirectoryMaster.Item("raw_meat"));
             }
             outputInventory.mayInventoryAddItemFunc = (GameItem _, GameInventory _) => false;
         };

@@ -54,14 +54,14 @@ public class MachineRecharger
 				gameItem.Validate();
 			};
 		// Delegate.Combine keeps any handlers already attached instead of replacing them.
-		itemInventory.onSlotAddItemFunc = (Action<GameItem, GameInventory, SlotMarker>)Delegate.Combine(itemInventory.onSlotAddItemFunc, (Action<GameItem, GameInventory, SlotMarker>)((GameItem item, GameInventory _, SlotMarker _) =>
+		itemInventory.onSlotAddItemFunc = (Action<GameItem, GameInventory, SlotMarker>)Delegate.Combine(itemInventory.onSlotAddItemFunc, (GameItem item, GameInventory _, SlotMarker _) =>
 			{
 				AudioManager.Instance.Play3("battery_insert");
-			}));
-		itemInventory.onSlotRemoveItemFunc = (Action<GameItem, GameInventory, SlotMarker>)Delegate.Combine(itemInventory.onSlotRemoveItemFunc, (Action<GameItem, GameInventory, SlotMarker>)((GameItem item, GameInventory _, SlotMarker _) =>
+			});
+		itemInventory.onSlotRemoveItemFunc = (Action<GameItem, GameInventory, SlotMarker>)Delegate.Combine(itemInventory.onSlotRemoveItemFunc, (GameItem item, GameInventory _, SlotMarker _) =>
 			{
 				AudioManager.Instance.Play3("battery_removed");
-			}));
+			});
 		gameItem.getItemSpriteModifierForItemFunc = (GameItem e) =>
 		{
 			List<ItemSpriteModifier> list = new List<ItemSpriteModifier>();

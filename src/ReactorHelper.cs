@@ -154,7 +154,7 @@ public static class ReactorHelper
 				wasteProgress -= DAMAGE_PER_WASTE;
 				// Waste goes into the reactor's own inventory, or into the store inventory when
 				// the reactor has none.
-				GraphUtils.EmporiumTryAdd((GraphNodeStorage)(reactor.parentInventory ?? EmporiumEntry.Instance.invElement), DirectoryMaster.Item("nuclear_waste"));
+				GraphUtils.EmporiumTryAdd(reactor.parentInventory ?? EmporiumEntry.Instance.invElement, DirectoryMaster.Item("nuclear_waste"));
 			}
 
 			reactor.ModifyTag(WASTE_PROGRESS_INT, state => state.Enable().SetInt(wasteProgress));

@@ -151,7 +151,7 @@ public class ScrollElement : PixelElement, GraphNodeStorage
     /// </summary>
     public bool Detach(PixelElement element)
     {
-        if ((PixelElement)childElement != element)
+        if (childElement != element)
         {
             return false;
         }

@@ -186,6 +186,19 @@ public class ProductionTests
         Assert.Equal(6, ChemicalProductHelper.GetGradeNumber(ChemicalProductHelper.CONDITION_LAB_PURE));
         Assert.Equal(0, ChemicalProductHelper.GetGradeNumber(ChemicalProductHelper.CONDITION_STARCH_GRADE));
         Assert.Equal(-1, ChemicalProductHelper.GetGradeNumber(""));
+
+        // A chem finisher with a full output grid keeps its reagent rather than draining it into a lost product.
+        GameItem finisher = Stock(DirectoryMaster.Item("chem_finisher"));
+        var row = (MachineryPanelRow)finisher.contentWindow.childElement;
+        GameItem reagent = DirectoryMaster.Item("water_jug");
+        ChemicalHelper.SetChemContentUL(reagent, "contraceptive", 1000);
+        GraphUtils.TryAcceptAll(row.GetStorage(1), reagent);
+        while (GraphUtils.TryAcceptAll(row.GetStorage(2), DirectoryMaster.Item("birth_control_pill")) == 0) { }   // until one is left over
+        int pills = Inside(finisher, "birth_control_pill").Sum(p => p.unitCount);
+        finisher.ModifyTag(MachineChemFinisher.SELECTED_CHEM_ID_TAG, state => state.Enable().SetString("birth_control_pill"));
+        ((MachineryStack)row.GetPanel("control").content).elements.OfType<MachineryButton>().Last().Select();
+        Assert.Equal(1000, WaterHelper.GetTotalVolume(reagent));
+        Assert.Equal(pills, Inside(finisher, "birth_control_pill").Sum(p => p.unitCount));
     }
 
     [Fact]

@@ -183,6 +183,15 @@ public class ProductionTests
         ChemicalHelper.BlendInto(chem, jug, 25);
         Assert.Equal(752, WaterHelper.GetTotalVolume(jug));
         Assert.True(((GameItemElement)chem).IsDestroyed());
+        // Water added to a jug that already holds acid stops at the jug's capacity.
+        GameItem acidic = DirectoryMaster.Item("water_jug"), topped = DirectoryMaster.Item("water_jug");
+        int capacity = WaterHelper.GetTotalCapacity(acidic);
+        WaterHelper.AddLiquid(acidic, "acid", 1000);
+        WaterHelper.AddLiquid(topped, "acid", 1000);
+        WaterHelper.AddLiquid(acidic, "water", capacity);
+        WaterHelper.AddMaxLiquid(topped, "water");
+        Assert.Equal(capacity, WaterHelper.GetTotalVolume(acidic));
+        Assert.Equal(capacity, WaterHelper.GetTotalVolume(topped));
         Assert.Equal(6, ChemicalProductHelper.GetGradeNumber(ChemicalProductHelper.CONDITION_LAB_PURE));
         Assert.Equal(0, ChemicalProductHelper.GetGradeNumber(ChemicalProductHelper.CONDITION_STARCH_GRADE));
         Assert.Equal(-1, ChemicalProductHelper.GetGradeNumber(""));

@@ -192,6 +192,13 @@ public class ProductionTests
         WaterHelper.AddMaxLiquid(topped, "water");
         Assert.Equal(capacity, WaterHelper.GetTotalVolume(acidic));
         Assert.Equal(capacity, WaterHelper.GetTotalVolume(topped));
+        // A blend that overflows is trimmed from the whole mix: half acid plus 1.5 capacities of water halves both.
+        GameItem half = DirectoryMaster.Item("water_jug"), flood = DirectoryMaster.Item("water_jug");
+        ChemicalHelper.SetChemContentUL(half, "acid", capacity / 2);
+        ChemicalHelper.SetChemContentUL(flood, "water", capacity * 3 / 2);
+        ChemicalHelper.BlendInto(flood, half);
+        Assert.Equal(capacity / 4, WaterHelper.GetContaminantAmount(half, "acid"));
+        Assert.Equal(capacity, WaterHelper.GetTotalVolume(half));
         Assert.Equal(6, ChemicalProductHelper.GetGradeNumber(ChemicalProductHelper.CONDITION_LAB_PURE));
         Assert.Equal(0, ChemicalProductHelper.GetGradeNumber(ChemicalProductHelper.CONDITION_STARCH_GRADE));
         Assert.Equal(-1, ChemicalProductHelper.GetGradeNumber(""));

@@ -1,205 +1,370 @@
-using DG.Tweening;
-using HarmonyLib;
-using System;
-using System.Collections.Generic;
-using System.Linq;
 using UnityEngine;
-using UnityEngine.EventSystems;
-using UnityEngine.UI;
-
-/// <summary>An event running at a location until the stored day.</summary>
-public class AfterhourActiveEvent
-{
-    /// <summary>
-    /// Matched against the definition id by FindActive.
-    /// </summary>
-    public string eventId = "";
-    public int endsOnDay;
-}
 
 /// <summary>
-/// Progress of one afterhour location: visit count, counters and running events.
+/// One night place the player can walk to — the dumping ground, the Commissary and Dr. Jackson ship with the game,
+/// and mods add more (register one, and it gets a map button).
+///
+/// What a location is made of:
+///   - the properties below: how it reads and how its button behaves,
+///   - <see cref="StageObject"/>: the scene part with its hotspots; null when it has no scene,
+///   - <see cref="PanelObject"/>: the panel behind it (null = it has no panel),
+///   - the methods below: what it does on its own panel, on arrival and on leaving.
+///
+/// A location names the background art it wants (<see cref="BackgroundKey"/>) and how deep it sits
+/// (<see cref="BackgroundSortingOrder"/>); <see cref="AmbienceId"/> names its looping ambience.
 /// </summary>
-public class AfterhourLocationState
-{
-    public int visits;
-    public int lastVisitDay;
-    /// <summary>
-    /// The collections may be null, so the accessors below check or recreate them before use.
-    /// </summary>
-    public Dictionary<string, int> counters = new Dictionary<string, int>();
-    public List<AfterhourActiveEvent> activeEvents = new List<AfterhourActiveEvent>();
-
-    /// <summary>
-    /// A missing key or a null dictionary returns fallback.
-    /// </summary>
-    public int GetCounter(string key, int fallback = 0)
-    {
-        return counters != null && counters.TryGetValue(key, out int value) ? value : fallback;
-    }
-
-    public void SetCounter(string key, int value)
-    {
-        if (counters == null) counters = new Dictionary<string, int>();
-        counters[key] = value;
-    }
-
-    /// <summary>
-    /// Returns the first entry with this id, or null when the event is not running. A null list is
-    /// replaced with an empty one.
-    /// </summary>
-    public AfterhourActiveEvent FindActive(string eventId)
-    {
-        if (activeEvents == null) activeEvents = new List<AfterhourActiveEvent>();
-        foreach (AfterhourActiveEvent active in activeEvents)
-            if (active.eventId == eventId) return active;
-        return null;
-    }
-}
-
-/// <summary>One effect line of an event. modifierKey names the value it changes.</summary>
-public class AfterhourEffect
+public abstract class AfterhourLocation
 {
     /// <summary>
-    /// A provider that is called each time the text is needed. Exceptions from it are caught by
-    /// Resolve in the definition.
+    /// Source of the shipped places, and also the default source of a DelegateAfterhourLocation, so
+    /// RemoveSource with it removes both.
     /// </summary>
-    public Func<string> text;
-    public string modifierKey;
-    public float modifierValue;
-    public AfterhourEffectPolarity polarity;
-
-    public AfterhourEffect()
-    {
-    }
-
-    public AfterhourEffect(Func<string> text, string modifierKey = null, float modifierValue = 0f, AfterhourEffectPolarity polarity = AfterhourEffectPolarity.Neutral)
-    {
-        this.text = text;
-        this.modifierKey = modifierKey;
-        this.modifierValue = modifierValue;
-        this.polarity = polarity;
-    }
-}
-
-/// <summary>
-/// A registered afterhour event type.
-/// </summary>
-public class AfterhourEventDefinition
-{
-    public string id;
-    public string locationId;
-    /// <summary>
-    /// Printed in brackets by the debug listing.
-    /// </summary>
-    public string source = "vanilla";
-    public Func<string> title;
-    public Func<string> description;
-    public List<AfterhourEffect> effects = new List<AfterhourEffect>();
-    /// <summary>
-    /// When set, GetTone returns it no matter what the effects are.
-    /// </summary>
-    public Nullable<AfterhourEventTone> toneOverride;
-    public int durationDays = 1;
-    public float dailyChancePercent;
-    public bool closesLocation;
-    public List<AfterhourWeekday> weekdays = new List<AfterhourWeekday>();
-    public Func<bool> canStart;
-    public Action onStart;
-    public Action onEnd;
-
-    public string GetTitle() { return Resolve(title); }
-    public string GetDescription() { return Resolve(description); }
-
-    public AfterhourEventDefinition AddEffect(Func<string> text, string modifierKey = null, float modifierValue = 0f, AfterhourEffectPolarity polarity = AfterhourEffectPolarity.Neutral)
-    {
-        effects.Add(new AfterhourEffect(text, modifierKey, modifierValue, polarity));
-        return this;
-    }
+    public const string VANILLA = "vanilla";
 
     /// <summary>
-    /// Days already present are skipped, so repeated calls are harmless. Returns this for chaining.
+    /// Event definitions and save state find places by these ids.
     /// </summary>
-    public AfterhourEventDefinition Every(params AfterhourWeekday[] days)
-    {
-        foreach (AfterhourWeekday day in days)
-            if (!weekdays.Contains(day)) weekdays.Add(day);
-        return this;
-    }
+    public const string DUMPING_GROUND = "dumping_ground";
+    public const string COMMISSARY = "commissary";
+    public const string DR_JACKSON = "dr_jackson";
+
+    public abstract string Id { get; }
+    public abstract string GetTitle();
+
+    /// <summary>Who registered this place — <see cref="VANILLA"/> for the shipped ones.</summary>
+    public virtual string Source => VANILLA;
+
+    /// <summary>Key of the image used for this place.  Defaults to its Id.</summary>
+    public virtual string ImageKey => Id;
+
+    /// <summary>Gate for its map button.  True by default.</summary>
+    public virtual bool IsDiscovered() => true;
+
+    /// <summary>False greys its button out — unavailable right now.</summary>
+    public virtual bool IsAvailable() => !IsClosedByEvent();
+
+    // --- AFTERHOUR EVENTS (AfterhourEvents.cs) ---
+
+    /// <summary>The events currently running for this place.</summary>
+    public System.Collections.Generic.List<AfterhourEventDefinition> ActiveEvents => AfterhourEvents.GetActive(Id);
 
     /// <summary>
-    /// The day counter modulo 7 is cast to AfterhourWeekday, so day 15 gives the weekday with value
-    /// 1. An event with no weekdays is never scheduled.
+    /// How many events may run at this place at once; further starts are refused
+    /// (<see cref="AfterhourEvents.Start"/>).  0 = no cap.
     /// </summary>
-    public bool IsScheduledOn(int dayCounter)
-    {
-        return weekdays != null && weekdays.Contains((AfterhourWeekday)(dayCounter % 7));
-    }
+    public virtual int MaxConcurrentEvents => 0;
 
-    /// <summary>The explicit tone wins, otherwise the tone follows the effect polarities.</summary>
-    public AfterhourEventTone GetTone()
+    /// <summary>
+    /// True while any live event closes the place. The default IsAvailable depends on this, so an
+    /// override should keep the check.
+    /// </summary>
+    public bool IsClosedByEvent()
     {
-        // The result is Good only when at least one effect is Good and none is Bad, and the same
-        // holds for Bad. Both kinds, or neither kind (including no effects), give Mixed. For
-        // example, one Good and one Neutral effect give Good.
-        if (toneOverride.HasValue) return toneOverride.Value;
-        bool good = false;
-        bool bad = false;
-        if (effects != null)
+        foreach (AfterhourEventDefinition definition in ActiveEvents)
         {
-            foreach (AfterhourEffect effect in effects)
-            {
-                if (effect.polarity == AfterhourEffectPolarity.Good) good = true;
-                else if (effect.polarity == AfterhourEffectPolarity.Bad) bad = true;
-            }
+            if (definition.closesLocation) return true;
         }
-        if (good && !bad) return AfterhourEventTone.Good;
-        if (bad && !good) return AfterhourEventTone.Bad;
-        return AfterhourEventTone.Mixed;
+        return false;
     }
 
-    /// <summary>
-    /// Null or empty texts are dropped, including texts whose provider threw.
-    /// </summary>
-    public List<string> GetEffectTexts()
-    {
-        List<string> lines = new List<string>();
-        if (effects == null) return lines;
-        foreach (AfterhourEffect effect in effects)
-        {
-            string resolved = Resolve(effect.text);
-            if (!string.IsNullOrEmpty(resolved)) lines.Add(resolved);
-        }
-        return lines;
-    }
-
-    /// <summary>Sum of this event's modifier values for the key.</summary>
+    /// <summary>A running event may bend one of this place's dials (<see cref="AfterhourEventDefinition.AddEffect"/>).</summary>
     public float GetModifier(string key)
     {
-        // Effects with the same key add up, so 0.2 and -0.5 give -0.3. An empty or null key
-        // returns 0, so effects without a key never match.
         float total = 0f;
-        if (effects == null || string.IsNullOrEmpty(key)) return total;
-        foreach (AfterhourEffect effect in effects)
-            if (effect.modifierKey == key) total += effect.modifierValue;
+        // Values from running events add up: two events on one key at -50 and +25 give -25. The
+        // result is 0 when nothing runs or there is no store.
+        foreach (AfterhourEventDefinition definition in ActiveEvents) total += definition.GetModifier(key);
         return total;
     }
 
+    /// <summary>This location's save state — null unless PlayerStore.HasInstance.</summary>
+    public AfterhourLocationState State => PlayerStore.HasInstance ? PlayerStore.Instance.GetAfterhourState(Id) : null;
+
+    /// <summary>The scene object with this place's hotspots on it.</summary>
+    public virtual UnityEngine.GameObject StageObject { get { return null; } }
+
+    /// <summary>This place's panel object — null for a place with no panel.</summary>
+    public virtual UnityEngine.GameObject PanelObject { get { return null; } }
+
+    /// <summary>Which background art its scene uses.  Defaults to its Id.</summary>
+    public virtual string BackgroundKey => Id;
+
+    /// <summary>Sorting order of the backdrop image.</summary>
+    public virtual int BackgroundSortingOrder => 20;
+
     /// <summary>
-    /// A null provider, a null result and a throwing provider all give "", so callers never receive
-    /// null. The exception is logged with the event id.
+    /// The looping ambience this place plays while it is open.  Empty = a silent place.
     /// </summary>
-    private string Resolve(Func<string> provider)
+    public virtual string AmbienceId => Id;
+
+    /// <summary>Title of its panel card.  Defaults to <see cref="GetTitle"/>.</summary>
+    public virtual string GetPanelTitle() => GetTitle();
+
+    /// <summary>Whether this place uses the afterhour bag.</summary>
+    public virtual bool UsesAfterhourBag => true;
+
+    /// <summary>Whether the store counters are shown here.</summary>
+    public virtual bool ShowsStoreCounters => false;
+
+    /// <summary>Whether hazardous waste is allowed here.</summary>
+    public virtual bool AllowsHazardousWaste => false;
+
+    /// <summary>Whether dumped waste here is counted.</summary>
+    public virtual bool CountsDumpedWaste => false;
+
+    /// <summary>
+    /// Position of the front counter hotspots for the given canvas size — null to keep the defaults.
+    /// </summary>
+    public virtual System.Nullable<UnityEngine.Vector2> GetFrontCounterPosition(int canvasWidth, int canvasHeight) { return null; }
+
+    /// <summary>Same, for the back counter hotspots.  Null to keep the defaults.</summary>
+    public virtual System.Nullable<UnityEngine.Vector2> GetBackCounterPosition(int canvasWidth, int canvasHeight) { return null; }
+
+    /// <summary>Called when this place is entered.</summary>
+    public virtual void Arrive() { }
+
+    /// <summary>Called as the player walks away from it.</summary>
+    public virtual void Leave() { }
+
+    /// <summary>Called every frame while inside this place.</summary>
+    public virtual void Tick() { }
+
+    /// <summary>
+    /// Fill this place's panel with its own buttons.
+    /// </summary>
+    public virtual void BuildPanel(CustomUIBuilder builder) { }
+
+    /// <summary>
+    /// A one-line warning shown when the player leaves this place.  Null for most locations.
+    /// </summary>
+    public virtual string GetLeaveWarning() { return null; }
+
+
+    public enum StatusTone
     {
-        if (provider == null) return "";
-        try
+        Attention,
+        Unavailable
+    }
+
+    // ---------------- Registry ----------------
+
+    private static readonly System.Collections.Generic.List<AfterhourLocation> all =
+        new System.Collections.Generic.List<AfterhourLocation>();
+
+    /// <summary>
+    /// Every registered place, vanilla first (dumping ground, Commissary, Dr. Jackson), mod ones after, in
+    /// registration order.
+    /// </summary>
+    public static System.Collections.Generic.List<AfterhourLocation> GetAll()
+    {
+        // The shipped places are added on the first use of the registry.
+        EnsureVanilla();
+        return all;
+    }
+
+    /// <summary>The places currently discovered.</summary>
+    public static System.Collections.Generic.List<AfterhourLocation> GetDiscovered()
+    {
+        System.Collections.Generic.List<AfterhourLocation> discovered =
+            new System.Collections.Generic.List<AfterhourLocation>();
+        foreach (AfterhourLocation location in GetAll())
         {
-            return provider() ?? "";
+            // An IsDiscovered that throws counts as undiscovered.
+            if (Safe(location.IsDiscovered, location)) discovered.Add(location);
         }
-        catch (Exception e)
+        return discovered;
+    }
+
+    /// <summary>The place with this id, or null.</summary>
+    public static AfterhourLocation Get(string id)
+    {
+        foreach (AfterhourLocation location in GetAll())
         {
-            Debug.LogError($"[AfterhourEvents] event '{id}' text provider threw: {e}");
+            if (location.Id == id) return location;
+        }
+        return null;
+    }
+
+    /// <summary>
+    /// Add (or replace, by Id) a location.
+    /// </summary>
+    public static void Register(AfterhourLocation location)
+    {
+        if (location == null || string.IsNullOrEmpty(location.Id))
+        {
+            Debug.LogError("[AfterhourLocation] Register needs a location with an id");
+            return;
+        }
+        // The shipped places go in first, so registering one of their ids replaces that place in
+        // its slot.
+        EnsureVanilla();
+        for (int i = 0; i < all.Count; i++)
+        {
+            if (all[i].Id != location.Id) continue;
+            // Replacing keeps the slot, so the map's button order holds.
+            all[i] = location;
+            return;
+        }
+        all.Add(location);
+    }
+
+    /// <summary>
+    /// Remove every location with this source (<see cref="DelegateAfterhourLocation.source"/>).
+    /// Returns how many were removed.
+    /// </summary>
+    public static int RemoveSource(string source)
+    {
+        EnsureVanilla();
+        // Shipped places removed this way are not added back, because the registry is filled only
+        // once.
+        return all.RemoveAll(location => location.Source == source);
+    }
+
+    private static bool vanillaRegistered;
+    private static void EnsureVanilla()
+    {
+        if (vanillaRegistered) return;
+        // The flag is set first; the shipped places are added only once.
+        vanillaRegistered = true;
+        // The order is the map's button order.
+        all.Insert(0, new DumpingGroundLocation());
+        all.Insert(1, new CommissaryLocation());
+        all.Insert(2, new DrJacksonLocation());
+    }
+
+    // One faulting location must not break the map — a mod's lambda can throw.
+    internal static bool Safe(System.Func<bool> condition, AfterhourLocation location)
+    {
+        try { return condition(); }
+        catch (System.Exception exception)
+        {
+            Debug.LogError("[AfterhourLocation] '" + location.Id + "' condition threw: " + exception);
+            // A fault reads as false, so the place is hidden or greyed out, or the event does not
+            // start.
+            return false;
+        }
+    }
+
+    internal static string SafeText(System.Func<string> provider, AfterhourLocation location)
+    {
+        // Never returns null: a missing provider, a null result or a throw all give an empty
+        // string.
+        if (provider == null) return "";
+        try { return provider() ?? ""; }
+        catch (System.Exception exception)
+        {
+            Debug.LogError("[AfterhourLocation] '" + location.Id + "' text provider threw: " + exception);
             return "";
+        }
+    }
+}
+
+/// <summary>
+/// Registration by delegates — a mod hands over its scene and panel objects and the callbacks for its place.
+/// Its backdrop art is chosen by <see cref="AfterhourLocation.BackgroundKey"/> and <see cref="AfterhourLocation.BackgroundSortingOrder"/>.
+/// </summary>
+public class DelegateAfterhourLocation : AfterhourLocation
+{
+    public string id;
+    /// <summary>
+    /// Defaults to the shipped source. A mod that leaves it as is will not be removed by
+    /// RemoveSource with its own name.
+    /// </summary>
+    public string source = AfterhourLocation.VANILLA;
+    public System.Func<string> title;
+    public string imageKey;
+    public UnityEngine.GameObject stageObject;
+    public UnityEngine.GameObject panelObject;
+    public string backgroundKey;
+    /// <summary>
+    /// Same default as the base class.
+    /// </summary>
+    public int backgroundSortingOrder = 20;
+    /// <summary>
+    /// Empty by default, so a delegate place is silent unless an ambience is named, unlike the base
+    /// default of its Id.
+    /// </summary>
+    public string ambienceId = "";
+    public System.Func<string> panelTitle;
+    public System.Func<bool> isDiscovered;
+    public System.Func<bool> isAvailable;
+    public bool usesAfterhourBag = true;
+    public bool showsStoreCounters;
+    public bool allowsHazardousWaste;
+    public bool countsDumpedWaste;
+    public System.Func<int, int, System.Nullable<UnityEngine.Vector2>> frontCounterPosition;
+    public System.Func<int, int, System.Nullable<UnityEngine.Vector2>> backCounterPosition;
+    public System.Action onArrive;
+    public System.Action onLeave;
+    public System.Action onTick;
+    public System.Action<CustomUIBuilder> buildPanel;
+    public System.Func<string> leaveWarning;
+    /// <summary>
+    /// 0 means no cap.
+    /// </summary>
+    public int maxConcurrentEvents;
+
+    public override string Id { get { return id; } }
+    public override string Source { get { return source; } }
+    public override string GetTitle() { return SafeText(title, this); }
+    /// <summary>
+    /// A null or empty imageKey or backgroundKey falls back to the id.
+    /// </summary>
+    public override string ImageKey { get { return string.IsNullOrEmpty(imageKey) ? id : imageKey; } }
+    public override UnityEngine.GameObject StageObject { get { return stageObject; } }
+    public override UnityEngine.GameObject PanelObject { get { return panelObject; } }
+    public override string BackgroundKey => string.IsNullOrEmpty(backgroundKey) ? id : backgroundKey;
+    public override int BackgroundSortingOrder => backgroundSortingOrder;
+    /// <summary>
+    /// Null is read as empty, which makes a silent place.
+    /// </summary>
+    public override string AmbienceId => ambienceId ?? "";
+    public override string GetPanelTitle() { return panelTitle == null ? GetTitle() : SafeText(panelTitle, this); }
+    /// <summary>
+    /// No callback means the place is always discovered.
+    /// </summary>
+    public override bool IsDiscovered() { return isDiscovered == null || Safe(isDiscovered, this); }
+    /// <summary>
+    /// Closure by an event applies on top of the mod's own condition, so a closing event greys the
+    /// button whatever isAvailable says.
+    /// </summary>
+    public override bool IsAvailable() { return (isAvailable == null || Safe(isAvailable, this)) && !IsClosedByEvent(); }
+    public override bool UsesAfterhourBag => usesAfterhourBag;
+    public override bool ShowsStoreCounters => showsStoreCounters;
+    public override bool AllowsHazardousWaste => allowsHazardousWaste;
+    public override bool CountsDumpedWaste => countsDumpedWaste;
+    public override System.Nullable<UnityEngine.Vector2> GetFrontCounterPosition(int w, int h) { return frontCounterPosition?.Invoke(w, h); }
+    public override System.Nullable<UnityEngine.Vector2> GetBackCounterPosition(int w, int h) { return backCounterPosition?.Invoke(w, h); }
+    public override void Arrive() { Run(onArrive, "onArrive"); }
+    public override void Leave() { Run(onLeave, "onLeave"); }
+    public override void Tick() { Run(onTick, "onTick"); }
+    /// <summary>
+    /// No provider means no warning (null). A provider that returns null or throws gives an empty
+    /// string instead.
+    /// </summary>
+    public override string GetLeaveWarning() { return leaveWarning == null ? null : SafeText(leaveWarning, this); }
+    public override int MaxConcurrentEvents => maxConcurrentEvents;
+
+    public override void BuildPanel(CustomUIBuilder builder)
+    {
+        if (buildPanel == null) return;
+        try { buildPanel(builder); }
+        catch (System.Exception exception)
+        {
+            Debug.LogError("[AfterhourLocation] '" + id + "' buildPanel threw: " + exception);
+        }
+    }
+
+    /// <summary>
+    /// A throwing callback is logged, and the map carries on.
+    /// </summary>
+    private void Run(System.Action action, string name)
+    {
+        if (action == null) return;
+        try { action(); }
+        catch (System.Exception exception)
+        {
+            Debug.LogError("[AfterhourLocation] '" + id + "' " + name + " threw: " + exception);
         }
     }
 }

@@ -1649,11 +1649,16 @@ public abstract class GameItem : GameItemFunc, GraphNodeStorage, DirectoryEntry,
 
         // sort modifiers and apply sequentially
         stateList = stateList.OrderBy(a => a.priority).ToList();
-        // Modifiers apply to a clone of the base state, so state itself is never changed by them.
-        // They are applied in ascending priority, and OrderBy is stable, so equal priorities keep
-        // the order they were gathered in.
-        TagSystem newDict = this.state.Clone();
-        stateList.ForEach(s => s.Apply(newDict));
+        // The modified state shares the base state's TagState objects, so a write to state (also
+        // with skipValidate) reads back at once; a tag a modifier writes gets its own copy first,
+        // so state itself is never changed by modifiers. They are applied in ascending priority,
+        // and OrderBy is stable, so equal priorities keep the order they were gathered in.
+        TagSystem newDict = this.state.Share();
+        stateList.ForEach(s =>
+        {
+            if (s.identifier != null && newDict.dict.TryGetValue(s.identifier, out TagState shared) && shared != null) newDict.dict[s.identifier] = shared.Clone();
+            s.Apply(newDict);
+        });
 
         return (newModifiedShape, newModifiedOriginX, newModifiedOriginY, newDict);
     }
@@ -2018,10 +2023,10 @@ public abstract class GameItem : GameItemFunc, GraphNodeStorage, DirectoryEntry,
         // disabled stays disabled after the call.
         bool prevState = bribeDonation.isDisabled;
         bribeDonation.isDisabled = true;
-        long val = GetNegociatedValue();
+        long donationValue = GetNegociatedValue();
         bribeDonation.isDisabled = prevState;
 
-        return val;
+        return donationValue;
     }
 
     /// <summary>
@@ -2200,7 +2205,7 @@ public abstract class GameItem : GameItemFunc, GraphNodeStorage, DirectoryEntry,
 
     public int GetCurrentChildValue(bool useMarkup = false, bool includeEvents = true, bool forceMarkup = false, bool inheritClientMods = true)
     {
-        long val = 0;
+        long childrenValue = 0;
         // Only this item's client-driven market percentage is passed to the contents; see
         // GetInheritableClientMarketMod.
         long childMarketMod = inheritClientMods ? GetInheritableClientMarketMod() : 0;
@@ -2211,10 +2216,10 @@ public abstract class GameItem : GameItemFunc, GraphNodeStorage, DirectoryEntry,
             {
                 // withChild is false because FindAllChildItems already yields every descendant.
                 // Letting each child add its own children would count nested items more than once.
-                val += i.GetCurrentValue(useMarkup, false, includeEvents, forceMarkup, childMarketMod);
+                childrenValue += i.GetCurrentValue(useMarkup, false, includeEvents, forceMarkup, childMarketMod);
             }
         }
-        return (int)val;
+        return (int)childrenValue;
     }
 
     /// <summary>

@@ -62,7 +62,7 @@ public static class PaperEditorSpritePicker
         CustomUIWindow window = CustomUIManager.Instance.GetWindow(WINDOW_ID);
         // The position is read before rebuilding, so a rebuild on every keystroke leaves the
         // window where it was dragged.
-        Vector2? position = window != null && window.IsAlive ? (Vector2?)window.Rect.anchoredPosition : null;
+        Vector2? position = window != null && window.IsAlive ? window.Rect.anchoredPosition : null;
 
         CustomUIBuilder ui = CustomUIManager.Instance.CreateWindow(WINDOW_ID, title ?? "Pick a sprite",
                 "rear", null, CustomUIManager.Style.Auto)
@@ -77,6 +77,7 @@ public static class PaperEditorSpritePicker
         List<string> groups = new List<string> { ALL };
         groups.AddRange(items.Select(entry => entry.group).Distinct());
         // A group that is no longer listed shows index 0, All, in the dropdown.
+        if (!groups.Contains(group)) group = ALL;
         int groupChoice = Mathf.Max(0, groups.IndexOf(group));
 
         List<(string key, Sprite sprite, string group)> shown = items

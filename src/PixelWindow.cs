@@ -280,7 +280,7 @@ public class PixelWindow : PixelElement, GraphNodeWindow, GraphNodeStorage, Mach
         titleString = title;
         if (title != null)
         {
-            titleText.rectTransform.sizeDelta = new Vector2((int)(UISettings.current.fontWidth * title.Length), titleText.rectTransform.sizeDelta.y);
+            titleText.rectTransform.sizeDelta = new Vector2(UISettings.current.fontWidth * title.Length, titleText.rectTransform.sizeDelta.y);
         }
 
         Validate();
@@ -322,8 +322,8 @@ public class PixelWindow : PixelElement, GraphNodeWindow, GraphNodeStorage, Mach
         // what the child actually took.
         childElement?.ResizePixels(widthPixels - xPaddingTotal, heightPixels - yPaddingTotal);
         childElement?.Validate();
-        widthPixels = xPaddingTotal + childElement?.widthPixels ?? 0;
-        heightPixels = yPaddingTotal + childElement?.heightPixels ?? 0;
+        widthPixels = xPaddingTotal + (childElement?.widthPixels ?? 0);
+        heightPixels = yPaddingTotal + (childElement?.heightPixels ?? 0);
 
 
 

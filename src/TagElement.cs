@@ -55,7 +55,7 @@ public class TagElement : PixelElement
         textNode.text.verticalAlignment = VerticalAlignmentOptions.Middle;
         widthPixels = WidthPixelsClamp(0);
         // The font height is seeded first so that the height fallback for empty text uses it.
-        heightPixels = UISettings.current.fontHeight;
+        heightPixels = UISettings.current.fontHeight + topPadding;
         heightPixels = HeightPixelsClamp(0);
         Validate();
     }
@@ -86,7 +86,7 @@ public class TagElement : PixelElement
         float num = textNode.text.preferredWidth;
         if (num <= 1f)
         {
-            num = widthPixels;
+            num = Math.Max(0, widthPixels - leftPadding - rightPadding);
         }
         // Example: effectiveFontWidth 6, maxCharWidth 10 and preferred width 80 give min(60, 80) +
         // 2 + 3 = 65. A fixed width skips the padding.
@@ -99,7 +99,7 @@ public class TagElement : PixelElement
         float num = textNode.text.preferredHeight;
         if (num <= 1f)
         {
-            num = heightPixels;
+            num = heightPixels - topPadding;
         }
         // canResize is false unless overridden, so the base class ignores the requested height and
         // returns text height plus top padding.
@@ -189,7 +189,7 @@ public class TagElement : PixelElement
     {
         // The text is inset by the padding on each side. Example: 40x12 gives a 36x8 text area at
         // (2, -2).
-        textNode.rectTransform.sizeDelta = new Vector2((float)widthPixels - 2f * (float)leftPadding, (float)heightPixels - 2f * (float)topPadding);
+        textNode.rectTransform.sizeDelta = new Vector2(widthPixels - 2f * leftPadding, heightPixels - 2f * topPadding);
         textNode.rectTransform.anchoredPosition = new Vector2(leftPadding, -topPadding);
         textBackgroundNode.rectTransform.sizeDelta = new Vector2(widthPixels, heightPixels);
         textBackgroundNode.rectTransform.anchoredPosition = new Vector2(leftPadding, -topPadding);

@@ -125,8 +125,8 @@ public class LawStoryTests
         store.PaidOrForeclose(250);
         Assert.Equal(150, store.playerCash);
 
-        GameGridInventory stock = store.GetStoreInventory();
-        GameItem cheap = Item("glass_shard", 50), mid = Item("intel_sec", 100), dear = Item("shotgun_shell", 400);
+        GameGridInventory stock = EmporiumEntry.Instance.invElement;
+        GameItem cheap = Item("glass_shard", 50), mid = Item("wire", 100), dear = Item("kitchen_knife", 400);
         foreach (GameItem item in new[] { cheap, mid, dear }) GraphUtils.TryAcceptAll(stock, item);
         store.PaidOrForeclose(225); // 75 short: at 50% foreclosure, items worth up to 150 go
         Assert.Equal(0, store.playerCash);
@@ -157,6 +157,19 @@ public class LawStoryTests
         StoreReputation.GetSecFaction().SetReputation(-200);
         StoreStation.Instance.dayCounter = 20;
         Assert.Equal(400, ContrabandHelper.GetBribeAmount());
+
+        // An inspection seizes the MID item only; the LOW one stays and its value is no loss.
+        GameItem seized = Item("glass_shard", 90), kept = Item("intel_sec", 70);
+        ContrabandHelper.InitContrabandItem(seized, 2);
+        ContrabandHelper.InitContrabandItem(kept, 1);
+        GraphUtils.TryAcceptAll(EmporiumEntry.Instance.invElement, seized);
+        GraphUtils.TryAcceptAll(EmporiumEntry.Instance.invElement, kept);
+        long seizedValue = seized.GetNegociatedValue();
+        ContrabandHelper.StartInspection(0);
+        EngineHost.Frames(2);
+        Assert.Equal(seizedValue, PlayerStore.Instance.lastInspectionLossValue);
+        Assert.Contains(kept, EmporiumEntry.Instance.invElement.childItems);
+        Assert.DoesNotContain(seized, EmporiumEntry.Instance.invElement.childItems);
     }
 
     [Fact]
@@ -294,6 +307,21 @@ public class LawStoryTests
         EngineHost.Frames(60 * 10);
         Assert.Same(wild, phone.currentPhoneClient);
         Assert.True(wild.dialedBefore);
+
+        // Clicking through to "end call" and past the goodbye closes the call and its bubbles.
+        DialoguePhoneUIManager talk = DialoguePhoneUIManager.Instance;
+        for (int i = 0; i < 40 && talk.currentDialog != null; i++)
+        {
+            if (talk.dialogChoiceBubbles[1].gameObject.activeInHierarchy)
+                GameRun.Run("click " + GameRun.At(talk.dialogChoiceBubbles[1].transform));
+            else
+                talk.OnAdvancePressed();
+            GameRun.Run("wait 60");
+        }
+        Assert.Null(talk.currentDialog);
+        Assert.False(talk.clientBubble.gameObject.activeSelf || talk.playerBubble.gameObject.activeSelf);
+        GameRun.Run("wait 120");
+        Assert.Null(phone.currentPhoneClient); // the goodbye's end action hangs up
     }
 
     [Fact]

@@ -183,9 +183,38 @@ public class ProductionTests
         ChemicalHelper.BlendInto(chem, jug, 25);
         Assert.Equal(752, WaterHelper.GetTotalVolume(jug));
         Assert.True(((GameItemElement)chem).IsDestroyed());
+        // Water added to a jug that already holds acid stops at the jug's capacity.
+        GameItem acidic = DirectoryMaster.Item("water_jug"), topped = DirectoryMaster.Item("water_jug");
+        int capacity = WaterHelper.GetTotalCapacity(acidic);
+        WaterHelper.AddLiquid(acidic, "acid", 1000);
+        WaterHelper.AddLiquid(topped, "acid", 1000);
+        WaterHelper.AddLiquid(acidic, "water", capacity);
+        WaterHelper.AddMaxLiquid(topped, "water");
+        Assert.Equal(capacity, WaterHelper.GetTotalVolume(acidic));
+        Assert.Equal(capacity, WaterHelper.GetTotalVolume(topped));
+        // A blend that overflows is trimmed from the whole mix: half acid plus 1.5 capacities of water halves both.
+        GameItem half = DirectoryMaster.Item("water_jug"), flood = DirectoryMaster.Item("water_jug");
+        ChemicalHelper.SetChemContentUL(half, "acid", capacity / 2);
+        ChemicalHelper.SetChemContentUL(flood, "water", capacity * 3 / 2);
+        ChemicalHelper.BlendInto(flood, half);
+        Assert.Equal(capacity / 4, WaterHelper.GetContaminantAmount(half, "acid"));
+        Assert.Equal(capacity, WaterHelper.GetTotalVolume(half));
         Assert.Equal(6, ChemicalProductHelper.GetGradeNumber(ChemicalProductHelper.CONDITION_LAB_PURE));
         Assert.Equal(0, ChemicalProductHelper.GetGradeNumber(ChemicalProductHelper.CONDITION_STARCH_GRADE));
         Assert.Equal(-1, ChemicalProductHelper.GetGradeNumber(""));
+
+        // A chem finisher with a full output grid keeps its reagent rather than draining it into a lost product.
+        GameItem finisher = Stock(DirectoryMaster.Item("chem_finisher"));
+        var row = (MachineryPanelRow)finisher.contentWindow.childElement;
+        GameItem reagent = DirectoryMaster.Item("water_jug");
+        ChemicalHelper.SetChemContentUL(reagent, "contraceptive", 1000);
+        GraphUtils.TryAcceptAll(row.GetStorage(1), reagent);
+        while (GraphUtils.TryAcceptAll(row.GetStorage(2), DirectoryMaster.Item("birth_control_pill")) == 0) { }   // until one is left over
+        int pills = Inside(finisher, "birth_control_pill").Sum(p => p.unitCount);
+        finisher.ModifyTag(MachineChemFinisher.SELECTED_CHEM_ID_TAG, state => state.Enable().SetString("birth_control_pill"));
+        ((MachineryStack)row.GetPanel("control").content).elements.OfType<MachineryButton>().Last().Select();
+        Assert.Equal(1000, WaterHelper.GetTotalVolume(reagent));
+        Assert.Equal(pills, Inside(finisher, "birth_control_pill").Sum(p => p.unitCount));
     }
 
     [Fact]

@@ -129,10 +129,6 @@ public class AdvButtonElement : SelectableElement
         {
             return;
         }
-        
-        // Text width is estimated as character count times a fixed per-character width.
-        var textWidth = (text?.Length ?? 0) * UISettings.current.effectiveFontWidth;
-        var textHeight = UISettings.current.fontHeight;
 
         if (forceWidth > 0)
         {
@@ -159,9 +155,6 @@ public class AdvButtonElement : SelectableElement
                 3;
         }
 
-        textWidth = Mathf.Min(textWidth, widthPixels);
-        textHeight = Mathf.Min(textHeight, heightPixels);
-        
         // The text box is 2 px smaller than the button and shifted 1 px right and 1 px down,
         // leaving a 1 px inset.
         textNode.rectTransform.sizeDelta = new Vector2(widthPixels - 2, heightPixels - 2);

@@ -363,12 +363,7 @@ public class TagSystem
     /// </summary>
     public TagSystem Share()
     {
-        TagSystem shared = new TagSystem();
-        foreach (KeyValuePair<string, TagState> entry in dict)
-        {
-            shared.dict.Add(entry.Key, entry.Value);
-        }
-        return shared;
+        return new TagSystem { dict = new Dictionary<string, TagState>(dict) };
     }
 
     #region String

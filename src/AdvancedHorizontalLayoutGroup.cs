@@ -76,6 +76,7 @@ public class AdvancedHorizontalLayoutGroup : LayoutGroup
             totalWidth += childWidth + (i < rectChildren.Count - 1 ? spacing : 0);
         }
 
+        float gap = spacing;
         switch (justifyContent)
         {
             case JustifyOptions.Left:
@@ -92,11 +93,11 @@ public class AdvancedHorizontalLayoutGroup : LayoutGroup
                 break;
 
             case JustifyOptions.EvenlyDistributed:
-                // Puts equal gaps before, between and after the children. With 400 and 170, the
-                // gap is (400 - 170) / 4 = 57.5. This overwrites the spacing field, which keeps
-                // the new value for later passes.
-                spacing = (parentWidth - totalWidth) / (rectChildren.Count + 1); // Adjust the calculation
-                xOffset = padding.left + spacing;
+                // Puts equal gaps before, between and after the children, inside the padding. With
+                // 400, no padding and 170 (three children 50 wide), the gap is (400 - 150) / 4 = 62.5.
+                // The gap is local, so the spacing field keeps its value for later passes.
+                gap = (parentWidth - padding.horizontal - totalWidth + (rectChildren.Count - 1) * spacing) / (rectChildren.Count + 1);
+                xOffset = padding.left + gap;
                 break;
         }
 
@@ -152,7 +153,7 @@ public class AdvancedHorizontalLayoutGroup : LayoutGroup
             SetChildAlongAxis(child, 0, xOffset, childWidth);
             SetChildAlongAxis(child, 1, yPos, childHeight);
 
-            xOffset += childWidth + spacing;
+            xOffset += childWidth + gap;
         }
     }
 }

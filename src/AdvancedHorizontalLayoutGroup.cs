@@ -76,6 +76,13 @@ public class AdvancedHorizontalLayoutGroup : LayoutGroup
             totalWidth += childWidth + (i < rectChildren.Count - 1 ? spacing : 0);
         }
 
+        // Expanded children fill the padded width, so the row is that wide whatever their
+        // preferred widths.
+        if (childForceExpandWidth)
+        {
+            totalWidth = parentWidth - padding.horizontal;
+        }
+
         float gap = spacing;
         switch (justifyContent)
         {
@@ -120,7 +127,8 @@ public class AdvancedHorizontalLayoutGroup : LayoutGroup
 
             if (childForceExpandWidth)
             {
-                // Each child gets an equal share of the padded width after the gaps are removed.
+                // Each child gets an equal share of the padded width after the spacing between
+                // them is removed.
                 childWidth = (parentWidth - padding.horizontal - (rectChildren.Count - 1) * spacing) / rectChildren.Count;
             }
 

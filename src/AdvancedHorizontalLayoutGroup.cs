@@ -44,7 +44,7 @@ public class AdvancedHorizontalLayoutGroup : LayoutGroup
     }
 
     /// <summary>
-    /// axis is ignored. Every pass lays out both axes.
+    /// axis is ignored. Every pass lays out both axes and reports the group's size on both.
     /// </summary>
     private void SetLayoutAlongAxis(int axis)
     {
@@ -53,6 +53,7 @@ public class AdvancedHorizontalLayoutGroup : LayoutGroup
         float xOffset = padding.left;
         float height = parentHeight - padding.vertical;
         float totalWidth = 0;
+        float tallest = 0;
 
         for (int i = 0; i < rectChildren.Count; i++)
         {
@@ -74,7 +75,13 @@ public class AdvancedHorizontalLayoutGroup : LayoutGroup
             // Spacing is counted only between children. Widths of 50, 50 and 50 with spacing 10
             // give 170.
             totalWidth += childWidth + (i < rectChildren.Count - 1 ? spacing : 0);
+            tallest = Mathf.Max(tallest, childHeight);
         }
+
+        // The group needs its children and their spacing across, and its tallest child down,
+        // inside the padding.
+        SetLayoutInputForAxis(padding.horizontal + totalWidth, padding.horizontal + totalWidth, -1f, 0);
+        SetLayoutInputForAxis(padding.vertical + tallest, padding.vertical + tallest, -1f, 1);
 
         // Expanded children fill the padded width, so the row is that wide whatever their
         // preferred widths.

@@ -102,7 +102,7 @@ public class AdvancedHorizontalFlowLayoutGroup : LayoutGroup
             float rowHeight = rowHeights[row];
             List<RectTransform> rowElements = rows[row];
 
-            xOffset = CalculateStartXForRow(rowElements, rowHeight, parentWidth);
+            xOffset = CalculateStartXForRow(rowElements, rowHeight, parentWidth, out float rowSpacingX);
 
             for (int i = 0; i < rowElements.Count; i++)
             {
@@ -114,7 +114,7 @@ public class AdvancedHorizontalFlowLayoutGroup : LayoutGroup
                 {
                     // Each child gets an equal share of the row. Example: width 300, padding 20 on
                     // each side, 3 children and spacing 10 give (300 - 40 - 20) / 3 = 80 each.
-                    childWidth = (parentWidth - padding.horizontal - (rowElements.Count - 1) * spacingX) / rowElements.Count;
+                    childWidth = (parentWidth - padding.horizontal - (rowElements.Count - 1) * rowSpacingX) / rowElements.Count;
                 }
 
                 if (childForceExpandHeight)
@@ -147,7 +147,7 @@ public class AdvancedHorizontalFlowLayoutGroup : LayoutGroup
                 SetChildAlongAxis(child, 0, xOffset, childWidth);
                 SetChildAlongAxis(child, 1, yPos, childHeight);
 
-                xOffset += childWidth + spacingX;
+                xOffset += childWidth + rowSpacingX;
             }
 
             yOffset += rowHeight + spacingY;
@@ -156,10 +156,11 @@ public class AdvancedHorizontalFlowLayoutGroup : LayoutGroup
 
     /// <summary>
     /// totalRowWidth is the sum of the preferred widths plus the gaps between them, with no gap
-    /// after the last child.
+    /// after the last child. rowSpacingX is the gap between this row's children.
     /// </summary>
-    private float CalculateStartXForRow(List<RectTransform> row, float rowHeight, float parentWidth)
+    private float CalculateStartXForRow(List<RectTransform> row, float rowHeight, float parentWidth, out float rowSpacingX)
     {
+        rowSpacingX = spacingX;
         float totalRowWidth = 0f;
         for (int i = 0; i < row.Count; i++)
         {
@@ -186,9 +187,9 @@ public class AdvancedHorizontalFlowLayoutGroup : LayoutGroup
             case JustifyOptions.EvenlyDistributed:
                 if (row.Count > 1)
                 {
-                    // This writes to the spacingX field itself, so the new gap stays in effect for
-                    // later children and later passes.
-                    spacingX = (parentWidth - padding.left - padding.right - totalRowWidth) / (row.Count - 1); // Adjust spacing
+                    // totalRowWidth already holds the spacingX gaps, so the spare width is shared out
+                    // on top of them. The spacingX field stays as set for later rows and passes.
+                    rowSpacingX = spacingX + (parentWidth - padding.left - padding.right - totalRowWidth) / (row.Count - 1); // Adjust spacing
                 }
                 startX = padding.left;
                 break;

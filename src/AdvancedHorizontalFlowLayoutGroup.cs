@@ -150,7 +150,8 @@ public class AdvancedHorizontalFlowLayoutGroup : LayoutGroup
                 xOffset += childWidth + rowSpacingX;
             }
 
-            yOffset += rowHeight + spacingY;
+            // rowHeight already includes spacingY.
+            yOffset += rowHeight;
         }
     }
 

@@ -157,7 +157,8 @@ public class AdvancedHorizontalFlowLayoutGroup : LayoutGroup
 
     /// <summary>
     /// totalRowWidth is the sum of the preferred widths plus the gaps between them, with no gap
-    /// after the last child. rowSpacingX is the gap between this row's children.
+    /// after the last child, or the padded width when expanded children fill it. rowSpacingX is the
+    /// gap between this row's children.
     /// </summary>
     private float CalculateStartXForRow(List<RectTransform> row, float rowHeight, float parentWidth, out float rowSpacingX)
     {
@@ -170,6 +171,13 @@ public class AdvancedHorizontalFlowLayoutGroup : LayoutGroup
         }
 
         totalRowWidth -= spacingX; // Remove the spacing after the last element
+
+        // Expanded children fill the padded width, so a Right or Center row is that wide whatever
+        // their preferred widths. EvenlyDistributed sizes them from its own gap.
+        if (childForceExpandWidth && justifyContent != JustifyOptions.EvenlyDistributed)
+        {
+            totalRowWidth = parentWidth - padding.horizontal;
+        }
 
         float startX = padding.left;
 

@@ -46,7 +46,8 @@ public class AdvancedHorizontalFlowLayoutGroup : LayoutGroup
     }
 
     /// <summary>
-    /// axis is ignored. Every horizontal and vertical pass lays out both axes in full.
+    /// axis is ignored. Every horizontal and vertical pass lays out both axes in full and reports
+    /// the group's size on both.
     /// </summary>
     private void SetLayoutAlongAxis(int axis)
     {
@@ -57,6 +58,8 @@ public class AdvancedHorizontalFlowLayoutGroup : LayoutGroup
         List<List<RectTransform>> rows = new List<List<RectTransform>>();
         List<float> rowHeights = new List<float>();
         float currentRowHeight = 0f;
+        float oneRowWidth = 0f;
+        float widestChild = 0f;
 
         List<RectTransform> currentRow = new List<RectTransform>();
 
@@ -85,6 +88,8 @@ public class AdvancedHorizontalFlowLayoutGroup : LayoutGroup
             currentRow.Add(child);
             xOffset += childWidth;
             currentRowHeight = Mathf.Max(currentRowHeight, childHeight);
+            oneRowWidth += childWidth;
+            widestChild = Mathf.Max(widestChild, childWidth);
         }
 
         if (currentRow.Count > 0)
@@ -153,6 +158,11 @@ public class AdvancedHorizontalFlowLayoutGroup : LayoutGroup
             // rowHeight already includes spacingY.
             yOffset += rowHeight;
         }
+
+        // Widths count the spacing as the wrap test does: the group needs its widest child across
+        // and prefers all children in one row; down it needs its rows at the current width.
+        SetLayoutInputForAxis(padding.horizontal + widestChild, padding.horizontal + oneRowWidth, -1f, 0);
+        SetLayoutInputForAxis(yOffset + padding.bottom, yOffset + padding.bottom, -1f, 1);
     }
 
     /// <summary>

@@ -395,6 +395,7 @@ public class DirectoryMaster
 						childItem.Destroy();
 					}
 				}
+				GeneralHelper.SetItemOwned(newItem);
 				return newItem;
 			}
 		}
@@ -420,6 +421,13 @@ public class DirectoryMaster
 						childItem.Destroy();
 					}
 				}
+				// Owned, with a unique id and the creation hook, as the string overload makes it.
+				GeneralHelper.SetItemOwned(newItem);
+				if(newItem.uniqueId == 0)
+				{
+					newItem.uniqueId = PlayerStore.Instance.GetUniqueID();
+				}
+				PermitHelper.OnNewItemCreated(newItem);
 				return newItem;
 			}
 		}

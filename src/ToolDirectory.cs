@@ -65,10 +65,9 @@ public class ToolDirectory : ItemDirectory
 			}
 			else if (target.IsID("system_module_ruined"))
 			{
-				// The parts go into the screwdriver's own inventory, read before the module is
-				// destroyed. Each add is a try, so a part that does not fit is not guaranteed to
-				// land.
-				GameInventory gameInventory = source.parentInventory;
+				// The parts go where the module sat, read before the module is destroyed. Each add
+				// is a try, so a part that does not fit is not guaranteed to land.
+				GameInventory gameInventory = target.parentInventory;
 				target.Destroy();
 				GraphUtils.EmporiumTryAdd(gameInventory, DirectoryMaster.Item("common_electronic", true));
 				GraphUtils.EmporiumTryAdd(gameInventory, DirectoryMaster.Item("printer_plastic", true));

@@ -583,6 +583,13 @@ public class MoreJobsTests
         Assert.True(((GameItemElement)wreck).IsDestroyed());
         Assert.Equal(scrap + 1, at.childItems.Count(i => i.identifier == "scrap_metal"));
         Assert.False(SalvageHelper.CanSalvage(torch, DirectoryMaster.Item("wire")));
+        // A screwdriver from the inventory takes a ruined module on the back counter apart there.
+        GameItem ruined = DirectoryMaster.Item("system_module_ruined");
+        GraphUtils.EmporiumTryAdd(EmporiumEntry.Instance.backInvinvElement, ruined);
+        GameItem screwdriver = Stock(DirectoryMaster.Item("screwdriver"));
+        int junk = EmporiumEntry.Instance.backInvinvElement.childItems.Count(i => i.identifier == "junk");
+        screwdriver.onThisTargetItemFunc(screwdriver, ruined);
+        Assert.Equal(junk + 1, EmporiumEntry.Instance.backInvinvElement.childItems.Count(i => i.identifier == "junk"));
         NoNewErrors();
     }
 

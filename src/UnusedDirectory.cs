@@ -1778,7 +1778,7 @@ public class UnusedDirectory : ItemDirectory
         gameItem.shortDescription = "Lightweight variant of the Serie X armor. Issued to security forces and troops stationned in low-risks area. Prefered by Republic's Long Range Reconnaissance Patrol units. It is designed to be lightweight and flexible.";
         gameItem.EnableManufacturer("republic");
 
-        gameItem.SetGameItemType("ARMOR");
+        ArmorHelper.InitArmorItem(gameItem, 80, 12, 0, 0, 0, -2, -2);
         AudioHelper.InitArmour(gameItem);
         gameItem.unitValue = 150;
         return gameItem;

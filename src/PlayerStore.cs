@@ -2580,7 +2580,7 @@ public class PlayerStore
 
 	public List<GameItem> StartInspection()
 	{
-		List<GameItem> illegalItems = new List<GameItem>();
+		List<GameItem> illegalItems = CheckInventoryWithTag(ContrabandHelper.CONTRABAND_ITEM_TAG);
 		int sumFine = GenerateContrabandFineFromItem(illegalItems);
 		RemoveItemFromStoreInventory(illegalItems);
 		PaidOrForeclose(sumFine);

@@ -287,6 +287,7 @@ public class OrganHelper : MonoBehaviour
 			// Clearing the tag makes the organ fit only non-slot inventories again. It also starts
 			// decaying unless stored in a transport container.
 			item.DisableTag(SURGERY_ADD_TAG); 
+			item.parentInventory?.Expel(item);
 			
 			return true;
 		}

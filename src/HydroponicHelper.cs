@@ -418,9 +418,14 @@ public static class HydroponicHelper {
 				PlantHarvest.isHarvesting = false;
 			}
 		}
+		else {
+			// Seeds from the fallback InitSeedItem have no definition; they yield the harvest item
+			// and quantity stamped on them, at least one as with DefaultHarvest.
+			new PlantHarvestContext() { seed = growingSeed, hydroponic = hydroponic, output = MachineHydroponic.GetOutputSlot(hydroponic), modules = MachineHelper.GetModules(hydroponic) }
+				.OutputById(GetHarvestItemId(growingSeed), Math.Max(1, GetHarvestCount(growingSeed)));
+		}
 
-		// The module inventory is unlocked even when no plant definition was found and nothing was
-		// harvested.
+		// The module inventory is unlocked even when no plant definition was found.
 		MachineHelper.UnlockModuleInv(hydroponic);
 	}
 

@@ -77,15 +77,15 @@ public class GenericConfirmationUIManager : MonoBehaviour
 
     public void ConfirmButtonPressed()
     {
-        // The callback runs before the panel closes, so a callback that reopens this panel has it
-        // closed again straight away.
-        onConfirm?.Invoke();
+        // The panel closes before the callback runs, so a callback that reopens this panel keeps
+        // it open.
         ClosePanel();
+        onConfirm?.Invoke();
     }
 
     public void CancelButtonPressed()
     {
-        onCancel?.Invoke();
         ClosePanel();
+        onCancel?.Invoke();
     }
 }

@@ -126,6 +126,11 @@ public class AfterhoursItemsTests
         Assert.False(prompt.panel.activeSelf);
         Assert.Null(MapUIManager.Instance.Current);
         Assert.Equal(PlayerStore.PlayerLocation.IN_STORE, ps.playerLocation);
+
+        // A confirm that opens a follow-up notice on the shared prompt leaves that notice showing.
+        prompt.OpenPanel("?", "yes", "no", () => prompt.OpenPanelSingleButton("!", "ok"));
+        GameRun.Run("click confirmButton");
+        Assert.True(prompt.panel.activeSelf);
     }
 
     [Fact]

@@ -1481,6 +1481,8 @@ public class NegociationUIManager : MonoBehaviour
     // ignoreBudget lets the sale through while the confirmed total runs past the budget.
     public void SellMultiple(List<GameItem> items, bool ignoreBudget = false)
     {
+        // The client is captured before the sale.
+        StoreClient storeClient = Client();
         int sold = 0;
         bool reinspected = false;
         for (int i = items.Count - 1; i >= 0; i--)
@@ -1500,7 +1502,6 @@ public class NegociationUIManager : MonoBehaviour
         RefreshUI();
 
         // The accept dialogue plays once; otherwise the client's own deal-accepted handling runs.
-        StoreClient storeClient = Client();
         if (!PlayAcceptDealDialogueOnce(storeClient)) { storeClient.OnDealAccepted(); }
     }
 

@@ -157,7 +157,9 @@ public class MachineryPanel : PixelElement, MachineryContainer
 
         int pad = 4;
         label?.Validate();
-        MachineryContainerUtils.Refresh(content);
+        // The content is measured without the inner size it was given in the last pass, so it can
+        // shrink.
+        MachineryContainerUtils.TryResize(content, 0, 0);
 
         // A label needs an 18px top flap. Without a label the top border is the same 4px pad as
         // the other sides.

@@ -155,7 +155,9 @@ public class MachineryPanelRow : PixelElement, MachineryStorageOwner, GraphNodeS
         int pad = 4;
         // Hidden panels take no cell, and the display order decides each panel's grid position.
         List<MachineryPanel> visible = DisplayPanels().FindAll(p => !p.isHidden);
-        foreach (MachineryPanel panel in visible) panel.Validate();
+        // Each panel is measured without the cell size it was given in the last pass, so it can
+        // shrink.
+        foreach (MachineryPanel panel in visible) panel.ResizePixels(0, 0);
 
         // Zero columns puts all visible panels in one row. Max(1, ...) keeps the divisor nonzero
         // when nothing is visible.

@@ -215,6 +215,15 @@ public class ProductionTests
         ((MachineryStack)row.GetPanel("control").content).elements.OfType<MachineryButton>().Last().Select();
         Assert.Equal(1000, WaterHelper.GetTotalVolume(reagent));
         Assert.Equal(pills, Inside(finisher, "birth_control_pill").Sum(p => p.unitCount));
+
+        // A toolbox upgraded until no slot is locked narrows as its long "locked" labels go: its panels shrink back.
+        GameItem box = Stock(DirectoryMaster.Item("toolbox"));
+        GeneralHelper.SetItemOwned(box, true);
+        var slots = (MachineryPanelRow)box.contentWindow.childElement;
+        int wide = slots.widthPixels;
+        for (int i = ToolboxHelper.TOOLBOX_START_SLOTS; i < ToolboxHelper.TOOLBOX_MAX_SLOTS; i++)
+        { GameItem scrap = DirectoryMaster.Item("scrap_metal"); GeneralHelper.SetItemOwned(scrap, true); box.onItemTargetThisFunc(scrap, box); }
+        Assert.True(slots.widthPixels < wide);
     }
 
     [Fact]

@@ -48,8 +48,9 @@ public class RichTextBuilder
 
     public RichTextBuilder Add(RichTextBuilder builder)
     {
-        // The other builder's slice objects are shared, not copied. Its pending end string
-        // replaces this builder's.
+        // This builder's pending end string is emitted first. The other builder's slice objects
+        // are shared, not copied, and its pending end string becomes this builder's.
+        Add("");
         slices.AddRange(builder.slices);
         nextBegin = builder.nextBegin;
         return this;

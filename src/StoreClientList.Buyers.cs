@@ -396,7 +396,7 @@ public partial class StoreClientList
         client.identifier = "lotteryRep";
         client.nonShootable = true;
         client.displayName = LocHelper.GetLocalizedClientName("name_lottery_representative");
-        client.spriteName = LocHelper.GetLocalizedClientName("name_trade_board_official");
+        client.spriteName = SpriteDict.GetClerkSpriteName();
         StoreClientFactionSetup.InitLowerLevelCitizen(client);
 
         client.clientIntent = StoreClient.ClientIntent.SELLNBUY;

@@ -3132,8 +3132,9 @@ public class PlayerStore
 		if (CanSellItemFromTable())
 		{
 			NegociationUIManager.Instance.audioSourceCashRegister.Play();
-			SellItem(currentNegociatedItem);
+			// The client is captured before the sale, which may end the visit.
 			StoreClient client = Instance.currentClientInstance.GetClientBlueprint();
+			SellItem(currentNegociatedItem);
 			if (client.acceptDealDialogue != null)
 			{
 				// The accept dialogue plays on the first successful sale only; later sales go

@@ -39,9 +39,8 @@ public class ExpeditionHelper {
 
 	public static void RemoveHirelingEquipmentFromStore(string hirelingId)
 	{
-		// Matches on identifier alone, so the first expedition_box in the store is taken whatever
-		// its owner tag.
-		var box = EmporiumEntry.Instance.GetAllItems().Find(i => i.identifier.Equals("expedition_box"));
+		// Takes the expedition_box whose owner tag is this hireling's, not another hireling's box.
+		var box = EmporiumEntry.Instance.GetAllItems().Find(i => i.identifier.Equals("expedition_box") && i.GetTagReadonly(HIRELING_EQUIPMENT_OWNER).GetString().Equals(hirelingId));
 		if (box != null)
 		{
 			GraphUtils.TryAcceptAll(EmporiumEntry.Instance.hirelingInv, box);

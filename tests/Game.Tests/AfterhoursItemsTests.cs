@@ -248,11 +248,16 @@ public class AfterhoursItemsTests
         Hireling juan = Assert.Single(ps.expeditionData.hirelings);
         GameItem sign = EmporiumEntry.Instance.GetAllItems().Single(i => i.identifier == "sign_expedition");
         GraphUtils.TryAcceptAll(EmporiumEntry.Instance.showcaseElement, sign);
+        // Another hireling's equipment box lies in the store: setting out takes only Juan's.
+        ExpeditionHelper.MintHirelingEquipment("hireling_other");
+        GameItem otherBox = ExpeditionHelper.GetHirelingEquipment("hireling_other");
+        GraphUtils.EmporiumTryAdd(otherBox);
 
         GameRun.Run("click StoreShutterButton\nwait 200\nclick StoreBell\nwait 120");
         CallUntil("hireling");
         Assert.NotNull(EmporiumEntry.Instance.GetAllItems().Find(i => i.identifier == "expedition_box"));
         GameRun.Run("click StoreDismissButton\nwait 60");
+        Assert.Same(otherBox, Assert.Single(EmporiumEntry.Instance.GetAllItems(), i => i.identifier == "expedition_box"));
         Assert.Equal(Hireling.HirelingStatus.OnExpedition, juan.status);
         Assert.Same(juan, Assert.Single(ps.expeditionData.ongoingExpeditions).hireling);
 

@@ -22,7 +22,8 @@ public class SpaceDebrisFieldTrigger : EventTrigger
 
         ed.startAction = (e) =>
         {
-            var state = GameMaster.current.worldTags.GetTag("SPACE_DEBRIS_EVENT_STARTED"); state.SetInt(state.GetInt() + 1);
+            // BlockTravel locks the FTL until the navigate-out choice ends the event.
+            var state = GameMaster.current.worldTags.GetTag("SPACE_DEBRIS_EVENT_STARTED"); e.BlockTravel(); state.SetInt(state.GetInt() + 1);
 
             // Ensure event is not triggered again if the player manage to get ss data after landing.
             if (GameMaster.current.shipManager.nextPOI is OverworldSpace space) space.isEventTriggered = true;
@@ -37,7 +38,7 @@ public class SpaceDebrisFieldTrigger : EventTrigger
             ed.ForceEnd();
         });
 
-        // Doing nothing leaves the event open and causes no damage.
+        // Doing nothing leaves the event open, with travel blocked, and causes no damage.
         ed.AddChoice(DirectoryMaster.Item("cancel"), "Do nothing for now.", "", null, null, () =>
         {
         });

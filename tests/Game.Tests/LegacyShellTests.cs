@@ -37,6 +37,19 @@ public class LegacyShellTests : IDisposable
         Assert.Equal(expected, cells.Select(c => tag(c, PowerHelper.POWER_SOURCE_ITEM_ENERGY)));
         recycler.ModifyTag(MachineryHelper.MACHINERY_DRAWN_POWER, s => s.SetInt(draw));
 
+        // Arriving at a debris field: doing nothing keeps the FTL locked (Navigation opens nothing); navigating out frees it.
+        // The scan is kept for the station trip below.
+        var scan = NavigationHelper.currentScannedEncounters;
+        GameMaster.current.shipManager.StartTransit(0, new OverworldSpace { displayName = "Debris Field", identifier = "debris_field" });
+        GameRun.Run("click Wait\nwait 60\nclick Choose Action");
+        Click(OverlayHandler.current.itemChooseInventory.childItems.First(c => c.name == "Do nothing for now."));
+        Click(CloseButton(OverlayHandler.current.eventWindow));
+        Assert.DoesNotContain("Begin Scan", GameRun.Run("click Navigation\nscreen"));
+        GameRun.Run("click Event\nclick Choose Action");
+        Click(OverlayHandler.current.itemChooseInventory.childItems.First(c => c.name == "Try to navigate out of the debris field."));
+        Click(CloseButton(OverlayHandler.current.eventWindow));
+        OverlayHandler.current.CreateNav(scan);
+
         // Scan, fly to the station, wait out the trip and dock: the raid starts in the station's dock.
         GameRun.Run("click Navigation\nclick Begin Scan\nwait 240\nclick " + station.displayName + "\nclick Confirm\nwait 60\nclick @\nwait 60\nclick Dock\nclick Confirm\nwait 60");
         RaidManager raid = GameMaster.current.raidManager;

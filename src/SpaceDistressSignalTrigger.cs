@@ -93,15 +93,18 @@ public class SpaceDistressSignalTrigger : EventTrigger
         null,
         () =>
         {
-            // The null-conditional skips the five coins when there is no ship.
-            GameMaster.current.shipManager.ship?.TryAcceptAll(DirectoryMaster.Item("coin").SetAmount(5));
             OverlayHandler.current.PushEventRichText(
-                new RichTextBuilder().Add("Your crew has mine the asteroid", RenderHandler.ColorPalette.LightGreen)
+                new RichTextBuilder().Add("The crew hands over all of their cargo.", RenderHandler.ColorPalette.LightGreen)
             );
-            GameItem backpack = DirectoryMaster.Item("backpack_small");
+            GameItem backpack = DirectoryMaster.Item("lootbox_large");
             GameItem injector = DirectoryMaster.Item("red_injector");
-            // The injector goes into a loose backpack that is shown as inventory for the player to
-            // take, and then the event ends.
+            // The seized cargo and the injector go into a loose container that is shown as
+            // inventory for the player to take, and then the event ends.
+            foreach (GameItem cargo in trader.barterInventory.childItems)
+            {
+                cargo.DisableTag(GameCharacterItem.TAG_NOT_PURCHASED, false);
+                GraphUtils.TryAcceptAll(backpack, cargo);
+            }
             GraphUtils.TryAcceptAll(backpack, injector, -1);
             OverlayHandler.current.ShowInventory(backpack);
             d.ForceEnd();

@@ -48,6 +48,14 @@ public class LegacyShellTests : IDisposable
         GameRun.Run("click Event\nclick Choose Action");
         Click(OverlayHandler.current.itemChooseInventory.childItems.First(c => c.name == "Try to navigate out of the debris field."));
         Click(CloseButton(OverlayHandler.current.eventWindow));
+        // A distress signal: threatening the crew hands over their cargo, shown in the loot container.
+        GameMaster.current.shipManager.StartTransit(0, new OverworldSpace { displayName = "Distress Signal", identifier = "distree_signal" });
+        GameRun.Run("click Wait\nwait 60\nclick Choose Action");
+        Click(OverlayHandler.current.itemChooseInventory.childItems.First(c => c.name.StartsWith("(Hostile)")));
+        GameItem loot = UnityEngine.Object.FindObjectsOfType<TreeNodeRender>().Select(r => r.FindParentElement()).OfType<GameItem>()
+            .First(i => i.identifier == "red_injector" && i.parentInventory?.GetParentItem()?.contentWindow?.IsVisible() == true).parentInventory.GetParentItem();
+        Assert.Contains(GraphUtils.FindAllChildrenType<GameItem>(loot.contentWindow), i => i.identifier == "bandage_item");
+        Click(CloseButton(loot.contentWindow));
         OverlayHandler.current.CreateNav(scan);
 
         // Scan, fly to the station, wait out the trip and dock: the raid starts in the station's dock.

@@ -218,11 +218,12 @@ public class ProductionTests
 
         // A toolbox upgraded until no slot is locked narrows as its long "locked" labels go: its panels shrink back.
         GameItem box = Stock(DirectoryMaster.Item("toolbox"));
-        GeneralHelper.SetItemOwned(box, true);
         var slots = (MachineryPanelRow)box.contentWindow.childElement;
         int wide = slots.widthPixels;
         for (int i = ToolboxHelper.TOOLBOX_START_SLOTS; i < ToolboxHelper.TOOLBOX_MAX_SLOTS; i++)
-        { GameItem scrap = DirectoryMaster.Item("scrap_metal"); GeneralHelper.SetItemOwned(scrap, true); box.onItemTargetThisFunc(scrap, box); }
+        {
+            box.onItemTargetThisFunc(DirectoryMaster.Item("scrap_metal"), box);
+        }
         Assert.True(slots.widthPixels < wide);
     }
 
